@@ -1,0 +1,18 @@
+namespace Common.FeatureToggling
+{
+    /// <summary>
+    /// Compile-time toggles. FeatureTogglesDescriptionBuilder picks up every public static bool
+    /// property declared here.
+    /// </summary>
+    public static class Features
+    {
+        public static bool Feedback => false;
+        public static bool ContinuousLow => false;
+        public static bool ImageSettingsFocusZoom => false;
+
+        /// <summary>
+        /// Fake FPS because milestone does not support image frequency
+        /// </summary>
+        public static bool FrameRateMonitoring => false;
+    }
+}

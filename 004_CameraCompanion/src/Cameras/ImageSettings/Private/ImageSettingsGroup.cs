@@ -1,0 +1,15 @@
+namespace CameraCompanion.Cameras.ImageSettings.Private
+{
+    /// <summary>
+    /// The image settings groups.
+    /// </summary>
+    internal enum ImageSettingsGroup
+    {
+        Appearance,
+        Exposure,
+        Overlay,
+        DayAndNight,
+        PrivacyMask,
+        FocusZoom
+    }
+}

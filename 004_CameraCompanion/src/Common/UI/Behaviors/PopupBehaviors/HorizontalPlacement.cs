@@ -1,0 +1,9 @@
+namespace CameraCompanion.Common.UI.Behaviors.PopupBehaviors
+{
+    public enum HorizontalPlacement
+    {
+        Left,
+        Right,
+        Center,
+    }
+}

@@ -1,0 +1,25 @@
+using System.Windows;
+using System.Windows.Controls;
+using CameraCompanion.Configuration.ViewModelPanels.Audio;
+using CameraCompanion.Configuration.ViewModelPanels.Basic;
+using CameraCompanion.Configuration.ViewModelPanels.BestShot;
+using CameraCompanion.Configuration.ViewModelPanels.Speakers;
+using CameraCompanion.Configuration.ViewModelPanels.Ssr;
+
+namespace CameraCompanion.Configuration
+{
+    /// <summary>
+    ///     Interaction logic for ConfigurationControl.xaml
+    /// </summary>
+    public partial class ConfigurationControl : UserControl
+    {
+        /// <summary>
+        /// InitializeComponent loads the XAML markup and must run before any named element is
+        /// accessed.
+        /// </summary>
+        public ConfigurationControl()
+        {
+            this.InitializeComponent();
+        }
+    }
+}

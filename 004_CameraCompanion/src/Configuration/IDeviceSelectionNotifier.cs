@@ -1,0 +1,9 @@
+using System;
+
+namespace CameraCompanion.Configuration
+{
+    public interface IDeviceSelectionNotifier
+    {
+        IObservable<DeviceSelectionChangedNotification> DeviceSelectionChange { get; }
+    }
+}

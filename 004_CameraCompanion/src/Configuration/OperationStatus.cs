@@ -1,0 +1,9 @@
+namespace CameraCompanion.Configuration
+{
+    public enum OperationStatus
+    {
+        NotStarted,
+        Ongoing,
+        Completed,
+    }
+}

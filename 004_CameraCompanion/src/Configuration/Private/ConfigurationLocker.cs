@@ -1,0 +1,51 @@
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Axis.Core.Threading;
+
+namespace CameraCompanion.Configuration.Private
+{
+    /// <summary>
+    /// Holds one AsyncLock per key. Locks are created on first use and never removed, so the
+    /// dictionary grows with every distinct key.
+    /// </summary>
+    internal class ConfigurationLocker<T>
+        : IConfigurationLocker<T>
+    {
+        private readonly ConcurrentDictionary<T, AsyncLock> operationLocks = new ConcurrentDictionary<T, AsyncLock>();
+
+        public async Task<System.IDisposable> LockAsync(IEnumerable<T> keys)
+        {
+            // All keys are requested at once, and the result completes only when every lock is
+            // held. Two callers that share keys in a different order can each wait on the other.
+            return new ConfigurationLockReleaser(
+                await Task.WhenAll(keys.Select(key => operationLocks.GetOrAdd(key, _ => new AsyncLock()))
+                                       .Select(asyncLock => asyncLock.LockAsync())));
+        }
+
+        public async Task<System.IDisposable> LockAsync(T key)
+        {
+            return await LockAsync(new[] { key });
+        }
+
+        private class ConfigurationLockReleaser : System.IDisposable
+        {
+            private readonly IEnumerable<System.IDisposable> activeLocks;
+
+            public ConfigurationLockReleaser(IEnumerable<System.IDisposable> activeLocks)
+            {
+                this.activeLocks = activeLocks;
+            }
+
+            public void Dispose()
+            {
+                // Disposing releases every lock taken by this call.
+                foreach (var l in activeLocks)
+                {
+                    l.Dispose();
+                }
+            }
+        }
+    }
+}

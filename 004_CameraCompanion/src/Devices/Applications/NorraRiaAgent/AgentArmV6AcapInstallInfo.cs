@@ -1,0 +1,30 @@
+using System;
+using CameraCompanion.Settings;
+
+namespace CameraCompanion.Devices.Applications.NorraRiaAgent
+{
+    internal class AgentArmV6AcapInstallInfo : AcapInstallInfo
+    {
+        private const string ProdFileName = "NorraRia_Deployment_Agent_0_0-1499_armv6.eap";
+        private const string DevFileNameFormat = "AxisDeploymentAgent_{0}_armv6.eap";
+
+        private readonly string fileName;
+
+        /// <summary>
+        /// The name is fixed at construction, so later changes to the environment setting do not
+        /// affect this instance.
+        /// </summary>
+        public AgentArmV6AcapInstallInfo(INorraRiaEnvironmentSetting norraRiaEnvironmentSetting) : base(true)
+        {
+            string currentEnvironment = norraRiaEnvironmentSetting.Value;
+            // Only "prod" in any letter case selects the fixed name; any other value is
+            // upper-cased into the pattern, so "dev" gives "AxisDeploymentAgent_DEV_armv6.eap".
+            fileName = currentEnvironment.Equals("prod", StringComparison.OrdinalIgnoreCase) ? ProdFileName : DevFileNameFormat.FormatInvariant(currentEnvironment.ToUpperInvariant());
+        }
+
+        internal override string FileName
+        {
+            get { return fileName; }
+        }
+    }
+}

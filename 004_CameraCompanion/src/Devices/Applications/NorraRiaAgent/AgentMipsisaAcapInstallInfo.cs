@@ -1,0 +1,30 @@
+using System;
+using CameraCompanion.Settings;
+
+namespace CameraCompanion.Devices.Applications.NorraRiaAgent
+{
+    internal class AgentMipsisaAcapInstallInfo : AcapInstallInfo
+    {
+        private const string ProdFileName = "NorraRia_Deployment_Agent_0_0-1499_mipsisa32r2el.eap";
+        private const string DevFileNameFormat = "AxisDeploymentAgent_{0}_mipsisa32r2el.eap";
+
+        private readonly string fileName;
+
+        /// <summary>
+        /// The name is fixed at construction, so later changes to the environment setting do not
+        /// affect this instance.
+        /// </summary>
+        public AgentMipsisaAcapInstallInfo(INorraRiaEnvironmentSetting norraRiaEnvironmentSetting) : base(true)
+        {
+            string currentEnvironment = norraRiaEnvironmentSetting.Value;
+            // Only "prod" in any letter case selects the fixed name; any other value is
+            // upper-cased, so "stage" gives "AxisDeploymentAgent_STAGE_mipsisa32r2el.eap".
+            fileName = currentEnvironment.Equals("prod", StringComparison.OrdinalIgnoreCase) ? ProdFileName : DevFileNameFormat.FormatInvariant(currentEnvironment.ToUpperInvariant());
+        }
+
+        internal override string FileName
+        {
+            get { return fileName; }
+        }
+    }
+}

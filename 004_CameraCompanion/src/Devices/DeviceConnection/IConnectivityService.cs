@@ -1,0 +1,14 @@
+using System.Threading;
+using System.Threading.Tasks;
+using CameraCompanion.Devices.ProductInfo;
+
+namespace CameraCompanion.Devices.DeviceConnection
+{
+    /// <summary>
+    /// Checks connectivity based on the product type.
+    /// </summary>
+    public interface IConnectivityService
+    {
+        Task<ConnectivityResult> CheckConnectivityAsync(ProductType productType, Device device, CancellationToken ct);
+    }
+}

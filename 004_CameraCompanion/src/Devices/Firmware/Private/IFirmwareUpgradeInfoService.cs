@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace CameraCompanion.Devices.Firmware.Private
+{
+    internal interface IFirmwareUpgradeInfoService
+    {
+        Task<IReadOnlyList<FirmwareUpgradeDevice>> GetAvailableUpgradesAsync();
+        /// <summary>
+        /// Unlike GetAvailableUpgradesAsync, this asks for a fresh result.
+        /// </summary>
+        Task<IReadOnlyList<FirmwareUpgradeDevice>> GetUpdatedAvailableUpgradesAsync();
+    }
+}

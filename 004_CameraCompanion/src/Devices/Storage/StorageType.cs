@@ -1,0 +1,12 @@
+namespace CameraCompanion.Devices.Storage
+{
+    /// <summary>
+    /// Unknown is the default value.
+    /// </summary>
+    public enum StorageType
+    {
+        Unknown,
+        SDCard,
+        NetworkShare
+    }
+}

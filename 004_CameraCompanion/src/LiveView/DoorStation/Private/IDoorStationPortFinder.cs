@@ -1,0 +1,13 @@
+using System.Threading.Tasks;
+using CameraCompanion.Devices.IOPorts;
+
+namespace CameraCompanion.LiveView.DoorStation.Private
+{
+    internal interface IDoorStationPortFinder
+    {
+        /// <summary>
+        /// The Try prefix marks that a camera may have no door station port.
+        /// </summary>
+        Task<IOPort> TryGetDoorStationPortAsync(string serialNumber);
+    }
+}

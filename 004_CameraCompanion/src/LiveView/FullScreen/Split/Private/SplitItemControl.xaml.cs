@@ -1,0 +1,28 @@
+using System.Windows.Controls;
+using System.Windows.Input;
+
+
+namespace CameraCompanion.LiveView.FullScreen.Split.Private
+{
+    internal partial class SplitItemControl : UserControl
+    {
+        public SplitItemControl()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// A touch hold or a two-finger tap opens the cell's context menu, anchored on the cell,
+        /// since touch gives no right click.
+        /// </summary>
+        private void SystemGesture(object sender, StylusSystemGestureEventArgs e)
+        {
+            if (e.SystemGesture == System.Windows.Input.SystemGesture.HoldEnter ||
+                e.SystemGesture == System.Windows.Input.SystemGesture.TwoFingerTap)
+            {
+                LiveContentControl.ContextMenu.PlacementTarget = LiveContentControl;
+                LiveContentControl.ContextMenu.IsOpen = true;
+            }
+        }
+    }
+}

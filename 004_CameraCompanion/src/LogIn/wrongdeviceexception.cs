@@ -1,0 +1,16 @@
+using System;
+
+namespace CameraCompanion.LogIn
+{
+	/// <summary>
+	/// Serializable so it can cross serialization boundaries like other exceptions.
+	/// </summary>
+	[Serializable]
+	public class WrongDeviceException : Exception
+	{
+		public WrongDeviceException(string message = null, Exception innerException = null)
+			: base(message, innerException)
+		{
+		}
+	}
+}

@@ -1,0 +1,12 @@
+namespace CameraCompanion.Media.Status.Private
+{
+    /// <summary>
+    /// Marker status; GetIsShowingVideo treats it as hiding the video.
+    /// </summary>
+    internal class NoRecordingAvailableStatus : CameraStatusBase
+    {
+        public NoRecordingAvailableStatus()
+        {
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace CameraCompanion.Metadata.RecordingEvent
+{
+    public enum RecordingState
+    {
+        /// <summary>
+        /// Whether continuous recording is currently running.
+        /// </summary>
+        Active,
+
+        Inactive
+    }
+}

@@ -1,0 +1,28 @@
+using System;
+using NorraRia.Internal;
+using Axis.Core.DependencyInjection;
+using CameraCompanion.Settings;
+
+namespace CameraCompanion.NorraRia.Private
+{
+	[SingleInstance]
+	internal class EnvironmentProvider : IEnvironmentProvider
+	{
+		private const string ProdEnvironment = "https://api.connect.axis.com";
+
+		private const string BetaEnvironment = "https://api.beta.connect.axis.com";
+
+		private const string CustomEnvironment = "https://api-{0}.connect-dev.axis.com";
+
+		public EnvironmentProvider(INorraRiaEnvironmentSetting norraRiaEnvironmentSetting)
+		{
+			var environment = norraRiaEnvironmentSetting.Value;
+
+			BaseAddress = environment.Equals("prod", StringComparison.OrdinalIgnoreCase) ? ProdEnvironment
+				: environment.Equals("beta", StringComparison.OrdinalIgnoreCase) ? BetaEnvironment
+				: CustomEnvironment.FormatInvariant(environment);
+		}
+
+		public string BaseAddress { get; }
+	}
+}

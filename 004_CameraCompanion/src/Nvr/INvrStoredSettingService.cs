@@ -1,0 +1,14 @@
+using Axis.Core.DependencyInjection;
+using CameraCompanion.NorraRia.Hid;
+using CameraCompanion.Devices.DeviceConnection;
+
+namespace CameraCompanion.Nvr
+{
+	public interface INvrStoredSettingService
+	{
+		/// <summary>
+		/// May return null when no setting is stored for the serial.
+		/// </summary>
+		DeviceConnectionInfo TryGetDeviceConnectionInfo(string serial);
+	}
+}

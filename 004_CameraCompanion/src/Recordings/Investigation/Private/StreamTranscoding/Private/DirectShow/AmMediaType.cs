@@ -1,0 +1,3 @@
+namespace CameraCompanion.Recordings.Investigation.Private.StreamTranscoding.Private.DirectShow
+{
+}

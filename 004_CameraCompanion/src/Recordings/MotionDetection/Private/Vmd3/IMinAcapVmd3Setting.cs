@@ -1,0 +1,13 @@
+using Common.Settings;
+using System;
+
+namespace CameraCompanion.Recordings.MotionDetection.Private.Vmd3
+{
+    /// <summary>
+    /// Setting that reads the minimum application version needed for this motion detection type.
+    /// </summary>
+    internal interface IMinAcapVmd3Setting : IReadSetting<string>, ISetting
+    {
+        Version MinVersion { get; }
+    }
+}

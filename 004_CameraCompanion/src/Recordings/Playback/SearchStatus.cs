@@ -1,0 +1,12 @@
+namespace CameraCompanion.Recordings.Playback
+{
+    /// <summary>
+    /// Progress of a search, reported in the order listed.
+    /// </summary>
+    public enum SearchStatus
+    {
+        Searching,
+        Scheduling,
+        Completed
+    }
+}

@@ -1,0 +1,9 @@
+using Axis.UI.Mvvm;
+
+namespace CameraCompanion.Recordings.Private
+{
+    internal interface IPlaybackPositionViewModel : IViewModelBase
+    {
+        string PositionText { get; }
+    }
+}

@@ -1,0 +1,32 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Linq;
+using Telvonex.Core.Contracts;
+
+namespace CameraCompanion.Recordings.Schedules.Private
+{
+    /// <summary>
+    /// The set of weekdays on which an event repeats.
+    /// </summary>
+    internal class VeventWeeklyRecurrence : IEquatable<VeventWeeklyRecurrence>
+    {
+        public VeventWeeklyRecurrence(ReadOnlyCollection<DayOfWeek> days)
+        {
+            Parameter.RequiresNotNull(days, nameof(days));
+            // The wrapper gives a read-only view over the same list passed in.
+            Days = new ReadOnlyCollection<DayOfWeek>(days);
+        }
+
+        public ReadOnlyCollection<DayOfWeek> Days { get; private set; }
+
+        /// <summary>
+        /// This counts how many distinct days of this set are also in the other set and compares
+        /// that to this set's count. It ignores order and any extra days in the other set, and a
+        /// null other throws.
+        /// </summary>
+        public bool Equals(VeventWeeklyRecurrence other)
+        {
+            return Days.ToList().Intersect(other.Days).Count() == Days.Count;
+        }
+    }
+}

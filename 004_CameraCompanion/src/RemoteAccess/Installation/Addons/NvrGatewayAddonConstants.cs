@@ -1,0 +1,7 @@
+namespace CameraCompanion.RemoteAccess.Installation.Addons
+{
+    public static class NvrGatewayAddonConstants
+    {
+        public static string AddonId => "axis-sultangateway"; 
+    }
+}

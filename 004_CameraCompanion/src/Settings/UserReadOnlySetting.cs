@@ -1,0 +1,20 @@
+using Common.Settings;
+
+namespace CameraCompanion.Settings
+{
+    /// <summary>
+    /// Implements a read-only user site setting.
+    /// </summary>
+    /// <typeparam name="T">Type of stored data.</typeparam>
+    public class UserReadOnlySetting<T> : ReadSetting<T>, IUserSiteSetting<T>
+    {
+        /// <summary>
+        /// Initializing constructor.
+        /// </summary>
+        /// <param name="value">A value stored in the user settings file.</param>
+        public UserReadOnlySetting(T value)
+            : base(value)
+        {
+        }
+    }
+}

@@ -1,0 +1,177 @@
+using System;
+using System.Linq;
+using System.Windows;
+using System.Windows.Input;
+
+using Axis.UI.Mvvm;
+using CameraCompanion.Devices;
+using CameraCompanion.SignIn.SolmeBex.OAuth;
+using Common.Help;
+
+namespace CameraCompanion.SetupWizard.ReadyToInstall
+{
+    /// <summary>
+    /// Final wizard page; it summarises the collected configuration and warns when online services
+    /// cannot be reached.
+    /// </summary>
+    internal class ReadyToInstallControlViewModel : WizardPageViewModelBase, IReadyToInstallControlViewModel
+    {
+        private readonly ICommandManagerService commandManagerService;
+        private readonly IHelpService helpService;
+        private readonly Func<WizardCamera, CameraViewModel> cameraViewModelProvider;
+        private readonly ITokenCredentialsService tokenCredentialsService;
+
+        private ConfigurationResult storedConfiguration;
+
+        public ReadyToInstallControlViewModel(
+            Func<WizardCamera, CameraViewModel> cameraViewModelProvider,
+            ITokenCredentialsService tokenCredentialsService,
+            ICommandManagerService commandManagerService,
+            IHelpService helpService)
+        {
+            this.cameraViewModelProvider = cameraViewModelProvider;
+            this.tokenCredentialsService = tokenCredentialsService;
+            this.commandManagerService = commandManagerService;
+            this.helpService = helpService;
+
+            // Read more is only enabled while the storage text is shown.
+            ReadMoreCommand = new RelayCommand(ReadMore, () => StorageTextVisibility == Visibility.Visible);
+
+        }
+
+        /// <summary>
+        /// These summary properties read storedConfiguration, so they must not be read before
+        /// ApplyConfigurationResult has run.
+        /// </summary>
+        public string SiteName => storedConfiguration.SiteName;
+        public string PasswordProtectionText => storedConfiguration.IsDefaultPasswordUsed ? Properties.Resources.ReadyToInstall_No : Properties.Resources.ReadyToInstall_Yes;
+        public Visibility SiteTextVisibility => !string.IsNullOrWhiteSpace(storedConfiguration.SiteName) && IsCheckingInternetConnection == false ? Visibility.Visible : Visibility.Collapsed;
+        public Visibility CameraTextVisibility => !storedConfiguration.HasCameras || IsCheckingInternetConnection ? Visibility.Collapsed : Visibility.Visible;
+        public Visibility StorageTextVisibility => !IsToBeConfigured() || IsCheckingInternetConnection ? Visibility.Collapsed : Visibility.Visible;
+
+        /// <summary>
+        /// The warning column is shown only when at least one camera has a warning.
+        /// </summary>
+        public bool IsWarningColumnVisible => CameraTableCameras.Any(c => c.WarningVisibility == Visibility.Visible);
+
+        public override HelpId HelpId => HelpId.ReadyToInstall;
+
+        public System.Collections.Generic.IEnumerable<CameraViewModel> CameraTableCameras
+        {
+            get => Get<System.Collections.Generic.IEnumerable<CameraViewModel>>();
+            private set => Set(value);
+        }
+
+        public ICommand ReadMoreCommand
+        {
+            get => Get<ICommand>();
+            set => Set(value);
+        }
+
+        public Visibility ProgressVisibility
+        {
+            get => Get<Visibility>();
+            private set => Set(value);
+        }
+
+        public Visibility WarningMessageVisibility
+        {
+            get => Get<Visibility>();
+            private set => Set(value);
+        }
+
+        public string WarningMessage
+        {
+            get => Get<string>();
+            private set => Set(value);
+        }
+
+        public Visibility ControlsVisibility => !IsCheckingInternetConnection ? Visibility.Visible : Visibility.Hidden;
+
+        /// <summary>
+        /// Moving on is blocked while the connection check shows its progress indicator.
+        /// </summary>
+        public override bool CanNavigateToNext => !IsCheckingInternetConnection;
+
+        private bool IsCheckingInternetConnection => ProgressVisibility == Visibility.Visible;
+
+        public override void ApplyConfigurationResult(ConfigurationResult configurationResult, WizardDirection direction)
+        {
+            storedConfiguration = configurationResult;
+            var addedCameras = configurationResult.AddedCameras;
+            // Deferred query, so new camera view models are created each time the collection is
+            // enumerated.
+            CameraTableCameras = addedCameras.Select(c => cameraViewModelProvider(c));
+
+            NotifyAllPropertiesChanged();
+
+            // Makes WPF requery the command state now that StorageTextVisibility may have changed.
+            commandManagerService.InvalidateRequerySuggested();
+
+            SetWarningMessageVisibility(addedCameras);
+        }
+
+        /// <summary>
+        /// This page adds nothing to the configuration.
+        /// </summary>
+        public override void AppendConfigurationResult(ConfigurationResult configurationResult)
+        {
+        }
+
+        /// <summary>
+        /// The progress indicator is on for the duration of the check; the check runs
+        /// synchronously, so it is collapsed again before this method returns.
+        /// </summary>
+        private void SetWarningMessageVisibility(System.Collections.Generic.IEnumerable<WizardCamera> cameras)
+        {
+            ProgressVisibility = Visibility.Visible;
+            WarningMessageVisibility = Visibility.Collapsed;
+
+            // Online services count as reachable only when sign-in credentials are present.
+            if (!CanConnectToAccWebServices())
+            {
+                SetWarningMessage(cameras);
+                WarningMessageVisibility = Visibility.Visible;
+            }
+
+            ProgressVisibility = Visibility.Collapsed;
+
+            // Raised again because the visibility properties depend on the progress state that was
+            // just reset.
+            NotifyAllPropertiesChanged();
+            commandManagerService.InvalidateRequerySuggested();
+        }
+
+        private void SetWarningMessage(System.Collections.Generic.IEnumerable<WizardCamera> cameras)
+        {
+            // The door station warning goes ahead of the general solution text, separated by a
+            // blank line.
+            var doorStationWarning = IsAnyDoorStation(cameras) ? Properties.Resources.ReadyToInstall_DoorStationWarning + "\n\n" : string.Empty;
+            WarningMessage = doorStationWarning + Properties.Resources.ReadyToInstall_WarningSolution;
+        }
+
+        private static bool IsAnyDoorStation(System.Collections.Generic.IEnumerable<WizardCamera> cameras)
+        {
+            return cameras.Any(c => c.ProductType == Devices.ProductInfo.ProductType.DoorStation);
+        }
+
+        private bool CanConnectToAccWebServices()
+        {
+            return tokenCredentialsService.HasCredentials;
+        }
+
+        private void ReadMore()
+        {
+            helpService.ShowHelp(this, HelpId.ExternalStorage);
+        }
+
+        /// <summary>
+        /// True when any added camera has usable storage, which shows the storage text and the read
+        /// more link.
+        /// </summary>
+        private bool IsToBeConfigured()
+        {
+            return storedConfiguration.AddedCameras.Any(c => c.StorageInformation is Devices.Storage.UsableStorageInformation);
+        }
+    }
+}

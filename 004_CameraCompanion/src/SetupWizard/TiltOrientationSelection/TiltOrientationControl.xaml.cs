@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace CameraCompanion.SetupWizard.TiltOrientationSelection
+{
+    /// <summary>
+    /// Interaction logic for TiltOrientationControl.xaml
+    /// </summary>
+    internal partial class TiltOrientationControl : UserControl
+    {
+        /// <summary>
+        /// Code-behind only loads the XAML; behaviour lives in the page view model.
+        /// </summary>
+        public TiltOrientationControl()
+        {
+            InitializeComponent();
+        }
+    }
+}

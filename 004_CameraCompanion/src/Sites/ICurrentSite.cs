@@ -1,0 +1,8 @@
+namespace CameraCompanion.Sites {
+    /// <summary>
+    /// Holds the site in use right now.
+    /// </summary>
+    public interface ICurrentSite {
+        Site Value { get; set; }
+    }
+}

@@ -1,0 +1,20 @@
+using Axis.Core.DependencyInjection;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace CameraCompanion.Sites.InternetSites {
+    [SingleInstance]
+    public interface IInternetSiteSyncService { 
+        /// <summary>
+        /// incrementLocalVersion controls whether the local version number is increased as part of
+        /// the sync.
+        /// </summary>
+        Task SynchronizeAsync(bool incrementLocalVersion, CancellationToken ct);
+        /// <summary>
+        /// Returns whether the current site synced.
+        /// </summary>
+        Task<bool> SynchronizeCurrentSiteAsync(bool incrementLocalVersion, CancellationToken ct);
+        Task SynchronizeSiteListAsync(CancellationToken ct);
+        void SynchronizeCurrentSiteWithLocalInternetSettings();
+    }
+}

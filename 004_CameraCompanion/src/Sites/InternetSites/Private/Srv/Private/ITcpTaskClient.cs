@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace CameraCompanion.Sites.InternetSites.Private.Srv.Private {
+    internal interface ITcpTaskClient {
+        /// <summary>
+        /// Sends the bytes to the DNS server and returns the reply.
+        /// </summary>
+        Task<IEnumerable<byte>> WriteAndReadAsync(string dnsAddress, IEnumerable<byte> data, CancellationToken ct);
+    }
+}

@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Axis.Core.DependencyInjection;
+using Axis.Core.Logging;
+
+namespace CameraCompanion.Sites.Private.NorraRia
+{
+    /// <summary>
+    /// Holds the in-memory site list as a single instance, so every consumer sees the same list and
+    /// current site.
+    /// </summary>
+    [SingleInstance]
+    internal class ConnectSiteListSettingService : IConnectSiteListSettingService
+    {
+        public event EventHandler<EventArgs> SiteNameChanged;
+
+        private readonly object siteListLock = new object();
+        private IList<Site> sites = new List<Site>();
+        
+        public Site CurrentSite { get; set; }
+
+        public IEnumerable<Site> Sites
+        {
+            get
+            {
+                // The lock covers only the returned reference, not the enumeration. Readers
+                // iterate the live list while other threads may be changing it.
+                lock (this.siteListLock)
+                {
+                    return this.sites;
+                }
+            }
+        }
+
+        public void AddNewSite(Site newSite)
+        {
+            lock (this.siteListLock)
+            {
+                this.sites.Add(newSite);
+            }
+        }
+
+        public void RenameSite(Guid siteId, string newSiteName)
+        {
+            lock (this.siteListLock)
+            {
+                // Matches on the local Guid, while removal matches on InternetId.
+                var index = this.sites.IndexOf(s => siteId.Equals(s.Id));
+                if (index > -1)
+                {
+                    var oldSite = this.sites[index];
+                    // A new Site is built rather than mutating the old one, keeping the Id and
+                    // internet fields and changing only the name.
+                    var newSite = new Site(newSiteName, siteId, oldSite.InternetId, oldSite.InternetVersion);
+                    Log.Info("Renaming site {0}, New name: {1}", oldSite, newSiteName);
+
+                    this.sites[index] = newSite;
+                    // Throws if CurrentSite is null when a matching site is renamed.
+                    if (this.CurrentSite.Id.Equals(newSite.Id))
+                    {
+                        this.CurrentSite = newSite;
+                    }
+                    // Raised inside the lock, so handlers run while it is held and may deadlock if
+                    // they wait on another thread that touches the list.
+                    OnSiteNameChanged(EventArgs.Empty);
+                }
+            }
+        }
+
+        public void ClearSitesFromMemory()
+        {
+            lock (this.siteListLock)
+            {
+                // Replaces the list instead of clearing it, so a reference handed out earlier by
+                // Sites keeps the old entries. CurrentSite is not reset.
+                this.sites = new List<Site>();
+            }
+        }
+
+        public bool RemoveSite(string id)
+        {
+            return RemoveSites(new[] { id });
+        }
+
+        public bool RemoveSites(IEnumerable<string> siteIds)
+        {
+            lock (this.siteListLock)
+            {
+                Log.Info("Remove sites called for ids: {0}", string.Join(", ", siteIds));
+                if (this.sites.Any(site => siteIds.Contains(site.InternetId)))
+                {
+                    // ToList copies the matches first, because removing items while enumerating
+                    // the live list would throw.
+                    foreach (var site in this.sites.Where(site => siteIds.Contains(site.InternetId)).ToList())
+                    {
+                        this.sites.Remove(site);
+                    }
+
+                    // If we remove the current site then we need to set a new one
+                    if (CurrentSite != null && siteIds.Contains(CurrentSite.InternetId))
+                    {
+                        CurrentSite = this.sites.FirstOrDefault();
+                    }
+
+                    return true;
+                }
+            }
+
+            // Also returned when siteIds is empty or matches nothing.
+            return false;
+        }
+
+        public void SetInternetSiteInfo(Guid id, string internetId, long? internetVersion)
+        {
+        }
+
+        protected virtual void OnSiteNameChanged(EventArgs e)
+        {
+            SiteNameChanged?.Invoke(this, e);
+        }
+    }
+}

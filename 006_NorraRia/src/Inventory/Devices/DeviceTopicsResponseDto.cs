@@ -1,0 +1,29 @@
+using NorraRia.Common;
+using Newtonsoft.Json;
+
+namespace NorraRia.Inventory.Devices
+{
+	[JsonObject]
+	public class DeviceTopicsResponseDto
+	{
+		/// <summary>
+		/// The JSON "device" and "id" names are mapped to DeviceId and TopicId below, so those
+		/// names must match the constructor parameter names.
+		/// </summary>
+		public DeviceTopicsResponseDto(ReferenceDto deviceId, string topicId, string topic)
+		{
+			DeviceId = deviceId;
+			TopicId = topicId;
+			Topic = topic;
+		}
+
+		[JsonProperty("device", Required = Required.Always)]
+		public ReferenceDto DeviceId { get; }
+
+		[JsonProperty("id", Required = Required.Always)]
+		public string TopicId { get; }
+
+		[JsonProperty(Required = Required.Always)]
+		public string Topic { get; }
+	}
+}
