@@ -3,7 +3,7 @@ using System.Globalization;
 
 namespace Telvonex.Firmware.FirmwareInfo
 {
-    using Telvonex.Core.Contracts;
+    using Axis.Core.Contracts;
 
     /// <summary>
     /// Information related to a firmware file

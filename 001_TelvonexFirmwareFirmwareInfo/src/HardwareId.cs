@@ -1,7 +1,7 @@
 namespace Telvonex.Firmware.FirmwareInfo
 {
-    using Telvonex.Core.Contracts;
-    using Telvonex.Core.Logging;
+    using Axis.Core.Contracts;
+    using Axis.Core.Logging;
 
     /// <summary>
     /// A hardware Id.

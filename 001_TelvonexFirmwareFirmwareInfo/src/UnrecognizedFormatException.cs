@@ -1,6 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Security.Permissions;
-using Telvonex.Core.Contracts;
+using Axis.Core.Contracts;
 using System;
 using System.Runtime.Serialization;
 

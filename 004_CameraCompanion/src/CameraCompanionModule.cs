@@ -27,16 +27,17 @@ namespace CameraCompanion
 			base.Load(builder);
 			RegisterAssemblyTypes(builder, Assembly.Load("Axis.Core"), 
 				Assembly.Load("Axis.Vapix"), 
-				Assembly.Load("Axis.Dewarp"), 
+				Assembly.Load("Telvonex.Dewarp"), 
 				Assembly.Load("Axis.Web"), 
 				Assembly.Load("Axis.UI"), 
 				Assembly.Load("Axis.Themes"),
 				Assembly.Load("Axis.MediaStreaming"),
-				Assembly.Load("Axis.Firmware"),
+				Assembly.Load("Telvonex.Firmware"),
 				Assembly.Load("Axis.Bits"),
 				Assembly.Load("Axis.Telemetry"),
 				Assembly.Load("ObbeVia"),
-				Assembly.Load("Common"));
+				Assembly.Load("Common"),
+				Assembly.Load("NorraRia"));
 		}
 
 		private static void RegisterAssemblyTypes(ContainerBuilder builder, params Assembly[] assemblies)

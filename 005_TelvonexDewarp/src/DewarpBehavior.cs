@@ -5,9 +5,9 @@ namespace Telvonex.Dewarp
     using System.Windows;
     using System.Windows.Input;
     using System.Windows.Media.Media3D;
-    using Core.Contracts;
-    using Core.Logging;
-    using UI.Mvvm;
+    using Axis.Core.Contracts;
+    using Axis.Core.Logging;
+    using Axis.UI.Mvvm;
 
     /// <summary>
     /// Base class for dewarp behaviors.

@@ -1,8 +1,8 @@
 using System.Threading.Tasks;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using Telvonex.Core.Contracts;
-using Telvonex.Core.Logging;
+using Axis.Core.Contracts;
+using Axis.Core.Logging;
 
 namespace Telvonex.Dewarp
 {

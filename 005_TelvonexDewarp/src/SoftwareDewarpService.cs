@@ -1,8 +1,8 @@
 using System;
 using System.Threading.Tasks;
 using System.Windows;
-using Telvonex.Core.Contracts;
-using Telvonex.Core.Logging;
+using Axis.Core.Contracts;
+using Axis.Core.Logging;
 
 namespace Telvonex.Dewarp
 {

@@ -1,6 +1,6 @@
 namespace Telvonex.Firmware.FirmwareInfo.Private
 {
-    using Core.Logging;
+    using Axis.Core.Logging;
     using System;
     using System.Collections.Generic;
     using System.IO;

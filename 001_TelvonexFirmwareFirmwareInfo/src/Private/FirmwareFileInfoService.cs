@@ -1,7 +1,7 @@
 using System.Text.RegularExpressions;
-using Telvonex.Core;
-using Telvonex.Core.Contracts;
-using Telvonex.Core.Logging;
+using Axis.Core;
+using Axis.Core.Contracts;
+using Axis.Core.Logging;
 using System.IO;
 
 namespace Telvonex.Firmware.FirmwareInfo.Private

@@ -3,7 +3,7 @@ namespace Telvonex.Localization.Components.Resources
    using System.Text.RegularExpressions;
    using System.Windows;
    using System.Windows.Markup.Localizer;
-   using Telvonex.Core.Contracts;
+   using Axis.Core.Contracts;
 
    /// <summary>
    /// Removes all strings that are not translatable from BAML-files.

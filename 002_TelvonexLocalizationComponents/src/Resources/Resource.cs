@@ -1,7 +1,7 @@
 namespace Telvonex.Localization.Components.Resources
 {
    using System;
-   using Telvonex.Core.Contracts;
+   using Axis.Core.Contracts;
    using Telvonex.Localization.Components.Translation;
 
    /// <summary>

@@ -4,8 +4,8 @@ namespace Telvonex.Localization.Components.Resources
    using System.IO;
    using System.Reflection;
    using System.Security.Policy;
-   using Telvonex.Core.Contracts;
-   using Telvonex.Core.Logging;
+   using Axis.Core.Contracts;
+   using Axis.Core.Logging;
 
    /// <summary>
    /// Represent an application domain

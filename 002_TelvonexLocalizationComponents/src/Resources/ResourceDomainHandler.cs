@@ -4,7 +4,7 @@ namespace Telvonex.Localization.Components.Resources
    using System.Collections.Generic;
    using System.IO;
    using System.Runtime.Remoting.Lifetime;
-   using Telvonex.Core.Contracts;
+   using Axis.Core.Contracts;
    using Telvonex.Localization.Components.Translation;
 
    /// <summary>

@@ -1,7 +1,7 @@
 namespace Telvonex.Localization.Components.Resources
 {
    using System.Globalization;
-   using Telvonex.Core.Contracts;
+   using Axis.Core.Contracts;
 
    /// <summary>
    /// Helper class for handling of keys.

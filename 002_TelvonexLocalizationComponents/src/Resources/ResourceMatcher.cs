@@ -1,8 +1,8 @@
 namespace Telvonex.Localization.Components.Resources
 {
    using System.Collections.Generic;
-   using Telvonex.Core.Contracts;
-   using Telvonex.Core.Logging;
+   using Axis.Core.Contracts;
+   using Axis.Core.Logging;
    using Telvonex.Localization.Components.Translation;
 
    /// <summary>

@@ -1,7 +1,7 @@
 namespace Telvonex.Localization.Components.Translation
 {
    using System.Collections.Generic;
-   using Telvonex.Core.Contracts;
+   using Axis.Core.Contracts;
 
    /// <summary>
    /// The translatable resource

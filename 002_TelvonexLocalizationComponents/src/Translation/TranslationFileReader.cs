@@ -4,8 +4,8 @@ namespace Telvonex.Localization.Components.Translation
    using System.Globalization;
    using System.IO;
    using System.Text.RegularExpressions;
-   using Telvonex.Core.Contracts;
-   using Telvonex.Core.Logging;
+   using Axis.Core.Contracts;
+   using Axis.Core.Logging;
 
    /// <summary>
    /// Reads resources.utx from a translation folder: one tab-separated row per entry holding key,

@@ -2,8 +2,8 @@ namespace Telvonex.Localization.Components.Translation
 {
    using System.Collections.Generic;
    using System.Linq;
-   using Telvonex.Core.Contracts;
-   using Telvonex.Core.Logging;
+   using Axis.Core.Contracts;
+   using Axis.Core.Logging;
    using Telvonex.Localization.Components.Resources;
 
    /// <summary>

@@ -1,6 +1,6 @@
 namespace System
 {
-    using Telvonex.Core.Contracts;
+    using Axis.Core.Contracts;
 
     /// <summary>
     /// Extension for <see cref="IFormattable"/>.

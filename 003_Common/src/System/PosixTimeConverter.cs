@@ -1,4 +1,4 @@
-using Telvonex.Core.Contracts;
+using Axis.Core.Contracts;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

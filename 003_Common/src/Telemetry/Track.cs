@@ -2,9 +2,9 @@ namespace Common.Telemetry
 {
     using System;
     using System.Linq;
-    using Telvonex.Core.Contracts;
-    using Telvonex.Core.DependencyInjection;
-    using Telvonex.Core.Logging;
+    using Axis.Core.Contracts;
+    using Axis.Core.DependencyInjection;
+    using Axis.Core.Logging;
     using Telvonex.Telemetry;
 
     /// <summary>

@@ -2,7 +2,7 @@ namespace Common.Testing
 {
     using System;
     using System.Threading.Tasks;
-    using Telvonex.Core.Contracts;
+    using Axis.Core.Contracts;
 
     /// <summary>
     /// Test methods for async task testing.

@@ -3,8 +3,8 @@ namespace Common.Testing
     using System;
     using System.Collections.Generic;
     using System.Threading;
-    using Telvonex.Core.Contracts;
-    using Telvonex.Core.Logging;
+    using Axis.Core.Contracts;
+    using Axis.Core.Logging;
 
     /// <summary>
     /// Event asserter is used for async testing and contains an internal system for recording events and waiting for

@@ -1,4 +1,4 @@
-using Telvonex.Core.Contracts;
+using Axis.Core.Contracts;
 
 namespace Common.Threading
 {

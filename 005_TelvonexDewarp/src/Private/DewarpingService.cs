@@ -3,8 +3,8 @@ using System.ComponentModel;
 using System.Runtime.ExceptionServices;
 using System.Windows.Media.Media3D;
 using TelvonexVideoTransformLib;
-using Telvonex.Core.Contracts;
-using Telvonex.Core.Logging;
+using Axis.Core.Contracts;
+using Axis.Core.Logging;
 
 namespace Telvonex.Dewarp.Private
 {

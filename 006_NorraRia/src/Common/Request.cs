@@ -1,5 +1,5 @@
 using System;
-using Telvonex.Core.Contracts;
+using Axis.Core.Contracts;
 
 namespace NorraRia.Common
 {

@@ -1,7 +1,7 @@
 namespace Common.Localization.Private
 {
-    using Telvonex.Core.Contracts;
-    using Telvonex.Core.DependencyInjection;
+    using Axis.Core.Contracts;
+    using Axis.Core.DependencyInjection;
 
     /// <summary>
     /// Manages localization language setting.

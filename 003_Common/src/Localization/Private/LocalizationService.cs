@@ -4,8 +4,8 @@ namespace Common.Localization.Private
     using System.Globalization;
     using System.Linq;
 
-    using Telvonex.Core.Contracts;
-    using Telvonex.Core.Logging;
+    using Axis.Core.Contracts;
+    using Axis.Core.Logging;
 
     /// <summary>
     /// Used to access localization for the entry assembly.

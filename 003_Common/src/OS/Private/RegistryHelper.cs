@@ -4,7 +4,7 @@ namespace Common.OS.Private
     using System.IO;
     using System.Security;
 
-    using Telvonex.Core.Logging;
+    using Axis.Core.Logging;
 
     using Microsoft.Win32;
 

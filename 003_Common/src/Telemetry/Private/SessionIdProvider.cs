@@ -1,4 +1,4 @@
-using Telvonex.Core.DependencyInjection;
+using Axis.Core.DependencyInjection;
 using System;
 
 namespace Common.Telemetry.Private

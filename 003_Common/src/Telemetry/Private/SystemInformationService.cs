@@ -1,5 +1,5 @@
-using Telvonex.Core.ExtensionMethods;
-using Telvonex.Core.Logging;
+using Axis.Core.Logging;
+using Axis.Core.Logging;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -22,7 +22,7 @@ namespace CameraCompanion.Cameras.AddCameras
     using SecurityMode;
     using Sites.InternetSites;
     using Private;
-    using UI.Avalon.Mvvm;
+    using Axis.UI.Avalon.Mvvm;
 
     /// <inheritdoc cref="IAddCameraItemViewModel" />
     [SuppressMessage(

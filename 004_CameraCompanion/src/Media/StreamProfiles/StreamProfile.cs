@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Specialized;
-using Telvonex.Core.Contracts;
+using Axis.Core.Contracts;
 using CameraCompanion.Media.StreamProfiles.Resolutions;
 
 namespace CameraCompanion.Media.StreamProfiles

@@ -1,5 +1,5 @@
 using NorraRia.Common;
-using Telvonex.Core.Contracts;
+using Axis.Core.Contracts;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using System.Reflection;

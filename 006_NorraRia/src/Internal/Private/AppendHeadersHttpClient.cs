@@ -2,8 +2,8 @@ using System;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
-using Telvonex.Core.DependencyInjection;
-using Telvonex.Core.Logging;
+using Axis.Core.DependencyInjection;
+using Axis.Core.Logging;
 
 namespace NorraRia.Internal.Private
 {

@@ -3,8 +3,8 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using NorraRia.Common;
-using Telvonex.Core.DependencyInjection;
-using Telvonex.Core.Logging;
+using Axis.Core.DependencyInjection;
+using Axis.Core.Logging;
 
 namespace NorraRia.Internal.Private
 {

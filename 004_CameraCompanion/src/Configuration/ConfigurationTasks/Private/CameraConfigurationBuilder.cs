@@ -5,7 +5,7 @@ using CameraCompanion.Cameras;
 using CameraCompanion.LiveView.FullScreen.Private;
 using CameraCompanion.Media.StreamProfiles;
 using CameraCompanion.Recordings.ActionRules;
-using Telvonex.Core.Contracts;
+using Axis.Core.Contracts;
 
 namespace CameraCompanion.Configuration.ConfigurationTasks.Private
 {

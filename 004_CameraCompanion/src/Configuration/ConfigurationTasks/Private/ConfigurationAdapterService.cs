@@ -4,7 +4,7 @@ using System.Linq;
 using System.Reactive.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Telvonex.Vapix;
+using Axis.Vapix;
 using CameraCompanion.Cameras;
 using CameraCompanion.Cameras.CameraServiceChanges;
 using CameraCompanion.Configuration.Caching;
@@ -14,9 +14,9 @@ using CameraCompanion.Devices.Storage;
 using CameraCompanion.Media.StreamProfiles;
 using CameraCompanion.Recordings.ActionRules;
 using CameraCompanion.Recordings.MotionDetection.Vmd1;
-using Telvonex.Core.Contracts;
-using Telvonex.Core.DependencyInjection;
-using Telvonex.Core.Logging;
+using Axis.Core.Contracts;
+using Axis.Core.DependencyInjection;
+using Axis.Core.Logging;
 
 namespace CameraCompanion.Configuration.ConfigurationTasks.Private
 {

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using Telvonex.Core.Logging;
-using Telvonex.Vapix.Parameters;
+using Axis.Core.Logging;
+using Axis.Vapix.Parameters;
 using CameraCompanion.Configuration.Caching;
 using CameraCompanion.Recordings.MotionDetection;
 

@@ -1,5 +1,5 @@
 using System.Threading.Tasks;
-using Telvonex.Core.DependencyInjection;
+using Axis.Core.DependencyInjection;
 using CameraCompanion.Common.Service.Cache;
 using CameraCompanion.Configuration.Caching;
 

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using Telvonex.Vapix;
-using Telvonex.Vapix.Parameters;
+using Axis.Vapix;
+using Axis.Vapix.Parameters;
 using CameraCompanion.Configuration.Caching;
 using CameraCompanion.Devices.ProductInfo;
 using CameraCompanion.Devices.Parameters;

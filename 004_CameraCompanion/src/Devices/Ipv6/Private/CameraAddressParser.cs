@@ -1,7 +1,7 @@
 using System.Collections.Specialized;
 using System.Linq;
-using Telvonex.Core.Contracts;
-using Telvonex.Vapix.Parameters;
+using Axis.Core.Contracts;
+using Axis.Vapix.Parameters;
 
 namespace CameraCompanion.Devices.Ipv6.Private
 {

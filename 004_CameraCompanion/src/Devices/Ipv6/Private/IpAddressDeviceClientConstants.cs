@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using Telvonex.Vapix.Parameters;
+using Axis.Vapix.Parameters;
 
 namespace CameraCompanion.Devices.Ipv6.Private
 {

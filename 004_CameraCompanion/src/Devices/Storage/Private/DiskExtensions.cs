@@ -1,5 +1,5 @@
-using Telvonex.Core.Contracts;
-using Telvonex.Vapix.Disks;
+using Axis.Core.Contracts;
+using Axis.Vapix.Disks;
 
 namespace CameraCompanion.Devices.Storage.Private
 {

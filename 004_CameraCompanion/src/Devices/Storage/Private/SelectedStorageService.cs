@@ -1,10 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Telvonex.Core.Contracts;
-using Telvonex.Core.DependencyInjection;
-using Telvonex.Core.Logging;
-using Telvonex.Vapix.ActionRules;
+using Axis.Core.Contracts;
+using Axis.Core.DependencyInjection;
+using Axis.Core.Logging;
+using Axis.Vapix.ActionRules;
 using CameraCompanion.Cameras;
 using CameraCompanion.Devices.Storage.Disks;
 using CameraCompanion.Devices.Storage.NetworkStorage.ListShares;

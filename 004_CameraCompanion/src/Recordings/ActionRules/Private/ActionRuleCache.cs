@@ -1,7 +1,7 @@
-using Telvonex.Core.Contracts;
-using Telvonex.Core.DependencyInjection;
-using Telvonex.Core.Threading;
-using Telvonex.Vapix.ActionRules;
+using Axis.Core.Contracts;
+using Axis.Core.DependencyInjection;
+using Axis.Core.Threading;
+using Axis.Vapix.ActionRules;
 using CameraCompanion.Cameras;
 using CameraCompanion.Common.Service.Cache;
 using CameraCompanion.Configuration.Caching;
@@ -14,7 +14,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
-using Telvonex.Core.Logging;
+using Axis.Core.Logging;
 
 namespace CameraCompanion.Recordings.ActionRules.Private
 {

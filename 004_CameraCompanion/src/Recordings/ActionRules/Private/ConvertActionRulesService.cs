@@ -1,8 +1,8 @@
 using Telvonex.Adaptation;
-using Telvonex.Core.Contracts;
-using Telvonex.Core.DependencyInjection;
-using Telvonex.Core.Logging;
-using Telvonex.Vapix.ActionRules;
+using Axis.Core.Contracts;
+using Axis.Core.DependencyInjection;
+using Axis.Core.Logging;
+using Axis.Vapix.ActionRules;
 using CameraCompanion.Cameras;
 using CameraCompanion.Devices;
 using CameraCompanion.Devices.ActionRules;

@@ -1,6 +1,6 @@
 using System;
 using System.Text;
-using Telvonex.Core.Logging;
+using Axis.Core.Logging;
 
 namespace CameraCompanion.Recordings.Schedules.Private
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
-using Telvonex.Core.Contracts;
+using Axis.Core.Contracts;
 
 namespace CameraCompanion.Recordings.Schedules.Private
 {

@@ -1,5 +1,5 @@
 using NorraRia.Common;
-using Telvonex.Core.Logging;
+using Axis.Core.Logging;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Linq;

@@ -4,8 +4,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using NorraRia.Common;
 using NorraRia.Inventory;
-using Telvonex.Core.Contracts;
-using Telvonex.Core.Logging;
+using Axis.Core.Contracts;
+using Axis.Core.Logging;
 
 using RequestBase = NorraRia.Common.Request;
 

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CameraCompanion.Cameras;
-using Telvonex.Core.Contracts;
-using Telvonex.Core.DependencyInjection;
+using Axis.Core.Contracts;
+using Axis.Core.DependencyInjection;
 
 namespace CameraCompanion.Devices.Storage.Private.Configuration
 {

@@ -10,9 +10,9 @@ using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Exceptions;
 using CameraCompanion.Devices.Storage.Private.Configuration.StreamStorage;
 using CameraCompanion.Media.StreamProfiles;
 using CameraCompanion.Sites.InternetSites;
-using Telvonex.Core.Contracts;
-using Telvonex.Core.Logging;
-using Telvonex.Vapix;
+using Axis.Core.Contracts;
+using Axis.Core.Logging;
+using Axis.Vapix;
 
 namespace CameraCompanion.Devices.Storage.Private.Configuration
 {

@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 using CameraCompanion.Devices.ProductInfo;
 using CameraCompanion.Devices.Storage.Private.Configuration.NetworkStorage;
-using Telvonex.Core.Contracts;
+using Axis.Core.Contracts;
 
 namespace CameraCompanion.Devices.Storage.Private.Configuration
 {

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using CameraCompanion.Devices.ProductInfo;
 using CameraCompanion.Devices.Storage.Private.Configuration.SDCard;
-using Telvonex.Core.Contracts;
+using Axis.Core.Contracts;
 
 namespace CameraCompanion.Devices.Storage.Private.Configuration
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using CameraCompanion.Cameras;
-using Telvonex.Core.Contracts;
+using Axis.Core.Contracts;
 
 namespace CameraCompanion.Devices.Storage.Private.Configuration
 {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using NorraRia.Users;
-using Telvonex.Core.Contracts;
+using Axis.Core.Contracts;
 using CameraCompanion.NorraRia.Users;
 using CameraCompanion.Sites;
 using CameraCompanion.Sites.Access.User;

@@ -9,8 +9,8 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Private
 
     using DeviceConnection;
 
-    using Telvonex.Core.Contracts;
-    using Telvonex.Core.Logging;
+    using Axis.Core.Contracts;
+    using Axis.Core.Logging;
 
     /// <summary>
     /// Class responsible for creating NVR requests. Resolves the hostname, if necessary.

@@ -7,8 +7,8 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Private
     using System.Xml;
     using System.Xml.Linq;
 
-    using Telvonex.Core.Contracts;
-    using Telvonex.Core.Logging;
+    using Axis.Core.Contracts;
+    using Axis.Core.Logging;
 
     /// <summary>
     /// Responsible for parsing response from Camera Companion NVR API

@@ -1,6 +1,6 @@
 namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Private
 {
-    using Telvonex.Core.Logging;
+    using Axis.Core.Logging;
 
     using global::Common.Net;
 

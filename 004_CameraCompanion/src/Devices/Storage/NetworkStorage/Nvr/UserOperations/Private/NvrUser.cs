@@ -1,6 +1,6 @@
 namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.UserOperations.Private
 {
-    using Telvonex.Core.Contracts;
+    using Axis.Core.Contracts;
 
     /// <summary>
     /// Container for the credentials of a remote NVR user.

@@ -1,12 +1,12 @@
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Telvonex.Core.Contracts;
+using Axis.Core.Contracts;
 using CameraCompanion.Cameras.AddCameras;
 using CameraCompanion.Devices.Applications.Addons;
 using CameraCompanion.Sites.Access.Password;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.UserOperations;
-using Telvonex.Core.Logging;
+using Axis.Core.Logging;
 using CameraCompanion.SetupWizard;
 
 namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Installation.Private.Tunnel

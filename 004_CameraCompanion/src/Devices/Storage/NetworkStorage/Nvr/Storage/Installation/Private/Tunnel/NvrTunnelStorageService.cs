@@ -1,12 +1,12 @@
 using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
-using Telvonex.Core.Contracts;
+using Axis.Core.Contracts;
 using CameraCompanion.Cameras.AddCameras;
 using CameraCompanion.Devices.DeviceConnection;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Exceptions;
 using CameraCompanion.Wrappers.Vapix.Nvr.Storage;
-using Telvonex.Core.Logging;
+using Axis.Core.Logging;
 
 namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Installation.Private.Tunnel
 {
