@@ -5,6 +5,7 @@ namespace Telvonex.Dewarp
     using System.Windows.Media.Animation;
     using System.Windows.Media.Media3D;
     using Private;
+    using TelvonexVideoTransformLib = AxisVideoTransformLib;
 
     /// <summary>
     /// Behavior to dewarp a video. The video shall be of DMO Codec type

@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Runtime.ExceptionServices;
 using System.Windows.Media.Media3D;
-using TelvonexVideoTransformLib;
+using AxisVideoTransformLib;
 using Axis.Core.Contracts;
 using Axis.Core.Logging;
 
