@@ -1,4 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
+using System.Net;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
@@ -29,5 +30,23 @@ namespace NorraRia.Internal
         Task<HttpResponseMessage> DeleteAsync(
             Request request,
             CancellationToken ct);
+
+        /// <summary>
+        /// The send-and-parse forms: a reply with the expected status has its JSON body parsed
+        /// into T, any other status is converted by ErrorResponseStatusConverter, a body that does
+        /// not parse gives ProtocolError and a failed send gives NetworkError.
+        /// </summary>
+        Task<Response<T>> SendGetAndParseAsync<T>(Request request, HttpStatusCode expectedStatus, CancellationToken ct)
+            where T : class;
+
+        Task<Response<T>> SendPostAndParseAsync<T>(Request request, HttpStatusCode expectedStatus, CancellationToken ct)
+            where T : class;
+
+        /// <summary>
+        /// Like the send-and-parse forms, for calls whose reply body is not read.
+        /// </summary>
+        Task<Response> PostAsync(Request request, HttpStatusCode expectedStatus, CancellationToken ct);
+
+        Task<Response> DeleteAsync(Request request, HttpStatusCode expectedStatus, CancellationToken ct);
     }
 }

@@ -1,10 +1,14 @@
 using System.Collections.Generic;
+using Axis.Core.DependencyInjection;
 
 namespace NorraRia.Internal.Private
 {
     /// <summary>
     /// Default provider that never adds a session header.
+    /// Left out of the container scan: the scan loads NorraRia after ObbeVia, so this provider would
+    /// shadow the program's NorraRiaHeaderProvider and no session header would ever be sent.
     /// </summary>
+    [ExcludeRegistration]
     internal class DefaultSessionIdHeaderProvider : ISessionIdHeaderProvider
     {
         /// <summary>

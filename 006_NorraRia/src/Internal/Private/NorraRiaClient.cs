@@ -1,3 +1,5 @@
+using System;
+using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Threading;
@@ -5,6 +7,7 @@ using System.Threading.Tasks;
 using NorraRia.Common;
 using Axis.Core.DependencyInjection;
 using Axis.Core.Logging;
+using Newtonsoft.Json;
 
 namespace NorraRia.Internal.Private
 {
@@ -17,10 +20,12 @@ namespace NorraRia.Internal.Private
         private const string MediaType = "application/json";
 
         private readonly IAppendHeadersHttpClient client;
+        private readonly IJsonSerializer jsonSerializer;
 
-        public NorraRiaClient(IAppendHeadersHttpClient client)
+        public NorraRiaClient(IAppendHeadersHttpClient client, IJsonSerializer jsonSerializer)
         {
             this.client = client;
+            this.jsonSerializer = jsonSerializer;
         }
 
         /// <summary>
@@ -63,6 +68,74 @@ namespace NorraRia.Internal.Private
                 Log.Debug($"DELETE: Uri: {requestMessage.RequestUri}");
 
                 return await client.SendAsync(requestMessage, ct);
+            }
+        }
+
+        public Task<Response<T>> SendGetAndParseAsync<T>(Request request, HttpStatusCode expectedStatus, CancellationToken ct)
+            where T : class
+        {
+            return SendAndParseAsync<T>(() => GetAsync(request, ct), expectedStatus);
+        }
+
+        public Task<Response<T>> SendPostAndParseAsync<T>(Request request, HttpStatusCode expectedStatus, CancellationToken ct)
+            where T : class
+        {
+            return SendAndParseAsync<T>(() => PostAsync(request, ct), expectedStatus);
+        }
+
+        public Task<Response> PostAsync(Request request, HttpStatusCode expectedStatus, CancellationToken ct)
+        {
+            return SendAsync(() => PostAsync(request, ct), expectedStatus);
+        }
+
+        public Task<Response> DeleteAsync(Request request, HttpStatusCode expectedStatus, CancellationToken ct)
+        {
+            return SendAsync(() => DeleteAsync(request, ct), expectedStatus);
+        }
+
+        private static async Task<Response> SendAsync(Func<Task<HttpResponseMessage>> send, HttpStatusCode expectedStatus)
+        {
+            try
+            {
+                using (var response = await send())
+                {
+                    return response.StatusCode == expectedStatus
+                        ? new Response(Inventory.ResponseStatus.Ok)
+                        : new Response(ErrorResponseStatusConverter.Convert(response.StatusCode));
+                }
+            }
+            catch (HttpRequestException e)
+            {
+                return new Response(e);
+            }
+        }
+
+        private async Task<Response<T>> SendAndParseAsync<T>(Func<Task<HttpResponseMessage>> send, HttpStatusCode expectedStatus)
+            where T : class
+        {
+            try
+            {
+                using (var response = await send())
+                {
+                    if (response.StatusCode != expectedStatus)
+                    {
+                        return new Response<T>(ErrorResponseStatusConverter.Convert(response.StatusCode));
+                    }
+
+                    var content = await response.Content.ReadAsStringAsync();
+                    var data = jsonSerializer.DeserializeObject<T>(content);
+                    // A literal null body parses without error but carries no data.
+                    return data != null ? new Response<T>(data) : new Response<T>(Inventory.ResponseStatus.ProtocolError);
+                }
+            }
+            catch (JsonException e)
+            {
+                Log.Warn($"Failed to parse NorraRia {typeof(T).Name}. Error {e}.");
+                return new Response<T>(Inventory.ResponseStatus.ProtocolError);
+            }
+            catch (HttpRequestException e)
+            {
+                return new Response<T>(e);
             }
         }
     }

@@ -68,5 +68,31 @@ namespace NorraRia.Inventory.Devices
         /// <returns>Response containing if the device was successfully moved</returns>
         Task<Response> UpdateDeviceAsync(
             string deviceId, string folderId, CancellationToken ct, string newDeviceName = "");
+
+        /// <summary>
+        ///     Get the event topics that a device forwards
+        /// </summary>
+        /// <param name="deviceId">The device id of the device</param>
+        /// <param name="ct">Cancellation token</param>
+        /// <returns>Response wrapping the topics of the device</returns>
+        Task<Response<IReadOnlyList<DeviceTopicsResponseDto>>> GetDeviceEventTopicsAsync(string deviceId, CancellationToken ct);
+
+        /// <summary>
+        ///     Add an event topic for a device to forward
+        /// </summary>
+        /// <param name="deviceId">The device id of the device</param>
+        /// <param name="eventTopic">The event topic to add</param>
+        /// <param name="ct">Cancellation token</param>
+        /// <returns>Response containing if the topic was added</returns>
+        Task<Response> AddDeviceEventTopicAsync(string deviceId, string eventTopic, CancellationToken ct);
+
+        /// <summary>
+        ///     Remove an event topic from a device
+        /// </summary>
+        /// <param name="deviceId">The device id of the device</param>
+        /// <param name="topicId">The id of the topic, as returned with the device's topics</param>
+        /// <param name="ct">Cancellation token</param>
+        /// <returns>Response containing if the topic was removed</returns>
+        Task<Response> RemoveDeviceEventTopicAsync(string deviceId, string topicId, CancellationToken ct);
     }
 }

@@ -61,5 +61,17 @@ namespace NorraRia.Inventory.Devices.Private
             var jsonContent = JsonConvert.SerializeObject(deviceToUpdateDto);
             return new Request(uri, jsonContent);
         }
+
+        public Request BuildDeviceTopicsRequest(string deviceId, DeviceTopicToAddRequestDto topicToAdd = null)
+        {
+            var uri = uriHelper.BuildEncodedUrl(DevicesApiConstants.DeviceTopicsPath, deviceId);
+            return topicToAdd == null ? new Request(uri) : new Request(uri, JsonConvert.SerializeObject(topicToAdd));
+        }
+
+        public Request BuildRemoveDeviceTopicRequest(string deviceId, string topicId)
+        {
+            var uri = uriHelper.BuildEncodedUrl(DevicesApiConstants.DeviceTopicPath, deviceId, topicId);
+            return new Request(uri);
+        }
     }
 }

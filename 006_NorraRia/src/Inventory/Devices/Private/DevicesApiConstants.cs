@@ -18,5 +18,10 @@ namespace NorraRia.Inventory.Devices.Private
         internal const string GetDevicePath = "/devices/{0}";
         internal const string GetDevicesFromFolderPath = "/folders/{0}/devices";
         internal const string UpdateDevicePath = "/devices/{0}";
+        /// <summary>
+        /// Listing and adding event topics share one path; {1} is the topic id.
+        /// </summary>
+        internal const string DeviceTopicsPath = "/devices/{0}/topics";
+        internal const string DeviceTopicPath = "/devices/{0}/topics/{1}";
     }
 }

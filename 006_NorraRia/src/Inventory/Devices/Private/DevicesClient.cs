@@ -172,5 +172,34 @@ namespace NorraRia.Inventory.Devices.Private
                 return new Response<IReadOnlyList<DeviceDto>>(e);
             }
         }
+
+        /// <inheritdoc />
+        public Task<Response<IReadOnlyList<DeviceTopicsResponseDto>>> GetDeviceEventTopicsAsync(string deviceId, CancellationToken ct)
+        {
+            Parameter.RequiresNotNullOrWhiteSpace(deviceId);
+
+            var request = requestBuilder.BuildDeviceTopicsRequest(deviceId);
+            return connectClient.SendGetAndParseAsync<IReadOnlyList<DeviceTopicsResponseDto>>(request, HttpStatusCode.OK, ct);
+        }
+
+        /// <inheritdoc />
+        public Task<Response> AddDeviceEventTopicAsync(string deviceId, string eventTopic, CancellationToken ct)
+        {
+            Parameter.RequiresNotNullOrWhiteSpace(deviceId);
+            Parameter.RequiresNotNullOrWhiteSpace(eventTopic);
+
+            var request = requestBuilder.BuildDeviceTopicsRequest(deviceId, new DeviceTopicToAddRequestDto(eventTopic));
+            return connectClient.PostAsync(request, HttpStatusCode.Created, ct);
+        }
+
+        /// <inheritdoc />
+        public Task<Response> RemoveDeviceEventTopicAsync(string deviceId, string topicId, CancellationToken ct)
+        {
+            Parameter.RequiresNotNullOrWhiteSpace(deviceId);
+            Parameter.RequiresNotNullOrWhiteSpace(topicId);
+
+            var request = requestBuilder.BuildRemoveDeviceTopicRequest(deviceId, topicId);
+            return connectClient.DeleteAsync(request, HttpStatusCode.NoContent, ct);
+        }
     }
 }

@@ -48,5 +48,16 @@ namespace NorraRia.Inventory.Devices.Private
         /// <param name="deviceToUpdateDto">The device update dto</param>
         /// <returns>The built request</returns>
         Request BuildUpdateDeviceRequest(string deviceId, DeviceToUpdateDto deviceToUpdateDto);
+
+        /// <summary>
+        ///     Build a request for the event topics of a device; GET lists them, POST with a
+        ///     topic adds one
+        /// </summary>
+        Request BuildDeviceTopicsRequest(string deviceId, DeviceTopicToAddRequestDto topicToAdd = null);
+
+        /// <summary>
+        ///     Build a request to remove an event topic from a device
+        /// </summary>
+        Request BuildRemoveDeviceTopicRequest(string deviceId, string topicId);
     }
 }
