@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using NorraRia;
-using NorraRia.Inventory.Agents;
 using NorraRia.Inventory.Devices;
 using Axis.Core;
 using Axis.Core.Contracts;

@@ -1,4 +1,4 @@
-using NorraRia.Inventory.Folders;
+using NorraRia.Folders;
 
 namespace CameraCompanion.NorraRia.Folders.Private
 {

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
-using NorraRia.Inventory.Folders;
+using NorraRia.Folders;
 using Axis.Core.Contracts;
 using Axis.Core.Logging;
 using Common.Extensions;

@@ -4,7 +4,7 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using NorraRia;
-using NorraRia.Inventory.Users;
+using NorraRia.Users;
 using Axis.Core.Contracts;
 using Axis.Core.Logging;
 using CameraCompanion.Sites;
