@@ -1,6 +1,5 @@
 namespace Common.Help
 {
-    using Axis.Core;
     using Axis.Core.Logging;
     using Axis.UI.Mvvm;
 

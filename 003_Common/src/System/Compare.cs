@@ -1,6 +1,6 @@
 using System;
 
-namespace Common.System
+namespace Common.SystemServices
 {
     /// <summary>
     /// Compare data types.

@@ -1,4 +1,4 @@
-namespace Common.System
+namespace Common.SystemServices
 {
     /// <summary>
     /// Interface that handles ntp operations.

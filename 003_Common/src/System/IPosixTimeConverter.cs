@@ -1,4 +1,4 @@
-namespace Common.System
+namespace Common.SystemServices
 {
     using global::System;
 

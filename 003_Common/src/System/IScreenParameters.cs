@@ -1,4 +1,4 @@
-namespace Common.System
+namespace Common.SystemServices
 {
     /// <summary>
     /// Gets System information about physical dimensions of screen.

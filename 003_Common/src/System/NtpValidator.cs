@@ -1,6 +1,6 @@
 using System;
 
-namespace Common.System
+namespace Common.SystemServices
 {
     internal class NtpValidator : INtpValidator
     {

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 
-namespace Common.System
+namespace Common.SystemServices
 {
     /// <summary>
     /// Builds a POSIX TZ string of the form std offset dst [dst offset][,start,end] for devices.

@@ -1,6 +1,6 @@
 using System.Windows;
 
-namespace Common.System
+namespace Common.SystemServices
 {
     internal class ScreenParameters : IScreenParameters
     {

@@ -1,7 +1,7 @@
 using System;
 using System.Threading;
 
-namespace Common.System
+namespace Common.SystemServices
 {
     /// <summary>
     /// A source for time that better supports testing.

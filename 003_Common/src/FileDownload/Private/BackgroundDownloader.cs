@@ -5,7 +5,6 @@ namespace Common.FileDownload.Private
     using System.Runtime.CompilerServices;
     using System.Threading.Tasks;
     using Axis.Bits;
-    using Axis.Core;
     using Axis.Core.Contracts;
     using Axis.Core.DependencyInjection;
     using Axis.Core.Logging;

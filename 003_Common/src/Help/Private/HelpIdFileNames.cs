@@ -3,7 +3,6 @@ namespace Common.Help.Private
     using System.Collections.Generic;
     using System.Diagnostics.CodeAnalysis;
 
-    using Axis.Core;
 
     /// <summary>
     /// Identifies the HTML help file image for each HelpId.

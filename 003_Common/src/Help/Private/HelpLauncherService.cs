@@ -11,7 +11,6 @@ namespace Common.Help.Private
     using Axis.Themes;
     using Axis.UI.Controls.HelpViewer;
     using Axis.UI.Mvvm;
-    using Axis.UI.Themes;
 
     using Localization;
 

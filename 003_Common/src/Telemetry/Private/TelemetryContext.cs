@@ -29,6 +29,7 @@ namespace Common.Telemetry.Private
 
             InstrumentationKey = GetInstrumentationKey();
             UserId = trackIdProvider.GetTrackId();
+            TrackId = trackIdProvider.GetTrackId();
             SessionId = sessionIdProvider.SessionId;
             UserAgent = String.Empty;
             ProductVersion = productVersionProvider.GetProductVersion();

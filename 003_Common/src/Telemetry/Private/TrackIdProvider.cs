@@ -1,3 +1,4 @@
+using System;
 using Common.OS;
 using System.Text.RegularExpressions;
 

@@ -1,0 +1,12 @@
+namespace Common.Settings
+{
+    using Axis.Core.DependencyInjection;
+
+    /// <summary>
+    /// Repository of the application settings.
+    /// </summary>
+    [SingleInstance]
+    public interface IApplicationSettingsRepository : ISettingsRepository
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Common.Settings
+{
+    /// <summary>
+    /// Product setting that gives the version that settings files are written with.
+    /// </summary>
+    public interface ISettingsVersion : IProductSetting<int>
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Common.Settings
+{
+    /// <summary>
+    /// File operations on the user settings file.
+    /// </summary>
+    public interface IUserSettingsFileHandler : ISettingsFileHandler
+    {
+    }
+}

@@ -1,0 +1,19 @@
+// Stand-in for the maker's Axis.UI MVVM library: dialog view model with a help button.
+namespace Axis.UI.Mvvm
+{
+    using System.Windows.Input;
+
+    public abstract partial class ExtendedDialogViewModelBase : DialogViewModelBase
+    {
+        protected ExtendedDialogViewModelBase()
+        {
+            HelpCommand = new RelayCommand(ShowHelp);
+        }
+
+        public ICommand HelpCommand { get; }
+
+        protected virtual void ShowHelp()
+        {
+        }
+    }
+}
