@@ -9,7 +9,7 @@ namespace Common.Tests
 {
     // The program's settings live in 004; these are the same kinds of settings for the tests.
     internal class Value : ProductSetting<string>, IApplicationDataPath, ICurrentUserApplicationDataPath, IApplicationSettingsFileName,
-        IUserSettingsFileName, IUserSiteSettingsFileName, IApplicationSiteSettingsFileName, IEntryAssemblyPath
+        IUserSettingsFileName, IUserSiteSettingsFileName, IApplicationSiteSettingsFileName, IEntryAssemblyPath, IProductVersion
     {
         public Value(string value) : base(value) { }
     }
