@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 
 namespace Common.Tests
 {
-    /// <summary>An HTTP listener on 127.0.0.1 that answers every request with the handler's text.</summary>
+    /// <summary>An HTTP listener on 127.0.0.1 that answers every request with the handler's text (null: 404).</summary>
     internal sealed class LocalHttpServer : IDisposable
     {
         private readonly HttpListener listener = new HttpListener();
@@ -35,7 +35,9 @@ namespace Common.Tests
                         return;
                     }
 
-                    var body = Encoding.UTF8.GetBytes(handler(context));
+                    var text = handler(context);
+                    context.Response.StatusCode = text == null ? 404 : 200;
+                    var body = Encoding.UTF8.GetBytes(text ?? string.Empty);
                     context.Response.OutputStream.Write(body, 0, body.Length);
                     context.Response.Close();
                 }

@@ -90,7 +90,7 @@ namespace Common.SystemServices
                     CultureInfo.InvariantCulture,
                     "{0}/{1}",
                     new DateTime(time.Year, transition.Month, transition.Day).DayOfYear - 1,
-                    transition.TimeOfDay.ToString("hh:mm:ss", CultureInfo.InvariantCulture));
+                    transition.TimeOfDay.ToString("HH:mm:ss", CultureInfo.InvariantCulture));
             }
 
             // Floating rules use Mm.w.d, e.g. "M3.5.0/02:00:00" for the last Sunday of March. Week
@@ -101,7 +101,7 @@ namespace Common.SystemServices
                 transition.Month,
                 transition.Week,
                 (int)transition.DayOfWeek,
-                transition.TimeOfDay.ToString("hh:mm:ss", CultureInfo.InvariantCulture));
+                transition.TimeOfDay.ToString("HH:mm:ss", CultureInfo.InvariantCulture));
         }
     }
 }
