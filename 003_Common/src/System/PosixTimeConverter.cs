@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 
-namespace Common.System
+namespace Common.SystemServices
 {
     /// <summary>
     /// Builds a POSIX TZ string of the form std offset dst [dst offset][,start,end] for devices.
@@ -90,7 +90,7 @@ namespace Common.System
                     CultureInfo.InvariantCulture,
                     "{0}/{1}",
                     new DateTime(time.Year, transition.Month, transition.Day).DayOfYear - 1,
-                    transition.TimeOfDay.ToString("hh:mm:ss", CultureInfo.InvariantCulture));
+                    transition.TimeOfDay.ToString("HH:mm:ss", CultureInfo.InvariantCulture));
             }
 
             // Floating rules use Mm.w.d, e.g. "M3.5.0/02:00:00" for the last Sunday of March. Week
@@ -101,7 +101,7 @@ namespace Common.System
                 transition.Month,
                 transition.Week,
                 (int)transition.DayOfWeek,
-                transition.TimeOfDay.ToString("hh:mm:ss", CultureInfo.InvariantCulture));
+                transition.TimeOfDay.ToString("HH:mm:ss", CultureInfo.InvariantCulture));
         }
     }
 }

@@ -10,7 +10,7 @@ using CameraCompanion.ApplicationWindow.Workspace;
 using CameraCompanion.Common.UI.ConsistentDialogs;
 using CameraCompanion.Configuration.Operations;
 using Common.KeyboardManagement;
-using Common.System;
+using Common.SystemServices;
 using Common.Help;
 using CameraCompanion.Sites;
 

@@ -6,7 +6,7 @@ using CameraCompanion.Devices.ProductInfo;
 using CameraCompanion.Recordings.ActionRules;
 using CameraCompanion.Wrappers.Vapix.Param;
 using Common.OS;
-using Common.System;
+using Common.SystemServices;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;

@@ -4,7 +4,7 @@ using System.Linq;
 using Axis.Core.Contracts;
 using Axis.Core.Logging;
 using CameraCompanion.Recordings.Timeline;
-using Common.System;
+using Common.SystemServices;
 
 namespace CameraCompanion.Recordings.Playback.Scheduling
 {

@@ -4,7 +4,7 @@ namespace CameraCompanion.SetupWizard.InstallCameras.Private
     using CameraCompanion.Wrappers.Vapix.DateAndTime;
     using CameraCompanion.Wrappers.Vapix.Param;
     using global::Common.OS;
-    using global::Common.System;
+    using global::Common.SystemServices;
     using System;
     using System.Collections.Specialized;
     using System.Threading.Tasks;

@@ -3,7 +3,7 @@ using Axis.Core.Logging;
 using Axis.Vapix;
 using CameraCompanion.SetupWizard.InstallCameras;
 using CameraCompanion.Wrappers.Vapix.Param;
-using Common.System;
+using Common.SystemServices;
 using Common.OS;
 using System;
 using System.Collections.Specialized;

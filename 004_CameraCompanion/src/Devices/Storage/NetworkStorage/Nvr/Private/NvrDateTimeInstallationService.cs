@@ -4,7 +4,7 @@ using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Ntp;
 using CameraCompanion.Devices.TimeSettings;
 using CameraCompanion.Wrappers.Vapix.Nvr.DateAndTime;
 using Common.OS;
-using Common.System;
+using Common.SystemServices;
 using System;
 using System.Threading;
 using System.Threading.Tasks;

@@ -2,7 +2,7 @@ using Axis.Core.Contracts;
 using Axis.Core.Logging;
 using Axis.Core.Utils;
 using Common.OS;
-using Common.System;
+using Common.SystemServices;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
