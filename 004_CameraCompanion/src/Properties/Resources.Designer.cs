@@ -4012,6 +4012,18 @@ namespace CameraCompanion.Properties {
             }
         }
         
+        public static string UpdateIcon_BalloonTitle {
+            get {
+                return ResourceManager.GetString("UpdateIcon_BalloonTitle", resourceCulture);
+            }
+        }
+        
+        public static string UpdateIcon_UpdateAvailable {
+            get {
+                return ResourceManager.GetString("UpdateIcon_UpdateAvailable", resourceCulture);
+            }
+        }
+        
         public static System.Drawing.Icon UpdateIcon {
             get {
                 object obj = ResourceManager.GetObject("UpdateIcon", resourceCulture);

@@ -1,0 +1,10 @@
+namespace CameraCompanion.ApplicationWindow
+{
+    /// <summary>
+    /// The title of the main window.
+    /// </summary>
+    internal interface ITitleService
+    {
+        string Title { get; }
+    }
+}
