@@ -5,7 +5,6 @@ using System.Reflection;
 using Autofac;
 using Autofac.Core;
 using Axis.Core.DependencyInjection;
-using Axis.Web.ErrorProtocol;
 using CameraCompanion.Cameras;
 using CameraCompanion.Cameras.Private;
 using CameraCompanion.NonCameraDevices.Private;

@@ -1,3 +1,4 @@
+using Axis.Themes;
 using Axis.Themes.ThemeImage;
 
 using Common.DependencyInjection;

@@ -45,6 +45,7 @@ namespace CameraCompanion.ApplicationStartup.Private
             Track.ProgramStart();
 
             applicationArgumentsService.ApplicationArguments = applicationArguments;
+            pluginRunner.Value.Start();
 
             // The selector is created for this main view model and started before the window is
             // shown.
@@ -71,8 +72,7 @@ namespace CameraCompanion.ApplicationStartup.Private
                 Log.Info("End UI thread");
             }, System.Windows.Threading.DispatcherPriority.Background);
 
-            // Disposing the runner here means plugins stop before exit is tracked; using the lazy
-            // value creates the runner if it was never built.
+            // Disposing the runner here means plugins stop before exit is tracked.
             pluginRunner.Value.Dispose();
 
             Track.ProgramExit();

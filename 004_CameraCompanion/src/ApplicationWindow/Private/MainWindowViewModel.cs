@@ -13,6 +13,7 @@ using Common.KeyboardManagement;
 using Common.System;
 using Common.Help;
 using CameraCompanion.Sites;
+using CameraCompanion.LogIn;
 
 namespace CameraCompanion.ApplicationWindow.Private
 {
@@ -59,6 +60,7 @@ namespace CameraCompanion.ApplicationWindow.Private
             // The help id is read through a lambda, so the menu button always asks for the content
             // shown at that moment rather than the content present at construction.
             MenuButtonControlViewModel = menuButtonViewModelProvider(() => CurrentContent.HelpId);
+            MenuButtonControlViewModel.IsInSignIn = () => CurrentContent is ILogInControlViewModel;
 
             siteListSettingService.SiteNameChanged += (o, e) => NotifyAllPropertiesChanged();
             siteService.CurrentSiteChanged += (o, e) => NotifyAllPropertiesChanged();
