@@ -1,4 +1,4 @@
-namespace CameraCompanion.Cameras
+namespace CameraCompanion.Cameras.CollectionChanges
 {
     using System.Collections.Generic;
 
@@ -8,16 +8,16 @@ namespace CameraCompanion.Cameras
     /// Reports which cameras an add, remove or similar change applied to; the camera sequence is
     /// required but may be empty.
     /// </summary>
-    public class CameraCollectionChangedNotification
+    public class CameraCollectionChangeNotification
     {
-        public CameraCollectionChangedNotification(CameraCollectionChangedAction action, IEnumerable<Camera> cameras)
+        public CameraCollectionChangeNotification(CameraCollectionChangeAction action, IEnumerable<Camera> cameras)
         {
             Parameter.RequiresNotNull(cameras, nameof(cameras));
             this.Action = action;
             this.Cameras = cameras;
         }
 
-        public CameraCollectionChangedAction Action { get; }
+        public CameraCollectionChangeAction Action { get; }
 
         public IEnumerable<Camera> Cameras { get; }
     }

@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Xml.Linq;
+using System.Xml;
+using System;
+
+namespace CameraCompanion.Devices.Discovery.Private.SimpleServiceDiscovery
+{
+    /// <summary>
+    /// The members of <see cref="CameraCompanion.Devices.Discovery.Private.SimpleServiceDiscovery.Private.DeviceXmlParser"/> that its callers use.
+    /// </summary>
+    public interface IDeviceXmlParser
+    {
+        DiscoveredSsdpDevice GetDevice(string deviceDescriptionXml, Uri sourceUri);
+    }
+}

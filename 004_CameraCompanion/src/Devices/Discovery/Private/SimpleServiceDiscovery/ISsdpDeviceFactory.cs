@@ -1,0 +1,17 @@
+using Axis.Core.Contracts;
+using Common.Net;
+using System.Net;
+using System.Threading.Tasks;
+using System.Threading;
+using System;
+
+namespace CameraCompanion.Devices.Discovery.Private.SimpleServiceDiscovery
+{
+    /// <summary>
+    /// The members of <see cref="CameraCompanion.Devices.Discovery.Private.SimpleServiceDiscovery.Private.SsdpDeviceFactory"/> that its callers use.
+    /// </summary>
+    public interface ISsdpDeviceFactory
+    {
+        Task<DiscoveredSsdpDevice> GetSsdpDeviceAsync(string location, CancellationToken ct);
+    }
+}

@@ -1,0 +1,23 @@
+using Axis.Core.Contracts;
+using Axis.Core.Logging;
+using Common.Net;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Threading.Tasks;
+using System.Threading;
+using System;
+
+namespace CameraCompanion.Devices.Discovery.Private.SimpleServiceDiscovery
+{
+    /// <summary>
+    /// The members of <see cref="CameraCompanion.Devices.Discovery.Private.SimpleServiceDiscovery.Private.implementation"/> that its callers use.
+    /// </summary>
+    public interface ISsdpService
+    {
+        SsdpService( IIPAddressHelper ipAddressHelper, ISearchAgent searchAgent, ISsdpDeviceFactory packetProcessor, ISsdpPacketParser packetParser, IEnumerable<ISsdpSearchInfo> searchInfos);
+
+        Task SearchAsync(Action<DiscoveredDevice> progress, IReadOnlyCollection<DeviceType> deviceTypes, CancellationToken ct);
+    }
+}

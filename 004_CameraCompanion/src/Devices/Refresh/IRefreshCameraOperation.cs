@@ -1,0 +1,16 @@
+using CameraCompanion.Cameras;
+using CameraCompanion.Configuration.Caching;
+using System.Threading.Tasks;
+
+namespace CameraCompanion.Devices.Refresh
+{
+    /// <summary>
+    /// The members of <see cref="CameraCompanion.Devices.Refresh.Private.RefreshCameraOperation"/> that its callers use.
+    /// </summary>
+    public interface IRefreshCameraOperation
+    {
+        string Description { get; }
+
+        Task RunAsync(Camera camera);
+    }
+}
