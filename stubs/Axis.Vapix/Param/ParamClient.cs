@@ -1,0 +1,111 @@
+// Stand-in for the maker's Axis.Vapix device API: answers parameter requests from the simulated
+// device at the request's address (see Simulation/SimulatedDevices).
+namespace Axis.Vapix.Param
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Collections.Specialized;
+    using System.Linq;
+    using System.Threading;
+    using System.Threading.Tasks;
+    using Axis.Vapix.Param.ParameterDefinitions;
+    using Axis.Vapix.Simulation;
+
+    public class ParamClient : IParamClient
+    {
+        public Task<NameValueCollection> GetAllParametersAsync(VapixDevice device, UserGroup userGroup, CancellationToken ct)
+            => GetParametersAsync(device, userGroup, new List<string>(), ct);
+
+        /// <summary>Each name may be a parameter, a group (all parameters below it) or hold * for any one index.</summary>
+        public Task<NameValueCollection> GetParametersAsync(VapixDevice device, UserGroup userGroup, IList<string> parameters, CancellationToken ct, TimeSpan? httpTimeout = null)
+        {
+            ct.ThrowIfCancellationRequested();
+            var simulated = SimulatedDevices.Authorize(device, UserGroup.Viewer);
+            var result = new NameValueCollection();
+            foreach (var parameter in simulated.GetParameters(parameters))
+            {
+                result[parameter.Key] = parameter.Value;
+            }
+
+            if (parameters.Count > 0 && result.Count == 0)
+            {
+                throw new VapixProtocolException($"# Error: Error -1 getting param in group '{string.Join(",", parameters)}'");
+            }
+
+            return Task.FromResult(result);
+        }
+
+        public Task SetParametersAsync(VapixDevice device, UserGroup userGroup, NameValueCollection parameters, CancellationToken ct)
+        {
+            ct.ThrowIfCancellationRequested();
+            var simulated = SimulatedDevices.Authorize(device, UserGroup.Admin);
+            var unknown = parameters.AllKeys.Where(name => simulated.GetParameter(name) == null).ToList();
+            if (unknown.Count > 0)
+            {
+                throw new VapixProtocolException($"# Error: Error setting '{string.Join(",", unknown)}'");
+            }
+
+            foreach (var name in parameters.AllKeys)
+            {
+                simulated.SetParameter(name, parameters[name]);
+            }
+
+            return Task.CompletedTask;
+        }
+
+        public async Task TrySetParametersAsync(VapixDevice device, UserGroup userGroup, NameValueCollection parameters, CancellationToken ct)
+        {
+            try
+            {
+                await SetParametersAsync(device, userGroup, parameters, ct);
+            }
+            catch (VapixException)
+            {
+            }
+        }
+
+        /// <summary>Adds a new indexed group below <paramref name="parentGroup"/> from the template and returns its name (e.g. S3).</summary>
+        public Task<string> AddParametersAsync(VapixDevice device, UserGroup userGroup, string parentGroup, string parameterTemplate, NameValueCollection parameters, CancellationToken ct)
+        {
+            var simulated = SimulatedDevices.Authorize(device, UserGroup.Admin);
+            var prefix = parentGroup + ".";
+            var letter = parameterTemplate.Substring(0, 1).ToUpperInvariant();
+            var index = 0;
+            while (simulated.GetParameters(new[] { $"{prefix}{letter}{index}" }).Count > 0)
+            {
+                index++;
+            }
+
+            var group = $"{letter}{index}";
+            foreach (var name in parameters.AllKeys)
+            {
+                var relative = name.StartsWith(prefix, StringComparison.OrdinalIgnoreCase) ? name.Substring(prefix.Length) : name;
+                var dot = relative.IndexOf('.');
+                simulated.SetParameter(prefix + group + (dot >= 0 ? relative.Substring(dot) : "." + relative), parameters[name]);
+            }
+
+            return Task.FromResult(group);
+        }
+
+        public Task RemoveParametersAsync(VapixDevice device, UserGroup userGroup, IList<string> parameters, CancellationToken ct)
+        {
+            var simulated = SimulatedDevices.Authorize(device, UserGroup.Admin);
+            foreach (var parameter in simulated.GetParameters(parameters))
+            {
+                simulated.RemoveParameter(parameter.Key);
+            }
+
+            return Task.CompletedTask;
+        }
+
+        public Task<ParameterTree> GetParameterDefinitionsAsync(VapixDevice device, UserGroup userGroup, string filter, CancellationToken ct)
+            => GetParameterDefinitionsAsync(device, userGroup, string.IsNullOrEmpty(filter) ? new List<string>() : new List<string> { filter }, ct);
+
+        public Task<ParameterTree> GetParameterDefinitionsAsync(VapixDevice device, UserGroup userGroup, IReadOnlyList<string> parameters, CancellationToken ct)
+        {
+            var simulated = SimulatedDevices.Authorize(device, UserGroup.Viewer);
+            var definitions = simulated.GetParameters(parameters).Select(p => ParameterDefinition.FromValue(p.Key, p.Value)).ToList();
+            return Task.FromResult(new ParameterTree(simulated.Firmware, definitions));
+        }
+    }
+}

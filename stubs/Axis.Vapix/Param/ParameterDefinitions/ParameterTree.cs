@@ -1,0 +1,77 @@
+// Stand-in for the maker's Axis.Vapix device API: the parameter definitions a device reports.
+namespace Axis.Vapix.Param.ParameterDefinitions
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+
+    public class ParameterTree
+    {
+        private readonly IReadOnlyList<ParameterDefinition> definitions;
+
+        public ParameterTree(string firmwareVersion, IEnumerable<ParameterDefinition> definitions)
+        {
+            FirmwareVersion = firmwareVersion;
+            this.definitions = definitions.ToList();
+        }
+
+        public string FirmwareVersion { get; }
+
+        /// <summary>The definitions whose names equal or start with <paramref name="nameOrGroup"/>; all when it is null.</summary>
+        public IEnumerable<ParameterDefinition> Parameters(string nameOrGroup = null)
+            => nameOrGroup == null
+                ? definitions
+                : definitions.Where(d => d.Name.Equals(nameOrGroup, StringComparison.OrdinalIgnoreCase) || d.Name.StartsWith(nameOrGroup + ".", StringComparison.OrdinalIgnoreCase));
+    }
+
+    public class ParameterDefinition
+    {
+        public ParameterDefinition(string name, string value)
+        {
+            Name = name;
+            Value = value;
+        }
+
+        public string Name { get; }
+
+        public string Value { get; }
+
+        public static ParameterDefinition FromValue(string name, string value)
+        {
+            if (value == "yes" || value == "no")
+            {
+                return new BoolParameter(name, value);
+            }
+
+            return int.TryParse(value, out _) ? new IntegerParameter(name, value) : new StringParameter(name, value);
+        }
+    }
+
+    public class StringParameter : ParameterDefinition
+    {
+        public StringParameter(string name, string value)
+            : base(name, value)
+        {
+        }
+    }
+
+    public class IntegerParameter : ParameterDefinition
+    {
+        public IntegerParameter(string name, string value)
+            : base(name, value)
+        {
+        }
+
+        public int IntValue => int.Parse(Value);
+    }
+
+    public class BoolParameter : ParameterDefinition
+    {
+        public BoolParameter(string name, string value)
+            : base(name, value)
+        {
+        }
+
+        public bool BoolValue => Value == "yes";
+    }
+}

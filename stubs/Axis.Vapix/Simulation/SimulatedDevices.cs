@@ -1,0 +1,106 @@
+// Stand-in for the maker's Axis.Vapix device API: the simulated devices of this machine, kept in
+// memory and seeded from SimulatedDevices.json beside this assembly. Every client of the stand-in
+// reaches its device through here: an unknown address is no contact, wrong credentials are refused.
+namespace Axis.Vapix.Simulation
+{
+    using System;
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Linq;
+    using Newtonsoft.Json;
+
+    public static class SimulatedDevices
+    {
+        public const string DataFileName = "SimulatedDevices.json";
+
+        private static readonly object Sync = new object();
+        private static List<SimulatedDevice> devices;
+
+        public static IReadOnlyList<SimulatedDevice> All
+        {
+            get
+            {
+                lock (Sync)
+                {
+                    return (devices ??= Load()).ToList();
+                }
+            }
+        }
+
+        /// <summary>Throws the data away, so the next call reads the data file again.</summary>
+        public static void Reset()
+        {
+            lock (Sync)
+            {
+                devices = null;
+            }
+        }
+
+        public static SimulatedDevice TryFind(string address)
+            => All.FirstOrDefault(d => string.Equals(d.Address, address, StringComparison.OrdinalIgnoreCase));
+
+        public static SimulatedDevice TryFindBySerialNumber(string serialNumber)
+            => All.FirstOrDefault(d => string.Equals(d.SerialNumber, serialNumber, StringComparison.OrdinalIgnoreCase));
+
+        /// <summary>The device at the address and port of <paramref name="vapixDevice"/>, whatever the credentials.</summary>
+        public static SimulatedDevice Reach(VapixDevice vapixDevice)
+        {
+            if (vapixDevice == null)
+            {
+                throw new ArgumentNullException(nameof(vapixDevice));
+            }
+
+            var device = TryFind(vapixDevice.Address);
+            if (device == null || (vapixDevice.Port != device.HttpPort && vapixDevice.Port != device.HttpsPort && vapixDevice.Port != 0))
+            {
+                throw new VapixException($"No contact with {vapixDevice}.", new System.Net.WebException("Unable to connect.", System.Net.WebExceptionStatus.ConnectFailure));
+            }
+
+            return device;
+        }
+
+        /// <summary>The device, when the credentials of <paramref name="vapixDevice"/> name one of its accounts in at least <paramref name="required"/>.</summary>
+        public static SimulatedDevice Authorize(VapixDevice vapixDevice, UserGroup required = UserGroup.Viewer)
+        {
+            var device = Reach(vapixDevice);
+            var credentials = vapixDevice.Credentials;
+            var user = credentials == null ? null : device.FindUser(credentials.UserName);
+            if (user == null || user.Password != credentials.Password)
+            {
+                throw new InvalidCredentialsException($"The credentials were refused by {vapixDevice}.");
+            }
+
+            if (Rank(user.Group) < Rank(required))
+            {
+                throw new VapixForbiddenException($"User {user.Name} may not do this on {vapixDevice}.");
+            }
+
+            return device;
+        }
+
+        private static int Rank(UserGroup group)
+            => group switch
+            {
+                UserGroup.Root => 4,
+                UserGroup.Admin => 3,
+                UserGroup.Operator => 2,
+                UserGroup.Viewer => 1,
+                _ => 0,
+            };
+
+        private static List<SimulatedDevice> Load()
+        {
+            var directory = Path.GetDirectoryName(typeof(SimulatedDevices).Assembly.Location) ?? ".";
+            var path = Path.Combine(directory, DataFileName);
+            var loaded = File.Exists(path)
+                ? JsonConvert.DeserializeObject<List<SimulatedDevice>>(File.ReadAllText(path)) ?? new List<SimulatedDevice>()
+                : new List<SimulatedDevice>();
+            foreach (var device in loaded)
+            {
+                device.Seed();
+            }
+
+            return loaded;
+        }
+    }
+}
