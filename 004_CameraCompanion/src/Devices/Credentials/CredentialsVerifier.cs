@@ -40,6 +40,9 @@ namespace CameraCompanion.Devices.Credentials
             return TryFindCredentialsAsync(vapixDevices, ct);
         }
 
+        public Task<NetworkCredential> GetCorrectAdminCredentialsAsync(VapixDevice vapixDevice, IList<NetworkCredential> suggestedCredentials, CancellationToken ct)
+            => TryFindCredentialsAsync(suggestedCredentials.Select(credentials => vapixDevice.With(credentials)), ct);
+
         public async Task<bool> IsCredentialsValidAsync(Device device, CancellationToken ct)
         {
             var vapixDevice = await toVapixDeviceConverter.ToVapixDeviceAsync(device);
