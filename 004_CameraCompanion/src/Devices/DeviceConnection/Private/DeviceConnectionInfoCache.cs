@@ -158,7 +158,7 @@ namespace CameraCompanion.Devices.DeviceConnection.Private
             var connectionInfo = await GetAsync(serialNumber);
             var securityModeInfo = connectionInfo.SecurityModeInfo;
             var httpSecurityModeInfo = securityModeInfo
-                .With(policies: SecurityMode.SecurityModePolicies.Http);
+                .With(securityModePolicies: SecurityMode.SecurityModePolicies.Http);
             var httpConnectionInfo = connectionInfo
                 .With(securityModeInfo: httpSecurityModeInfo);
 
