@@ -42,15 +42,12 @@ namespace CameraCompanion.Settings
 		}
 	}
 
-	/// <summary>
-	/// The two nested settings are separate types from AutoSelectCameras, despite being declared
-	/// inside it.
-	/// </summary>
 	internal class AutoSelectCameras : ApplicationSetting<bool>, IAutoSelectCameras
 	{
 	    public AutoSelectCameras() : base(true)
 	    {
 	    }
+	}
 
 	    internal class SnapshotEnabledSetting : ApplicationSetting<bool>, ISnapshotEnabledSetting
 	    {
@@ -65,7 +62,6 @@ namespace CameraCompanion.Settings
 	        {
 	        }
 	    }
-	}
 
 	/// <summary>
 	/// Passwords are kept per user and per site, so each user signs in to each site separately.

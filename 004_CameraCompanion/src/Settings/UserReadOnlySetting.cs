@@ -6,7 +6,7 @@ namespace CameraCompanion.Settings
     /// Implements a read-only user site setting.
     /// </summary>
     /// <typeparam name="T">Type of stored data.</typeparam>
-    public class UserReadOnlySetting<T> : ReadSetting<T>, IUserSiteSetting<T>
+    public class UserReadOnlySetting<T> : ReadSetting<T>, IUserSetting<T>
     {
         /// <summary>
         /// Initializing constructor.

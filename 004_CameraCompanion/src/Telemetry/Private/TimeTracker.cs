@@ -69,13 +69,13 @@ namespace CameraCompanion.Telemetry.Private
         }
 
         /// <summary>
-        /// This sends the same label as the toggle, so the two kinds of event are told apart only
-        /// by their View value. The timestamp is not reset here.
+        /// Reports the time spent in the full-screen view that was left. The timestamp is not reset
+        /// here.
         /// </summary>
         public void TrackExitFullScreen(string previousView)
         {
             var trackData = CreateTrackData(timeSource.GetUtcTime().Subtract(previousFullscreenTimestamp)).AddView(previousView);
-            Track.Event(TelemetryCategory.UserActions, TelemetryLabel.ShowSequenceTriggered, trackData);
+            Track.Event(TelemetryCategory.UserActions, TelemetryLabel.ViewChanged, trackData);
         }
 
         /// <summary>

@@ -71,7 +71,7 @@ namespace CameraCompanion.ApplicationUtilities.DeviceCrashListener.Private
 
         private void HandleConnectionStatusChanged(ConnectionStatusChangedNotification notification)
         {
-            if (notification.NewStatus == ConnectionStatus.Connected)
+            if (notification.NewStatus == ConnectionStatus.Ok)
             {
                 RecreateListenerTask();
             }

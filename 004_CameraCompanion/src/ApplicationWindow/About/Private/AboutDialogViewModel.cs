@@ -13,7 +13,7 @@ namespace CameraCompanion.ApplicationWindow.About.Private
 {
     class AboutDialogViewModel : DialogViewModelBase, IAboutDialogViewModel
     {
-        const string AxisUrl = "www.vendor.example";
+        const string AxisUrl = "https://www.vendor.example";
         const string ProductUrl = "https://www.vendor.example/r/?keyword=productpage";
         const string LicensePath = "LicenseAgreement.rtf";
 

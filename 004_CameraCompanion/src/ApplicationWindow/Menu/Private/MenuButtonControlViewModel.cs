@@ -171,7 +171,7 @@ namespace CameraCompanion.ApplicationWindow.Menu.Private
     /// IsInSignIn must be assigned before the view reads this property, or the call throws a
     /// NullReferenceException.
     /// </summary>
-    public Visibility SignInSolmeBexVisibility => IsInSignIn() ? Visibility.Collapsed : Visibility.Visible;
+    public Visibility SignInSolmeBexVisibility => IsInSignIn?.Invoke() == true ? Visibility.Collapsed : Visibility.Visible;
 
     /// <summary>
     /// Gets the header text for log out button.

@@ -1,0 +1,9 @@
+namespace CameraCompanion.ApplicationWindow.Telemetry.Private
+{
+    /// <summary>
+    /// Main window page that shows the telemetry notice once and then moves on.
+    /// </summary>
+    internal interface ITelemetryNotificationMainWindowContent : IMainWindowContent
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using Common.Settings;
+
+namespace CameraCompanion.Devices.DeviceConnection
+{
+    /// <summary>
+    /// Setting kept by <c>Settings.UseHttpSetting</c>.
+    /// </summary>
+    internal interface IUseHttpSetting : IReadWriteSetting<bool>
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using Common.Settings;
+
+namespace CameraCompanion.LiveView.FullScreen
+{
+    /// <summary>
+    /// Setting kept by <c>Settings.SequenceItemDurationSetting</c>.
+    /// </summary>
+    internal interface ISequenceItemDurationSetting : IReadWriteSetting<int>
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using Common.Settings;
+
+namespace CameraCompanion.LiveView.FullScreen.Private
+{
+    /// <summary>
+    /// Setting kept by <c>Settings.IsFullScreenOverlayVisible</c>.
+    /// </summary>
+    internal interface IFullScreenOverlaySetting : IReadWriteSetting<bool>
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using Common.Settings;
+
+namespace CameraCompanion.Media.StreamProfiles
+{
+    /// <summary>
+    /// Setting kept by <c>Settings.DefaultStreamProfileHighQuality</c>.
+    /// </summary>
+    internal interface IDefaultStreamProfileHighQualitySetting : IReadSetting<DefaultStreamProfile>
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using Common.Settings;
+
+namespace CameraCompanion.Recordings.Audio.Private
+{
+    /// <summary>
+    /// Setting kept by <c>Settings.PlaybackVolume</c>.
+    /// </summary>
+    internal interface IPlaybackVolumeSetting : IReadWriteSetting<int>
+    {
+    }
+}

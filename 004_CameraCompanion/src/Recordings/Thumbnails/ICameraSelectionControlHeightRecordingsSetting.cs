@@ -1,0 +1,11 @@
+using Common.Settings;
+
+namespace CameraCompanion.Recordings.Thumbnails
+{
+    /// <summary>
+    /// Setting kept by <c>Settings.CameraSelectionControlHeightRecordings</c>.
+    /// </summary>
+    internal interface ICameraSelectionControlHeightRecordingsSetting : IReadWriteSetting<double>
+    {
+    }
+}
