@@ -7,7 +7,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Axis.Core.Contracts;
 using Axis.Core.Logging;
-using Axis.UI.Services;
 
 namespace CameraCompanion.ApplicationWindow.Menu.Private.Feedback.Private
 {
@@ -25,6 +24,21 @@ namespace CameraCompanion.ApplicationWindow.Menu.Private.Feedback.Private
         private const int PingTimeout = 128;
         private const int MailTimeout = 5000;
 
+        private readonly IFeedbackMailServerSetting feedbackMailServerSetting;
+
+        /// <summary>
+        /// The internal mail server is taken from a setting ("host" or "host:port", default the
+        /// maker's server), so a run can point it at a server on this machine.
+        /// </summary>
+        public MailingService(IFeedbackMailServerSetting feedbackMailServerSetting)
+        {
+            this.feedbackMailServerSetting = feedbackMailServerSetting;
+        }
+
+        private string MailServerHost => feedbackMailServerSetting.Value.Split(':')[0];
+
+        private int MailServerPort => feedbackMailServerSetting.Value.Contains(":") ? int.Parse(feedbackMailServerSetting.Value.Split(':')[1], System.Globalization.CultureInfo.InvariantCulture) : 25;
+
         public async Task SendMessageAsync(MailMessage message, IEnumerable<string> attachments, CancellationToken ct)
         {
             Parameter.RequiresNotNull(message, nameof(message));
@@ -34,7 +48,7 @@ namespace CameraCompanion.ApplicationWindow.Menu.Private.Feedback.Private
             // the public server.
             if (await IsOnAxisNetworkAsync().ConfigureAwait(continueOnCapturedContext: false))
             {
-                using (var axisSmtpClient = new SmtpClient(AxisMailserver))
+                using (var axisSmtpClient = new SmtpClient(MailServerHost, MailServerPort))
                 {
                     // Attachment paths are opened here, so a missing file throws before anything
                     // is sent. They are added to the caller's message, so calling twice with the
@@ -78,11 +92,11 @@ namespace CameraCompanion.ApplicationWindow.Menu.Private.Feedback.Private
         /// A short ping timeout of 128 ms keeps the check quick when the internal server is
         /// unreachable; any non-success reply means the public route.
         /// </summary>
-        private static async Task<bool> IsOnAxisNetworkAsync()
+        private async Task<bool> IsOnAxisNetworkAsync()
         {
             try
             {
-                return (await new Ping().SendPingAsync(AxisMailserver, PingTimeout)) is PingReply reply && reply.Status == IPStatus.Success;
+                return (await new Ping().SendPingAsync(MailServerHost, PingTimeout)) is PingReply reply && reply.Status == IPStatus.Success;
             }
             catch (InvalidOperationException exception)
             {
