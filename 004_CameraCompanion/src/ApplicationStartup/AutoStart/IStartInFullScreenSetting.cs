@@ -3,7 +3,7 @@ using Common.Settings;
 namespace CameraCompanion.ApplicationStartup.AutoStart
 {
     /// <summary>
-    /// Setting kept by <c>Settings.StartInFullScreenSetting</c>.
+    /// Whether the application starts with Windows, in full screen.
     /// </summary>
     internal interface IStartInFullScreenSetting : IReadWriteSetting<bool>
     {

@@ -4,7 +4,7 @@ using Common.Settings;
 namespace CameraCompanion.ApplicationWindow.Private
 {
     /// <summary>
-    /// Setting kept by <c>Settings.MainWindowProperties</c>.
+    /// The saved state, size and position of the main window.
     /// </summary>
     internal interface IMainWindowPropertiesSetting : IReadWriteSetting<WindowPropertiesSerializable>
     {

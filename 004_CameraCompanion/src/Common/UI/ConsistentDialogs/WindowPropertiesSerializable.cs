@@ -3,12 +3,12 @@ using System;
 namespace CameraCompanion.Common.UI.ConsistentDialogs
 {
     /// <summary>
-    /// Position, size and state of a window as kept in the user settings file.
+    /// Saved state, size and position of a window, kept in the user settings. NaN lets WPF choose.
     /// </summary>
     [Serializable]
     public class WindowPropertiesSerializable
     {
-        public string State { get; set; }
+        public string State { get; set; } = "Normal";
 
         public double Height { get; set; } = double.NaN;
 

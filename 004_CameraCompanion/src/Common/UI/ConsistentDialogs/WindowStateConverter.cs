@@ -4,14 +4,18 @@ using System.Windows;
 namespace CameraCompanion.Common.UI.ConsistentDialogs
 {
     /// <summary>
-    /// Turns a window state into the text kept in the settings file and back; unknown or missing
-    /// text reads as <see cref="WindowState.Normal"/>.
+    /// Converts a window state to the text saved in settings and back; unknown text gives Normal.
     /// </summary>
     public static class WindowStateConverter
     {
-        public static string ToStringFromWindowState(WindowState state) => state.ToString();
+        public static string ToStringFromWindowState(WindowState state)
+        {
+            return state.ToString();
+        }
 
-        public static WindowState ToWindowState(string state) =>
-            Enum.TryParse(state, out WindowState result) ? result : WindowState.Normal;
+        public static WindowState ToWindowState(string state)
+        {
+            return Enum.TryParse(state, out WindowState result) ? result : WindowState.Normal;
+        }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the maker's Axis.Core logging library: log calls that take an object (e.g. an exception).
+// Stand-in for the maker's Axis.Core logging library: debug calls that log any value (status codes, exceptions).
 namespace Axis.Core.Logging
 {
     public static partial class Log
