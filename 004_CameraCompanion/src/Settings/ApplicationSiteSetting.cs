@@ -1,4 +1,3 @@
-using CameraCompanion.Settings.Private;
 using Common.Settings;
 
 namespace CameraCompanion.Settings
