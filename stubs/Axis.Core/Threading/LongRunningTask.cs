@@ -9,5 +9,11 @@ namespace Axis.Core.Threading
     {
         public static Task<T> Run<T>(Func<T> function, CancellationToken cancellationToken = default(CancellationToken)) =>
             Task.Factory.StartNew(function, cancellationToken, TaskCreationOptions.LongRunning, TaskScheduler.Default);
+
+        public static Task Run(Action action) =>
+            Task.Factory.StartNew(action, TaskCreationOptions.LongRunning);
+
+        public static Task Run(Func<Task> function) =>
+            Task.Factory.StartNew(function, TaskCreationOptions.LongRunning).Unwrap();
     }
 }
