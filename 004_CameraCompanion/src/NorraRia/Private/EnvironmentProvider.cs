@@ -18,7 +18,9 @@ namespace CameraCompanion.NorraRia.Private
 		{
 			var environment = norraRiaEnvironmentSetting.Value;
 
-			BaseAddress = environment.Equals("prod", StringComparison.OrdinalIgnoreCase) ? ProdEnvironment
+			// A full absolute address (for example a cloud on this machine) is the base address itself.
+			BaseAddress = Uri.IsWellFormedUriString(environment, UriKind.Absolute) ? environment.TrimEnd('/')
+				: environment.Equals("prod", StringComparison.OrdinalIgnoreCase) ? ProdEnvironment
 				: environment.Equals("beta", StringComparison.OrdinalIgnoreCase) ? BetaEnvironment
 				: CustomEnvironment.FormatInvariant(environment);
 		}

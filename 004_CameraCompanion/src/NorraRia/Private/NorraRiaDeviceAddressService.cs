@@ -17,7 +17,9 @@ namespace CameraCompanion.NorraRia.Private
 
 			// For "prod" this gives "vapix.prod.connect.axis.com"; for "test" it gives
 			// "vapix-test.connect-dev.axis.com".
-			vapixServiceHost = IsProductionOrBeta(environment)
+			// A full absolute address in the setting gives the devices the host of that address.
+			vapixServiceHost = Uri.TryCreate(environment, UriKind.Absolute, out var address) ? address.Authority
+				: IsProductionOrBeta(environment)
 				? VapixServiceHostFormat.FormatInvariant(".", environment, string.Empty) //Default endpoint format
 				: VapixServiceHostFormat.FormatInvariant("-", environment, "-dev"); //Custom dev endpoint
 		}
