@@ -8,7 +8,7 @@ using OAuthCredentials = CameraCompanion.SignIn.SolmeBex.OAuth.OAuthCredentials;
 
 namespace CameraCompanion.SignIn.SolmeBex.OAuth.Private
 {
-	internal class TokenCredentialsService : ITokenCredentialsService
+	internal class TokenCredentialsService : ITokenCredentialsService, CameraCompanion.SignIn.OAuth.ITokenCredentialsService
 	{
 		private readonly ITokenCredentialsSetting tokenCredentialsSetting;
 		private readonly IStringProtector stringProtector;
