@@ -1,0 +1,77 @@
+using System.Collections.Specialized;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
+using CameraCompanion.NorraRia.Private;
+using CameraCompanion.Settings;
+using CameraCompanion.SignIn.OpenId.Private;
+using CameraCompanion.SignIn.OpenId.Web;
+using CloudStandIn;
+using Common.Settings;
+using NorraRia.Common.Private;
+using NorraRia.Folders.Private;
+using NorraRia.Internal.Private;
+using NorraRia.Users.Private;
+using Xunit;
+
+namespace ObbeVia.Tests
+{
+    public class CloudTests
+    {
+        [Fact]
+        public async Task A_signed_in_session_creates_a_connected_site_in_the_cloud_the_environment_setting_names()
+        {
+            using (var server = new CloudServer(FreePort()))
+            {
+                server.Start();
+                var setting = new EnvironmentSetting(server.BaseAddress + "/");
+                var session = new OpenIdSessionService();
+                var headers = new NameValueCollection { { "Set-Cookie", "session-id=abc123; Path=/" } };
+                Assert.True(session.StoreSessionId(new RedirectData(server.BaseAddress + "/oidc/callback?code=1", headers)));
+
+                var json = new JsonSerializer();
+                var uris = new UriHelper(new EnvironmentProvider(setting));
+                var client = new NorraRiaClient(new AppendHeadersHttpClient(new NorraRiaHeaderProvider(session)), json);
+                var folders = new FoldersClient(client, new FolderRequestBuilder(uris, json));
+                var users = new UsersClient(client, new UsersRequestBuilder(uris, json));
+
+                var site = await folders.CreateFolderAsync("Shop", null, CancellationToken.None);
+                Assert.Equal("Shop", site.Data.Name);
+                Assert.Equal("owner@localhost", (await users.GetCurrentUserAsync(CancellationToken.None)).Data.Email);
+                Assert.Equal("abc123", new NorraRiaHeaderProvider(session).GetHeader()?.Value);
+
+                // Cloud devices get their address on the same machine.
+                var device = new NorraRiaDeviceAddressService(setting).GetDeviceAddress("D1");
+                Assert.Equal(new System.Uri(server.BaseAddress).Authority + "/D1", device);
+            }
+        }
+
+        private static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        /// <summary>The environment setting as the settings file gives it.</summary>
+        private sealed class EnvironmentSetting : INorraRiaEnvironmentSetting
+        {
+            public EnvironmentSetting(string value) => Value = value;
+
+            public string DefaultValue => "prod";
+
+            public string Value { get; }
+
+            public void WriteSetting()
+            {
+            }
+
+            public void SetSettingsService(ISettingsService settingsService)
+            {
+            }
+        }
+    }
+}
