@@ -3,7 +3,7 @@ using Common.Settings;
 namespace CameraCompanion.SignIn.SolmeBex.OAuth
 {
     /// <summary>
-    /// Setting kept by <c>Settings.TokenCredentialsSetting</c>.
+    /// The stored (protected) token of the vendor account.
     /// </summary>
     internal interface ITokenCredentialsSetting : IReadWriteSetting<OAuthCredentials>
     {
