@@ -7,7 +7,7 @@ namespace Axis.Core.Logging
 
     public static partial class Log
     {
-        private static readonly ILog Logger = LogManager.GetLogger("Axis");
+        private static readonly log4net.ILog Logger = LogManager.GetLogger("Axis");
 
         public static void Trace(string message, params object[] args) => Logger.Debug(Asserter.Format(message, args));
 

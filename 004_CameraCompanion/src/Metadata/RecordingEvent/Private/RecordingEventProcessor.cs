@@ -35,7 +35,7 @@ namespace CameraCompanion.Metadata.RecordingEvent.Private
             // Only the exact value "1" counts as started; every other parsed value, including an
             // empty one, is reported as stopped.
             recordingEventReciever.NotifyContinuousRecordingStateChanged(metadataEvent.SerialNumber,
-                Equals(strValue, Active) ? RecordingState.STARTED : RecordingState.STOPPED);
+                Equals(strValue, Active) ? RecordingState.Active : RecordingState.Inactive);
         }
     }
 }

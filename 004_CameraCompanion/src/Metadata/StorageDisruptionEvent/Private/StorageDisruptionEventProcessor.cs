@@ -47,7 +47,7 @@ namespace CameraCompanion.Metadata.StorageDisruptionEvent.Private
                 // Only the value "1" means an error; any other parsed value counts as Ok.
                 this.storageDisruptionReciever.NotifyStorageDisruptionStateChanged(
                     metadataEvent.SerialNumber,
-                    disruption.Equals(Active) ? StorageState.Error : StorageState.Ok,
+                    disruption.Equals(Active) ? StorageState.Disruption : StorageState.Ok,
                     diskId);
             }
         }

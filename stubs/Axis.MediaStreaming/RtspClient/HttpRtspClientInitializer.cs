@@ -1,0 +1,118 @@
+// Stand-in for the maker's Axis.MediaStreaming library: attaches the RTSP-over-HTTP client to a filter thread.
+// No camera is contacted: the client is a simulated media source that makes the frames the session URL asks for
+// (video=0, audio=1, event=on, fps=N, resolution=WxH; Range start/stop for recordings) and hands on the metadata
+// events published for the camera's address through SimulatedMetadataEvents.
+namespace Axis.MediaStreaming.RtspClient
+{
+    using System;
+    using System.Collections.Specialized;
+    using System.Globalization;
+    using System.Text;
+    using System.Threading;
+    using System.Web;
+    using Axis.MediaStreaming.Protocols.Rtsp;
+    using Axis.MediaStreaming.ServerClientConnection;
+
+    public static class HttpRtspClientInitializer
+    {
+        public static void InitializeHttpRtspClient(ByteFilterThread filterThread, IWriteFilter<MediaFrame> output, HttpRtspClientConfiguration configuration)
+        {
+            if (filterThread == null || output == null || configuration == null)
+            {
+                throw new ArgumentNullException(filterThread == null ? nameof(filterThread) : output == null ? nameof(output) : nameof(configuration));
+            }
+
+            var query = HttpUtility.ParseQueryString(configuration.SessionParameters.SessionUrl.Query);
+            filterThread.Source = ct =>
+            {
+                output.Start();
+                try
+                {
+                    if (query["event"] == "on")
+                    {
+                        RunMetadata(configuration.HttpConnectionConfiguration.Uri.Host, output, ct);
+                    }
+                    else
+                    {
+                        RunMedia(query, configuration, output, ct);
+                    }
+                }
+                finally
+                {
+                    output.Stop();
+                }
+            };
+        }
+
+        private static void RunMetadata(string address, IWriteFilter<MediaFrame> output, CancellationToken ct)
+        {
+            using (var events = SimulatedMetadataEvents.Subscribe(address))
+            {
+                while (events.TryTake(out var document, ct))
+                {
+                    output.Write(new MediaFrame(MajorFormat.Metadata, DateTime.UtcNow, Encoding.ASCII.GetBytes(document)));
+                }
+            }
+        }
+
+        private static void RunMedia(NameValueCollection query, HttpRtspClientConfiguration configuration, IWriteFilter<MediaFrame> output, CancellationToken ct)
+        {
+            var hasVideo = query["video"] != "0";
+            var hasAudio = query["audio"] == "1";
+            var fps = double.TryParse(query["fps"], NumberStyles.Float, CultureInfo.InvariantCulture, out var asked) && asked > 0
+                ? asked
+                : configuration.DefaultFrameRate;
+            var frameSize = FrameSize(query["resolution"]);
+
+            var range = configuration.SessionParameters.RangeHeaderValue;
+            var rangeHeader = range == null ? null : RangeHeader.Parse(range);
+            var time = rangeHeader?.Start ?? configuration.StreamStartTime ?? DateTime.UtcNow;
+            if (time == DateTime.MinValue)
+            {
+                time = DateTime.UtcNow;
+            }
+
+            // Recordings with an end are delivered as fast as the chain takes them; live streams are paced in real time.
+            var isPaced = rangeHeader?.Stop == null;
+            var interval = TimeSpan.FromSeconds(1 / fps);
+
+            if (hasVideo)
+            {
+                output.Write(new VideoInfo(new double[] { 1, 0, 0, 0, 1, 0, 0, 0, 1 }).ToMediaFrame(time));
+            }
+
+            for (var n = 0L; !ct.IsCancellationRequested; n++)
+            {
+                if (rangeHeader?.Stop != null && time >= rangeHeader.Stop.Value)
+                {
+                    return;
+                }
+
+                if (hasVideo)
+                {
+                    output.Write(new MediaFrame(MajorFormat.Video, time, new byte[frameSize], n % (long)Math.Max(1, fps) == 0));
+                }
+
+                if (hasAudio)
+                {
+                    output.Write(new MediaFrame(MajorFormat.Audio, time, new byte[160]));
+                }
+
+                time += interval;
+                if (isPaced && ct.WaitHandle.WaitOne(interval))
+                {
+                    return;
+                }
+            }
+        }
+
+        /// <summary>A compressed frame is taken as 1/20 of the raw 8-bit picture; 640x480 without a resolution.</summary>
+        private static int FrameSize(string resolution)
+        {
+            var parts = (resolution ?? "640x480").Split('x');
+            return parts.Length == 2 && int.TryParse(parts[0], out var width) && int.TryParse(parts[1], out var height)
+                ? Math.Max(1, width * height / 20)
+                : 640 * 480 / 20;
+        }
+    }
+}
