@@ -3,9 +3,9 @@ using Common.Settings;
 namespace CameraCompanion.Media.Streaming
 {
     /// <summary>
-    /// Setting kept by <c>Settings.MediaStreamingConfigurationSetting</c>.
+    /// Timeouts and buffer sizes of the streaming client (Settings/MediaStreamingConfigurationSetting).
     /// </summary>
-    internal interface IMediaStreamingConfigurationSetting : IReadSetting<MediaStreamingConfiguration>
+    public interface IMediaStreamingConfigurationSetting : IReadSetting<MediaStreamingConfiguration>
     {
     }
 }
