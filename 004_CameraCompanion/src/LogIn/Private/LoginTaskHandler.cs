@@ -13,10 +13,10 @@ namespace CameraCompanion.LogIn.Private
     /// Merges several per-device login attempts into one result, stopping at the first device that
     /// reports a successful login.
     /// </summary>
-    internal class LoginTaskHandler : ILoginTaskHandler
+    internal class LoginTaskHandler : ILogInTaskHandler
     {
         /// <inheritdoc/>
-        public async Task<LogInAttemptResult> TryLoginUntilFirstSuccessOrAllFailedAsync(IEnumerable<Task<DeviceLogInResultBase>> startedTasks,
+        public async Task<LogInAttemptResult> TryLogInUntilFirstSuccessOrAllFailedAsync(IEnumerable<Task<DeviceLogInResultBase>> startedTasks,
                                                                                         CancellationToken ct)
         {
             Parameter.RequiresNotNull(startedTasks, nameof(startedTasks));

@@ -28,7 +28,7 @@ namespace CameraCompanion.Sites.Access.Password
 
         public string UnprotectWithLocalComputer(string protectedText)
         {
-            return UnprotectString(protectedText, DataProtectionScope.CurrentUser);
+            return UnprotectString(protectedText, DataProtectionScope.LocalMachine);
         }
 
         private static string UnprotectString(string protectedText, DataProtectionScope scope)

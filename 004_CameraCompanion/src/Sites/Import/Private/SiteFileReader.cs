@@ -172,8 +172,8 @@ namespace CameraCompanion.Sites.Import.Private
             string ip = addressAndPort[0];
             string httpPortString = addressAndPort[1];
 
-            // The port inside the address is the HTTP port. The separate port column is the HTTPS
-            // port, despite its variable name.
+            // The port inside the address is the HTTP port. The separate column holds the video
+            // source index (what the export writes there), passed on as such despite its variable name.
             uint parsedHttpPort;
             if (!uint.TryParse(httpPortString, out parsedHttpPort))
             {

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Axis.Core.Logging;
 using CameraCompanion.Cameras;
 using CameraCompanion.LogIn;
+using CameraCompanion.Sites.Access.Password;
 using CameraCompanion.Sites.InternetSites;
 
 namespace CameraCompanion.Sites.LogIn.Private
@@ -17,13 +18,15 @@ namespace CameraCompanion.Sites.LogIn.Private
         private readonly ICameraListSettingService cameraListSettingService;
         private readonly ISiteSession siteSession;
         private readonly ICertificateCachesInitializer certificateCachesInitializer;
+        private readonly IPasswordService passwordService;
 
         public LogInService(ILogInAttemptService logInAttemptService,
                             ISiteService siteService,
                             IInternetSiteSyncService internetSiteSyncService,
                             ICameraListSettingService cameraListSettingService,
                             ISiteSession siteSession,
-                            ICertificateCachesInitializer certificateCachesInitializer)
+                            ICertificateCachesInitializer certificateCachesInitializer,
+                            IPasswordService passwordService)
         {
             this.logInAttemptService = logInAttemptService;
             this.siteService = siteService;
@@ -31,6 +34,12 @@ namespace CameraCompanion.Sites.LogIn.Private
             this.cameraListSettingService = cameraListSettingService;
             this.siteSession = siteSession;
             this.certificateCachesInitializer = certificateCachesInitializer;
+            this.passwordService = passwordService;
+        }
+
+        public Task<LogInResult> LogInConnectAsync(CancellationToken ct)
+        {
+            return LogInAsync(passwordService.Password, passwordService.SavePassword, ct);
         }
 
         /// <summary>
@@ -73,7 +82,7 @@ namespace CameraCompanion.Sites.LogIn.Private
                         return LogInResult.SiteRemoved;
                     }
 
-                    if (result.LogInResult == LogInResult.Successful)
+                    if (result.LogInResult == LogInResult.Ok)
                     {
                         Log.Info("LogIn - Successful. Access Level{0}, Site id: {1}", result.UserAccessLevel, currentSiteId);
 

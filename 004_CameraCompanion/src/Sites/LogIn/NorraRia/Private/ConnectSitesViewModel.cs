@@ -189,7 +189,7 @@ namespace CameraCompanion.Sites.LogIn.NorraRia.Private
                 siteService.CurrentSite = SelectedSite.Site;
                 LogInResult result = await logInService.LogInConnectAsync(logInCts.Token);
 
-                if (result == LogInResult.Successful)
+                if (result == LogInResult.Ok)
                 {
                     // On success the workspace is shown and the finally block still clears
                     // IsLoggingIn.
@@ -214,7 +214,7 @@ namespace CameraCompanion.Sites.LogIn.NorraRia.Private
         {
             switch (result)
             {
-                case LogInResult.Successful:
+                case LogInResult.Ok:
                     break;
                 case LogInResult.Canceled:
                     ErrorMessage = Resources.LogIn_ConnectionCanceled;
