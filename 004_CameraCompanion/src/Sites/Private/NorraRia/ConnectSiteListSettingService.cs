@@ -46,7 +46,7 @@ namespace CameraCompanion.Sites.Private.NorraRia
             lock (this.siteListLock)
             {
                 // Matches on the local Guid, while removal matches on InternetId.
-                var index = this.sites.IndexOf(s => siteId.Equals(s.Id));
+                var index = this.sites.ToList().FindIndex(s => siteId.Equals(s.Id));
                 if (index > -1)
                 {
                     var oldSite = this.sites[index];

@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using Axis.Core.DependencyInjection;
 using CameraCompanion.NorraRia.Devices;
 using Axis.Core.Logging;
+using CameraCompanion.Settings;
 using CameraCompanion.Sites.InternetSites;
 using CameraCompanion.Wrappers.Connect.Folders;
 
@@ -24,9 +25,11 @@ namespace CameraCompanion.Sites.Private.NorraRia
         private readonly IFoldersClientWrapper foldersClientWrapper;
         private readonly INorraRiaDeviceRemover norraRiaDeviceRemover;
         private readonly string defaultSiteName;
+        private readonly ISecureRemoteAccessDiscontinuedSetting secureRemoteAccessDiscontinued;
 
-        public ConnectSiteService(IDefaultSiteName defaultSiteName, ISiteNameHelper siteNameHelper, ISiteListSettingService siteListSettingService, IFoldersClientWrapper foldersClientWrapper, INorraRiaDeviceRemover norraRiaDeviceRemover)
+        public ConnectSiteService(IDefaultSiteName defaultSiteName, ISiteNameHelper siteNameHelper, ISiteListSettingService siteListSettingService, IFoldersClientWrapper foldersClientWrapper, INorraRiaDeviceRemover norraRiaDeviceRemover, ISecureRemoteAccessDiscontinuedSetting secureRemoteAccessDiscontinued)
         {
+            this.secureRemoteAccessDiscontinued = secureRemoteAccessDiscontinued;
             this.defaultSiteName = defaultSiteName.Value;
             this.siteNameHelper = siteNameHelper;
             this.siteListSettingService = siteListSettingService;
@@ -66,6 +69,11 @@ namespace CameraCompanion.Sites.Private.NorraRia
         }
 
         public IEnumerable<Site> Sites => this.siteListSettingService.Sites;
+
+        // Secure remote access is offered only until its discontinuation date.
+        public bool IsSraSupportedOnTheCurrentSite => CurrentSite != null && IsSraSupportedOnNewSite;
+
+        public bool IsSraSupportedOnNewSite => DateTime.Now < this.secureRemoteAccessDiscontinued.ValueAsDateTime;
 
         public Site AddNewSite(string siteName)
         {

@@ -2,7 +2,7 @@ namespace CameraCompanion.Sites.ConfigurationSheet.Private.Composer.Pdf
 {
     using System.Threading.Tasks;
     using Axis.Core.Threading;
-    using MigraDoc.Rendering;
+    using MigraDocCore.Rendering;
 
     internal class PdfCreatorService : IPdfCreatorService
     {

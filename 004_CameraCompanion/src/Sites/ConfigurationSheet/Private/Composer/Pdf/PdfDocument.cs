@@ -1,11 +1,12 @@
 namespace CameraCompanion.Sites.ConfigurationSheet.Private.Composer.Pdf
 {
     using System;
-    using MigraDoc.DocumentObjectModel;
-    using MigraDoc.DocumentObjectModel.Shapes;
-    using MigraDoc.DocumentObjectModel.Tables;
-    using MigraDoc.Rendering;
-    using Color = MigraDoc.DocumentObjectModel.Color;
+    using MigraDocCore.DocumentObjectModel;
+    using MigraDocCore.DocumentObjectModel.Shapes;
+    using MigraDocCore.DocumentObjectModel.Tables;
+    using MigraDocCore.Rendering;
+    using Color = MigraDocCore.DocumentObjectModel.Color;
+    using ImageSource = MigraDocCore.DocumentObjectModel.MigraDoc.DocumentObjectModel.Shapes.ImageSource;
 
     /// <summary>
     /// Wraps a MigraDoc document with 1.7 cm margins on every side and a single section that all
@@ -23,6 +24,15 @@ namespace CameraCompanion.Sites.ConfigurationSheet.Private.Composer.Pdf
         private readonly Document document;
         private readonly System.Drawing.Font font;
         private readonly Color axisColor = new Color(255, 85, 85, 85);
+
+        static PdfDocument()
+        {
+            // The MigraDoc port reads image files through the image library that PdfSharpCore brings.
+            if (ImageSource.ImageSourceImpl == null)
+            {
+                ImageSource.ImageSourceImpl = new PdfSharpCore.Utils.ImageSharpImageSource<SixLabors.ImageSharp.PixelFormats.Rgba32>();
+            }
+        }
 
         public PdfDocument(System.Drawing.Font font)
         {
@@ -125,7 +135,7 @@ namespace CameraCompanion.Sites.ConfigurationSheet.Private.Composer.Pdf
             footer.Format.SpaceBefore = Unit.FromCentimeter(0);
             var paragraph = footer.AddParagraph();
             paragraph.Format.Alignment = ParagraphAlignment.Right;
-            Image image = paragraph.AddImage(imagePath);
+            Image image = paragraph.AddImage(ImageSource.FromFile(imagePath));
             // The logo is scaled to 30 mm wide.
             image.Width = Unit.FromMillimeter(LogoWidth);
         }

@@ -3,11 +3,12 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
 using System.Linq;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
-using PdfSharp.Drawing;
-using PdfSharp.Pdf;
-using Color = MigraDoc.DocumentObjectModel.Color;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
+using PdfSharpCore.Drawing;
+using PdfSharpCore.Pdf;
+using Color = MigraDocCore.DocumentObjectModel.Color;
+using ImageSource = MigraDocCore.DocumentObjectModel.MigraDoc.DocumentObjectModel.Shapes.ImageSource;
 using Font = System.Drawing.Font;
 
 namespace CameraCompanion.Sites.ConfigurationSheet.Private.Composer.Pdf
@@ -125,7 +126,7 @@ namespace CameraCompanion.Sites.ConfigurationSheet.Private.Composer.Pdf
                 var cell = snapShotRow.Cells[i + 1];
                 cell.VerticalAlignment = VerticalAlignment.Center;
                 cell.Format.Alignment = ParagraphAlignment.Center;
-                var image = cell.AddParagraph().AddImage(path);
+                var image = cell.AddParagraph().AddImage(ImageSource.FromFile(path));
                 image.LockAspectRatio = true;
 
                 // Compares aspect ratios against the cell: a picture wider than the cell fills its
@@ -167,7 +168,7 @@ namespace CameraCompanion.Sites.ConfigurationSheet.Private.Composer.Pdf
         private string InsertSpacesInLongWords(string content)
         {
             string newContent;
-            using (var document = new PdfDocument())
+            using (var document = new PdfSharpCore.Pdf.PdfDocument())
             using (var graphics = XGraphics.FromPdfPage(document.AddPage()))
             {
                 var xFont = new XFont(font.Name, font.Size);
