@@ -39,6 +39,14 @@ namespace ObbeVia.Tests
             Assert.True(list.RemoveSite("folder-2"));
             Assert.Same(first, list.CurrentSite);
             Assert.False(list.RemoveSite("folder-2"));
+
+            // A site not yet in the cloud is removed by its local id; linking it stores the cloud id.
+            var local = new Site("Garage", Guid.NewGuid(), null, null);
+            list.AddNewSite(local);
+            list.SetInternetSiteInfo(first.Id, "folder-1b", 7);
+            Assert.Equal("folder-1b", list.CurrentSite.InternetId);
+            Assert.True(list.RemoveSite(local.Id.ToString()));
+            Assert.Single(list.Sites);
         }
 
         [Fact]

@@ -157,7 +157,7 @@ namespace CameraCompanion.Sites.Import.Private
         {
             this.siteService.AddNewCurrentSite(siteName);
             // An imported site starts with an empty password.
-            this.passwordService.SetPassword(string.Empty);
+            this.passwordService.SetPassword(string.Empty, false);
         }
 
         private void RemoveSiteCameras()

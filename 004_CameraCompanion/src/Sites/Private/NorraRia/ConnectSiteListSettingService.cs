@@ -45,7 +45,7 @@ namespace CameraCompanion.Sites.Private.NorraRia
         {
             lock (this.siteListLock)
             {
-                // Matches on the local Guid, while removal matches on InternetId.
+                // Matches on the local Guid; removal matches on InternetId or the local Guid.
                 var index = this.sites.ToList().FindIndex(s => siteId.Equals(s.Id));
                 if (index > -1)
                 {
@@ -88,17 +88,18 @@ namespace CameraCompanion.Sites.Private.NorraRia
             lock (this.siteListLock)
             {
                 Log.Info("Remove sites called for ids: {0}", string.Join(", ", siteIds));
-                if (this.sites.Any(site => siteIds.Contains(site.InternetId)))
+                // A site is matched by its cloud id or by its local id (callers that only know the local site).
+                if (this.sites.Any(site => siteIds.Contains(site.InternetId) || siteIds.Contains(site.Id.ToString())))
                 {
                     // ToList copies the matches first, because removing items while enumerating
                     // the live list would throw.
-                    foreach (var site in this.sites.Where(site => siteIds.Contains(site.InternetId)).ToList())
+                    foreach (var site in this.sites.Where(site => siteIds.Contains(site.InternetId) || siteIds.Contains(site.Id.ToString())).ToList())
                     {
                         this.sites.Remove(site);
                     }
 
                     // If we remove the current site then we need to set a new one
-                    if (CurrentSite != null && siteIds.Contains(CurrentSite.InternetId))
+                    if (CurrentSite != null && !this.sites.Any(site => site.Id == CurrentSite.Id))
                     {
                         CurrentSite = this.sites.FirstOrDefault();
                     }
@@ -113,6 +114,19 @@ namespace CameraCompanion.Sites.Private.NorraRia
 
         public void SetInternetSiteInfo(Guid id, string internetId, long? internetVersion)
         {
+            lock (this.siteListLock)
+            {
+                var index = this.sites.ToList().FindIndex(s => id.Equals(s.Id));
+                if (index > -1)
+                {
+                    var site = new Site(this.sites[index].Name, id, internetId, internetVersion);
+                    this.sites[index] = site;
+                    if (this.CurrentSite != null && this.CurrentSite.Id.Equals(id))
+                    {
+                        this.CurrentSite = site;
+                    }
+                }
+            }
         }
 
         protected virtual void OnSiteNameChanged(EventArgs e)
