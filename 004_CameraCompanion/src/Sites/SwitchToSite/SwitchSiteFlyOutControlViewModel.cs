@@ -51,9 +51,8 @@ namespace CameraCompanion.Sites.SwitchToSite
                 if (!value)
                 {
                     this.UserControlWidth = 0;
-                    // Throws if the panel is closed before OpenFlyOutAsync has ever run, because
-                    // the completion source is still null then.
-                    this.siteTask.TrySetResult(null);
+                    // Before OpenFlyOutAsync has ever run there is no pending request to finish.
+                    this.siteTask?.TrySetResult(null);
                 }
                 else
                 {
