@@ -9,7 +9,7 @@ namespace CameraCompanion.Sites.SwitchToSite
     using Axis.Core.DependencyInjection;
     using Axis.Core.Logging;
     using Axis.UI.Mvvm;
-    using Common.Help;
+    using global::Common.Help;
 
     /// <summary>
     /// Single instance, so one pending site request at a time; each open replaces the previous
