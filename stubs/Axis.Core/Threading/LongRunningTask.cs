@@ -15,5 +15,8 @@ namespace Axis.Core.Threading
 
         public static Task Run(Func<Task> function) =>
             Task.Factory.StartNew(function, TaskCreationOptions.LongRunning).Unwrap();
+
+        public static Task<T> Run<T>(Func<Task<T>> function) =>
+            Task.Factory.StartNew(function, TaskCreationOptions.LongRunning).Unwrap();
     }
 }

@@ -3,7 +3,7 @@ using Common.Settings;
 namespace CameraCompanion.Sites.Private
 {
     /// <summary>
-    /// Setting kept by <c>Settings.DefaultSiteName</c>.
+    /// The name proposed for a new site when the user gives none.
     /// </summary>
     internal interface IDefaultSiteName : IProductSetting<string>
     {
