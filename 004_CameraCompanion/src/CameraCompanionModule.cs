@@ -11,6 +11,7 @@ using CameraCompanion.NonCameraDevices.Private;
 using CameraCompanion.Settings;
 using CameraCompanion.Sites;
 using CameraCompanion.Sites.Private;
+using CameraCompanion.Sites.Private.NorraRia;
 using Common.Settings;
 
 namespace CameraCompanion
@@ -78,11 +79,11 @@ namespace CameraCompanion
 
 			// These explicit registrations come after the scans, so they win as the default for
 			// their interfaces.
-			builder.RegisterType<SiteService>()
+			builder.RegisterType<ConnectSiteService>()
 	            .As<ISiteService>()
 	            .SingleInstance();
 
-			builder.RegisterType<SiteListSettingService>()
+			builder.RegisterType<ConnectSiteListSettingService>()
 				.As<ISiteListSettingService>()
 				.SingleInstance();
 
