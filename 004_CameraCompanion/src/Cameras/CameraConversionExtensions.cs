@@ -73,7 +73,7 @@ namespace CameraCompanion.Cameras
         {
             // The argument order must match the InstallCamera constructor, which takes the video
             // source index and multi-device flags before the serial number.
-            return new InstallCamera(wizardCamera.Name, wizardCamera.Credentials, wizardCamera.VideoSourceIndex, wizardCamera.IsMultiplePortDevice, wizardCamera.IsMultipleViewDevice,
+            return new InstallCamera(wizardCamera.Name, wizardCamera.Credentials, wizardCamera.VideoSourceIndex, wizardCamera.IsMultiplePortDevice, wizardCamera.IsMultipleViewDevice, wizardCamera.VideoSourceCount,
                 wizardCamera.SerialNumber, wizardCamera.StorageInformation,
                 wizardCamera.TiltOrientation, wizardCamera.ModelName, wizardCamera.FirmwareVersion, wizardCamera.DeviceCapabilities,
                 wizardCamera.ProductType);

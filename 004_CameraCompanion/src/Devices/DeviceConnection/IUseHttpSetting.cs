@@ -5,7 +5,7 @@ namespace CameraCompanion.Devices.DeviceConnection
     /// <summary>
     /// Setting kept by <c>Settings.UseHttpSetting</c>.
     /// </summary>
-    internal interface IUseHttpSetting : IReadWriteSetting<bool>
+    public interface IUseHttpSetting : IReadWriteSetting<bool>
     {
     }
 }
