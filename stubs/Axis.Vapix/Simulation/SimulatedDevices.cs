@@ -92,6 +92,12 @@ namespace Axis.Vapix.Simulation
         {
             var directory = Path.GetDirectoryName(typeof(SimulatedDevices).Assembly.Location) ?? ".";
             var path = Path.Combine(directory, DataFileName);
+            if (!File.Exists(path))
+            {
+                // Test runners may shadow-copy the assembly away from its data file.
+                path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory ?? ".", DataFileName);
+            }
+
             var loaded = File.Exists(path)
                 ? JsonConvert.DeserializeObject<List<SimulatedDevice>>(File.ReadAllText(path)) ?? new List<SimulatedDevice>()
                 : new List<SimulatedDevice>();

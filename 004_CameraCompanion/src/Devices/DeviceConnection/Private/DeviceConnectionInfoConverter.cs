@@ -108,7 +108,7 @@ namespace CameraCompanion.Devices.DeviceConnection.Private
             return new(
                 address: tunnelAddressProvider.GetAddress(tunnelConnectionInfo.Address, cameraConnectionInfo.SerialNumber),
                 securityModeInfo: securityModeInfo,
-                ipv6address: cameraConnectionInfo.Ipv6Address);
+                ipv6Address: cameraConnectionInfo.Ipv6Address);
         }
     }
 }
