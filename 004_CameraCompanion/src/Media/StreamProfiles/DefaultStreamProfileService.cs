@@ -6,8 +6,8 @@ namespace CameraCompanion.Media.StreamProfiles
     using CameraCompanion.Cameras;
     using CameraCompanion.Devices.DeviceConnection;
     using CameraCompanion.Media.StreamProfiles.Resolutions;
-    using Common.Extensions;
-    using Common.Settings;
+    using global::Common.Extensions;
+    using global::Common.Settings;
 
     /// <summary>
     /// Builds the names and default settings of the high- and low-quality stream profiles this tool

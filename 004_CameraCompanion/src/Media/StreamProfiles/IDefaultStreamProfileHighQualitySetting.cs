@@ -5,7 +5,7 @@ namespace CameraCompanion.Media.StreamProfiles
     /// <summary>
     /// Setting kept by <c>Settings.DefaultStreamProfileHighQuality</c>.
     /// </summary>
-    internal interface IDefaultStreamProfileHighQualitySetting : IReadSetting<DefaultStreamProfile>
+    public interface IDefaultStreamProfileHighQualitySetting : IReadSetting<DefaultStreamProfile>
     {
     }
 }

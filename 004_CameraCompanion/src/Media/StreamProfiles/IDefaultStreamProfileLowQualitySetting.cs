@@ -5,7 +5,7 @@ namespace CameraCompanion.Media.StreamProfiles
     /// <summary>
     /// Setting kept by <c>Settings.DefaultStreamProfileLowQuality</c>.
     /// </summary>
-    internal interface IDefaultStreamProfileLowQualitySetting : IReadSetting<DefaultStreamProfile>
+    public interface IDefaultStreamProfileLowQualitySetting : IReadSetting<DefaultStreamProfile>
     {
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Specialized;
+using Axis.Core;
 using Axis.Core.Contracts;
 using CameraCompanion.Media.StreamProfiles.Resolutions;
 

@@ -2,6 +2,7 @@ using System;
 using Axis.Core.DependencyInjection;
 using Axis.Core.Logging;
 using Common;
+using ReactiveExtensions = Common.ReactiveExtensions;
 
 namespace CameraCompanion.Metadata.Private
 {

@@ -3,7 +3,7 @@ namespace CameraCompanion.Media.StreamProfiles.Resolutions
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using Common.Extensions;
+    using global::Common.Extensions;
 
     internal static class ResolutionFilter
     {

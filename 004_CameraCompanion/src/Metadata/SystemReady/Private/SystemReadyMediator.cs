@@ -6,6 +6,7 @@ using Axis.Core.Contracts;
 using CameraCompanion.ApplicationStartup.Services;
 using CameraCompanion.Metadata.Private;
 using Common;
+using ReactiveExtensions = Common.ReactiveExtensions;
 
 namespace CameraCompanion.Metadata.SystemReady.Private
 {
