@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Globalization;
 using Axis.Core.Contracts;
@@ -59,7 +60,7 @@ namespace CameraCompanion.Media.Streaming
             // Zero or negative rates are left out so the device keeps its own rate.
             if (frameRate != null && frameRate > 0)
             {
-                urlStreamParameters.Add("fps", frameRate.ToInvariantString());
+                urlStreamParameters.Add("fps", frameRate.Value.ToInvariantString());
             }
 
             if (!string.IsNullOrWhiteSpace(StreamProfile?.VideoEncoding))

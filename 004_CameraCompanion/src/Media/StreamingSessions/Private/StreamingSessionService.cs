@@ -165,7 +165,7 @@ namespace CameraCompanion.Media.StreamingSessions.Private
 
             try
             {
-                streamingRequest = await streamingRequestParser.ParseAsync(dataChannel, ct);
+                streamingRequest = await streamingRequestParser.ParseAsync(dataChannel.ReadAsync, ct);
             }
             catch (StreamingRequestException e)
             {
