@@ -12,6 +12,9 @@ using Axis.MediaStreaming.RtspClient;
 using Axis.MediaStreaming.RtspClient.HttpConnection;
 using CameraCompanion.Devices.IOPorts;
 using CameraCompanion.Devices.Storage;
+using CameraCompanion.Media.Streaming;
+using CameraCompanion.Media.StreamProfiles;
+using CameraCompanion.Media.StreamProfiles.Resolutions;
 using CameraCompanion.Media.Streaming.Private;
 using CameraCompanion.Media.StreamingSessions;
 using CameraCompanion.Media.StreamingSessions.Private;
@@ -22,6 +25,7 @@ using CameraCompanion.Metadata.RecordingEvent;
 using CameraCompanion.Metadata.RecordingEvent.Private;
 using CameraCompanion.Metadata.StorageDisruptionEvent;
 using CameraCompanion.Metadata.StorageDisruptionEvent.Private;
+using CameraCompanion.Metadata.SystemReady.Private;
 using CameraCompanion.Metadata.VirtualInputStateNotification;
 using CameraCompanion.Metadata.VirtualInputStateNotification.Private;
 using Xunit;
@@ -161,6 +165,35 @@ public class MediaTests
 
         Assert.Equal(10, passed.FindAll(f => f == MajorFormat.Video).Count);
         Assert.Equal(30, passed.FindAll(f => f == MajorFormat.Audio).Count);
+    }
+
+    [Fact]
+    public void LiveStreamParametersComeFromTheStreamProfile()
+    {
+        var profile = new StreamProfile("ACC_High", "1", "high", 15, new Resolution(1280, 720), "h264", new ZipStreamSettings(10, "fixed", 32, "fixed", "drop"));
+        var thumbnail = new LiveMediaConfiguration(profile, audioDisabled: true).GetUrlStreamParameters(false);
+
+        // Live view asks the camera for its own stream profile by name, whether tunnelled or not.
+        Assert.Equal(new Dictionary<string, string> { ["audio"] = "0", ["streamprofile"] = "ACC_High" }, thumbnail);
+        Assert.Equal(new Dictionary<string, string> { ["streamprofile"] = "ACC_High" }, new LiveMediaConfiguration(profile).GetUrlStreamParameters(true));
+    }
+
+    [Fact]
+    public void SystemReadyEventIsReplayedUntilTheMetadataConnectionDrops()
+    {
+        var state = new MetadataServiceStateMediator();
+        var mediator = new SystemReadyMediator(state);
+        var receiver = new MetadataReceiver("ACCC8E000002", new MetadataEventParser(), new IMetaDataEventProcessor[] { new SystemReadyEventProcessor(mediator) });
+        receiver.Start();
+        receiver.Write(new MediaFrame(MajorFormat.Metadata, DateTime.UtcNow, Encoding.UTF8.GetBytes(Event("tns1:Device/tnsaxis:Status/SystemReady", "", "ready", "1"))));
+
+        var seen = new List<bool>();
+        using (mediator.SystemReadyChangedNotification.Subscribe(n => seen.Add(n.IsReady)))
+        {
+            state.NotifyStateChanged("ACCC8E000002", false);
+        }
+
+        Assert.Equal(new[] { true, false }, seen);
     }
 
     private static string Event(string topic, string source, string dataName, string dataValue)
