@@ -12,6 +12,7 @@ namespace CameraCompanion.Recordings
         VapixError,
         Canceled,
         Incapable,
-        UntrustedCertificate
+        UntrustedCertificate,
+        CameraError
     }
 } 

@@ -5,6 +5,7 @@ namespace CameraCompanion.Recordings.Playback
     /// </summary>
     public enum SearchStatus
     {
+        Started,
         Searching,
         Scheduling,
         Completed

@@ -70,7 +70,7 @@ namespace CameraCompanion.Recordings.Playback.Scheduling
         /// Cuts a recording short where a later recording of equal quality and the same category
         /// starts inside it and runs past its end, so the two no longer overlap.
         /// </summary>
-        public static IEnumerable<Recording> TrimOverlappingRecordings(IEnumerable<Recording> recordings)
+        public static IEnumerable<Recording> TrimOverlappingRecordings(this IEnumerable<Recording> recordings)
         {
             Parameter.RequiresNotNull(recordings);
 

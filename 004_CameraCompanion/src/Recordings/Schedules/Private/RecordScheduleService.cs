@@ -67,7 +67,7 @@ namespace CameraCompanion.Recordings.Schedules.Private
                 endTime: UnixEpoch.Add(schedule.EndTime),
                 recurrence: new VeventWeeklyRecurrence(schedule.Days));
             var rfc5545 = veventConverter.BuildString(vevent);
-            var telvonexSchedule = new Telvonex.Vapix.ActionRules.Schedules.Schedule(
+            var telvonexSchedule = new Axis.Vapix.ActionRules.Schedules.Schedule(
                 schedule.Id,
                 schedule.Name,
                 rfc5545);
@@ -107,7 +107,7 @@ namespace CameraCompanion.Recordings.Schedules.Private
             return scheduleIds;
         }
 
-        private IList<WeeklySchedule> HandleListSchedules(IEnumerable<Telvonex.Vapix.ActionRules.Schedules.Schedule> result)
+        private IList<WeeklySchedule> HandleListSchedules(IEnumerable<Axis.Vapix.ActionRules.Schedules.Schedule> result)
         {
             IList<WeeklySchedule> list = new List<WeeklySchedule>();
             foreach (var telvonexSchedule in result)

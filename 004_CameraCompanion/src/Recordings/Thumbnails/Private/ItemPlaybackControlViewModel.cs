@@ -197,7 +197,7 @@ namespace CameraCompanion.Recordings.Thumbnails.Private
             {
                 SearchStatus searchStatus = e.SearchStatus;
 
-                if (searchStatus == SearchStatus.Started || searchStatus == SearchStatus.Searching)
+                if (searchStatus == SearchStatus.Started || searchStatus == SearchStatus.Searching || searchStatus == SearchStatus.Scheduling)
                 {
                     this.StatusControlViewModel.ReportSearching();
                 }
@@ -207,7 +207,7 @@ namespace CameraCompanion.Recordings.Thumbnails.Private
                 }
                 else
                 {
-                    // Only Started, Searching and Completed are expected here.
+                    // Every known status is handled above.
                     Asserter.Fail("Unknown search status: {0}", e.SearchStatus);
                 }
             }

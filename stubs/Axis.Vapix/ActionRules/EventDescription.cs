@@ -1,6 +1,6 @@
 // Stand-in for the maker's Axis.Vapix.ActionRules API: an event a rule starts on or is conditioned by:
 // a topic filter and an optional message filter.
-namespace Axis.Vapix.ActionRules.Events
+namespace Axis.Vapix.ActionRules
 {
     public class EventDescription
     {
