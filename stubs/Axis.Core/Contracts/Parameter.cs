@@ -3,7 +3,7 @@ namespace Axis.Core.Contracts
 {
     using System;
 
-    public static class Parameter
+    public static partial class Parameter
     {
         public static void RequiresNotNull(object value) => RequiresNotNull(value, null);
 
