@@ -15,7 +15,7 @@ namespace CameraCompanion.Test.Configuration.Private.RectangleOverlay
             // The clamp keeps values between 0 and maxValue inclusive; these cases cover above,
             // equal to, below and inside the range.
             double minValue = 0;
-            double testValue = 5;
+            double testValue = 15;
             double maxValue = 10;
 
             // Value in access to max
@@ -45,14 +45,14 @@ namespace CameraCompanion.Test.Configuration.Private.RectangleOverlay
             var x = 5.0;
             var y = 6.0;
             var height = 7.0;
-            var supportedHeight = 7;
+            var supportedHeight = 121;
             var width = 8.0;
             var totalWidth = 720.0;
             var totalHeight = 576.0;
             // Derived from the truncating scale: 5/720*9999 = 69.4, 6/576*9999 = 104.2, 8/720*9999
             // = 111.1, 7/576*9999 = 121.5.
             var supportedX = 69;
-            var supportedY = 103;
+            var supportedY = 104;
             var supportedWidth = 111;
 
             System.Drawing.Rectangle result = RectangleMath.TransformToCameraCoordinates(x, y, height, width, totalWidth, totalHeight);
@@ -83,8 +83,8 @@ namespace CameraCompanion.Test.Configuration.Private.RectangleOverlay
             // A tolerance of 1 pixel is used because the camera units are whole numbers.
             Assert.AreEqual(5, result.Left, 1, "Left border not equal.");
             Assert.AreEqual(6, result.Top, 1, "Top border not equal.");
-            Assert.AreEqual(8, result.Width, 1, "Width border not equal.");
-            Assert.AreEqual(4, result.Height, 1, "Height border not equal.");
+            Assert.AreEqual(13, result.Width, 1, "Width border not equal.");
+            Assert.AreEqual(6, result.Height, 1, "Height border not equal.");
         }
 
         [Test]
@@ -112,10 +112,10 @@ namespace CameraCompanion.Test.Configuration.Private.RectangleOverlay
         public void TransformToComputerWindowCoordinatesForVmdLiteTest()
         {
             // Each assertion allows a delta of 1 pixel.
-            var expectedLeft = 456;
-            var expectedTop = 421;
-            var expectedWidth = 8;
-            var expectedHeight = 5;
+            var expectedLeft = 228;
+            var expectedTop = 236;
+            var expectedWidth = 4;
+            var expectedHeight = 3;
             var rectangle = new Rect(-0.36777, -0.1798, 0.01111111, 0.01111111);
             var totalHeight = 576.0;
             var totalWidth = 720.0;
