@@ -7,7 +7,7 @@ namespace Axis.Web.OAuth
     using System.Collections.Concurrent;
     using System.Threading.Tasks;
 
-    public class OAuthService : IOAuthService
+    public partial class OAuthService : IOAuthService
     {
         private static readonly ConcurrentDictionary<string, Uri> Issued = new ConcurrentDictionary<string, Uri>();
 
@@ -27,7 +27,9 @@ namespace Axis.Web.OAuth
                 throw new AxisWebException("The request token or verifier is not valid.");
             }
 
-            return Task.FromResult(new TokenCredentials(NewToken(), NewToken(), clientCredentials));
+            var token = new TokenCredentials(NewToken(), NewToken(), clientCredentials);
+            AccessTokens[token.Token] = true;
+            return Task.FromResult(token);
         }
 
         private static void Check(Uri endpoint, ClientCredentials clientCredentials)

@@ -1,5 +1,4 @@
 using System;
-using CameraCompanion.Help;
 using Common.Help;
 using Axis.Core.Contracts;
 

@@ -5,6 +5,7 @@ using System.Security.Authentication;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
 using Axis.Core.Logging;
+using CameraCompanion.RemoteAccess.Installation.Private.Net;
 
 namespace CameraCompanion.RemoteAccess.Acap.Private.Net
 {

@@ -9,6 +9,7 @@ using Axis.Web.Unil;
 using CameraCompanion.Devices;
 using CameraCompanion.RemoteAccess.Installation.Private.Net.Security.OAuth;
 using CameraCompanion.RemoteAccess.Private;
+using CameraCompanion.RemoteAccess.Acap.Private.Net.Security;
 
 namespace CameraCompanion.RemoteAccess.Installation.Private.Net.Security
 {
@@ -49,7 +50,7 @@ namespace CameraCompanion.RemoteAccess.Installation.Private.Net.Security
                 clientCertificate,
                 ct);
             SetupResponse response = await SendDeviceCredentialsAsync(stream, ct, credentials);
-            if (response.ResponseCode != ResponseCode.Ok)
+            if (response.ResponseCode != ResponseCode.Success)
             {
                 throw new RemoteAccessSetupException("An error occurred while writing token credentials to ACAP");
             }
@@ -82,7 +83,7 @@ namespace CameraCompanion.RemoteAccess.Installation.Private.Net.Security
 
             SetupResponse response = await reader.ReadAsync(stream, ct);
 
-            if (response.ResponseCode != ResponseCode.Ok)
+            if (response.ResponseCode != ResponseCode.Success)
             {
                 throw new RemoteAccessSetupException("An error occured while sending password to ACAP");
             }

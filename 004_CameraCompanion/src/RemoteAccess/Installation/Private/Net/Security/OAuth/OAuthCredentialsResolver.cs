@@ -8,6 +8,7 @@ using Axis.Web.OAuth;
 using Axis.Web.Unil;
 using CameraCompanion.RemoteAccess.Private;
 using CameraCompanion.SignIn.SolmeBex.OAuth;
+using OAuthCredentials = Axis.Web.OAuth.OAuthCredentials;
 
 namespace CameraCompanion.RemoteAccess.Installation.Private.Net.Security.OAuth
 {

@@ -1,0 +1,15 @@
+namespace CameraCompanion.RemoteAccess
+{
+    /// <summary>
+    /// Outcome of installing and configuring remote access on a device.
+    /// </summary>
+    internal enum RemoteAccessInstallationResult
+    {
+        Unknown,
+        Successfully,
+        AlreadyInstalled,
+        NotSupported,
+        OnetimeSetupNotReady,
+        Failed,
+    }
+}
