@@ -9,6 +9,7 @@ namespace Common.FeatureToggling
         public static bool Feedback => false;
         public static bool ContinuousLow => false;
         public static bool ImageSettingsFocusZoom => false;
+        public static bool NorraRia => false;
 
         /// <summary>
         /// Fake FPS because milestone does not support image frequency

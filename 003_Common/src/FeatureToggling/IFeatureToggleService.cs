@@ -25,5 +25,10 @@ namespace Common.FeatureToggling
         /// This can be removed after we integrate to Milestone's internal Frame Rate reporting.
         /// </summary>
         bool FrameRateMonitoringEnabled { get; }
+
+        /// <summary>
+        /// Gets a value indicating whether the NorraRia cloud sites are enabled.
+        /// </summary>
+        bool NorraRiaIsEnabled { get; }
     }
 }

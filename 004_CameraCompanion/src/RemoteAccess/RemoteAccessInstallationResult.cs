@@ -3,7 +3,7 @@ namespace CameraCompanion.RemoteAccess
     /// <summary>
     /// Outcome of installing and configuring remote access on a device.
     /// </summary>
-    internal enum RemoteAccessInstallationResult
+    public enum RemoteAccessInstallationResult
     {
         Unknown,
         Successfully,

@@ -13,5 +13,7 @@ namespace Common.FeatureToggling.Private
         public bool ImageSettingsFocusZoomEnabled => Features.ImageSettingsFocusZoom;
 
         public bool FrameRateMonitoringEnabled => Features.FrameRateMonitoring;
+
+        public bool NorraRiaIsEnabled => Features.NorraRia;
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.Serialization;
 
 namespace CameraCompanion.RemoteAccess.Private
 {
@@ -10,6 +11,11 @@ namespace CameraCompanion.RemoteAccess.Private
     {
         public RemoteAccessSetupException(string message, Exception innerException = null)
             : base(message, innerException)
+        {
+        }
+
+        protected RemoteAccessSetupException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
         {
         }
     }

@@ -34,7 +34,7 @@ namespace CameraCompanion.RemoteAccess.Installation.Addons.Private
             // Any response code other than Ok throws RemoteAccessSetupException. The message names
             // addresses whatever the parameter was, so the thrown text does not tell which setting
             // failed.
-            if (response.ResponseCode != SetupResponseCode.Ok)
+            if (response.ResponseCode != ResponseCode.Success)
             {
                 throw new RemoteAccessSetupException("An error occured while configuring addresses on Addon", null);
             }

@@ -1,0 +1,45 @@
+using System.Net;
+using System.Windows;
+using CameraCompanion.SignIn.Private;
+
+namespace CameraCompanion.SignIn.SolmeBex.Private
+{
+    /// <summary>
+    /// The embedded browser of the sign-in page: shows the view model's address and hands its
+    /// navigation events to the view model's commands.
+    /// </summary>
+    internal partial class SignInView
+    {
+        public SignInView()
+        {
+            InitializeComponent();
+            DataContextChanged += (s, e) => Navigate();
+            Browser.Navigating += (s, e) =>
+                ViewModel?.NavigatingCommand.Execute(new NavigatingData(e.Uri, () => e.Cancel = true));
+            Browser.LoadCompleted += (s, e) => ViewModel?.LoadCompletedCommand.Execute(e);
+            Browser.Navigated += (s, e) =>
+            {
+                if (e.WebResponse is HttpWebResponse response && (int)response.StatusCode >= 400)
+                {
+                    ViewModel?.ErrorNavigatingCommand.Execute(new WebBrowserError(e.Uri, response.StatusCode));
+                }
+            };
+        }
+
+        private ISignInViewModel ViewModel => DataContext as ISignInViewModel;
+
+        private void Navigate()
+        {
+            if (ViewModel is System.ComponentModel.INotifyPropertyChanged notifying)
+            {
+                notifying.PropertyChanged += (s, e) =>
+                {
+                    if (e.PropertyName == nameof(ISignInViewModel.Address) && ViewModel.Address != null)
+                    {
+                        Browser.Navigate(ViewModel.Address);
+                    }
+                };
+            }
+        }
+    }
+}
