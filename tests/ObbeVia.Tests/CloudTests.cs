@@ -3,7 +3,13 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
+using CameraCompanion.Devices;
+using CameraCompanion.Devices.Applications.NorraRiaAgent.Configuration;
+using CameraCompanion.NorraRia.Devices.Private;
+using CameraCompanion.NorraRia.Folders.Private;
 using CameraCompanion.NorraRia.Private;
+using NorraRia.Communication.CommunicationAgents.Private;
+using NorraRia.Inventory.Devices.Private;
 using CameraCompanion.Settings;
 using CameraCompanion.SignIn.OpenId.Private;
 using CameraCompanion.SignIn.OpenId.Web;
@@ -44,6 +50,35 @@ namespace ObbeVia.Tests
                 // Cloud devices get their address on the same machine.
                 var device = new NorraRiaDeviceAddressService(setting).GetDeviceAddress("D1");
                 Assert.Equal(new System.Uri(server.BaseAddress).Authority + "/D1", device);
+            }
+        }
+
+        [Fact]
+        public async Task A_site_folder_gets_a_device_with_event_topics_and_loses_it_again()
+        {
+            using (var server = new CloudServer(FreePort()))
+            {
+                server.Start();
+                var setting = new EnvironmentSetting(server.BaseAddress);
+                var json = new JsonSerializer();
+                var uris = new UriHelper(new EnvironmentProvider(setting));
+                var client = new NorraRiaClient(new AppendHeadersHttpClient(new NorraRiaHeaderProvider(new OpenIdSessionService())), json);
+                var ct = CancellationToken.None;
+
+                var site = await new FoldersService(new FoldersClient(client, new FolderRequestBuilder(uris, json))).CreateFolderAsync("Shop", ct);
+                var agents = new CommunicationAgentClient(client, new AgentRequestBuilder(uris, json), new AgentResponseParser(json));
+                var agent = (await agents.ClaimAgentAsync("agent-token", site.Id, ct)).Data;
+                var devices = new DevicesService(new DevicesClient(client, new DeviceRequestBuilder(uris), new DeviceResponseParser(json)), new NorraRiaDeviceAddressService(setting));
+
+                var added = await devices.AddDeviceAsync(new Device("0A1B2C3D4E5F", null), "Entrance", new DeploymentAgentInfo("agent-token", agent.Id), site.Id, ct);
+                Assert.Equal(new System.Uri(server.BaseAddress).Authority + "/" + added.Id, added.Address);
+                Assert.True(await devices.AddDeviceEventTopicAsync(added.Id, "tns1:VideoSource/MotionAlarm", ct));
+                Assert.False(await devices.AddDeviceEventTopicAsync(added.Id, "tns1:VideoSource/MotionAlarm", ct));
+                var topic = Assert.Single(await devices.GetDeviceEventTopicsAsync(added.Id, ct));
+                Assert.True(await devices.RemoveDeviceEventTopicAsync(added.Id, topic.Id, ct));
+
+                Assert.True(await devices.RemoveDeviceAsync("0A1B2C3D4E5F", ct));
+                Assert.Empty(await devices.GetDevicesAsync(site.Id, ct));
             }
         }
 

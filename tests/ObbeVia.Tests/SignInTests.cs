@@ -1,5 +1,12 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
+using Axis.Web.Account;
+using CameraCompanion.Sites;
+using CameraCompanion.Sites.InternetSites;
+using CameraCompanion.SignIn.SolmeBex.UserAccount.Private;
 using Axis.Web;
 using Axis.Web.OAuth;
 using CameraCompanion.Sites.Access.Password;
@@ -8,6 +15,7 @@ using CameraCompanion.SignIn.SolmeBex.OAuth.Private;
 using CameraCompanion.SignIn.SolmeBex.Private;
 using Common.Settings;
 using Xunit;
+using OAuthCredentials = CameraCompanion.SignIn.SolmeBex.OAuth.OAuthCredentials;
 
 namespace ObbeVia.Tests
 {
@@ -51,7 +59,28 @@ namespace ObbeVia.Tests
                 new Uri("http://127.0.0.1/a"), client.GetClientCredentials(), temporary, result.Verifier));
         }
 
-        private static async Task<TokenCredentials> SignInAsync(IOAuthService oauth, IAxisOAuthEndpointsService endpoints, ClientCredentialsService client)
+        [Fact]
+        public async Task The_account_shows_while_signed_in_and_signing_out_clears_the_token_and_the_internet_sites()
+        {
+            var client = new ClientCredentialsService();
+            var tokens = new TokenCredentialsService(new TokenSetting(), new StringProtector(), client);
+            tokens.StoreCredentials(await SignInAsync(new OAuthService(), new AxisOAuthEndpointsService(), client));
+            var users = new UserService(new UserClient(), tokens);
+            Assert.Equal("owner@localhost", (await users.GetUserAccountInfoAsync(CancellationToken.None)).Email);
+
+            var sites = new SiteList { Sites = { new Site("Home", Guid.NewGuid(), null, null), new Site("Shop", Guid.NewGuid(), "cloud-1", 1) } };
+            var downloads = new Downloads();
+            var signOut = new SignOutService(sites, downloads, tokens);
+            var signInPageShown = false;
+            signOut.ShowSignInPageAction = () => signInPageShown = true;
+            signOut.SignOut();
+
+            Assert.True(downloads.Cancelled && signInPageShown && !tokens.HasCredentials);
+            Assert.Equal(new[] { "Home" }, sites.Sites.Select(s => s.Name));
+            Assert.Equal(string.Empty, (await users.GetUserAccountInfoAsync(CancellationToken.None)).Email);
+        }
+
+        internal static async Task<TokenCredentials> SignInAsync(IOAuthService oauth, IAxisOAuthEndpointsService endpoints, ClientCredentialsService client)
         {
             var temporary = await oauth.AcquireTemporaryCredentialsAsync(
                 await endpoints.GetTemporaryCredentialsEndpointAsync(), client.GetClientCredentials(), Callback);
@@ -64,7 +93,7 @@ namespace ObbeVia.Tests
         }
 
         /// <summary>The stored token setting as the settings file keeps it.</summary>
-        private sealed class TokenSetting : ITokenCredentialsSetting
+        internal sealed class TokenSetting : ITokenCredentialsSetting
         {
             public OAuthCredentials DefaultValue { get; } = new OAuthCredentials();
 
@@ -77,6 +106,38 @@ namespace ObbeVia.Tests
             public void SetSettingsService(ISettingsService settingsService)
             {
             }
+        }
+        /// <summary>The site list as far as sign-out uses it (its setting-backed service is not built yet).</summary>
+        private sealed class SiteList : ISiteListSettingService
+        {
+            public event EventHandler<EventArgs> SiteNameChanged { add { } remove { } }
+
+            public Site CurrentSite { get; set; }
+
+            public List<Site> Sites { get; } = new List<Site>();
+
+            IEnumerable<Site> ISiteListSettingService.Sites => Sites;
+
+            public void AddNewSite(Site newSite) => Sites.Add(newSite);
+
+            public bool RemoveSite(string id) => RemoveSites(new[] { id });
+
+            public bool RemoveSites(IEnumerable<string> siteIds) => Sites.RemoveAll(s => siteIds.Contains(s.Id.ToString())) > 0;
+
+            public void RenameSite(Guid siteId, string newSiteName) => throw new NotSupportedException();
+
+            public void SetInternetSiteInfo(Guid id, string internetId, long? internetVersion) => throw new NotSupportedException();
+        }
+
+        private sealed class Downloads : IInternetCameraDownloadService
+        {
+            public bool Cancelled { get; private set; }
+
+            public Task DownloadAsync() => Task.CompletedTask;
+
+            public Task UpdateAsync() => Task.CompletedTask;
+
+            public void Cancel() => Cancelled = true;
         }
     }
 }

@@ -25,6 +25,7 @@ namespace CameraCompanion.ApplicationWindow.Private
         private readonly Func<LogInExecuteActions, ILogInControlViewModel> logInProvider;
         private readonly Func<WizardExecuteActions, IWizardControlViewModel> wizardProvider;
         private readonly Lazy<IWorkspaceContainerControlViewModel> workspaceContainer;
+        private readonly SignIn.SolmeBex.ISignOutService signOutService;
 
         public ContentSelector(IMainWindowViewModel mainWindowViewModel,
             ISiteService siteService,
@@ -33,8 +34,10 @@ namespace CameraCompanion.ApplicationWindow.Private
             Func<GetStartedExecuteActions, IGetStartedControlViewModel> getStartedProvider,
             Func<LogInExecuteActions, ILogInControlViewModel> logInProvider,
             Func<WizardExecuteActions, IWizardControlViewModel> wizardProvider,
-            Lazy<IWorkspaceContainerControlViewModel> workspaceContainer)
+            Lazy<IWorkspaceContainerControlViewModel> workspaceContainer,
+            SignIn.SolmeBex.ISignOutService signOutService)
         {
+            this.signOutService = signOutService;
             this.mainWindowViewModel = mainWindowViewModel;
             this.siteService = siteService;
             this.telemetryNotificationProvider = telemetryNotificationProvider;
@@ -48,6 +51,8 @@ namespace CameraCompanion.ApplicationWindow.Private
         public void Start()
         {
             mainWindowViewModel.ShowSignInPageAction = ShowLogIn;
+            signOutService.ShowSignInPageAction = ShowLogIn;
+            signOutService.IsInWizard = () => mainWindowViewModel.CurrentContent is IWizardControlViewModel;
             Show(telemetryNotificationProvider(() => Show(sraNotificationProvider(ShowFirstPage))));
         }
 
