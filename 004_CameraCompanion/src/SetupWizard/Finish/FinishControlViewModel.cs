@@ -706,8 +706,9 @@ namespace CameraCompanion.SetupWizard.Finish
                 if (!singleResult.IsSuccessful)
                 {
                     // Failed cameras are removed from the result passed on to later pages. A retry
-                    // that succeeds adds them back through storedConfigurationResult.
-                    configurationResult.AddedCameras.Remove(wizardCamera);
+                    // that succeeds adds them back through storedConfigurationResult. The factory
+                    // builds a new object, so the stored one is found by serial and video source.
+                    configurationResult.AddedCameras.Remove(configurationResult.AddedCameras.FirstOrDefault(c => new WizardCameraComparer().Equals(c, wizardCamera)));
                 }
             }
             

@@ -15,5 +15,7 @@ public enum InstallationStatus
     CameraConfiguration = 7,
     DownloadCanceled = 8,
     Done = 9,
-    Idle = 10
+    Idle = 10,
+    Queued = 11,
+    QueuedForFormatting = 12
 }

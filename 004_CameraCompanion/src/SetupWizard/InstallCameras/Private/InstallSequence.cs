@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.Threading;
 using System.Threading.Tasks;
 using Axis.Core.Contracts;
 using Axis.Core.Logging;
@@ -33,7 +34,6 @@ namespace CameraCompanion.SetupWizard.InstallCameras.Private
         private readonly ISkipAcaWizardInstallation skipAcaWizardInstallation;
         private readonly IExistingShareInstallation existingShareInstallation;
         private readonly ITiltOrientationInstallation tiltOrientationInstallation;
-        private readonly ICameraVideoStreamingInstallation cameraVideoStreamingInstallation;
         private readonly IAcapInstallationService acapInstallationService;
         private readonly IAdminUserNameSetting adminUserNameSetting;
         private readonly IRecordedVideoProviderService recordedVideoProviderService;
@@ -115,7 +115,7 @@ namespace CameraCompanion.SetupWizard.InstallCameras.Private
                     await this.tiltOrientationInstallation.SetTiltOrientationAsync(camera);
                     await this.hdmiCaptureModeInstallation.SetHdmiCaptureModeIfSupportedAsync(camera);
                     await this.dnsInstallation.InstallDnsAsync(camera);
-                    await this.cameraTimeInstallation.InstallTimeAsync(camera.ToDevice(), camera.ProductType, camera.StorageInformation);
+                    await this.cameraTimeInstallation.InstallTimeAsync(camera.ToDevice(), camera.ProductType, camera.StorageInformation, CancellationToken.None);
                     await this.frequencyInstallation.InstallCaptureFrequencyAsync(camera);
                     await this.initialWebGuiParametersInstallation.SetParametersAsync(camera);
                     await this.skipAcaWizardInstallation.SetSkipWizardParameterAsync(camera);

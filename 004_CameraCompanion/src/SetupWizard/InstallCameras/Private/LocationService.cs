@@ -25,14 +25,18 @@ namespace CameraCompanion.SetupWizard.InstallCameras.Private
                 int geoId = NativeMethods.GetUserGeoID(NativeMethods.GeoIdType.Nation);
                 Log.Info("Current location: {0}", geoId);
 
-                return geoId;
+                // GetUserGeoID gives GEOID_NOT_AVAILABLE (-1) rather than throwing.
+                if (geoId != -1)
+                {
+                    return geoId;
+                }
             }
-            catch (Win32Exception e)
+            catch (Exception e) when (e is Win32Exception || e is DllNotFoundException || e is EntryPointNotFoundException)
             {
                 Log.Error("Failed to get current location: {0}", e);
             }
 
-            // Fallback when the native lookup throws: the geo id of the current region is used
+            // Fallback when the native lookup fails or throws: the geo id of the current region is used
             // instead.
             Log.Info("Current location will be set to: {0}", RegionInfo.CurrentRegion.GeoId);
 

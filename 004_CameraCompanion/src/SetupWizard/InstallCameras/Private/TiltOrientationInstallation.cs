@@ -36,8 +36,9 @@ namespace CameraCompanion.SetupWizard.InstallCameras.Private
 
         public async Task SetTiltOrientationAsync(InstallCamera camera)
         {
-            // None means nothing was chosen: no parameters are written and there is no wait.
-            if (camera.TiltOrientation == TiltOrientation.None)
+            // NotApplicable (what the picker leaves) means nothing was chosen: no parameters are
+            // written and there is no wait.
+            if (camera.TiltOrientation == TiltOrientation.NotApplicable)
             {
                 return;
             }
@@ -55,7 +56,7 @@ namespace CameraCompanion.SetupWizard.InstallCameras.Private
         }
 
         /// <summary>
-        /// Ceiling maps to -90, desk to 90 and wall to 0. Any other value, None included, throws.
+        /// Ceiling maps to -90, desk to 90 and wall to 0. Any other value, NotApplicable included, throws.
         /// </summary>
         private static string TiltToParameter(TiltOrientation tiltOrientation)
         {

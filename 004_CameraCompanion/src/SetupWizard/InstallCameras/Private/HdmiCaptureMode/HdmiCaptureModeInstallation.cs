@@ -149,8 +149,8 @@ namespace CameraCompanion.SetupWizard.InstallCameras.Private.HdmiCaptureMode
 
         private async Task ConfigureHdmiVideoSourceAsync(Device device, TiltOrientation tiltOrientation)
         {
-            // Table-top mounts keep the default image channel and video source.
-            if (tiltOrientation == TiltOrientation.TableTop)
+            // Table-top (desk) mounts keep the default image channel and video source.
+            if (tiltOrientation == TiltOrientation.Desk)
             {
                 return;
             }
