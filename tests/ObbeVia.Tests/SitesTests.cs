@@ -2,8 +2,19 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Globalization;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
+using CameraCompanion.Devices.DeviceConnection;
+using CameraCompanion.LogIn;
+using CameraCompanion.LogIn.Private;
+using CameraCompanion.SecurityMode;
+using CameraCompanion.Settings;
+using CameraCompanion.SetupWizard.InstallCameras.Private;
+using CameraCompanion.SetupWizard.InstallCameras.Private.CaptureFrequency;
+using CameraCompanion.SetupWizard.InstallCameras.Private.CaptureFrequency.Private;
+using CameraCompanion.Sites.Access.User;
 using CameraCompanion.Devices.ProductInfo;
 using CameraCompanion.Sites;
 using CameraCompanion.Sites.Access.Password;
@@ -114,6 +125,61 @@ namespace ObbeVia.Tests
             var head = File.ReadAllBytes(path).Take(5).ToArray();
             File.Delete(path);
             Assert.Equal("%PDF-", Encoding.ASCII.GetString(head));
+        }
+
+        [Fact]
+        public void CamerasPerSiteLimit_SixteenIsReachedAndSeventeenExceeds()
+        {
+            var setting = new CameraLimit();
+            setting.SetSettingsService(new NothingStored());
+            var limit = new CamerasPerSiteLimitService(setting);
+
+            Assert.False(limit.CameraLimitReached(15));
+            Assert.True(limit.CameraLimitReached(16));
+            Assert.False(limit.CameraLimitExceeded(16));
+            Assert.True(limit.CameraLimitExceeded(17));
+        }
+
+        [Fact]
+        public void CaptureFrequencyStep_RegionGivesMainsFrequency_AndLocationFallsBackToTheRegion()
+        {
+            var frequency = new PowerLineFrequency();
+
+            // Under Mono there is no kernel32, so the location is the current region's geo id.
+            Assert.Equal(RegionInfo.CurrentRegion.GeoId, new LocationService().GetCurrentLocation());
+            Assert.Equal(RegionFrequency.AC60Hz, frequency.GetFrequency(244));
+            Assert.Equal(RegionFrequency.AC50Hz, frequency.GetFrequency(221));
+            Assert.Equal(RegionFrequency.AC50And60Hz, frequency.GetFrequency(122));
+        }
+
+        [Fact]
+        public async Task LogInTaskHandler_WrongPasswordBeatsNoContact_AndOkGivesItsAccessLevel()
+        {
+            var handler = new LoginTaskHandler();
+
+            var wrong = await handler.TryLogInUntilFirstSuccessOrAllFailedAsync(new[] { Result(LogInResultForDevice.InvalidCredentials), NoContact() }, CancellationToken.None);
+            var right = await handler.TryLogInUntilFirstSuccessOrAllFailedAsync(new[] { NoContact(), Result(LogInResultForDevice.Ok, UserAccessLevel.Operator) }, CancellationToken.None);
+            var none = await handler.TryLogInUntilFirstSuccessOrAllFailedAsync(new[] { NoContact() }, CancellationToken.None);
+
+            Assert.Equal(LogInResult.InvalidCredentials, wrong.LogInResult);
+            Assert.Equal(LogInResult.Ok, right.LogInResult);
+            Assert.Equal(UserAccessLevel.Operator, right.UserAccessLevel);
+            Assert.Equal(LogInResult.NoContact, none.LogInResult);
+        }
+
+        // A settings store with nothing saved yet: every setting reads its default.
+        private class NothingStored : Common.Settings.ISettingsService
+        {
+            public T ReadSetting<T>(Common.Settings.IReadSetting<T> setting, T defaultValue) => defaultValue;
+            public void WriteSetting<T>(Common.Settings.IReadSetting<T> setting, T value) { }
+        }
+
+        private static Task<DeviceLogInResultBase> NoContact() => Task.FromResult<DeviceLogInResultBase>(new NoContactDeviceLogInResult("ACCC8E000002"));
+
+        private static Task<DeviceLogInResultBase> Result(LogInResultForDevice result, UserAccessLevel level = UserAccessLevel.Unknown)
+        {
+            var connection = new LogInConnectionInfo(new DeviceConnectionInfo("ACCC8E000001", "127.0.0.11", new SecurityModeInfo(80, 443, SecurityModePolicies.Http)), LogInApi.CameraParametersCgi);
+            return Task.FromResult<DeviceLogInResultBase>(new ConnectableDeviceLogInResult(connection, result, level));
         }
 
         private static CameraSheetData SheetEntry(Image snapshot, params string[] values)
