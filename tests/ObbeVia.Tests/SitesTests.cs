@@ -15,6 +15,7 @@ using CameraCompanion.SetupWizard.InstallCameras.Private;
 using CameraCompanion.SetupWizard.InstallCameras.Private.CaptureFrequency;
 using CameraCompanion.SetupWizard.InstallCameras.Private.CaptureFrequency.Private;
 using CameraCompanion.Sites.Access.User;
+using CameraCompanion.Sites.CreateSite.Private;
 using CameraCompanion.Devices.ProductInfo;
 using CameraCompanion.Sites;
 using CameraCompanion.Sites.Access.Password;
@@ -125,6 +126,39 @@ namespace ObbeVia.Tests
             var head = File.ReadAllBytes(path).Take(5).ToArray();
             File.Delete(path);
             Assert.Equal("%PDF-", Encoding.ASCII.GetString(head));
+        }
+
+        [Fact]
+        public void CreateSite_SuggestsAFreeName_ChecksNameAndPassword_AndSwitchesOnlyToListedSites()
+        {
+            var sites = new ConnectSiteService(new DefaultName(), new SiteNameHelper(), new ConnectSiteListSettingService(), null, null, null);
+            var changes = 0;
+            sites.CurrentSiteChanged += (s, e) => changes++;
+
+            var shop = sites.AddNewCurrentSite(sites.SuggestNewSiteName());
+            var home = sites.AddNewSite("Home");
+            var nameRule = new SiteNameValidationRule(sites);
+            var confirmRule = new ConfirmPasswordValidationRule(() => "secret");
+
+            Assert.Equal("My site", shop.Name);
+            Assert.Equal("My site (2)", sites.SuggestNewSiteName());
+            Assert.False(nameRule.Validate("Home "));
+            Assert.False(nameRule.Validate("a;b"));
+            Assert.True(nameRule.Validate("Cabin"));
+            Assert.True(confirmRule.Validate("secret"));
+            Assert.False(confirmRule.Validate("Secret"));
+            Assert.False(new CameraCompanion.Common.UI.ValidationRules.PasswordValidationRule("empty").Validate("pässword"));
+
+            sites.CurrentSite = home;
+            sites.CurrentSite = home;
+            Assert.Equal(new[] { "My site", "Home" }, sites.Sites.Select(s => s.Name));
+            Assert.Equal(2, changes);
+            Assert.Throws<InvalidOperationException>(() => sites.CurrentSite = new Site("Elsewhere", Guid.NewGuid(), null, null));
+        }
+
+        private class DefaultName : Common.Settings.ProductSetting<string>, IDefaultSiteName
+        {
+            public DefaultName() : base("My site") { }
         }
 
         [Fact]
