@@ -2,7 +2,7 @@ using Axis.Core.Logging;
 using Axis.Vapix;
 using CameraCompanion.Devices.Discovery.Private.Bonjour;
 using CameraCompanion.Devices.Discovery.Private.SimpleServiceDiscovery;
-using Log = Telvonex.Core.Logging.Log;
+using Log = Axis.Core.Logging.Log;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;

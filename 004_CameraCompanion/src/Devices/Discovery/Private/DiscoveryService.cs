@@ -8,7 +8,7 @@ using Axis.Core.Logging;
 using Axis.Vapix;
 using CameraCompanion.Devices.Discovery.Private.Bonjour;
 using CameraCompanion.Devices.Discovery.Private.SimpleServiceDiscovery;
-using Log = Telvonex.Core.Logging.Log;
+using Log = Axis.Core.Logging.Log;
 
 namespace CameraCompanion.Devices.Discovery.Private
 {

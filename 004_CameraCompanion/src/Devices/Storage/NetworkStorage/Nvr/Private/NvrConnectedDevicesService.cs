@@ -6,7 +6,7 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Private
 
     using Cameras;
 
-    using global::Telvonex.Core.Contracts;
+    using global::Axis.Core.Contracts;
 
     /// <summary>
     /// Service to query which devices are connected to an NVR.
