@@ -48,5 +48,14 @@ namespace Common.Telemetry
         /// Indicates that the track is a regular system track (CPU, RAM, etc).
         /// </summary>
         System,
+        ApplicationEvents,
+        Button,
+        CameraManagement,
+        Cameras,
+        Configuration,
+        LoggingIn,
+        Ui,
+        UserActions,
+        WizardInstall,
     }
 }

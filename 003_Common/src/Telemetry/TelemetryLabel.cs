@@ -154,6 +154,17 @@ namespace Common.Telemetry
         /// One of the major application settings is changed
         /// Indicates a general app setting change
         /// </summary>
-        ApplicationSetting
+        ApplicationSetting,
+        AddedCamera,
+        AddedCamerasToSite,
+        AddedNonCameraDevice,
+        ConfigurationCustomized,
+        ConfigurationUnsuccessful,
+        MenuChange,
+        PeriodicPerformanceUpdate,
+        ShowSequenceTriggered,
+        SitesMenuSwitchCamera,
+        StorageErrorEncountered,
+        WorkspaceSwitched,
     }
 }

@@ -28,6 +28,7 @@ using CameraCompanion.Configuration;
 using CameraCompanion.LiveView.FullScreen.Sequence;
 using CameraCompanion.Media.ViewModes.Private;
 using CameraCompanion.Sites.Access.Password.Private;
+using CameraCompanion.Sites.Access.Password;
 
 namespace CameraCompanion.Settings
 {

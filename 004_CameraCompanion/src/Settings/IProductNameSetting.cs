@@ -1,0 +1,11 @@
+using Common.Settings;
+
+namespace CameraCompanion.Settings
+{
+    /// <summary>
+    /// Setting kept by <c>Settings.ProductName</c>: the product name of the program's version info.
+    /// </summary>
+    internal interface IProductNameSetting : IProductSetting<string>
+    {
+    }
+}
