@@ -1,4 +1,4 @@
-namespace CameraCompanion.ApplicationWindow.Telemetry.Private
+namespace CameraCompanion.ApplicationWindow.Telemetry
 {
     /// <summary>
     /// Main window page that shows the telemetry notice once and then moves on.
