@@ -1,6 +1,6 @@
 using Common.Settings;
 
-namespace CameraCompanion.Settings
+namespace CameraCompanion
 {
     /// <summary>
     /// Setting kept by <c>Settings.ProductName</c>: the product name of the program's version info.
