@@ -8,6 +8,7 @@ namespace Axis.UI.Mvvm
     using System.Linq;
     using System.Reflection;
     using System.Windows;
+    using System.Threading.Tasks;
 
     public static class ViewLocator
     {
@@ -26,8 +27,27 @@ namespace Axis.UI.Mvvm
         /// </summary>
         public static void NotifyLoaded(object viewModel)
         {
+            if (viewModel is ViewModelBase viewModelBase)
+            {
+                viewModelBase.OnLoaded();
+                viewModelBase.OnLoadedAsync().FailOnFaulted();
+                return;
+            }
+
             viewModel?.GetType().GetMethod("OnLoaded", BindingFlags.Public | BindingFlags.Instance, null, Type.EmptyTypes, null)
                 ?.Invoke(viewModel, null);
+        }
+
+        /// <summary>
+        /// Calls OnUnloaded() and OnUnloadedAsync() of the view model, where it has them.
+        /// </summary>
+        public static void NotifyUnloaded(object viewModel)
+        {
+            if (viewModel is ViewModelBase viewModelBase)
+            {
+                viewModelBase.OnUnloaded();
+                viewModelBase.OnUnloadedAsync().FailOnFaulted();
+            }
         }
 
         private static Type Find(Type viewModelType)

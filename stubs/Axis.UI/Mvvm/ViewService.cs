@@ -27,7 +27,7 @@ namespace Axis.UI.Mvvm
 
         public bool? ShowDialog<T>(object owner, object viewModel) where T : Window
         {
-            var window = CreateWindow<T>(viewModel);
+            var window = CreateWindow<T>(viewModel, true);
             window.Owner = FindWindow(owner);
             return window.ShowDialog();
         }
@@ -79,11 +79,26 @@ namespace Axis.UI.Mvvm
             }
         }
 
-        private static T CreateWindow<T>(object viewModel) where T : Window
+        private static T CreateWindow<T>(object viewModel, bool isDialog = false) where T : Window
         {
             var window = (T)Activator.CreateInstance(typeof(T), true);
             window.DataContext = viewModel;
             window.Loaded += (sender, e) => ViewLocator.NotifyLoaded(viewModel);
+            window.Closed += (sender, e) => ViewLocator.NotifyUnloaded(viewModel);
+            if (viewModel is WindowViewModelBase windowViewModel)
+            {
+                windowViewModel.CloseAction = result =>
+                {
+                    if (isDialog && result.HasValue)
+                    {
+                        window.DialogResult = result;
+                    }
+
+                    window.Close();
+                };
+                windowViewModel.CloseCommand = windowViewModel.CloseCommand ?? new RelayCommand(() => window.Close());
+            }
+
             return window;
         }
 

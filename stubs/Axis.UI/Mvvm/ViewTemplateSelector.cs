@@ -20,6 +20,8 @@ namespace Axis.UI.Mvvm
             var factory = new FrameworkElementFactory(ViewLocator.FindViewType(item) ?? typeof(ContentControl));
             factory.AddHandler(FrameworkElement.LoadedEvent,
                 new RoutedEventHandler((sender, e) => ViewLocator.NotifyLoaded(((FrameworkElement)sender).DataContext)));
+            factory.AddHandler(FrameworkElement.UnloadedEvent,
+                new RoutedEventHandler((sender, e) => ViewLocator.NotifyUnloaded(((FrameworkElement)sender).DataContext)));
             var template = new DataTemplate { VisualTree = factory };
             template.Seal();
             return template;
