@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Forms;
 using System.Windows.Input;
 using System.Windows.Media;
-using Axis.CamMan.CameraCompanion.Common;
 using Axis.Core.DependencyInjection;
 using Axis.Core.Logging;
 using Microsoft.Win32;
