@@ -18,12 +18,14 @@ namespace CameraCompanion.ApplicationStartup.Private
         private readonly System.Func<IMainWindowViewModel, IContentSelector> contentSelectorProvider;
         private readonly IApplicationArgumentsService applicationArgumentsService;
         private readonly Lazy<IAutoStartedPluginRunner> pluginRunner;
+        private readonly ITrayIconService trayIconService;
 
         public ApplicationService(IViewService viewService, 
             IMainWindowViewModel mainViewModel, 
             IApplicationArgumentsService applicationArgumentsService,
             System.Func<IMainWindowViewModel, IContentSelector> contentSelectorProvider,
-            Lazy<IAutoStartedPluginRunner> pluginRunner
+            Lazy<IAutoStartedPluginRunner> pluginRunner,
+            ITrayIconService trayIconService
             )
         {
             this.viewService = viewService;
@@ -31,6 +33,7 @@ namespace CameraCompanion.ApplicationStartup.Private
             this.applicationArgumentsService = applicationArgumentsService;
             this.contentSelectorProvider = contentSelectorProvider;
             this.pluginRunner = pluginRunner;
+            this.trayIconService = trayIconService;
         }
 
         /// <summary>
@@ -45,6 +48,8 @@ namespace CameraCompanion.ApplicationStartup.Private
             Track.ProgramStart();
 
             applicationArgumentsService.ApplicationArguments = applicationArguments;
+            // The tray icon listens for new versions before the plugins start the update check.
+            trayIconService.Init();
             pluginRunner.Value.Start();
 
             // The selector is created for this main view model and started before the window is
