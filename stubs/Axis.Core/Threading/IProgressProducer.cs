@@ -1,7 +1,7 @@
-// Stand-in for the maker's Axis.Core progress reporting contract: a sink that long operations report progress to.
+// Stand-in for the maker's Axis.Core threading library: progress that work reports and listeners hear.
 namespace Axis.Core.Threading
 {
-    public interface IProgressProducer<in T>
+    public interface IProgressProducer<T> : IProgressNotifier<T>
     {
         void Report(T value);
     }

@@ -1,5 +1,4 @@
-// Stand-in for the maker's Axis.UI MVVM library: lets view models ask WPF to re-query the
-// CanExecute state of every command.
+// Stand-in for the maker's Axis.UI MVVM library: asks the commands to check again whether they can run.
 namespace Axis.UI.Mvvm
 {
     public interface ICommandManagerService

@@ -1,23 +1,28 @@
-// Stand-in for the maker's Axis.UI MVVM library: a command that runs an asynchronous delegate
-// and does not wait for it.
+// Stand-in for the maker's Axis.UI MVVM library: a command that runs an asynchronous delegate;
+// it cannot run again while a run is in progress, and a failed run is logged.
 namespace Axis.UI.Mvvm
 {
     using System;
     using System.Threading.Tasks;
     using System.Windows.Input;
+    using Axis.Core.Logging;
 
-    public partial class RelayCommandAsync : ICommand
+    public class RelayCommandAsync : IAsyncCommand
     {
         private readonly Func<object, Task> execute;
+        private readonly Func<object, bool> canExecute;
+        private bool isExecuting;
 
-        public RelayCommandAsync(Func<Task> execute)
+        public RelayCommandAsync(Func<Task> execute, Func<bool> canExecute = null)
         {
             this.execute = _ => execute();
+            this.canExecute = _ => canExecute == null || canExecute();
         }
 
-        public RelayCommandAsync(Func<object, Task> execute)
+        public RelayCommandAsync(Func<object, Task> execute, Func<object, bool> canExecute = null)
         {
             this.execute = execute;
+            this.canExecute = parameter => canExecute == null || canExecute(parameter);
         }
 
         public event EventHandler CanExecuteChanged
@@ -26,10 +31,32 @@ namespace Axis.UI.Mvvm
             remove { CommandManager.RequerySuggested -= value; }
         }
 
-        public bool CanExecute(object parameter) => true;
+        public bool CanExecute(object parameter) => !isExecuting && canExecute(parameter);
 
-        public void Execute(object parameter) => ExecuteAsync(parameter);
+        public async void Execute(object parameter)
+        {
+            try
+            {
+                await ExecuteAsync(parameter);
+            }
+            catch (Exception e)
+            {
+                Log.Error("The command failed: {0}", e);
+            }
+        }
 
-        public Task ExecuteAsync(object parameter) => execute(parameter);
+        public async Task ExecuteAsync(object parameter = null)
+        {
+            isExecuting = true;
+            try
+            {
+                await execute(parameter);
+            }
+            finally
+            {
+                isExecuting = false;
+                CommandManager.InvalidateRequerySuggested();
+            }
+        }
     }
 }

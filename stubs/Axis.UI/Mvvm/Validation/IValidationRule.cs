@@ -1,5 +1,4 @@
-// Stand-in for the maker's Axis.UI MVVM library: a rule a view model checks a property value with;
-// the message tells why the last value failed.
+// Stand-in for the maker's Axis.UI MVVM library: a rule a view model property value must pass.
 namespace Axis.UI.Mvvm.Validation
 {
     public interface IValidationRule
