@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Axis.Core.Contracts;
+using JetBrains.Annotations;
 using Axis.Core.Contracts.Private;
 using Axis.Core.Logging;
 using CameraCompanion.Configuration.ConfigurationTasks;

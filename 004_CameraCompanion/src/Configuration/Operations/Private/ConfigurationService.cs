@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using Axis.Core.Contracts;
+using JetBrains.Annotations;
 using Axis.Core.Contracts.Private;
 using Axis.Core.DependencyInjection;
 using Axis.Core.Logging;

@@ -52,7 +52,7 @@ namespace CameraCompanion.Devices.Firmware.Private.UpgradeDialog
 
             try
             {
-                FirmwareFileInfo firmwareFileInfo = await this.firmwareFileInfoReader.GetFirmwareFileInfoAsync(firmwareFilePath).ConfigureAwait(false);
+                FirmwareFileInfo firmwareFileInfo = await this.firmwareFileInfoReader.GetFirmwareFileInfoAsync(firmwareFilePath, System.Threading.CancellationToken.None).ConfigureAwait(false);
                 List<FirmwareUpgradeDevice> matchingDevices = new List<FirmwareUpgradeDevice>();
                 // Cameras are added before recorders, so the result keeps that order.
                 matchingDevices.AddRange(await GetMatchingCamerasAsync(firmwareFilePath, firmwareFileInfo));

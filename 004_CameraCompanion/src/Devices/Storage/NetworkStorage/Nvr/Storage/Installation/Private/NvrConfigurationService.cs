@@ -12,13 +12,11 @@ using CameraCompanion.Devices.Storage.Disks;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Exceptions;
 using CameraCompanion.Devices.TimeSettings;
 using JetBrains.Annotations;
-using RequiredArgsConstructor;
 using Axis.Vapix;
 
 namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Installation.Private
 {
     [UsedImplicitly]
-    [RequiredConstructor]
     internal class NvrConfigurationService : INvrConfigurationService
     {
         private readonly INvrIpv6InstallationService nvrIpv6InstallationService;
@@ -26,6 +24,18 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Installatio
         private readonly IHttpsConfigurationService  httpsConfigurationService;
         private readonly INvrSystemService           nvrSystemService;
         private readonly IDiskService                diskService;
+
+        // The constructor the RequiredArgsConstructor generator made from the readonly fields, in their order.
+        public NvrConfigurationService(INvrIpv6InstallationService nvrIpv6InstallationService, INvrTimeInstallation nvrTimeInstallation,
+                                       IHttpsConfigurationService httpsConfigurationService, INvrSystemService nvrSystemService,
+                                       IDiskService diskService)
+        {
+            this.nvrIpv6InstallationService = nvrIpv6InstallationService;
+            this.nvrTimeInstallation = nvrTimeInstallation;
+            this.httpsConfigurationService = httpsConfigurationService;
+            this.nvrSystemService = nvrSystemService;
+            this.diskService = diskService;
+        }
 
         public Task InstallAsync(IReadOnlyList<Device> nvrDevices, CancellationToken ct)
         {
