@@ -1,5 +1,4 @@
 using Axis.Core.Logging;
-using CameraCompanion.Diagnostics;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Axis.Core.Contracts;

@@ -1,6 +1,5 @@
 using CameraCompanion.Cameras;
 using CameraCompanion.Common.Service.Cache;
-using CameraCompanion.Diagnostics;
 using System;
 using System.Threading;
 using System.Threading.Tasks;

@@ -1,10 +1,8 @@
 using Axis.Core.Contracts;
 using CameraCompanion.Cameras;
 using CameraCompanion.Common.Service.Cache;
-using CameraCompanion.Diagnostics;
 using System.Collections.Specialized;
 using System.Collections.Generic;
-using CameraCompanion.Common.Storage.Settings;
 
 namespace CameraCompanion.Configuration.Caching
 {

@@ -1,6 +1,5 @@
 using Axis.Core.Contracts;
 using CameraCompanion.Cameras;
-using CameraCompanion.Devices.Deviceinfo;
 using System.Collections.Generic;
 
 namespace CameraCompanion.Configuration.Caching
