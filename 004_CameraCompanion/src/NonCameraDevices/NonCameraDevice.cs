@@ -54,9 +54,9 @@ namespace CameraCompanion.NonCameraDevices
             Name = dto.Name;
             Address = dto.ProductAddress;
             HttpPort = dto.HttpPort;
-            // Only the HTTPS port comes from the DTO, so any other HTTPS settings take the
+            // Only the HTTPS port comes from the DTO; HTTPS counts as not configured, as in the
             // HttpsConfiguration defaults.
-            HttpsConfiguration = new HttpsConfiguration(dto.HttpsPort);
+            HttpsConfiguration = new HttpsConfiguration(dto.HttpsPort, false);
             if (System.Enum.TryParse<ProductType>(dto.DeviceType, out ProductType productType))
             {
                 ProductType = productType;

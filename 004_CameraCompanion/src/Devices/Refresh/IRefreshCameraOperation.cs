@@ -7,7 +7,7 @@ namespace CameraCompanion.Devices.Refresh
     /// <summary>
     /// The members of <see cref="CameraCompanion.Devices.Refresh.Private.RefreshCameraOperation"/> that its callers use.
     /// </summary>
-    public interface IRefreshCameraOperation
+    public interface IRefreshCameraOperation : CameraCompanion.Configuration.Operations.ICameraOperation
     {
         string Description { get; }
 

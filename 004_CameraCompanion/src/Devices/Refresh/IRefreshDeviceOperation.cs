@@ -6,7 +6,7 @@ namespace CameraCompanion.Devices.Refresh
     /// <summary>
     /// The members of <see cref="CameraCompanion.Devices.Refresh.Private.RefreshDeviceOperation"/> that its callers use.
     /// </summary>
-    public interface IRefreshDeviceOperation
+    public interface IRefreshDeviceOperation : CameraCompanion.Configuration.Operations.IDeviceOperation
     {
         string Description { get; }
 

@@ -88,7 +88,7 @@ namespace CameraCompanion.NonCameraDevices.Private
 
                 // Incoming entries come first in the union, so when an entry compares equal to a
                 // stored one the incoming version is kept.
-                nonCameraDeviceListSetting.Value = new Common.Settings.SerializableList<NonCameraDeviceSerializable>(
+                nonCameraDeviceListSetting.Value = new global::Common.Settings.SerializableList<NonCameraDeviceSerializable>(
                     devices.Select(n => new NonCameraDeviceSerializable(n)).Union(nonCameraDeviceListSetting.Value.List));
             }
 
