@@ -92,6 +92,12 @@ namespace Axis.Vapix.Simulation
         {
             var directory = Path.GetDirectoryName(typeof(SimulatedDevices).Assembly.Location) ?? ".";
             var path = Path.Combine(directory, DataFileName);
+            // A shadow-copied assembly (test runners) lies apart from its data file: look beside the application then.
+            if (!File.Exists(path))
+            {
+                path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, DataFileName);
+            }
+
             var loaded = File.Exists(path)
                 ? JsonConvert.DeserializeObject<List<SimulatedDevice>>(File.ReadAllText(path)) ?? new List<SimulatedDevice>()
                 : new List<SimulatedDevice>();
