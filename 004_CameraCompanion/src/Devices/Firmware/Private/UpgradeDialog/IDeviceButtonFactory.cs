@@ -1,0 +1,15 @@
+using Axis.Core.Contracts;
+using Axis.Core.Logging;
+using System.Collections.Generic;
+using System;
+
+namespace CameraCompanion.Devices.Firmware.Private.UpgradeDialog
+{
+    /// <summary>
+    /// The members of DeviceButtonFactory that its callers use.
+    /// </summary>
+    internal interface IDeviceButtonFactory
+    {
+        IReadOnlyCollection<IDeviceToggleButtonViewModel> CreateViewModels(IReadOnlyCollection<DeviceModelInfo> deviceInfoList);
+    }
+}
