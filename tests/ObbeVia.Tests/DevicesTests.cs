@@ -4,7 +4,9 @@ using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
 using Axis.Vapix;
+using Axis.Vapix.DateAndTime;
 using Axis.Vapix.Maintenance;
+using Axis.Vapix.Ntp;
 using Axis.Vapix.Param;
 using Axis.Vapix.Simulation;
 using CameraCompanion.Cameras;
@@ -13,6 +15,8 @@ using CameraCompanion.Devices;
 using CameraCompanion.Devices.Credentials;
 using CameraCompanion.Devices.DeviceConnection;
 using CameraCompanion.Devices.DeviceConnection.Private;
+using CameraCompanion.Devices.IOPorts.Private;
+using CameraCompanion.Devices.TimeSettings.Private.Ntp.Wrappers;
 using CameraCompanion.Devices.Maintenance;
 using CameraCompanion.SecurityMode;
 using CameraCompanion.Settings;
@@ -20,6 +24,7 @@ using CameraCompanion.Settings.Models;
 using CameraCompanion.Sites;
 using Common.Settings;
 using CameraCompanion.Sites.Private;
+using CameraCompanion.Wrappers.Vapix.DateAndTime.Private;
 using CameraCompanion.Wrappers.Vapix.Param;
 using Xunit;
 
@@ -138,7 +143,46 @@ namespace ObbeVia.Tests
             var converter = new ToVapixDeviceConverter(new Lazy<IConnectionInfoProvider>(() => new ConnectionInfoProvider(cache, new DeviceConnectionInfoConverter(null, null, null))), null, With(new UseHttp()));
             var maintenance = new MaintenanceClientWrapper(new MaintenanceClient(), converter);
 
-            await Assert.ThrowsAsync<VapixException>(() => maintenance.RestartAsync(new Device("ACCC8E0000FF", new NetworkCredential("root", "pass")), CancellationToken.None));
+            await Assert.ThrowsAsync<NoContactException>(() => maintenance.RestartAsync(new Device("ACCC8E0000FF", new NetworkCredential("root", "pass")), CancellationToken.None));
+        }
+
+        [Fact]
+        public async Task TimeSettings_ClockAndNtpServer_AreSetOnTheDeviceAndReadBack()
+        {
+            SimulatedDevices.Reset();
+            var device = new Device(Serial, new NetworkCredential("root", "pass"));
+            var clock = new DateClientWrapper(Converter(), new DateClient());
+            var ntp = new NtpClientWrapper(new NtpClient(), Converter());
+            var wanted = DateTime.UtcNow.AddHours(-3);
+
+            await clock.SetDateAndTimeAsync(device, wanted, CancellationToken.None);
+            await ntp.SetNtpClientConfigurationAsync(device, true, NtpServersSource.Static, new[] { "127.0.0.1" }, CancellationToken.None);
+
+            Assert.InRange((await clock.GetDateAndTimeAsync(device, CancellationToken.None) - wanted).TotalSeconds, 0, 5);
+            var info = await ntp.GetNtpInfoAsync(device, CancellationToken.None);
+            Assert.True(info.Enabled);
+            Assert.Equal("127.0.0.1", Assert.Single(info.StaticServers));
+            SimulatedDevices.Reset();
+        }
+
+        [Fact]
+        public async Task IOPorts_AreReadFromTheDevice_AndAPulseTimeWrittenIsReadBack()
+        {
+            SimulatedDevices.Reset();
+            var device = new Device(Serial, new NetworkCredential("root", "pass"));
+            var param = new ParamClientWrapper(new ParamClient(), Converter());
+            var parser = new IOPortParamParser(new PulseTimeValueParser());
+
+            var ports = parser.ParseValue(await param.GetParametersAsync(device, parser.RequestParameters, CancellationToken.None));
+            Assert.Equal(new[] { true, false }, ports.Select(p => p.IsInput));
+            Assert.Equal(7u, ports[1].PulseTimeInSeconds);
+
+            var output = Axis.Vapix.Parameters.IOPort.I(ports[1].PortIndex - 1).Output.PulseTime;
+            await param.SetParametersAsync(device, new System.Collections.Specialized.NameValueCollection { { output, "2000" } }, CancellationToken.None);
+            ports = parser.ParseValue(await param.GetParametersAsync(device, parser.RequestParameters, CancellationToken.None));
+            Assert.Equal(2u, ports[1].PulseTimeInSeconds);
+            Assert.Equal("Door lock", ports[1].Usage);
+            SimulatedDevices.Reset();
         }
     }
 }

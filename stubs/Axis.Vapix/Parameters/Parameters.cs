@@ -19,7 +19,7 @@ namespace Axis.Vapix.Parameters
         public const string PulseTime = "Output.PulseTime";
     }
 
-    public static class IOPort
+    public static partial class IOPort
     {
         public static class I_All
         {

@@ -53,7 +53,7 @@ namespace Axis.Vapix.Simulation
             var device = TryFind(vapixDevice.Address);
             if (device == null || (vapixDevice.Port != device.HttpPort && vapixDevice.Port != device.HttpsPort && vapixDevice.Port != 0))
             {
-                throw new VapixException($"No contact with {vapixDevice}.", new System.Net.WebException("Unable to connect.", System.Net.WebExceptionStatus.ConnectFailure));
+                throw new NoContactException($"No contact with {vapixDevice}.", new System.Net.WebException("Unable to connect.", System.Net.WebExceptionStatus.ConnectFailure));
             }
 
             return device;

@@ -3,8 +3,16 @@ namespace CameraCompanion.Devices.DeviceConnection
     /// <summary>
     /// Represents the current connection status of a device.
     /// </summary>
+    /// <remarks>
+    /// Unknown is the last member, so it is not the default value.
+    /// </remarks>
     public enum ConnectionStatus
     {
+        Ok,
+        NoContact,
+        UntrustedCertificate,
+        InvalidCredentials,
+
         /// <summary>
         /// Device is connected using valid credentials.
         /// </summary>
@@ -54,6 +62,8 @@ namespace CameraCompanion.Devices.DeviceConnection
         /// Device is in safe mode, where only supervisor users are allowed to log in.
         /// </summary>
         ConnectedAuthorizedToSafeMode,
+
+        Unknown
     }
 
     /// <summary>

@@ -10,7 +10,7 @@ namespace CameraCompanion.Wrappers.Connect.Private
         /// Logs the failing caller's name, filled in by CallerMemberName, with status and error
         /// info. Returns true when the response has an error, so callers negate it to get success.
         /// </summary>
-        protected static bool CheckForError(NorraRia.Response response, [CallerMemberName] string method = "")
+        protected static bool CheckForError(global::NorraRia.Response response, [CallerMemberName] string method = "")
         {
             if (response.HasError)
             {

@@ -15,6 +15,8 @@ using Common.Extensions;
 
 namespace CameraCompanion.Wrappers.Connect.Devices.Private
 {
+    using NorraRia = global::NorraRia;
+
     /// <summary>
     /// Registered as a single instance, so the serial-to-id lookup is shared by every caller for
     /// the life of the container.
@@ -188,7 +190,7 @@ namespace CameraCompanion.Wrappers.Connect.Devices.Private
 
             // Only the name is passed as an update; folderId is forwarded unchecked and may be
             // null.
-            NorraRia.Response response = await deviceClient.UpdateDeviceAsync(deviceId, folderId, ct, name: newName);
+            NorraRia.Response response = await deviceClient.UpdateDeviceAsync(deviceId, folderId, ct, newDeviceName: newName);
 
             if (CheckForError(response, nameof(RenameDeviceAsync)))
             {

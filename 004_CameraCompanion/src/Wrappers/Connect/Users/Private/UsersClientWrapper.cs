@@ -11,6 +11,8 @@ using Common.Extensions;
 
 namespace CameraCompanion.Wrappers.Connect.Users.Private
 {
+    using NorraRia = global::NorraRia;
+
     using System.Threading.Tasks;
     using UserAccessLevel = Sites.Access.User.UserAccessLevel;
 
@@ -32,7 +34,7 @@ namespace CameraCompanion.Wrappers.Connect.Users.Private
         public async Task<IReadOnlyList<NorraRiaUser>> GetCollaboratorsAsync(System.Threading.CancellationToken ct)
         {
             NorraRia.Response<IReadOnlyList<UserResponseDto>> response = await usersClient.GetCollaboratorsAsync(ct);
-            if (this.CheckForError(response, nameof(this.GetCollaboratorsAsync)))
+            if (CheckForError(response, nameof(this.GetCollaboratorsAsync)))
             {
                 return null;
             }
@@ -42,7 +44,7 @@ namespace CameraCompanion.Wrappers.Connect.Users.Private
         public async Task<IReadOnlyList<NorraRiaUser>> GetContactsAsync(System.Threading.CancellationToken ct)
         {
             NorraRia.Response<IReadOnlyList<UserResponseDto>> response = await usersClient.GetContactsAsync(ct);
-            if (this.CheckForError(response, nameof(this.GetContactsAsync)))
+            if (CheckForError(response, nameof(this.GetContactsAsync)))
             {
                 return null;
             }
@@ -56,7 +58,7 @@ namespace CameraCompanion.Wrappers.Connect.Users.Private
             // Scoped to the current site; the site's InternetId serves as the folder id.
             string folderId = this.siteService.CurrentSite.InternetId;
             NorraRia.Response<IReadOnlyList<CollaboratorResponseDto>> response = await this.usersClient.GetUsersWithAccessToFolderAsync(folderId, ct);
-            if (this.CheckForError(response, nameof(this.GetCollaboratorsWithAccessToFolderAsync)))
+            if (CheckForError(response, nameof(this.GetCollaboratorsWithAccessToFolderAsync)))
             {
                 return null;
             }
@@ -66,7 +68,7 @@ namespace CameraCompanion.Wrappers.Connect.Users.Private
         public async Task<NorraRiaUser> GetCurrentUserAsync(System.Threading.CancellationToken ct)
         {
             NorraRia.Response<UserResponseDto> response = await usersClient.GetCurrentUserAsync(ct);
-            if (this.CheckForError(response, nameof(this.GetCurrentUserAsync)))
+            if (CheckForError(response, nameof(this.GetCurrentUserAsync)))
             {
                 return null;
             }
@@ -89,7 +91,7 @@ namespace CameraCompanion.Wrappers.Connect.Users.Private
             }
 
             NorraRia.Response<UserResponseDto> response = await this.usersClient.InviteUserAsync(folderId, email, roleIds, ct);
-            if (this.CheckForError(response, nameof(this.InviteUserAsync)))
+            if (CheckForError(response, nameof(this.InviteUserAsync)))
             {
                 return null;
             }
@@ -103,7 +105,7 @@ namespace CameraCompanion.Wrappers.Connect.Users.Private
             string folderId = this.siteService.CurrentSite.InternetId;
             NorraRia.Response response = await this.usersClient.GrantUserAccessAsync(folderId, hid, ct);
             // True means the service reported no error.
-            return !this.CheckForError(response, nameof(this.GrantUserAccessAsync));
+            return !CheckForError(response, nameof(this.GrantUserAccessAsync));
         }
 
         public async Task<bool> RestrictUserAccessAsync(string hid, System.Threading.CancellationToken ct)
@@ -112,7 +114,7 @@ namespace CameraCompanion.Wrappers.Connect.Users.Private
 
             string folderId = this.siteService.CurrentSite.InternetId;
             NorraRia.Response response = await this.usersClient.RestrictUserAccessAsync(folderId, hid, ct);
-            return !this.CheckForError(response, nameof(this.RestrictUserAccessAsync));
+            return !CheckForError(response, nameof(this.RestrictUserAccessAsync));
         }
 
         public async Task<bool> RemovePendingInvitationAsync(string hid, System.Threading.CancellationToken ct)
@@ -121,7 +123,7 @@ namespace CameraCompanion.Wrappers.Connect.Users.Private
 
             // Not scoped to the current site; only the hid identifies the invitation.
             NorraRia.Response response = await this.usersClient.RemovePendingInvitationAsync(hid, ct);
-            return !this.CheckForError(response, nameof(this.RemovePendingInvitationAsync));
+            return !CheckForError(response, nameof(this.RemovePendingInvitationAsync));
         }
 
         private static IReadOnlyList<NorraRiaUser> ConvertUserDtosToUsers(IEnumerable<UserResponseDto> users)
@@ -158,7 +160,7 @@ namespace CameraCompanion.Wrappers.Connect.Users.Private
                 lastName: collaborator.LastName,
                 email: collaborator.Email,
                 isPending: collaborator.IsPending,
-                userAccessLevel: UserAccessLevelHelper.GetHighestAccessLevel(accessLevels));
+                accessLevel: UserAccessLevelHelper.GetHighestAccessLevel(accessLevels));
         }
 
     }
