@@ -8,7 +8,7 @@ namespace Axis.Vapix.Simulation
     using System.Text.RegularExpressions;
     using Newtonsoft.Json;
 
-    public class SimulatedDevice
+    public partial class SimulatedDevice
     {
         private readonly object sync = new object();
 

@@ -1,6 +1,5 @@
 using System.Threading;
 using System.Threading.Tasks;
-using CameraCompanion.Applications;
 using CameraCompanion.Devices.Chipset;
 
 namespace CameraCompanion.Devices.Applications

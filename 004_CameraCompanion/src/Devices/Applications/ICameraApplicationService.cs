@@ -10,7 +10,8 @@ namespace CameraCompanion.Devices.Applications
     {
         NotInstalled,
         Installed,
-        Outdated
+        Outdated,
+        UpdateAvailable = Outdated
     }
 
     /// <summary>

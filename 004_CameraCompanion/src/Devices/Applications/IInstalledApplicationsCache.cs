@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Axis.Vapix.Applications;
-using PdfSharp.Drawing;
+using PdfSharpCore.Drawing;
 
 namespace CameraCompanion.Devices.Applications
 {

@@ -63,7 +63,7 @@ namespace CameraCompanion.Devices.Addons.Private
 
             // Cancelling the token ends this wait early, so the caller may go on before the settle
             // time has passed.
-            await this.delayService.DelayAsync(this.remoteAddonUpgradeTimeout, ct);
+            await this.delayService.WaitAsync(this.remoteAddonUpgradeTimeout, ct);
         }
 
         public async Task UninstallAsync(Device device, string id, CancellationToken ct)

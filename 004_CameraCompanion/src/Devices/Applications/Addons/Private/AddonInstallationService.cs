@@ -1,5 +1,6 @@
 namespace CameraCompanion.Devices.Applications.Addons.Private
 {
+    using System;
     using System.Collections.Generic;
     using System.Globalization;
     using System.Linq;

@@ -10,6 +10,8 @@ using CameraCompanion.Wrappers.Vapix.Param;
 
 namespace CameraCompanion.Devices.Applications.Private.Characteristics
 {
+	using Properties = Axis.Vapix.Parameters.Properties;
+
 	internal class AcapCharacteristicsLookup : IAcapCharacteristicsLookup
 	{
 		private readonly IParamClientWrapper paramClientWrapper;

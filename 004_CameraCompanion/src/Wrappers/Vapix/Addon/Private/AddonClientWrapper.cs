@@ -54,6 +54,14 @@ namespace CameraCompanion.Wrappers.Vapix.Addon.Private
 			await this.addOnClient.InstallAsync(vapixDevice, filePath, ct);
 		}
 
+		public async Task InstallRemoteAsync(Device device, string filePath, CancellationToken ct)
+		{
+			var vapixDevice = await this.toVapixDeviceConverter.ToVapixDeviceAsync(device);
+
+			await this.addOnClient.InstallAndStartRemoteAsync(vapixDevice, filePath, ct);
+			await this.delayService.WaitAsync(this.remoteAddonUpgradeTimeout, ct);
+		}
+
 		public async Task UninstallAsync(Device device, string id, CancellationToken ct)
 		{
 			RequiresNotNull(device);

@@ -8,7 +8,6 @@ using Axis.Vapix.Users;
 using CameraCompanion.Cameras;
 using CameraCompanion.Devices;
 using CameraCompanion.Sites.Access.Password;
-using CameraCompanion.Sites.Private.KnowledgeBase;
 using User = Axis.Vapix.Users.User;
 using System.Net;
 

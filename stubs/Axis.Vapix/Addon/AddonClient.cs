@@ -1,0 +1,72 @@
+// Stand-in for the maker's Axis.Vapix device API: the add-on client answered by the simulated
+// device. An add-on file is named <id>_<version>.<ext>; it is installed active. Kept as
+// applications of the simulated device.
+namespace Axis.Vapix.Addon
+{
+    using System;
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Linq;
+    using System.Threading;
+    using System.Threading.Tasks;
+    using Axis.Vapix.Simulation;
+
+    public class AddonClient : IAddonClient
+    {
+        public Task<IEnumerable<Addon>> ListInstalledAddonsAsync(VapixDevice device, CancellationToken ct)
+        {
+            ct.ThrowIfCancellationRequested();
+            var simulated = SimulatedDevices.Authorize(device);
+            lock (simulated.Applications)
+            {
+                return Task.FromResult(simulated.Applications.Select(a => new Addon(a.Name, a.Version, a.Running ? "active" : "inactive")).ToList().AsEnumerable());
+            }
+        }
+
+        public Task InstallAsync(VapixDevice device, string filePath, CancellationToken ct)
+        {
+            ct.ThrowIfCancellationRequested();
+            var simulated = SimulatedDevices.Authorize(device, UserGroup.Admin);
+            if (!File.Exists(filePath))
+            {
+                throw new VapixProtocolException($"Add-on file {filePath} could not be read.");
+            }
+
+            var parts = Path.GetFileNameWithoutExtension(filePath).Split(new[] { '_' }, 2);
+            lock (simulated.Applications)
+            {
+                simulated.Applications.RemoveAll(a => a.Name == parts[0]);
+                simulated.Applications.Add(new SimulatedApplication { Name = parts[0], NiceName = parts[0], Version = parts.Length > 1 ? parts[1] : "0.0.0", Running = true });
+            }
+
+            return Task.CompletedTask;
+        }
+
+        /// <summary>Installs the add-on and starts it; here every install starts it.</summary>
+        public Task InstallAndStartRemoteAsync(VapixDevice device, string filePath, CancellationToken ct)
+            => InstallAsync(device, filePath, ct);
+
+        public Task UninstallAsync(VapixDevice device, string id, CancellationToken ct, int retries)
+            => Change(device, id, ct, (simulated, addon) => simulated.Applications.Remove(addon));
+
+        public Task StartAsync(VapixDevice device, string id, CancellationToken ct, int retries)
+            => Change(device, id, ct, (simulated, addon) => addon.Running = true);
+
+        public Task StopAsync(VapixDevice device, string id, CancellationToken ct, int retries)
+            => Change(device, id, ct, (simulated, addon) => addon.Running = false);
+
+        private static Task Change(VapixDevice device, string id, CancellationToken ct, Action<SimulatedDevice, SimulatedApplication> change)
+        {
+            ct.ThrowIfCancellationRequested();
+            var simulated = SimulatedDevices.Authorize(device, UserGroup.Admin);
+            lock (simulated.Applications)
+            {
+                var addon = simulated.Applications.FirstOrDefault(a => a.Name == id)
+                    ?? throw new VapixProtocolException($"Add-on {id} is not installed.", System.Net.HttpStatusCode.NotFound);
+                change(simulated, addon);
+            }
+
+            return Task.CompletedTask;
+        }
+    }
+}

@@ -1,0 +1,26 @@
+// Stand-in for the maker's Axis.Vapix device API: the applications installed on a simulated device.
+namespace Axis.Vapix.Simulation
+{
+    using System.Collections.Generic;
+    using System.Xml.Linq;
+
+    public partial class SimulatedDevice
+    {
+        public List<SimulatedApplication> Applications { get; set; } = new List<SimulatedApplication>();
+    }
+
+    public class SimulatedApplication
+    {
+        public string Name { get; set; }
+
+        public string NiceName { get; set; }
+
+        public string Version { get; set; }
+
+        public bool Running { get; set; }
+
+        public bool Licensed { get; set; } = true;
+
+        public XDocument Configuration { get; set; }
+    }
+}
