@@ -131,7 +131,7 @@ namespace ObbeVia.Tests
             Assert.Equal(2, simulated.RestartCount);
 
             await maintenance.SetFactoryDefaultSettingsAsync(device, CancellationToken.None);
-            await Assert.ThrowsAsync<InvalidCredentialsException>(() => maintenance.RestartAsync(device, CancellationToken.None));
+            await Assert.ThrowsAsync<UserSetupRequiredException>(() => maintenance.RestartAsync(device, CancellationToken.None));
             SimulatedDevices.Reset();
         }
 

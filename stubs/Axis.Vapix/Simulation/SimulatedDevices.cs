@@ -63,6 +63,11 @@ namespace Axis.Vapix.Simulation
         public static SimulatedDevice Authorize(VapixDevice vapixDevice, UserGroup required = UserGroup.Viewer)
         {
             var device = Reach(vapixDevice);
+            if (device.Users.Count == 0)
+            {
+                throw new UserSetupRequiredException($"{vapixDevice} has no user accounts yet.");
+            }
+
             var credentials = vapixDevice.Credentials;
             var user = credentials == null ? null : device.FindUser(credentials.UserName);
             if (user == null || user.Password != credentials.Password)

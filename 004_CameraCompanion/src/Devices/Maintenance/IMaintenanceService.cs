@@ -1,7 +1,7 @@
 using Axis.Core.Logging;
 using Axis.Vapix;
-using ProductInfo;
-using Restore;
+using CameraCompanion.Devices.ProductInfo;
+using CameraCompanion.Devices.Restore;
 using System.Threading.Tasks;
 using System;
 

@@ -1,10 +1,10 @@
 using Axis.Core.Contracts;
 using Axis.Web.FirmwareLegacy;
-using Cameras;
-using Devices.Cache;
-using Devices.Firmware;
-using SetupWizard;
-using Sites.Access.Password;
+using CameraCompanion.Cameras;
+using CameraCompanion.Devices.Cache;
+using CameraCompanion.Devices.Firmware;
+using CameraCompanion.SetupWizard;
+using CameraCompanion.Sites.Access.Password;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;

@@ -1,6 +1,6 @@
-using Cameras;
-using Configuration.ConfigurationTasks;
-using Configuration.Operations;
+using CameraCompanion.Cameras;
+using CameraCompanion.Configuration.ConfigurationTasks;
+using CameraCompanion.Configuration.Operations;
 using System.Linq;
 using System.Threading.Tasks;
 
