@@ -11,6 +11,7 @@ using Axis.Vapix.Param;
 using Axis.Vapix.Simulation;
 using CameraCompanion.Cameras;
 using CameraCompanion.Cameras.Private;
+using CameraCompanion.Cameras.Rotation.Private;
 using CameraCompanion.Devices;
 using CameraCompanion.Devices.Credentials;
 using CameraCompanion.Devices.DeviceConnection;
@@ -182,6 +183,21 @@ namespace ObbeVia.Tests
             ports = parser.ParseValue(await param.GetParametersAsync(device, parser.RequestParameters, CancellationToken.None));
             Assert.Equal(2u, ports[1].PulseTimeInSeconds);
             Assert.Equal("Door lock", ports[1].Usage);
+            SimulatedDevices.Reset();
+        }
+
+        [Fact]
+        public async Task Rotation_TurnsToTheNextOfferedRotation_AndWrapsAround()
+        {
+            SimulatedDevices.Reset();
+            var camera = new Camera(CameraId.NewId(), "Door", Serial, new NetworkCredential("root", "pass"), 0);
+            var rotation = new RotationService(new ParamClientWrapper(new ParamClient(), Converter()));
+            var simulated = SimulatedDevices.TryFindBySerialNumber(Serial);
+
+            await rotation.RotateAsync(camera, RotationDirection.Counterclockwise);
+            Assert.Equal("180", simulated.GetParameter("Image.I0.Appearance.Rotation"));
+            await rotation.RotateAsync(camera, RotationDirection.Clockwise);
+            Assert.Equal("0", simulated.GetParameter("Image.I0.Appearance.Rotation"));
             SimulatedDevices.Reset();
         }
     }
