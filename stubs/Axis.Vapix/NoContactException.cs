@@ -1,4 +1,4 @@
-// Stand-in for the maker's Axis.Vapix device API: the device at the address did not answer.
+// Stand-in for the maker's Axis.Vapix device API: the device could not be reached.
 namespace Axis.Vapix
 {
     using System;

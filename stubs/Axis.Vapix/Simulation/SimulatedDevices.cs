@@ -53,7 +53,7 @@ namespace Axis.Vapix.Simulation
             var device = TryFind(vapixDevice.Address);
             if (device == null || (vapixDevice.Port != device.HttpPort && vapixDevice.Port != device.HttpsPort && vapixDevice.Port != 0))
             {
-                throw new VapixException($"No contact with {vapixDevice}.", new System.Net.WebException("Unable to connect.", System.Net.WebExceptionStatus.ConnectFailure));
+                throw new NoContactException($"No contact with {vapixDevice}.", new System.Net.WebException("Unable to connect.", System.Net.WebExceptionStatus.ConnectFailure));
             }
 
             return device;
@@ -63,6 +63,11 @@ namespace Axis.Vapix.Simulation
         public static SimulatedDevice Authorize(VapixDevice vapixDevice, UserGroup required = UserGroup.Viewer)
         {
             var device = Reach(vapixDevice);
+            if (device.Users.Count == 0)
+            {
+                throw new UserSetupRequiredException($"{vapixDevice} has no user accounts yet.");
+            }
+
             var credentials = vapixDevice.Credentials;
             var user = credentials == null ? null : device.FindUser(credentials.UserName);
             if (user == null || user.Password != credentials.Password)
