@@ -1,7 +1,10 @@
 using Axis.Core.Logging;
 using CameraCompanion.Properties;
 using System.Threading.Tasks;
+using System;
 using System.Windows;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
 
 namespace CameraCompanion.Media.Snapshot
 {
@@ -37,7 +40,11 @@ namespace CameraCompanion.Media.Snapshot
 
         private static async Task TakeSnapshotAsync(FrameworkElement element, string filePath, Point dpi)
         {
-            bool successfulSave = await element.TakeSnapshotAsync(filePath, dpi);
+            // The element is rendered at the given DPI and saved by the snapshot file writer.
+            var bitmap = new RenderTargetBitmap((int)Math.Ceiling(element.ActualWidth * dpi.X / 96), (int)Math.Ceiling(element.ActualHeight * dpi.Y / 96), dpi.X, dpi.Y, PixelFormats.Pbgra32);
+            bitmap.Render(element);
+            bitmap.Freeze();
+            bool successfulSave = await new Private.SnapshotFileWriter().SaveSnapshotAsync(bitmap, filePath);
 
             ReportResult(successfulSave, element, filePath);
         }

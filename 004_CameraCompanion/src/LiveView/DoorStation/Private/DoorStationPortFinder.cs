@@ -14,9 +14,9 @@ namespace CameraCompanion.LiveView.DoorStation.Private
     {
         private const string DoorText = "door";
 
-        private readonly IOPortCache ioPortCache;
+        private readonly IIOPortCache ioPortCache;
 
-        public DoorStationPortFinder(IOPortCache ioPortCache)
+        public DoorStationPortFinder(IIOPortCache ioPortCache)
         {
             this.ioPortCache = ioPortCache;
         }

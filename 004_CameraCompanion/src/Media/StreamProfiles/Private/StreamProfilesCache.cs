@@ -5,10 +5,9 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 
-using Axis.Core.Contracts.Parameter;
+using Axis.Core.Contracts;
 using Axis.Core.DependencyInjection;
 using Axis.Core.Logging;
-using Axis.Core.Logging.Parameter;
 using Axis.Core.Threading;
 using Axis.Vapix;
 using Axis.Vapix.Parameters;
@@ -84,7 +83,7 @@ namespace CameraCompanion.Media.StreamProfiles.Private
 
         public Task RefreshAsync(IEnumerable<Camera> cameras, CancellationToken ct)
         {
-            Requires.NotNull(cameras, nameof(cameras));
+            Parameter.RequiresNotNull(cameras, nameof(cameras));
 
             // Cameras refresh concurrently; if any refresh throws, the combined task faults, but
             // the other refreshes still run to completion.
@@ -93,7 +92,7 @@ namespace CameraCompanion.Media.StreamProfiles.Private
 
         public void Initialize(IEnumerable<Camera> cameras)
         {
-            Requires.NotNull(cameras, nameof(cameras));
+            Parameter.RequiresNotNull(cameras, nameof(cameras));
 
             // Every camera gets a cache entry up front, before any refresh has run.
             foreach (var cameraId in cameras.Select(c => c.Id))
@@ -104,7 +103,7 @@ namespace CameraCompanion.Media.StreamProfiles.Private
 
         public async Task RemoveAsync(Camera camera)
         {
-            Requires.NotNull(camera, nameof(camera));
+            Parameter.RequiresNotNull(camera, nameof(camera));
 
             // Locks are created per camera on first use and are never removed from the dictionary,
             // even after the cached value is dropped.
