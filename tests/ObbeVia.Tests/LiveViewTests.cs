@@ -1,0 +1,136 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Axis.MediaStreaming;
+using Axis.Vapix;
+using Axis.Vapix.Ptz;
+using Axis.Vapix.Simulation;
+using CameraCompanion.Cameras;
+using CameraCompanion.Devices.DeviceConnection;
+using CameraCompanion.Devices.DeviceConnection.Private;
+using CameraCompanion.LiveView.DoorStation;
+using CameraCompanion.LiveView.DoorStation.Private;
+using CameraCompanion.LiveView.MechanicalPtz;
+using CameraCompanion.LiveView.MechanicalPtz.Private;
+using CameraCompanion.Metadata.CallStateNotification.Private;
+using CameraCompanion.Metadata.Private;
+using CameraCompanion.SecurityMode;
+using CameraCompanion.Settings;
+using Common.Settings;
+using Xunit;
+
+public class LiveViewTests
+{
+    private const string Serial = "ACCC8E000013";
+
+    private class Store : ISettingsService
+    {
+        private readonly Dictionary<object, object> values = new Dictionary<object, object>();
+
+        public T ReadSetting<T>(IReadSetting<T> setting, T defaultValue) => values.TryGetValue(setting, out var v) ? (T)v : defaultValue;
+
+        public void WriteSetting<T>(IReadSetting<T> setting, T value) => values[setting] = value;
+    }
+
+    private class UseHttp : ApplicationSetting<bool>, IUseHttpSetting
+    {
+        public UseHttp() : base(false) => SetSettingsService(new Store());
+    }
+
+    /// <summary>The call window is WPF, which does not load under mono: only the request to show it is recorded.</summary>
+    private class WindowService : IDoorStationWindowService
+    {
+        public List<string> Shown { get; } = new List<string>();
+
+        public void ShowDoorStationWindow(string serialNumber) => Shown.Add(serialNumber);
+    }
+
+    private static PtzService Ptz()
+    {
+        var cache = new DeviceConnectionInfoCache();
+        cache.AddOrUpdate(new DeviceConnectionInfo(Serial, "127.0.0.13", new SecurityModeInfo(80, 443, SecurityModePolicies.Http | SecurityModePolicies.Https)));
+        var provider = new Lazy<IConnectionInfoProvider>(() => new ConnectionInfoProvider(cache, new DeviceConnectionInfoConverter(null, null, null)));
+        return new PtzService(new PtzClient(), new ToVapixDeviceConverter(provider, null, new UseHttp()));
+    }
+
+    private static PtzDevice Device(string password = "secret") => new PtzDevice(CameraId.NewId(), Serial, new NetworkCredential("root", password), 0);
+
+    [Fact]
+    public async Task PtzMovesJoystickSpeedsAndPresetsReachTheCamera()
+    {
+        var camera = SimulatedDevices.TryFindBySerialNumber(Serial);
+        camera.SetParameter("Properties.PTZ.PTZ", "yes");
+        camera.SetParameter("Properties.PTZ.Zoom", "yes");
+        camera.SetParameter("PTZ.Preset.S0.P1.Name", "Gate");
+        camera.SetParameter("PTZ.Preset.S0.P1.Pan", "45");
+        var ptz = Ptz();
+
+        await ptz.MoveAsync(Device(), PtzDirection.Home);
+        await ptz.MoveAsync(Device(), PtzDirection.UpRight);
+        Assert.Equal("10", camera.GetParameter("PTZ.Position.S0.Pan"));
+        Assert.Equal("10", camera.GetParameter("PTZ.Position.S0.Tilt"));
+        await ptz.ContinuousPanTiltMoveAsync(Device(), -30, 5, CancellationToken.None);
+        await ptz.ContinuousZoomAsync(Device(), 20, CancellationToken.None);
+        Assert.Equal("-30", camera.GetParameter("PTZ.Move.S0.PanSpeed"));
+        Assert.Equal("20", camera.GetParameter("PTZ.Move.S0.ZoomSpeed"));
+        Assert.Equal(new[] { "Gate" }, await ptz.GetPresetNamesAsync(Device()));
+        await ptz.GotoPresetAsync(Device(), "Gate");
+        Assert.Equal("45", camera.GetParameter("PTZ.Position.S0.Pan"));
+    }
+
+    [Fact]
+    public async Task PtzRefusesWrongCredentialsAndCamerasWithoutPanTilt()
+    {
+        await Assert.ThrowsAsync<InvalidCredentialsException>(() => Ptz().MoveAsync(Device("wrong"), PtzDirection.Left));
+        SimulatedDevices.TryFindBySerialNumber(Serial).SetParameter("Properties.PTZ.PTZ", "no");
+        try
+        {
+            await Assert.ThrowsAsync<VapixProtocolException>(() => Ptz().ContinuousPanTiltMoveAsync(Device(), 1, 1, CancellationToken.None));
+        }
+        finally
+        {
+            SimulatedDevices.TryFindBySerialNumber(Serial).SetParameter("Properties.PTZ.PTZ", "yes");
+        }
+    }
+
+    [Fact]
+    public void DoorStationCallEventsOpenTheCallWindowAndReachSubscribers()
+    {
+        var window = new WindowService();
+        var mediator = new CallStateMediator(window);
+        var receiver = new MetadataReceiver("ACCC8E000077", new MetadataEventParser(), new IMetaDataEventProcessor[] { new CallEventProcessor(mediator) });
+        var states = new List<CallState>();
+        using (mediator.CallStateChanged.Subscribe(n => states.Add(n.NewCallState)))
+        {
+            foreach (var state in new[] { "Calling", "Active", "Idle" })
+            {
+                var xml = "<tt:MetadataStream xmlns:tt=\"http://www.onvif.org/ver10/schema\" xmlns:wsnt=\"http://docs.oasis-open.org/wsn/b-2\"><tt:Event><wsnt:NotificationMessage>" +
+                          "<wsnt:Topic>tnsaxis:Call/State</wsnt:Topic><wsnt:Message><tt:Message UtcTime=\"2026-01-01T10:00:00.000Z\" PropertyOperation=\"Changed\">" +
+                          $"<tt:Source></tt:Source><tt:Key></tt:Key><tt:Data><tt:SimpleItem Name=\"CallState\" Value=\"{state}\"/></tt:Data></tt:Message></wsnt:Message></wsnt:NotificationMessage></tt:Event></tt:MetadataStream>";
+                receiver.Write(new MediaFrame(MajorFormat.Metadata, DateTime.UtcNow, Encoding.ASCII.GetBytes(xml)));
+            }
+        }
+
+        Assert.Equal(new List<CallState> { CallState.IncomingCall, CallState.OngoingCall, CallState.NoCall }, states);
+        Assert.Equal(new[] { "ACCC8E000077" }, window.Shown);
+    }
+
+    [Fact]
+    public void CallNotifierRaisesFirstCallAndNoMoreCallsOnce()
+    {
+        var notifier = new DoorStationCallNotifier();
+        var raised = new List<string>();
+        notifier.FirstCall += (s, e) => raised.Add("first");
+        notifier.NoMoreCalls += (s, e) => raised.Add("none");
+
+        notifier.NotifyCallAnswered("A");
+        notifier.NotifyCallAnswered("B");
+        notifier.NotifyCallEnded("A");
+        notifier.NotifyCallEnded("B");
+
+        Assert.Equal(new[] { "first", "none" }, raised);
+    }
+}
