@@ -48,10 +48,10 @@ public class LiveViewTests
         public void ShowDoorStationWindow(string serialNumber) => Shown.Add(serialNumber);
     }
 
-    private static PtzService Ptz()
+    private static PtzService Ptz(string serial = Serial, string address = "127.0.0.13")
     {
         var cache = new DeviceConnectionInfoCache();
-        cache.AddOrUpdate(new DeviceConnectionInfo(Serial, "127.0.0.13", new SecurityModeInfo(80, 443, SecurityModePolicies.Http | SecurityModePolicies.Https)));
+        cache.AddOrUpdate(new DeviceConnectionInfo(serial, address, new SecurityModeInfo(80, 443, SecurityModePolicies.Http | SecurityModePolicies.Https)));
         var provider = new Lazy<IConnectionInfoProvider>(() => new ConnectionInfoProvider(cache, new DeviceConnectionInfoConverter(null, null, null)));
         return new PtzService(new PtzClient(), new ToVapixDeviceConverter(provider, null, new UseHttp()));
     }
@@ -61,11 +61,8 @@ public class LiveViewTests
     [Fact]
     public async Task PtzMovesJoystickSpeedsAndPresetsReachTheCamera()
     {
+        // The simulated Q3819-PVE has pan/tilt, zoom and a preset named Gate at pan 45 (SimulatedDevices.json).
         var camera = SimulatedDevices.TryFindBySerialNumber(Serial);
-        camera.SetParameter("Properties.PTZ.PTZ", "yes");
-        camera.SetParameter("Properties.PTZ.Zoom", "yes");
-        camera.SetParameter("PTZ.Preset.S0.P1.Name", "Gate");
-        camera.SetParameter("PTZ.Preset.S0.P1.Pan", "45");
         var ptz = Ptz();
 
         await ptz.MoveAsync(Device(), PtzDirection.Home);
@@ -85,15 +82,8 @@ public class LiveViewTests
     public async Task PtzRefusesWrongCredentialsAndCamerasWithoutPanTilt()
     {
         await Assert.ThrowsAsync<InvalidCredentialsException>(() => Ptz().MoveAsync(Device("wrong"), PtzDirection.Left));
-        SimulatedDevices.TryFindBySerialNumber(Serial).SetParameter("Properties.PTZ.PTZ", "no");
-        try
-        {
-            await Assert.ThrowsAsync<VapixProtocolException>(() => Ptz().ContinuousPanTiltMoveAsync(Device(), 1, 1, CancellationToken.None));
-        }
-        finally
-        {
-            SimulatedDevices.TryFindBySerialNumber(Serial).SetParameter("Properties.PTZ.PTZ", "yes");
-        }
+        var fixedCamera = new PtzDevice(CameraId.NewId(), "ACCC8E000012", new NetworkCredential("root", "pass"), 0);
+        await Assert.ThrowsAsync<VapixProtocolException>(() => Ptz("ACCC8E000012", "127.0.0.12").ContinuousPanTiltMoveAsync(fixedCamera, 1, 1, CancellationToken.None));
     }
 
     [Fact]
