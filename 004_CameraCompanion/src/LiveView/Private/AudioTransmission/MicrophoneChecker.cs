@@ -1,6 +1,5 @@
 namespace CameraCompanion.LiveView.Private.AudioTransmission
 {
-    using CameraCompanion.Media.Devices.WindowsAudio.MicrophoneChecking;
     using NAudio.Wave;
 
     /// <summary>
