@@ -84,7 +84,7 @@ namespace CameraCompanion.Media.StreamProfiles.Private
                 GetAndRemove("videocodec", videoParameters),
                 GetZipStreamSettings(videoParameters),
                 keyFrameInterval,
-                parameters: videoParameters);
+                additionalParameters: videoParameters);
         }
 
         /// <summary>
@@ -114,7 +114,7 @@ namespace CameraCompanion.Media.StreamProfiles.Private
                 GetAndRemove("videocodec", videoParameters),
                 GetZipStreamSettings(videoParameters),
                 keyFrameInterval,
-                parameters: videoParameters));
+                additionalParameters: videoParameters));
             }
 
             return result;

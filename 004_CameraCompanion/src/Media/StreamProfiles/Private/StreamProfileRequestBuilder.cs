@@ -7,6 +7,9 @@ using Axis.Vapix.Parameters;
 
 namespace CameraCompanion.Media.StreamProfiles.Private
 {
+    // Properties names the parameter definitions here, not the program's CameraCompanion.Properties resources.
+    using Properties = Axis.Vapix.Parameters.Properties;
+
     internal class StreamProfileRequestBuilder : IStreamProfileRequestBuilder
     {
         private const string AppearanceResolutionParameter = "Image.*.Appearance.Resolution";

@@ -19,6 +19,9 @@ using CameraCompanion.Wrappers.Vapix.Param;
 
 namespace CameraCompanion.Media.StreamProfiles.Private
 {
+    // Properties names the parameter definitions here, not the program's CameraCompanion.Properties resources.
+    using Properties = Axis.Vapix.Parameters.Properties;
+
     /// <summary>
     /// Keeps one cached profile list per camera, refreshed at high priority, with an empty list as
     /// the default value.
