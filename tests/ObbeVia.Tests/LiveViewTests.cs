@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -8,6 +9,11 @@ using Axis.MediaStreaming;
 using Axis.Vapix;
 using Axis.Vapix.Ptz;
 using Axis.Vapix.Simulation;
+using StreamProfileClient = Axis.Vapix.StreamProfiles.StreamProfileClient;
+using CameraCompanion.Media.StreamProfiles;
+using CameraCompanion.Media.StreamProfiles.Private;
+using CameraCompanion.Media.StreamProfiles.Resolutions;
+using CameraCompanion.Wrappers.Vapix.StreamProfiles.Private;
 using CameraCompanion.Cameras;
 using CameraCompanion.Devices.DeviceConnection;
 using CameraCompanion.Devices.DeviceConnection.Private;
@@ -21,6 +27,9 @@ using CameraCompanion.SecurityMode;
 using CameraCompanion.Settings;
 using Common.Settings;
 using Xunit;
+
+// The simulated devices are one in-memory state that DevicesTests resets and tests here change: classes run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 public class LiveViewTests
 {
@@ -48,12 +57,30 @@ public class LiveViewTests
         public void ShowDoorStationWindow(string serialNumber) => Shown.Add(serialNumber);
     }
 
-    private static PtzService Ptz(string serial = Serial, string address = "127.0.0.13")
+    private static ToVapixDeviceConverter Converter(string serial, string address)
     {
         var cache = new DeviceConnectionInfoCache();
         cache.AddOrUpdate(new DeviceConnectionInfo(serial, address, new SecurityModeInfo(80, 443, SecurityModePolicies.Http | SecurityModePolicies.Https)));
         var provider = new Lazy<IConnectionInfoProvider>(() => new ConnectionInfoProvider(cache, new DeviceConnectionInfoConverter(null, null, null)));
-        return new PtzService(new PtzClient(), new ToVapixDeviceConverter(provider, null, new UseHttp()));
+        return new ToVapixDeviceConverter(provider, null, new UseHttp());
+    }
+
+    private static PtzService Ptz(string serial = Serial, string address = "127.0.0.13") => new PtzService(new PtzClient(), Converter(serial, address));
+
+    [Fact]
+    public async Task StreamProfilesCreatedOnTheCameraAreReadBack()
+    {
+        var service = new StreamProfileServiceV2(new StreamProfileClientWrapper(new StreamProfileClient(), Converter("ACCC8E000012", "127.0.0.12")));
+        var device = new CameraCompanion.Devices.Device("ACCC8E000012", new NetworkCredential("root", "pass"));
+        var name = "ACC_Continuous_" + Guid.NewGuid().ToString("N");
+        var profile = new StreamProfile(name, "", "Continuous recording", 15, new Resolution(1280, 720), "h264", null);
+
+        await service.CreateStreamProfilesAsync(device, new[] { profile }, CancellationToken.None);
+        var read = await service.TryGetStreamProfileAsync(device, name, CancellationToken.None);
+
+        Assert.Equal(("Continuous recording", 15, 1280, 720, "h264"), (read.Description, read.FrameRate, read.VideoResolution.Width, read.VideoResolution.Height, read.VideoEncoding));
+        Assert.Contains(name, (await service.GetStreamProfilesContainingNamesAsync(device, new[] { "ACC_" }, CancellationToken.None)).Select(p => p.Name));
+        await Assert.ThrowsAsync<VapixProtocolException>(() => service.CreateStreamProfilesAsync(device, new[] { profile }, CancellationToken.None));
     }
 
     private static PtzDevice Device(string password = "secret") => new PtzDevice(CameraId.NewId(), Serial, new NetworkCredential("root", password), 0);
