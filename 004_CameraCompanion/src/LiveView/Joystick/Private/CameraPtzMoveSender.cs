@@ -65,9 +65,7 @@ namespace CameraCompanion.LiveView.Joystick.Private
                 if (ptzCapabilities.IsPtzSupported || ptzCapabilities.IsZoomSupported)
                 {
                     var ptzDevice = new PtzDevice(camera.Id, camera.SerialNumber, camera.Credentials, camera.VideoSourceIndex);
-                    // The pan-tilt support flag goes into the parameter named isZoomSupported, so
-                    // zoom commands are sent only when pan-tilt is supported.
-                    await this.SendMovementsAsync(ptzDevice, movements, ptzCapabilities.IsPtzSupported, ct);
+                    await this.SendMovementsAsync(ptzDevice, movements, ptzCapabilities.IsZoomSupported, ct);
                 }
             }
             catch (OperationCanceledException)
