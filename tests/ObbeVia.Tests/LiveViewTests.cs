@@ -10,6 +10,8 @@ using Axis.Vapix;
 using Axis.Vapix.Ptz;
 using Axis.Vapix.Simulation;
 using StreamProfileClient = Axis.Vapix.StreamProfiles.StreamProfileClient;
+using ImageClient = Axis.Vapix.Image.ImageClient;
+using CameraCompanion.Wrappers.Vapix.Image.Private;
 using CameraCompanion.Media.StreamProfiles;
 using CameraCompanion.Media.StreamProfiles.Private;
 using CameraCompanion.Media.StreamProfiles.Resolutions;
@@ -66,6 +68,21 @@ public class LiveViewTests
     }
 
     private static PtzService Ptz(string serial = Serial, string address = "127.0.0.13") => new PtzService(new PtzClient(), Converter(serial, address));
+
+    [Fact]
+    public async Task SnapshotOfTheCameraComesAsJpegOfTheAskedResolution()
+    {
+        var converter = Converter("ACCC8E000012", "127.0.0.12");
+        var wrapper = new ImageClientWrapper(new ImageClient(), converter);
+        var source = await converter.ToVapixVideoSourceAsync(new CameraCompanion.Devices.Device("ACCC8E000012", new NetworkCredential("root", "pass")), 0);
+
+        using (var image = System.Drawing.Image.FromStream(new System.IO.MemoryStream(await wrapper.GetSnapshotAsync(source, false, CancellationToken.None, "1280x720"))))
+        {
+            Assert.Equal((1280, 720, System.Drawing.Imaging.ImageFormat.Jpeg.Guid), (image.Width, image.Height, image.RawFormat.Guid));
+        }
+
+        await Assert.ThrowsAsync<VapixProtocolException>(() => wrapper.GetSnapshotAsync(source, false, CancellationToken.None, "800x600"));
+    }
 
     [Fact]
     public async Task StreamProfilesCreatedOnTheCameraAreReadBack()
