@@ -13,6 +13,7 @@ using StreamProfileClient = Axis.Vapix.StreamProfiles.StreamProfileClient;
 using ImageClient = Axis.Vapix.Image.ImageClient;
 using CameraCompanion.Wrappers.Vapix.Image.Private;
 using CameraCompanion.Media.StreamProfiles;
+using CameraCompanion.Media.Streaming;
 using CameraCompanion.Media.StreamProfiles.Private;
 using CameraCompanion.Media.StreamProfiles.Resolutions;
 using CameraCompanion.Wrappers.Vapix.StreamProfiles.Private;
@@ -98,6 +99,12 @@ public class LiveViewTests
         Assert.Equal(("Continuous recording", 15, 1280, 720, "h264"), (read.Description, read.FrameRate, read.VideoResolution.Width, read.VideoResolution.Height, read.VideoEncoding));
         Assert.Contains(name, (await service.GetStreamProfilesContainingNamesAsync(device, new[] { "ACC_" }, CancellationToken.None)).Select(p => p.Name));
         await Assert.ThrowsAsync<VapixProtocolException>(() => service.CreateStreamProfilesAsync(device, new[] { profile }, CancellationToken.None));
+
+        // The live stream asks the camera for that profile by name (the builder the filter thread provider uses).
+        var connections = new DeviceConnectionInfoCache();
+        connections.AddOrUpdate(new DeviceConnectionInfo("ACCC8E000012", "127.0.0.12", new SecurityModeInfo(80, 443, SecurityModePolicies.Http)));
+        var url = await new RtspUrlBuilder(connections, null, null, null).CreateLiveUrlAsync("ACCC8E000012", 0, new LiveMediaConfiguration(read, audioDisabled: true));
+        Assert.Equal($"rtsp://127.0.0.12:80/axis-media/media.amp?camera=1&device=ACCC8E000012&audio=0&streamprofile={name}", url.ToString());
     }
 
     private static PtzDevice Device(string password = "secret") => new PtzDevice(CameraId.NewId(), Serial, new NetworkCredential("root", password), 0);
