@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Axis.Core;
@@ -14,9 +15,9 @@ namespace CameraCompanion.LiveView.DoorStation.Private
     {
         private const string DoorText = "door";
 
-        private readonly IOPortCache ioPortCache;
+        private readonly IIOPortCache ioPortCache;
 
-        public DoorStationPortFinder(IOPortCache ioPortCache)
+        public DoorStationPortFinder(IIOPortCache ioPortCache)
         {
             this.ioPortCache = ioPortCache;
         }
