@@ -62,7 +62,7 @@ namespace CameraCompanion.Recordings.Private
             Parameter.RequiresNotNull(onDevice);
             Parameter.RequiresNotNull(camera);
             Parameter.RequiresNotNullOrWhiteSpace(storageId);
-            Parameter.Requires(quality != StreamProfileQuality.None);
+            Parameter.Requires(quality != StreamProfileQuality.Unknown);
             Parameter.Requires(recordingMode != RecordingMode.None);
 
             // Grouping is used only when the configuring device differs from the camera's own

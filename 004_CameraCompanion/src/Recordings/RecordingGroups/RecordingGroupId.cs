@@ -121,7 +121,7 @@ namespace CameraCompanion.Recordings.RecordingGroups
             Parameter.RequiresNotNullOrWhiteSpace(camera.SerialNumber, nameof(camera.SerialNumber));
             // None is rejected because ToString would silently format it as Low, so the value
             // would not survive a round trip.
-            Parameter.Requires(quality != StreamProfileQuality.None, nameof(quality));
+            Parameter.Requires(quality != StreamProfileQuality.Unknown, nameof(quality));
             // ToString would format None as C, so it is rejected here for the same round-trip
             // reason.
             Parameter.Requires(recordingMode != RecordingMode.None, nameof(recordingMode));
@@ -143,7 +143,7 @@ namespace CameraCompanion.Recordings.RecordingGroups
             RecordingMode recordingMode)
         {
             Parameter.RequiresNotNullOrWhiteSpace(serialNumber, nameof(serialNumber));
-            Parameter.Requires(quality != StreamProfileQuality.None, nameof(quality));
+            Parameter.Requires(quality != StreamProfileQuality.Unknown, nameof(quality));
             Parameter.Requires(recordingMode != RecordingMode.None, nameof(recordingMode));
 
             return new RecordingGroupId(serialNumber, videoSourceIndex, quality, recordingMode);

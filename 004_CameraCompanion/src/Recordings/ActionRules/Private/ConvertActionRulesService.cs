@@ -113,7 +113,8 @@ namespace CameraCompanion.Recordings.ActionRules.Private
             // Detection areas are written before the rules that refer to them.
             await vmd4ConfigurationService.SetConfigurationsAsync(device, vmd4Configurations, ct);
 
-            await actionRuleService.UpdateActionRulesAsync(device, vmd4MotionActionRules, ct);
+            // The rules were read from the device that records the camera, so they are written back there.
+            await actionRuleService.UpdateActionRulesAsync(recordedVideoProviderService.GetDevice(device.SerialNumber), vmd4MotionActionRules, ct);
         }
 
         private async Task UpdateActionRulesToVmd3Async(Device device, bool isMultiplePortButNotMultipleView, CancellationToken ct)
@@ -121,7 +122,7 @@ namespace CameraCompanion.Recordings.ActionRules.Private
             var motionActionRulesToUpdate = (await GetMotionAndLowActionRulesAsync(device, ct)).Select(actionRule =>
                 ConvertActionRuleToUseVmd3Conditions(actionRule, isMultiplePortButNotMultipleView));
 
-            await actionRuleService.UpdateActionRulesAsync(device, motionActionRulesToUpdate, ct);
+            await actionRuleService.UpdateActionRulesAsync(recordedVideoProviderService.GetDevice(device.SerialNumber), motionActionRulesToUpdate, ct);
         }
 
         private async Task<IEnumerable<ActionRule>> GetMotionAndLowActionRulesAsync(Device device, CancellationToken ct)

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Drawing;
-using CameraCompanion.Recordings.MotionDetection.Private.Vmd2;
-using CameraCompanion.Recordings.MotionDetection.Private.Vmd3;
+using CameraCompanion.Recordings.MotionDetection.Vmd2;
+using CameraCompanion.Recordings.MotionDetection.Vmd3;
 
 namespace CameraCompanion.Recordings.MotionDetection.Private
 {

@@ -7,6 +7,7 @@ using Newtonsoft.Json.Linq;
 using CameraCompanion.Recordings.MotionDetection.Private.Vmd4;
 using CameraCompanion.Recordings.MotionDetection.Private.VmdLite;
 using Vmd4Configuration = CameraCompanion.Recordings.MotionDetection.Vmd4.Vmd4Configuration;
+using VmdLiteConfiguration = CameraCompanion.Recordings.MotionDetection.Private.VmdLite.VmdLiteConfiguration;
 
 namespace CameraCompanion.Recordings.MotionDetection.Private
 {
