@@ -14,7 +14,7 @@ namespace Axis.Vapix
     }
 
     /// <summary>The device answered, but with an error for this request.</summary>
-    public class VapixProtocolException : VapixException
+    public partial class VapixProtocolException : VapixException
     {
         public VapixProtocolException(string message, HttpStatusCode statusCode = HttpStatusCode.BadRequest, Exception innerException = null)
             : base(message, innerException)

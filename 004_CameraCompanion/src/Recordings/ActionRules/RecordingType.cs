@@ -12,6 +12,8 @@ namespace CameraCompanion.Recordings.ActionRules
         Vmd2,
         Vmd3,
         Vmd4,
-        VmdUniversal
+        VmdUniversal,
+        // The default motion rules name the device's motion analytics so; it is the universal VMD trigger.
+        Analytics = VmdUniversal
     }
 }

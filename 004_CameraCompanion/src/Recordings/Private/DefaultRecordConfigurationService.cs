@@ -63,7 +63,7 @@ namespace CameraCompanion.Recordings.Private
             Parameter.RequiresNotNull(camera);
             Parameter.RequiresNotNullOrWhiteSpace(storageId);
             Parameter.Requires(quality != StreamProfileQuality.Unknown);
-            Parameter.Requires(recordingMode != RecordingMode.None);
+            Parameter.Requires(recordingMode != RecordingMode.Unknown);
 
             // Grouping is used only when the configuring device differs from the camera's own
             // device and reports the recording-group API; a camera configured on itself never gets

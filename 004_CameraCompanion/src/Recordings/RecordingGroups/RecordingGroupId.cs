@@ -124,7 +124,7 @@ namespace CameraCompanion.Recordings.RecordingGroups
             Parameter.Requires(quality != StreamProfileQuality.Unknown, nameof(quality));
             // ToString would format None as C, so it is rejected here for the same round-trip
             // reason.
-            Parameter.Requires(recordingMode != RecordingMode.None, nameof(recordingMode));
+            Parameter.Requires(recordingMode != RecordingMode.Unknown, nameof(recordingMode));
 
             return new RecordingGroupId(camera.SerialNumber, camera.VideoSourceIndex, quality, recordingMode);
         }
@@ -144,7 +144,7 @@ namespace CameraCompanion.Recordings.RecordingGroups
         {
             Parameter.RequiresNotNullOrWhiteSpace(serialNumber, nameof(serialNumber));
             Parameter.Requires(quality != StreamProfileQuality.Unknown, nameof(quality));
-            Parameter.Requires(recordingMode != RecordingMode.None, nameof(recordingMode));
+            Parameter.Requires(recordingMode != RecordingMode.Unknown, nameof(recordingMode));
 
             return new RecordingGroupId(serialNumber, videoSourceIndex, quality, recordingMode);
         }

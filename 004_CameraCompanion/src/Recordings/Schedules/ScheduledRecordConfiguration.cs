@@ -21,7 +21,7 @@ namespace CameraCompanion.Recordings.Schedules
             IEnumerable<string> activeScheduleIds,
             int preBuffer,
             int postBuffer,
-            IEnumerable<EventDescription> conditionDescriptions,
+            IEnumerable<EventDescription> conditionDescriptions = null,
             RecordingGroupId? recordingGroupId = null)
         {
             RecordingType = recordingType;
