@@ -14,11 +14,114 @@ namespace ObbeVia.Tests
     using CameraCompanion.Recordings.Playback;
     using CameraCompanion.Recordings.Playback.Scheduling;
     using CameraCompanion.Recordings.Timeline;
+    using CameraCompanion.Cameras.Private;
+    using CameraCompanion.Devices;
+    using CameraCompanion.Devices.Cache;
+    using CameraCompanion.Devices.DeviceConnection;
+    using CameraCompanion.Devices.DeviceConnection.Private;
+    using CameraCompanion.Recordings.MotionDetection.Private.Vmd4;
+    using CameraCompanion.Recordings.MotionDetection.Private.VmdLite;
+    using CameraCompanion.Recordings.MotionDetection.Vmd4;
+    using CameraCompanion.Recordings.Schedules;
+    using CameraCompanion.Recordings.Schedules.Private;
+    using CameraCompanion.SecurityMode;
+    using CameraCompanion.Settings;
+    using CameraCompanion.Wrappers.Vapix.ActionRules.Private;
+    using CameraCompanion.Wrappers.Vapix.Vmd.Private;
+    using Common.Settings;
     using Xunit;
+    using Point = System.Windows.Point;
 
     public class RecordingsTests
     {
         private static readonly VapixDevice Camera = new VapixDevice("127.0.0.11", 80, new NetworkCredential("root", "pass"));
+
+        private const string Serial = "ACCC8E000011";
+        private static readonly NetworkCredential Root = new NetworkCredential("root", "pass");
+        private static readonly CameraCompanion.Cameras.Camera Cam = new CameraCompanion.Cameras.Camera(CameraId.NewId(), "Door", Serial, Root, 0);
+
+        private class UseHttp : ApplicationSetting<bool>, IUseHttpSetting
+        {
+            public UseHttp() : base(false) { }
+        }
+
+        private class Store : ISettingsService
+        {
+            private readonly Dictionary<object, object> values = new Dictionary<object, object>();
+
+            public T ReadSetting<T>(IReadSetting<T> setting, T defaultValue) => values.TryGetValue(setting, out var v) ? (T)v : defaultValue;
+
+            public void WriteSetting<T>(IReadSetting<T> setting, T value) => values[setting] = value;
+        }
+
+        /// <summary>The device facts the program reads from the camera's parameters (that cache is not built yet): one view, one port.</summary>
+        private class SingleSource : IDeviceInfoCache
+        {
+            public Task<DeviceInfo> GetDeviceInfoAsync(string serialNumber) => Task.FromResult(new DeviceInfo("M3106-L Mk II", false, false, 1, "9A1", CameraCompanion.Devices.ProductInfo.ProductType.Camera));
+
+            public Task<DeviceInfo> GetDeviceInfoAsync(Device device) => GetDeviceInfoAsync(device.SerialNumber);
+        }
+
+        /// <summary>The program's conversion from a device to the simulated camera at its known address.</summary>
+        private static ToVapixDeviceConverter Converter()
+        {
+            var cache = new DeviceConnectionInfoCache();
+            cache.AddOrUpdate(new DeviceConnectionInfo(Serial, "127.0.0.11", new SecurityModeInfo(80, 443, SecurityModePolicies.Http | SecurityModePolicies.Https)));
+            var useHttp = new UseHttp();
+            useHttp.SetSettingsService(new Store());
+            return new ToVapixDeviceConverter(new Lazy<IConnectionInfoProvider>(() => new ConnectionInfoProvider(cache, new DeviceConnectionInfoConverter(null, null, null))), null, useHttp);
+        }
+
+        [Fact]
+        public async Task AWeeklyScheduleIsWrittenToTheDeviceAndReadBack()
+        {
+            SimulatedDevices.Reset();
+            var service = new RecordScheduleService(new ActionRuleClientWrapper(new Axis.Vapix.ActionRules.ActionRuleClient(), Converter()),
+                new Rfc5545VeventConverter(new Rfc5545DateTimeConverter(), new Rfc5544RecurrenceRuleConverter()), null, new SingleSource());
+            var days = new System.Collections.ObjectModel.ReadOnlyCollection<DayOfWeek>(new[] { DayOfWeek.Monday, DayOfWeek.Friday });
+
+            var id = await service.AddRecordScheduleAsync(Cam.Device, new WeeklySchedule("Office", TimeSpan.FromHours(8), TimeSpan.FromHours(17.5), days, null));
+            var read = (await service.ListRecordSchedulesAsync(Cam.Device, CancellationToken.None)).Single();
+
+            Assert.Equal((id, "Office", TimeSpan.FromHours(8), TimeSpan.FromHours(17.5)), (read.Id, read.Name, read.StartTime, read.EndTime));
+            Assert.Equal(days, read.Days);
+            await service.RemoveRecordScheduleAsync(Cam.Device, id);
+            Assert.Empty(await service.ListRecordSchedulesAsync(Cam.Device, CancellationToken.None));
+        }
+
+        [Fact]
+        public async Task Vmd4AreasAndFiltersAreWrittenToTheCameraAndReadBack()
+        {
+            SimulatedDevices.Reset();
+            var service = new Vmd4ConfigurationService(new Vmd4ClientWrapper(new Axis.Vapix.Vmd.Vmd4Client(), Converter()), new SingleSource());
+            var area = new[] { new Point(-0.5, -0.5), new Point(0.5, -0.5), new Point(0.5, 0.5), new Point(-0.5, 0.5) };
+            var exclude = new[] { new[] { new Point(0, 0), new Point(0.25, 0), new Point(0.25, 0.25) } };
+
+            await service.AddConfigurationAsync(Cam, new Vmd4Configuration(area, exclude, 3, 6, 12, 7, true, false, true), CancellationToken.None);
+            var read = await service.GetConfigurationAsync(Cam, CancellationToken.None);
+
+            Assert.Equal(area, read.DetectionArea);
+            Assert.Equal(exclude, read.ExcludeAreas.Select(a => a.ToArray()));
+            Assert.Equal((3, 6, 12, 7, true, false, true), (read.ShortLivedObjectsTime, read.SmallObjectsHeight, read.SmallObjectsWidth, read.SwayingObjectsDistance, read.ShortLivedObjectsFilterEnabled, read.SmallObjectsFilterEnabled, read.SwayingObjectsFilterEnabled));
+        }
+
+        [Fact]
+        public async Task VmdLiteGetsItsDefaultOnceAndKeepsWhatIsSetAfterwards()
+        {
+            SimulatedDevices.Reset();
+            var service = new VmdLiteConfigurationService(new VmdLiteClientWrapper(new Axis.Vapix.Vmd.VmdLiteClient(), Converter()));
+            var box = new[] { new Point(-0.4, -0.4), new Point(0.4, -0.4), new Point(0.4, 0.4), new Point(-0.4, 0.4) };
+
+            await service.AddDefaultConfigurationIfMissingAsync(Cam, CancellationToken.None);
+            var initial = await service.GetConfigurationAsync(Cam, CancellationToken.None);
+            await service.SetConfigurationAsync(Cam, new VmdLiteConfiguration(box, new IEnumerable<Point>[0], 4, 8, 9, true, true), CancellationToken.None);
+            await service.AddDefaultConfigurationIfMissingAsync(Cam, CancellationToken.None);
+            var read = await service.GetConfigurationAsync(Cam, CancellationToken.None);
+
+            Assert.Equal(VmdLiteConfigurationHelper.DefaultVmdLiteConfiguration.DetectionArea, initial.DetectionArea);
+            Assert.Equal(box, read.DetectionArea);
+            Assert.Equal((4, 8, 9), (read.ShortLivedObjectsTime, read.SmallObjectsHeight, read.SmallObjectsWidth));
+        }
 
         [Fact]
         public async Task OneDaysRecordingsOfACameraAreScheduledOntoTheTimeline()

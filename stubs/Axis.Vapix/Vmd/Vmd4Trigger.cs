@@ -3,10 +3,11 @@
 namespace Axis.Vapix.Vmd
 {
     using System.Collections.Generic;
+    using Newtonsoft.Json;
 
     public class Vmd4Trigger
     {
-        public Vmd4Trigger(string type, IList<List<double>> triggerData)
+        public Vmd4Trigger(string type, [JsonProperty("Data")] IList<List<double>> triggerData)
         {
             Type = type;
             Data = triggerData;
