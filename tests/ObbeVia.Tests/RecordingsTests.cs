@@ -129,9 +129,7 @@ namespace ObbeVia.Tests
             SimulatedDevices.Reset();
             var day = DateTime.UtcNow.Date.AddDays(-1);
             var interval = new DateTimeInterval(day, day.AddDays(1));
-            var listed = await new RecordingClient().ListRecordingsAsync(Camera, new SearchOptions(startTime: interval.Start, endTime: interval.End), CancellationToken.None);
-            var recordings = listed.Select(r => new Recording(r.RecordingId, r.DiskId, r.VideoInfo.Width, r.VideoInfo.Height, 25f, r.StartTime.Value, r.StopTime.Value, RecordingCategory.Continuous, r.Status, r.Locked))
-                .TrimOverlappingRecordings().ToList();
+            var recordings = await ListedAsync(interval);
             Assert.NotEmpty(recordings);
 
             var aggregator = new ScheduleAggregator(new RecordingScheduler(new RecordingClipComparer()), clips => new Schedule(clips));
@@ -145,6 +143,54 @@ namespace ObbeVia.Tests
             var covered = schedule.TimelineClips.Sum(c => c.ClipLength.Ticks);
             Assert.Equal(recordings.Sum(r => (Math.Min(r.StopTime.Ticks, interval.End.Ticks) - Math.Max(r.StartTime.Ticks, interval.Start.Ticks))), covered);
             Assert.True(schedule.IsPositionWithinAnyRecording(recordings[0].StartTime.AddSeconds(1)));
+        }
+
+        private static async Task<List<Recording>> ListedAsync(DateTimeInterval interval)
+        {
+            var listed = await new RecordingClient().ListRecordingsAsync(Camera, new SearchOptions(startTime: interval.Start, endTime: interval.End), CancellationToken.None);
+            return listed.Select(r => new Recording(r.RecordingId, r.DiskId, r.VideoInfo.Width, r.VideoInfo.Height, 25f, r.StartTime.Value, r.StopTime.Value, RecordingCategory.Continuous, r.Status, r.Locked))
+                .TrimOverlappingRecordings().ToList();
+        }
+
+        /// <summary>Hands the simulated camera's recordings to search subscribers as the program's search service does (that one is not built yet).</summary>
+        private class DaySearch : IRecordingSearchService
+        {
+            public event EventHandler<SearchStartedEventArgs> SearchStarted;
+
+            public void Search(DateTimeInterval interval, CancellationToken ct)
+                => SearchStarted?.Invoke(this, new SearchStartedEventArgs(new Dictionary<CameraId, Task<RecordingSearchResult>> { [Cam.Id] = ListedAsync(interval).ContinueWith(t => new RecordingSearchResult(Cam.Id, interval, t.Result)) }, DateTime.UtcNow, interval));
+        }
+
+        [Fact]
+        public async Task ASearchIsHandedToTheSchedulesAndPlayedOnTheClockRecordingByRecording()
+        {
+            SimulatedDevices.Reset();
+            var day = DateTime.UtcNow.Date.AddDays(-1);
+            var clock = new ClockService();
+            var search = new DaySearch();
+            var aggregator = new ScheduleAggregator(new RecordingScheduler(new RecordingClipComparer()), clips => new Schedule(clips));
+            PlaybackService playback = null;
+            playback = new PlaybackService(new ScheduleService(aggregator, search, new Lazy<IPlaybackService>(() => playback)), clock);
+            var triggers = new List<ScheduleTriggeredEventArgs>();
+            var started = new TaskCompletionSource<bool>();
+            playback.ScheduleTriggered += (s, e) => { triggers.Add(e); if (e.Trigger == ScheduleTrigger.StartPlayback) started.TrySetResult(true); };
+
+            playback.SetSelectedCamera(Cam);
+            Assert.Equal(ScheduleTrigger.NoRecordingAvailable, triggers.Single().Trigger);
+            search.Search(new DateTimeInterval(day, day.AddDays(1)), CancellationToken.None);
+            await started.Task;
+            var clips = aggregator.TryGetSchedule(Cam.Id).TimelineClips;
+            Assert.Equal((clips[0], clips[0].ClipStartTime), (triggers.Last().RecordingClip, triggers.Last().PlaybackStart));
+
+            var seek = clips[1].ClipStartTime.AddSeconds(30);
+            clock.MoveToPosition(seek);
+            Assert.Equal((clips[1], seek), (triggers.Last().RecordingClip, triggers.Last().PlaybackStart));
+            playback.JumpForward();
+            Assert.Equal(seek.AddSeconds(10), triggers.Last().PlaybackStart);
+            playback.NotifyPlaybackEnded();
+            Assert.Equal((clips[2], true), (triggers.Last().RecordingClip, triggers.Last().IsContinuation));
+            clock.MoveToPosition(clips.Last().ClipStopTime.AddMinutes(1));
+            Assert.Equal(ScheduleTrigger.NoRecordingAvailable, triggers.Last().Trigger);
         }
 
         [Fact]
