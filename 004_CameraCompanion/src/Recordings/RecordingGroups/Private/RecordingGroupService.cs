@@ -15,7 +15,7 @@ namespace CameraCompanion.Recordings.RecordingGroups.Private
     using CameraCompanion.Recordings.ActionRules;
     using CameraCompanion.Recordings.MotionDetection;
     using CameraCompanion.Wrappers.Vapix.RecordingGroups;
-    using Common.Extensions;
+    using global::Common.Extensions;
 
     /// <summary>
     /// Creates, updates or deletes the four recording groups of a camera (high and low quality,

@@ -13,7 +13,7 @@ namespace CameraCompanion.Recordings.Schedules.Private
     using CameraCompanion.Recordings.RecordedVideoProvider;
     using CameraCompanion.Wrappers.Vapix.ActionRules;
     using CameraCompanion.Wrappers.Vapix.Application;
-    using Common.Extensions;
+    using global::Common.Extensions;
     using System;
     using System.ComponentModel;
     using System.Threading;

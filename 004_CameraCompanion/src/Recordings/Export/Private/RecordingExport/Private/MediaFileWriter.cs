@@ -13,7 +13,7 @@ namespace CameraCompanion.Recordings.Export.Private.RecordingExport.Private
 
     using CameraCompanion.Cameras;
 
-    using Common.Extensions;
+    using global::Common.Extensions;
 
     using FileFormat = AXISFILEWRITERLib.FileFormat;
     using StreamType = AXISFILEWRITERLib.StreamType;
