@@ -19,6 +19,7 @@ namespace ObbeVia.Tests
     using CameraCompanion.Devices.Cache;
     using CameraCompanion.Devices.DeviceConnection;
     using CameraCompanion.Devices.DeviceConnection.Private;
+    using CameraCompanion.Recordings.Export.Private.RecordingExport.Private;
     using CameraCompanion.Recordings.MotionDetection.Private.Vmd4;
     using CameraCompanion.Recordings.MotionDetection.Private.VmdLite;
     using CameraCompanion.Recordings.MotionDetection.Vmd4;
@@ -191,6 +192,29 @@ namespace ObbeVia.Tests
             Assert.Equal((clips[2], true), (triggers.Last().RecordingClip, triggers.Last().IsContinuation));
             clock.MoveToPosition(clips.Last().ClipStopTime.AddMinutes(1));
             Assert.Equal(ScheduleTrigger.NoRecordingAvailable, triggers.Last().Trigger);
+        }
+
+        [Fact]
+        public async Task AnExportSpanTakesTheClipsRecordedWithinItOnceTheSearchIsDone()
+        {
+            SimulatedDevices.Reset();
+            var day = DateTime.UtcNow.Date.AddDays(-1);
+            var search = new DaySearch();
+            var aggregator = new ScheduleAggregator(new RecordingScheduler(new RecordingClipComparer()), clips => new Schedule(clips));
+            var export = new RecordingClipService(search, aggregator);
+            new ScheduleService(aggregator, search, new Lazy<IPlaybackService>(() => null));
+            var completed = new TaskCompletionSource<bool>();
+            aggregator.SearchStatusUpdated += (s, e) => { if (e.SearchStatus == SearchStatus.Completed) completed.TrySetResult(true); };
+
+            search.Search(new DateTimeInterval(day, day.AddDays(1)), CancellationToken.None);
+            await completed.Task;
+            var recorded = aggregator.TryGetSchedule(Cam.Id).TimelineClips;
+            var span = new DateTimeInterval(recorded[0].ClipStartTime.AddSeconds(10), recorded[1].ClipStartTime.AddSeconds(20));
+            var clips = export.GetExportClipsWithinInterval(Cam.Id, span).ToList();
+
+            Assert.True(export.CanExport(Cam.Id, span));
+            Assert.Equal((span.Start, span.End), (clips.First().ClipStartTime, clips.Last().ClipStopTime));
+            Assert.False(export.CanExport(CameraId.NewId(), span));
         }
 
         [Fact]
