@@ -1,4 +1,3 @@
-using Axis.Core.Logging.Extensions;
 using Common.Settings;
 using static System.FormattableString;
 
@@ -19,7 +18,6 @@ namespace CameraCompanion.Recordings.ActionRules
     using Axis.Vapix.ActionRules.Events;
     using Cameras;
     using Media.StreamProfiles;
-    using PirMotion;
     using RecordingGroups;
     using static Axis.Vapix.ActionRules.TopicFilter;
     using Action = Axis.Vapix.ActionRules.Actions.Action;
