@@ -19,7 +19,13 @@ namespace ObbeVia.Tests
     using CameraCompanion.Devices.Cache;
     using CameraCompanion.Devices.DeviceConnection;
     using CameraCompanion.Devices.DeviceConnection.Private;
+    using CameraCompanion.Devices.CollectionChanges.Private;
+    using CameraCompanion.Recordings.ActionRules;
+    using CameraCompanion.Recordings.ActionRules.Private;
     using CameraCompanion.Recordings.Export.Private.RecordingExport.Private;
+    using CameraCompanion.Recordings.RecordedVideoProvider.Private;
+    using CameraCompanion.Sites.Private;
+    using CameraCompanion.Sites.Private.NorraRia;
     using CameraCompanion.Recordings.MotionDetection.Private.Vmd4;
     using CameraCompanion.Recordings.MotionDetection.Private.VmdLite;
     using CameraCompanion.Recordings.MotionDetection.Vmd4;
@@ -55,6 +61,18 @@ namespace ObbeVia.Tests
             public void WriteSetting<T>(IReadSetting<T> setting, T value) => values[setting] = value;
         }
 
+        // The program's settings of this kind (Settings/ApplicationSettings.cs) are not built yet; same base and default.
+        private class SiteName : ProductSetting<string>, IDefaultSiteName
+        {
+            public SiteName() : base(CameraCompanion.Properties.Resources.Default_CameraCompanion_Site_Name) { }
+        }
+
+        private static T With<T>(T setting) where T : ISetting
+        {
+            setting.SetSettingsService(new Store());
+            return setting;
+        }
+
         /// <summary>The device facts the program reads from the camera's parameters (that cache is not built yet): one view, one port.</summary>
         private class SingleSource : IDeviceInfoCache
         {
@@ -88,6 +106,29 @@ namespace ObbeVia.Tests
             Assert.Equal(days, read.Days);
             await service.RemoveRecordScheduleAsync(Cam.Device, id);
             Assert.Empty(await service.ListRecordSchedulesAsync(Cam.Device, CancellationToken.None));
+        }
+
+        [Fact]
+        public async Task AScheduledContinuousRecordingIsWrittenAsAnActionRuleAndParsedBack()
+        {
+            SimulatedDevices.Reset();
+            var ct = CancellationToken.None;
+            var wrapper = new ActionRuleClientWrapper(new Axis.Vapix.ActionRules.ActionRuleClient(), Converter());
+            // No site is open, so the camera stores its own video.
+            var provider = new RecordedVideoProviderService(new ConnectSiteService(new SiteName(), new SiteNameHelper(), new ConnectSiteListSettingService(), null, null, null), null, new DeviceCollectionChangeMediator(), null);
+            var names = new RecordActionRuleNameBuilder(With(new CameraContinuousActionName()), With(new CameraMotionActionName()), With(new CameraContinuousActionRuleName()), With(new CameraMotionActionRuleName()), With(new CameraLowQualityActionRuleName()), provider);
+            var schedules = new RecordScheduleService(wrapper, new Rfc5545VeventConverter(new Rfc5545DateTimeConverter(), new Rfc5544RecurrenceRuleConverter()), names, new SingleSource());
+            var scheduleId = await schedules.AddRecordScheduleAsync(Cam.Device, new WeeklySchedule("Nights", TimeSpan.FromHours(1), TimeSpan.FromHours(5), new System.Collections.ObjectModel.ReadOnlyCollection<DayOfWeek>(new[] { DayOfWeek.Sunday }), null));
+
+            var rule = new RecordActionRuleBuilder(names, new RuleConditionExistService(), null, With(new DefaultMotionDetectionBufferDurations()))
+                .CreateActionRule(Serial, 0, false, false, await wrapper.GetEventDescriptionsAsync(Cam.Device, ct), (await wrapper.GetActionTemplateIdsAsync(Cam.Device, ct)).ToList(), RecordingType.Continuous, "SD_DISK", "Quality", true, scheduleId);
+            await wrapper.AddActionRuleAsync(Cam.Device, rule, ct);
+            var read = await new RecordActionRuleParser(names, null).ParseContinuousActionRuleAsync(Serial, await wrapper.ListActionRulesAsync(Cam.Device, ct), 0, false, false);
+
+            Assert.Equal(Serial, provider.Get(Serial));
+            Assert.Equal((RecordingType.Continuous, "SD_DISK", true, "Quality", 0, 0), (read.RecordingType, read.StorageId, read.IsEnabled, read.StreamProfileName, read.PreBuffer, read.PostBuffer));
+            Assert.Equal(new[] { scheduleId }, read.ActiveScheduleIds);
+            Assert.Empty(await schedules.GetOtherVideoSourcesActiveScheduleIdsAsync(Cam.Device, Cam, ct));
         }
 
         [Fact]
