@@ -45,7 +45,7 @@ internetSiteSerializable.Version,
 internetSiteSerializable.LocalVersion,
 internetSiteSerializable.Name,
 internetSiteSerializable.CreatedDate,
-internetSiteSerializable.Cameras.List.Select(c => new InternetCamera(c)).ToList(),
+internetSiteSerializable.Cameras.List.Select(c => new InternetCamera(c.SerialNumber, c.Name, c.VideoSourceIndex, c.ManualAddress, c.ManualPort, new HttpsConfiguration(c.HttpsConfiguration), c.HostName, c.LocalAddress, c.LocalPort, c.ExternalAddress, c.ExternalPort, c.Links.Select(l => l.ToCameraLink()).ToList())).ToList(),
 internetSiteSerializable.NonCameraDevices.List.Select(nonCameraDevice => new NonCameraDevice(nonCameraDevice)).ToList(),
 internetSiteSerializable.CertificateList.List.Select(cert => new CertificateInfo(cert)).ToList())
 {

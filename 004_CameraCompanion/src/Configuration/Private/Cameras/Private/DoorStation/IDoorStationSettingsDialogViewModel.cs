@@ -1,4 +1,3 @@
-using CameraCompanion.Resources.Private.Constants;
 using Axis.UI.Mvvm;
 
 namespace CameraCompanion.Configuration.Private.Cameras.Private.DoorStation

@@ -1,7 +1,7 @@
 using System.Threading.Tasks;
 using CameraCompanion.Devices.IOPorts;
 
-namespace CameraCompanion.LiveView.DoorStation.Private
+namespace CameraCompanion.LiveView.DoorStation
 {
     internal interface IDoorStationPortFinder
     {
