@@ -3,12 +3,12 @@ using Axis.Core.Contracts;
 using CameraCompanion.Devices;
 using CameraCompanion.Devices.ProductInfo;
 
-namespace CameraCompanion.Cameras.AddCameras.Private
+namespace CameraCompanion.Cameras.AddCameras
 {
     /// <summary>
     /// An immutable description of a device that is about to be added as a camera.
     /// </summary>
-    internal class AddCameraInfo
+    internal partial class AddCameraInfo
     {
         public AddCameraInfo(
             string address,
@@ -72,6 +72,7 @@ namespace CameraCompanion.Cameras.AddCameras.Private
                   addCameraInfo.ProductType,
                   isAddedFromOtherSite)
         {
+            CopyConnection(addCameraInfo);
         }
 
         public string Address { get; }

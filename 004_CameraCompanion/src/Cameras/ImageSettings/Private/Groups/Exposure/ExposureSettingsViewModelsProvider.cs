@@ -1,7 +1,7 @@
 using CameraCompanion.Cameras.ImageSettings.Private.Controls;
 using CameraCompanion.Cameras.ImageSettings.Private.SettingTypes;
 using CameraCompanion.Properties;
-using CameraCompanion.Utility;
+using CameraCompanion.Cameras.ImageSettings.Private.Translation;
 
 namespace CameraCompanion.Cameras.ImageSettings.Private.Groups.Exposure
 {

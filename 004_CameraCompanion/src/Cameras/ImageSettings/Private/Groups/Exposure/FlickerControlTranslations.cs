@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using CameraCompanion.Cameras.ImageSettings.Private.Translation;
-using CameraCompanion.Utility;
+using CameraCompanion.Cameras.ImageSettings.Private.Translation;
 using CameraCompanion.Properties;
 
 namespace CameraCompanion.Cameras.ImageSettings.Private.Groups.Exposure
