@@ -143,5 +143,60 @@ namespace ObbeVia.Tests
                 File.Delete(path);
             }
         }
+            private class UseHttp : Common.Settings.ApplicationSetting<bool>, CameraCompanion.Devices.DeviceConnection.IUseHttpSetting
+        {
+            public UseHttp() : base(false) => SetSettingsService(new Store());
+        }
+
+        private class Store : Common.Settings.ISettingsService
+        {
+            private readonly System.Collections.Generic.Dictionary<object, object> values = new System.Collections.Generic.Dictionary<object, object>();
+
+            public T ReadSetting<T>(Common.Settings.IReadSetting<T> setting, T defaultValue) => values.TryGetValue(setting, out var v) ? (T)v : defaultValue;
+
+            public void WriteSetting<T>(Common.Settings.IReadSetting<T> setting, T value) => values[setting] = value;
+        }
+
+        [Fact]
+        public async Task FirmwareUpgrade_FileForCameraAndRecorder_UpgradesBothAndTheOtherCameraRefusesIt()
+        {
+            SimulatedDevices.Reset();
+            var bytes = Encoding.ASCII.GetBytes("xx JFFSID=\"id-P1-10.12.300-4\" xx".PadRight(0x300, '\0') + "9A1:R01".PadRight(8, '\0') + new string('\0', 16));
+            var path = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllBytes(path, bytes);
+                FirmwareFileInfo file = await new FirmwareFileInfoReader(new FirmwareFileInfoService()).GetFirmwareFileInfoAsync(path, None);
+                var cache = new CameraCompanion.Devices.DeviceConnection.Private.DeviceConnectionInfoCache();
+                foreach (var d in SimulatedDevices.All)
+                {
+                    cache.AddOrUpdate(new CameraCompanion.Devices.DeviceConnection.DeviceConnectionInfo(d.SerialNumber, d.Address, new CameraCompanion.SecurityMode.SecurityModeInfo(80, 443, CameraCompanion.SecurityMode.SecurityModePolicies.Http)));
+                }
+
+                var converter = new CameraCompanion.Cameras.ToVapixDeviceConverter(
+                    new Lazy<CameraCompanion.Devices.DeviceConnection.IConnectionInfoProvider>(() => new CameraCompanion.Devices.DeviceConnection.Private.ConnectionInfoProvider(cache, new CameraCompanion.Devices.DeviceConnection.Private.DeviceConnectionInfoConverter(null, null, null))),
+                    null,
+                    new UseHttp());
+                var upgrade = new CameraCompanion.Wrappers.Vapix.FirmwareUpgrade.Private.FirmwareUpgradeClientWrapper(new Axis.Vapix.FirmwareUpgrade.FirmwareUpgradeClient(), converter);
+
+                foreach (var d in new[] { "127.0.0.11", "127.0.0.12", "127.0.0.19" }.Select(SimulatedDevices.TryFind))
+                {
+                    using (var image = File.OpenRead(path))
+                    {
+                        bool fits = file.HardwareIds.Any(id => id.IsPrimaryIdEqual(new HardwareId(d.HardwareId)));
+                        Assert.Equal(fits, await upgrade.StartFirmwareUpgradeAsync(new Device(d.SerialNumber, new NetworkCredential("root", "pass")), image, None));
+                    }
+                }
+
+                Assert.Equal(file.FirmwareVersion, SimulatedDevices.TryFind("127.0.0.11").Firmware);
+                Assert.Equal("10.12.300", SimulatedDevices.TryFind("127.0.0.19").Firmware);
+                Assert.Equal(1, SimulatedDevices.TryFind("127.0.0.19").RestartCount);
+                Assert.Equal("11.0.89", SimulatedDevices.TryFind("127.0.0.12").Firmware);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
     }
 }

@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using Axis.Core.Contracts;
 using Axis.Core.DependencyInjection;
 using Axis.Core.Logging;
-using Axis.Web.Firmware;
+using Axis.Web.FirmwareLegacy;
 using CameraCompanion.SignIn.OAuth;
 using JetBrains.Annotations;
 

@@ -3,7 +3,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Axis.Core.Async;
 using Axis.UI.Mvvm;
-using Axis.Web.Firmware;
+using Axis.Web.FirmwareLegacy;
 using CameraCompanion.Cameras;
 using CameraCompanion.Common.UI.Controls.Messages;
 using CameraCompanion.Common.UI.Progress;

@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using Axis.Core.Contracts;
 using Axis.Core.Logging;
 using Axis.Web;
-using Axis.Web.Firmware;
+using Axis.Web.FirmwareLegacy;
 using CameraCompanion.Cameras;
 using CameraCompanion.RemoteAccess;
 using CameraCompanion.SignIn.OAuth;

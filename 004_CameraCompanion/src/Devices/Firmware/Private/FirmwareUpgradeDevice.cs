@@ -1,5 +1,5 @@
 using Axis.Core.Contracts;
-using Axis.Web.Firmware;
+using Axis.Web.FirmwareLegacy;
 using CameraCompanion.Devices.ProductInfo;
 
 namespace CameraCompanion.Devices.Firmware.Private

@@ -3,7 +3,7 @@ namespace CameraCompanion.Devices.Firmware.Private
     using System.IO;
     using System.Threading.Tasks;
 
-    using Axis.Web.Firmware;
+    using Axis.Web.FirmwareLegacy;
 
     /// <summary>
     /// Stores, opens, renames and removes downloaded firmware files, kept per model name.

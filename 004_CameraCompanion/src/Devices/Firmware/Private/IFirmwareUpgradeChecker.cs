@@ -1,6 +1,6 @@
 using System.Threading;
 using System.Threading.Tasks;
-using Axis.Web.Firmware;
+using Axis.Web.FirmwareLegacy;
 using CameraCompanion.Cameras;
 
 namespace CameraCompanion.Devices.Firmware.Private

@@ -3,7 +3,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Axis.Core.Contracts;
 using Axis.Core.Logging;
-using Axis.Web.Firmware;
+using Axis.Web.FirmwareLegacy;
 using Axis.Web.OAuth;
 using JetBrains.Annotations;
 

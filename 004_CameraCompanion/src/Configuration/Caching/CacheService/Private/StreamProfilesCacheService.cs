@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Axis.Core.CodingStandards;
 using Axis.Vapix;
 using CameraCompanion.Cameras;
 using Common.Extensions;

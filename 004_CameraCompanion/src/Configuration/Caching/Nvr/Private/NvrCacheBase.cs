@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Threading;
 using System.Threading.Tasks;
-using Axis.Core.CodingStandards;
 using Axis.Core.Contracts;
 using Axis.Core.Logging;
 using CameraCompanion.Common.Service.Cache;

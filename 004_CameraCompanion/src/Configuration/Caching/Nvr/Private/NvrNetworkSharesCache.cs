@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
-using Axis.Core.CodingStandards;
 using Axis.Core.DependencyInjection;
 using Axis.Core.Logging;
 using CameraCompanion.Common.Service.Cache;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Axis.Core.CodingStandards;
 using Axis.Core.Contracts;
 using Axis.Core.DependencyInjection;
 using Axis.Vapix;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
-using Axis.Core.CodingStandards;
 using Axis.Core.DependencyInjection;
 using Axis.Core.Logging;
 using Axis.Vapix.Recordings.Storage;
