@@ -36,7 +36,7 @@ namespace CameraCompanion.Devices.Https.Private
             var deviceConnectionInfo = await _deviceConnectionInfoCache.GetAsync(serialNumber);
             // Security mode is a flag set, so HTTPS counts as on even when combined with other
             // modes.
-            return deviceConnectionInfo.SecurityMode.HasFlag(Axis.Vapix.VapixSecurityMode.Https) ? HttpsStatus.On : HttpsStatus.Off;
+            return deviceConnectionInfo.SecurityMode.HasFlag(Axis.Vapix.VapixSecurityMode.Https) ? HttpsStatus.Enabled : HttpsStatus.Disabled;
         }
     }
 }

@@ -139,9 +139,9 @@ namespace CameraCompanion.Devices.Restore.Private
 			var securityModeInfo = connectionInfo.SecurityModeInfo;
 			// Only the policies are replaced; other fields of the security mode info are carried
 			// over.
-			var newModeInfo = securityModeInfo.With(policies: SecurityModePolicies.Http);
+			var newModeInfo = securityModeInfo.With(securityModePolicies: SecurityModePolicies.Http);
 
-			var newConnectionInfo = connectionInfo.With(securityModeInfo: newModeInfo, ipAddress: default(string), externalDeviceInfo: default(IExternalDeviceInfo));
+			var newConnectionInfo = connectionInfo.With(securityModeInfo: newModeInfo, ipv4Address: default(string), externalDeviceInfo: null);
 
 			this.connectionInfoCache.AddOrUpdate(newConnectionInfo);
 		}

@@ -1,5 +1,4 @@
 using Axis.Core.Logging;
-using Axis.Web.Extensions;
 using CameraCompanion.Cameras;
 using CameraCompanion.Configuration.Operations;
 using CameraCompanion.Devices.ProductInfo;

@@ -1,7 +1,6 @@
 using Axis.Core.Logging;
 using Axis.Core.Threading;
 using Axis.UI.Mvvm;
-using Axis.Web.Extensions;
 using CameraCompanion.Cameras;
 using CameraCompanion.Common.UI;
 using CameraCompanion.Common.UI.Progress;
