@@ -1,13 +1,4 @@
-using Axis.Core.Contracts;
-using Axis.Core.Logging;
-using Axis.Vapix.DateAndTime;
-using Axis.Vapix.Nvr.DateAndTime;
-using CameraCompanion.Cameras;
-using CameraCompanion.Devices.Api;
 using CameraCompanion.Devices.ProductInfo;
-using CameraCompanion.Sites.Access.User;
-using Common.Extensions;
-using ExceptionExtensions = System.ExceptionExtensions;
 using System.Threading.Tasks;
 using System.Threading;
 using System;

@@ -13,7 +13,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Axis.Vapix;
-using Axis.Vapix.Parameters;
+using Axis.Vapix.Parameters.Time;
 
 namespace CameraCompanion.Devices.TimeSettings.Private
 {

@@ -7,7 +7,7 @@ using CameraCompanion.Devices.TimeSettings.Private.Ntp;
 using CameraCompanion.SetupWizard.InstallCameras;
 using CameraCompanion.Wrappers.Vapix.Param;
 using Common.OS;
-using Common.System;
+using Common.SystemServices;
 using System.Collections.Specialized;
 using System.Threading.Tasks;
 using System.Threading;

@@ -4,7 +4,7 @@ using CameraCompanion.Common.Service;
 using CameraCompanion.Devices.ProductInfo;
 using CameraCompanion.Devices.TimeSettings.Private.Ntp.Nvr;
 using Common.OS;
-using Common.System;
+using Common.SystemServices;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Threading;
