@@ -1,5 +1,4 @@
 using Axis.Core.Logging;
-using Axis.Web.Extensions;
 using CameraCompanion.Cameras;
 using CameraCompanion.Configuration.Operations;
 using CameraCompanion.Devices.ProductInfo;
@@ -14,7 +13,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Axis.Vapix;
-using Axis.Vapix.Parameters;
+using Axis.Vapix.Parameters.Time;
 
 namespace CameraCompanion.Devices.TimeSettings.Private
 {
