@@ -22,5 +22,6 @@ namespace CameraCompanion.Configuration.Operations.RemoveCameras
         RemoveGatewayConfiguration = 10,
         RemoveCertificates = 11,
         RemoveCamera = 12,
+        RemoveNorraRiaCamera = 13,
     }
 }

@@ -13,6 +13,7 @@ using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Exceptions;
 using CameraCompanion.RemoteAccess.Installation.Addons;
 using CameraCompanion.SignIn.SolmeBex.OAuth;
 using CameraCompanion.Wrappers.Vapix.Addon;
+using IAddonClientWrapper = CameraCompanion.Wrappers.Vapix.Addon.IAddonClientWrapper;
 
 namespace CameraCompanion.RemoteAccess.Installation.Private
 {

@@ -10,6 +10,7 @@ using Axis.Vapix.Addon;
 using CameraCompanion.Devices;
 using CameraCompanion.Devices.Addons;
 using CameraCompanion.Wrappers.Vapix.Addon;
+using IAddonClientWrapper = CameraCompanion.Wrappers.Vapix.Addon.IAddonClientWrapper;
 using Common.FileSystem;
 
 namespace CameraCompanion.RemoteAccess.Installation.Addons.Private
