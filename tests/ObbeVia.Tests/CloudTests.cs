@@ -82,6 +82,34 @@ namespace ObbeVia.Tests
             }
         }
 
+        [Fact]
+        public async Task Deleting_a_connected_site_removes_every_device_and_agent_in_its_folder()
+        {
+            using (var server = new CloudServer(FreePort()))
+            {
+                server.Start();
+                var setting = new EnvironmentSetting(server.BaseAddress);
+                var json = new JsonSerializer();
+                var uris = new UriHelper(new EnvironmentProvider(setting));
+                var client = new NorraRiaClient(new AppendHeadersHttpClient(new NorraRiaHeaderProvider(new OpenIdSessionService())), json);
+                var ct = CancellationToken.None;
+                var site = await new FoldersService(new FoldersClient(client, new FolderRequestBuilder(uris, json))).CreateFolderAsync("Shop", ct);
+                var agents = new CameraCompanion.Devices.Applications.NorraRiaAgent.Configuration.Private.CommunicationAgentService(new CommunicationAgentClient(client, new AgentRequestBuilder(uris, json), new AgentResponseParser(json)));
+                var devicesClient = new DevicesClient(client, new DeviceRequestBuilder(uris), new DeviceResponseParser(json));
+                var devices = new DevicesService(devicesClient, new NorraRiaDeviceAddressService(setting));
+                foreach (var serial in new[] { "0A1B2C3D4E5F", "0A1B2C3D4E60" })
+                {
+                    var agent = (await new CommunicationAgentClient(client, new AgentRequestBuilder(uris, json), new AgentResponseParser(json)).ClaimAgentAsync("token-" + serial, site.Id, ct)).Data;
+                    await devices.AddDeviceAsync(new Device(serial, null), serial, new DeploymentAgentInfo("token-" + serial, agent.Id), site.Id, ct);
+                }
+                var remover = new CameraCompanion.NorraRia.Devices.NorraRiaDeviceRemover(new CameraCompanion.Wrappers.Connect.Devices.Private.DevicesClientWrapper(devicesClient, new NorraRiaDeviceAddressService(setting)), agents, null);
+
+                Assert.True(await remover.RemoveAllDevicesInSiteAsync(site.Id, ct));
+                Assert.Empty(await devices.GetDevicesAsync(site.Id, ct));
+                Assert.Empty(await agents.GetAllAgentIdsInFolderAsync(site.Id, ct));
+            }
+        }
+
         private static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
