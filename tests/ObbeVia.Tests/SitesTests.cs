@@ -26,6 +26,13 @@ using CameraCompanion.Sites.Export;
 using CameraCompanion.Sites.Export.Private;
 using CameraCompanion.Sites.Private;
 using CameraCompanion.Sites.Private.NorraRia;
+using CameraCompanion.Sites.Import.Private;
+using CameraCompanion.Sites.Access.User.Private.CameraUsers.Private;
+using CameraCompanion.Cameras;
+using CameraCompanion.Devices.Credentials;
+using CameraCompanion.Wrappers.Vapix.Param;
+using Axis.Vapix.Param;
+using Axis.Vapix.Simulation;
 using Xunit;
 
 namespace ObbeVia.Tests
@@ -199,6 +206,64 @@ namespace ObbeVia.Tests
             Assert.Equal(LogInResult.Ok, right.LogInResult);
             Assert.Equal(UserAccessLevel.Operator, right.UserAccessLevel);
             Assert.Equal(LogInResult.NoContact, none.LogInResult);
+        }
+
+        [Fact]
+        public async Task SiteLogIn_WrongThenRightPassword_OnTheSiteDevices_WithOneOutOfContact()
+        {
+            SimulatedDevices.Reset();
+            SimulatedDevices.TryFindBySerialNumber("ACCC8E000011").Users.Add(new SimulatedUser { Name = "ACCAdmin", Password = "site-pw" });
+            var converter = new ToVapixDeviceConverter(null, null, Set(new UseHttp()));
+            var verifier = new UserCredentialsVerifier(new CredentialsVerifier(new ParamClientWrapper(new ParamClient(), converter), converter),
+                Set(new CameraAdminUserName()), Set(new CameraOperatorUserName()), Set(new CameraViewerUserName()));
+            var devices = new DeviceLogInService(verifier, null);
+            var handler = new LoginTaskHandler();
+            Task<DeviceLogInResultBase>[] LogIn(string password) => new[] { "127.0.0.50", "127.0.0.11" }.Select(address =>
+                devices.TryLogInAsync(new LogInConnectionInfo(new DeviceConnectionInfo(address == "127.0.0.11" ? "ACCC8E000011" : "ACCC8E000050", address, new SecurityModeInfo(80, 443, SecurityModePolicies.Http)), LogInApi.CameraParametersCgi), password, CancellationToken.None)).ToArray();
+
+            var wrong = LogIn("wrong");
+            var right = LogIn("site-pw");
+
+            Assert.IsType<NoContactDeviceLogInResult>(await wrong[0]);
+            Assert.Equal(LogInResult.InvalidCredentials, (await handler.TryLogInUntilFirstSuccessOrAllFailedAsync(wrong, CancellationToken.None)).LogInResult);
+            var ok = await handler.TryLogInUntilFirstSuccessOrAllFailedAsync(right, CancellationToken.None);
+            Assert.Equal(LogInResult.Ok, ok.LogInResult);
+            Assert.Equal(UserAccessLevel.Administrator, ok.UserAccessLevel);
+        }
+
+        [Fact]
+        public async Task ExportedSite_ImportsBackWithTheSameCamerasAndRecorder()
+        {
+            var path = Path.Combine(Path.GetTempPath(), "Shop.accs");
+            using (var file = File.Create(path))
+            {
+                await new SiteFileWriter().WriteFileAsync(new ExportDevice[]
+                {
+                    new ExportCamera("127.0.0.11", 80, "ACCC8E000011", "Door", 0, ExportSiteFileConstants.NoRvpLinkForCamera, ProductType.Camera),
+                    new ExportCamera("127.0.0.12", 8080, "ACCC8E000012", "Yard", 1, "ACCC8E000099", ProductType.Camera),
+                    new ExportDevice("127.0.0.19", 80, "ACCC8E000099", "Recorder", ProductType.PritaRo),
+                }, file);
+            }
+
+            var site = await new SiteFileReader(new TextReaderService(), new AccsFileVersion()).ReadFileAsync(path);
+            File.Delete(path);
+
+            Assert.Equal("Shop", site.SiteName);
+            Assert.Equal(new[] { "Door 127.0.0.11:80 ACCC8E000011 0 ", "Yard 127.0.0.12:8080 ACCC8E000012 1 ACCC8E000099" },
+                site.Cameras.Select(c => $"{c.Name} {c.Address}:{c.Port} {c.SerialNumber} {c.VideoSourceIndex} {string.Join(",", c.CameraLinks.Select(l => l.SerialNumber))}"));
+            var recorder = Assert.Single(site.Recorders);
+            Assert.Equal("ACCC8E000099 127.0.0.19:80", $"{recorder.SerialNumber} {recorder.Address}:{recorder.HttpPort}");
+        }
+
+        private class UseHttp : Common.Settings.ApplicationSetting<bool>, CameraCompanion.Devices.DeviceConnection.IUseHttpSetting
+        {
+            public UseHttp() : base(false) { }
+        }
+
+        private static T Set<T>(T setting) where T : Common.Settings.ISetting
+        {
+            setting.SetSettingsService(new NothingStored());
+            return setting;
         }
 
         // A settings store with nothing saved yet: every setting reads its default.

@@ -1,12 +1,10 @@
 using Axis.Core.Contracts;
 using Axis.Core.DependencyInjection;
 using Axis.Core.Logging;
-using Axis.Web.Http;
 using CameraCompanion.Common.Delay;
 using CameraCompanion.Devices.DeviceConnection;
 using CameraCompanion.Devices.Discovery;
 using CameraCompanion.Sites;
-using CameraCompanion.Sites.Access.Firmware;
 using CameraCompanion.Sites.Access.User;
 using CameraCompanion.Sites.Private;
 using CameraCompanion.Telemetry;

@@ -88,6 +88,9 @@ namespace CameraCompanion.SetupWizard.InstallCameras
             handleProgress?.Invoke(new FirmwareDownloadProgress(ModelName, progress));
         }
 
+        // The install steps call this without importing CameraCompanion.Cameras, where the conversion lives.
+        public Devices.Device ToDevice() => global::CameraCompanion.Cameras.CameraConversionExtensions.ToDevice(this);
+
         public override string ToString() => $"{Name} ({SerialNumber}:{VideoSourceIndex})";
     }
 }

@@ -10,7 +10,6 @@ namespace CameraCompanion.SetupWizard.Finish.Private
     using Axis.Core.Logging;
     using CameraCompanion.Cameras.AddCameras;
     using CameraCompanion.Common;
-    using CameraCompanion.Common.Extensions;
     using CameraCompanion.Devices;
     using CameraCompanion.Devices.Restore;
     using CameraCompanion.SetupWizard.Https;

@@ -22,9 +22,9 @@ namespace CameraCompanion.SetupWizard.InstallCameras.Private {
     using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.UserOperations;
     using CameraCompanion.SetupWizard.Finish;
     using CameraCompanion.Telemetry;
-    using Common.Extensions;
-    using Common.Settings;
-    using Common.Telemetry;
+    using global::Common.Extensions;
+    using global::Common.Settings;
+    using global::Common.Telemetry;
 
     /// <summary>
     /// Prepares the recorders, upgrades camera firmware and installs the cameras, returning one

@@ -270,7 +270,7 @@ namespace CameraCompanion.Sites.Import.Private
                 throw new ImportSiteException();
             }
 
-            return new NonCameraDevice(serialNumber, name, ip, parsedHttpPort, ProductInfo.ProductType.PritaRo, HttpsConfiguration.NotConfigured);
+            return new NonCameraDevice(serialNumber, name, ip, parsedHttpPort, Devices.ProductInfo.ProductType.PritaRo, HttpsConfiguration.NotConfigured);
         }
     }
 }
