@@ -8,6 +8,7 @@ namespace CameraCompanion.SetupWizard.Finish.Private
     using System.Threading.Tasks;
     using Axis.Core.Contracts;
     using Axis.Core.Logging;
+    using CameraCompanion.Cameras;
     using CameraCompanion.Cameras.AddCameras;
     using CameraCompanion.Common;
     using CameraCompanion.Devices;

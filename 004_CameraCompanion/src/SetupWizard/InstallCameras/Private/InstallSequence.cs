@@ -8,7 +8,6 @@ using Axis.Core.Contracts;
 using Axis.Core.Logging;
 using CameraCompanion.Devices.Storage;
 using CameraCompanion.Devices.TimeSettings;
-using CameraCompanion.Devices.TimeSettings.Private.Status;
 using CameraCompanion.Recordings.RecordedVideoProvider;
 using CameraCompanion.Telemetry;
 using Common.Telemetry;
