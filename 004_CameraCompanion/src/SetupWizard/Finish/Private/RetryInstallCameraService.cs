@@ -8,9 +8,9 @@ namespace CameraCompanion.SetupWizard.Finish.Private
     using System.Threading.Tasks;
     using Axis.Core.Contracts;
     using Axis.Core.Logging;
+    using CameraCompanion.Cameras;
     using CameraCompanion.Cameras.AddCameras;
     using CameraCompanion.Common;
-    using CameraCompanion.Common.Extensions;
     using CameraCompanion.Devices;
     using CameraCompanion.Devices.Restore;
     using CameraCompanion.SetupWizard.Https;
