@@ -1,7 +1,7 @@
 // Stand-in for the maker's Axis.Vapix.ActionRules API: the action part of an action rule.
 namespace Axis.Vapix.ActionRules.Actions
 {
-    public abstract class Action
+    public abstract partial class Action
     {
         protected Action(string name)
         {

@@ -113,13 +113,13 @@ namespace CameraCompanion.LiveView.DoorStation.Private
         private async Task<Visibility> UpdateButtonVisibilityAsync(ConnectionStatus newStatus)
         {
             // Visible only if the camera still exists, reports the DoorStation product type and is
-            // Connected; otherwise hidden.
+            // connected (status Ok); otherwise hidden.
             if(cameraService.TryGetCamera(cameraId, out var camera))
             {
                 bool isDoorStation =
                     (await this.deviceInfoCache.GetDeviceInfoAsync(camera.SerialNumber)).ProductType == ProductType.DoorStation;
 
-                return isDoorStation && newStatus == ConnectionStatus.Connected ? Visibility.Visible : Visibility.Hidden;
+                return isDoorStation && newStatus == ConnectionStatus.Ok ? Visibility.Visible : Visibility.Hidden;
             }
 
             return Visibility.Hidden;
