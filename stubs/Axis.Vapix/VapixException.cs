@@ -43,11 +43,11 @@ namespace Axis.Vapix
         }
     }
 
-    /// <summary>The device refused the credentials.</summary>
-    public class InvalidCredentialsException : VapixProtocolException
+    /// <summary>The device refused the credentials (no protocol error: callers catch it after VapixProtocolException).</summary>
+    public class InvalidCredentialsException : VapixException
     {
         public InvalidCredentialsException(string message)
-            : base(message, HttpStatusCode.Unauthorized)
+            : base(message, null)
         {
         }
     }

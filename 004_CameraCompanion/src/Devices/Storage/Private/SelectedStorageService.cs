@@ -73,7 +73,7 @@ namespace CameraCompanion.Devices.Storage.Private
                                    .ToDictionary(group => group.First().Key, group => group.Select(g => g.Value));
         }
         
-        public async Task<Telvonex.Vapix.Disks.Disk> TryGetSelectedDiskAsync(Camera camera)
+        public async Task<Axis.Vapix.Disks.Disk> TryGetSelectedDiskAsync(Camera camera)
         {
             Parameter.RequiresNotNull(camera);
             Log.Info($"Getting selected disk for {camera}.");

@@ -15,7 +15,7 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr
 	internal static class NvrClientCallsWrapper
 	{
 		[NotNull]
-		public static async Task AwaitNvrRequestAsync([NotNull] Task request)
+		public static async Task AwaitNvrRequestAsync([NotNull] this Task request)
 		{
 			try
 			{
@@ -49,7 +49,7 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr
 		/// <summary>
 		/// Same mapping as the non-generic overload; keep the two in step.
 		/// </summary>
-		public static async Task<T> AwaitNvrRequestAsync<T>([NotNull] Task<T> request)
+		public static async Task<T> AwaitNvrRequestAsync<T>([NotNull] this Task<T> request)
 		{
 			try
 			{

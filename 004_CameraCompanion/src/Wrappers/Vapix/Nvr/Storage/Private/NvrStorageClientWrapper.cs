@@ -134,7 +134,7 @@ namespace CameraCompanion.Wrappers.Vapix.Nvr.Storage.Private
 
             VapixDevice vapixDevice = await toVapixDeviceConverter.ToVapixDeviceAsync(device);
 
-            NvrNetworkShare nvrNetworkShare = await storageClient.AddShareAsync(vapixDevice, nvrShareCreationInfo.Serial, nvrShareCreationInfo.Description, nvrShareCreationInfo.Password, nvrShareCreationInfo.Quota, ct).AwaitNvrRequestAsync();
+            var nvrNetworkShare = await storageClient.AddShareAsync(vapixDevice, nvrShareCreationInfo.Serial, nvrShareCreationInfo.Description, nvrShareCreationInfo.Password, nvrShareCreationInfo.Quota, ct).AwaitNvrRequestAsync();
 
             // Only the path, user name and password of the new share are kept for the caller.
             return new NvrNetworkShareInfo(nvrNetworkShare.SharePath, nvrNetworkShare.UserName, nvrNetworkShare.Password);

@@ -7,7 +7,6 @@ using Axis.Vapix.Nvr.Storage.Volume;
 using CameraCompanion.Cameras;
 using CameraCompanion.Devices;
 using CameraCompanion.Devices.DeviceConnection;
-using CameraCompanion.Devices.Storage.NetworkStorage.Domain.Private;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Info;
 using System;

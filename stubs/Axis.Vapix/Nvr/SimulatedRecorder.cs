@@ -1,0 +1,46 @@
+// Stand-in for the maker's Axis.Vapix recorder (NVR) API: the recorder-side state of each
+// simulated device with the Storage capability (storage devices, shares, volumes, recording limits,
+// PoE ports, recorder users). It lives as long as the simulated device (SimulatedDevices.Reset drops it).
+namespace Axis.Vapix.Nvr
+{
+    using System.Collections.Generic;
+    using System.Runtime.CompilerServices;
+    using Axis.Vapix.Simulation;
+
+    public class SimulatedRecorder
+    {
+        private static readonly ConditionalWeakTable<SimulatedDevice, SimulatedRecorder> Recorders = new ConditionalWeakTable<SimulatedDevice, SimulatedRecorder>();
+
+        public const int PortCount = 8;
+
+        public const int CapacityInMB = 976_562;
+
+        public List<Storage.NvrStorageDevice> StorageDevices { get; } = new List<Storage.NvrStorageDevice>();
+
+        public List<Storage.NvrListedNetworkShare> Shares { get; } = new List<Storage.NvrListedNetworkShare>();
+
+        public Dictionary<string, string> SharePasswords { get; } = new Dictionary<string, string>();
+
+        public List<Storage.Volume.NvrStorageVolume> Volumes { get; } = new List<Storage.Volume.NvrStorageVolume>();
+
+        public Dictionary<string, long> Limits { get; } = new Dictionary<string, long>();
+
+        public bool[] PortPower { get; } = { true, true, true, true, true, true, true, true };
+
+        public int[] PortCycles { get; } = new int[PortCount];
+
+        public Dictionary<string, string> Users { get; } = new Dictionary<string, string>();
+
+        /// <summary>The recorder state of the device; no contact unless it is a recorder with storage.</summary>
+        public static SimulatedRecorder Of(VapixDevice vapixDevice, UserGroup required = UserGroup.Admin)
+        {
+            var device = SimulatedDevices.Authorize(vapixDevice, required);
+            if (!device.HasCapability("Storage"))
+            {
+                throw new VapixProtocolException($"{vapixDevice} is no recorder.");
+            }
+
+            return Recorders.GetValue(device, _ => new SimulatedRecorder());
+        }
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for the maker's Axis.Vapix recording storage API: results of limit requests.
+namespace Axis.Vapix.Recordings.Storage
+{
+    public enum RecordingStorageResult
+    {
+        Success,
+        NotFound,
+        Failed,
+    }
+}
