@@ -10,11 +10,11 @@ namespace Axis.Vapix.Nvr.Disk
 
     public class DiskSmartStatusClient : IDiskSmartStatusClient
     {
-        public Task<DiskSmartStatus> GetDiskSmartStatusAsync(VapixDevice device, CancellationToken ct)
+        public async Task<DiskSmartStatus> GetDiskSmartStatusAsync(VapixDevice device, CancellationToken ct)
         {
             SimulatedRecorder.Of(device, UserGroup.Viewer);
             var disks = SimulatedDisks.Of(SimulatedDevices.Reach(device));
-            return Task.FromResult(new DiskSmartStatus(disks.ToDictionary(d => d.Id, d => d.Status == DiskStatus.Mounted)));
+            return new DiskSmartStatus(disks.ToDictionary(d => d.Id, d => d.Status == DiskStatus.Mounted));
         }
     }
 }

@@ -7,17 +7,17 @@ namespace Axis.Vapix.Nvr.Info
 
     public class InfoClient : IInfoClient
     {
-        public Task<NvrCapabilities> GetCapabilitiesAsync(VapixDevice device, CancellationToken ct)
+        public async Task<NvrCapabilities> GetCapabilitiesAsync(VapixDevice device, CancellationToken ct)
         {
             SimulatedRecorder.Of(device, UserGroup.Viewer);
-            return Task.FromResult(new NvrCapabilities(SimulatedRecorder.PortCount, SimulatedRecorder.CapacityInMB));
+            return new NvrCapabilities(SimulatedRecorder.PortCount, SimulatedRecorder.CapacityInMB);
         }
 
-        public Task<string> GetHardwareIdAsync(VapixDevice device, CancellationToken ct) => Task.FromResult(Recorder(device).HardwareId);
+        public async Task<string> GetHardwareIdAsync(VapixDevice device, CancellationToken ct) => Recorder(device).HardwareId;
 
-        public Task<string> GetFirmwareVersionAsync(VapixDevice device, CancellationToken ct) => Task.FromResult(Recorder(device).Firmware);
+        public async Task<string> GetFirmwareVersionAsync(VapixDevice device, CancellationToken ct) => Recorder(device).Firmware;
 
-        public Task<string> GetSerialAsync(VapixDevice device, CancellationToken ct) => Task.FromResult(Recorder(device).SerialNumber);
+        public async Task<string> GetSerialAsync(VapixDevice device, CancellationToken ct) => Recorder(device).SerialNumber;
 
         private static SimulatedDevice Recorder(VapixDevice device)
         {

@@ -9,16 +9,16 @@ namespace Axis.Vapix.Nvr.Poe
 
     public class PoeClient : IPoeClient
     {
-        public Task<IEnumerable<PortStatus>> GetPortStatusListAsync(VapixDevice device, CancellationToken ct)
+        public async Task<IEnumerable<PortStatus>> GetPortStatusListAsync(VapixDevice device, CancellationToken ct)
         {
             var recorder = SimulatedRecorder.Of(device, UserGroup.Viewer);
             var ports = Enumerable.Range(0, SimulatedRecorder.PortCount)
                 .Select(i => new PortStatus((uint)i + 1, recorder.PortPower[i], recorder.PortPower[i] ? "Delivering power" : "Disabled", string.Empty, 15.4))
                 .ToList();
-            return Task.FromResult<IEnumerable<PortStatus>>(ports);
+            return ports;
         }
 
-        public Task SetPortModeAsync(VapixDevice device, uint port, bool mode, CancellationToken ct)
+        public async Task SetPortModeAsync(VapixDevice device, uint port, bool mode, CancellationToken ct)
         {
             var recorder = SimulatedRecorder.Of(device);
             if (port < 1 || port > SimulatedRecorder.PortCount)
@@ -32,7 +32,7 @@ namespace Axis.Vapix.Nvr.Poe
             }
 
             recorder.PortPower[port - 1] = mode;
-            return Task.CompletedTask;
+            return;
         }
     }
 }

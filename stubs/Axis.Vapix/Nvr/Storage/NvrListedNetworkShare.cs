@@ -11,8 +11,8 @@ namespace Axis.Vapix.Nvr.Storage
 
         public string Description { get; set; }
 
-        public long QuotaSizeMB { get; set; }
+        public uint QuotaSizeMB { get; set; }
 
-        public long UsedSizeMB { get; set; }
+        public uint UsedSizeMB { get; set; }
     }
 }

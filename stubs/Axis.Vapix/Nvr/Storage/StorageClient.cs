@@ -10,27 +10,29 @@ namespace Axis.Vapix.Nvr.Storage
 
     public class StorageClient : IStorageClient
     {
-        public Task<NvrDeviceResult> CreateStorageDeviceAsync(VapixDevice device, string serial, string description, CancellationToken ct)
-            => CreateTunnelDeviceAsync(device, serial, description, null, null, null, ct);
+        public async Task<NvrDeviceResult> CreateStorageDeviceAsync(VapixDevice device, string serial, string description, CancellationToken ct)
+            => await CreateTunnelDeviceAsync(device, serial, description, null, null, null, ct);
 
-        public Task<NvrDeviceResult> CreateTunnelDeviceAsync(VapixDevice device, string serial, string description, string userName, string password, string address, CancellationToken ct)
+        public async Task<NvrDeviceResult> CreateTunnelDeviceAsync(VapixDevice device, string serial, string description, string userName, string password, string address, CancellationToken ct)
         {
             var recorder = SimulatedRecorder.Of(device);
             if (Find(recorder, serial) != null)
             {
-                return Task.FromResult(NvrDeviceResult.AlreadyExists);
+                return NvrDeviceResult.AlreadyExists;
             }
 
-            recorder.StorageDevices.Add(new NvrStorageDevice(serial, address, description) { TunnelUserName = userName, TunnelPassword = password });
-            return Task.FromResult(NvrDeviceResult.Success);
+            // Without an address the recorder finds the camera on its network by serial number.
+            address = address ?? Axis.Vapix.Simulation.SimulatedDevices.TryFindBySerialNumber(serial)?.Address ?? string.Empty;
+            recorder.StorageDevices.Add(new NvrStorageDevice(serial, address, description ?? string.Empty) { TunnelUserName = userName, TunnelPassword = password });
+            return NvrDeviceResult.Success;
         }
 
-        public Task<NvrDeviceResult> UpdateTunnelDeviceAsync(VapixDevice device, string serial, string description, string userName, string password, string address, CancellationToken ct)
+        public async Task<NvrDeviceResult> UpdateTunnelDeviceAsync(VapixDevice device, string serial, string description, string userName, string password, string address, CancellationToken ct)
         {
             var storageDevice = Find(SimulatedRecorder.Of(device), serial);
             if (storageDevice == null)
             {
-                return Task.FromResult(NvrDeviceResult.NotFound);
+                return NvrDeviceResult.NotFound;
             }
 
             // Values left null keep what the recorder has.
@@ -38,26 +40,26 @@ namespace Axis.Vapix.Nvr.Storage
             storageDevice.Address = address ?? storageDevice.Address;
             storageDevice.TunnelUserName = userName ?? storageDevice.TunnelUserName;
             storageDevice.TunnelPassword = password ?? storageDevice.TunnelPassword;
-            return Task.FromResult(NvrDeviceResult.Success);
+            return NvrDeviceResult.Success;
         }
 
-        public Task<NvrDeviceResult> DeleteStorageDeviceAsync(VapixDevice device, string serial, CancellationToken ct)
+        public async Task<NvrDeviceResult> DeleteStorageDeviceAsync(VapixDevice device, string serial, CancellationToken ct)
         {
             var recorder = SimulatedRecorder.Of(device);
             var storageDevice = Find(recorder, serial);
             if (storageDevice == null)
             {
-                return Task.FromResult(NvrDeviceResult.NotFound);
+                return NvrDeviceResult.NotFound;
             }
 
             recorder.StorageDevices.Remove(storageDevice);
-            return Task.FromResult(NvrDeviceResult.Success);
+            return NvrDeviceResult.Success;
         }
 
-        public Task<IEnumerable<NvrStorageDevice>> ListStorageDevicesAsync(VapixDevice device, CancellationToken ct)
-            => Task.FromResult<IEnumerable<NvrStorageDevice>>(SimulatedRecorder.Of(device, UserGroup.Viewer).StorageDevices.ToList());
+        public async Task<IEnumerable<NvrStorageDevice>> ListStorageDevicesAsync(VapixDevice device, CancellationToken ct)
+            => SimulatedRecorder.Of(device, UserGroup.Viewer).StorageDevices.ToList();
 
-        public Task<NvrNetworkShare> AddShareAsync(VapixDevice device, string serial, string description, string password, int quota, CancellationToken ct)
+        public async Task<NvrNetworkShare> AddShareAsync(VapixDevice device, string serial, string description, string password, int quota, CancellationToken ct)
         {
             var recorder = SimulatedRecorder.Of(device);
             if (FindShare(recorder, serial) != null)
@@ -65,30 +67,30 @@ namespace Axis.Vapix.Nvr.Storage
                 throw new VapixProtocolException($"A share for {serial} exists already on {device}.");
             }
 
-            var share = new NvrListedNetworkShare { Path = $@"\\{device.Address}\{serial}", Mac = serial, UserName = serial.ToLowerInvariant(), Description = description, QuotaSizeMB = quota };
+            var share = new NvrListedNetworkShare { Path = $@"\\{device.Address}\{serial}", Mac = serial, UserName = serial.ToLowerInvariant(), Description = description, QuotaSizeMB = (uint)quota };
             recorder.Shares.Add(share);
             recorder.SharePasswords[serial] = password;
-            return Task.FromResult(new NvrNetworkShare(share.Path, share.UserName, password));
+            return new NvrNetworkShare(share.Path, share.UserName, password);
         }
 
-        public Task<bool> RemoveShareAsync(VapixDevice device, string serial, CancellationToken ct)
+        public async Task<bool> RemoveShareAsync(VapixDevice device, string serial, CancellationToken ct)
         {
             var recorder = SimulatedRecorder.Of(device);
             var removed = recorder.Shares.Remove(FindShare(recorder, serial));
             recorder.SharePasswords.Remove(serial ?? string.Empty);
-            return Task.FromResult(removed);
+            return removed;
         }
 
-        public Task<bool> UpdateShareAsync(VapixDevice device, string serial, CancellationToken ct, int quota, string description = null, string userName = null, string password = null)
+        public async Task<bool> UpdateShareAsync(VapixDevice device, string serial, CancellationToken ct, int quota, string description = null, string userName = null, string password = null)
         {
             var recorder = SimulatedRecorder.Of(device);
             var share = FindShare(recorder, serial);
             if (share == null)
             {
-                return Task.FromResult(false);
+                return false;
             }
 
-            share.QuotaSizeMB = quota;
+            share.QuotaSizeMB = (uint)quota;
             share.Description = description ?? share.Description;
             share.UserName = userName ?? share.UserName;
             if (password != null)
@@ -96,11 +98,11 @@ namespace Axis.Vapix.Nvr.Storage
                 recorder.SharePasswords[serial] = password;
             }
 
-            return Task.FromResult(true);
+            return true;
         }
 
-        public Task<IEnumerable<NvrListedNetworkShare>> ListSharesAsync(VapixDevice device, CancellationToken ct)
-            => Task.FromResult<IEnumerable<NvrListedNetworkShare>>(SimulatedRecorder.Of(device, UserGroup.Viewer).Shares.ToList());
+        public async Task<IEnumerable<NvrListedNetworkShare>> ListSharesAsync(VapixDevice device, CancellationToken ct)
+            => SimulatedRecorder.Of(device, UserGroup.Viewer).Shares.ToList();
 
         private static NvrStorageDevice Find(SimulatedRecorder recorder, string serial)
             => recorder.StorageDevices.FirstOrDefault(d => string.Equals(d.MacAddress, serial, StringComparison.OrdinalIgnoreCase));

@@ -8,10 +8,10 @@ namespace Axis.Vapix.Nvr.Users
 
     public class UserClient : IUserClient
     {
-        public Task<IReadOnlyList<string>> ListUsersAsync(VapixDevice device, CancellationToken ct)
-            => Task.FromResult<IReadOnlyList<string>>(SimulatedRecorder.Of(device).Users.Keys.ToList());
+        public async Task<IReadOnlyList<string>> ListUsersAsync(VapixDevice device, CancellationToken ct)
+            => SimulatedRecorder.Of(device).Users.Keys.ToList();
 
-        public Task CreateUserAsync(VapixDevice device, string userName, string password, CancellationToken ct)
+        public async Task CreateUserAsync(VapixDevice device, string userName, string password, CancellationToken ct)
         {
             var users = SimulatedRecorder.Of(device).Users;
             if (users.ContainsKey(userName))
@@ -20,10 +20,10 @@ namespace Axis.Vapix.Nvr.Users
             }
 
             users[userName] = password;
-            return Task.CompletedTask;
+            return;
         }
 
-        public Task UpdateUserAsync(VapixDevice device, string userName, string password, CancellationToken ct)
+        public async Task UpdateUserAsync(VapixDevice device, string userName, string password, CancellationToken ct)
         {
             var users = SimulatedRecorder.Of(device).Users;
             if (!users.ContainsKey(userName))
@@ -32,17 +32,17 @@ namespace Axis.Vapix.Nvr.Users
             }
 
             users[userName] = password;
-            return Task.CompletedTask;
+            return;
         }
 
-        public Task DeleteUserAsync(VapixDevice device, string userName, CancellationToken ct)
+        public async Task DeleteUserAsync(VapixDevice device, string userName, CancellationToken ct)
         {
             if (!SimulatedRecorder.Of(device).Users.Remove(userName))
             {
                 throw new VapixProtocolException($"No user {userName} on {device}.");
             }
 
-            return Task.CompletedTask;
+            return;
         }
     }
 }

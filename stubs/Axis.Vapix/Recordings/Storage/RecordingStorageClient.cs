@@ -10,24 +10,24 @@ namespace Axis.Vapix.Recordings.Storage
 
     public class RecordingStorageClient : IRecordingStorageClient
     {
-        public Task<NvrResponse<RecordingStorageResult, IEnumerable<StorageLimit>>> GetRecordingStorageLimitsAsync(VapixDevice device, CancellationToken ct, string diskId = null)
+        public async Task<NvrResponse<RecordingStorageResult, IEnumerable<StorageLimit>>> GetRecordingStorageLimitsAsync(VapixDevice device, CancellationToken ct, string diskId = null)
         {
             var recorder = SimulatedRecorder.Of(device, UserGroup.Viewer);
             var limits = recorder.Limits.Where(l => diskId == null || l.Key == diskId).Select(l => new StorageLimit(l.Key, l.Value, 0)).ToList();
-            return Task.FromResult(new NvrResponse<RecordingStorageResult, IEnumerable<StorageLimit>>(RecordingStorageResult.Success, limits));
+            return new NvrResponse<RecordingStorageResult, IEnumerable<StorageLimit>>(RecordingStorageResult.Success, limits);
         }
 
-        public Task<NvrResponse<RecordingStorageResult>> SetRecordingStorageLimitAsync(VapixDevice device, string diskId, long size, CancellationToken ct)
+        public async Task<NvrResponse<RecordingStorageResult>> SetRecordingStorageLimitAsync(VapixDevice device, string diskId, long size, CancellationToken ct)
         {
             var recorder = SimulatedRecorder.Of(device);
             var known = recorder.Volumes.Any(v => v.StorageId == diskId) || recorder.Shares.Any(s => s.Mac == diskId);
             if (!known)
             {
-                return Task.FromResult(new NvrResponse<RecordingStorageResult>(RecordingStorageResult.NotFound));
+                return new NvrResponse<RecordingStorageResult>(RecordingStorageResult.NotFound);
             }
 
             recorder.Limits[diskId] = size;
-            return Task.FromResult(new NvrResponse<RecordingStorageResult>(RecordingStorageResult.Success));
+            return new NvrResponse<RecordingStorageResult>(RecordingStorageResult.Success);
         }
     }
 }

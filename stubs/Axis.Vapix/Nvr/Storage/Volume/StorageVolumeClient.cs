@@ -8,7 +8,7 @@ namespace Axis.Vapix.Nvr.Storage.Volume
 
     public class StorageVolumeClient : IStorageVolumeClient
     {
-        public Task<NvrResponse<NvrDiskResult>> CreateStorageVolumeAsync(VapixDevice device, string storageId, int maxAge, CancellationToken ct)
+        public async Task<NvrResponse<NvrDiskResult>> CreateStorageVolumeAsync(VapixDevice device, string storageId, int maxAge, CancellationToken ct)
         {
             var recorder = SimulatedRecorder.Of(device);
             if (recorder.Volumes.Any(v => v.StorageId == storageId))
@@ -20,7 +20,7 @@ namespace Axis.Vapix.Nvr.Storage.Volume
             return Answer(NvrDiskResult.Ok);
         }
 
-        public Task<NvrResponse<NvrDiskResult>> UpdateStorageVolumeAsync(VapixDevice device, string storageId, int maxAge, CancellationToken ct)
+        public async Task<NvrResponse<NvrDiskResult>> UpdateStorageVolumeAsync(VapixDevice device, string storageId, int maxAge, CancellationToken ct)
         {
             var volume = SimulatedRecorder.Of(device).Volumes.FirstOrDefault(v => v.StorageId == storageId);
             if (volume == null)
@@ -32,18 +32,18 @@ namespace Axis.Vapix.Nvr.Storage.Volume
             return Answer(NvrDiskResult.Ok);
         }
 
-        public Task<NvrResponse<NvrDiskResult, IEnumerable<NvrStorageVolume>>> ListStorageVolumesAsync(VapixDevice device, CancellationToken ct)
+        public async Task<NvrResponse<NvrDiskResult, IEnumerable<NvrStorageVolume>>> ListStorageVolumesAsync(VapixDevice device, CancellationToken ct)
         {
             var volumes = SimulatedRecorder.Of(device, UserGroup.Viewer).Volumes.Select(v => new NvrStorageVolume(v.StorageId, v.MaxAge)).ToList();
-            return Task.FromResult(new NvrResponse<NvrDiskResult, IEnumerable<NvrStorageVolume>>(NvrDiskResult.Ok, volumes));
+            return new NvrResponse<NvrDiskResult, IEnumerable<NvrStorageVolume>>(NvrDiskResult.Ok, volumes);
         }
 
-        public Task<NvrResponse<NvrDiskResult>> DeleteStorageVolumeAsync(VapixDevice device, string storageId, CancellationToken ct)
+        public async Task<NvrResponse<NvrDiskResult>> DeleteStorageVolumeAsync(VapixDevice device, string storageId, CancellationToken ct)
         {
             var removed = SimulatedRecorder.Of(device).Volumes.RemoveAll(v => v.StorageId == storageId) > 0;
             return Answer(removed ? NvrDiskResult.Ok : NvrDiskResult.NotFound);
         }
 
-        private static Task<NvrResponse<NvrDiskResult>> Answer(NvrDiskResult result) => Task.FromResult(new NvrResponse<NvrDiskResult>(result));
+        private static NvrResponse<NvrDiskResult> Answer(NvrDiskResult result) => new NvrResponse<NvrDiskResult>(result);
     }
 }
