@@ -115,7 +115,7 @@ namespace CameraCompanion.Sites.Access
 
 		private async Task AddAdminUserAsync(Device device, string password)
 		{
-			var accAdmin = new User(adminUserNameSetting.Value, UserGroup.Administrator, true, password, DefaultCredentials.AdminUserComment, PrimaryUserGroup.Undefined);
+			var accAdmin = new Axis.Vapix.Users.User(adminUserNameSetting.Value, UserGroup.Administrator, true, password, DefaultCredentials.AdminUserComment, PrimaryUserGroup.Undefined);
 			await usersClientWrapper.AddUserAsync(device, accAdmin, CancellationToken.None);
 		}
 
@@ -195,7 +195,7 @@ namespace CameraCompanion.Sites.Access
 			return usersClientWrapper.UpdatePasswordAsync(device, username, password, CancellationToken.None);
 		}
 
-		private bool IsAccAdminUserPresent(IEnumerable<User> result)
+		private bool IsAccAdminUserPresent(IEnumerable<Axis.Vapix.Users.User> result)
 		{
 			// Admin name matching here uses the default string equality, which is ordinal and
 			// case-sensitive.

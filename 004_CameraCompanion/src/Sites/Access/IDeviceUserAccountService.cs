@@ -1,3 +1,4 @@
+using Axis.Vapix;
 using Axis.Vapix.Users;
 using CameraCompanion.Devices;
 using System.Net;

@@ -8,6 +8,7 @@ using Axis.Core.Contracts;
 using Axis.Core.Logging;
 using CameraCompanion.Devices.Storage;
 using CameraCompanion.Devices.TimeSettings;
+using CameraCompanion.Devices.TimeSettings.Private.Installation;
 using CameraCompanion.Recordings.RecordedVideoProvider;
 using CameraCompanion.Telemetry;
 using Common.Telemetry;
