@@ -6,10 +6,8 @@ using Axis.Core.DependencyInjection;
 using CameraCompanion.Settings;
 using CameraCompanion.Settings.Models;
 using Autofac;
-using Axis.Reactive;
 using CameraCompanion.Sites.InternetSites;
 using System.Collections.Generic;
-using Axis.ObjectModel.Reactive;
 
 namespace CameraCompanion.SecurityMode.Private
 {

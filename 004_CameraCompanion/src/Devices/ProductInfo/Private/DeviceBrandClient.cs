@@ -1,7 +1,6 @@
 using Axis.Core.Contracts;
 using Axis.Core.Logging;
 using CameraCompanion.Devices.DeviceConnection;
-using Common.Exceptions;
 using Common.Net;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
