@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Axis.Core.Contracts;
 
 namespace CameraCompanion.Devices.Api.Private

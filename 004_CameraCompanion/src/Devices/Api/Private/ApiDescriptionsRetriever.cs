@@ -15,6 +15,7 @@ using CameraCompanion.Wrappers.Vapix.Param;
 using Common.Extensions;
 namespace CameraCompanion.Devices.Api.Private
 {
+    using Parameters = Axis.Vapix.Parameters;
     /// <summary>
     /// Builds the interface list of a device together with its firmware version and product type,
     /// choosing the source of that extra information from the interfaces the device reports.
