@@ -9,5 +9,6 @@ namespace CameraCompanion.SecurityMode;
 public enum SecurityModePolicies
 {
     Http = 1,
-    Https = 2
+    Https = 2,
+    HttpAndHttps = Http | Https
 }
