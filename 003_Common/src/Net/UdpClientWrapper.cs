@@ -137,7 +137,7 @@ namespace Common.Net
             // Receive fills in the sender's address; the Any:0 value is only a placeholder. This
             // call blocks until data arrives or the receive timeout expires.
             var remoteEndpoint = new IPEndPoint(IPAddress.Any, 0);
-            return new UdpResponse { Buffer = this.udpClient.Value.Receive(ref remoteEndpoint), RemoteEndPoint = remoteEndpoint };
+            return new UdpResponse { Buffer = this.udpClient.Value.Receive(ref remoteEndpoint), Sender = remoteEndpoint };
         }
 
         public void Dispose()

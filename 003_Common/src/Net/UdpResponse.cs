@@ -15,6 +15,6 @@ namespace Common.Net
         /// <summary>
         /// Gets or sets the remote end point
         /// </summary>
-        public IPEndPoint RemoteEndPoint { get; set; }
+        public IPEndPoint Sender { get; set; }
     }
 }

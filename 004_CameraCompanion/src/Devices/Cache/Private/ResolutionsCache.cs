@@ -13,10 +13,10 @@ using CameraCompanion.Devices.ResolutionFinder;
 using CameraCompanion.Media.StreamProfiles;
 using CameraCompanion.Media.StreamProfiles.Resolutions;
 using CameraCompanion.Wrappers.Vapix.Param;
-using Properties = Axis.Vapix.Parameters.Properties;
-
 namespace CameraCompanion.Devices.Cache.Private
 {
+    using Properties = Axis.Vapix.Parameters.Properties;
+
     /// <summary>
     /// One shared instance caches the native resolution per device serial.
     /// </summary>

@@ -8,6 +8,7 @@ namespace CameraCompanion.Devices.Discovery.Private
     using System.Linq;
     using System.Threading;
     using System.Threading.Tasks;
+    using CameraCompanion.Devices.Storage.NetworkStorage.Nvr;
 
     /// <summary>
     /// Finds recorders by multicast search, each search capped at eight seconds on top of any

@@ -3,13 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System;
+using CameraCompanion.Devices.Discovery.Private.SimpleServiceDiscovery.Private;
 
 namespace CameraCompanion.Devices.Discovery.Private.SimpleServiceDiscovery
 {
     /// <summary>
     /// The members of <see cref="CameraCompanion.Devices.Discovery.Private.SimpleServiceDiscovery.Private.SsdpPacketParser"/> that its callers use.
     /// </summary>
-    public interface ISsdpPacketParser
+    internal interface ISsdpPacketParser
     {
         SsdpPacket ParseSearchResponsePacket(byte[] udpPacket);
     }

@@ -16,8 +16,6 @@ namespace CameraCompanion.Devices.Discovery.Private.SimpleServiceDiscovery
     /// </summary>
     public interface ISsdpService
     {
-        SsdpService( IIPAddressHelper ipAddressHelper, ISearchAgent searchAgent, ISsdpDeviceFactory packetProcessor, ISsdpPacketParser packetParser, IEnumerable<ISsdpSearchInfo> searchInfos);
-
         Task SearchAsync(Action<DiscoveredDevice> progress, IReadOnlyCollection<DeviceType> deviceTypes, CancellationToken ct);
     }
 }

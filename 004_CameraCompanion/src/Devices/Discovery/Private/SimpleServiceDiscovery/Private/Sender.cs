@@ -7,7 +7,7 @@ namespace CameraCompanion.Devices.Discovery.Private.SimpleServiceDiscovery.Priva
     using System.Threading.Tasks;
     using Axis.Core.Contracts;
     using Axis.Core.Logging;
-    using Common.Net;
+    using global::Common.Net;
 
     internal class Sender : ISender
     {

@@ -5,7 +5,7 @@ namespace CameraCompanion.Devices.Discovery.Private.SimpleServiceDiscovery.Priva
     using System.Threading;
     using System.Threading.Tasks;
     using Axis.Core.Contracts;
-    using Common.Net;
+    using global::Common.Net;
 
     internal class SsdpDeviceFactory : ISsdpDeviceFactory
     {

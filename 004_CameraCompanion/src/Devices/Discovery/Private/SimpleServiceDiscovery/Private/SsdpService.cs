@@ -9,7 +9,7 @@ namespace CameraCompanion.Devices.Discovery.Private.SimpleServiceDiscovery.Priva
     using System.Threading.Tasks;
     using Axis.Core.Contracts;
     using Axis.Core.Logging;
-    using Common.Net;
+    using global::Common.Net;
 
     /// <summary>
     /// SSDP service class implementation that sends an SSDP search message for SSDP devices and reports back any responding 
