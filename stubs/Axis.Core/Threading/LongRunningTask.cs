@@ -5,7 +5,7 @@ namespace Axis.Core.Threading
     using System.Threading;
     using System.Threading.Tasks;
 
-    public static class LongRunningTask
+    public static partial class LongRunningTask
     {
         public static Task<T> Run<T>(Func<T> function, CancellationToken cancellationToken = default(CancellationToken)) =>
             Task.Factory.StartNew(function, cancellationToken, TaskCreationOptions.LongRunning, TaskScheduler.Default);

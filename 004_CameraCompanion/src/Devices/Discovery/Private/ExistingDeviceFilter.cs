@@ -13,6 +13,8 @@ using CameraCompanion.Devices.Parameters;
 
 namespace CameraCompanion.Devices.Discovery.Private
 {
+    using Properties = Axis.Vapix.Parameters.Properties;
+
     internal class ExistingDeviceFilter : IExistingDeviceFilter
     {
         private readonly ICameraService cameraService;

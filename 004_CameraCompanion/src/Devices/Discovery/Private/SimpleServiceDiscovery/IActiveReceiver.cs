@@ -10,7 +10,7 @@ namespace CameraCompanion.Devices.Discovery.Private.SimpleServiceDiscovery
     /// <summary>
     /// The members of <see cref="CameraCompanion.Devices.Discovery.Private.SimpleServiceDiscovery.Private.ActiveReceiver"/> that its callers use.
     /// </summary>
-    public interface IActiveReceiver
+    public interface IActiveReceiver : IReceiver
     {
     }
 }

@@ -11,7 +11,7 @@ namespace CameraCompanion.Devices.Discovery.Private.SimpleServiceDiscovery
     /// <summary>
     /// The members of <see cref="CameraCompanion.Devices.Discovery.Private.SimpleServiceDiscovery.Private.PassiveReceiver"/> that its callers use.
     /// </summary>
-    public interface IPassiveReceiver
+    public interface IPassiveReceiver : IReceiver
     {
     }
 }

@@ -219,7 +219,7 @@ namespace CameraCompanion.Devices.Discovery.Private.SimpleServiceDiscovery.Priva
             // Take throws OperationCanceledException on cancel, or InvalidOperationException when
             // completed and empty; both end the caller's loop.
             UdpResponse response = dataToProcess.Take(ct);
-            SsdpPacket ssdpPacket = packetParser.ParseSearchResponsePacket(response.GetData());
+            SsdpPacket ssdpPacket = packetParser.ParseSearchResponsePacket(response.Buffer);
             if (ssdpPacket == null)
             {
                 return;
