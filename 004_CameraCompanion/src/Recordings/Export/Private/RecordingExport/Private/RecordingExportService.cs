@@ -17,8 +17,6 @@ using CameraCompanion.Recordings.Playback.Scheduling;
 using Common.Extensions;
 using Common.FileSystem;
 using Common.OS;
-using Common.Reactive;
-using Common.Settings.Type;
 using Axis.MediaStreaming;
 
 namespace CameraCompanion.Recordings.Export.Private.RecordingExport.Private
