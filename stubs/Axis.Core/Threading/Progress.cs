@@ -4,7 +4,7 @@ namespace Axis.Core.Threading
 {
     using System;
 
-    public class Progress<T> : IProgressProducer<T>
+    public partial class Progress<T> : IProgressProducer<T>
     {
         private readonly Action<T> handler;
 
