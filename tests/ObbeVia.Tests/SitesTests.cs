@@ -29,6 +29,7 @@ using CameraCompanion.Sites.Private.NorraRia;
 using CameraCompanion.Sites.Import.Private;
 using CameraCompanion.Sites.Access.User.Private.CameraUsers.Private;
 using CameraCompanion.Cameras;
+using CameraCompanion.Cameras.Private;
 using CameraCompanion.Devices.Credentials;
 using CameraCompanion.Wrappers.Vapix.Param;
 using Axis.Vapix.Param;
@@ -253,6 +254,64 @@ namespace ObbeVia.Tests
                 site.Cameras.Select(c => $"{c.Name} {c.Address}:{c.Port} {c.SerialNumber} {c.VideoSourceIndex} {string.Join(",", c.CameraLinks.Select(l => l.SerialNumber))}"));
             var recorder = Assert.Single(site.Recorders);
             Assert.Equal("ACCC8E000099 127.0.0.19:80", $"{recorder.SerialNumber} {recorder.Address}:{recorder.HttpPort}");
+        }
+
+        [Fact]
+        public async Task SiteExportService_ExportsTheSite_AndImportSiteService_AddsItBackAsANewCurrentSite()
+        {
+            var path = Path.Combine(Path.GetTempPath(), "Shop.accs");
+            var (cameras, recorders, sites, _) = SiteServices();
+            cameras.AddRange(new[] { new StoredCamera(CameraId.NewId(), "Door", "127.0.0.11", 80, null, "ACCC8E000011", 0) });
+            recorders.AddOrUpdate(new[] { new CameraCompanion.NonCameraDevices.NonCameraDevice("Recorder",
+                new DeviceConnectionInfo("ACCC8E000019", "127.0.0.19", new SecurityModeInfo(80, 443, SecurityModePolicies.Http)), ProductType.PritaRo) });
+            await new SiteExportService(new SiteFileWriter(), new NoInternetSite(), cameras, recorders, new Common.FileSystem.Private.FileSystemOperations()).ExportSiteToFileAsync(path);
+
+            var (newCameras, newRecorders, newSites, import) = SiteServices();
+            newSites.AddNewCurrentSite("Shop");
+            var result = await import.ImportSiteAsync(path, false, "Shop");
+            File.Delete(path);
+
+            Assert.Equal(CameraCompanion.Sites.Import.ImportResult.Successful, result);
+            Assert.Equal("Shop (2)", newSites.CurrentSite.Name);
+            Assert.Equal("Door 127.0.0.11:80 ACCC8E000011", string.Join(",", newCameras.Cameras.Select(c => $"{c.Name} {c.Address}:{c.Port} {c.SerialNumber}")));
+            Assert.Equal("ACCC8E000019 127.0.0.19:80", string.Join(",", newRecorders.GetDevices().Select(d => $"{d.SerialNumber} {d.Address}:{d.HttpPort}")));
+        }
+
+        /// <summary>The program's site services on an in-memory settings store (no cloud site, nothing to sync).</summary>
+        private static (CameraListSettingService, CameraCompanion.NonCameraDevices.Private.NonCameraDeviceSettingService, ConnectSiteService, ImportSiteService) SiteServices()
+        {
+            var store = new MemoryStore();
+            T In<T>(T setting) where T : Common.Settings.ISetting { setting.SetSettingsService(store); return setting; }
+            var limit = new CamerasPerSiteLimitService(In(new CameraLimit()));
+            var cameras = new CameraListSettingService(In(new CameraList()), limit);
+            var recorders = new CameraCompanion.NonCameraDevices.Private.NonCameraDeviceSettingService(In(new NonCameraDeviceList()), null, new SiteSession(null, null, null));
+            var sites = new ConnectSiteService(new DefaultName(), new SiteNameHelper(), new ConnectSiteListSettingService(), null, null, null);
+            var import = new ImportSiteService(cameras, recorders, sites, new SiteFileReader(new TextReaderService(), new AccsFileVersion()), limit,
+                new PasswordService(In(new SitePassword()), new StringProtector()), new AccsFileVersion(), new NothingToSync());
+            return (cameras, recorders, sites, import);
+        }
+
+        private class MemoryStore : Common.Settings.ISettingsService
+        {
+            private readonly System.Collections.Generic.Dictionary<object, object> values = new System.Collections.Generic.Dictionary<object, object>();
+            public T ReadSetting<T>(Common.Settings.IReadSetting<T> setting, T defaultValue) => values.TryGetValue(setting, out var v) ? (T)v : defaultValue;
+            public void WriteSetting<T>(Common.Settings.IReadSetting<T> setting, T value) => values[setting] = value;
+        }
+
+        private class NoInternetSite : CameraCompanion.Sites.InternetSites.IInternetSiteSettingService
+        {
+            public CameraCompanion.Sites.InternetSites.InternetSite GetInternetSite() => null;
+            public System.Collections.Generic.IEnumerable<CameraCompanion.Sites.InternetSites.StoredInternetSite> GetInternetSites() => null;
+            public void SetInternetSite(CameraCompanion.Sites.InternetSites.InternetSite internetSite) { }
+            public void SetInternetSites(System.Collections.Generic.IEnumerable<CameraCompanion.Sites.InternetSites.StoredInternetSite> storedInternetSites) { }
+        }
+
+        private class NothingToSync : CameraCompanion.Sites.InternetSites.IInternetSiteSyncService
+        {
+            public Task SynchronizeAsync(bool incrementLocalVersion, CancellationToken ct) => Task.CompletedTask;
+            public Task<bool> SynchronizeCurrentSiteAsync(bool incrementLocalVersion, CancellationToken ct) => Task.FromResult(false);
+            public Task SynchronizeSiteListAsync(CancellationToken ct) => Task.CompletedTask;
+            public void SynchronizeCurrentSiteWithLocalInternetSettings() { }
         }
 
         private class UseHttp : Common.Settings.ApplicationSetting<bool>, CameraCompanion.Devices.DeviceConnection.IUseHttpSetting
