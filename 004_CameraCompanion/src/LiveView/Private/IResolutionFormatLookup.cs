@@ -1,6 +1,5 @@
 using System.Windows;
 using CameraCompanion.Cameras;
-using CameraCompanion.Cameras.Resolutions;
 
 namespace CameraCompanion.LiveView.Private
 {

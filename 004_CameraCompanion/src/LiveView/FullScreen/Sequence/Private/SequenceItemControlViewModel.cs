@@ -4,7 +4,6 @@ using Axis.UI.Mvvm;
 using CameraCompanion.Cameras;
 using CameraCompanion.LiveView.FullScreen.Private;
 using CameraCompanion.LiveView.Private;
-using CameraCompanion.Media.Recording;
 using CameraCompanion.Media.StreamProfiles;
 using CameraCompanion.Media.Video;
 using CameraCompanion.Media.ViewModes;

@@ -1,0 +1,7 @@
+namespace CameraCompanion.LiveView.FullScreen.Private
+{
+    internal interface IOverlayViewModel
+    {
+        bool IsOverlayVisible { get; set; }
+    }
+}
