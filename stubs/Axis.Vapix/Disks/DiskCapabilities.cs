@@ -15,6 +15,8 @@ namespace Axis.Vapix.Disks
         public IReadOnlyList<FileSystemCapabilities> FileSystemCapabilities { get; }
 
         public bool EncryptionSupported { get; }
+
+        public bool IsEncryptionSupported => EncryptionSupported;
     }
 
     public class FileSystemCapabilities
