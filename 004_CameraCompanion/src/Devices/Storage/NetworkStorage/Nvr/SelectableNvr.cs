@@ -3,9 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using Axis.Core.Contracts;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Info;
+using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.NvrClientWrappers;
 
-namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage
+namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr
 {
     /// <summary>
     /// A recorder offered as storage: the devices it stores for, the devices plugged into its
@@ -52,6 +53,8 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage
         /// </summary>
         public NvrListedStorageDevice GetDeviceOnNvr(string serialNumber) =>
             devicesOnNvr.FirstOrDefault(d => string.Equals(d.MacAddress, serialNumber, StringComparison.OrdinalIgnoreCase));
+
+        public bool IsDeviceInstalledOnNvr(string serialNumber) => GetDeviceOnNvr(serialNumber) != null;
 
         public bool IsDeviceConnectedToSwitch(string serialNumber) =>
             devicesConnectedToSwitch.Any(d => string.Equals(d.Device.SerialNumber, serialNumber, StringComparison.OrdinalIgnoreCase));
