@@ -65,6 +65,8 @@ namespace Axis.Vapix.Parameters
         public const string NbrOfSources = "ImageSource.NbrOfSources";
 
         public static ImageSourceGroup I(int index = 0) => new ImageSourceGroup("ImageSource.I" + index);
+
+        public static readonly ImageSourceGroup I_All = new ImageSourceGroup("ImageSource.I*");
     }
 
     public class ImageSourceGroup
@@ -224,7 +226,8 @@ namespace Axis.Vapix.Parameters.Properties
         public const string PIR = "Properties.Sensor.PIR";
     }
 
-    public static class VideoOutputControl
+    // not static: it takes the name-alike VideoOutputControl constant from VideoOutputControlNames
+    public class VideoOutputControl : VideoOutputControlNames
     {
         public const string OutputType = "Properties.VideoOutputControl.OutputType";
         public const string VideoOutputControl_ = "Properties.VideoOutputControl.VideoOutputControl";
