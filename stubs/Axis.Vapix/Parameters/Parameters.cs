@@ -194,6 +194,8 @@ namespace Axis.Vapix.Parameters.Properties
         public const string Format = "Properties.Image.Format";
         public const string Rotation = "Properties.Image.Rotation";
 
+        public static PropertiesImageGroup I(int index) => new PropertiesImageGroup("Properties.Image.I" + index);
+
         public static class I_All
         {
             public const string Resolution = "Properties.Image.I*.Resolution";

@@ -2,6 +2,7 @@ using Axis.Core.Contracts;
 using Axis.Core.Logging;
 using Axis.Vapix;
 using Axis.Vapix.Param;
+using Parameters = Axis.Vapix.Parameters;
 using CameraCompanion.Devices.DeviceConnection;
 using System;
 using System.Collections.Generic;
