@@ -43,6 +43,7 @@ namespace Axis.Vapix.Parameters
         public static class I_All
         {
             public const string Enabled = "Image.I*.Enabled";
+            public const string Name = "Image.I*.Name";
         }
     }
 
@@ -56,6 +57,8 @@ namespace Axis.Vapix.Parameters
         }
 
         public string Enabled => name + ".Enabled";
+
+        public string Name => name + ".Name";
 
         public string Rotation => name + ".Appearance.Rotation";
     }
@@ -104,9 +107,14 @@ namespace Axis.Vapix.Parameters
 
     public static class Network
     {
+        public static EthGroup eth(int index) => new EthGroup("Network.eth" + index);
+
+        public static readonly EthGroup eth_All = new EthGroup("Network.eth*");
+
         public static class IPv6
         {
             public const string Enabled = "Network.IPv6.Enabled";
+            public const string IPAddress = "Network.IPv6.IPAddress";
             public const string AcceptRA = "Network.IPv6.AcceptRA";
             public const string DHCPv6 = "Network.IPv6.DHCPv6";
         }
@@ -217,7 +225,8 @@ namespace Axis.Vapix.Parameters.Properties
         public const string VMDLite = "Properties.Motion.VMDLite";
     }
 
-    public static class NetworkShare
+    // not static: it takes the name-alike NetworkShare constant from NetworkShareNames
+    public class NetworkShare : NetworkShareNames
     {
         public const string IPV6 = "Properties.NetworkShare.IPV6";
         public const string NetworkShare_ = "Properties.NetworkShare.NetworkShare";

@@ -12,6 +12,8 @@ using Axis.Core.Contracts;
 
 namespace CameraCompanion.Devices.Ipv6.Private
 {
+    using Properties = Axis.Vapix.Parameters.Properties;
+
     /// <summary>
     /// Reads and writes a camera's IP settings through the parameter client. Each method states its
     /// own failure policy: some swallow a VAPIX error and return a fallback value, others log it

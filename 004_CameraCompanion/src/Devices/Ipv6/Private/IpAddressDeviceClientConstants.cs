@@ -5,6 +5,8 @@ using Axis.Vapix.Parameters;
 
 namespace CameraCompanion.Devices.Ipv6.Private
 {
+	using Properties = Axis.Vapix.Parameters.Properties;
+
 	internal static class IpAddressDeviceClientConstants
 	{
 		/// <summary>
