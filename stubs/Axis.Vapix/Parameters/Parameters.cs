@@ -43,6 +43,7 @@ namespace Axis.Vapix.Parameters
         public static class I_All
         {
             public const string Enabled = "Image.I*.Enabled";
+            public const string Name = "Image.I*.Name";
         }
     }
 
@@ -57,6 +58,8 @@ namespace Axis.Vapix.Parameters
 
         public string Enabled => name + ".Enabled";
 
+        public string Name => name + ".Name";
+
         public string Rotation => name + ".Appearance.Rotation";
     }
 
@@ -65,6 +68,8 @@ namespace Axis.Vapix.Parameters
         public const string NbrOfSources = "ImageSource.NbrOfSources";
 
         public static ImageSourceGroup I(int index = 0) => new ImageSourceGroup("ImageSource.I" + index);
+
+        public static readonly ImageSourceGroup I_All = new ImageSourceGroup("ImageSource.I*");
     }
 
     public class ImageSourceGroup
@@ -102,9 +107,14 @@ namespace Axis.Vapix.Parameters
 
     public static class Network
     {
+        public static EthGroup eth(int index) => new EthGroup("Network.eth" + index);
+
+        public static readonly EthGroup eth_All = new EthGroup("Network.eth*");
+
         public static class IPv6
         {
             public const string Enabled = "Network.IPv6.Enabled";
+            public const string IPAddress = "Network.IPv6.IPAddress";
             public const string AcceptRA = "Network.IPv6.AcceptRA";
             public const string DHCPv6 = "Network.IPv6.DHCPv6";
         }
@@ -192,6 +202,8 @@ namespace Axis.Vapix.Parameters.Properties
         public const string Format = "Properties.Image.Format";
         public const string Rotation = "Properties.Image.Rotation";
 
+        public static PropertiesImageGroup I(int index) => new PropertiesImageGroup("Properties.Image.I" + index);
+
         public static class I_All
         {
             public const string Resolution = "Properties.Image.I*.Resolution";
@@ -213,7 +225,8 @@ namespace Axis.Vapix.Parameters.Properties
         public const string VMDLite = "Properties.Motion.VMDLite";
     }
 
-    public static class NetworkShare
+    // not static: it takes the name-alike NetworkShare constant from NetworkShareNames
+    public class NetworkShare : NetworkShareNames
     {
         public const string IPV6 = "Properties.NetworkShare.IPV6";
         public const string NetworkShare_ = "Properties.NetworkShare.NetworkShare";
@@ -224,7 +237,8 @@ namespace Axis.Vapix.Parameters.Properties
         public const string PIR = "Properties.Sensor.PIR";
     }
 
-    public static class VideoOutputControl
+    // not static: it takes the name-alike VideoOutputControl constant from VideoOutputControlNames
+    public class VideoOutputControl : VideoOutputControlNames
     {
         public const string OutputType = "Properties.VideoOutputControl.OutputType";
         public const string VideoOutputControl_ = "Properties.VideoOutputControl.VideoOutputControl";
