@@ -7,6 +7,6 @@ namespace CameraCompanion.Devices.Cache
     /// </summary>
     public interface IDeviceCapabilitiesCache
     {
-        Task<CameraCompanion.Devices.DeviceCapabilities> GetDeviceCapabilitiesAsync(string serialNumber);
+        Task<DeviceCapabilities> GetDeviceCapabilitiesAsync(string serialNumber);
     }
 }

@@ -4,7 +4,6 @@ using Axis.Core;
 using Axis.Core.Contracts;
 using CameraCompanion.Devices.DeviceConnection;
 using Axis.Vapix;
-using Axis.Vapix.Devices;
 using CameraCompanion.Sites.Access;
 using CameraCompanion.Sites.InternetSites.Models;
 
@@ -54,7 +53,7 @@ namespace CameraCompanion.Devices.Private
             else
             {
                 var mode = securityModeService.CreateSecurityModeInfo(port, HttpsConfiguration.NotConfigured);
-                connectionInfo = new DeviceConnectionInfo(serialNumber, address: address, securityMode: mode,
+                connectionInfo = new DeviceConnectionInfo(serialNumber, address: address, securityModeInfo: mode,
                     ipv6Address: ipv6Address, externalDeviceInfo: null);
             }
 

@@ -2,7 +2,6 @@ using System.Threading.Tasks;
 using Axis.Core.Contracts;
 using Axis.Core.DependencyInjection;
 using Axis.Core.Logging;
-using Axis.Vapix.DataRetrieval;
 using CameraCompanion.Common.Service.Cache;
 using CameraCompanion.Configuration.Caching;
 

@@ -7,5 +7,6 @@ namespace CameraCompanion.Devices.DeviceConnection.Private
     /// </summary>
     internal interface IConnectivityCheckIntervalSetting : IReadSetting<int>
     {
+        System.TimeSpan Interval { get; }
     }
 }

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using CameraCompanion.Cameras;
 using CameraCompanion.Configuration;
 using CameraCompanion.Configuration.Caching;
-using CameraCompanion.Configuration.Synchronization.SynchronizationConfigurationRetrievingStrategies;
 using CameraCompanion.Devices.Cache;
 
 namespace CameraCompanion.Recordings.ActionRules.Private
