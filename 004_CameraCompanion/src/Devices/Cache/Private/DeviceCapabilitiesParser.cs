@@ -8,6 +8,8 @@ using CameraCompanion.Recordings.MotionDetection;
 
 namespace CameraCompanion.Devices.Cache.Private
 {
+	// Binds Properties.* to the Vapix parameter names rather than the CameraCompanion.Properties namespace.
+	using Properties = Axis.Vapix.Parameters.Properties;
 	/// <summary>
 	/// Turns one parameter response into capability flags; every flag reads only keys listed in
 	/// RequestParameters, so adding a check means adding its key there too.

@@ -8,6 +8,8 @@ using CameraCompanion.Devices.Parameters;
 
 namespace CameraCompanion.Devices.Cache.Private
 {
+	// Binds Properties.* to the Vapix parameter names rather than the CameraCompanion.Properties namespace.
+	using Properties = Axis.Vapix.Parameters.Properties;
 	/// <summary>
 	/// Builds DeviceInfo from one parameter response; the model name is the only required value.
 	/// </summary>
