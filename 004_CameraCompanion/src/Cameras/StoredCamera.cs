@@ -35,6 +35,23 @@ namespace CameraCompanion.Cameras
         {
         }
 
+        /// <summary>
+        /// A camera first met in a cloud site gets a new id; the manual address wins over the
+        /// local one, and the host name is the last resort.
+        /// </summary>
+        public StoredCamera(InternetCamera camera)
+            : this(
+                CameraId.NewId(),
+                camera.Name,
+                !string.IsNullOrEmpty(camera.ManualAddress) ? camera.ManualAddress : camera.LocalAddress?.ToString() ?? camera.HostName,
+                !string.IsNullOrEmpty(camera.ManualAddress) ? camera.ManualPort : camera.LocalPort ?? 80u,
+                camera.HttpsConfiguration,
+                camera.SerialNumber,
+                camera.VideoSource,
+                camera.CameraLinks)
+        {
+        }
+
         public StoredCamera(CameraSerializable camera)
             : this(
                 camera.Id,
