@@ -6,7 +6,7 @@ namespace Axis.Vapix.ActionRules
     using Axis.Vapix.ActionRules.Events;
     using Action = Axis.Vapix.ActionRules.Actions.Action;
 
-    public class ActionRule
+    public partial class ActionRule
     {
         public ActionRule(
             string name,

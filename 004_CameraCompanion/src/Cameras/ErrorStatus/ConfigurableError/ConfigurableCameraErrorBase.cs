@@ -9,7 +9,7 @@ namespace CameraCompanion.Cameras.ErrorStatus.ConfigurableError
     /// Shared base for errors that leave the device configurable and report ConfigurationError;
     /// subclasses supply only text.
     /// </summary>
-    public abstract class ConfigurableCameraErrorBase : IConfigurableCameraError
+    public abstract class ConfigurableCameraErrorBase : IConfigurableCameraError , ICameraError
     {
         protected ConfigurableCameraErrorBase(Camera camera)
         {

@@ -13,6 +13,7 @@ using CameraCompanion.Devices.Firmware.PostOperations;
 using CameraCompanion.Devices.Storage.Disks;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Exceptions;
+using NvrNoContactException = CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Exceptions.NvrNoContactException; // the one the Nvr client wrappers throw
 using CameraCompanion.Recordings.ActionRules;
 using Common.Extensions;
 
