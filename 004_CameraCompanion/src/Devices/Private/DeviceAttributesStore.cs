@@ -76,7 +76,7 @@ namespace CameraCompanion.Devices.Private
                 // through the parameter-based retriever.
                 if (productType == ProductType.PritaRo)
                 {
-                    cachedItems[device.SerialNumber] = nvrAttributeRetriever.GetAsync(device);
+                    cachedItems[device.SerialNumber] = nvrAttributeRetriever.GetAsync(device, System.Threading.CancellationToken.None);
                     return cachedItems[device.SerialNumber];
                 }
 

@@ -68,7 +68,7 @@ namespace CameraCompanion.Devices.Parameters.Private
             Parameter.RequiresNotNull(parameters, nameof(parameters));
 
             var cameraTiltOrientation = parameters[ImageSource.I(0).CameraTiltOrientation];
-            var dewarp = parameters[Properties.Image.Dewarp];
+            var dewarp = parameters[Axis.Vapix.Parameters.Properties.Image.Dewarp];
 
             // A fisheye camera is recognized by having both a tilt orientation and a dewarp
             // parameter.
@@ -117,9 +117,9 @@ namespace CameraCompanion.Devices.Parameters.Private
             }
 
             // An absent or unparsable view count falls back to a single view instead of failing.
-            if (!int.TryParse(parameters[Properties.Image.NbrOfViews], out var nbrOfViews))
+            if (!int.TryParse(parameters[Axis.Vapix.Parameters.Properties.Image.NbrOfViews], out var nbrOfViews))
             {
-                Log.Error("Could not parse parameter: {0}", Properties.Image.NbrOfViews);
+                Log.Error("Could not parse parameter: {0}", Axis.Vapix.Parameters.Properties.Image.NbrOfViews);
                 return 1;
             }
 
@@ -130,13 +130,13 @@ namespace CameraCompanion.Devices.Parameters.Private
         {
             // Needs both a video output control parameter from the device and the HDMI setting
             // turned on.
-            return parameters[Properties.VideoOutputControl.VideoOutputControl] != null
+            return parameters[Axis.Vapix.Parameters.Properties.VideoOutputControl.VideoOutputControl] != null
                    && configureHdmiSetting.Value;
         }
 
         private static bool IsOldFirmwareAndNotFisheye(NameValueCollection parameters)
         {
-            var firmwareVersion = parameters[Properties.Firmware.Version];
+            var firmwareVersion = parameters[Axis.Vapix.Parameters.Properties.Firmware.Version];
             var productType = ProductTypeParser.Parse(parameters[Brand.ProdType]);
             var tiltOrientation = parameters[ImageSource.I(0).CameraTiltOrientation];
 

@@ -1,7 +1,6 @@
 using CameraCompanion.Cameras;
 using CameraCompanion.Devices;
 using CameraCompanion.Devices.DeviceConnection;
-using CameraCompanion.Media.StreamProfiles.DefaultStreamProfiles.Private;
 using CameraCompanion.Wrappers.Vapix.StreamProfiles;
 using Common.Extensions;
 using System.Collections.Generic;

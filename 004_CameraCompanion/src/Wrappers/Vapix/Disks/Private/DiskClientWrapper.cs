@@ -86,7 +86,7 @@ namespace CameraCompanion.Wrappers.Vapix.Disks.Private
 				{
 					// Distinguishes a device that is down from one that answers but fails the disk
 					// request; this overload always checks connectivity as a camera.
-					if (await connectivityService.CheckConnectivityAsync(ProductType.Camera, device, ct) == ConnectivityState.Connected)
+					if (await connectivityService.CheckConnectivityAsync(ProductType.Camera, device, ct) == ConnectivityResult.Ok)
 					{
 						throw new DeviceDiskException($"Disks could not be retrieved for {device}. Connection to device is OK.");
 					}
@@ -148,7 +148,7 @@ namespace CameraCompanion.Wrappers.Vapix.Disks.Private
 				Log.Warn($"No contact when retrieving disks for {device}. Checking connectivity.");
 				try
 				{
-					if (await connectivityService.CheckConnectivityAsync(productType, device, ct) == ConnectivityState.Connected)
+					if (await connectivityService.CheckConnectivityAsync(productType, device, ct) == ConnectivityResult.Ok)
 					{
 						throw new DeviceDiskException($"Disks could not be retrieved for {device}. Connection to device is OK.");
 					}
