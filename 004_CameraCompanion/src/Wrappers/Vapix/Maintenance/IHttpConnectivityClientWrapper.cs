@@ -2,6 +2,7 @@ using System;
 using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
+using Axis.Vapix;
 using Axis.Vapix.Maintenance;
 using Axis.Vapix.Param;
 using CameraCompanion.Devices;
