@@ -102,9 +102,9 @@ namespace CameraCompanion.Devices.DeviceConnection.Private
       try
       {
         Log.Info($"Updating HTTP port for {device}.");
-        var parameters = await this.paramClientWrapper.GetParametersAsync(device, new[] { Parameters.System.BoaPort }, ct);
+        var parameters = await this.paramClientWrapper.GetParametersAsync(device, new[] { Axis.Vapix.Parameters.System.BoaPort }, ct);
         // A missing or non-numeric port value leaves the cache unchanged.
-        var httpPortFound = uint.TryParse(parameters[Parameters.System.BoaPort], out var httpPort);
+        var httpPortFound = uint.TryParse(parameters[Axis.Vapix.Parameters.System.BoaPort], out var httpPort);
 
         if (httpPortFound)
         {

@@ -38,7 +38,7 @@ namespace CameraCompanion.Devices.Nvr.Authentication.Private
 
             // The device is resolved to the address currently known for its serial number before
             // the check.
-            var nvrVapixDevice = await toVapixDeviceConverter.ToVapixVideoSourceAsync(device);
+            var nvrVapixDevice = await toVapixDeviceConverter.ToVapixVideoSourceAsync(device, 0);
             await CheckAuthenticationAsync(nvrVapixDevice, ct);
         }
 
