@@ -130,13 +130,35 @@ namespace CameraCompanion.Recordings.Private
                 }
                 catch (NoContactException e)
                 {
-                    await this.cameraErrorService.ReportErrorAsync(camera, e);
-                    return new RecordingSearchResult(camera.Id, searchInterval, SearchResultType.NoContact);
+                    var searchResultType = this.cameraErrorService.GetSearchResultTypeFromException(camera, e);
+                    return new RecordingSearchResult(camera.Id, searchInterval, searchResultType);
                 }
                 catch (VapixException e) when (e.TryFindVapixAuthenticationException(out var authenticationException))
                 {
-                    // The error service maps the refused credentials to the camera's error entry.
-                    await this.cameraErrorService.ReportErrorAsync(camera, authenticationException);
+                    switch (this.cameraErrorService.GetStatus(camera))
+                    {
+                        case CameraErrorStatus.Database:
+                        case CameraErrorStatus.Storage:
+                        case CameraErrorStatus.Generic:
+                            // A 400 protocol error is treated as a database write failure only
+                            // while the camera already has a database, storage or generic error
+                            // status.
+                            if (authenticationException is NoContactException noContactException
+                                && IsCameraDatabaseWriteError(noContactException))
+                            {
+                                this.cameraErrorService.SetStatus(camera, CameraErrorStatus.Database, "");
+                            }
+                            else
+                            {
+                                // Other 400's, for instance "Invalid selection in the request", are most likely not database errors
+                                this.cameraErrorService.SetStatus(camera, CameraErrorStatus.Unhandled, e.Message);
+                            }
+
+                            break;
+                        default:
+                            this.cameraErrorService.SetStatus(camera, CameraErrorStatus.Unhandled, e.Message);
+                            break;
+                    }
 
                     Log.Info(
                         "Exception message:'{0}' related to viewer account during recording search on camera {1}",
@@ -154,14 +176,14 @@ namespace CameraCompanion.Recordings.Private
                     // retried until the token is cancelled.
                     await Task.Delay(TimeSpan.FromSeconds(1), ct);
                 }
-                catch (VapixForbiddenException e)
+                catch (VapixForbiddenException)
                 {
-                    await this.cameraErrorService.ReportErrorAsync(camera, e);
+                    this.cameraErrorService.SetStatus(camera, CameraErrorStatus.Unhandled, Dewarp.Resources.Status.MessageCameraRequireAuthentication);
                     return new RecordingSearchResult(camera.Id, searchInterval, SearchResultType.CameraError);
                 }
                 catch (VapixException e)
                 {
-                    await this.cameraErrorService.ReportErrorAsync(camera, e);
+                    this.cameraErrorService.SetStatus(camera, CameraErrorStatus.Unhandled, e.Message);
 
                     Log.Warn(
                         e,
@@ -174,6 +196,26 @@ namespace CameraCompanion.Recordings.Private
             }
 
             return new RecordingSearchResult(camera.Id, searchInterval, SearchResultType.Ok);
+        }
+
+        /// <summary>
+        /// True only when the inner exception carries an HTTP response that is a protocol error
+        /// with status 400.
+        /// </summary>
+        private static bool IsCameraDatabaseWriteError(NoContactException e)
+        {
+            if (!(e.InnerException is WebException webException))
+            {
+                return false;
+            }
+
+            if (!(webException.Response is HttpWebResponse response))
+            {
+                return false;
+            }
+
+            return webException.Status == WebExceptionStatus.ProtocolError &&
+                   response.StatusCode == HttpStatusCode.BadRequest;
         }
 
         private async Task<RecordingSearchResult> SearchIfCapableAsync(
