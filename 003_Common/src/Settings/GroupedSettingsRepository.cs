@@ -12,7 +12,7 @@ namespace Common.Settings
     /// <summary>
     /// Repository with settings in settings groups.
     /// </summary>
-    public class GroupedSettingsRepository : SettingsRepository, IGroupedSettingsRepository
+    public partial class GroupedSettingsRepository : SettingsRepository, IGroupedSettingsRepository
     {
         // Define all xml attribute names as constants
         private const string Group = "group";

@@ -8,5 +8,9 @@ namespace Common.Settings
     [SingleInstance]
     public interface IApplicationSiteSettingsRepository : IGroupedSettingsRepository
     {
+        /// <summary>
+        /// Reads a setting from the group of the given site, whichever group is current.
+        /// </summary>
+        T ReadSetting<T>(System.Guid groupId, string settingName, T defaultValue);
     }
 }

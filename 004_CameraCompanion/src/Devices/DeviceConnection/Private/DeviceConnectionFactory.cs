@@ -45,7 +45,7 @@ namespace CameraCompanion.Devices.DeviceConnection.Private
 
         var securityModeInfo = this.securityModeService.CreateSecurityModeInfo(port.Value, camera.HttpsConfiguration);
         var deviceConnectionInfo = new DeviceConnectionInfo(camera.SerialNumber, address,
-          securityModeInfo, externalDevice: isCameraConnectedByTunnel ? externalDeviceInfo : null);
+          securityModeInfo, externalDeviceInfo: isCameraConnectedByTunnel ? externalDeviceInfo : null);
         // A tunnel connection is built only when the external device is a TunnelInfo; other
         // external device kinds are attached but get no tunnel.
         var tunnelConnectionInfo = isCameraConnectedByTunnel && externalDeviceInfo is TunnelInfo 
@@ -94,7 +94,7 @@ namespace CameraCompanion.Devices.DeviceConnection.Private
         storedCamera.HttpsConfiguration);
 
       return new DeviceConnectionInfo(storedCamera.SerialNumber, storedCamera.Address, securityModeInfo,
-        externalDevice: isCameraConnectedByTunnel ? externalDeviceInfo : null);
+        externalDeviceInfo: isCameraConnectedByTunnel ? externalDeviceInfo : null);
     }
 
     public DeviceConnectionInfo CreateDeviceConnection(NonCameraDevice nonCameraDevice)

@@ -4,6 +4,7 @@ using CameraCompanion.Cameras;
 using CameraCompanion.NonCameraDevices;
 using CameraCompanion.SecurityMode;
 using CameraCompanion.Settings;
+using Common.Settings;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
