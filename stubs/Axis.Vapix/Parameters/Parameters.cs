@@ -215,7 +215,8 @@ namespace Axis.Vapix.Parameters.Properties
         public const string LightControl_ = "Properties.LightControl.LightControl";
     }
 
-    public static class LocalStorage
+    // not static: it takes the name-alike LocalStorage constant from LocalStorageNames
+    public class LocalStorage : LocalStorageNames
     {
         public const string LocalStorage_ = "Properties.LocalStorage.LocalStorage";
     }

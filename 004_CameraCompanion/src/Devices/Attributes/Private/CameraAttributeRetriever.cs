@@ -8,6 +8,7 @@ namespace CameraCompanion.Devices.Attributes.Private
     using Axis.Core.Contracts;
     using Axis.Vapix;
     using Axis.Vapix.Parameters;
+    using Properties = Axis.Vapix.Parameters.Properties;
 
     using CameraCompanion.Devices.Cache;
     using CameraCompanion.Devices.Chipset;
@@ -71,7 +72,7 @@ namespace CameraCompanion.Devices.Attributes.Private
             // The device supports on-device applications only when the embedded development
             // version parses as a System.Version, for example "2.13". A missing value or one that
             // does not parse means not supported.
-            var isEmbeddedApp = System.Version.TryParse(parameterResponse[Properties.EmbeddedDevelopment.Version], out var version);
+            var isEmbeddedApp = global::System.Version.TryParse(parameterResponse[Properties.EmbeddedDevelopment.Version], out var version);
             // Only the architecture, the storage flags and application support come from the
             // device. The other capabilities are fixed at false, and the capabilities are marked
             // as not retrieved.
@@ -79,15 +80,10 @@ namespace CameraCompanion.Devices.Attributes.Private
                 serialNumber,
                 architecture,
                 new DeviceCapabilities(
-                    isAcapSupported: isEmbeddedApp,
-                    isCapabilitiesRetrieved: false,
-                    isI420Supported: false,
-                    isListenMjpegSupported: false,
-                    isListenStreamingSupported: false,
-                    isOnScreenControlsSupported: false,
-                    isLocalStorageSupported: hasLocalStorage,
-                    isNetworkShareSupported: hasNetworkShare,
-                    isNetworkDisksSupported: false));
+                    hasApplicationSupport: isEmbeddedApp,
+                    hasLocalStorageSupport: hasLocalStorage,
+                    hasNetworkStorageSupport: hasNetworkShare,
+                    hasDiskApi: false));
         }
     }
 }

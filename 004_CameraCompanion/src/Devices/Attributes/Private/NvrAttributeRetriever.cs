@@ -44,15 +44,10 @@ namespace CameraCompanion.Devices.Attributes.Private
                 device.SerialNumber,
                 Architecture.ArmV7Hf,
                 new DeviceCapabilities(
-                    isAcapSupported: false,
-                    isCapabilitiesRetrieved: false,
-                    isI420Supported: false,
-                    isListenMjpegSupported: false,
-                    isListenStreamingSupported: false,
-                    isOnScreenControlsSupported: false,
-                    isLocalStorageSupported: false,
-                    isNetworkShareSupported: false,
-                    isNetworkDisksSupported: isNetworkDisksSupported));
+                    hasApplicationSupport: false,
+                    hasLocalStorageSupport: false,
+                    hasNetworkStorageSupport: false,
+                    hasDiskApi: isNetworkDisksSupported));
         }
     }
 }
