@@ -16,7 +16,7 @@ namespace CameraCompanion.Sites.ConfigurationSheet.Private.NvrSheet
         internal static string GetModelFullName(NvrConfigurationData configurationData)
         {
             // Falls back to the generic recorder name when the model name is null or blank.
-            return string.IsNullOrWhiteSpace(configurationData.ModelFullName) ? Resources.Storage_AXIS_Companion_Recorder : configurationData.ModelFullName;
+            return string.IsNullOrWhiteSpace(configurationData.ModelFullName) ? Resources.Storage_ObbeVia_Recorder : configurationData.ModelFullName;
         }
 
         internal static string GetAddress(NvrConfigurationData configurationData, DeviceConnectionInfo connectionInfo)
