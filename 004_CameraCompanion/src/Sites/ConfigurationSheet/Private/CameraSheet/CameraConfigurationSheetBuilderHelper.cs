@@ -5,16 +5,12 @@ using ByteSizeLib;
 using CameraCompanion.Configuration.ConfigurationTasks;
 using CameraCompanion.Devices.Discovery;
 using CameraCompanion.Devices.Https;
-using CameraCompanion.Devices.Https.Configuration;
-using CameraCompanion.Devices.Https.Configuration.Private;
 using CameraCompanion.Devices.Ipv6;
 using CameraCompanion.Devices.Storage;
 using CameraCompanion.Devices.Storage.Private.Configuration;
 using CameraCompanion.Media.Audio.Configuration;
 using CameraCompanion.Recordings.ActionRules;
 using CameraCompanion.Recordings.Schedules;
-using CameraCompanion.Sites.Private.RequestConfigurationState;
-using CameraCompanion.Support;
 
 namespace CameraCompanion.Sites.ConfigurationSheet.Private.CameraSheet
 {
