@@ -105,7 +105,7 @@ namespace Axis.Vapix.Parameters
         public string CaptureMode => name + ".CaptureMode";
     }
 
-    public static class Network
+    public static partial class Network
     {
         public static EthGroup eth(int index) => new EthGroup("Network.eth" + index);
 

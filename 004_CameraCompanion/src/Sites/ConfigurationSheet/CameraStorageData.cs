@@ -7,7 +7,7 @@ namespace CameraCompanion.Sites.ConfigurationSheet
     /// </summary>
     public sealed class CameraStorageData
     {
-        public CameraStorageData(IStorage storage, bool nvrSupportsDiskCgi)
+        public CameraStorageData(IStorage storage, bool nvrSupportsDiskCgi = false)
         {
             Storage = storage;
             NvrSupportsDiskCgi = nvrSupportsDiskCgi;

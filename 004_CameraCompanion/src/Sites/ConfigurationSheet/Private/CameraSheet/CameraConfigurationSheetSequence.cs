@@ -9,6 +9,7 @@ using Axis;
 using Axis.Core.Logging;
 using Axis.Vapix;
 using Axis.Vapix.Parameters;
+using Vapix = Axis.Vapix;
 using CameraCompanion.Cameras;
 using CameraCompanion.Cameras.CameraSnapshot;
 using CameraCompanion.Configuration.Caching;
