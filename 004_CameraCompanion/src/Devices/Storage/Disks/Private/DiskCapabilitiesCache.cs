@@ -7,7 +7,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Axis.Core.DependencyInjection;
 using Axis.Core.Logging;
-using Axis.Core.Logging.Private;
 using Axis.Core.Threading;
 using Axis.Vapix.Disks;
 using CameraCompanion.Cameras;
