@@ -105,7 +105,7 @@ namespace Axis.Vapix.Parameters
         public string CaptureMode => name + ".CaptureMode";
     }
 
-    public static class Network
+    public static partial class Network
     {
         public static EthGroup eth(int index) => new EthGroup("Network.eth" + index);
 
@@ -215,7 +215,8 @@ namespace Axis.Vapix.Parameters.Properties
         public const string LightControl_ = "Properties.LightControl.LightControl";
     }
 
-    public static class LocalStorage
+    // not static: it takes the name-alike LocalStorage constant from LocalStorageNames
+    public class LocalStorage : LocalStorageNames
     {
         public const string LocalStorage_ = "Properties.LocalStorage.LocalStorage";
     }
