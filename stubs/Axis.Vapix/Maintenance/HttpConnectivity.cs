@@ -6,7 +6,7 @@ namespace Axis.Vapix.Maintenance
     using System.Threading.Tasks;
     using Axis.Vapix.Simulation;
 
-    public class HttpConnectivity
+    public partial class HttpConnectivity
     {
         public HttpConnectivity(bool isConnectable, bool isAuthorized, string serialNumber)
         {
@@ -45,6 +45,10 @@ namespace Axis.Vapix.Maintenance
             {
                 SimulatedDevices.Authorize(device, userGroup == UserGroup.AnonymousOrCurrent ? UserGroup.Viewer : userGroup);
                 return Task.FromResult(new HttpConnectivity(true, true, simulated.SerialNumber));
+            }
+            catch (UserSetupRequiredException)
+            {
+                return Task.FromResult(new HttpConnectivity(true, false, simulated.SerialNumber, isUserSetupRequired: true, isCertificateError: false));
             }
             catch (VapixProtocolException)
             {

@@ -11,6 +11,8 @@ using Axis.Vapix.Param;
 
 namespace CameraCompanion.Devices.Private
 {
+    using Properties = Axis.Vapix.Parameters.Properties;
+
     internal class StaticDeviceInfoCacheRetriever : IDeviceAttributesRetriever
     {
         private readonly IParamClientWrapper paramClientWrapper;
@@ -34,7 +36,7 @@ namespace CameraCompanion.Devices.Private
             try
             {
                 var parameters = await paramClientWrapper
-                    .GetParametersAsync(device, UserGroup.Viewer, deviceParameterParser.RequestParameters);
+                    .GetParametersAsync(device, UserGroup.Viewer, deviceParameterParser.RequestParameters, System.Threading.CancellationToken.None);
                 var value = deviceParameterParser.ParseValue(parameters);
                 // The architecture value is read from the same response, so its parameter must be
                 // among the parser's requested parameters or this lookup gets null.
