@@ -26,11 +26,11 @@ namespace CameraCompanion.Devices.Cache.Private
 			Properties.EmbeddedDevelopment.RuleEngine.MultiConfiguration,
 			PIRSensor.Sensitivity,
 			Properties.Sensor.PIR,
-			Properties.LightControl.LightControl,
+			Properties.LightControl.LightControl_,
 			Properties.NetworkShare.NetworkShare,
 			ImageSource.NbrOfSources,
 			Brand.ProdType,
-			Properties.LocalStorage.LocalStorage,
+			Properties.LocalStorage.LocalStorage_,
 			Properties.Motion.VMDLite,
 			Properties.System.Architecture,
 		};
@@ -101,8 +101,8 @@ namespace CameraCompanion.Devices.Cache.Private
 			return parameters[multiConfigurationParameter] == Yes;
 		}
 		
-		private static bool ParseLightSupport(NameValueCollection parameters) => parameters[Properties.LightControl.LightControl] == Yes;
-		private static bool ParseLocalStorageSupport(NameValueCollection parameters) => parameters[Properties.LocalStorage.LocalStorage] == Yes;
+		private static bool ParseLightSupport(NameValueCollection parameters) => parameters[Properties.LightControl.LightControl_] == Yes;
+		private static bool ParseLocalStorageSupport(NameValueCollection parameters) => parameters[Properties.LocalStorage.LocalStorage_] == Yes;
 		private static bool ParseNetworkStorageSupport(NameValueCollection parameters) => parameters[Properties.NetworkShare.NetworkShare] == Yes;
 		
 		private static bool HasMultipleSources(NameValueCollection parameters) => ParseVideoSourceCount(parameters) > 1;
