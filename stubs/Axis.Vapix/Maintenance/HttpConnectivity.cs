@@ -50,7 +50,7 @@ namespace Axis.Vapix.Maintenance
             {
                 return Task.FromResult(new HttpConnectivity(true, false, simulated.SerialNumber, isUserSetupRequired: true, isCertificateError: false));
             }
-            catch (VapixProtocolException)
+            catch (Exception ex) when (ex is VapixProtocolException || ex is InvalidCredentialsException)
             {
                 return Task.FromResult(new HttpConnectivity(true, false, simulated.SerialNumber));
             }

@@ -6,6 +6,12 @@ using System.Threading.Tasks;
 using CameraCompanion.Cameras;
 using CameraCompanion.Devices.DeviceConnection;
 using CameraCompanion.Devices.DeviceConnection.Private;
+using CameraCompanion.Devices.ProductInfo;
+using CameraCompanion.Sites.Access.User;
+using CameraCompanion.Sites.Access.User.Private.CameraUsers.Private;
+using CameraCompanion.Wrappers.Vapix.Maintenance.Private;
+using Axis.Vapix.Maintenance;
+using Axis.Vapix.Simulation;
 using CameraCompanion.Media.StreamProfiles;
 using CameraCompanion.Media.StreamProfiles.Private;
 using CameraCompanion.Media.StreamProfiles.Resolutions;
@@ -15,7 +21,7 @@ using Common.Settings;
 using Xunit;
 using StreamProfileClient = Axis.Vapix.StreamProfiles.StreamProfileClient;
 
-public class StreamProfileV1Tests
+public class StartPathServicesTests
 {
     private class UseHttp : ApplicationSetting<bool>, IUseHttpSetting
     {
@@ -49,5 +55,27 @@ public class StreamProfileV1Tests
 
         await service.RemoveStreamProfilesAsync(device, read, CancellationToken.None);
         Assert.Null(await service.TryGetStreamProfileAsync(device, name, CancellationToken.None));
+    }
+
+    [Fact]
+    public async Task CameraConnectivityTellsAcceptedRefusedAndSetupRequired()
+    {
+        SimulatedDevices.Reset();
+        var cache = new DeviceConnectionInfoCache();
+        cache.AddOrUpdate(new DeviceConnectionInfo("ACCC8E000012", "127.0.0.12", new SecurityModeInfo(80, 443, SecurityModePolicies.Http)));
+        var provider = new ConnectionInfoProvider(cache, new DeviceConnectionInfoConverter(null, null, null));
+        var converter = new ToVapixDeviceConverter(new Lazy<IConnectionInfoProvider>(() => provider), null, new UseHttp());
+        var user = new CurrentUserService(null, null, null);
+        user.SetCurrentUser(UserAccessLevel.Administrator);
+        var service = new ConnectivityService(new HttpConnectivityClientWrapper(converter, new HttpConnectivityClient()), user, null, cache, provider, null);
+        Task<ConnectivityResult> Check(string password) => service.CheckConnectivityAsync(ProductType.Camera,
+            new CameraCompanion.Devices.Device("ACCC8E000012", new NetworkCredential("root", password)), CancellationToken.None);
+
+        Assert.Equal(ConnectivityResult.Ok, await Check("pass"));
+        Assert.Equal(ConnectivityResult.InvalidCredentials, await Check("wrong"));
+
+        SimulatedDevices.TryFind("127.0.0.12").Users.Clear();
+        await Assert.ThrowsAsync<Axis.Vapix.UserSetupRequiredException>(() => Check("pass"));
+        SimulatedDevices.Reset();
     }
 }
