@@ -6,7 +6,7 @@ namespace Axis.Vapix.Maintenance
     using System.Threading.Tasks;
     using Axis.Vapix.Simulation;
 
-    public class HttpConnectivity
+    public partial class HttpConnectivity
     {
         public HttpConnectivity(bool isConnectable, bool isAuthorized, string serialNumber)
         {
@@ -46,7 +46,11 @@ namespace Axis.Vapix.Maintenance
                 SimulatedDevices.Authorize(device, userGroup == UserGroup.AnonymousOrCurrent ? UserGroup.Viewer : userGroup);
                 return Task.FromResult(new HttpConnectivity(true, true, simulated.SerialNumber));
             }
-            catch (VapixProtocolException)
+            catch (UserSetupRequiredException)
+            {
+                return Task.FromResult(new HttpConnectivity(true, false, simulated.SerialNumber, isUserSetupRequired: true, isCertificateError: false));
+            }
+            catch (Exception ex) when (ex is VapixProtocolException || ex is InvalidCredentialsException)
             {
                 return Task.FromResult(new HttpConnectivity(true, false, simulated.SerialNumber));
             }
