@@ -22,6 +22,8 @@ namespace CameraCompanion.Settings
                     }
                 },
                 AxisSoapWebServiceHost = "http://accws.se.vendor.example",
+                // The site web service: the cloud stand-in on this machine (stubs/CloudStandIn).
+                AxisRestWebServiceHost = "http://127.0.0.1:5080/",
             })
         {
         }
