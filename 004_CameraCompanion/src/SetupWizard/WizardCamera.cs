@@ -15,7 +15,7 @@ namespace CameraCompanion.SetupWizard
     /// knows about the device and the storage and orientation picked for it. Two wizard cameras
     /// are the same when serial number and video source index are.
     /// </summary>
-    public class WizardCamera : IEquatable<WizardCamera>
+    public class WizardCamera : Device, IEquatable<WizardCamera>
     {
         public WizardCamera(
             string name,
@@ -31,10 +31,9 @@ namespace CameraCompanion.SetupWizard
             DeviceCapabilities deviceCapabilities,
             ProductType productType,
             bool isAddedFromOtherSite)
+            : base(serialNumber, credentials)
         {
             Name = name;
-            SerialNumber = serialNumber;
-            Credentials = credentials;
             VideoSourceIndex = videoSourceIndex;
             ModelName = modelName;
             IsMultiplePortDevice = isMultiplePortDevice;
@@ -48,10 +47,6 @@ namespace CameraCompanion.SetupWizard
         }
 
         public string Name { get; }
-
-        public string SerialNumber { get; }
-
-        public NetworkCredential Credentials { get; }
 
         public uint VideoSourceIndex { get; }
 

@@ -626,7 +626,7 @@ namespace CameraCompanion.SetupWizard.Finish
 
         /// <summary>
         /// Marks every step whose status matches as Ongoing, and every other step that has started
-        /// as Done. Skipped steps and steps still at None keep their state, so a step that never
+        /// as Done. Skipped steps and steps still at NotStarted keep their state, so a step that never
         /// ran is not shown as finished.
         /// </summary>
         private void UpdateInstallationStatus(InstallationStatus status)
@@ -637,7 +637,7 @@ namespace CameraCompanion.SetupWizard.Finish
                 {
                     step.Status = ProgressStepStatus.Ongoing;
                 }
-                else if (step.Status != ProgressStepStatus.Skipped && step.Status != ProgressStepStatus.None)
+                else if (step.Status != ProgressStepStatus.Skipped && step.Status != ProgressStepStatus.NotStarted)
                 {
                     step.Status = ProgressStepStatus.Done;
                 }

@@ -80,6 +80,11 @@ namespace CameraCompanion.SetupWizard.InstallCameras
         public ProductType ProductType { get; }
 
         /// <summary>
+        /// True when the chosen storage is an SD card that the install formats (the card the wizard warns about).
+        /// </summary>
+        public bool ShouldFormatSdCard => Devices.Storage.SDCard.SdCardFormatWarningHelper.ShouldDisplayFormatWarning(StorageInformation);
+
+        /// <summary>
         /// Tags a download progress report with this camera's model; cameras built without a
         /// progress handler drop it.
         /// </summary>

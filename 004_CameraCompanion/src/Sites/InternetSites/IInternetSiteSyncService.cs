@@ -13,8 +13,8 @@ namespace CameraCompanion.Sites.InternetSites {
         /// <summary>
         /// Returns whether the current site synced.
         /// </summary>
-        Task<bool> SynchronizeCurrentSiteAsync(bool incrementLocalVersion, CancellationToken ct);
-        Task SynchronizeSiteListAsync(CancellationToken ct);
+        Task<bool> SynchronizeCurrentSiteAsync(bool incrementLocalVersion, CancellationToken ct = default);
+        Task SynchronizeSiteListAsync(CancellationToken ct = default);
         void SynchronizeCurrentSiteWithLocalInternetSettings();
     }
 }

@@ -1,0 +1,124 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
+using Axis.Web;
+using Axis.Web.OAuth;
+using Axis.Web.Sites.Rest;
+using Axis.Web.WebService;
+using CameraCompanion.Cameras;
+using CameraCompanion.NonCameraDevices;
+using CameraCompanion.SecurityMode;
+using CameraCompanion.Sites;
+using CameraCompanion.Sites.InternetSites.Models;
+using CameraCompanion.Sites.InternetSites.Private;
+using CameraCompanion.Sites.Private;
+using CameraCompanion.Sites.Private.NorraRia;
+using CloudStandIn;
+using Xunit;
+
+namespace ObbeVia.Tests
+{
+    public class InternetSitesTests
+    {
+        private static readonly TokenCredentials Token = new TokenCredentials("token", "secret", null);
+
+        [Fact]
+        public async Task A_site_added_to_the_cloud_from_one_computer_is_listed_with_its_cameras_on_another()
+        {
+            using (var server = Start(out var cloud))
+            {
+                var camera = new StoredCamera(CameraId.NewId(), "Entrance", "127.0.0.11", 80, new HttpsConfiguration(443, true), "ACCC8E000001", 0);
+                var added = await cloud.AddSiteAsync(new Site("Shop", Guid.NewGuid(), null, null), new[] { camera },
+                    Enumerable.Empty<NonCameraDevice>(), new[] { new CertificateInfo("ACCC8E000001", "AB12") }, Token, CancellationToken.None);
+
+                var (list, sites, sync) = OtherComputer(cloud);
+                await sync.SynchronizeSiteListAsync(Token, CancellationToken.None);
+
+                var site = Assert.Single(list.Sites);
+                Assert.Equal(("Shop", added.InternetId, (long?)1), (site.Name, site.InternetId, site.InternetVersion));
+                var internetSite = await cloud.GetSiteAsync(site, Token, CancellationToken.None);
+                var internetCamera = Assert.Single(internetSite.Cameras);
+                Assert.Equal(("ACCC8E000001", "127.0.0.11", true), (internetCamera.SerialNumber, internetCamera.ManualAddress, internetCamera.HttpsConfiguration.IsConfigured));
+                Assert.Equal("AB12", Assert.Single(internetSite.Certificates).Thumbprint);
+
+                Assert.Equal(2, await cloud.ReplaceSiteAsync(site, new[] { camera, camera }, Enumerable.Empty<NonCameraDevice>(), Enumerable.Empty<CertificateInfo>(), Token, CancellationToken.None));
+                Assert.Equal(2, (await cloud.GetSiteAsync(site, Token, CancellationToken.None)).Cameras.Count());
+            }
+        }
+
+        [Fact]
+        public async Task Adding_a_site_whose_name_the_cloud_has_throws_with_the_cloud_sites()
+        {
+            using (var server = Start(out var cloud))
+            {
+                var shop = new Site("Shop", Guid.NewGuid(), null, null);
+                await cloud.AddSiteAsync(shop, Enumerable.Empty<StoredCamera>(), Enumerable.Empty<NonCameraDevice>(), Enumerable.Empty<CertificateInfo>(), Token, CancellationToken.None);
+
+                var e = await Assert.ThrowsAsync<ExistingSiteException>(() => cloud.AddSiteAsync(shop, Enumerable.Empty<StoredCamera>(),
+                    Enumerable.Empty<NonCameraDevice>(), Enumerable.Empty<CertificateInfo>(), Token, CancellationToken.None));
+                Assert.Equal("Shop", Assert.Single(e.ExistingSites).Name);
+                await Assert.ThrowsAsync<InvalidCredentialsWebException>(() => cloud.ListSitesAsync(new TokenCredentials(null, null, null), CancellationToken.None));
+            }
+        }
+
+        [Fact]
+        public async Task The_list_sync_renames_and_drops_cloud_sites_but_keeps_folder_sites()
+        {
+            using (var server = Start(out var cloud))
+            {
+                var added = await cloud.AddSiteAsync(new Site("Shop", Guid.NewGuid(), null, null), Enumerable.Empty<StoredCamera>(),
+                    Enumerable.Empty<NonCameraDevice>(), Enumerable.Empty<CertificateInfo>(), Token, CancellationToken.None);
+                var (list, sites, sync) = OtherComputer(cloud);
+                sites.AddNewSite("Shop old name", added.InternetId, 1);
+                sites.AddNewSite("Gone", "removed-in-cloud", 3);
+                list.CurrentSite = sites.AddNewSite("Folder site", "folder-id");
+
+                await sync.SynchronizeSiteListAsync(Token, CancellationToken.None);
+
+                Assert.Equal(new[] { "Shop", "Folder site" }, list.Sites.Select(s => s.Name));
+            }
+        }
+
+        private static CloudServer Start(out InternetSiteService cloud)
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var server = new CloudServer(port);
+            server.Start();
+            cloud = new InternetSiteService(new SiteClient(new Hosts(server.BaseAddress)));
+            return server;
+        }
+
+        private static (ConnectSiteListSettingService, ConnectSiteService, InternetSiteListSyncService) OtherComputer(InternetSiteService cloud)
+        {
+            var list = new ConnectSiteListSettingService();
+            var sites = new ConnectSiteService(new DefaultName(), new SiteNameHelper(), list, null, null, null);
+            return (list, sites, new InternetSiteListSyncService(cloud, sites, list));
+        }
+
+        private class DefaultName : Common.Settings.ProductSetting<string>, IDefaultSiteName
+        {
+            public DefaultName() : base("My site") { }
+        }
+
+        // The program's web-service setting, pointed at the stand-in's port.
+        private class Hosts : IAxisWebServiceHostsService
+        {
+            private readonly string rest;
+
+            public Hosts(string rest) => this.rest = rest;
+
+            public IEnumerable<Uri> GetAxisWebServiceHosts() => new[] { new Uri(rest) };
+
+            public Uri GetAxisSoapWebServiceHost() => new Uri(rest);
+
+            public string GetAxisRestWebServiceHost() => rest;
+        }
+    }
+}
