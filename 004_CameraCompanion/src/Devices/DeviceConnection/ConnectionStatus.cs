@@ -63,6 +63,8 @@ namespace CameraCompanion.Devices.DeviceConnection
         /// </summary>
         ConnectedAuthorizedToSafeMode,
 
+        Lost,
+
         Unknown
     }
 
