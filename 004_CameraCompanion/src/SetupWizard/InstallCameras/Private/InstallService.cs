@@ -13,6 +13,7 @@ namespace CameraCompanion.SetupWizard.InstallCameras.Private {
     using CameraCompanion.Devices.Credentials;
     using CameraCompanion.Devices.Firmware;
     using CameraCompanion.Devices.Firmware.Nvr;
+    using WizardFirmwareUpgradeNvr = CameraCompanion.Devices.Firmware.Nvr.WizardFirmwareUpgradeNvr;
     using CameraCompanion.Devices.Nvr;
     using CameraCompanion.Devices.ProductInfo;
     using CameraCompanion.Devices.Storage;
