@@ -47,7 +47,7 @@ namespace Axis.Vapix.Parameters
         }
     }
 
-    public class ImageGroup
+    public partial class ImageGroup
     {
         private readonly string name;
 

@@ -50,7 +50,7 @@ namespace CameraCompanion.Media.StreamProfiles
 		/// AdditionalParameters are always carried over, and the new profile shares the same
 		/// parameter collection instance.
 		/// </summary>
-		public StreamProfile With(With<string> name = default, With<string> description = default, With<int> frameRate = default, With<Resolution> resolution = default, With<string> videoEncoding = default, With<ZipStreamSettings> zipStreamSettings = default, With<int?> gopLength = default)
-		 => new(name.Or(Name), Id, description.Or(Description), frameRate.Or(FrameRate), resolution.Or(VideoResolution), videoEncoding.Or(VideoEncoding), zipStreamSettings.Or(ZipStreamSettings), gopLength.Or(GopLength), AdditionalParameters);
+		public StreamProfile With(With<string> name = default, With<string> description = default, With<int> frameRate = default, With<Resolution> videoResolution = default, With<string> videoEncoding = default, With<ZipStreamSettings> zipStreamSettings = default, With<int?> gopLength = default)
+		 => new(name.Or(Name), Id, description.Or(Description), frameRate.Or(FrameRate), videoResolution.Or(VideoResolution), videoEncoding.Or(VideoEncoding), zipStreamSettings.Or(ZipStreamSettings), gopLength.Or(GopLength), AdditionalParameters);
 	}
 }

@@ -304,7 +304,7 @@ namespace CameraCompanion.Media.StreamProfiles
                 VideoResolutionConverter.ParseResolution(defaultStreamProfile.VideoResolution, AspectRatio.Unknown),
                 defaultStreamProfile.VideoEncoding,
                 new ZipStreamSettings(zipStreamSettings.Strength, zipStreamSettings.GopMode, zipStreamSettings.MaxGopLength, zipStreamSettings.FpsMode, zipStreamSettings.FrameSkipMode),
-                new NameValueCollection());
+                additionalParameters: new NameValueCollection());
         }
     }
 }

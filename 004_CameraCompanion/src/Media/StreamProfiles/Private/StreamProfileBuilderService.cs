@@ -18,6 +18,8 @@ using System.Threading.Tasks;
 
 namespace CameraCompanion.Media.StreamProfiles.Private
 {
+    using Properties = Axis.Vapix.Parameters.Properties;
+
     internal class StreamProfileBuilderService : IStreamProfileBuilderService
     {
         private const string H264Encoding = "h264";
@@ -172,7 +174,7 @@ namespace CameraCompanion.Media.StreamProfiles.Private
             {
                 streamProfile = streamProfile.With(
                     zipStreamSettings: streamProfile.ZipStreamSettings,
-                    videoKeyFrameInterval: VideoKeyFrameIntervalCalculator
+                    gopLength: VideoKeyFrameIntervalCalculator
                         .GetVideoKeyFrameInterval(streamProfile.FrameRate));
             }
 
