@@ -17,7 +17,7 @@ namespace CameraCompanion.LiveView.MechanicalPtz.Private
 	/// <summary>
 	/// Lists PTZ presets for the current camera and moves it to the chosen one.
 	/// </summary>
-	internal class PtzPresetsControlViewModel : ViewModelBase, IPtzPresetsControlViewModel
+	internal class PtzPresetsControlViewModel : ViewModelBase, IPtzPresetsControlViewModel, IPtzPresetsMenuItemViewModel
 	{
 		private readonly IPtzService ptzService;
 		private readonly IDeviceParametersCache parametersCache;
@@ -47,6 +47,8 @@ namespace CameraCompanion.LiveView.MechanicalPtz.Private
 		}
 
 		public ObservableCollection<PtzPresetViewModel> Presets { get; }
+
+		IEnumerable<PtzPresetViewModel> IPtzPresetsMenuItemViewModel.Presets => Presets;
 
 		public PtzPresetViewModel SelectedPreset
 		{
@@ -107,7 +109,7 @@ namespace CameraCompanion.LiveView.MechanicalPtz.Private
 				});
 				return;
 			}
-			var device = new PtzDevice(camera.Id, camera.Address, camera.Port, camera.Credentials, camera.VideoSourceIndex);
+			var device = new PtzDevice(camera.Id, camera.SerialNumber, camera.Credentials, camera.VideoSourceIndex);
 			ptzService.GetPresetNamesAsync(device)
 				.Then(result => SetPresetNames(result, device))
 				.Catch().Exception<VapixException>(e => Log.Warn("Could not get preset names for camera {0}. Error: {1}", currentCamera.Id, e))

@@ -19,7 +19,7 @@ namespace CameraCompanion.LiveView.FullScreen.Split.Private
     using Media.Video;
     using MechanicalPtz;
     using Properties;
-    using Common.Settings;
+    using global::Common.Settings;
     using Media.ViewModes;
 
     /// <summary>

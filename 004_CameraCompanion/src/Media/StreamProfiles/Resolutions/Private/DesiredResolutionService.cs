@@ -1,7 +1,6 @@
 using Axis.Core.Contracts;
 using Axis.Core.DependencyInjection;
 using Axis.Core.Extensions;
-using CameraCompanion.Geometry;
 using System;
 using System.Collections.Generic;
 using System.Linq;

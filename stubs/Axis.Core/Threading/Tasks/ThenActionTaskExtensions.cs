@@ -1,0 +1,20 @@
+// Stand-in for the maker's Axis.Core task extensions: task.Then(action) runs the action after the task
+// ended well (with the task's result, if it has one); a failure passes on and the action is skipped.
+namespace System
+{
+    using System.Threading.Tasks;
+
+    public static class ThenActionTaskExtensions
+    {
+        public static async Task Then<T>(this Task<T> task, Action<T> continuation)
+        {
+            continuation(await task.ConfigureAwait(false));
+        }
+
+        public static async Task Then(this Task task, Action continuation)
+        {
+            await task.ConfigureAwait(false);
+            continuation();
+        }
+    }
+}
