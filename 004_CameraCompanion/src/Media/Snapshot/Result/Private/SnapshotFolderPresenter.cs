@@ -1,6 +1,7 @@
 using Common.OS;
 using System.Diagnostics;
 using System.IO;
+using System.Threading.Tasks;
 
 namespace CameraCompanion.Media.Snapshot.Result.Private
 {
