@@ -34,7 +34,7 @@ using Xunit;
 // The simulated devices are one in-memory state that DevicesTests resets and tests here change: classes run one after another.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public class LiveViewTests
+public partial class LiveViewTests
 {
     private const string Serial = "ACCC8E000013";
 

@@ -2,7 +2,6 @@ using System;
 using System.Threading;
 using Axis.Core.DependencyInjection;
 using Axis.Core.Logging;
-using Axis.Vapix.Dewarp.ViewModeArea;
 using CameraCompanion.ApplicationStartup.Services;
 using CameraCompanion.Cameras;
 using JetBrains.Annotations;
