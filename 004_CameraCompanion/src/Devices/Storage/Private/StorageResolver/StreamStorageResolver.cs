@@ -94,7 +94,7 @@ namespace CameraCompanion.Devices.Storage.Private.StorageResolver
             try
             {
                 var retentionTime = await recordingGroupCache.GetRetentionTimeInDaysAsync(rvpDevice, camera).ConfigureAwait(false);
-                var storageResult = await nvrRecordingStorageClientWrapper.GetRecordingStorageLimitsAsync(rvpDevice);
+                var storageResult = await nvrRecordingStorageClientWrapper.GetRecordingStorageLimitsAsync(rvpDevice, System.Threading.CancellationToken.None);
 
                 // SingleOrDefault throws InvalidOperationException if the NVR returns more than
                 // one limit entry. Only NvrException is caught below, so that exception propagates
