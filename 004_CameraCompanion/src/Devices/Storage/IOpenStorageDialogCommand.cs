@@ -27,7 +27,7 @@ namespace CameraCompanion.Devices.Storage
     /// <summary>
     /// The members of OpenStorageDialogCommand that its callers use.
     /// </summary>
-    internal interface IOpenStorageDialogCommand
+    internal interface IOpenStorageDialogCommand : IDisposable
     {
 
     }

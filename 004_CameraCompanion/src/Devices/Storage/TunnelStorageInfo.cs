@@ -18,6 +18,9 @@ namespace CameraCompanion.Devices.Storage
 
         public bool IsDeviceInstalledOnNvr { get; }
 
+        /// <summary>The tunnel knows the recorder only by its serial number.</summary>
+        public string Name => NvrDevice.SerialNumber;
+
         /// <summary>
         /// Label shown to the user: resource text, a dash, then the recorder's serial number.
         /// </summary>

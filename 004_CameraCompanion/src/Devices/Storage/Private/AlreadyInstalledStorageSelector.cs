@@ -7,7 +7,6 @@ using Axis.Core.Logging;
 using Axis.Vapix.ActionRules;
 using Axis.Vapix.Disks;
 using Axis.Vapix.Shares;
-using CameraCompanion.Capabilities;
 using CameraCompanion.Devices.Discovery;
 using CameraCompanion.Devices.Storage.Disks;
 using CameraCompanion.Devices.Storage.NetworkStorage;

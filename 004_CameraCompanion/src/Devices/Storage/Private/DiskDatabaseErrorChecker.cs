@@ -7,6 +7,7 @@ using Axis.Core.Logging;
 using Axis.Vapix;
 using Axis.Vapix.Disks;
 using CameraCompanion.Cameras;
+using CameraCompanion.Devices.Cache;
 using CameraCompanion.Recordings;
 
 namespace CameraCompanion.Devices.Storage.Private

@@ -22,7 +22,7 @@ namespace CameraCompanion.Devices.Storage.Private
         {
             if (!oldestRecording.HasValue)
             {
-                return Resources.OldestRecordingHelper_NoAnswer;
+                return Resources.OldestRecordingHelper_NotApplicable;
             }
 
             // Both sides are treated as UTC, so the caller must pass a UTC time or the age shifts
@@ -34,7 +34,7 @@ namespace CameraCompanion.Devices.Storage.Private
             if (diff < TimeSpan.Zero)
             {
                 Log.Warn("Oldest recording is newer then now, now: {0}, oldest: {1}", DateTime.UtcNow, oldestRecording.Value);
-                return Resources.OldestRecordingHelper_NoAnswer;
+                return Resources.OldestRecordingHelper_NotApplicable;
             }
 
             // Rounding happens before the threshold check, so 1.5 days reads as "2 days" while 1.4
@@ -64,7 +64,7 @@ namespace CameraCompanion.Devices.Storage.Private
                 return string.Format(CultureInfo.CurrentCulture, Resources.OldestRecordingHelper_Seconds, seconds);
             }
 
-            return Resources.OldestRecordingHelper_NoAnswer;
+            return Resources.OldestRecordingHelper_NotApplicable;
         }
     }
 }

@@ -13,7 +13,6 @@ using Axis.Core.Logging;
 using Axis.Vapix;
 using Axis.Vapix.Disks;
 using Axis.Vapix.Shares;
-using CameraCompanion.CameraTracking;
 
 namespace CameraCompanion.Devices.Storage.Private
 {

@@ -26,7 +26,7 @@ namespace CameraCompanion.Devices.Storage.SDCard
     /// Formats the card behind the selected storage of one camera, then reconfigures and refreshes
     /// every camera that shares that card.
     /// </summary>
-    internal class FormatSDCardCommand : AsyncCommandBase, IFormatSDCardCommand
+    internal class FormatSDCardCommand : AsyncCommandBase, IFormatSDCardCommand, IDisposable
     {
         private readonly IConfigurationService configurationService;
         private readonly ICameraService cameraService;

@@ -1,4 +1,5 @@
 using Axis.Core.Logging;
+using Axis.Vapix.ActionRules;
 using Axis.Vapix.Disks;
 using Axis.Vapix.Parameters;
 using Axis.Vapix;

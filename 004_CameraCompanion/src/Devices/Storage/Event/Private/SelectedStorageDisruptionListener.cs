@@ -117,7 +117,7 @@ namespace CameraCompanion.Devices.Storage.Event.Private
                             await TrackStorageErrorAsync(camera);
                         }
 
-                        await validatorService.ValidateConfigurationAsync(camera.SerialNumber, camera.Id);
+                        await validatorService.ValidateConfigurationAsync(camera.SerialNumber, camera.Id, false);
                     }
                 }
             }
@@ -132,7 +132,7 @@ namespace CameraCompanion.Devices.Storage.Event.Private
                 {
                     // Forced validation runs for every camera of the device, not only those using
                     // the affected disk.
-                    await validatorService.ValidateConfigurationAsync(camera.SerialNumber, camera.Id, forceDeviceValidation: true);
+                    await validatorService.ValidateConfigurationAsync(camera.SerialNumber, camera.Id, validateDevice: true);
                 }
             }
             catch (VapixException e)

@@ -55,7 +55,7 @@ namespace CameraCompanion.Devices.Storage.SDCard.Private
                 try
                 {
                     // A failure on one disk is logged and the remaining disks are still tried.
-                    await this.diskClientWrapper.ChangeEncryptionPassphraseAsync(device, disk.Id, oldPassword, newPassword);
+                    await this.diskClientWrapper.ChangeEncryptionPassphraseAsync(device, disk.Id, oldPassword, newPassword, System.Threading.CancellationToken.None);
                 }
                 catch (VapixException e)
                 {
@@ -68,7 +68,7 @@ namespace CameraCompanion.Devices.Storage.SDCard.Private
         {
             // Only SD cards with encryption enabled are returned; an empty result means no call is
             // made.
-            return (await this.diskClientWrapper.ListDisksAsync(device)).Where(disk => disk.IsSDCard 
+            return (await this.diskClientWrapper.ListDisksAsync(device, System.Threading.CancellationToken.None)).Where(disk => disk.IsSDCard 
                                                                                       && disk.IsEncryptionEnabled);
         }
     }

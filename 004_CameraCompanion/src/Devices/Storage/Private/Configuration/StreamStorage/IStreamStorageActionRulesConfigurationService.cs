@@ -1,5 +1,6 @@
 using Axis.Core.Contracts;
 using Axis.Core.Logging;
+using Axis.Vapix.ActionRules;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;

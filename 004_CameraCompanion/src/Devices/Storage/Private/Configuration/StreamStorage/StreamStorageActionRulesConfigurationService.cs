@@ -6,7 +6,6 @@ namespace CameraCompanion.Devices.Storage.Private.Configuration.StreamStorage
     using System.Threading.Tasks;
     using Axis.Core.Contracts;
     using Axis.Core.Logging;
-    using Axis.Vapix.Attributes;
     using Axis.Vapix.ActionRules;
     using Cameras;
     using global::Common.Extensions;
