@@ -73,7 +73,7 @@ namespace CameraCompanion.SetupWizard
 
         public bool IsAddedFromOtherSite { get; }
 
-        public IStorageInformation StorageInformation { get; set; }
+        public IStorageInformation StorageInformation { get; set; } = new UnconfiguredStorageInformation();
 
         public TiltOrientation TiltOrientation { get; set; }
 

@@ -1,7 +1,7 @@
 // Stand-in for the maker's Axis.Vapix network share API: a network share known to a device.
 namespace Axis.Vapix.Shares
 {
-    public class NetworkShare
+    public partial class NetworkShare
     {
         public NetworkShare(string shareId, string niceName, string address, string shareName, string userName, string password, bool isBound, string diskId)
         {

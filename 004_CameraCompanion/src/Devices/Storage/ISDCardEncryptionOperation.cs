@@ -13,7 +13,7 @@ namespace CameraCompanion.Devices.Storage
     /// <summary>
     /// The members of SDCardEncryptionOperation that its callers use.
     /// </summary>
-    internal interface ISDCardEncryptionOperation
+    internal interface ISDCardEncryptionOperation : IDeviceOperation
     {
         string Description { get; }
 

@@ -136,7 +136,7 @@ internal class StorageDetailsViewModel : ViewModelBase, IStorageDetailsViewModel
 
         // Storage is also reloaded on a storage error so the details can show what failed; other
         // failures keep the last storage.
-        if (notification.Status == ConfigurationStatus.Ok || notification.Error is ErrorStatus.StorageError)
+        if (notification.Status == ConfigurationStatus.Ok || notification.Error is Cameras.ErrorStatus.StorageError)
         {
             // The lock makes overlapping notifications load storage, oldest recording and path one
             // after another, so the three values belong to the same storage.

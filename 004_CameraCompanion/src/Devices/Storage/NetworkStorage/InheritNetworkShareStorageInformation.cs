@@ -1,6 +1,5 @@
 using Axis.Core.Contracts;
 using Axis.Vapix.Disks;
-using CameraCompanion.DeviceCommunications;
 using CameraCompanion.Properties;
 
 namespace CameraCompanion.Devices.Storage.NetworkStorage

@@ -12,6 +12,7 @@ using CameraCompanion.Devices.Storage.Disks;
 using CameraCompanion.Devices.Storage.NetworkStorage;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Exceptions;
+using NvrException = CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Exceptions.NvrException;
 using CameraCompanion.NonCameraDevices;
 using CameraCompanion.Recordings.Schedules;
 using CameraCompanion.Sites;
@@ -139,7 +140,7 @@ namespace CameraCompanion.Devices.Storage.Private
             {
                 // Only the first listed share is considered. If it is not a companion recorder
                 // path for this camera, the result is null.
-                var networkShares = await networkShareService.ListNetworkSharesAsync(camera, CancellationToken.None);
+                var networkShares = await networkShareService.ListNetworkSharesAsync(camera.ToDevice(), CancellationToken.None);
 
                 var networkShare = networkShares.FirstOrDefault();
 

@@ -38,7 +38,7 @@ namespace CameraCompanion.Devices.Storage.Private
 
             try
             {
-                await recordingService.GetOldestRecordingAsync(camera, deviceInfo.IsMultiplePortDevice, disk.Id, ct);
+                await recordingService.GetOldestRecordingAsync(camera, disk.Id, ct);
                 // Any successful answer, even with no recordings, means the database is readable.
                 return false;
             }

@@ -113,7 +113,7 @@ namespace CameraCompanion.Devices.Storage.Private
 
             try
             {
-                var networkShares = await networkShareService.ListNetworkSharesAsync(camera, ct);
+                var networkShares = await networkShareService.ListNetworkSharesAsync(camera.ToDevice(), ct);
                 // Only a share with IsBound set supplies a path. Any unbound share is ignored.
                 var boundNetworkShare = networkShares.FirstOrDefault(s => s.IsBound);
 

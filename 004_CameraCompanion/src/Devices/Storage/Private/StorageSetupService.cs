@@ -15,6 +15,7 @@ using CameraCompanion.Devices.Storage.Disks;
 using CameraCompanion.Devices.Storage.NetworkStorage;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Exceptions;
+using NvrException = CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Exceptions.NvrException;
 using CameraCompanion.Recordings.Schedules;
 using CameraCompanion.SetupWizard;
 using CameraCompanion.Wrappers.Vapix.Disks;
@@ -141,7 +142,7 @@ namespace CameraCompanion.Devices.Storage.Private
 				return new List<Disk>();
 			}
 
-			return await diskClientWrapper.GetConfigurableDisksAsync(wizardCamera, ct);
+			return await diskClientWrapper.GetConfigurableDisksAsync(wizardCamera.ToDevice(), ct);
 		}
 
 		private async Task<IReadOnlyCollection<Axis.Vapix.ActionRules.ActionRule>> ListAllRecordingActionRulesOnDeviceAsync(WizardCamera device, CancellationToken ct)
@@ -165,7 +166,7 @@ namespace CameraCompanion.Devices.Storage.Private
 			foreach (var camera in cameras)
 			{
 				tasks.Add(HasStorageConfiguredAsync(camera, ct));
-				tasks.Add(CameraDoesNotHaveNvrAsStorageAsync(camera, ct));
+				tasks.Add(CameraDoesNotHaveNvrAsStorageAsync(camera.ToDevice(), ct));
 			}
 
 			// Two checks run per camera, so three cameras start six queries at once.

@@ -104,9 +104,9 @@ namespace CameraCompanion.Devices.Storage.SDCard
                 var cameras = (await progressService.ShowProgressDialogAsync(
                     this.GetCamerasUsingSelectedStorageAsync(),
                     title: Resources.StorageSettings_ProgressTitle,
-                    progressMessage: Resources.StorageSettings_Progress,
-                    errorTitle: Resources.StorageSettings_CouldNotGetCameraConfiguration,
-                    resultChecker: GetCamerasUsingSelectedStorageResultChecker)).ToReadOnlyList();
+                    description: Resources.StorageSettings_Progress,
+                    errorMessage: Resources.StorageSettings_CouldNotGetCameraConfiguration,
+                    isResultSuccess: GetCamerasUsingSelectedStorageResultChecker)).ToReadOnlyList();
 
                 // Nothing is formatted when no camera is found using the card.
                 if (cameras != null && cameras.Any())

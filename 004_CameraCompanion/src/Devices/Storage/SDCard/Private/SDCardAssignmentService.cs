@@ -52,7 +52,7 @@ namespace CameraCompanion.Devices.Storage.SDCard.Private
             // All cameras share one serial number, so the first one stands for the whole device
             // when reading source count and port or view layout; an empty sequence throws here.
             var firstWizardCamera = camerasWithSameSerial.First();
-            var sourceCount = await GetNumberOfVideoSourcesAsync(firstWizardCamera, ct);
+            var sourceCount = await GetNumberOfVideoSourcesAsync(firstWizardCamera.ToDevice(), ct);
 
             var sdCardUsage = await GetNumberOfCamerasForEachSdCardAsync(
                 usableSDCards,

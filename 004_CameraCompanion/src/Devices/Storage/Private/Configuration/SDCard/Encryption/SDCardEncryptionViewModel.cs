@@ -131,7 +131,7 @@ namespace CameraCompanion.Devices.Storage.Private.Configuration.SDCard.Encryptio
     {
       if (!HasEncryptionBeenToggled)
       {
-        return EncryptionAction.Nothing;
+        return EncryptionAction.None;
       }
       
       if (IsEncryptionSelected != true)
