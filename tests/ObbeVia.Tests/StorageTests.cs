@@ -1,13 +1,24 @@
 using System;
+using System.Linq;
 using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
 using Axis.Vapix;
+using Axis.Vapix.Disks;
 using Axis.Vapix.Nvr.Storage;
 using Axis.Vapix.Simulation;
+using CameraCompanion.Cameras;
+using CameraCompanion.Devices;
+using CameraCompanion.Devices.DeviceConnection;
+using CameraCompanion.Devices.DeviceConnection.Private;
+using CameraCompanion.Devices.Storage.Private.Configuration.SDCard.Encryption;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Private;
 using CameraCompanion.Devices.Storage.Private;
 using CameraCompanion.Properties;
+using CameraCompanion.SecurityMode;
+using CameraCompanion.Settings;
+using CameraCompanion.Wrappers.Vapix.Disks.Private;
+using Common.Settings;
 using Xunit;
 
 namespace ObbeVia.Tests
@@ -15,6 +26,55 @@ namespace ObbeVia.Tests
     /// <summary>Storage (issue 11): which storage a camera records to, and how it is shown.</summary>
     public class StorageTests
     {
+        private class Store : ISettingsService
+        {
+            private readonly System.Collections.Generic.Dictionary<object, object> values = new System.Collections.Generic.Dictionary<object, object>();
+
+            public T ReadSetting<T>(IReadSetting<T> setting, T defaultValue) => values.TryGetValue(setting, out var v) ? (T)v : defaultValue;
+
+            public void WriteSetting<T>(IReadSetting<T> setting, T value) => values[setting] = value;
+        }
+
+        private class UseHttp : ApplicationSetting<bool>, IUseHttpSetting
+        {
+            public UseHttp() : base(false) { }
+        }
+
+        /// <summary>The program's disk wrapper on the simulated camera 127.0.0.11 (only what disk changes use).</summary>
+        private static DiskClientWrapper Disks()
+        {
+            var cache = new DeviceConnectionInfoCache();
+            cache.AddOrUpdate(new DeviceConnectionInfo("ACCC8E000011", "127.0.0.11", new SecurityModeInfo(80, 443, SecurityModePolicies.Http)));
+            var useHttp = new UseHttp();
+            useHttp.SetSettingsService(new Store());
+            var converter = new ToVapixDeviceConverter(new Lazy<IConnectionInfoProvider>(() => new ConnectionInfoProvider(cache, new DeviceConnectionInfoConverter(null, null, null))), null, useHttp);
+            return new DiskClientWrapper(new DiskClient(), null, converter, null, null, null, null);
+        }
+
+        /// <summary>
+        /// Turning SD card encryption on and off through the program's encryption service: the card
+        /// is encrypted with the device (site) password, formatted and mounted again each time.
+        /// </summary>
+        [Fact]
+        public async Task SdCardEncryption_OnThenOff_UsesTheDevicePasswordAndRemountsTheCard()
+        {
+            SimulatedDevices.Reset();
+            var camera = SimulatedDevices.TryFind("127.0.0.11");
+            var sd = SimulatedDisks.Of(camera).First(d => d.Encryptable);
+            var service = new SDCardEncryptionService(Disks());
+            var device = new Device("ACCC8E000011", new NetworkCredential("root", "pass"));
+
+            await service.EnableSDCardEncryptionAsync(device, sd.Id, CancellationToken.None);
+            Assert.True(sd.EncryptionEnabled);
+            Assert.Equal("pass", sd.Passphrase);
+            Assert.Equal(DiskStatus.Mounted, sd.Status);
+            Assert.Equal(DiskFileSystem.Ext4, sd.FileSystem);
+
+            await service.DisableSDCardEncryptionAsync(device, sd.Id, CancellationToken.None);
+            Assert.False(sd.EncryptionEnabled);
+            Assert.Equal(DiskStatus.Mounted, sd.Status);
+        }
+
         /// <summary>
         /// A share the simulated recorder makes for a camera is known as a companion recorder share
         /// for that camera only, which is how the selected storage of a camera is marked as the recorder.
