@@ -1,5 +1,4 @@
 using Axis.Core.DependencyInjection;
-using CameraCompanion.NorraRia.Hid;
 using CameraCompanion.Devices.DeviceConnection;
 
 namespace CameraCompanion.Nvr

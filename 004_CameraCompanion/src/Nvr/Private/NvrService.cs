@@ -10,7 +10,6 @@ using CameraCompanion.Sites.Access.Password;
 using CameraCompanion.Devices;
 using CameraCompanion.Devices.DeviceConnection;
 using System.Linq;
-using Common.Specifications;
 using Axis.Core.Contracts;
 using CameraCompanion.Sites.InternetSites;
 

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
+using Axis.Vapix;
 using Axis.Vapix.Users;
 
 namespace CameraCompanion.Devices.Nvr.Users

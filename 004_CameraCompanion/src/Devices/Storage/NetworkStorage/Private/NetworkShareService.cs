@@ -148,7 +148,7 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Private
             {
                 Log.Warn($"No contact when retrieving network shares for {device}. Checking connectivity.");
                 var connectivity = await connectivityService.CheckConnectivityAsync(ProductType.Camera, device, ct);
-                if (connectivity == ConnectionStatus.Ok)
+                if (connectivity == ConnectivityResult.Ok)
                 {
                     throw new Disks.DeviceDiskException($"Network shares could not be retrieved for {device}. Connection to device is OK.");
                 }
