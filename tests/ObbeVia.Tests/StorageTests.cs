@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Collections.Generic;
 using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
@@ -10,6 +11,8 @@ using Axis.Vapix.Simulation;
 using CameraCompanion.Cameras;
 using CameraCompanion.Devices;
 using CameraCompanion.Devices.DeviceConnection;
+using CameraCompanion.Devices.Storage;
+using CameraCompanion.Devices.Storage.SDCard.Private;
 using CameraCompanion.Devices.DeviceConnection.Private;
 using CameraCompanion.Devices.Storage.Private.Configuration.SDCard.Encryption;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Private;
@@ -103,6 +106,30 @@ namespace ObbeVia.Tests
             Assert.Equal(string.Format(Resources.OldestRecordingHelper_Hours, 34), helper.GetOldestRecordingString(now.AddDays(-1.4)));
             Assert.Equal(Resources.OldestRecordingHelper_NotApplicable, helper.GetOldestRecordingString(now.AddHours(1)));
             Assert.Equal(Resources.OldestRecordingHelper_NotApplicable, helper.GetOldestRecordingString(null));
+        }
+        private static Disk Card(string id, DiskStatus status) => new Disk(id, id, 1000, 1000, 0, 0, CleanupPolicy.None, status, false, false, false,
+                                                                        DiskFileSystem.Ext4, "SD_DISK", default(RequiredFileSystem), false, true);
+
+        /// <summary>
+        /// Cameras not yet on a card go to the cards the program can repair first, then to the
+        /// least used ones, until every card holds the maximum; the rest stay unassigned.
+        /// </summary>
+        [Fact]
+        public void SdCardAssignment_FillsRepairableCardsFirstUpToTheLimit()
+        {
+            var cameras = Enumerable.Range(0, 5).Select(i => new Camera(CameraId.NewId(), "View " + i, "ACCC8E000013", null, (uint)i)).ToList();
+            var failed = new List<Camera> { cameras[0] };
+            var ok = new List<Camera>();
+            var configurations = new Dictionary<StorageConfiguration, IList<Camera>>
+            {
+                [new StorageConfiguration(Card("SD_DISK", DiskStatus.Failed), false)] = failed,
+                [new StorageConfiguration(Card("SD_DISK2", DiskStatus.Mounted), false)] = ok,
+            };
+
+            new SDCardAssignmentService(null, null).AssignSDCards(configurations, cameras, 2);
+
+            Assert.Equal(new[] { cameras[1], cameras[2] }, ok);
+            Assert.Equal(new[] { cameras[0], cameras[3] }, failed);
         }
     }
 }
