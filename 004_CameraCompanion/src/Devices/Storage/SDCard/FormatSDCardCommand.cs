@@ -26,7 +26,7 @@ namespace CameraCompanion.Devices.Storage.SDCard
     /// Formats the card behind the selected storage of one camera, then reconfigures and refreshes
     /// every camera that shares that card.
     /// </summary>
-    internal class FormatSDCardCommand : AsyncCommandBase, IFormatSDCardCommand
+    internal class FormatSDCardCommand : AsyncCommandBase, IFormatSDCardCommand, IDisposable
     {
         private readonly IConfigurationService configurationService;
         private readonly ICameraService cameraService;
@@ -104,9 +104,9 @@ namespace CameraCompanion.Devices.Storage.SDCard
                 var cameras = (await progressService.ShowProgressDialogAsync(
                     this.GetCamerasUsingSelectedStorageAsync(),
                     title: Resources.StorageSettings_ProgressTitle,
-                    progressMessage: Resources.StorageSettings_Progress,
-                    errorTitle: Resources.StorageSettings_CouldNotGetCameraConfiguration,
-                    resultChecker: GetCamerasUsingSelectedStorageResultChecker)).ToReadOnlyList();
+                    description: Resources.StorageSettings_Progress,
+                    errorMessage: Resources.StorageSettings_CouldNotGetCameraConfiguration,
+                    isResultSuccess: GetCamerasUsingSelectedStorageResultChecker)).ToReadOnlyList();
 
                 // Nothing is formatted when no camera is found using the card.
                 if (cameras != null && cameras.Any())
