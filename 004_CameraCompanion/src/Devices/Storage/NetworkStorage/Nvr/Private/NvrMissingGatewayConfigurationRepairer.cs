@@ -2,6 +2,7 @@ using Autofac;
 using CameraCompanion.Configuration.Caching.Nvr;
 using CameraCompanion.Devices.DeviceConnection;
 using CameraCompanion.Cameras;
+using CameraCompanion.Common.Service;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Installation.Gateway;
 using System.Collections.Generic;
 using System.Linq;
@@ -43,7 +44,7 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Private
             if (info.Tunnel == null)
                 return false;
 
-            HttpResponse<IReadOnlyList<GatewayDevice>> hieGatewayDevices =
+            ClientResponse<IReadOnlyList<GatewayDevice>> hieGatewayDevices =
                 await nvrGatewayDevicesCache.GetAsync(info.Tunnel.SerialNumber);
             // A gateway list that cannot be read counts as missing, so a repair is attempted.
             // SingleOrDefault throws if two entries share the camera's serial.
@@ -62,7 +63,7 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Private
             // whether an add was made.
             if (await MissingGatewayConfigurationAsync(camera))
             {
-                Info($"Creating missing Gateway Configuration for device {camera.Device}");
+                Axis.Core.Logging.Log.Info($"Creating missing Gateway Configuration for device {camera.Device}");
                 DeviceConnectionInfo info = await deviceConnectionInfoCache.GetAsync(camera.Device);
                 // Registers the camera's serial on the tunnel recorder, using the camera's
                 // credentials for the recorder device.

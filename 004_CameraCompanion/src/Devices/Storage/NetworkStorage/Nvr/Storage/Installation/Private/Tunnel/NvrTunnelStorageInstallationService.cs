@@ -111,7 +111,7 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Installatio
 
             // If the gateway rejects the device list, every camera on this recorder is reported as
             // failed, including ones whose volume succeeded.
-            if (!await nvrGatewayConfigurationService.AddDevicesAsync(nvrDevice, toBeAdded, ct))
+            if (await nvrGatewayConfigurationService.AddDevicesAsync(nvrDevice, toBeAdded, ct) == GatewayConfigurationResult.Failed)
             {
                 return CreateFailedInstallResults(camerasToBeInstalledOnThisNvr);
             }
