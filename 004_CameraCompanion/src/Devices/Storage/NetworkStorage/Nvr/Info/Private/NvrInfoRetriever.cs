@@ -40,7 +40,7 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Info.Private
         private readonly IDiscoveryService discoveryService;
         private readonly IDeviceFactory deviceFactory;
         private readonly ISecurityModeService securityModeService;
-        private readonly INvrConnectedDevicesService nvrConnectedDevicesService;
+        private readonly CameraCompanion.Devices.Nvr.ConnectedDevices.INvrConnectedDevicesService nvrConnectedDevicesService;
         private readonly INonCameraDeviceSettingService nonCameraDeviceSettingService;
         private readonly IInternetSiteSyncService internetSiteSyncService;
         private readonly INvrSystemService nvrSystemService;
@@ -64,7 +64,7 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Info.Private
             INonCameraDeviceSettingService nonCameraDeviceSettingService,
             IInternetSiteSyncService internetSiteSyncService,
             IDiscoveryService discoveryService,
-            INvrConnectedDevicesService nvrConnectedDevicesService,
+            CameraCompanion.Devices.Nvr.ConnectedDevices.INvrConnectedDevicesService nvrConnectedDevicesService,
             INvrSystemService nvrSystemService)
         {
             this.networkShareService = networkShareService;
@@ -261,7 +261,7 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Info.Private
         /// </summary>
         private async Task<string> TryDiscoverIpv4AddressAsync(string address)
         {
-            if (!address.IsIpv6LinkLocalAddress())
+            if (!LinkLocalIdentifier.IsIpv6LinkLocalAddress(address))
             {
                 return null;
             }
@@ -352,11 +352,11 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Info.Private
                     // HTTP-only policy.
                     var securityModeInfo = new CameraCompanion.SecurityMode.SecurityModeInfo(discoveredDevice.Port, 443u, CameraCompanion.SecurityMode.SecurityModePolicies.Http);
                     Log.Info($"Found NVR {nvrSerialNumber} not in site. Adding to site.");
-                    nonCameraDeviceSettingService.AddOrUpdate(
+                    nonCameraDeviceSettingService.AddOrUpdate(new[] {
                         new NonCameraDevices.NonCameraDevice(
                             discoveredDevice.Name,
                             new DeviceConnectionInfo(nvrSerialNumber, discoveredDevice.Ipv4Address, securityModeInfo, discoveredDevice.Ipv6Address, null),
-                            ProductType.PritaRo));
+                            ProductType.PritaRo) });
                     
                     // Syncs the site right after the add so it includes the new recorder; nothing
                     // is added or synced when discovery finds nothing.
