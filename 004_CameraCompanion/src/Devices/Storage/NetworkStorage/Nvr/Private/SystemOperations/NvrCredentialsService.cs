@@ -18,14 +18,14 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Private.SystemOpera
     /// </summary>
     internal class NvrCredentialsService : INvrCredentialsService
     {
-        private readonly INvrAuthenticationClient nvrAuthenticationClient;
+        private readonly CameraCompanion.Devices.Nvr.Authentication.INvrAuthenticationClient nvrAuthenticationClient;
         private readonly IDeviceConnectionInfoCache deviceConnectionInfoCache;
         private readonly ISecurityModeService securityModeService;
         private readonly INetworkCredentialsService networkCredentialsService;
         private readonly string defaultUserName = DefaultCredentials.AxisUserName;
         private readonly string defaultPassword = DefaultCredentials.DefaultAxisPassword;
 
-        public NvrCredentialsService(INvrAuthenticationClient nvrAuthenticationClient,
+        public NvrCredentialsService(CameraCompanion.Devices.Nvr.Authentication.INvrAuthenticationClient nvrAuthenticationClient,
             IDeviceConnectionInfoCache deviceConnectionInfoCache, ISecurityModeService securityModeService,
             INetworkCredentialsService networkCredentialsService)
         {
