@@ -1,0 +1,84 @@
+using System;
+using System.Net;
+using System.Threading;
+using System.Threading.Tasks;
+using Axis.Vapix.Nvr.Info;
+using Axis.Vapix.Nvr.Storage;
+using Axis.Vapix.Recordings;
+using Axis.Vapix.Simulation;
+using CameraCompanion.Cameras;
+using CameraCompanion.Devices;
+using CameraCompanion.Devices.DeviceConnection;
+using CameraCompanion.Devices.DeviceConnection.Private;
+using CameraCompanion.Devices.Storage.NetworkStorage;
+using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Private;
+using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Private.SystemOperations;
+using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage;
+using CameraCompanion.SecurityMode;
+using CameraCompanion.Settings;
+using CameraCompanion.Wrappers.Vapix.Nvr.Info.Private;
+using CameraCompanion.Wrappers.Vapix.Nvr.Storage.Private;
+using Common.Settings;
+using Xunit;
+
+namespace ObbeVia.Tests
+{
+    /// <summary>Recorder (NVR) storage jobs of the companion recorder on the simulated recorder.</summary>
+    public class StorageNvrTests
+    {
+        private const string Serial = "ACCC8E000099";
+        private const string Camera = "ACCC8E000011";
+        private static readonly Device Recorder = new Device(Serial, new NetworkCredential("root", "pass"));
+
+        private class Store : ISettingsService
+        {
+            private readonly System.Collections.Generic.Dictionary<object, object> values = new System.Collections.Generic.Dictionary<object, object>();
+
+            public T ReadSetting<T>(IReadSetting<T> setting, T defaultValue) => values.TryGetValue(setting, out var v) ? (T)v : defaultValue;
+
+            public void WriteSetting<T>(IReadSetting<T> setting, T value) => values[setting] = value;
+        }
+
+        private class UseHttp : ApplicationSetting<bool>, IUseHttpSetting
+        {
+            public UseHttp() : base(false) { }
+        }
+
+        private static ToVapixDeviceConverter Converter()
+        {
+            var cache = new DeviceConnectionInfoCache();
+            cache.AddOrUpdate(new DeviceConnectionInfo(Serial, "127.0.0.19", new SecurityModeInfo(80, 443, SecurityModePolicies.Http | SecurityModePolicies.Https)));
+            var provider = new Lazy<IConnectionInfoProvider>(() => new ConnectionInfoProvider(cache, new DeviceConnectionInfoConverter(null, null, null)));
+            var useHttp = new UseHttp();
+            useHttp.SetSettingsService(new Store());
+            return new ToVapixDeviceConverter(provider, null, useHttp);
+        }
+
+        [Fact]
+        public async Task ShareMadeOnTheRecorder_IsKnownAsTheCompanionRecorderShareOfItsCamera()
+        {
+            SimulatedDevices.Reset();
+            var storage = new NvrStorageClientWrapper(new StorageClient(), Converter());
+            Assert.True(await storage.CreateStorageDeviceAsync(Recorder, Camera, CancellationToken.None));
+            var share = await storage.AddShareAsync(Recorder, new NvrNetworkShareParameters(Camera, 1000, "cam", null, "secret"), CancellationToken.None);
+
+            var identifier = new NvrIdentifier();
+            Assert.True(identifier.IsCompanionRecorderSharePath(share.SharePath, Camera));
+            Assert.False(identifier.IsCompanionRecorderSharePath(share.SharePath, "ACCC8E000012"));
+            Assert.True(identifier.IsCompanionRecorderShare(new NetworkShareInfo("cam", "127.0.0.19", Camera, Camera, "secret")));
+            Assert.False(identifier.IsCompanionRecorderShare(new NetworkShareInfo("nas", "127.0.0.50", "recordings", "user", "secret")));
+        }
+
+        [Fact]
+        public async Task RecorderCredentials_AreCheckedAgainstTheRecorder()
+        {
+            SimulatedDevices.Reset();
+            var converter = Converter();
+            var client = new CameraCompanion.Devices.Nvr.Authentication.Private.NvrAuthenticationClient(new RecordingClient(), new NvrInfoClientWrapper(new InfoClient(), converter, null), converter);
+            var credentials = new NvrCredentialsService(client, new DeviceConnectionInfoCache(), new SecurityModeService(null, null, null), null);
+
+            Assert.True(await credentials.IsAuthenticationValidAsync("127.0.0.19", 80, new NetworkCredential("root", "pass"), CancellationToken.None));
+            Assert.False(await credentials.IsAuthenticationValidAsync("127.0.0.19", 80, new NetworkCredential("root", "wrong"), CancellationToken.None));
+        }
+    }
+}
