@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Axis.Logging;
 using CameraCompanion.Devices.DeviceConnection;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Info;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage;

@@ -1,7 +1,6 @@
 using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
-using Axis.Logging;
 using Axis.Vapix;
 using Axis.Vapix.Nvr.Info;
 using Axis.Web.Firmware;

@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using Axis.Logging;
 using Axis.Vapix.Nvr.Ipv4;
 
 namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.NvrClientWrappers

@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using Axis.Logging;
 using Axis.Vapix.Nvr.Ipv6;
 using CameraCompanion.Devices.Ipv6;
 

@@ -1,6 +1,5 @@
 using System.Threading;
 using System.Threading.Tasks;
-using Axis.Logging;
 using Axis.Vapix.Nvr.NtpNoAuth;
 
 namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.NvrClientWrappers

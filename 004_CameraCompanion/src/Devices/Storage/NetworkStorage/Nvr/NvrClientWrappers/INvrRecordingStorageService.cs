@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
-using Axis.Logging;
 using Axis.Vapix.Nvr;
 using Axis.Vapix.Recordings.Storage;
-using CameraCompanion.Log;
 
 namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.NvrClientWrappers
 {

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
-using Axis.Core.Threading.TaskSynchronization;
-using Axis.Logging;
 using Axis.Vapix;
 using Axis.Vapix.Nvr.Info;
 using Axis.Vapix.Nvr.StorageVolume;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
-using Axis.Logging;
 using Axis.Vapix;
 using Axis.Vapix.Nvr.Users;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.UserOperations;

@@ -1,6 +1,5 @@
 using Axis.Core.Contracts;
 using Axis.Core.Logging;
-using Axis.Core.Utils;
 using Common.OS;
 using Common.SystemServices;
 using System;

@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using Axis.Core.Contracts;
 using Axis.Core.Contracts.Private;
 using Axis.Core.Logging;
-using Axis.Core.Logging.Private;
 using Telvonex.Firmware.FirmwareInfo;
 using Axis.Vapix.Shares;
 using Axis.Web.Firmware;

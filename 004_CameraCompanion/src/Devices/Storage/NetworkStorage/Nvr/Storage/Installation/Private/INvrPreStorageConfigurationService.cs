@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Axis.Core.Contracts;
-using Axis.Logging;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Installation.Private.Tunnel;
-using CameraCompanion.Log;
 
 namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Installation.Private
 {

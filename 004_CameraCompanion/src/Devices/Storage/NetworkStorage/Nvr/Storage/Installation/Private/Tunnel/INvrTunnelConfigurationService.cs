@@ -2,11 +2,7 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using Axis.Core.Contracts;
-using Axis.Core.Errors;
-using Axis.Core.Threading.TaskSynchronization;
-using Axis.Logging;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Exceptions;
-using CameraCompanion.Log;
 using CameraCompanion.SetupWizard;
 
 namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Installation.Private.Tunnel

@@ -1,6 +1,5 @@
 using System.Threading;
 using System.Threading.Tasks;
-using Axis.Logging;
 using Axis.Vapix;
 using CameraCompanion.Devices.DeviceConnection;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.NvrClientWrappers;
