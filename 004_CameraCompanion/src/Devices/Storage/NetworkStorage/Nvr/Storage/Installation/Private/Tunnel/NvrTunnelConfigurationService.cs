@@ -10,7 +10,7 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Installatio
 	using Axis.Core.Logging;
 	using CameraCompanion.Devices.DeviceConnection;
 	using CameraCompanion.SetupWizard;
-	using Common.Net;
+	using global::Common.Net;
 	using Newtonsoft.Json;
 
 	/// <summary>
