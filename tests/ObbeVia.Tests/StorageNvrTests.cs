@@ -21,6 +21,8 @@ using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Installation.Gateway;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Installation.Gateway.Private;
 using CameraCompanion.SecurityMode.Private;
+using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.UserOperations.Private;
+using CameraCompanion.Wrappers.Vapix.Nvr.Users.Private;
 using Common.Net;
 using Newtonsoft.Json.Linq;
 using CameraCompanion.SecurityMode;
@@ -146,6 +148,23 @@ namespace ObbeVia.Tests
             // A gateway that does not answer fails the add and the listing.
             Assert.Equal(GatewayConfigurationResult.Failed, await service.AddDevicesAsync(Recorder, new[] { Camera }, CancellationToken.None));
             Assert.False((await service.GetConfiguredDevicesAsync(Recorder, CancellationToken.None)).TryGetResponse(out _));
+        }
+
+        [Fact]
+        public async Task RecorderUsers_GetTheAdminUserAndTheNewPassword_AndARepeatUpdatesThem()
+        {
+            SimulatedDevices.Reset();
+            var users = new NvrUserClientWrapper(new Axis.Vapix.Nvr.Users.UserClient(), Converter());
+            var adminName = new NvrAdminUserSetting();
+            adminName.SetSettingsService(new Store());
+            var installation = new NvrUserInstallation(users, adminName, null);
+
+            await installation.InstallAdminAndUpdateRootUserAsync(new[] { Recorder }, "Site-Pass1");
+            await installation.InstallAdminAndUpdateRootUserAsync(Recorder, CancellationToken.None, "Site-Pass2");
+
+            var listed = await users.ListUsersAsync(Recorder, CancellationToken.None);
+            Assert.Equal(1, listed.Count(u => u == "admin"));
+            Assert.Equal(1, listed.Count(u => u == "root"));
         }
     }
 }

@@ -47,13 +47,13 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.UserOperations.Priv
             if (adminUserName != DefaultCredentials.AxisUserName)
             {
                 Log.Info($"Setting up the admin user {adminUserName} on {nvrDevice}");
-                await CreateOrUpdateAsync(nvrDevice, users, new NvrUser(adminUserName, newPassword), ct);
+                await CreateOrUpdateAsync(nvrDevice, users, new UserOperations.NvrUser(adminUserName, newPassword), ct);
             }
 
-            await CreateOrUpdateAsync(nvrDevice, users, new NvrUser(DefaultCredentials.AxisUserName, newPassword), ct);
+            await CreateOrUpdateAsync(nvrDevice, users, new UserOperations.NvrUser(DefaultCredentials.AxisUserName, newPassword), ct);
         }
 
-        private Task CreateOrUpdateAsync(Device nvrDevice, IReadOnlyList<string> users, NvrUser user, CancellationToken ct)
+        private Task CreateOrUpdateAsync(Device nvrDevice, IReadOnlyList<string> users, UserOperations.NvrUser user, CancellationToken ct)
         {
             return users.Contains(user.UserName)
                 ? nvrUserClientWrapper.UpdateUserAsync(nvrDevice, user, ct)
