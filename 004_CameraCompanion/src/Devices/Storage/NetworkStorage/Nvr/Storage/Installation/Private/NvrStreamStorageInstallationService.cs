@@ -166,7 +166,7 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Installatio
 
 				// IPv6 is enabled and awaited before registration, so the NVR can reach the device
 				// by the time it is created or updated on it.
-				await this.ipv6DeviceStorageService.EnableIpv6AndWaitForDeviceAsync(wizardCamera, ct);
+				await this.ipv6DeviceStorageService.EnableIpv6AndWaitForDeviceAsync(wizardCamera.ToDevice(), ct);
 
 				if (!await CreateOrUpdateDeviceAsync(info, wizardCamera.SerialNumber, sitePassword, ct))
 				{
@@ -240,7 +240,7 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Installatio
 			var cameraSerial = wizardCamera.SerialNumber;
 			var info = (StreamStorageInfo)wizardCamera.StorageInformation;
 
-			await this.ipv6DeviceStorageService.EnableIpv6AndWaitForDeviceAsync(wizardCamera, ct);
+			await this.ipv6DeviceStorageService.EnableIpv6AndWaitForDeviceAsync(wizardCamera.ToDevice(), ct);
 
 			if (!await CreateOrUpdateDeviceAsync(info, wizardCamera.SerialNumber, sitePassword, ct))
 			{
@@ -303,7 +303,7 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Installatio
 
 		private async Task<CreateStorageVolumeResult> CreateVolumeAsync(Device nvrDevice, string cameraSerial, CancellationToken ct, int maxAge = 30)
 		{
-			Log.Info($"Creating volume for {cameraSerial} on {nvrDevice} with max age {maxAge}".ToInvariant());
+			Log.Info(FormattableString.Invariant($"Creating volume for {cameraSerial} on {nvrDevice} with max age {maxAge}"));
 
 			var createStorageVolumeResult = await this.nvrStorageVolumeClientWrapper
 				.CreateStorageVolumeAsync(nvrDevice, cameraSerial, maxAge, ct);
@@ -320,7 +320,7 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Installatio
 			CancellationToken ct,
 			int maxAge = 30)
 		{
-			Log.Info($"Updating volume {existingStorageVolume.StorageId} with max age {maxAge}".ToInvariant());
+			Log.Info(FormattableString.Invariant($"Updating volume {existingStorageVolume.StorageId} with max age {maxAge}"));
 
 			var updateSuccess = await this.nvrStorageVolumeClientWrapper
 				.UpdateStorageVolumeAsync(nvrDevice, existingStorageVolume.StorageId, maxAge, ct);

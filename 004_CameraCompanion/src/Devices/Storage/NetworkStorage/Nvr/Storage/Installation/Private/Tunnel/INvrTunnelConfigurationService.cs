@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using Axis.Core.Contracts;
-using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Exceptions;
 using CameraCompanion.SetupWizard;
 
 namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Installation.Private.Tunnel
