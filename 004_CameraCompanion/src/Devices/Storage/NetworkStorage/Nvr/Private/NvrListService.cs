@@ -37,7 +37,7 @@ namespace  CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Private
             var nvrList = new List<Device>();
             foreach (var serialNumber in serialNumbers)
             {
-                if (await nvrNetworkShareInfoCache.GetNvrInfoByCameraSerialAsync(serialNumber) is AccessibleDeviceNvrInfo info)
+                if (await nvrNetworkShareInfoCache.GetNvrInfoByCameraSerialAsync(serialNumber) is Info.AccessibleDeviceNvrInfo info)
                 {
                     nvrList.Add(info.NvrDevice);
                 }
