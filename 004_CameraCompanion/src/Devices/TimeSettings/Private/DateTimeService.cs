@@ -10,7 +10,7 @@ using CameraCompanion.Devices.Api;
 using CameraCompanion.Devices.ProductInfo;
 using CameraCompanion.Sites.Access.User;
 using Common.Extensions;
-using ExceptionExtensions = System.ExceptionExtensions;
+using ExceptionExtensions = Axis.Core.Logging.ExceptionExtensions;
 
 namespace CameraCompanion.Devices.TimeSettings.Private
 {

@@ -8,6 +8,7 @@ using CameraCompanion.Devices;
 using CameraCompanion.Devices.Discovery;
 using CameraCompanion.Devices.Ipv6;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr;
+using NvrIpv6Status = Axis.Vapix.Nvr.Ipv6.NvrIpv6Status;
 
 namespace CameraCompanion.Wrappers.Vapix.Nvr.Ipv6.Private
 {
