@@ -27,7 +27,7 @@ namespace CameraCompanion.Devices.Discovery.Private
 
 		private readonly IConnectivityService deviceConnectivityService;
 		private readonly IDelayService delayService;
-		private readonly ITimeSource timeSource;
+		private readonly System.ITimeSource timeSource;
 
 		private readonly Metadata.SystemReady.ISystemReadyService systemReadyService;
 
@@ -35,7 +35,7 @@ namespace CameraCompanion.Devices.Discovery.Private
 		private readonly IDeviceConnectionInfoCache deviceConnectionInfoCache;
 
 		public RediscoveryService(IDiscoveryService discoveryService, IDeviceConnectionInfoCache deviceConnectionInfoCache,
-			IConnectivityService deviceConnectivityService, IDelayService delayService, ITimeSource timeSource,
+			IConnectivityService deviceConnectivityService, IDelayService delayService, System.ITimeSource timeSource,
 			Metadata.SystemReady.ISystemReadyService systemReadyService)
 		{
 			this.discoveryService = discoveryService;
@@ -119,10 +119,10 @@ namespace CameraCompanion.Devices.Discovery.Private
 
 			var deviceConnectionInfo = await deviceConnectionInfoCache.GetAsync(serialNumber);
 
-			// Only the IPv4 address and the RTSP port are taken from discovery; the other cached
+			// Only the IPv4 address and the HTTP port are taken from discovery; the other cached
 			// settings are kept.
 			DeviceConnectionInfo newDeviceConnectionInfo = deviceConnectionInfo.With(ipv4Address: discoveredDevice.Ipv4Address,
-				securityModeInfo: deviceConnectionInfo.SecurityModeInfo.With(rtspPort: discoveredDevice.Port));
+				securityModeInfo: deviceConnectionInfo.SecurityModeInfo.With(httpPort: discoveredDevice.Port));
 
 			string previousAddress = deviceConnectionInfo.Address;
 			string newAddress = newDeviceConnectionInfo.Address;

@@ -9,6 +9,8 @@ using CameraCompanion.Devices.NetworkSettings.NetworkAddress.Private;
 using CameraCompanion.Wrappers.Vapix.Nvr.Ipv6;
 using CameraCompanion.Wrappers.Vapix.Nvr.Ipv4;
 using CameraCompanion.Wrappers.Vapix.NetworkSettings;
+using CameraCompanion.Wrappers.Vapix.NetworkSettings.Private;
+using CameraCompanion.Wrappers.Vapix.Nvr.Ipv6.Private;
 using Axis.Vapix.NetworkSettings.Parameters;
 using Axis.Vapix.NetworkSettings.Types;
 using Axis.Core.Contracts;

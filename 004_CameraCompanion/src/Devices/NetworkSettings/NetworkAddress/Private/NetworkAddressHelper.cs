@@ -18,7 +18,7 @@ namespace CameraCompanion.Devices.NetworkSettings.NetworkAddress.Private
 
             // GetBytes is little-endian on the supported platform, so reversing yields network
             // byte order.
-            return new IPAddress(BitConverter.GetBytes(subnetMask).Reverse().ToArray()).ToString();
+            return new IPAddress(Enumerable.Reverse(BitConverter.GetBytes(subnetMask)).ToArray()).ToString();
         }
     }
 }
