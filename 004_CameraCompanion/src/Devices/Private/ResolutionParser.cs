@@ -16,7 +16,7 @@ namespace CameraCompanion.Devices.Private
         private const char ResolutionSeparator = ',';
 
         private static readonly IReadOnlyList<string> RequestParametersInternal =
-            new[] { Properties.Image.Resolution };
+            new[] { Axis.Vapix.Parameters.Properties.Image.Resolution };
 
         public IReadOnlyList<string> RequestParameters => RequestParametersInternal;
 
@@ -44,7 +44,7 @@ namespace CameraCompanion.Devices.Private
         {
             // A missing or blank parameter yields an empty list, which makes ParseValue fall back
             // to the default height.
-            var resolutionString = parameters[Properties.Image.Resolution];
+            var resolutionString = parameters[Axis.Vapix.Parameters.Properties.Image.Resolution];
 
             if (!string.IsNullOrWhiteSpace(resolutionString))
             {

@@ -22,7 +22,7 @@ namespace CameraCompanion.Devices.DeviceConnection.Private
         /// never match a real host name or IP.
         /// </summary>
         private static readonly string NoContactIpAddress = Guid.NewGuid().ToString();
-        private static readonly SecurityModeInfo NoContactSecurityModeInfo = new SecurityModeInfo(80, SecurityModePolicies.Http);
+        private static readonly SecurityModeInfo NoContactSecurityModeInfo = new SecurityModeInfo(80, 443, SecurityModePolicies.Http);
 
         private readonly Dictionary<string, TaskCompletionSource<DeviceConnectionInfo>> connectionInfos = new Dictionary<string, TaskCompletionSource<DeviceConnectionInfo>>();
         private readonly object locker = new object();

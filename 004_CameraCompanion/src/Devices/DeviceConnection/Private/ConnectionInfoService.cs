@@ -24,7 +24,7 @@ namespace CameraCompanion.Devices.DeviceConnection.Private
         {
             foreach (var connection in deviceConnections)
             {
-                connectionInfos[connection.Identifier] = connection;
+                connectionInfos[connection.SerialNumber] = connection;
             }
         }
         

@@ -80,7 +80,7 @@ namespace CameraCompanion.Devices.DeviceConnection.Private
         Log.Debug($"Updating non-camera device {serialNumber}.");
         var updatedNonCameraDevice = new NonCameraDevice(nonCameraDevice.Name, updatedConnectionInfo,
           nonCameraDevice.ProductType);
-        this.nonCameraDeviceSettingService.AddOrUpdate(updatedNonCameraDevice);
+        this.nonCameraDeviceSettingService.AddOrUpdate(new[] { updatedNonCameraDevice });
       }
     }
 

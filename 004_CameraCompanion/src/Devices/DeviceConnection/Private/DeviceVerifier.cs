@@ -31,9 +31,9 @@ namespace CameraCompanion.Devices.DeviceConnection.Private
     private async Task<string> RetrieveSerialNumberAsync(Device device)
     {
       // No cancellation is possible; the call runs until the parameter client returns or fails.
-      var parameters = await this.paramClientWrapper.GetParametersAsync(device, new[] {Parameters.Properties.System.SerialNumber}, CancellationToken.None);
+      var parameters = await this.paramClientWrapper.GetParametersAsync(device, new[] {Axis.Vapix.Parameters.Properties.System.SerialNumber}, CancellationToken.None);
 
-      return parameters[Parameters.Properties.System.SerialNumber];
+      return parameters[Axis.Vapix.Parameters.Properties.System.SerialNumber];
     }
   }
 }

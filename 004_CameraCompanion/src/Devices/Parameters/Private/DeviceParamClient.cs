@@ -34,7 +34,7 @@ namespace CameraCompanion.Devices.Parameters.Private
         public async Task<NameValueCollection> GetAllParametersAsync(Device device, CancellationToken ct)
         {
             var vapixDevice = await ToVapixDeviceAsync(device);
-            return await paramClient.GetAllParametersAsync(vapixDevice, ct: ct);
+            return await paramClient.GetAllParametersAsync(vapixDevice, UserGroup.AnonymousOrCurrent, ct);
         }
 
         /// <summary>

@@ -78,7 +78,7 @@ namespace CameraCompanion.Devices.Private.DoorStation
 
             return new NameValueCollection
             {
-                {Parameters.IOPort.I(ioPort.PortIndex - 1).Output.PulseTime, newPulseTimeAsString}
+                {Axis.Vapix.Parameters.IOPort.I(ioPort.PortIndex - 1).Output.PulseTime, newPulseTimeAsString}
             };
         }
     }

@@ -39,8 +39,8 @@ namespace CameraCompanion.Devices.Refresh.Private
 
         private Task RefreshCachesForCameraAsync(Camera camera)
         {
-            // refreshServices also reloads service data, not just configuration.
-            return cameraConfigurationService.RefreshCameraConfigurationAsync(camera, refreshServices: true);
+            // forceRefreshAllCaches also reloads service data, not just configuration.
+            return cameraConfigurationService.RefreshCameraConfigurationAsync(camera, forceRefreshAllCaches: true);
         }
     }
 }

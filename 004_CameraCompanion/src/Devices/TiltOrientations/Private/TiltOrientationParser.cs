@@ -23,7 +23,7 @@ namespace CameraCompanion.Devices.TiltOrientations.Private
         private static readonly IReadOnlyList<string> RequestParametersInternal = new List<string>
         {
             ImageSource.I(0).CameraTiltOrientation,
-            Properties.Image.Dewarp,
+            Axis.Vapix.Parameters.Properties.Image.Dewarp,
             PtzLimits
         };
 
@@ -37,7 +37,7 @@ namespace CameraCompanion.Devices.TiltOrientations.Private
         public TiltOrientation ParseValue(NameValueCollection parameterResponse, uint videoSourceIndex)
         {
             // Without a dewarp value, or for any source other than 0, orientation does not apply.
-            if (string.IsNullOrWhiteSpace(parameterResponse[Properties.Image.Dewarp]) ||
+            if (string.IsNullOrWhiteSpace(parameterResponse[Axis.Vapix.Parameters.Properties.Image.Dewarp]) ||
                 videoSourceIndex != 0)
             {
                 return TiltOrientation.NotApplicable;
