@@ -29,7 +29,7 @@ namespace CameraCompanion.Devices.TimeSettings
 
         string CustomNtpAddress { get; set; }
 
-        Visibility WarningVisibility { get; set; }
+        Visibility WarningVisibility { get; }
 
         void OnLoaded();
     }

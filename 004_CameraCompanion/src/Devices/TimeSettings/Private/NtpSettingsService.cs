@@ -2,6 +2,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Axis.Core.Logging;
 using Common.Settings;
+using CameraCompanion.Devices.TimeSettings.Private.Ntp;
 
 namespace CameraCompanion.Devices.TimeSettings.Private
 {

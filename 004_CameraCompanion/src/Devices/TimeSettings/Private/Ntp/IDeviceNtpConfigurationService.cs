@@ -13,7 +13,7 @@ namespace CameraCompanion.Devices.TimeSettings.Private.Ntp
     /// <summary>
     /// The members of <see cref="DeviceNtpConfigurationService"/> that its callers use.
     /// </summary>
-    public interface IDeviceNtpConfigurationService
+    internal interface IDeviceNtpConfigurationService
     {
         Task<NtpOperationResult> SetNtpServerAsync(IEnumerable<Device> devices, string ntpServerAddress, CancellationToken ct);
     }
