@@ -23,7 +23,9 @@ using CameraCompanion.Devices.Ipv6;
 using CameraCompanion.Devices.NetworkSettings.Private;
 using CameraCompanion.Devices.ProductInfo;
 using CameraCompanion.Devices.ResolutionFinder.Private;
+using CameraCompanion.Devices.TimeSettings;
 using CameraCompanion.Devices.TimeSettings.Private;
+using CameraCompanion.Devices.TimeSettings.Private.Ntp;
 using CameraCompanion.SecurityMode;
 using CameraCompanion.Sites.Access.User;
 using CameraCompanion.Sites.Access.User.Private.CameraUsers.Private;
@@ -143,6 +145,24 @@ namespace ObbeVia.Tests
 
             Assert.Contains("ACCC8E000011", report);
             Assert.Contains("root.Time.POSIXTimeZone=", report);
+        }
+        [Fact]
+        public async Task CameraNtp_SetDefaultThenCustom_IsReadBackAsSuch()
+        {
+            var converter = Converter();
+            var ntpServer = new CameraCompanion.Settings.NtpServer();
+            ntpServer.SetSettingsService(new Store());
+            var service = new NtpSettingsService(new CameraDeviceNtpService(new ParamClientWrapper(new ParamClient(), converter), ntpServer), null, ntpServer);
+
+            Assert.False((await service.GetNtpSettingsAsync(Camera, ProductType.Camera, None)).IsConfigured);
+            Assert.True(await service.SetNtpServerAsync(new NtpParameter(Camera, ProductType.Camera), None));
+            Assert.True((await service.GetNtpSettingsAsync(Camera, ProductType.Camera, None)).IsUsingDefaultNtp);
+
+            Assert.True(await service.SetNtpServerAsync(new NtpParameter(Camera, ProductType.Camera, "10.0.0.5"), None));
+            var custom = await service.GetNtpSettingsAsync(Camera, ProductType.Camera, None);
+            Assert.True(custom.IsUsingCustomNtp);
+            Assert.Equal("10.0.0.5", custom.CustomNtpAddress);
+            Assert.Equal("no", SimulatedDevices.TryFind("127.0.0.11").GetParameter("Time.ObtainFromDHCP"));
         }
     }
 }
