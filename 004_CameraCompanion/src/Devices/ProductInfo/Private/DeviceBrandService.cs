@@ -1,6 +1,5 @@
 using Common.Net;
 using Axis.Core.Contracts;
-using CameraCompanion.Connection;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

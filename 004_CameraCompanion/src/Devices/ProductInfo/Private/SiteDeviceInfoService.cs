@@ -4,7 +4,6 @@ using CameraCompanion.Cameras;
 using CameraCompanion.Devices.DeviceConnection;
 using CameraCompanion.NonCameraDevices;
 using Common;
-using Common.Exceptions;
 using Common.Net;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

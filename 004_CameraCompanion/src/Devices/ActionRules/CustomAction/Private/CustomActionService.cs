@@ -6,7 +6,6 @@ namespace CameraCompanion.Devices.ActionRules.CustomAction.Private
     using System.Threading.Tasks;
     using Axis.Core.Contracts;
     using CameraCompanion.Cameras.CollectionChanges;
-    using CameraCompanion.Devices.ActionRules.CustomAction.Contracts;
     using CameraCompanion.Devices.IOPorts;
     using CameraCompanion.Metadata.VirtualInputStateNotification;
     using CameraCompanion.Recordings.ActionRules;
