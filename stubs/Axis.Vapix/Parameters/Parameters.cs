@@ -156,7 +156,7 @@ namespace Axis.Vapix.Parameters
 
 namespace Axis.Vapix.Parameters.Time
 {
-    public static class Time
+    public static partial class Time
     {
         public const string ObtainFromDHCP = "Time.ObtainFromDHCP";
         public const string SyncSource = "Time.SyncSource";

@@ -2,6 +2,7 @@ using Axis.Core.Contracts;
 using Axis.Core.Logging;
 using Axis.Vapix;
 using CameraCompanion.SetupWizard.InstallCameras;
+using CameraCompanion.SetupWizard.InstallCameras.Private;
 using CameraCompanion.Wrappers.Vapix.Param;
 using Common.SystemServices;
 using Common.OS;
@@ -15,6 +16,7 @@ using CameraCompanion.Devices.TimeSettings.Private.Ntp;
 
 namespace CameraCompanion.Devices.TimeSettings.Private.Installation
 {
+    using Parameters = Axis.Vapix.Parameters.Time;
     /// <summary>
     /// Configures time on a camera; any failure is turned into a CameraInstallException with the
     /// date-time status.
@@ -105,9 +107,9 @@ namespace CameraCompanion.Devices.TimeSettings.Private.Installation
                 // from the storage information and not from the camera which we're configuring (which might have no settings yet).
                 var streamStorage = storageInformation as StreamStorageInfo;
 
-                // streamStorage is null for other storage types, so the NVR device passed on is
-                // null and the initial time comes from elsewhere.
-                DateTime dateTime = await installationTimeService.GetInitialDateTimeAsync(streamStorage?.NvrDevice, ct).ConfigureAwait(false);
+                // The initial time comes from the NTP server, or from the recorder the camera is
+                // tunnelled through, or else from this PC.
+                DateTime dateTime = await installationTimeService.GetInitialDateTimeAsync(device.SerialNumber).ConfigureAwait(false);
                 Log.Info($"Setting local date and time to {dateTime} on device: {device}");
                 await dateTimeService.SetDateTimeAsync(device, productType, dateTime, ct).ConfigureAwait(false);
 

@@ -9,6 +9,7 @@ using CameraCompanion.Wrappers.Vapix.Param;
 
 namespace CameraCompanion.Devices.TimeSettings.Private.Ntp
 {
+    using Parameters = Axis.Vapix.Parameters.Time;
     /// <summary>
     /// Reads and writes the NTP parameters on a single device through the parameter client.
     /// </summary>
