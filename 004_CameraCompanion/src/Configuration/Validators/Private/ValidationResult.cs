@@ -1,5 +1,4 @@
 using Axis.Core.Logging;
-using Axis.Core.Logging.Private;
 using CameraCompanion.Cameras.ErrorStatus;
 
 namespace CameraCompanion.Configuration.Validators.Private
