@@ -12,5 +12,7 @@ namespace CameraCompanion.Devices.Private
         {
             return hardwareId != null && hardwareId.IsPrimaryIdEqual(MiniCameraHardwareId);
         }
+
+        public static bool IsMiniCamera(this string hardwareId) => !string.IsNullOrWhiteSpace(hardwareId) && new HardwareId(hardwareId).IsMiniCamera();
     }
 }

@@ -218,7 +218,7 @@ namespace CameraCompanion.Configuration.Operations.Private
         {
             using (await configurationLocker.LockAsync(GetKey(camera.Id)))
             {
-                cameraCollectionChangePublisher.NotifyRemoved(camera);
+                cameraCollectionChangePublisher.NotifyRemoved(new[] { camera });
             }
         }
 

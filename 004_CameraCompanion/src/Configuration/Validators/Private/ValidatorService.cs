@@ -133,7 +133,7 @@ namespace CameraCompanion.Configuration.Validators.Private
         private async Task TrackFailedValidationResultAsync(ValidationResult failedValidation)
         {
             var camera = failedValidation.Error.Camera;
-            var trackData = Common.Telemetry.TrackData.Create()
+            var trackData = global::Common.Telemetry.TrackData.Create()
                 .AddErrorMessage(failedValidation.Error.TrackName)
                 .AddConfigurationStatus(failedValidation.Error.ConfigurationStatus);
             
@@ -145,7 +145,7 @@ namespace CameraCompanion.Configuration.Validators.Private
         /// </summary>
         private void NotifySuccessfulOperation(Camera camera)
         {
-            configurationStatusService.NotifyStatus(new CameraConfigurationStatusNotification(camera.Id, Enumerable.Empty<OperationState>()));
+            configurationStatusService.NotifyStatus(new CameraConfigurationStatusNotification(camera.Id, Enumerable.Empty<OperationState>(), false));
         }
     }
 }

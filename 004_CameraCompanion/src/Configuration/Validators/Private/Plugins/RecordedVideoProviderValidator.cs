@@ -31,8 +31,8 @@ namespace CameraCompanion.Configuration.Validators.Private.Plugins
                 return Task.FromResult(new ValidationResult(Priority.RecordedVideoProvider));
             }
             
-            // Any status other than Connected fails the check, not only a disconnected one.
-            if (connectionStatusService.GetStatus(recordedVideoProvider) != ConnectionStatus.Connected)
+            // Any status other than Ok (connected) fails the check, not only a disconnected one.
+            if (connectionStatusService.GetStatus(recordedVideoProvider) != ConnectionStatus.Ok)
             {
                 return Task.FromResult(new ValidationResult(Priority.RecordedVideoProvider, new RecordedVideoProviderError(camera)));
             }
