@@ -6,7 +6,6 @@ using CameraCompanion.Cameras;
 using CameraCompanion.Cameras.CollectionChanges;
 using CameraCompanion.Cameras.Status;
 using CameraCompanion.Devices.DeviceConnection;
-using CameraCompanion.Devices.DeviceSession;
 using CameraCompanion.Properties;
 
 namespace CameraCompanion.Configuration.Private

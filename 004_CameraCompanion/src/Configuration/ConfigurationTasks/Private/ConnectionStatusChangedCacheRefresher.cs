@@ -9,7 +9,6 @@ using CameraCompanion.Devices.DeviceConnection;
 using Axis.Core.Contracts;
 using Axis.Core.DependencyInjection;
 using Axis.Core.Logging;
-using Common.Helper;
 
 namespace CameraCompanion.Configuration.ConfigurationTasks.Private
 {

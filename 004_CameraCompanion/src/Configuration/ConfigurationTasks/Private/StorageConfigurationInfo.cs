@@ -4,6 +4,7 @@ namespace CameraCompanion.Configuration.ConfigurationTasks.Private
     using System.Collections.Generic;
 
     using Axis.Core;
+    using Contracts = Axis.Core.Contracts;
 
     using CameraCompanion.Devices.Storage;
 

@@ -7,8 +7,8 @@ namespace CameraCompanion.Configuration.ContactInformation.Private
     using System.Linq;
     using System.Threading.Tasks;
     using Axis.Core.Logging;
-    using Common.FileSystem;
-    using Common.Settings;
+    using global::Common.FileSystem;
+    using global::Common.Settings;
 
     internal class CompanyImageImporter : ICompanyImageImporter
     {

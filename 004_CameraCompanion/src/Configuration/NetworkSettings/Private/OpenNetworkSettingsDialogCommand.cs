@@ -115,7 +115,7 @@ namespace CameraCompanion.Configuration.NetworkSettings.Private
         {
             if (deviceSelectionService.TryGet(out var serialNumber) &&
                 await sultanDeviceService.IsSultanDeviceAsync(serialNumber) &&
-                connectionStatusService.HasStatus(serialNumber, ConnectionStatus.Online) &&
+                connectionStatusService.HasStatus(serialNumber, ConnectionStatus.Ok) &&
                 configurationStatusService.TryGetCurrentStatus(serialNumber, out var status))
             {
                 canExecute = status.IsConfigurable;

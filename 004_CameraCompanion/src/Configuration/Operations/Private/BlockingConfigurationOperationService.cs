@@ -113,7 +113,7 @@ namespace CameraCompanion.Configuration.Operations.Private
                 if (!ongoingBlockingOperationsService.HasOngoingOperation(serialNumber))
                 {
                     connectionStatusService.DisableMaintenanceMode(serialNumber,
-                                                                   operationSuccessful ? ConnectionStatus.Idle : ConnectionStatus.OperationError);
+                                                                   operationSuccessful ? ConnectionStatus.Ok : ConnectionStatus.Unknown);
                 }
                 else
                 {

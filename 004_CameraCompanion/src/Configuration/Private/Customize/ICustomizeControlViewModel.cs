@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Input;
-using Common.Resources;
 using Common.Telemetry;
 using Axis.UI.Controls.Browse;
 

@@ -1,5 +1,4 @@
 using Axis.UI.Mvvm;
-using CameraCompanion.Configuration.Metatags;
 using CameraCompanion.Properties;
 
 namespace CameraCompanion.Configuration.Private.RemoteAccess

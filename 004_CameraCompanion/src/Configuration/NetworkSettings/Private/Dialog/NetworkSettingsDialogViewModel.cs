@@ -76,7 +76,7 @@ namespace CameraCompanion.Configuration.NetworkSettings.Private.Dialog
             // this camera itself. Only a definite NotAvailable counts as taken, so any other
             // availability result lets OK go ahead.
             var addressInUse = currentIpv4Address != StaticIpAddress &&
-                (await addressAvailabilityService.IsAddressAvailableAsync(StaticIpAddress)) == AvailabilityResult.NotAvailable;
+                (await addressAvailabilityService.IsAddressAvailableAsync(StaticIpAddress)) == AvailabilityResult.Unavailable;
 
             if (addressInUse)
             {

@@ -6,7 +6,7 @@ namespace CameraCompanion.Configuration.NonCameraDeviceConfig.Private.Commands
     using Axis.Core.DependencyInjection;
     using Axis.Core.Logging;
     using Axis.UI.Mvvm;
-    using Common.Commands;
+    using global::Common.Commands;
 
     using CameraCompanion.NonCameraDevices;
     using CameraCompanion.Cameras.Status;

@@ -1,3 +1,4 @@
+using Common.Help;
 namespace CameraCompanion.Configuration.NonCameraDeviceConfig.Private.ViewModels
 {
     using System;

@@ -1,3 +1,4 @@
+using Common.Help;
 using Axis.Core.DependencyInjection;
 using Axis.Core.Logging;
 using Axis.UI.Mvvm;

@@ -4,6 +4,7 @@ namespace CameraCompanion.Configuration.NonCameraDeviceConfig.Private.Services.R
     using System.Threading.Tasks;
 
     using Axis.Core;
+    using Contracts = Axis.Core.Contracts;
     using Axis.Core.DependencyInjection;
     using Axis.Core.Logging;
 
