@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Axis.Core.Contracts;
@@ -7,7 +8,7 @@ using Axis.Core.Logging;
 using CameraCompanion.Common.Service.Cache;
 using CameraCompanion.Devices;
 using CameraCompanion.Devices.Nvr;
-using CameraCompanion.Devices.Storage.Nvr;
+using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.NvrClientWrappers;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage;
 
 namespace CameraCompanion.Configuration.Caching.Nvr.Private
@@ -40,9 +41,9 @@ namespace CameraCompanion.Configuration.Caching.Nvr.Private
             return GetCachedValueAsync(serial);
         }
 
-        protected override Task<IReadOnlyCollection<NvrListedStorageDevice>> RetrieveCacheValueAsync(Device device, CancellationToken ct)
+        protected override async Task<IReadOnlyCollection<NvrListedStorageDevice>> RetrieveCacheValueAsync(Device device, CancellationToken ct)
         {
-            return nvrStorageService.ListStorageDevicesAsync(device, ct);
+            return (await nvrStorageService.ListStorageDevicesAsync(device, ct)).ToList();
         }
 
         protected override IReadOnlyCollection<NvrListedStorageDevice> GetDefaultValue()

@@ -6,7 +6,7 @@ using Axis.Core.Logging;
 using CameraCompanion.Common.Service.Cache;
 using CameraCompanion.Devices;
 using CameraCompanion.Devices.Nvr;
-using CameraCompanion.Devices.Storage.Nvr;
+using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.NvrClientWrappers;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage;
 
 namespace CameraCompanion.Configuration.Caching.Nvr.Private

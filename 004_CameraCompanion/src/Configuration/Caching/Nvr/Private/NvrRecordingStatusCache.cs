@@ -11,7 +11,7 @@ using CameraCompanion.Common.Service.Cache;
 using CameraCompanion.Devices;
 using CameraCompanion.Devices.Api;
 using CameraCompanion.Devices.Nvr;
-using CameraCompanion.Devices.Storage.Nvr;
+using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.NvrClientWrappers;
 using CameraCompanion.Recordings;
 using CameraCompanion.Recordings.Cache;
 using CameraCompanion.Wrappers.Vapix.Nvr.Storage.Volume;
@@ -126,18 +126,18 @@ namespace CameraCompanion.Configuration.Caching.Nvr.Private
 
         /// <summary>
         /// A VapixException does not fail the whole refresh. It becomes a status with no recording
-        /// and sdFailure set. Other exceptions propagate and make WhenAll fault.
+        /// and hasStorageError set. Other exceptions propagate and make WhenAll fault.
         /// </summary>
         private async Task<CameraRecordingStatus> GetCameraRecordStatusAsync(Device device, Camera camera, CancellationToken ct, string diskId)
         {
             try
             {
                 var oldestRecording = await recordingService.GetOldestRecordingAsync(device, camera.VideoSourceIndex, diskId, ct);
-                return new CameraRecordingStatus(camera.Id, diskId, oldestRecording, sdFailure: false);
+                return new CameraRecordingStatus(camera.Id, diskId, oldestRecording, hasStorageError: false);
             }
             catch (VapixException)
             {
-                return new CameraRecordingStatus(camera.Id, diskId, oldestRecording: null, sdFailure: true);
+                return new CameraRecordingStatus(camera.Id, diskId, oldestRecording: null, hasStorageError: true);
             }
         }
     }

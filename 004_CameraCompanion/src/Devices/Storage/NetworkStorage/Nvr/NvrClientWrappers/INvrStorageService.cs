@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
-using Axis.Core.Threading.TaskSynchronization;
-using Axis.Logging;
 using Axis.Vapix;
 using Axis.Vapix.Nvr.Storage;
 using CameraCompanion.Devices.DeviceConnection;
