@@ -1,5 +1,6 @@
 using Axis.UI.Mvvm;
 using CameraCompanion.Properties;
+using CameraCompanion.Sites.Access.Workspace;
 using Common.Help;
 using Common.Telemetry;
 
@@ -11,6 +12,13 @@ namespace CameraCompanion.Configuration.Private.Sites
     /// </summary>
     internal class SiteControlViewModel : ViewModelBase, ISiteControlViewModel
     {
+        public SiteControlViewModel(IConfigurationAccessControlViewModel configurationAccessControlViewModel)
+        {
+            ConfigurationAccessControlViewModel = configurationAccessControlViewModel;
+        }
+
+        public IConfigurationAccessControlViewModel ConfigurationAccessControlViewModel { get; }
+
         public string Title => Resources.SiteControlViewModel_Title;
         public string ToolTip => Resources.SiteControlViewModel_ToolTip;
         public HelpId HelpId => HelpId.Configuration_Site;

@@ -55,7 +55,7 @@ namespace CameraCompanion.Configuration.NonCameraDeviceConfig.Private.Services.R
                 // The device is updated through a copy carrying the new name and stored with
                 // AddOrUpdate, so the local settings change before the site sync starts.
                 var updatedDevice = device.With(name: name);
-                this.nonCameraDeviceSettingService.AddOrUpdate(updatedDevice);
+                this.nonCameraDeviceSettingService.AddOrUpdate(new[] { updatedDevice });
                 // If the sync throws or is cancelled, the exception reaches the caller while the
                 // local rename is already stored.
                 await this.TrySynchronizeCurrentSiteAsync(ct);

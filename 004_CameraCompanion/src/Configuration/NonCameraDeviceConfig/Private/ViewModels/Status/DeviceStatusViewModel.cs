@@ -6,6 +6,7 @@ namespace CameraCompanion.Configuration.NonCameraDeviceConfig.Private.ViewModels
     using System.Reactive.Linq;
 
     using Axis.Core;
+    using Contracts = Axis.Core.Contracts;
     using Axis.Core.Logging;
     using Axis.UI.Mvvm;
 
