@@ -37,7 +37,7 @@ namespace ObbeVia.Tests
         private const string Door = "ACCC8E000011";
 
         /// <summary>The program's configuration service on a logged-in site holding one camera of the simulated devices.</summary>
-        private static (ConfigurationService, ConfigurationStatusService, CameraErrorService, Camera) Configuration()
+        private static (ConfigurationService, ConfigurationStatusService, CameraErrorService, Camera, CameraListSettingService) Configuration()
         {
             var store = new Store();
             T In<T>(T setting) where T : Common.Settings.ISetting { setting.SetSettingsService(store); return setting; }
@@ -59,7 +59,7 @@ namespace ObbeVia.Tests
             var recorders = new NonCameraDeviceSettingService(In(new NonCameraDeviceList()), changes, session);
             var service = new ConfigurationService(status, errors, new ConfigurationLocker<string>(), cameras, changes, changes, null, null,
                                                    validator, changes, changes, recorders, null, null);
-            return (service, status, errors, cameras.Cameras.Single());
+            return (service, status, errors, cameras.Cameras.Single(), list);
         }
 
         private static ICameraOperation SetParameter(string address, string name, string value) => new CameraOperation(camera =>
@@ -70,7 +70,7 @@ namespace ObbeVia.Tests
         public async Task ConfigureCamera_RunsTheOperationsInOrderOnTheCameraAndEndsValidated()
         {
             SimulatedDevices.Reset();
-            var (service, status, _, camera) = Configuration();
+            var (service, status, _, camera, _) = Configuration();
             var seen = new List<int>();
             status.ConfigurationStatusChanged(camera.Id).Subscribe(n => seen.Add(n.ConfigurationOperations.Count()));
 
@@ -90,7 +90,7 @@ namespace ObbeVia.Tests
         public async Task ConfigureCamera_DeviceOutOfReach_StopsReportsNoContactAndCallsTheErrorAction()
         {
             SimulatedDevices.Reset();
-            var (service, _, errors, camera) = Configuration();
+            var (service, _, errors, camera, _) = Configuration();
             var reported = new List<ICameraError>();
             errors.CameraError.Subscribe(reported.Add);
             IEnumerable<Camera> failed = null;
@@ -103,6 +103,17 @@ namespace ObbeVia.Tests
             Assert.False(later);
             Assert.Equal(camera.Id, Assert.Single(failed).Id);
             Assert.IsType<NoContactError>(Assert.Single(reported));
+        }
+
+        [Fact]
+        public async Task ConfigureCamera_CameraRemovedFromTheSite_RunsNothing()
+        {
+            var (service, _, _, camera, list) = Configuration();
+            Assert.True(list.RemoveCamera(camera.Id));
+            var ran = false;
+
+            Assert.False(await service.ConfigureCameraAsync(camera, _ => { }, new CameraOperation(_ => Task.FromResult(ran = true))));
+            Assert.False(ran);
         }
 
         private class Store : Common.Settings.ISettingsService

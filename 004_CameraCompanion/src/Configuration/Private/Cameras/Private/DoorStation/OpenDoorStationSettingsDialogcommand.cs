@@ -9,7 +9,7 @@ using System.Reactive.Disposables;
 
 namespace CameraCompanion.Configuration.Private.Cameras.Private.DoorStation
 {
-    internal class OpenDoorStationSettingsDialogCommand : CommandBase, IOpenDoorStationSettingsDialogCommand
+    internal class OpenDoorStationSettingsDialogCommand : CommandBase, IOpenDoorStationSettingsDialogCommand, System.IDisposable
     {
         private readonly CameraId cameraId;
         private readonly IDisposable configurationStatusSubscription;

@@ -50,7 +50,7 @@ namespace CameraCompanion.Configuration.Private.Cameras.Private.RemoveCameras
                 default(Axis.Core.With<string>),
                 default(Axis.Core.With<CameraCompanion.SecurityMode.SecurityModeInfo>),
                 default(Axis.Core.With<string>),
-                (IExternalDeviceInfo)null));
+                new Axis.Core.With<IExternalDeviceInfo>(null)));
             return true;
         }
     }
