@@ -7,7 +7,7 @@ using CameraCompanion.Cameras;
 using CameraCompanion.Configuration;
 using CameraCompanion.Configuration.Operations.RemoveCameras;
 using CameraCompanion.Configuration.Private.Cameras.Private.RemoveCameras;
-using RemoveCameraOptions = CameraCompanion.Configuration.Private.Cameras.Private.RemoveCameras.RemoveCameraOptions;
+using RemoveCameraOptions = CameraCompanion.Configuration.RemoveCameraOptions;
 using CameraCompanion.Devices.Applications.NorraRiaAgent.Configuration;
 using CameraCompanion.Wrappers.Connect.Devices;
 using Common.FeatureToggling;
