@@ -141,11 +141,11 @@ namespace CameraCompanion.Configuration.Private.Cameras.Private.RemoveCameras
     /// </summary>
     internal class RecordingsStopper : IRemoveCameraOperation
     {
-        private readonly Recordings.ActionRules.IRecordConfigurationService recordConfigurationService;
+        private readonly IRecordConfigurationService recordConfigurationService;
         private readonly Devices.DeviceConnection.IDeviceConnectionInfoCache connectionInfoCache;
         private readonly Devices.Cache.IDeviceCapabilitiesCache deviceCapabilitiesCache;
 
-        public RecordingsStopper(Recordings.ActionRules.IRecordConfigurationService recordConfigurationService, 
+        public RecordingsStopper(IRecordConfigurationService recordConfigurationService, 
                                  Devices.DeviceConnection.IDeviceConnectionInfoCache connectionInfoCache,
                                  Devices.Cache.IDeviceCapabilitiesCache deviceCapabilitiesCache)
         {
