@@ -10,6 +10,7 @@ namespace CameraCompanion.SetupWizard.InstallCameras.Private {
     using CameraCompanion.Devices.ProductInfo;
     using CameraCompanion.Wrappers.Vapix.Param;
     using Log = Axis.Core.Logging.Log;
+    using Properties = Axis.Vapix.Parameters.Properties;
 
     /// <summary>
     /// Sets audio on one physical device shared by the given cameras: AAC encoding on every source

@@ -87,7 +87,7 @@ namespace CameraCompanion.Wrappers.Vapix.Param
         /// <param name="httpTimeout">Optional HTTP timeout</param>
         /// <returns>A <see cref="NameValueCollection"/> containing returned HTTP key value pairs.</returns>
         Task<NameValueCollection> GetParametersAsync(Device device, IEnumerable<string> parameters,
-            CancellationToken ct, TimeSpan? httpTimeout = null);
+            CancellationToken ct = default, TimeSpan? httpTimeout = null);
 
         /// <summary>
         /// Sets parameter using a <see cref="VapixDevice"/> (typically when establishing
@@ -105,7 +105,7 @@ namespace CameraCompanion.Wrappers.Vapix.Param
         /// <param name="device">Target device.</param>
         /// <param name="parameters">Parameters to set.</param>
         /// <param name="ct"><see cref="CancellationToken"/>.</param>        
-        Task SetParametersAsync(Device device, NameValueCollection parameters, CancellationToken ct);
+        Task SetParametersAsync(Device device, NameValueCollection parameters, CancellationToken ct = default);
 
 
         /// <summary>
