@@ -17,13 +17,13 @@ namespace CameraCompanion.Devices.Maintenance
     /// <summary>
     /// The members of <see cref="MaintenanceControlViewModel"/> that its callers use.
     /// </summary>
-    public interface IMaintenanceControlViewModel
+    internal interface IMaintenanceControlViewModel
     {
-        MaintenanceState OperationState { get; set; }
+        MaintenanceState OperationState { get; }
 
-        MaintenanceOperation Operation { get; set; }
+        MaintenanceOperation Operation { get; }
 
-        bool IsOperationPerformed { get; set; }
+        bool IsOperationPerformed { get; }
 
         bool CanCancel { get; }
 
@@ -31,7 +31,7 @@ namespace CameraCompanion.Devices.Maintenance
 
         HelpId HelpId { get; }
 
-        bool IsSkipped { get; set; }
+        bool IsSkipped { get; }
 
         void ApplyConfigurationResult(ConfigurationResult configurationResult, WizardDirection direction);
 

@@ -19,7 +19,7 @@ namespace CameraCompanion.Devices.Maintenance
     {
         ICommand CloseCommand { get; }
 
-        IMaintenanceWizardControlViewModel MaintenanceWizardControlViewModel { get; set; }
+        IMaintenanceWizardControlViewModel MaintenanceWizardControlViewModel { get; }
 
         void OnLoaded();
 

@@ -96,6 +96,8 @@ namespace CameraCompanion.Devices.Firmware.Private
             return GetAndNotifyDeviceUpgradeInfoAsync();
         }
 
+        public Task<IReadOnlyList<FirmwareUpgradeDevice>> GetUpdatedAvailableUpgradesAsync() => GetAndNotifyDeviceUpgradeInfoAsync();
+
         public void Refresh()
         {
             // Refresh is fire-and-forget; FailOnFaulted handles a faulted task so it is not

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
@@ -10,5 +11,7 @@ namespace CameraCompanion.Devices.Firmware.Private
         /// Unlike GetAvailableUpgradesAsync, this asks for a fresh result.
         /// </summary>
         Task<IReadOnlyList<FirmwareUpgradeDevice>> GetUpdatedAvailableUpgradesAsync();
+        FirmwareUpgradeCheckState FirmwareUpgradeCheckState { get; }
+        IObservable<IReadOnlyList<FirmwareUpgradeDevice>> AvailableUpgradesObservable { get; }
     }
 }

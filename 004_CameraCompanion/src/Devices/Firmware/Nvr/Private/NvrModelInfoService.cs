@@ -1,10 +1,8 @@
 using Axis.Core.Contracts;
 using Axis.Core.Logging;
 using Telvonex.Firmware;
-using Axis.Web.Adapters.Http.Device.Legacy;
 using Axis.Web.FirmwareLegacy;
 using CameraCompanion.Configuration.Caching.Nvr;
-using CameraCompanion.Devices.Adapters.Http;
 using CameraCompanion.Devices.Nvr;
 using CameraCompanion.Devices.ProductInfo;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Info;
