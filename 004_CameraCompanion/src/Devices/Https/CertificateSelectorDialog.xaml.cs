@@ -1,5 +1,4 @@
 using System.Windows.Input;
-using CameraCompanion.UI;
 
 namespace CameraCompanion.Devices.Https
 {

@@ -8,7 +8,7 @@ using CameraCompanion.SecurityMode.Extensions;
 using CameraCompanion.Wrappers.Vapix.Param;
 using Axis.Vapix;
 using Axis.Vapix.DeviceService;
-using Axis.Vapix.Parameters.System;
+using static Axis.Vapix.Parameters.System;
 using Autofac;
 using Axis.Core.DependencyInjection;
 using System.Collections.Specialized;

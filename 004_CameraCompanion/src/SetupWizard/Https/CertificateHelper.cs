@@ -11,13 +11,13 @@ namespace CameraCompanion.SetupWizard.Https
     /// </summary>
     internal static class CertificateHelper
     {
-        public static string ExtractThumbprint(BinaryData certificateData)
+        public static string ExtractThumbprint(this BinaryData certificateData)
         {
             Parameter.RequiresNotNull(certificateData, nameof(certificateData));
             return ExtractThumbprint(GetCertificateRawData(certificateData));
         }
 
-        public static bool ThumbprintMatch(Certificate certificate, string thumbprint)
+        public static bool ThumbprintMatch(this Certificate certificate, string thumbprint)
         {
             // No null check on certificate here; thumbprint comparison is ordinal and
             // case-sensitive, and X509Certificate2.Thumbprint is uppercase hex.
@@ -32,7 +32,7 @@ namespace CameraCompanion.SetupWizard.Https
             }
         }
 
-        public static bool ValidateCertificate(BinaryData certificateData)
+        public static bool ValidateCertificate(this BinaryData certificateData)
         {
             Parameter.RequiresNotNull(certificateData, nameof(certificateData));
 
@@ -48,7 +48,7 @@ namespace CameraCompanion.SetupWizard.Https
         /// <summary>
         /// The caller owns the returned certificate and must dispose it.
         /// </summary>
-        public static X509Certificate2 GetX509Certificate2(BinaryData certificateData)
+        public static X509Certificate2 GetX509Certificate2(this BinaryData certificateData)
         {
             Parameter.RequiresNotNull(certificateData, nameof(certificateData));
 

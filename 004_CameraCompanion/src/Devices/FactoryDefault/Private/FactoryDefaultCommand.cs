@@ -9,7 +9,7 @@ namespace CameraCompanion.Devices.FactoryDefault.Private
     using Axis.UI.Mvvm;
     using Cameras;
     using Cameras.Status;
-    using Common.Commands;
+    using global::Common.Commands;
     using Maintenance;
     using Properties;
     using RemoteAccess;
@@ -62,7 +62,9 @@ namespace CameraCompanion.Devices.FactoryDefault.Private
             return canFactoryDefaultDevice && !isRemote;
         }
 
-        public override void Execute(object parameter = null)
+        public override string TrackName { get; } = "Factory default command";
+
+        public override void ExecuteCommand(object parameter = null)
         {
             // Nothing is selected, so there is nothing to reset.
             if (selectedCamera == null)

@@ -13,7 +13,7 @@ namespace CameraCompanion.Devices.Firmware.Private
         /// <summary>
         /// Removes stored files for the model, relative to the given latest version.
         /// </summary>
-        Task RemoveFilesAsync(string modelName, FirmwareVersion latestVersion);
+        Task RemoveInvalidAndOldFilesAsync(string modelName, FirmwareVersion latestVersion);
 
         Task RemoveFileAsync(string modelName, FirmwareVersion version);
 

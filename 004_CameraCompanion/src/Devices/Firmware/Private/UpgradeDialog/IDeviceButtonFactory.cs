@@ -2,6 +2,7 @@ using Axis.Core.Contracts;
 using Axis.Core.Logging;
 using System.Collections.Generic;
 using System;
+using CameraCompanion.Devices.ProductInfo;
 
 namespace CameraCompanion.Devices.Firmware.Private.UpgradeDialog
 {
