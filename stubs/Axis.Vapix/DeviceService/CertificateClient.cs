@@ -1,12 +1,10 @@
 // Stand-in for the maker's Axis.Vapix device-service (certificate) API, answered from the simulated
-// device: generating makes a real self-signed certificate (RSA 2048) under the given id, one
+// device: generating makes a real self-signed certificate (RSA 2048, see SelfSignedCertificate) under the given id, one
 // certificate at a time is active, and the device starts with its own self-signed default.
 namespace Axis.Vapix.DeviceService
 {
     using System;
     using System.Linq;
-    using System.Security.Cryptography;
-    using System.Security.Cryptography.X509Certificates;
     using System.Threading;
     using System.Threading.Tasks;
     using Axis.Vapix.Simulation;
@@ -15,8 +13,8 @@ namespace Axis.Vapix.DeviceService
     {
         public Task<CreateCertificateResponse> GenerateCertificatesAsync(VapixDevice device, CreateCertificateRequest request, CancellationToken ct)
         {
-            var simulated = SimulatedDevices.Authorize(device, UserGroup.Admin);
-            var der = CreateSelfSigned("CN=" + request.Subject, request.ValidFrom, request.ValidTo);
+            var simulated = Seed(SimulatedDevices.Authorize(device, UserGroup.Admin));
+            var der = SelfSignedCertificate.Create(request.Subject, request.ValidFrom, request.ValidTo);
             lock (simulated.DeviceCertificates)
             {
                 simulated.DeviceCertificates.RemoveAll(c => c.Id == request.CertificateId);
@@ -55,12 +53,12 @@ namespace Axis.Vapix.DeviceService
                 {
                     var certificate = simulated.DeviceCertificates.FirstOrDefault(c => c.Id == status.CertificateIdField)
                                       ?? throw new VapixException($"No certificate {status.CertificateIdField} on {device}.");
-                    if (status.ActiveField)
+                    if (status.StatusField)
                     {
                         simulated.DeviceCertificates.ForEach(c => c.Active = false);
                     }
 
-                    certificate.Active = status.ActiveField;
+                    certificate.Active = status.StatusField;
                 }
             }
 
@@ -85,24 +83,12 @@ namespace Axis.Vapix.DeviceService
                 if (!simulated.DefaultCertificateMade)
                 {
                     simulated.DefaultCertificateMade = true;
-                    var der = CreateSelfSigned("CN=" + simulated.Address, DateTime.UtcNow.AddDays(-1), DateTime.UtcNow.AddYears(5));
+                    var der = SelfSignedCertificate.Create(simulated.Address, DateTime.UtcNow.AddDays(-1), DateTime.UtcNow.AddYears(5));
                     simulated.DeviceCertificates.Add(new SimulatedCertificate { Id = "default", Der = der, Active = true });
                 }
             }
 
             return simulated;
-        }
-
-        private static byte[] CreateSelfSigned(string subject, DateTime validFrom, DateTime validTo)
-        {
-            using (var rsa = RSA.Create(2048))
-            {
-                var request = new CertificateRequest(subject, rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
-                using (var certificate = request.CreateSelfSigned(validFrom, validTo))
-                {
-                    return certificate.Export(X509ContentType.Cert);
-                }
-            }
         }
     }
 }

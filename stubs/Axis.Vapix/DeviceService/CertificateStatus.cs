@@ -7,11 +7,11 @@ namespace Axis.Vapix.DeviceService
         public CertificateStatus(string certificateId, bool active)
         {
             CertificateIdField = certificateId;
-            ActiveField = active;
+            StatusField = active;
         }
 
         public string CertificateIdField { get; }
 
-        public bool ActiveField { get; }
+        public bool StatusField { get; }
     }
 }

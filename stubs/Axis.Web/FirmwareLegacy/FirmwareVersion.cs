@@ -6,7 +6,7 @@ namespace Axis.Web.FirmwareLegacy
     using System.Globalization;
     using System.Linq;
 
-    public class FirmwareVersion : IComparable<FirmwareVersion>, IEquatable<FirmwareVersion>
+    public partial class FirmwareVersion : IComparable<FirmwareVersion>, IEquatable<FirmwareVersion>
     {
         private readonly string version;
         private readonly int[] parts;

@@ -8,6 +8,7 @@ using Common.Help;
 using System.Threading.Tasks;
 using System.Threading;
 using System;
+using Axis.Web.FirmwareLegacy;
 
 namespace CameraCompanion.Devices.Firmware
 {

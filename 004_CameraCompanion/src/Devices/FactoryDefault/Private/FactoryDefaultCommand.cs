@@ -84,7 +84,7 @@ namespace CameraCompanion.Devices.FactoryDefault.Private
                     return;
                 }
 
-                var maintenanceInfo = new MaintenanceInfo(selectedCamera, MaintenanceOperation.FactoryDefault);
+                var maintenanceInfo = new MaintenanceInfo(selectedCamera.SerialNumber, MaintenanceOperation.FactoryDefault);
                 viewService.ShowDialog<MaintenanceDialog>(maintenanceProvider(maintenanceInfo));
             }
         }

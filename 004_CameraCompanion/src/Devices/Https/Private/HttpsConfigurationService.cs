@@ -74,7 +74,7 @@ namespace CameraCompanion.Devices.Https.Private
                 if (productType == ProductInfo.ProductType.PritaRo)
                 {
                     securityModeInfo = securityModeService.CreateSecurityModeInfo((uint) httpVapixDevice.Port,
-                        new HttpsConfiguration((uint) httpsVapixDevice.Port, enabled: true));
+                        new HttpsConfiguration((uint) httpsVapixDevice.Port, isConfigured: true));
                 }
                 else
                 {

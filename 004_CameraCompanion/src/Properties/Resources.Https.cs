@@ -1,0 +1,20 @@
+namespace CameraCompanion.Properties
+{
+    /// <summary>
+    /// Strings of the certificate selector dialog (Devices/Https), which the generated class lacks.
+    /// </summary>
+    public partial class Resources
+    {
+        public static string Button_Ok => ResourceManager.GetString("Button_Ok", resourceCulture);
+
+        public static string DeviceCertificate_IssuedBy => ResourceManager.GetString("DeviceCertificate_IssuedBy", resourceCulture);
+
+        public static string DeviceCertificate_IssuedTo => ResourceManager.GetString("DeviceCertificate_IssuedTo", resourceCulture);
+
+        public static string DeviceCertificate_ValidFrom => ResourceManager.GetString("DeviceCertificate_ValidFrom", resourceCulture);
+
+        public static string DeviceCertificate_ValidTo => ResourceManager.GetString("DeviceCertificate_ValidTo", resourceCulture);
+
+        public static string DeviceHttpsCredentials_Text_TrustedCertificates => ResourceManager.GetString("DeviceHttpsCredentials_Text_TrustedCertificates", resourceCulture);
+    }
+}
