@@ -15,7 +15,7 @@ namespace CameraCompanion.Devices.Maintenance
     /// <summary>
     /// The members of <see cref="MaintenanceDialogViewModel"/> that its callers use.
     /// </summary>
-    public interface IMaintenanceDialogViewModel
+    internal interface IMaintenanceDialogViewModel
     {
         ICommand CloseCommand { get; }
 

@@ -21,9 +21,11 @@ namespace CameraCompanion.Devices.Maintenance
     /// <summary>
     /// The members of <see cref="MaintenanceWizardControlViewModel"/> that its callers use.
     /// </summary>
-    public interface IMaintenanceWizardControlViewModel
+    internal interface IMaintenanceWizardControlViewModel
     {
         bool IsUnloaded { get; set; }
+
+        IWizardPage CurrentWizardPage { get; }
 
         bool CanCancel { get; }
 

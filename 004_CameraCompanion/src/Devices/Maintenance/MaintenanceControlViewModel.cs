@@ -155,7 +155,7 @@ namespace CameraCompanion.Devices.Maintenance
                 {
                     // Cleanups run one camera at a time; a throw here ends the operation before
                     // the device is touched.
-                    await this.streamStorageInstallationService.CleanupAsync(camera);
+                    await this.streamStorageInstallationService.CleanupAsync(camera, System.Threading.CancellationToken.None);
                 }
             }
 

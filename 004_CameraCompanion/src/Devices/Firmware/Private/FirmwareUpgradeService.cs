@@ -483,7 +483,7 @@ namespace CameraCompanion.Devices.Firmware.Private
         {
             // Devices that could not be reached before the upgrade are not waited for, since a
             // restart could not be observed; invalid credentials still count as reachable.
-            if (connectionStatusBeforeFirmwareUpgrade != ConnectionStatus.CanConnect
+            if (connectionStatusBeforeFirmwareUpgrade != ConnectionStatus.Ok
                 && connectionStatusBeforeFirmwareUpgrade != ConnectionStatus.InvalidCredentials)
             {
                 return;
@@ -500,7 +500,7 @@ namespace CameraCompanion.Devices.Firmware.Private
             {
                 // Devices that had invalid credentials are expected to fail the wait, so only
                 // previously reachable ones are logged.
-                if (connectionStatusBeforeFirmwareUpgrade == ConnectionStatus.CanConnect)
+                if (connectionStatusBeforeFirmwareUpgrade == ConnectionStatus.Ok)
                 {
                     Log.Warn($"Failed to wait for {device}. Error: {ex}");
                 }

@@ -119,7 +119,7 @@ namespace CameraCompanion.Devices.Https.Private
                 try
                 {
                     Log.Debug($"Setting group policy attempt: {attempt}");
-                    await deviceCertificateClient.SetGroupPolicyAsync(httpsVapixDevice, SecurityModePolicies.Http | SecurityModePolicies.Https);
+                    await deviceCertificateClient.SetGroupPolicyAsync(httpsVapixDevice, SecurityModePolicies.Http | SecurityModePolicies.Https, CancellationToken.None);
                     // Success leaves the loop at once; the loop condition only bounds the retries.
                     break;
                 }

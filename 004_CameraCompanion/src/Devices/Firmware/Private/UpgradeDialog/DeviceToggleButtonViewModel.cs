@@ -95,7 +95,7 @@ namespace CameraCompanion.Devices.Firmware.Private.UpgradeDialog
         protected async Task LoadSnapshotsAsync(IEnumerable<Camera> cameras)
         {
             this.SnapshotViewModels = cameras.Select(c => this.cameraSnapshotViewModelProvider(c.Id)).ToReadOnlyList();
-            await Task.WhenAll(this.SnapshotViewModels.Select(s => s.FetchSnapshotAsync())).ConfigureAwait(false);
+            await Task.WhenAll(this.SnapshotViewModels.Select(s => s.FetchSnapshotAsync(false))).ConfigureAwait(false);
         }
     }
 }

@@ -92,7 +92,7 @@ namespace CameraCompanion.Devices.Firmware.Private.UpgradeDialog
             {
                 DeviceInfo deviceInfo = await this.deviceInfoCache.GetDeviceInfoAsync(device).ConfigureAwait(false);
 
-                if (!IsSupportedByFirmware(deviceInfo.HardwareId, firmwareFileInfo))
+                if (!IsSupportedByFirmware(new HardwareId(deviceInfo.HardwareId), firmwareFileInfo))
                 {
                     continue;
                 }

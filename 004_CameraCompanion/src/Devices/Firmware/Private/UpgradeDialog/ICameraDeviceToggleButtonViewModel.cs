@@ -6,6 +6,7 @@ using System.Reactive.Linq;
 using System.Reactive;
 using System.Threading.Tasks;
 using System;
+using CameraCompanion.Cameras.CameraSnapshot;
 
 namespace CameraCompanion.Devices.Firmware.Private.UpgradeDialog
 {

@@ -14,8 +14,10 @@ namespace CameraCompanion.Devices.Firmware.Private.UpgradeDialog
     /// <summary>
     /// The members of DeviceToggleButtonViewModel that its callers use.
     /// </summary>
-    internal interface IDeviceToggleButtonViewModel
+    internal interface IDeviceToggleButtonViewModel : ISelectable, System.ComponentModel.INotifyPropertyChanged
     {
+        event EventHandler<DeviceStateChangedEventArgs> DeviceStateChanged;
+
         Device Device { get; }
 
         string ModelName { get; }

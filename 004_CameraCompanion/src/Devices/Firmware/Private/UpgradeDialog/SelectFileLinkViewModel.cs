@@ -69,7 +69,7 @@ namespace CameraCompanion.Devices.Firmware.Private.UpgradeDialog
         {
             // Validation starts here and the progress dialog only watches the task already
             // running.
-            Task<Private.Validation.IFirmwareValidationResult> validationTask = this.firmwareValidator.ValidateFirmwareFileAsync(firmwareFilePath);
+            Task<Private.Validation.IFirmwareValidationResult> validationTask = this.firmwareValidator.ValidateFirmwareFileAsync(firmwareFilePath, System.Threading.CancellationToken.None);
 
             return this.progressService.ShowProgressDialogAsync(validationTask, Resources.FirmwareValidationTitle, Resources.FirmwareValidationProgressText);
         }

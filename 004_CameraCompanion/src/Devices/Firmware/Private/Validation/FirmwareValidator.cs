@@ -36,7 +36,7 @@ namespace CameraCompanion.Devices.Firmware.Private.Validation
                 var firmwareInfo = await firmwareFileInfoReader.GetFirmwareFileInfoAsync(firmwareFilePath, ct);
 
                 // Matches on the primary hardware id only; any one listed id is enough.
-                if (firmwareInfo.HardwareIds.Any(id => id.IsPrimaryIdEqual(deviceInfo.HardwareId)))
+                if (firmwareInfo.HardwareIds.Any(id => id.IsPrimaryIdEqual(new HardwareId(deviceInfo.HardwareId))))
                 {
                     return new ValidFirmwareResult();
                 }

@@ -1,7 +1,7 @@
 namespace CameraCompanion.Properties
 {
     /// <summary>
-    /// Strings of the certificate selector dialog (Devices/Https), which the generated class lacks.
+    /// Strings of the device dialogs (Devices/Https, Devices/FactoryDefault), which the generated class lacks.
     /// </summary>
     public partial class Resources
     {
@@ -14,6 +14,8 @@ namespace CameraCompanion.Properties
         public static string DeviceCertificate_ValidFrom => ResourceManager.GetString("DeviceCertificate_ValidFrom", resourceCulture);
 
         public static string DeviceCertificate_ValidTo => ResourceManager.GetString("DeviceCertificate_ValidTo", resourceCulture);
+
+        public static string DeviceFactoryDefault_Description => ResourceManager.GetString("DeviceFactoryDefault_Description", resourceCulture);
 
         public static string DeviceHttpsCredentials_Text_TrustedCertificates => ResourceManager.GetString("DeviceHttpsCredentials_Text_TrustedCertificates", resourceCulture);
     }

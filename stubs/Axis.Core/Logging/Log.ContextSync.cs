@@ -1,0 +1,20 @@
+// Stand-in for the maker's Axis.Core logging library: a log context around a synchronous operation
+// that gives a result.
+namespace Axis.Core.Logging
+{
+    using System;
+    using System.Threading;
+    using log4net;
+
+    public static partial class Log
+    {
+        public static T Context<T>(Func<T> operation)
+        {
+            var id = Interlocked.Increment(ref contextCounter).ToString(System.Globalization.CultureInfo.InvariantCulture);
+            using (LogicalThreadContext.Stacks["NDC"].Push(id))
+            {
+                return operation();
+            }
+        }
+    }
+}
