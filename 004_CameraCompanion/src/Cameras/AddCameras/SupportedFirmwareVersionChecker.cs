@@ -9,7 +9,7 @@ namespace CameraCompanion.Cameras.AddCameras
     /// The minimum versions are not given anywhere in the code; the values below are chosen
     /// (recorders: NVR storage needs 6.56, see the Nvr storage client comments).
     /// </summary>
-    public static class SupportedFirmwareVersionChecker
+    public static partial class SupportedFirmwareVersionChecker
     {
         private static readonly Version MinimumVersion = new Version(5, 50);
         private static readonly Version MinimumRecorderVersion = new Version(6, 56);

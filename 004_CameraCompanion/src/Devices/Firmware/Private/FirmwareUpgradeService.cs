@@ -596,7 +596,7 @@ namespace CameraCompanion.Devices.Firmware.Private
                     device,
                     new ErrorDialogInfo(modelName, device.SerialNumber));
 
-                throw new FirmwareInfo.FirmwareException(ex.Message, ex);
+                throw new Telvonex.Firmware.FirmwareInfo.FirmwareException(ex.Message, ex);
             }
             catch (Exception ex) when (ex.IsNotFatal())
             {
