@@ -690,12 +690,12 @@ namespace CameraCompanion.Devices.Firmware.Private
             }
         }
 
-        /// <summary>Synchronizes current site with 'forceRefresh' option so that the updated
+        /// <summary>Synchronizes current site with its local version incremented (a forced refresh) so that the updated
         /// firmware information is fetched after the upgrade.</summary>
         private async Task SynchronizeCurrentSiteAsync()
         {
             await this.internetSiteSyncService.SynchronizeCurrentSiteAsync(
-                forceRefresh: true,
+                incrementLocalVersion: true,
                 CancellationToken.None);
         }
 

@@ -4,6 +4,7 @@ using CameraCompanion.Common.UI.Progress;
 using CameraCompanion.Properties;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 
 namespace CameraCompanion.Devices.Firmware.Private.UpgradeDialog
