@@ -16,7 +16,7 @@ namespace CameraCompanion.Devices.Applications
     internal abstract class AcapInfoBuilder : IAcapInfoBuilder
     {
         private readonly IParamClientWrapper paramClientWrapper;
-        private readonly string[] vapixParameters = { Properties.System.Architecture };
+        private readonly string[] vapixParameters = { Axis.Vapix.Parameters.Properties.System.Architecture };
 
         protected AcapInfoBuilder(IParamClientWrapper paramClientWrapper)
         {
@@ -31,7 +31,7 @@ namespace CameraCompanion.Devices.Applications
                 await this.paramClientWrapper.GetParametersAsync(device, this.vapixParameters, ct);
             // The architecture is parsed the same way as in the attribute retrievers, so both
             // agree on the value for a device.
-            var architecture = ArchitectureParser.Parse(architectureResponse[Properties.System.Architecture]);
+            var architecture = ArchitectureParser.Parse(architectureResponse[Axis.Vapix.Parameters.Properties.System.Architecture]);
             return this.BuildAcapInfo(architecture);
         }
 
