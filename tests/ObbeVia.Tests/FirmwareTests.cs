@@ -13,9 +13,12 @@ using Axis.Web.FirmwareLegacy;
 using Axis.Web.OAuth;
 using CameraCompanion.Cameras;
 using CameraCompanion.Common.Delay.Private;
+using CameraCompanion.Devices;
+using CameraCompanion.Devices.Applications.Vmd4;
 using CameraCompanion.Devices.DeviceConnection;
 using CameraCompanion.Devices.DeviceConnection.Private;
 using CameraCompanion.Devices.Firmware.Private;
+using CameraCompanion.Devices.Firmware.Private.Validation;
 using CameraCompanion.Devices.Https;
 using CameraCompanion.Devices.Https.Private;
 using CameraCompanion.Devices.ProductInfo;
@@ -27,6 +30,9 @@ using CameraCompanion.SignIn.SolmeBex.Private;
 using CameraCompanion.Sites.Access.User;
 using CameraCompanion.Sites.Access.User.Private.CameraUsers.Private;
 using CameraCompanion.Wrappers.Vapix.Maintenance.Private;
+using CameraCompanion.Wrappers.Vapix.Param;
+using Axis.Vapix.Param;
+using Telvonex.Firmware.FirmwareInfo.Private;
 using Axis.Vapix.Maintenance;
 using Common.FileSystem.Private;
 using Common.Settings;
@@ -99,19 +105,67 @@ namespace ObbeVia.Tests
             SimulatedDevices.Reset();
         }
 
+        [Fact]
+        public async Task FirmwareFile_ChosenByHand_11xIsAcceptedAnd12xRefused()
+        {
+            var validator = new FirmwareValidator(new FirmwareFileInfoReader(new FirmwareFileInfoService()), null);
+            async Task<IFirmwareValidationResult> ValidateAsync(string version)
+            {
+                var path = Path.GetTempFileName();
+                File.WriteAllBytes(path, System.Text.Encoding.ASCII.GetBytes(("xx JFFSID=\"" + version + "\" xx").PadRight(0x300, '\0') + "9A1".PadRight(8, '\0') + new string('\0', 16)));
+                try
+                {
+                    return await validator.ValidateFirmwareFileAsync(path, CancellationToken.None);
+                }
+                finally
+                {
+                    File.Delete(path);
+                }
+            }
+
+            Assert.True((await ValidateAsync("11.2.5")).IsValid);
+            var refused = await ValidateAsync("12.0.1");
+            Assert.False(refused.IsValid);
+            Assert.Equal(CameraCompanion.Properties.Resources.FirmwareValidationVersion12NotSupported, refused.GetMessage());
+        }
+
+        [Fact]
+        public async Task Vmd4Package_ChosenByTheDeviceArchitecture()
+        {
+            SimulatedDevices.Reset();
+            var builder = new Vmd4AcapInfoBuilder(new ParamClientWrapper(new ParamClient(), Converter()));
+            var credentials = new NetworkCredential("root", "pass");
+
+            var armv7hf = await builder.BuildAsync(new Device("ACCC8E000011", credentials), CancellationToken.None);
+            Assert.True(armv7hf.IsAcapSupported);
+            Assert.EndsWith("_armv7hf.eap", armv7hf.FileName);
+            Assert.False((await builder.BuildAsync(new Device(Serial, credentials), CancellationToken.None)).IsAcapSupported);
+        }
+
         private static VapixDevice Admin => new VapixDevice("127.0.0.12", 80, new NetworkCredential("root", "pass"));
 
         private static CertificateConfigurationService CertificateService(ITrustedDeviceCertificateCache trusted, ICertificateSelectorDialogService dialog)
         {
             var cache = new DeviceConnectionInfoCache();
-            cache.AddOrUpdate(new DeviceConnectionInfo(Serial, "127.0.0.12", new SecurityModeInfo(80, 443, SecurityModePolicies.Http)));
             var provider = new ConnectionInfoProvider(cache, new DeviceConnectionInfoConverter(null, null, null));
-            var converter = new ToVapixDeviceConverter(new Lazy<IConnectionInfoProvider>(() => provider), null, new UseHttp());
+            var converter = Converter(cache);
             var user = new CurrentUserService(null, null, null);
             user.SetCurrentUser(UserAccessLevel.Administrator);
             var connectivity = new ConnectivityService(new HttpConnectivityClientWrapper(converter, new HttpConnectivityClient()), user, null, cache, provider, null);
             return new CertificateConfigurationService(trusted, connectivity,
                 new DeviceCertificateClient(null, new CertificateClient(), new Common.SystemServices.TimeSource()), new DelayService(), dialog);
+        }
+
+        private static ToVapixDeviceConverter Converter(DeviceConnectionInfoCache cache = null)
+        {
+            cache = cache ?? new DeviceConnectionInfoCache();
+            foreach (var d in SimulatedDevices.All)
+            {
+                cache.AddOrUpdate(new DeviceConnectionInfo(d.SerialNumber, d.Address, new SecurityModeInfo(80, 443, SecurityModePolicies.Http)));
+            }
+
+            var provider = new ConnectionInfoProvider(cache, new DeviceConnectionInfoConverter(null, null, null));
+            return new ToVapixDeviceConverter(new Lazy<IConnectionInfoProvider>(() => provider), null, new UseHttp());
         }
 
         private static async Task<TokenCredentialsService> SignedInAsync()
