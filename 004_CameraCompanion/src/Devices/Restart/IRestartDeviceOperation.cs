@@ -10,7 +10,7 @@ namespace CameraCompanion.Devices.Restart
     /// <summary>
     /// The members of <see cref="CameraCompanion.Devices.Restart.Private.RestartDeviceOperation"/> that its callers use.
     /// </summary>
-    public interface IRestartDeviceOperation
+    public interface IRestartDeviceOperation : IDeviceOperation
     {
         string Description { get; }
 

@@ -1,14 +1,12 @@
 using Axis.Core.DependencyInjection;
 using Axis.Core.Logging;
 using Axis.UI.Mvvm;
-using CameraCompanion.Cameras.Definitions;
 using CameraCompanion.Cameras.Status;
 using CameraCompanion.Cameras;
 using CameraCompanion.Common.UI.Commands;
 using CameraCompanion.Configuration;
 using CameraCompanion.Devices.DeviceConnection;
 using CameraCompanion.Devices;
-using CameraCompanion.Licenses;
 using Common.Commands;
 using System.Windows;
 using System;
