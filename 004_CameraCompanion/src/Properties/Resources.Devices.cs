@@ -1,7 +1,7 @@
 namespace CameraCompanion.Properties
 {
     /// <summary>
-    /// Strings of the device dialogs (Devices/Https, Devices/FactoryDefault), which the generated class lacks.
+    /// Strings of the device dialogs (Devices/Https, Devices/FactoryDefault, Devices/Notifications), which the generated class lacks.
     /// </summary>
     public partial class Resources
     {
@@ -18,5 +18,13 @@ namespace CameraCompanion.Properties
         public static string DeviceFactoryDefault_Description => ResourceManager.GetString("DeviceFactoryDefault_Description", resourceCulture);
 
         public static string DeviceHttpsCredentials_Text_TrustedCertificates => ResourceManager.GetString("DeviceHttpsCredentials_Text_TrustedCertificates", resourceCulture);
+
+        public static string NotificationDialogProgress_ErrorMessage => ResourceManager.GetString("NotificationDialogProgress_ErrorMessage", resourceCulture);
+
+        public static string NotificationDialogProgress_Loading_Text => ResourceManager.GetString("NotificationDialogProgress_Loading_Text", resourceCulture);
+
+        public static string NotificationDialogProgress_Title => ResourceManager.GetString("NotificationDialogProgress_Title", resourceCulture);
+
+        public static string NotificationDialog_ErrorDialog_Title => ResourceManager.GetString("NotificationDialog_ErrorDialog_Title", resourceCulture);
     }
 }

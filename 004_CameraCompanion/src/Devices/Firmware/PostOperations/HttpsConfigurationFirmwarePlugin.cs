@@ -40,7 +40,7 @@ namespace CameraCompanion.Devices.Firmware.PostOperations
         public static readonly List<string> AdditionalPostFirmwareHttpsParameters = new List<string>
         {
             Brand.ProdType,
-            Properties.Firmware.Version
+            Axis.Vapix.Parameters.Properties.Firmware.Version
         };
 
         public HttpsConfigurationFirmwarePlugin(IDeviceConnectionInfoCache deviceConnectionInfoCache, IHttpsConfigurationService httpsConfigurationService, ISecurityModeDeviceClient securityModeDeviceClient, IParamClientWrapper paramClientWrapper, IConnectionInfoProvider connectionInfoProvider, ICameraListSettingService cameraListSettingService, ICertificateListSettingsService certificateListSettingsService, IVapixDeviceForSecurityModeFactory vapixDeviceForSecurityModeFactory)
@@ -114,7 +114,7 @@ namespace CameraCompanion.Devices.Firmware.PostOperations
                 VapixDevice vapixDevice = vapixDeviceForSecurityModeFactory.CreateHttpVapixDevice(connectionInfo, device.Credentials);
                 NameValueCollection parameterResponse = await paramClientWrapper.GetParametersAsync(
                     vapixDevice,
-                    GetPostFirmwareHttpsParameters(), userGroup: default(UserGroup));
+                    GetPostFirmwareHttpsParameters(), default, userGroup: default(UserGroup));
 
                 string productNameParameterResponse = parameterResponse[Brand.ProdType];
                 // Without a product type the HTTPS support check cannot be made.
@@ -124,7 +124,7 @@ namespace CameraCompanion.Devices.Firmware.PostOperations
                     return false;
                 }
 
-                string firmwareVersion = parameterResponse[Properties.Firmware.Version];
+                string firmwareVersion = parameterResponse[Axis.Vapix.Parameters.Properties.Firmware.Version];
                 if (!FirmwareSupportsHttps(firmwareVersion, GetProductType(productNameParameterResponse)))
                 {
                     Log.Info($"HTTPS not supported by Firmware: {firmwareVersion} on Device: {device}.");

@@ -64,7 +64,7 @@ namespace CameraCompanion.Devices.Notifications.Private
 
         private async Task UpdateDeviceEventTopicsListAsync()
         {
-            var eventTopicInfos = await this.devicesClientWrapper.GetDeviceEventTopicsAsync(this.cameraId.ToString());
+            var eventTopicInfos = await this.devicesClientWrapper.GetDeviceEventTopicsAsync(this.cameraId.ToString(), default);
             // A null reply counts as an empty list, so the toggle then shows inactive.
             this.eventInfos = eventTopicInfos ?? new List<DeviceEventTopicInfo>();
             this.IsActive = this.eventInfos.Any();
@@ -106,14 +106,14 @@ namespace CameraCompanion.Devices.Notifications.Private
         /// </summary>
         private async Task<bool> EnableNotificationsAsync()
         {
-            if (!await this.deviceEventConfigurationService.AddVmdEventTopicsAsync(this.cameraId.ToString(), this.videoSources))
+            if (!await this.deviceEventConfigurationService.AddVmdEventTopicsAsync(this.cameraId.ToString(), this.videoSources, default))
             {
                 return false;
             }
 
             if (this.ProductType == ProductType.DoorStation)
             {
-                return await this.deviceEventConfigurationService.AddDoorStationEventTopicAsync(this.cameraId.ToString());
+                return await this.deviceEventConfigurationService.AddDoorStationEventTopicAsync(this.cameraId.ToString(), default);
             }
 
             return true;
@@ -126,7 +126,7 @@ namespace CameraCompanion.Devices.Notifications.Private
         private async Task<bool> DisableNotificationsAsync()
         {
             await this.UpdateDeviceEventTopicsListAsync();
-            return await this.deviceEventConfigurationService.RemoveEventTopicsAsync(this.cameraId.ToString(), this.eventInfos);
+            return await this.deviceEventConfigurationService.RemoveEventTopicsAsync(this.cameraId.ToString(), this.eventInfos, default);
         }
     }
 }

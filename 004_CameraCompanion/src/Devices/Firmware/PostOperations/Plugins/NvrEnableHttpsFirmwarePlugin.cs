@@ -119,7 +119,7 @@ namespace CameraCompanion.Devices.Firmware.PostOperations.Plugins
             if (nonCameraDeviceSettingService.TryGetDevice(nvrDevice.SerialNumber, out var nonCameraDevice))
             {
                 var updatedNvrDevice = new NonCameraDevice(nonCameraDevice.Name, updatedConnectionInfo, ProductType.PritaRo);
-                nonCameraDeviceSettingService.AddOrUpdate(updatedNvrDevice);
+                nonCameraDeviceSettingService.AddOrUpdate(new[] { updatedNvrDevice });
             }
             else
             {
@@ -129,7 +129,7 @@ namespace CameraCompanion.Devices.Firmware.PostOperations.Plugins
             // Persists the device certificate only if one was cached for this serial number.
             if (trustedDeviceCertificateCache.TryGetCertificate(nvrDevice.SerialNumber, out var cachedCertificateForDevice))
             {
-                certificateListSettingsService.AddOrUpdate(cachedCertificateForDevice);
+                certificateListSettingsService.AddOrUpdate(new[] { cachedCertificateForDevice });
             }
         }
     }

@@ -13,7 +13,7 @@ namespace CameraCompanion.Devices.Firmware.Private.UpgradeDialog
     /// <summary>
     /// The members of CameraDeviceToggleButtonViewModel that its callers use.
     /// </summary>
-    internal interface ICameraDeviceToggleButtonViewModel
+    internal interface ICameraDeviceToggleButtonViewModel : IDeviceToggleButtonViewModel
     {
         string CameraCountText { get; }
 

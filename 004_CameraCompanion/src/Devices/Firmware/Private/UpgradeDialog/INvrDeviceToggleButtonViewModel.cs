@@ -9,7 +9,7 @@ namespace CameraCompanion.Devices.Firmware.Private.UpgradeDialog
     /// <summary>
     /// The members of NvrDeviceToggleButtonViewModel that its callers use.
     /// </summary>
-    internal interface INvrDeviceToggleButtonViewModel
+    internal interface INvrDeviceToggleButtonViewModel : IDeviceToggleButtonViewModel
     {
         string ConnectedCamerasText { get; }
     }
