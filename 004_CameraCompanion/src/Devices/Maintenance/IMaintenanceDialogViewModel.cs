@@ -15,11 +15,11 @@ namespace CameraCompanion.Devices.Maintenance
     /// <summary>
     /// The members of <see cref="MaintenanceDialogViewModel"/> that its callers use.
     /// </summary>
-    public interface IMaintenanceDialogViewModel
+    internal interface IMaintenanceDialogViewModel
     {
         ICommand CloseCommand { get; }
 
-        IMaintenanceWizardControlViewModel MaintenanceWizardControlViewModel { get; set; }
+        IMaintenanceWizardControlViewModel MaintenanceWizardControlViewModel { get; }
 
         void OnLoaded();
 

@@ -483,7 +483,7 @@ namespace CameraCompanion.Devices.Firmware.Private
         {
             // Devices that could not be reached before the upgrade are not waited for, since a
             // restart could not be observed; invalid credentials still count as reachable.
-            if (connectionStatusBeforeFirmwareUpgrade != ConnectionStatus.CanConnect
+            if (connectionStatusBeforeFirmwareUpgrade != ConnectionStatus.Ok
                 && connectionStatusBeforeFirmwareUpgrade != ConnectionStatus.InvalidCredentials)
             {
                 return;
@@ -500,7 +500,7 @@ namespace CameraCompanion.Devices.Firmware.Private
             {
                 // Devices that had invalid credentials are expected to fail the wait, so only
                 // previously reachable ones are logged.
-                if (connectionStatusBeforeFirmwareUpgrade == ConnectionStatus.CanConnect)
+                if (connectionStatusBeforeFirmwareUpgrade == ConnectionStatus.Ok)
                 {
                     Log.Warn($"Failed to wait for {device}. Error: {ex}");
                 }
@@ -596,7 +596,7 @@ namespace CameraCompanion.Devices.Firmware.Private
                     device,
                     new ErrorDialogInfo(modelName, device.SerialNumber));
 
-                throw new FirmwareInfo.FirmwareException(ex.Message, ex);
+                throw new Telvonex.Firmware.FirmwareInfo.FirmwareException(ex.Message, ex);
             }
             catch (Exception ex) when (ex.IsNotFatal())
             {
@@ -690,12 +690,12 @@ namespace CameraCompanion.Devices.Firmware.Private
             }
         }
 
-        /// <summary>Synchronizes current site with 'forceRefresh' option so that the updated
+        /// <summary>Synchronizes current site with its local version incremented (a forced refresh) so that the updated
         /// firmware information is fetched after the upgrade.</summary>
         private async Task SynchronizeCurrentSiteAsync()
         {
             await this.internetSiteSyncService.SynchronizeCurrentSiteAsync(
-                forceRefresh: true,
+                incrementLocalVersion: true,
                 CancellationToken.None);
         }
 

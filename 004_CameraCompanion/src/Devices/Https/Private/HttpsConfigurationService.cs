@@ -74,7 +74,7 @@ namespace CameraCompanion.Devices.Https.Private
                 if (productType == ProductInfo.ProductType.PritaRo)
                 {
                     securityModeInfo = securityModeService.CreateSecurityModeInfo((uint) httpVapixDevice.Port,
-                        new HttpsConfiguration((uint) httpsVapixDevice.Port, enabled: true));
+                        new HttpsConfiguration((uint) httpsVapixDevice.Port, isConfigured: true));
                 }
                 else
                 {
@@ -119,7 +119,7 @@ namespace CameraCompanion.Devices.Https.Private
                 try
                 {
                     Log.Debug($"Setting group policy attempt: {attempt}");
-                    await deviceCertificateClient.SetGroupPolicyAsync(httpsVapixDevice, SecurityModePolicies.Http | SecurityModePolicies.Https);
+                    await deviceCertificateClient.SetGroupPolicyAsync(httpsVapixDevice, SecurityModePolicies.Http | SecurityModePolicies.Https, CancellationToken.None);
                     // Success leaves the loop at once; the loop condition only bounds the retries.
                     break;
                 }

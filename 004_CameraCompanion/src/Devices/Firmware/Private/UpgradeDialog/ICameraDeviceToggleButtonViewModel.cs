@@ -6,13 +6,14 @@ using System.Reactive.Linq;
 using System.Reactive;
 using System.Threading.Tasks;
 using System;
+using CameraCompanion.Cameras.CameraSnapshot;
 
 namespace CameraCompanion.Devices.Firmware.Private.UpgradeDialog
 {
     /// <summary>
     /// The members of CameraDeviceToggleButtonViewModel that its callers use.
     /// </summary>
-    internal interface ICameraDeviceToggleButtonViewModel
+    internal interface ICameraDeviceToggleButtonViewModel : IDeviceToggleButtonViewModel
     {
         string CameraCountText { get; }
 
