@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using CompanionRecordings = CameraCompanion.Recordings;
 
 namespace CameraCompanion.Cameras.ErrorStatus
 {
@@ -17,5 +18,14 @@ namespace CameraCompanion.Cameras.ErrorStatus
         /// Validation errors come already built and are published directly.
         /// </summary>
         void ReportValidationError(ICameraError cameraError);
+        /// <summary>
+        /// The error status last set for the camera; None when nothing is set.
+        /// </summary>
+        CameraErrorStatus GetStatus(Camera camera);
+        void SetStatus(Camera camera, CameraErrorStatus status, string message);
+        /// <summary>
+        /// How a recording search that lost contact with the camera is reported.
+        /// </summary>
+        CompanionRecordings.SearchResultType GetSearchResultTypeFromException(Camera camera, Exception exception);
     }
 }

@@ -13,6 +13,8 @@ namespace CameraCompanion.Recordings.ActionRules
         Vmd3,
         Vmd4,
         VmdUniversal,
+        // No trigger: a configuration that records nothing (no motion window).
+        None,
         // The default motion rules name the device's motion analytics so; it is the universal VMD trigger.
         Analytics = VmdUniversal
     }

@@ -43,7 +43,7 @@ namespace CameraCompanion.Recordings.Schedules
 
         public string StreamProfileName { get; }
 
-        public IReadOnlyCollection<string> ActiveScheduleIds { get; }
+        public List<string> ActiveScheduleIds { get; }
 
         public int PreBuffer { get; }
 

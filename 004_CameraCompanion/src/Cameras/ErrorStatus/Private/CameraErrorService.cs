@@ -24,7 +24,7 @@ namespace CameraCompanion.Cameras.ErrorStatus.Private
     /// app.
     /// </summary>
     [SingleInstance]
-    class CameraErrorService : IDisposable, ICameraErrorService
+    partial class CameraErrorService : IDisposable, ICameraErrorService
     {
         readonly INvrMissingGatewayConfigurationRepairer nvrCameraConfigurationService;
         /// <summary>
@@ -75,6 +75,7 @@ namespace CameraCompanion.Cameras.ErrorStatus.Private
             }
             else if (exception is DeviceDiskException)
             {
+                SetStatus(camera, CameraErrorStatus.Storage, exception.Message);
                 cameraErrorSubject.OnNext(new StorageError(camera));
             }
             else if (exception is VapixException)
@@ -87,6 +88,7 @@ namespace CameraCompanion.Cameras.ErrorStatus.Private
                 }
                 else
                 {
+                    SetStatus(camera, CameraErrorStatus.Generic, exception.Message);
                     cameraErrorSubject.OnNext(new CameraError(camera));
                 }
             }
@@ -94,6 +96,7 @@ namespace CameraCompanion.Cameras.ErrorStatus.Private
                     || exception is FirmwareFileException
                     || exception is PostFirmwareOperationException)
             {
+                SetStatus(camera, CameraErrorStatus.Generic, exception.Message);
                 cameraErrorSubject.OnNext(new CameraError(camera));
             }
             else
