@@ -10,6 +10,6 @@ namespace CameraCompanion.Recordings.MotionDetection
         /// <summary>
         /// Tuple holds success and a related text.
         /// </summary>
-        Task<(bool, string)> InstallLatestSupportedVmdAsync(Device device, DeviceCapabilities deviceCapabilities, CancellationToken ct);
+        Task<(bool isOk, string errorMessage)> InstallLatestSupportedVmdAsync(Device device, DeviceCapabilities deviceCapabilities, CancellationToken ct);
     }
 }

@@ -1,4 +1,3 @@
-using Telvonex.Adaptation;
 using Axis.Core.Contracts;
 using Axis.Core.DependencyInjection;
 using Axis.Core.Logging;

@@ -14,6 +14,7 @@ using CameraCompanion.Recordings.ActionRules;
 using CameraCompanion.Recordings.MotionDetection.Private.Vmd2;
 using CameraCompanion.Recordings.MotionDetection.Private.Vmd3;
 using CameraCompanion.Recordings.MotionDetection.Private.Vmd4;
+using CameraCompanion.Recordings.MotionDetection.Vmd2;
 using CameraCompanion.Wrappers.Vapix.Application;
 using CameraCompanion.Wrappers.Vapix.Param;
 

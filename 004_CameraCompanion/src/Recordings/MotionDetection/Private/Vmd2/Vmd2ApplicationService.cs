@@ -19,7 +19,7 @@ namespace CameraCompanion.Recordings.MotionDetection.Private.Vmd2
   /// Installs the bundled VideoMotionDetection 2.2.0 application and, after a successful upload,
   /// writes a default configuration to it.
   /// </summary>
-  internal class Vmd2ApplicationService : CameraApplicationServiceBase, IVmd2ApplicationService
+  internal partial class Vmd2ApplicationService : CameraApplicationServiceBase, IVmd2ApplicationService
   {
     /// <summary>
     /// The include area uses coordinates from -1 to 1 and covers 98% of the width and 97% of the

@@ -116,7 +116,7 @@ namespace CameraCompanion.Recordings.MotionDetection.Private.Vmd3
 
         private static int GetVideoSourceIndex(Camera camera, bool isMultiplePortButNotMultipleViewDevice)
         {
-            return isMultiplePortButNotMultipleViewDevice ? camera.VideoSourceIndex : DefaultVideoSourceIndex;
+            return isMultiplePortButNotMultipleViewDevice ? (int)camera.VideoSourceIndex : DefaultVideoSourceIndex;
         }
 
         private async Task<Axis.Vapix.Applications.ApplicationResult> UpdateConfigurationAsync(Device device, XDocument newConfiguration, CancellationToken ct)

@@ -5,7 +5,7 @@ using System.Xml.Linq;
 using Axis.Core.Contracts;
 using Axis.Core.Logging;
 using Axis.Vapix.Parameters;
-using Axis.Vapix.Parameters.Properties.EmbeddedDevelopment;
+using static Axis.Vapix.Parameters.Properties.EmbeddedDevelopment;
 using CameraCompanion.Devices;
 using CameraCompanion.Devices.Applications;
 using CameraCompanion.Wrappers.Vapix.Application;
