@@ -8,5 +8,6 @@ namespace Axis.Vapix.Applications
         Stopped,
         NotInstalled,
         LicenseError,
+        NotRunning,
     }
 }

@@ -8,5 +8,6 @@ namespace CameraCompanion.Devices.Applications.Vmd4
     /// </summary>
     public interface IVmd4AcapInfoBuilder
     {
+        System.Threading.Tasks.Task<AcapInstallInfo> BuildAsync(Device device, System.Threading.CancellationToken ct);
     }
 }

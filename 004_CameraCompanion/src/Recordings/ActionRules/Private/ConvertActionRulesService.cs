@@ -72,7 +72,7 @@ namespace CameraCompanion.Recordings.ActionRules.Private
 
             // The stored detection area goes to the camera's own source only for multi-view
             // devices; every other device writes to source 0.
-            var videoSourceIndex = isMultiplePort && isMultipleView ? camera.VideoSourceIndex : 0;
+            var videoSourceIndex = isMultiplePort && isMultipleView ? (int)camera.VideoSourceIndex : 0;
 
             var vmd3Configuration = ConvertVmd2ToVmd3Configuration(vmd2Configuration);
 

@@ -3,6 +3,7 @@ using Axis.Core.Logging;
 using Axis.Vapix;
 using Axis.Vapix.ActionRules;
 using Axis.Vapix.Applications;
+using CameraCompanion.Cameras;
 using CameraCompanion.Devices;
 using CameraCompanion.Devices.ActionRules;
 using CameraCompanion.Devices.Applications;
