@@ -2,6 +2,7 @@ using Axis.Core.Contracts;
 using Axis.Core.Logging;
 using Axis.Vapix;
 using CameraCompanion.Common.Delay;
+using CameraCompanion.Cameras;
 using CameraCompanion.Devices;
 using CameraCompanion.Devices.Applications;
 using CameraCompanion.Recordings.ActionRules;
