@@ -11,7 +11,7 @@ namespace CameraCompanion.Recordings.Private
     using CameraCompanion.Recordings.Thumbnails;
     using CameraCompanion.Recordings.Timeline;
     using CameraCompanion.Recordings.ToolBar;
-    using Common.Help;
+    using global::Common.Help;
     using Common.Telemetry;
     using Axis.Core.DependencyInjection;
 

@@ -11,7 +11,7 @@ namespace CameraCompanion.Recordings.Schedules.Private
     using Axis.Core.Contracts;
     using Axis.Core.Logging;
     using Axis.UI.Mvvm;
-    using Common.Help;
+    using global::Common.Help;
     using CameraCompanion.Common.UI.Progress;
     using CameraCompanion.Devices;
     using CameraCompanion.Properties;

@@ -1,7 +1,7 @@
 namespace CameraCompanion.Recordings.Export.DigitalSignature.Private
 {
     using System.Linq.Expressions;
-    using Common.Help;
+    using global::Common.Help;
     using Axis.UI.Mvvm;
     using Axis.UI.Mvvm.Validation;
 

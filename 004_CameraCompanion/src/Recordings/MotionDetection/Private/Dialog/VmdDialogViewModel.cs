@@ -5,7 +5,7 @@ namespace CameraCompanion.Recordings.MotionDetection.Private.Dialog
     using Axis.UI.Mvvm;
     using CameraCompanion.Media.Video;
     using CameraCompanion.Media.ViewModes;
-    using Common.Help;
+    using global::Common.Help;
     using System;
     using System.Windows.Input;
     using Vmd2;
