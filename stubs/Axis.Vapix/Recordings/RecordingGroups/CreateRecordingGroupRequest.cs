@@ -3,7 +3,7 @@ namespace Axis.Vapix.Recordings.RecordingGroups
 {
     public class CreateRecordingGroupRequest
     {
-        public CreateRecordingGroupRequest(string description, string niceName, int? preduration, int? postduration, int retentionTime, string streamOptions, string id)
+        public CreateRecordingGroupRequest(string description, string niceName, int? preduration, int? postduration, int? retentionTime, string streamOptions, string id)
         {
             Description = description;
             NiceName = niceName;
@@ -22,7 +22,7 @@ namespace Axis.Vapix.Recordings.RecordingGroups
 
         public int? Postduration { get; }
 
-        public int RetentionTime { get; }
+        public int? RetentionTime { get; }
 
         public string StreamOptions { get; }
 

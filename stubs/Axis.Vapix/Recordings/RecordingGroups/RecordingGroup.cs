@@ -14,7 +14,7 @@ namespace Axis.Vapix.Recordings.RecordingGroups
 
         public int Postduration { get; set; }
 
-        public int RetentionTime { get; set; }
+        public int? RetentionTime { get; set; }
 
         public string StreamOptions { get; set; }
 

@@ -3,7 +3,7 @@ namespace Axis.Vapix.Recordings.RecordingGroups
 {
     public class UpdateRecordingGroupRequest
     {
-        public UpdateRecordingGroupRequest(string id, string description, string niceName, int? preduration, int? postduration, int retentionTime, string streamOptions)
+        public UpdateRecordingGroupRequest(string id, string description, string niceName, int? preduration, int? postduration, int? retentionTime, string streamOptions)
         {
             Id = id;
             Description = description;
@@ -24,7 +24,7 @@ namespace Axis.Vapix.Recordings.RecordingGroups
 
         public int? Postduration { get; }
 
-        public int RetentionTime { get; }
+        public int? RetentionTime { get; }
 
         public string StreamOptions { get; }
     }

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Axis.Core.Contracts;
 using Axis.Core.DependencyInjection;
 using CameraCompanion.Cameras;
-using CameraCompanion.Common.Serialization;
 using CameraCompanion.Common.Service.Cache;
 using CameraCompanion.Configuration.Caching.Nvr.Private;
 using CameraCompanion.Devices;
