@@ -15,7 +15,10 @@ namespace ObbeVia.Tests
     using CameraCompanion.Devices.DeviceConnection;
     using CameraCompanion.Devices.DeviceConnection.Private;
     using CameraCompanion.Devices.Private;
+    using System.Drawing;
     using CameraCompanion.Recordings;
+    using CameraCompanion.Recordings.MotionDetection.Private.Vmd1;
+    using CameraCompanion.Wrappers.Vapix.Param;
     using CameraCompanion.Recordings.Private;
     using CameraCompanion.Recordings.RecordedVideoProvider.Private;
     using CameraCompanion.Recordings.Timeline;
@@ -45,15 +48,16 @@ namespace ObbeVia.Tests
         /// <summary>The search service joined as the program joins it; the camera list, signed-in credentials, streaming and the camera clock are small stand-ins.</summary>
         private RecordingSearchService Service()
         {
-            var useHttp = new UseHttp();
-            useHttp.SetSettingsService(new Store());
-            var converter = new ToVapixDeviceConverter(new Lazy<IConnectionInfoProvider>(() => new ConnectionInfoProvider(connections, new DeviceConnectionInfoConverter(null, null, null))), null, useHttp);
+            var converter = Converter();
             var factory = new DeviceFactory(connections, new Credentials(), null, (serial, credential) => new Device(serial, credential));
             var provider = new RecordedVideoProviderService(new CameraCompanion.Sites.Private.NorraRia.ConnectSiteService(new SiteName(), new CameraCompanion.Sites.Private.SiteNameHelper(), new CameraCompanion.Sites.Private.NorraRia.ConnectSiteListSettingService(), null, null, null), null, new CameraCompanion.Devices.CollectionChanges.Private.DeviceCollectionChangeMediator(), factory);
             status = new ConnectionStatusService(monitored, null, null, errors, new NoStreaming());
             return new RecordingSearchService(new CameraList(cameras), new RecordingClient(), new Common.SystemServices.TimeSource(), With(new CameraContinuousActionRuleName()), With(new CameraMotionActionRuleName()),
                 With(new CameraLowQualityActionRuleName()), new TimeDifferenceHelper(new Common.SystemServices.TimeSource(), new CameraProduct(), new CameraClock()), converter, errors, status, connections, provider, null);
         }
+
+        private ToVapixDeviceConverter Converter()
+            => new ToVapixDeviceConverter(new Lazy<IConnectionInfoProvider>(() => new ConnectionInfoProvider(connections, new DeviceConnectionInfoConverter(null, null, null))), null, With(new UseHttp()));
 
         private static async Task<IDictionary<CameraId, RecordingSearchResult>> SearchAsync(RecordingSearchService service, DateTimeInterval interval)
         {
@@ -116,6 +120,26 @@ namespace ObbeVia.Tests
 
             Assert.Equal(new[] { other.Id }, results.Keys);
             Assert.Equal((SearchResultType.Ok, 0), (results[other.Id].ResultType, results[other.Id].FoundRecordings.Count));
+        }
+
+        [Fact]
+        public async Task Vmd1WindowsAreWrittenAsMotionParametersAndReadBackWithTheirPreset()
+        {
+            SimulatedDevices.Reset();
+            var camera = AddCamera("ACCC8E000011", "127.0.0.11");
+            var presets = new PredefinedVideoMotionSensitivities();
+            var service = new MotionDetectionService(new MotionDetectionRequestBuilder(), new ParamClientWrapper(new Axis.Vapix.Param.ParamClient(), Converter()), With(new CameraMotionDetectionWindowName()),
+                presets, new VideoMotionSensitivityHandler(presets), With(new CameraExcludeMotionDetectionWindowName()), Converter());
+            var include = new Rectangle(500, 600, 8000, 8500);
+            var exclude = new Rectangle(1000, 1000, 2000, 1500);
+
+            await service.SetVmdConfigurationAsync(camera, new Vmd1Configuration(include, exclude, MotionDetectionSensitivity.High), CancellationToken.None);
+            var read = await service.GetVmdConfigurationAsync(camera, CancellationToken.None);
+            await service.SetVmdConfigurationAsync(camera, new Vmd1Configuration(include, Rectangle.Empty, MotionDetectionSensitivity.Low), CancellationToken.None);
+            var changed = await service.GetVmdConfigurationAsync(camera, CancellationToken.None);
+
+            Assert.Equal((include, exclude, MotionDetectionSensitivity.High), (read.IncludeWindow, read.ExcludeWindow, read.Sensitivity));
+            Assert.Equal((include, Rectangle.Empty, MotionDetectionSensitivity.Low), (changed.IncludeWindow, changed.ExcludeWindow, changed.Sensitivity));
         }
 
         private static T With<T>(T setting) where T : ISetting
