@@ -6,6 +6,12 @@ namespace Axis.Vapix.Vmd
 
     public class VmdLiteConfiguration
     {
+        /// <summary>An empty configuration: no cameras, no profiles.</summary>
+        public VmdLiteConfiguration()
+            : this(null, null)
+        {
+        }
+
         public VmdLiteConfiguration(IList<Vmd4CameraConfiguration> cameras, IList<Vmd4Profile> profiles)
         {
             Cameras = cameras ?? new List<Vmd4CameraConfiguration>();

@@ -4,7 +4,7 @@ namespace System
 {
     using System.Threading.Tasks;
 
-    public static class ThenTaskExtensions
+    public static partial class ThenTaskExtensions
     {
         public static async Task<TResult> Then<T, TResult>(this Task<T> task, Func<T, TResult> continuation)
         {

@@ -44,7 +44,7 @@ namespace CameraCompanion.Recordings.MotionDetection.Private
     {
       Axis.Core.Contracts.Parameter.RequiresNotNull(device);
 
-      var paramResult = await this.paramClientWrapper.GetParametersAsync(device, RecordingTypeParameters.ToList());
+      var paramResult = await this.paramClientWrapper.GetParametersAsync(device, RecordingTypeParameters.ToList(), System.Threading.CancellationToken.None);
       // If the embedded development version is missing or cannot be parsed, all application-based
       // types are skipped and only PIR or plain video motion can be chosen.
       var embeddedDevelopmentVersionParse = System.Version.TryParse(paramResult[global::Axis.Vapix.Parameters.Properties.EmbeddedDevelopment.Version], out var embeddedDevelopmentVersion);

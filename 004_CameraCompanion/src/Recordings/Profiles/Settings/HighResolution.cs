@@ -1,6 +1,4 @@
-using Axis.Core.Utility;
 using CameraCompanion.Media.StreamProfiles.Resolutions;
-using CameraCompanion.Resources;
 
 namespace CameraCompanion.Recordings.Profiles.Settings
 {

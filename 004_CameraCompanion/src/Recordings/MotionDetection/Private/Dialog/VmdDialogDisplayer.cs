@@ -39,7 +39,7 @@ namespace CameraCompanion.Recordings.MotionDetection.Private.Dialog
             // not open; other exceptions reach the caller.
             try
             {
-                var task = motionRecordingTypeService.GetVideoMotionRecordingTypeAsync(camera);
+                var task = motionRecordingTypeService.GetVideoMotionRecordingTypeAsync(camera, System.Threading.CancellationToken.None);
                 // Fetching the recording type runs behind a progress dialog on the host view.
                 var motionRecordingType = await progressService.ShowProgressDialogAsync(hostViewModel, task,
                     Resources.MotionProfileDialog_Title,
