@@ -6,7 +6,6 @@ using CameraCompanion.Properties;
 using CameraCompanion.Recordings.Playback;
 using CameraCompanion.Recordings.Playback.Scheduling;
 using CameraCompanion.Recordings.Thumbnails;
-using Axis.Core.Diagnostics;
 using Axis.UI.UIDispatcher;
 using Telvonex.Dewarp;
 

@@ -12,7 +12,7 @@ namespace CameraCompanion.Recordings.Private
     using CameraCompanion.Recordings.Timeline;
     using CameraCompanion.Recordings.ToolBar;
     using global::Common.Help;
-    using Common.Telemetry;
+    using global::Common.Telemetry;
     using Axis.Core.DependencyInjection;
 
     using Axis.UI.Mvvm;
