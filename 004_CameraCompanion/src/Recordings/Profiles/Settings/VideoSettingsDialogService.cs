@@ -1,13 +1,10 @@
 using Axis.Core.Contracts;
 using Axis.Core.Logging;
 using Axis.Vapix.ActionRules;
-using Axis.Vapix.ActionRules.Model.Properties;
 using CameraCompanion.Devices;
 using CameraCompanion.Devices.ActionRules;
-using CameraCompanion.Devices.StartupAssistant;
 using CameraCompanion.Media.StreamProfiles.Resolutions;
 using CameraCompanion.Recordings.ActionRules;
-using CameraCompanion.Resources;
 using System.Linq;
 using System.Threading.Tasks;
 using CameraCompanion.Media.StreamProfiles;
@@ -17,7 +14,6 @@ using CameraCompanion.Configuration.Operations;
 using CameraCompanion.Devices.Storage;
 using CameraCompanion.Recordings.RecordedVideoProvider;
 using CameraCompanion.Devices.DeviceConnection;
-using Axis.Vapix.Connection;
 
 namespace CameraCompanion.Recordings.Profiles.Settings
 {
