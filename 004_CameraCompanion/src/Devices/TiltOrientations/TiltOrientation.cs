@@ -9,5 +9,6 @@ namespace CameraCompanion.Devices.TiltOrientations
         Ceiling,
         Wall,
         Desk,
+        Unknown,
     }
 }
