@@ -11,8 +11,8 @@ namespace CameraCompanion.Recordings.Private
     using CameraCompanion.Recordings.Thumbnails;
     using CameraCompanion.Recordings.Timeline;
     using CameraCompanion.Recordings.ToolBar;
-    using Common.Help;
-    using Common.Telemetry;
+    using global::Common.Help;
+    using global::Common.Telemetry;
     using Axis.Core.DependencyInjection;
 
     using Axis.UI.Mvvm;

@@ -1,8 +1,8 @@
 namespace CameraCompanion.Configuration.Caching.ForceCacheRefresh
 {
     /// <summary>
-    /// Marks a cache of recording state that IRecordingCachesRefresher refreshes by hand; each one
-    /// also implements IManuallyRefreshedCachePlugin.
+    /// Marks a cache of recording state (schedules, recording status) that IRecordingCachesRefresher
+    /// refreshes on demand; each one is also an IManuallyRefreshedCachePlugin.
     /// </summary>
     public interface IRecordingCache
     {
