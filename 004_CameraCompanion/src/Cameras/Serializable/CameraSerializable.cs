@@ -1,8 +1,13 @@
 using System;
 using System.Globalization;
 using System.Xml.Serialization;
+using System.Collections.Generic;
+using CameraCompanion.Cameras;
+using CameraCompanion.Cameras.Serializable;
+using CameraCompanion.Sites.InternetSites.Models;
 
-namespace CameraCompanion.Cameras.Serializable
+// The camera list (Settings' CameraList, CameraListSettingService) stores this type under Settings.Models.
+namespace CameraCompanion.Settings.Models
 {
 	[Serializable]
 	[XmlRoot("Camera")]
@@ -36,7 +41,10 @@ namespace CameraCompanion.Cameras.Serializable
 		public string IdString { get; set; }
 
 		[XmlElement("Port")]
-		public int Port { get; set; }
+		public uint Port { get; set; }
+
+		[XmlElement("Https")]
+		public HttpsConfigurationSerializable HttpsConfigurationSerializable { get; set; }
 
 		[XmlElement("SerialNumber")]
 		public string SerialNumber { get; set; }
@@ -50,6 +58,9 @@ namespace CameraCompanion.Cameras.Serializable
 		/// </summary>
 		[XmlElement("Tunnel", IsNullable = true)]
 		public TunnelInfoSerializable TunnelInfo { get; set; }
+
+		[XmlArray("Links")]
+		public List<CameraLinkSerializable> CameraLinks { get; set; } = new List<CameraLinkSerializable>();
 
 		public override string ToString()
 		{
