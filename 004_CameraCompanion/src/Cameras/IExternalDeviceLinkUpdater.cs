@@ -1,7 +1,6 @@
 using Axis.Core.Contracts;
 using Axis.Core.Logging;
 using Axis.Core;
-using CameraCompanion.Configuration.UserSettings;
 using CameraCompanion.Devices.DeviceConnection;
 using CameraCompanion.Sites.InternetSites;
 using System.Linq;

@@ -78,7 +78,7 @@ namespace CameraCompanion.Cameras.Private
 
         private async Task SynchronizeCurrentSiteAsync(bool incrementLocalSite)
         {
-            await this.internetSiteSyncService.SynchronizeCurrentSiteAsync(incrementLocalSite);
+            await this.internetSiteSyncService.SynchronizeCurrentSiteAsync(incrementLocalSite, System.Threading.CancellationToken.None);
         }
 
         private static bool IsNonCameraDevice(ProductType productType)

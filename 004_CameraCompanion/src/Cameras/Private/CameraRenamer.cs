@@ -94,7 +94,7 @@ namespace CameraCompanion.Cameras.Private
 
         private async Task SynchronizeCurrentSiteAsync()
         {
-            await this.internetSiteSyncService.SynchronizeCurrentSiteAsync(incrementLocalSite: true);
+            await this.internetSiteSyncService.SynchronizeCurrentSiteAsync(true, System.Threading.CancellationToken.None);
         }
     }
 }

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using Axis.Core;
 using Axis.Core.Contracts;
 using Axis.Core.Logging;
-using CameraCompanion.Configuration.UserSettings;
 using CameraCompanion.Devices.DeviceConnection;
 using CameraCompanion.Sites.InternetSites;
 

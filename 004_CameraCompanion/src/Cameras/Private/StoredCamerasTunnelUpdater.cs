@@ -5,7 +5,6 @@ namespace CameraCompanion.Cameras.Private
 
     using Axis.Core.Contracts;
     using Axis.Core.Logging;
-    using Axis.Core.Logging.Private;
     using CameraCompanion.Cameras;
     using CameraCompanion.Devices.DeviceConnection;
     using CameraCompanion.Sites.InternetSites;

@@ -6,6 +6,7 @@ namespace CameraCompanion.Cameras.AddCameras.OtherSites
     using CameraCompanion.Settings;
     using CameraCompanion.Sites;
     using CameraCompanion.Sites.InternetSites;
+    using global::Common.Settings;
     using System;
     using System.Collections.Generic;
     using System.Linq;

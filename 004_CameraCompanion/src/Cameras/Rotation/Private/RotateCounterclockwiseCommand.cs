@@ -35,5 +35,7 @@ namespace CameraCompanion.Cameras.Rotation.Private
                 rotationSupportCache)
         {
         }
+
+        public override string TrackName { get; } = "Rotate counterclockwise command";
     }
 }
