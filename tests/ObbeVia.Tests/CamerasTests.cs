@@ -74,17 +74,13 @@ public class CamerasTests
     {
         SimulatedDevices.Reset();
         var service = Snapshots();
-        var first = new MemoryStream();
-        (await service.GetSnapshotAsync(Camera(), CancellationToken.None)).CopyTo(first);
-        SimulatedDevices.TryFind("127.0.0.11").SetParameter("Image.I0.Appearance.MirrorEnabled", "yes");
+        var first = await SizeOf(service.GetSnapshotAsync(Camera(), CancellationToken.None));
+        SimulatedDevices.TryFind("127.0.0.11").SetParameter("Properties.Image.Resolution", "640x360,1920x1080");
 
-        var held = new MemoryStream();
-        (await service.GetSnapshotAsync(Camera(), CancellationToken.None)).CopyTo(held);
-        var forced = new MemoryStream();
-        (await service.GetSnapshotAsync(Camera(), CancellationToken.None, forceSnapshot: true)).CopyTo(forced);
+        var held = await SizeOf(service.GetSnapshotAsync(Camera(), CancellationToken.None));
+        var forced = await SizeOf(service.GetSnapshotAsync(Camera(), CancellationToken.None, forceSnapshot: true));
 
-        Assert.Equal(first.ToArray(), held.ToArray());
-        Assert.NotEqual(first.ToArray(), forced.ToArray());
+        Assert.Equal((new Size(1920, 1080), new Size(1920, 1080), new Size(640, 360)), (first, held, forced));
         SimulatedDevices.Reset();
     }
 }
