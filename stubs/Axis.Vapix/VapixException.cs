@@ -44,7 +44,7 @@ namespace Axis.Vapix
     }
 
     /// <summary>The device refused the credentials (no protocol error: callers catch it after VapixProtocolException).</summary>
-    public class InvalidCredentialsException : VapixException
+    public partial class InvalidCredentialsException : VapixException
     {
         public InvalidCredentialsException(string message)
             : base(message, null)

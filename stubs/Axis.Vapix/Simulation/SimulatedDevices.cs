@@ -72,7 +72,7 @@ namespace Axis.Vapix.Simulation
             var user = credentials == null ? null : device.FindUser(credentials.UserName);
             if (user == null || user.Password != credentials.Password)
             {
-                throw new InvalidCredentialsException($"The credentials were refused by {vapixDevice}.");
+                throw new InvalidCredentialsException($"The credentials were refused by {vapixDevice}.") { SerialNumber = device.SerialNumber };
             }
 
             if (Rank(user.Group) < Rank(required))

@@ -496,7 +496,7 @@ namespace CameraCompanion.Cameras.AddCameras.Items
                         case LogInResultForDevice.InvalidCredentials:
                             return this.CreatePasswordItem(this.SerialNumber);
 
-                        case LogInResultForDevice.Success:
+                        case LogInResultForDevice.Ok:
                             return await this.AddCameraItemsAsync(connectableDeviceLogInResult.LoginConnectionInfo, ct);
                     }
                 }

@@ -15,7 +15,7 @@ namespace CameraCompanion.Cameras.AddCameras.Items
     /// <summary>
     /// The members of <see cref="InvalidItemViewModel"/> that its callers use.
     /// </summary>
-    public interface IInvalidItemViewModel
+    internal interface IInvalidItemViewModel : IItemViewModel
     {
         event EventHandler<SelectedStateChangedEventArgs> IsSelectedChanged;
 

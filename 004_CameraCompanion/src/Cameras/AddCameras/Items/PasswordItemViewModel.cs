@@ -209,7 +209,7 @@ namespace CameraCompanion.Cameras.AddCameras.Items
             // Focus is cleared so the password box does not keep the keyboard while the check
             // runs.
             wpfKeyboard.ClearFocus();
-            var credentialsList = credentialsProposer.CreateSuggestedCredentials(Password);
+            var credentialsList = credentialsProposer.CreateSuggestedCredentials(Password, false);
 
             try
             {
@@ -288,7 +288,8 @@ namespace CameraCompanion.Cameras.AddCameras.Items
                 addCameraInfo,
                 videoSourceIndex,
                 numberOfVideoSources,
-                InternetCameraInfo);
+                InternetCameraInfo,
+                string.Empty);
 
             return appendCameraItem.Invoke(parameters);
         }
