@@ -26,7 +26,7 @@ namespace CameraCompanion.Cameras
             // Here the cache is queried with the whole device rather than a serial number.
             var deviceConnectionInfo = await this.deviceConnectionInfoCache.GetAsync(nvrDevice);
             // The name is passed through unchecked and may be null.
-            var nonCameraDevice = new NonCameraDevice(name, deviceConnectionInfo, ProductInfo.ProductType.PritaRo);
+            var nonCameraDevice = new NonCameraDevice(name, deviceConnectionInfo, Devices.ProductInfo.ProductType.PritaRo);
             return nonCameraDevice;
         }
     }

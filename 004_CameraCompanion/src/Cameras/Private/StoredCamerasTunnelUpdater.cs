@@ -70,7 +70,7 @@ namespace CameraCompanion.Cameras.Private
         {
             // The cached entry is kept and only its tunnel info is set to null, so other
             // connection details stay intact.
-            var connectionInfo = (await connectionInfoCache.GetAsync(serialNumber)).With(tunnelInfo: null);
+            var connectionInfo = (await connectionInfoCache.GetAsync(serialNumber)).With(externalDeviceInfo: null);
             connectionInfoCache.AddOrUpdate(connectionInfo);
         }
     }

@@ -44,7 +44,7 @@ namespace CameraCompanion.Cameras.Rotation.Private
             // cannot resolve leaves it null, which disables the command.
             cameraSelectionService.SelectedCameraChanged.Subscribe(cameraId =>
             {
-                this.selectedCamera = cameraId.HasValue ? cameraService.TryGetCamera(cameraId.Value) : null;
+                this.selectedCamera = cameraId != CameraId.None ? cameraService.TryGetCamera(cameraId) : null;
             });
         }
 
