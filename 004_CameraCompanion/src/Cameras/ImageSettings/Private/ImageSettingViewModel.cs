@@ -100,6 +100,11 @@ namespace CameraCompanion.Cameras.ImageSettings.Private
         /// Builds the name-value pairs to send to the camera from the current, possibly edited,
         /// Value.
         /// </summary>
+        public void SetValueWithNoChangeTracking(object value)
+        {
+            Set((TU)value, nameof(Value));
+        }
+
         public NameValueCollection GetCurrentSettingCollection()
         {
             return imageSetting.GetSettingsCollection(Value);

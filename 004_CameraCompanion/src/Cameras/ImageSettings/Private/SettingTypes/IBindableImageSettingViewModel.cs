@@ -9,5 +9,10 @@ namespace CameraCompanion.Cameras.ImageSettings.Private.SettingTypes
     internal interface IBindableImageSettingViewModel
     {
         NameValueCollection GetCurrentSettingCollection();
+
+        /// <summary>
+        /// Takes a value passed on from a bound setting without passing it on again.
+        /// </summary>
+        void SetValueWithNoChangeTracking(object value);
     }
 }
