@@ -7,8 +7,7 @@ namespace CameraCompanion.Cameras.ImageSettings.Private
     /// <summary>
     /// Applies changed image settings through the Param persister (see <see cref="ParamImageSettingsChangedHandler"/>).
     /// </summary>
-    internal interface IParamImageSettingsChangedHandler
+    internal interface IParamImageSettingsChangedHandler : IImageSettingsChangedHandler
     {
-        Task HandleImageSettingsChangedAsync(NameValueCollection imageSettings, bool settingsRequireVideoReload, Action revertImageSettingsAction);
     }
 }

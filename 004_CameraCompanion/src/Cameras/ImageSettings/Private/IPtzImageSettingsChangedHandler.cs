@@ -7,8 +7,7 @@ namespace CameraCompanion.Cameras.ImageSettings.Private
     /// <summary>
     /// Applies changed image settings through the Ptz persister (see <see cref="PtzImageSettingsChangedHandler"/>).
     /// </summary>
-    internal interface IPtzImageSettingsChangedHandler
+    internal interface IPtzImageSettingsChangedHandler : IImageSettingsChangedHandler
     {
-        Task HandleImageSettingsChangedAsync(NameValueCollection imageSettings, bool settingsRequireVideoReload, Action revertImageSettingsAction);
     }
 }
