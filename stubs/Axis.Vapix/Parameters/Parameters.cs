@@ -47,7 +47,7 @@ namespace Axis.Vapix.Parameters
         }
     }
 
-    public class ImageGroup
+    public partial class ImageGroup
     {
         private readonly string name;
 
@@ -72,7 +72,7 @@ namespace Axis.Vapix.Parameters
         public static readonly ImageSourceGroup I_All = new ImageSourceGroup("ImageSource.I*");
     }
 
-    public class ImageSourceGroup
+    public partial class ImageSourceGroup
     {
         private readonly string name;
 
@@ -91,7 +91,7 @@ namespace Axis.Vapix.Parameters
         public SensorGroup Sensor { get; }
     }
 
-    public class SensorGroup
+    public partial class SensorGroup
     {
         private readonly string name;
 
@@ -125,7 +125,7 @@ namespace Axis.Vapix.Parameters
         }
     }
 
-    public static class PTZ
+    public static partial class PTZ
     {
         public static class Limit
         {

@@ -3,6 +3,7 @@ namespace CameraCompanion.Cameras.ImageSettings.Private.Groups.Appearance
     using System.Collections.Generic;
 
     using Axis.Vapix;
+    using Parameters = Axis.Vapix.Parameters;
 
     /// <summary>
     /// Older Video-branch locations for the integer appearance settings, used only as a fallback

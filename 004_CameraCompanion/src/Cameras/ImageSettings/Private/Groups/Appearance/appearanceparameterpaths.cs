@@ -3,6 +3,7 @@ namespace CameraCompanion.Cameras.ImageSettings.Private.Groups.Appearance
     using System.Collections.Generic;
 
     using Axis.Vapix;
+    using Parameters = Axis.Vapix.Parameters;
 
     /// <summary>
     /// Sensor-branch paths for the appearance settings; together with the legacy paths they make up

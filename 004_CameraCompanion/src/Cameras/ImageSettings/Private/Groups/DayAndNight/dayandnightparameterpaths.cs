@@ -3,6 +3,7 @@ namespace CameraCompanion.Cameras.ImageSettings.Private.Groups.DayAndNight
     using System.Collections.Generic;
 
     using Axis.Vapix;
+    using Parameters = Axis.Vapix.Parameters;
 
     using static System.FormattableString;
 
