@@ -1,5 +1,5 @@
 // Stand-in for the maker's Axis.Vapix device API: names of the image setting parameters (appearance, sensor,
-// video, day and night, PTZ IR cut filter) as the image settings dialog spells them.
+// exposure, video, day and night, PTZ IR cut filter) as the image settings dialog spells them.
 namespace Axis.Vapix.Parameters
 {
     public partial class ImageGroup
@@ -69,6 +69,22 @@ namespace Axis.Vapix.Parameters
         public string Sharpness => name + ".Sharpness";
 
         public string WhiteBalance => name + ".WhiteBalance";
+
+        public string Exposure => name + ".Exposure";
+
+        public string ExposurePriorityNormal => name + ".ExposurePriorityNormal";
+
+        public string MaxExposureTime => name + ".MaxExposureTime";
+
+        public string MaxGain => name + ".MaxGain";
+
+        public string ExposureValue => name + ".ExposureValue";
+
+        public string WDR => name + ".WDR";
+
+        public string DynamicContrastEnabled => name + ".DynamicContrastEnabled";
+
+        public string DynamicContrastLevel => name + ".DynamicContrastLevel";
     }
 
     public static partial class PTZ

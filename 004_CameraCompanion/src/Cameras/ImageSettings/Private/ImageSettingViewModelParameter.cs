@@ -9,7 +9,7 @@ namespace CameraCompanion.Cameras.ImageSettings.Private
     /// </summary>
     internal class ImageSettingViewModelParameter<T, TU> where T : ImageSetting<TU>
     {
-        public ImageSettingViewModelParameter(IImageSettingsChangedHandler imageSettingsChangedHandler, string name, T imageSetting, bool changingRequiresVideoReload)
+        public ImageSettingViewModelParameter(IImageSettingsChangedHandler imageSettingsChangedHandler, string name, T imageSetting, bool changingRequiresVideoReload = false)
         {
             Parameter.RequiresNotNullOrWhiteSpace(name);
             Parameter.RequiresNotNull(imageSetting);
