@@ -11,6 +11,16 @@ namespace CameraCompanion.Cameras.ImageSettings.Private.Groups.Overlay
         private readonly SettingTypes.BoolImageSetting showTimeImageSetting;
 
         /// <summary>
+        /// One checkbox for both: supported when both are, and shown as on only when the date and the clock both are.
+        /// </summary>
+        public ShowDateAndTimeImageSettings(SettingTypes.BoolImageSetting showDate, SettingTypes.BoolImageSetting showTime)
+            : base(showDate.IsSupported && showTime.IsSupported, showDate.ParameterPath, showDate.Value == true && showTime.Value == true)
+        {
+            showDateImageSetting = showDate;
+            showTimeImageSetting = showTime;
+        }
+
+        /// <summary>
         /// Both entries get the same value, so date and time can only be switched on or off
         /// together from here.
         /// </summary>
