@@ -9,6 +9,8 @@ using Axis.Vapix.Param;
 using Axis.Vapix.Simulation;
 using CameraCompanion.Cameras;
 using CameraCompanion.Cameras.CameraSnapshot.Private;
+using CameraCompanion.Cameras.ImageSettings.Private.Groups.Overlay;
+using CameraCompanion.Cameras.ImageSettings.Private.SettingTypes;
 using CameraCompanion.Devices.DeviceConnection;
 using CameraCompanion.Devices.DeviceConnection.Private;
 using CameraCompanion.Media.StreamProfiles.Resolutions;
@@ -82,5 +84,14 @@ public class CamerasTests
 
         Assert.Equal((new Size(1920, 1080), new Size(1920, 1080), new Size(640, 360)), (first, held, forced));
         SimulatedDevices.Reset();
+    }
+
+    [Fact]
+    public void OneDateAndTimeCheckboxWritesBothOverlayParameters()
+    {
+        var setting = new ShowDateAndTimeImageSettings(new BoolImageSetting(true, "Image.I0.Text.DateEnabled", true, "yes", "no"), new BoolImageSetting(true, "Image.I0.Text.ClockEnabled", false, "yes", "no"));
+        var written = setting.GetSettingsCollection(true);
+
+        Assert.Equal((false, "yes", "yes"), (setting.Value == true, written["Image.I0.Text.DateEnabled"], written["Image.I0.Text.ClockEnabled"]));
     }
 }
