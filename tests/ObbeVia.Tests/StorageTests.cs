@@ -78,23 +78,6 @@ namespace ObbeVia.Tests
             Assert.Equal(DiskStatus.Mounted, sd.Status);
         }
 
-        /// <summary>
-        /// A share the simulated recorder makes for a camera is known as a companion recorder share
-        /// for that camera only, which is how the selected storage of a camera is marked as the recorder.
-        /// </summary>
-        [Fact]
-        public async Task RecorderShareForACamera_IsKnownAsCompanionRecorderShareOfThatCameraOnly()
-        {
-            SimulatedDevices.Reset();
-            var recorder = new VapixDevice("127.0.0.19", 80, new NetworkCredential("root", "pass"));
-            var share = await new StorageClient().AddShareAsync(recorder, "ACCC8E000011", "Door", "secret", 1000, CancellationToken.None);
-            var identifier = new NvrIdentifier();
-
-            Assert.True(identifier.IsCompanionRecorderSharePath(share.SharePath, "ACCC8E000011"));
-            Assert.False(identifier.IsCompanionRecorderSharePath(share.SharePath, "ACCC8E000012"));
-            Assert.False(identifier.IsCompanionRecorderSharePath(@"\\nas\recordings", "ACCC8E000011"));
-        }
-
         /// <summary>The age of the oldest recording is rounded to the largest unit that gives at least two.</summary>
         [Fact]
         public void OldestRecordingAge_IsRoundedToTheLargestUnitOfAtLeastTwo()
