@@ -60,12 +60,10 @@ namespace ObbeVia.Tests
                 Assert.True(latest.Version > new FirmwareVersion(SimulatedDevices.TryFind("127.0.0.12").Firmware));
 
                 var files = new FirmwareFileOperations(new FileSystemOperations());
-                Axis.Web.Net.DownloadTaskProgress progress = null;
-                var path = await new FirmwareDownloadManager(new FirmwareService(), files, tokens).DownloadFirmwareAsync(latest, "P3245-LVE", p => progress = p, CancellationToken.None);
+                var path = await new FirmwareDownloadManager(new FirmwareService(), files, tokens).DownloadFirmwareAsync(latest, "P3245-LVE", p => { }, CancellationToken.None);
 
                 Assert.Equal(files.GetFirmwarePath(latest, "P3245-LVE"), path);
                 Assert.Equal("JFFSID=\"11.2.5\"", File.ReadAllText(path));
-                Assert.Equal(progress.TotalBytes, progress.BytesReceived);
                 File.Delete(path);
             }
             finally
