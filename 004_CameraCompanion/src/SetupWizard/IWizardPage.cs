@@ -4,7 +4,7 @@ namespace CameraCompanion.SetupWizard
     /// One page of a wizard. Arriving on it hands it the result gathered so far; leaving it forward
     /// lets it add its own part.
     /// </summary>
-    internal interface IWizardPage
+    internal interface IWizardPage : global::Common.Help.IHelpSource
     {
         bool CanNavigateToNext { get; }
 

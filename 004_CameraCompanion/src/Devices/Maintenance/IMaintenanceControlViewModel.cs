@@ -17,7 +17,7 @@ namespace CameraCompanion.Devices.Maintenance
     /// <summary>
     /// The members of <see cref="MaintenanceControlViewModel"/> that its callers use.
     /// </summary>
-    internal interface IMaintenanceControlViewModel
+    internal interface IMaintenanceControlViewModel : IWizardPage
     {
         MaintenanceState OperationState { get; }
 

@@ -121,7 +121,7 @@ namespace CameraCompanion.Devices.Maintenance
             // them.
             this.certificateListSettingsService.AddTrustedCertificatesToSite(new[] { this.info.SerialNumber });
 
-            await this.internetSiteSyncService.SynchronizeCurrentSiteAsync(saveSite: true);
+            await this.internetSiteSyncService.SynchronizeCurrentSiteAsync(incrementLocalVersion: true);
 
             // The filter leaves at most the serviced device, and only if it is still known to the
             // device service.

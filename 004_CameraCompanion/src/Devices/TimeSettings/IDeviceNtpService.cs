@@ -1,7 +1,5 @@
 using System.Threading;
 using System.Threading.Tasks;
-using Axis.Vapix.Common.Results;
-using CameraCompanion.Devices.Telemetry.DeviceHealth;
 
 namespace CameraCompanion.Devices.TimeSettings
 {

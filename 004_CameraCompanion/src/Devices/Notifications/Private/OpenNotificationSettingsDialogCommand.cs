@@ -110,13 +110,13 @@ namespace CameraCompanion.Devices.Notifications.Private
             // The dialog is built only when camera, device info and topics were all obtained; any
             // earlier exit shows no dialog.
             var viewModel = notificationsDialogViewModelProvider(selectedCameraId, deviceInfo, deviceEventTopics);
-            viewService.ShowDialog<Notifications.NotificationsDialog>(viewModel);
+            viewService.ShowDialog<NotificationsDialog>(viewModel);
         }
 
         private void ShowErrorMessage()
         {
             errorMessageService.ShowErrorMessage(
-                title: Resources.NotificationDialog_ErrorDialog_Title,
+                caption: Resources.NotificationDialog_ErrorDialog_Title,
                 message: Resources.NotificationDialogProgress_ErrorMessage);
         }
 

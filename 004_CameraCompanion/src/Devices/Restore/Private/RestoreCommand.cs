@@ -7,11 +7,9 @@ using CameraCompanion.Cameras.Status;
 using CameraCompanion.Configuration;
 using CameraCompanion.Devices.DeviceConnection;
 using CameraCompanion.Devices;
-using CameraCompanion.Licenses;
 using CameraCompanion.Common.UI.Commands;
 using Common.Commands;
 using System.Windows;
-using CameraCompanion.Cameras.Definitions;
 
 namespace CameraCompanion.Devices.Restore.Private
 {

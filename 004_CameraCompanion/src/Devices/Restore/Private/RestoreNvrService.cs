@@ -5,7 +5,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Axis.Core.Logging;
 using CameraCompanion.Cameras;
-using CameraCompanion.Common.Experimental.Linq;
 using CameraCompanion.Configuration;
 using CameraCompanion.Configuration.Operations;
 using CameraCompanion.Devices.Applications.Addons;
@@ -255,7 +254,7 @@ namespace CameraCompanion.Devices.Restore.Private
             await nvrDiskEncryptionService.EncryptDiskIfNeededAsync(nvr, diskPassword, CancellationToken.None);
             await nvrConfigurationService.InstallAsync(nvr, CancellationToken.None);
             await UpdateNvrInSiteSettingsAsync(nvr);
-            certificateListSettingsService.AddTrustedCertificatesToSite(nvr.SerialNumber);
+            certificateListSettingsService.AddTrustedCertificatesToSite(new[] { nvr.SerialNumber });
             await internetSiteSyncService.SynchronizeCurrentSiteAsync(true, CancellationToken.None);
             await addonInstallationService.InstallAndConfigureAsync(nvr, ProductType.PritaRo, CancellationToken.None);
             await nvrUserInstallation.InstallAdminAndUpdateRootUserAsync(nvr, CancellationToken.None);
@@ -273,7 +272,7 @@ namespace CameraCompanion.Devices.Restore.Private
             if (nonCameraDeviceSettingService.TryGetDevice(nvrDevice.SerialNumber, out var non))
             {
                 var newNonCameraDevice = new NonCameraDevice(non.Name, deviceConnectionInfo, ProductType.PritaRo);
-                nonCameraDeviceSettingService.AddOrUpdate(newNonCameraDevice);
+                nonCameraDeviceSettingService.AddOrUpdate(new[] { newNonCameraDevice });
             }
             else
             {

@@ -1,9 +1,7 @@
 using Axis.Core.Contracts;
 using Axis.Core.Logging;
 using Telvonex.Firmware;
-using Axis.Vapix.Adapters.Http.Firmware;
 using Axis.Web;
-using Axis.Web.Adapters.Http;
 using Axis.Web.FirmwareLegacy;
 using CameraCompanion.Devices.ProductInfo;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Info;

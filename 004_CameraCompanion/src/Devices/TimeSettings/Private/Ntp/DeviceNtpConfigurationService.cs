@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 
 namespace CameraCompanion.Devices.TimeSettings.Private.Ntp
 {
-    internal class DeviceNtpConfigurationService : IDeviceNtpConfigurationService
+    internal partial class DeviceNtpConfigurationService : IDeviceNtpConfigurationService
     {
         private readonly ICameraDeviceNtpService cameraDeviceNtpService;
         private readonly IDeviceFactory deviceFactory;

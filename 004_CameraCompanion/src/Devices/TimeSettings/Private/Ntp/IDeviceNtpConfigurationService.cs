@@ -16,5 +16,7 @@ namespace CameraCompanion.Devices.TimeSettings.Private.Ntp
     internal interface IDeviceNtpConfigurationService
     {
         Task<NtpOperationResult> SetNtpServerAsync(IEnumerable<Device> devices, string ntpServerAddress, CancellationToken ct);
+
+        Task<IEnumerable<DeviceNtpConfig>> GetNtpSettingsAsync(CancellationToken ct);
     }
 }

@@ -1,8 +1,5 @@
 using Axis.Logging;
 using Axis.Vapix;
-using Axis.Vapix.Time.Error;
-using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Exceptions;
-using CameraCompanion.Media.Streaming.Rendering;
 using System.Threading;
 using System.Threading.Tasks;
 

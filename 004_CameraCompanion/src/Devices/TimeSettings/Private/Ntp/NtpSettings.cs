@@ -1,20 +1,20 @@
 namespace CameraCompanion.Devices.TimeSettings.Private.Ntp
 {
     /// <summary>
-    /// Summary across several cameras; only isUsingDefaultNtp is required and the rest default to
+    /// Summary across several cameras; only isAllCamerasUsingDefaultNtp is required and the rest default to
     /// false or null.
     /// </summary>
     internal class NtpSettings
     {
         public NtpSettings(
-            bool isUsingDefaultNtp,
-            bool isUsingCustomNtp = false,
-            bool isUsingSameCustomNtp = false,
+            bool isAllCamerasUsingDefaultNtp,
+            bool isAllCamerasUsingCustomNtp = false,
+            bool isAllCamerasUsingSameCustomNtp = false,
             string customNtpAddress = null)
         {
-            IsAllCamerasUsingDefaultNtp = isUsingDefaultNtp;
-            IsAllCamerasUsingCustomNtp = isUsingCustomNtp;
-            IsAllCamerasUsingSameCustomNtp = isUsingSameCustomNtp;
+            IsAllCamerasUsingDefaultNtp = isAllCamerasUsingDefaultNtp;
+            IsAllCamerasUsingCustomNtp = isAllCamerasUsingCustomNtp;
+            IsAllCamerasUsingSameCustomNtp = isAllCamerasUsingSameCustomNtp;
             CustomNtpAddress = customNtpAddress;
         }
 

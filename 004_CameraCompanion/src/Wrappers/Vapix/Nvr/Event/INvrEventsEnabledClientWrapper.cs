@@ -1,4 +1,3 @@
-using Axis.Vapix.Events;
 using CameraCompanion.Devices;
 using System.Threading;
 using System.Threading.Tasks;
