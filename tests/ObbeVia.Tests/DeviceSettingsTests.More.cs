@@ -10,7 +10,11 @@ using CameraCompanion.Cameras;
 using CameraCompanion.Devices;
 using CameraCompanion.Devices.DeviceConnection;
 using CameraCompanion.Devices.DeviceConnection.Private;
+using CameraCompanion.Common.Delay;
 using CameraCompanion.Devices.Nvr;
+using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Ntp.Private;
+using CameraCompanion.Wrappers.Vapix.Nvr.Ntp.Private;
+using Axis.Vapix.Nvr.Ntp;
 using CameraCompanion.Devices.TimeSettings.Private.Ntp;
 using CameraCompanion.SecurityMode;
 using CameraCompanion.Wrappers.Vapix.Param;
@@ -19,15 +23,17 @@ using Xunit;
 
 namespace ObbeVia.Tests
 {
-    /// <summary>The time settings dialog's NTP path over every camera of the site (no recorders here).</summary>
+    /// <summary>The time settings dialog's NTP path over the site's cameras and recorder.</summary>
     public class DeviceSettingsMoreTests
     {
         private static readonly CancellationToken None = CancellationToken.None;
         private static readonly Device First = new Device("ACCC8E000011", new NetworkCredential("root", "pass"));
         private static readonly Device Second = new Device("ACCC8E000012", new NetworkCredential("root", "pass"));
+        private static readonly Device Recorder = new Device("ACCC8E000099", new NetworkCredential("root", "pass"));
         private readonly CameraCompanion.Settings.NtpServer ntpServer = new CameraCompanion.Settings.NtpServer();
         private readonly DeviceConnectionInfoCache cache = new DeviceConnectionInfoCache();
         private readonly CameraDeviceNtpService cameraNtp;
+        private readonly NvrNtpService recorderNtp;
         private readonly NtpConfigurationService service;
 
         public DeviceSettingsMoreTests()
@@ -37,22 +43,25 @@ namespace ObbeVia.Tests
             var modes = new SecurityModeInfo(80, 443, SecurityModePolicies.Http);
             cache.AddOrUpdate(new DeviceConnectionInfo(First.SerialNumber, "127.0.0.11", modes));
             cache.AddOrUpdate(new DeviceConnectionInfo(Second.SerialNumber, "127.0.0.12", modes));
+            cache.AddOrUpdate(new DeviceConnectionInfo(Recorder.SerialNumber, "127.0.0.19", modes));
             var provider = new ConnectionInfoProvider(cache, new DeviceConnectionInfoConverter(null, null, null));
             var converter = new ToVapixDeviceConverter(new Lazy<IConnectionInfoProvider>(() => provider), null, new UseHttp());
             cameraNtp = new CameraDeviceNtpService(new ParamClientWrapper(new ParamClient(), converter), ntpServer);
             var cameras = new SiteCameras(First, Second);
-            var recorders = new NoRecorders();
+            var recorders = new SiteRecorders();
+            recorderNtp = new NvrNtpService(new NvrNtpClientWrapper(new NtpClient(), converter), ntpServer, new NoDelay());
             service = new NtpConfigurationService(
                 new DeviceNtpConfigurationService(cameraNtp, null, null, cache, null, cameras),
-                new NvrNtpConfigurationService(null, recorders), cameras, recorders, cache);
+                new NvrNtpConfigurationService(recorderNtp, recorders), cameras, recorders, cache);
         }
 
         [Fact]
-        public async Task Ntp_SetCustomServerOnAllCameras_IsReadBackAsOneCustomServer()
+        public async Task Ntp_SetCustomServerOnCamerasAndRecorder_IsReadBackAsOneCustomServer()
         {
             var result = await service.SetNtpServerAsync("10.0.0.5", None);
 
             Assert.True(result.Successful);
+            Assert.Equal("10.0.0.5", (await recorderNtp.GetNtpConfigurationAsync(Recorder, None)).NtpAddress);
             var settings = await service.GetNtpSettingsAsync(None);
             Assert.True(settings.IsAllCamerasUsingSameCustomNtp);
             Assert.Equal("10.0.0.5", settings.CustomNtpAddress);
@@ -75,6 +84,7 @@ namespace ObbeVia.Tests
         {
             await cameraNtp.SetNtpServerAsync(First, ntpServer.Value, None);
             await cameraNtp.SetNtpServerAsync(Second, "10.0.0.7", None);
+            await recorderNtp.SetNtpServerAsync(Recorder, ntpServer.Value, None);
             var tunneled = await cache.GetAsync(Second);
             cache.AddOrUpdate(tunneled.With(externalDeviceInfo: new TunnelInfo("ACCC8E000099", 80, 443, null)));
 
@@ -95,9 +105,16 @@ namespace ObbeVia.Tests
             public void WriteSetting<T>(IReadSetting<T> setting, T value) => values[setting] = value;
         }
 
-        private class NoRecorders : INvrService
+        private class NoDelay : IDelayService
         {
-            public IReadOnlyCollection<Device> Devices { get; } = new Device[0];
+            public Task WaitAsync(TimeSpan time) => Task.CompletedTask;
+
+            public Task WaitAsync(TimeSpan time, CancellationToken ct) => Task.CompletedTask;
+        }
+
+        private class SiteRecorders : INvrService
+        {
+            public IReadOnlyCollection<Device> Devices { get; } = new[] { Recorder };
 
             public bool TryGetDevice(string serialNumber, out Device device) => (device = null) != null;
 

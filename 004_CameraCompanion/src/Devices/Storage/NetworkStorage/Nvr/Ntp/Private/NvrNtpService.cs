@@ -1,5 +1,6 @@
 using Axis.Core.Contracts;
 using CameraCompanion.Common.Delay;
+using CameraCompanion.Devices.TimeSettings;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Private;
 using CameraCompanion.Wrappers.Vapix.Nvr.Ntp;
 using System;
