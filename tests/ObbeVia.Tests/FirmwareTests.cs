@@ -60,6 +60,7 @@ namespace ObbeVia.Tests
                 Assert.True(latest.Version > new FirmwareVersion(SimulatedDevices.TryFind("127.0.0.12").Firmware));
 
                 var files = new FirmwareFileOperations(new FileSystemOperations());
+                File.Delete(files.GetFirmwarePath(latest, "P3245-LVE")); // a file already there is not downloaded again
                 var path = await new FirmwareDownloadManager(new FirmwareService(), files, tokens).DownloadFirmwareAsync(latest, "P3245-LVE", p => { }, CancellationToken.None);
 
                 Assert.Equal(files.GetFirmwarePath(latest, "P3245-LVE"), path);
