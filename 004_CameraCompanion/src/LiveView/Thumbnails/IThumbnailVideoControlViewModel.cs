@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using Axis.UI.Mvvm;
 using CameraCompanion.Devices;
-using CameraCompanion.InstallationReport;
 using CameraCompanion.LiveView.Private;
 using CameraCompanion.Media.ViewModes;
 using CameraCompanion.Media.Video;

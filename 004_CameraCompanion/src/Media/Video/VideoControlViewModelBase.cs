@@ -10,7 +10,6 @@ using System.Windows.Media;
 using System.Windows.Media.Media3D;
 using Axis.Core;
 using Axis.Core.Contracts;
-using Axis.Core.Identifiers;
 using Axis.Core.Logging;
 using Axis.UI.Extensions;
 using Axis.UI.Mvvm;
@@ -30,6 +29,7 @@ using CameraCompanion.Media.Streaming;
 using CameraCompanion.Media.StreamingSessions;
 using CameraCompanion.Media.StreamProfiles;
 using JetBrains.Annotations;
+using Camera = CameraCompanion.Cameras.Camera;
 
 namespace CameraCompanion.Media.Video
 {
