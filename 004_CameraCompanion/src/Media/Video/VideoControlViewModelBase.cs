@@ -316,7 +316,7 @@ namespace CameraCompanion.Media.Video
                     var tiltOrientation = await tiltOrientationCache.GetTiltOrientationAsync(Camera.Id);
                     // Image height and lens profile are only fetched for tilted mountings and
                     // otherwise keep earlier values.
-                    if (tiltOrientation != TiltOrientation.None)
+                    if (tiltOrientation != TiltOrientation.NotApplicable)
                     {
                         NativeImageHeight = await nativeImageHeightCache.GetNativeImageHeightAsync(Camera.SerialNumber);
                         LensProfile = await lensProfileCache.GetLensProfilesAsync(Camera.SerialNumber);

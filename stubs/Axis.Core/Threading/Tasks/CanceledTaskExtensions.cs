@@ -1,7 +1,7 @@
 // Stand-in for the maker's Axis.Core task extensions: runs an action when a task ends canceled.
 namespace System.Threading.Tasks
 {
-    public static class CanceledTaskExtensions
+    public static partial class CanceledTaskExtensions
     {
         /// <summary>
         /// The returned task ends when the task has ended (and the action has run, if it was canceled).

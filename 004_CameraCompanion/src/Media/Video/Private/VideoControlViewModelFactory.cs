@@ -47,8 +47,7 @@ namespace CameraCompanion.Media.Video.Private
 		}
 
 		/// <summary>
-		/// Builds a display-only control: high quality, linked view modes, and PTZ, tilt-rotate,
-		/// digital PTZ and zoom all disabled.
+		/// Builds a display-only control: high quality, linked view modes, and PTZ disabled.
 		/// </summary>
 		public IVideoControlViewModel Create(CameraId cameraId)
 		{
@@ -61,19 +60,16 @@ namespace CameraCompanion.Media.Video.Private
 			var toCreate = new VideoControlViewModelParameters(
 				camera: camera,
 				quality: StreamProfileQuality.High,
-				viewModeAreaIdentifier: identifier,
-				linkedViewModeCollection: LinkedViewMode,
-				allowPtz: false,
-				allowTiltRotate: false,
-				allowDigitalPtz: false,
-				allowZoom: false);
+				viewModeIdentifier: identifier,
+				isViewModesLinked: LinkedViewMode,
+				hasPtzSupport: false);
 
 			return this.provide(toCreate);
 		}
 
 		/// <summary>
 		/// Same as Create(CameraId) except for the low-quality stream profile; keep the two in step
-		/// when changing the allow flags.
+		/// when changing the flags.
 		/// </summary>
 		public IVideoControlViewModel CreateWithLowQuality(CameraId cameraId)
 		{
@@ -82,12 +78,9 @@ namespace CameraCompanion.Media.Video.Private
 			var toCreate = new VideoControlViewModelParameters(
 				camera: camera,
 				quality: StreamProfileQuality.Low,
-				viewModeAreaIdentifier: identifier,
-				linkedViewModeCollection: LinkedViewMode,
-				allowPtz: false,
-				allowTiltRotate: false,
-				allowDigitalPtz: false,
-				allowZoom: false);
+				viewModeIdentifier: identifier,
+				isViewModesLinked: LinkedViewMode,
+				hasPtzSupport: false);
 
 			return this.provide(toCreate);
 		}
