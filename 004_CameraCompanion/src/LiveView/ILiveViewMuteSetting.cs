@@ -1,11 +1,11 @@
-using Common.Settings;
+using CameraCompanion.Media.Audio.Volume;
 
 namespace CameraCompanion.LiveView
 {
     /// <summary>
     /// Setting kept by <c>Settings.LiveViewMute</c>.
     /// </summary>
-    internal interface ILiveViewMuteSetting : IReadWriteSetting<bool>
+    internal interface ILiveViewMuteSetting : IMuteSetting
     {
     }
 }

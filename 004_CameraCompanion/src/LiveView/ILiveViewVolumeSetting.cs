@@ -1,11 +1,11 @@
-using Common.Settings;
+using CameraCompanion.Media.Audio.Volume;
 
 namespace CameraCompanion.LiveView
 {
     /// <summary>
     /// Setting kept by <c>Settings.LiveViewVolume</c>.
     /// </summary>
-    internal interface ILiveViewVolumeSetting : IReadWriteSetting<int>
+    internal interface ILiveViewVolumeSetting : IVolumeSetting
     {
     }
 }

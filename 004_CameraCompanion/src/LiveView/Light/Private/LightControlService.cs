@@ -47,7 +47,7 @@ namespace CameraCompanion.LiveView.Light.Private
         {
             // Whether a light exists comes from the cached capabilities keyed by serial number, so
             // answering this needs no light control request.
-            Axis.Vapix.Architecture.DeviceCapabilities deviceCapabilities =
+            DeviceCapabilities deviceCapabilities =
                 await deviceCapabilitiesCache.GetDeviceCapabilitiesAsync(camera.SerialNumber);
 
             return deviceCapabilities.HasLightSupport;
