@@ -13,7 +13,6 @@ using CameraCompanion.Devices;
 using CameraCompanion.Devices.Cache;
 using CameraCompanion.Devices.DeviceConnection;
 using CameraCompanion.LiveView.Thumbnails;
-using Common.Ioc;
 
 namespace CameraCompanion.LiveView.DoorStation.Private
 {
@@ -115,7 +114,7 @@ namespace CameraCompanion.LiveView.DoorStation.Private
 				var deviceInfo = await deviceInfoCache.GetDeviceInfoAsync(selectedCamera.SerialNumber);
 				// Both conditions are required: an offline door station, or an online device of
 				// another type, keeps the button collapsed.
-				ButtonVisibility = deviceInfo.ProductType == ProductInfo.ProductType.DoorStation && connectionStatus == ConnectionStatus.Online
+				ButtonVisibility = deviceInfo.ProductType == Devices.ProductInfo.ProductType.DoorStation && connectionStatus == ConnectionStatus.Ok
 					? Visibility.Visible
 					: Visibility.Collapsed;
 			}
