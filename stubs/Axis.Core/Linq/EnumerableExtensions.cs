@@ -3,7 +3,7 @@ namespace System.Linq
 {
     using System.Collections.Generic;
 
-    public static class EnumerableExtensions
+    public static partial class EnumerableExtensions
     {
         public static bool IsEmpty<T>(this IEnumerable<T> source) => !source.Any();
 
