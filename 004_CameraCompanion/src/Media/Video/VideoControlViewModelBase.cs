@@ -10,7 +10,6 @@ using System.Windows.Media;
 using System.Windows.Media.Media3D;
 using Axis.Core;
 using Axis.Core.Contracts;
-using Axis.Core.Identifiers;
 using Axis.Core.Logging;
 using Axis.UI.Extensions;
 using Axis.UI.Mvvm;
@@ -30,6 +29,7 @@ using CameraCompanion.Media.Streaming;
 using CameraCompanion.Media.StreamingSessions;
 using CameraCompanion.Media.StreamProfiles;
 using JetBrains.Annotations;
+using Camera = CameraCompanion.Cameras.Camera;
 
 namespace CameraCompanion.Media.Video
 {
@@ -316,7 +316,7 @@ namespace CameraCompanion.Media.Video
                     var tiltOrientation = await tiltOrientationCache.GetTiltOrientationAsync(Camera.Id);
                     // Image height and lens profile are only fetched for tilted mountings and
                     // otherwise keep earlier values.
-                    if (tiltOrientation != TiltOrientation.None)
+                    if (tiltOrientation != TiltOrientation.NotApplicable)
                     {
                         NativeImageHeight = await nativeImageHeightCache.GetNativeImageHeightAsync(Camera.SerialNumber);
                         LensProfile = await lensProfileCache.GetLensProfilesAsync(Camera.SerialNumber);
