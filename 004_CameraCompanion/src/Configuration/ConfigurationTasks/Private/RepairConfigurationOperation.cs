@@ -2,7 +2,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using CameraCompanion.Cameras;
-using CameraCompanion.Cameras.Configuration;
 using CameraCompanion.Configuration.Operations;
 using CameraCompanion.Devices.Cache;
 using CameraCompanion.Recordings.ActionRules;

@@ -13,12 +13,12 @@ using System.Reactive.Linq;
 using System.Windows.Input;
 using System;
 
-namespace CameraCompanion.Configuration.NonCameraDeviceConfig.Private.ViewModels
+namespace CameraCompanion.Configuration.NonCameraDeviceConfig
 {
     /// <summary>
     /// The members of DevicesConfigurationViewModel that its callers use.
     /// </summary>
-    internal interface IDevicesConfigurationViewModel
+    internal interface IDevicesConfigurationViewModel : IConfigurationItem
     {
         string Title { get; }
 
