@@ -7,7 +7,7 @@ namespace CameraCompanion.Configuration.Private.Cameras.Private.Recordings
     /// Sent through the mediator when one recording type of a camera is switched on or off;
     /// ChangedByUser is false when the switch is a revert after the device rejected it.
     /// </summary>
-    internal class CameraRecordSettingChanged
+    internal class CameraRecordSettingChanged : global::Common.Mediating.IMediatorData
     {
         public CameraRecordSettingChanged(CameraId cameraId, RecordingInfoType recordingType, bool isActive, bool changedByUser = true)
         {

@@ -202,8 +202,8 @@ namespace CameraCompanion.Configuration.Private.Cameras.Private.RemoveCameras
             var deviceCapabilities = await this.deviceCapabilitiesCache.GetDeviceCapabilitiesAsync(camera.SerialNumber);
             // Both disabled configurations are written with the same capabilities snapshot,
             // continuous first and then motion.
-            await this.recordConfigurationService.SetCameraRecordConfigurationAsync(camera, disabledContinuousConfig, deviceCapabilities);
-            await this.recordConfigurationService.SetCameraRecordConfigurationAsync(camera, disabledMotionConfig, deviceCapabilities);
+            await this.recordConfigurationService.SetCameraRecordConfigurationAsync(camera, disabledContinuousConfig, deviceCapabilities, false);
+            await this.recordConfigurationService.SetCameraRecordConfigurationAsync(camera, disabledMotionConfig, deviceCapabilities, false);
 
             return true;
         }
