@@ -60,5 +60,17 @@ namespace CameraCompanion.Properties {
                 return ResourceManager.GetString("CustomizeControlViewModel_ViewContactInformationText", resourceCulture);
             }
         }
+
+        public static string CameraSettingsControlViewModel_Title {
+            get {
+                return ResourceManager.GetString("CameraSettingsControlViewModel_Title", resourceCulture);
+            }
+        }
+
+        public static string CameraSettingsControlViewModel_ToolTip {
+            get {
+                return ResourceManager.GetString("CameraSettingsControlViewModel_ToolTip", resourceCulture);
+            }
+        }
     }
 }
