@@ -27,7 +27,30 @@ namespace CameraCompanion.Configuration.Caching.Private
             this.caches = caches;
         }
 
-        public async Task RefreshAsync(Camera camera)
+        public RefreshPriority RefreshPriority => RefreshPriority.High;
+
+        public Task RefreshAsync(IEnumerable<Camera> cameras, CancellationToken ct)
+        {
+            return Task.WhenAll(cameras.Select(camera => RefreshAsync(camera, ct)));
+        }
+
+        public void Initialize(IEnumerable<Camera> cameras)
+        {
+            if (!Features.CaptureMode)
+            {
+                return;
+            }
+
+            foreach (var camera in cameras)
+            {
+                foreach (IParameterTreeCameraCache cache in this.caches)
+                {
+                    cache.InitializeCachedValue(camera.Id);
+                }
+            }
+        }
+
+        public async Task RefreshAsync(Camera camera, CancellationToken ct)
         {
             // The feature check runs before the null check, so a null camera is accepted without
             // error while the feature is off.
@@ -52,7 +75,7 @@ namespace CameraCompanion.Configuration.Caching.Private
 
                 // A single request covers the paths that every cache needs.
                 ParameterTree parameterTree = await this.paramClient.GetParameterDefinitionsAsync(
-                    camera.Device, this.GetParameterPaths(camera.VideoSourceIndex), CancellationToken.None);
+                    camera.Device, this.GetParameterPaths(camera.VideoSourceIndex), ct);
 
                 foreach (IParameterTreeCameraCache cache in this.caches)
                 {
@@ -77,11 +100,11 @@ namespace CameraCompanion.Configuration.Caching.Private
             }
         }
 
-        public void Remove(Camera camera)
+        public Task RemoveAsync(Camera camera)
         {
             if (!Features.CaptureMode)
             {
-                return;
+                return Task.CompletedTask;
             }
 
             Parameter.RequiresNotNull(camera, nameof(camera));
@@ -95,6 +118,7 @@ namespace CameraCompanion.Configuration.Caching.Private
             }
 
             Log.Info("Remove parameter tree caches finished");
+            return Task.CompletedTask;
         }
 
         private IReadOnlyList<string> GetParameterPaths(uint videoSourceIndex)

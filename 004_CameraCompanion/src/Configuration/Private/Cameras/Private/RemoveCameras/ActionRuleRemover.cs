@@ -9,7 +9,6 @@ namespace CameraCompanion.Configuration.Private.Cameras.Private.RemoveCameras
     using CameraCompanion.Configuration.Operations.RemoveCameras;
     using CameraCompanion.Devices;
     using CameraCompanion.Devices.ActionRules;
-    using CameraCompanion.Devices.Analytics;
     using CameraCompanion.Devices.ProductInfo;
     using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Events;
     using CameraCompanion.Recordings.RecordedVideoProvider;
