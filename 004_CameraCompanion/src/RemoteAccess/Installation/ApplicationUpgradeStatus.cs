@@ -37,6 +37,8 @@ namespace CameraCompanion.RemoteAccess.Installation
         /// <summary>
         /// Upgrade was canceled by user.
         /// </summary>
-        Canceled
+        Canceled,
+        NoneInstalledCompatibleCamera,
+        NoneInstalled
     }
 }

@@ -1,6 +1,6 @@
 using System.Threading;
 using System.Threading.Tasks;
-using CameraCompanion.Applications;
+using CameraCompanion.Devices.Applications;
 using CameraCompanion.Devices;
 
 namespace CameraCompanion.RemoteAccess.Installation.Acap

@@ -14,7 +14,7 @@ namespace CameraCompanion.RemoteAccess.Installation.Acap
     {
         Task<RemoteAccessStatus> UploadStartAsync(
             Device device,
-            AcapCharacteristics characteristics,
+            Devices.Applications.AcapCharacteristics characteristics,
             CancellationToken ct);
 
         /// <summary>
@@ -23,7 +23,7 @@ namespace CameraCompanion.RemoteAccess.Installation.Acap
         /// </summary>
         Task UploadRemotelyAsync(
             Device device,
-            AcapCharacteristics characteristics,
+            Devices.Applications.AcapCharacteristics characteristics,
             CancellationToken ct);
 
         Task<RemoteAccessStatus> RemoveAsync(

@@ -139,10 +139,10 @@ namespace CameraCompanion.RemoteAccess.Installation.Acap.Private
             switch (applicationStatus)
             {
                 // A running application may still be waiting for one-time setup, which is reported
-                // as NotConfigured instead of Running.
+                // as WaitingToBeConfigured instead of Running.
                 case ApplicationStatus.Running:
                     return (await onetimeSetupStatusService.IsAcapWaitingToBeConfiguredAsync(device, ct))
-                        ? AcapStatus.NotConfigured
+                        ? AcapStatus.WaitingToBeConfigured
                         : AcapStatus.Running;
 
                 case ApplicationStatus.NotInstalled:

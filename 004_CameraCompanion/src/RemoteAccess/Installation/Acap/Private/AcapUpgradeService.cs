@@ -118,8 +118,8 @@ namespace CameraCompanion.RemoteAccess.Installation.Acap.Private
             }
 
             return await this.remoteAccessInformationService.IsRemoteAsync(device)
-                       ? ApplicationUpgradeStatus.FailedToUpgradeIncompatibleRemoteAccessCamera
-                       : ApplicationUpgradeStatus.FailedToUpgradeIncompatibleCamera;
+                       ? ApplicationUpgradeStatus.FailedToUpgradeIncompatibleRemoteCamera
+                       : ApplicationUpgradeStatus.FailedToUpgradeIncompatibleLocalCamera;
         }
 
         /// <summary>
@@ -151,7 +151,7 @@ namespace CameraCompanion.RemoteAccess.Installation.Acap.Private
             Parameter.RequiresNotNull(device, nameof(device));
 
             var backupResult = await this.backupService.RequestBackupAsync(device, ct);
-            if (backupResult == RemoteAccessBackupRequestResult.Successful)
+            if (backupResult == RemoteAccessBackupRequestResult.Ok)
             {
                 Log.Info("Upgrading Remote Access ACAP for. {0}", device);
                 return await this.InstallBundledAcapAsync(device, ct);

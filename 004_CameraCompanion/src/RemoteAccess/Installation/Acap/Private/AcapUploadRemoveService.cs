@@ -40,7 +40,7 @@ namespace CameraCompanion.RemoteAccess.Installation.Acap.Private
 				// missing file therefore ends as Error without contacting the camera.
 				using (Stream resourceStream = GetRemoteAccessApplicationStream(device, characteristics))
 				{
-					ApplicationUploadResult result = await applicationClient.UploadApplicationAsync(await cameraConverter.ToVapixDeviceAsync(device), resourceStream, ct);
+					ApplicationUploadResult result = await applicationClient.UploadApplicationAsync(await cameraConverter.ToVapixDeviceAsync(device), () => resourceStream, ct);
 					
 					if (result == ApplicationUploadResult.Success)
 					{
@@ -84,7 +84,7 @@ namespace CameraCompanion.RemoteAccess.Installation.Acap.Private
 			{
 				using (Stream resourceStream = GetRemoteAccessApplicationStream(device, characteristics))
 				{
-					await applicationClient.UploadApplicationAsync(await cameraConverter.ToVapixDeviceAsync(device), resourceStream, ct);
+					await applicationClient.UploadApplicationAsync(await cameraConverter.ToVapixDeviceAsync(device), () => resourceStream, ct);
 				}
 			}
 			catch (NoContactException ex)
@@ -113,7 +113,7 @@ namespace CameraCompanion.RemoteAccess.Installation.Acap.Private
 				// characteristics used for upload.
 				ApplicationControlResult result = await applicationClient.RemoveApplicationAsync(await cameraConverter.ToVapixDeviceAsync(device), "RemoteAccess", ct);
 
-				return result == ApplicationControlResult.Success ? AcapStatus.Success : AcapStatus.Error;
+				return result == ApplicationControlResult.Success ? AcapStatus.Ok : AcapStatus.Error;
 			}
 			catch (NoContactException e)
 			{

@@ -39,7 +39,7 @@ namespace CameraCompanion.RemoteAccess.Installation.Acap.Private
             var credentials = this.tokenCredentialsService.GetCredentials();
             // The device is identified to the service only by its serial number.
             return this.remoteAccessAcapVersionService.GetVersionAsync(
-                new DeviceSerialNumber(device.SerialNumber),
+                new Axis.Web.DeviceSignalChannel.DeviceSerialNumber(device.SerialNumber),
                 certificate,
                 credentials,
                 ct);

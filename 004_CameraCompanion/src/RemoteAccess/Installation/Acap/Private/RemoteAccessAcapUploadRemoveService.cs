@@ -50,37 +50,37 @@ namespace CameraCompanion.RemoteAccess.Installation.Acap.Private
 
                 // Reached when the upload result is anything other than Successful; the ACAP is
                 // then not started.
-                return Private.RemoteAccessStatus.Error;
+                return RemoteAccessStatus.Error;
             }
             catch (NoContactException noContactException)
             {
                 Log.Warn("Could not contact device. Uploading of the Remote Access ACAP failed: {0}", noContactException);
-                return Private.RemoteAccessStatus.NoContact;
+                return RemoteAccessStatus.NoContact;
             }
             catch (InvalidCredentialsException invalidCredentialsException)
             {
                 Log.Warn("Failed to upload the Remote Access ACAP: {0}", invalidCredentialsException);
-                return Private.RemoteAccessStatus.InvalidCredentials;
+                return RemoteAccessStatus.InvalidCredentials;
             }
             catch (VapixProtocolException vapixProtocolException)
             {
                 Log.Warn("Failed to upload the Remote Access ACAP: {0}", vapixProtocolException);
-                return Private.RemoteAccessStatus.Error;
+                return RemoteAccessStatus.Error;
             }
             catch (AcapFileException acapFileException)
             {
                 Log.Warn("Remote Access ACAP file not found: {0}, {1}", acapFileException, device);
-                return Private.RemoteAccessStatus.Error;
+                return RemoteAccessStatus.Error;
             }
             catch (VapixException vapixException)
             {
                 Log.Warn("Failed to upload the Remote Access ACAP: {0}", vapixException);
-                return Private.RemoteAccessStatus.Error;
+                return RemoteAccessStatus.Error;
             }
             catch (IOException ioException)
             {
                 Log.Warn("Failed to upload the Remote Access ACAP: {0}", ioException);
-                return Private.RemoteAccessStatus.Error;
+                return RemoteAccessStatus.Error;
             }
         }
 
@@ -135,23 +135,23 @@ namespace CameraCompanion.RemoteAccess.Installation.Acap.Private
                 // A successful removal is reported as NotInstalled, which is the device's new
                 // state.
                 return result == ApplicationControlResult.Successful
-                    ? Private.RemoteAccessStatus.NotInstalled
-                    : Private.RemoteAccessStatus.Error;
+                    ? RemoteAccessStatus.NotInstalled
+                    : RemoteAccessStatus.Error;
             }
             catch (NoContactException noContactException)
             {
                 Log.Warn("Could not contact device. Removing the Remote Access ACAP failed: {0}", noContactException);
-                return Private.RemoteAccessStatus.NoContact;
+                return RemoteAccessStatus.NoContact;
             }
             catch (InvalidCredentialsException invalidCredentialsException)
             {
                 Log.Warn("Failed to remove the Remote Access ACAP: {0}", invalidCredentialsException);
-                return Private.RemoteAccessStatus.InvalidCredentials;
+                return RemoteAccessStatus.InvalidCredentials;
             }
             catch (VapixProtocolException vapixProtocolException)
             {
                 Log.Warn("Failed to remove the Remote Access ACAP: {0}", vapixProtocolException);
-                return Private.RemoteAccessStatus.Error;
+                return RemoteAccessStatus.Error;
             }
         }
 

@@ -100,7 +100,7 @@ namespace CameraCompanion.RemoteAccess.Installation.Addons.Private
         private async Task<bool> UpgradeAddonInternalAsync(Device device, CancellationToken ct)
         {
             return
-                (await backupService.RequestBackupAsync(device, ct) == BackupResult.Success &&
+                (await backupService.RequestBackupAsync(device, ct) == RemoteAccessBackupRequestResult.Ok &&
                     await remoteAccessAddonService.InstallAndStartBundledAddonAsync(device, ct));
         }
     }

@@ -5,7 +5,7 @@ using Axis.Core.Contracts;
 using Axis.Core.Logging;
 using Axis.Vapix.Addon;
 using CameraCompanion.Devices;
-using CameraCompanion.RemoteAccess.Currentness;
+using CameraCompanion.RemoteAccess.Installation;
 using CameraCompanion.Wrappers.Vapix.Addon;
 
 namespace CameraCompanion.RemoteAccess.Installation.Addons.Private
