@@ -10,5 +10,6 @@ namespace CameraCompanion.Devices.DeviceConnection
     public interface IConnectivityService
     {
         Task<ConnectivityResult> CheckConnectivityAsync(ProductType productType, Device device, CancellationToken ct);
+        Task<ConnectivityResult> CheckConnectivityAsync(string serialNumber, ConnectionInfo connectionInfo, System.Net.NetworkCredential credentials, CancellationToken ct, System.TimeSpan? timeout = null);
     }
 }

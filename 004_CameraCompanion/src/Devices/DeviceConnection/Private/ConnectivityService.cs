@@ -56,6 +56,14 @@ namespace CameraCompanion.Devices.DeviceConnection.Private
         : this.CheckCameraConnectivityAsync(device, ct);
     }
 
+    public async Task<ConnectivityResult> CheckConnectivityAsync(string serialNumber, ConnectionInfo connectionInfo,
+      NetworkCredential credentials, CancellationToken ct, TimeSpan? timeout = null)
+    {
+      var result = await this.CheckHttpConnectivityAsync(serialNumber, connectionInfo, credentials,
+        timeout ?? this.connectivityCheckTimeout, ct);
+      return GetConnectivityResult(result);
+    }
+
     private async Task<ConnectivityResult> CheckNvrConnectivityAsync(Device device, CancellationToken ct)
     {
       Parameter.RequiresNotNull(device, nameof(device));

@@ -16,12 +16,12 @@ namespace CameraCompanion.RemoteAccess.Installation.Acap.Private
     internal class AcapConnectionService : IAcapConnectionService
     {
         private static readonly TimeSpan Delaytime = TimeSpan.FromSeconds(5);
-        private readonly IDeviceConnectivityService deviceConnectivityService;
+        private readonly IConnectivityService deviceConnectivityService;
         private readonly IConnectionInfoConverter connectionInfoCoverter;
         private readonly IDeviceConnectionInfoCache deviceConnectionInfoCache;
         private readonly TimeSpan connectivityTimeout = TimeSpan.FromSeconds(35);
 
-        public AcapConnectionService(IDeviceConnectivityService deviceConnectivityService,
+        public AcapConnectionService(IConnectivityService deviceConnectivityService,
             IConnectionInfoConverter connectionInfoCoverter,
             IDeviceConnectionInfoCache deviceConnectionInfoCache)
         {
@@ -37,7 +37,7 @@ namespace CameraCompanion.RemoteAccess.Installation.Acap.Private
             var remoteInfo = this.connectionInfoCoverter.ConvertToRemote(device.SerialNumber, connectionInfo.Tunnel);
 
             // Any result other than no contact counts as reachable.
-            return await this.deviceConnectivityService.CheckConnectivityAsync(remoteInfo, device.Credentials, ct) != ConnectivityResult.NoContact;
+            return await this.deviceConnectivityService.CheckConnectivityAsync(device.SerialNumber, remoteInfo, device.Credentials, ct) != ConnectivityResult.NoContact;
         }
 
         /// <summary>
@@ -59,10 +59,12 @@ namespace CameraCompanion.RemoteAccess.Installation.Acap.Private
                 {
                     while (true)
                     {
-                        var connectivity = await this.deviceConnectivityService.CheckConnectivityLongTimeoutAsync(
+                        var connectivity = await this.deviceConnectivityService.CheckConnectivityAsync(
+                                               device.SerialNumber,
                                                remoteInfo,
                                                device.Credentials,
-                                               linkedCts.Token);
+                                               linkedCts.Token,
+                                               this.connectivityTimeout);
                         if (connectivity != ConnectivityResult.NoContact)
                         {
                             return true;
