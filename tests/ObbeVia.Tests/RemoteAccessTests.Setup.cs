@@ -12,6 +12,7 @@ using Axis.Vapix.Simulation;
 using CameraCompanion.Cameras;
 using CameraCompanion.Devices;
 using CameraCompanion.Devices.DeviceConnection;
+using CameraCompanion.Devices.Applications.Private.Characteristics;
 using CameraCompanion.Devices.DeviceConnection.Private;
 using CameraCompanion.RemoteAccess;
 using CameraCompanion.RemoteAccess.Installation;
@@ -57,6 +58,16 @@ namespace ObbeVia.Tests
             Assert.True(app.Running);
             Assert.Equal(RemoteAccessStatus.Stopped, await service.StopAsync(Camera, CancellationToken.None));
             Assert.Equal(RemoteAccessStatus.Error, await service.StopAsync(Camera, CancellationToken.None));
+        }
+
+        [Fact]
+        public async Task The_discontinued_remote_access_application_reads_as_not_supported()
+        {
+            var applications = new ApplicationClientWrapper(new ApplicationClient(), converter);
+            var status = new RemoteAccessAcapStatusService(applications, new AcapCharacteristicsLookup(Params),
+                new OnetimeSetupStatusService(Params, null), new RemoteAccessStartStopService(applications));
+
+            Assert.Equal(RemoteAccessStatus.NotSupported, await status.GetStatusAsync(Camera, CancellationToken.None));
         }
 
         [Fact]
