@@ -11,7 +11,7 @@ namespace Axis.Vapix.Nvr.Storage
 
         Task<NvrDeviceResult> CreateTunnelDeviceAsync(VapixDevice device, string serial, string description, string userName, string password, string address, CancellationToken ct);
 
-        Task<NvrDeviceResult> UpdateTunnelDeviceAsync(VapixDevice device, string serial, string description, string userName, string password, string address, CancellationToken ct);
+        Task<NvrDeviceResult> UpdateTunnelDeviceAsync(VapixDevice device, string serial, string description = null, string userName = null, string password = null, string address = null, CancellationToken ct = default);
 
         Task<NvrDeviceResult> DeleteStorageDeviceAsync(VapixDevice device, string serial, CancellationToken ct);
 

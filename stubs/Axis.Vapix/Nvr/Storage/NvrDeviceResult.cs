@@ -4,6 +4,9 @@ namespace Axis.Vapix.Nvr.Storage
     public enum NvrDeviceResult
     {
         Success,
+
+        // The newer storage code names success Ok; both names are the one result.
+        Ok = Success,
         AlreadyExists,
         NotFound,
     }

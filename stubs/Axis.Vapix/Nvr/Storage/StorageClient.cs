@@ -27,7 +27,7 @@ namespace Axis.Vapix.Nvr.Storage
             return NvrDeviceResult.Success;
         }
 
-        public async Task<NvrDeviceResult> UpdateTunnelDeviceAsync(VapixDevice device, string serial, string description, string userName, string password, string address, CancellationToken ct)
+        public async Task<NvrDeviceResult> UpdateTunnelDeviceAsync(VapixDevice device, string serial, string description = null, string userName = null, string password = null, string address = null, CancellationToken ct = default)
         {
             var storageDevice = Find(SimulatedRecorder.Of(device), serial);
             if (storageDevice == null)

@@ -19,7 +19,7 @@ using CameraCompanion.Devices.Api;
 
 namespace CameraCompanion.Devices.Storage.Nvr.Private
 {
-    internal class NvrStorageService : INvrStorageService
+    internal partial class NvrStorageService : INvrStorageService
     {
         private const string DefaultStorageDeviceDescription = "Created by Video Companion Classic";
         private const string ExternalDeviceApiId = "ext-ip-dev-info";
