@@ -7,7 +7,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
-using CameraCompanion.Common.Notifications;
 using CameraCompanion.Common.Service.Cache;
 using CameraCompanion.Devices.DeviceConnection;
 using CameraCompanion.Devices.Discovery;

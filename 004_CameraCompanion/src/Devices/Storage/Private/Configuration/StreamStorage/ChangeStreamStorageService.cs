@@ -16,6 +16,7 @@ using CameraCompanion.Devices.Refresh;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Exceptions;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Installation;
+using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.UserOperations;
 using CameraCompanion.Devices.Storage.Private.StorageResolver;
 using CameraCompanion.Recordings.RecordedVideoProvider;

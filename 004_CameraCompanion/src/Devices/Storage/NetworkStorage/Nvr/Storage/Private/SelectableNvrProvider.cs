@@ -12,6 +12,7 @@ using CameraCompanion.Devices.Nvr.System;
 using CameraCompanion.Devices.Storage.Nvr;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Exceptions;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.NvrClientWrappers;
+using INvrStorageService = CameraCompanion.Devices.Storage.Nvr.INvrStorageService;
 using CameraCompanion.Sites;
 using CameraCompanion.SetupWizard;
 
