@@ -14,6 +14,7 @@ using CameraCompanion.Devices.Ipv6;
 using CameraCompanion.Devices.Storage.Nvr;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Exceptions;
+using NvrException = CameraCompanion.Devices.Storage.NetworkStorage.Nvr.NvrException;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Info;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage;
 using Common.Net;

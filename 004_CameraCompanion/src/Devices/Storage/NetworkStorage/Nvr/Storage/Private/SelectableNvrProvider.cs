@@ -25,10 +25,10 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Private
     internal class SelectableNvrProvider : ISelectableNvrProvider
     {
         private readonly INvrStorageService nvrStorageService;
-        private readonly INvrConnectedDevicesService nvrConnectedDevicesService;
+        private readonly Devices.Nvr.ConnectedDevices.INvrConnectedDevicesService nvrConnectedDevicesService;
         private readonly INvrSystemService nvrSystemService;
 
-        public SelectableNvrProvider(INvrStorageService nvrStorageService, INvrConnectedDevicesService nvrConnectedDevicesService, INvrSystemService nvrSystemService)
+        public SelectableNvrProvider(INvrStorageService nvrStorageService, Devices.Nvr.ConnectedDevices.INvrConnectedDevicesService nvrConnectedDevicesService, INvrSystemService nvrSystemService)
         {
             this.nvrStorageService = nvrStorageService;
             this.nvrConnectedDevicesService = nvrConnectedDevicesService;
