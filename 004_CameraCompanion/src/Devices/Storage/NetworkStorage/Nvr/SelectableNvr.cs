@@ -56,6 +56,11 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr
 
         public bool IsDeviceInstalledOnNvr(string serialNumber) => GetDeviceOnNvr(serialNumber) != null;
 
+        /// <summary>
+        /// Whether the recorder can take one more device: it stores fewer than its maximum.
+        /// </summary>
+        public bool HasFreeSlots => devicesOnNvr.Count < MaxDevices;
+
         public bool IsDeviceConnectedToSwitch(string serialNumber) =>
             devicesConnectedToSwitch.Any(d => string.Equals(d.Device.SerialNumber, serialNumber, StringComparison.OrdinalIgnoreCase));
     }

@@ -131,9 +131,9 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Private
                     if (nvr.SupportsDiskCgi || !camera.DeviceCapabilities.HasNetworkStorageSupport)
                     {
                         camera.StorageInformation = streamStorageFactory.Create(
-                            nvr: nvr,
+                            wizardNvr: nvr,
                             nvrName: nvr.Name,
-                            deviceSerialNumber: deviceSerialNumber,
+                            cameraSerialNumber: deviceSerialNumber,
                             retentionTimeInDays: null);
                     }
                     else
