@@ -172,7 +172,7 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Installatio
                     out CertificateInfo nvrTunnelCertificate);
 
             // With no trusted certificate cached for the recorder, the thumbprint is left null.
-            deviceConnectionInfoCache.AddOrUpdate(old.With(tunnel: new TunnelInfo(
+            deviceConnectionInfoCache.AddOrUpdate(old.With(externalDeviceInfo: new TunnelInfo(
                 info.NvrDevice.SerialNumber,
                 8080u,
                 8443u,
