@@ -131,7 +131,7 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Private
                 await this.nvrDateTimeClientWrapper.SetTimeZoneAndDaylightSavingAsync(
                     device: device,
                     timeZone: posixDefinition,
-                    enableDaylightSaving: observeDst,
+                    isDaylightSavingEnabled: observeDst,
                     ct: ct);
             }
             catch (NvrException e)
