@@ -11,6 +11,7 @@ using CameraCompanion.Devices.ProductInfo;
 using CameraCompanion.Devices.Storage.Disks;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Exceptions;
 using CameraCompanion.Devices.TimeSettings;
+using CameraCompanion.Devices.TimeSettings.Private.Installation;
 using JetBrains.Annotations;
 using Axis.Vapix;
 
