@@ -24,6 +24,8 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Installatio
     /// </summary>
     internal interface INvrStreamStorageInstallationService
     {
+        Task<IEnumerable<Private.CameraInstallResult>> InstallAsync(IEnumerable<WizardCamera> cameras, string sitePassword, CancellationToken ct, int maxAge = 30);
+
         Task<bool> InstallStorageAsync(Device device, Device nvrDevice, StreamStorageInfo info, IEnumerable<NvrStorageVolumeInfo> storageVolumes, CancellationToken ct);
     }
 }
