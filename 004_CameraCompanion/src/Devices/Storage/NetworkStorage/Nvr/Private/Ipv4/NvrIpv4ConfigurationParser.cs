@@ -1,3 +1,5 @@
+using System;
+
 namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Private.Ipv4
 {
     internal static class NvrIpv4ConfigurationParser
