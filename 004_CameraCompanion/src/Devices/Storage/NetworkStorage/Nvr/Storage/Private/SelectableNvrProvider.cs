@@ -12,6 +12,7 @@ using CameraCompanion.Devices.Nvr.System;
 using CameraCompanion.Devices.Storage.Nvr;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Exceptions;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.NvrClientWrappers;
+using INvrStorageService = CameraCompanion.Devices.Storage.Nvr.INvrStorageService;
 using CameraCompanion.Sites;
 using CameraCompanion.SetupWizard;
 
@@ -24,10 +25,10 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Private
     internal class SelectableNvrProvider : ISelectableNvrProvider
     {
         private readonly INvrStorageService nvrStorageService;
-        private readonly INvrConnectedDevicesService nvrConnectedDevicesService;
+        private readonly Devices.Nvr.ConnectedDevices.INvrConnectedDevicesService nvrConnectedDevicesService;
         private readonly INvrSystemService nvrSystemService;
 
-        public SelectableNvrProvider(INvrStorageService nvrStorageService, INvrConnectedDevicesService nvrConnectedDevicesService, INvrSystemService nvrSystemService)
+        public SelectableNvrProvider(INvrStorageService nvrStorageService, Devices.Nvr.ConnectedDevices.INvrConnectedDevicesService nvrConnectedDevicesService, INvrSystemService nvrSystemService)
         {
             this.nvrStorageService = nvrStorageService;
             this.nvrConnectedDevicesService = nvrConnectedDevicesService;
