@@ -5,7 +5,7 @@ using CameraCompanion.Media.Status;
 using CameraCompanion.Properties;
 using CameraCompanion.Recordings.Playback;
 using CameraCompanion.Recordings.Playback.Scheduling;
-using CameraCompanion.Recordings.Thumbnails;
+using CameraCompanion.LiveView.Thumbnails.Private;
 using Axis.UI.UIDispatcher;
 using Telvonex.Dewarp;
 

@@ -29,6 +29,7 @@ using CameraCompanion.Media.ViewModes;
 using CameraCompanion.Recordings.Playback;
 using CameraCompanion.Recordings.Playback.Scheduling;
 using TiltOrientation = Telvonex.Dewarp.TiltOrientation;
+using Camera = CameraCompanion.Cameras.Camera;
 using TiltOrientations = CameraCompanion.Devices.TiltOrientations;
 
 namespace CameraCompanion.Recordings.Private

@@ -10,6 +10,7 @@ namespace CameraCompanion.Recordings.Thumbnails.Private
     using AxisVideoElementLib;
 
     using CameraCompanion.Cameras;
+    using CameraCompanion.LiveView.Thumbnails.Private;
     using CameraCompanion.Media.Status;
     using CameraCompanion.Media.Video;
     using CameraCompanion.Recordings.Playback;
