@@ -52,7 +52,7 @@ namespace CameraCompanion.Recordings.Private
         /// Whether a schedule may open a new stream. Thumbnails open one only while video is shown
         /// in thumbnails.
         /// </summary>
-        public virtual bool NewStreamAllowed => !isThumbnail || thumbnailDisplayService == null || thumbnailDisplayService.ShowVideoInThumbnails;
+        public virtual bool NewStreamAllowed => !isThumbnail || thumbnailDisplayService.ShowVideoInThumbnails;
 
         public DateTime? AbsolutePosition => PlaybackVideoControlViewModel?.AbsolutePosition;
 
@@ -84,20 +84,14 @@ namespace CameraCompanion.Recordings.Private
         {
             base.OnLoaded();
             PlaybackService.SpeedRatioChanged += OnSpeedRatioChanged;
-            if (thumbnailDisplayService != null)
-            {
-                thumbnailDisplayService.VideoInThumbnailsChanged += OnVideoInThumbnailsChanged;
-            }
+            thumbnailDisplayService.VideoInThumbnailsChanged += OnVideoInThumbnailsChanged;
         }
 
         public override void OnUnloaded()
         {
             base.OnUnloaded();
             PlaybackService.SpeedRatioChanged -= OnSpeedRatioChanged;
-            if (thumbnailDisplayService != null)
-            {
-                thumbnailDisplayService.VideoInThumbnailsChanged -= OnVideoInThumbnailsChanged;
-            }
+            thumbnailDisplayService.VideoInThumbnailsChanged -= OnVideoInThumbnailsChanged;
         }
 
         protected virtual void PositionUpdated()
@@ -126,7 +120,7 @@ namespace CameraCompanion.Recordings.Private
                     if (recordingClip == null)
                     {
                         StopPlayback();
-                        StatusControlViewModel.ReportNoStream();
+                        StatusControlViewModel.ReportNoRecording();
                         return;
                     }
 
@@ -144,6 +138,11 @@ namespace CameraCompanion.Recordings.Private
                     else if (current != null || NewStreamAllowed)
                     {
                         ChangeRecording(recordingClip, offset);
+                    }
+                    else
+                    {
+                        // A recording is there, but this view may not open a stream for it.
+                        StatusControlViewModel.ReportNoStream();
                     }
 
                     break;
@@ -180,7 +179,7 @@ namespace CameraCompanion.Recordings.Private
                 return;
             }
 
-            Dispatch(() =>
+            dispatcherService.DispatchOnUIThread(() =>
             {
                 DetachVideo(PlaybackVideoControlViewModel);
                 var video = playbackVideoViewModelProvider(new PlaybackVideoParameters(StatusControlViewModel, camera, recordingClip, isThumbnail));
@@ -206,7 +205,7 @@ namespace CameraCompanion.Recordings.Private
                 return;
             }
 
-            Dispatch(() =>
+            dispatcherService.DispatchOnUIThread(() =>
             {
                 DetachVideo(PlaybackVideoControlViewModel);
                 PlaybackVideoControlViewModel = null;
@@ -220,18 +219,6 @@ namespace CameraCompanion.Recordings.Private
             {
                 video.PositionChanged -= OnVideoPositionChanged;
                 video.PlaybackEnded -= OnVideoPlaybackEnded;
-            }
-        }
-
-        private void Dispatch(Action action)
-        {
-            if (dispatcherService != null)
-            {
-                dispatcherService.DispatchOnUIThread(action);
-            }
-            else
-            {
-                action();
             }
         }
 
