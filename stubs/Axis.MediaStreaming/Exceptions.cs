@@ -4,7 +4,7 @@ namespace Axis.MediaStreaming
     using System;
     using System.Globalization;
 
-    public class MediaException : Exception
+    public partial class MediaException : Exception
     {
         public MediaException(string message)
             : base(message)

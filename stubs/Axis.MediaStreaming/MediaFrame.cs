@@ -10,7 +10,11 @@ namespace Axis.MediaStreaming
         Generic,
         VideoFormat,
         VideoInfo,
-        Metadata
+        Metadata,
+        Timeline,
+        Event,
+        MediaType,
+        Configuration
     }
 
     public class MediaFrame
