@@ -24,6 +24,7 @@ namespace ObbeVia.Tests
     using CameraCompanion.Recordings.Private;
     using CameraCompanion.Recordings.Thumbnails.Private;
     using CameraCompanion.Recordings.Timeline;
+    using CameraCompanion.Recordings.Timeline.Private.Rendering;
     using CameraCompanion.Settings;
     using Common.Settings;
     using Telvonex.Dewarp;
@@ -112,6 +113,20 @@ namespace ObbeVia.Tests
 
             Assert.Empty(videos);
             Assert.IsType<RecordingAvailableNoStreamingAllowedStatus>(status.Status);
+        }
+
+        [Fact]
+        public async Task TheTimelineDrawsTheClipsInsideTheShownIntervalOnePixelAMinute()
+        {
+            var clips = await SearchYesterdayAsync();
+            var shown = new DateTimeInterval(clips[0].ClipStartTime.AddMinutes(1), clips[1].ClipStopTime);
+
+            var drawn = new GeometryCalculator().CalculateGeometryData(clips, shown, shown.Duration.TotalMinutes, 20).ToList();
+
+            Assert.Equal(2, drawn.Count);
+            Assert.Equal((0, clips[0].ClipLength.TotalMinutes - 1, 20), (drawn[0].Rectangle.X, drawn[0].Rectangle.Width, drawn[0].Rectangle.Height));
+            Assert.Equal((clips[1].ClipStartTime - shown.Start).TotalMinutes, drawn[1].Rectangle.X, 6);
+            Assert.Equal(RecordingCategory.Continuous, drawn[1].Category);
         }
 
         private class Store : ISettingsService
