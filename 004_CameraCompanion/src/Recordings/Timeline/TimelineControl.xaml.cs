@@ -6,7 +6,6 @@ namespace CameraCompanion.Recordings.Timeline
 
     using Axis.UI.Controls;
 
-    using CameraCompanion.Analytics;
     using CameraCompanion.Recordings.Timeline.Private;
 
     /// <summary>
