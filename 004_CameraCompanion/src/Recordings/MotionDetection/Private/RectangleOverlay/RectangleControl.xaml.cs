@@ -6,6 +6,7 @@ namespace CameraCompanion.Recordings.MotionDetection.Private.RectangleOverlay
     using System.Windows.Documents;
     using System.Windows.Input;
     using CameraCompanion.Recordings.MotionDetection.Private.RectangleOverlay.Private;
+    using CameraCompanion.Recordings.MotionDetection.Private.Vmd1.RectangleOverlay.Private;
 
     /// <summary>
     ///     Interaction logic for RectangleControl.xaml.
