@@ -1,6 +1,7 @@
 using Axis.UI.Mvvm;
 using CameraCompanion.Recordings.MotionDetection.Private.Vmd1.RectangleOverlay;
 using CameraCompanion.Recordings.MotionDetection.Private.RectangleOverlay;
+using RectangleMath = CameraCompanion.Recordings.MotionDetection.Private.RectangleOverlay.RectangleMath;
 using CameraCompanion.Properties;
 using System.Collections.Generic;
 using System.Linq;
