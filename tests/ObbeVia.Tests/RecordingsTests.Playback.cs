@@ -22,6 +22,9 @@ namespace ObbeVia.Tests
     using CameraCompanion.Recordings.Playback;
     using CameraCompanion.Recordings.Playback.Scheduling;
     using CameraCompanion.Recordings.Private;
+    using CameraCompanion.Recordings.Profiles.Settings;
+    using CameraCompanion.Recordings.Profiles.Settings.Private.SplitVideo;
+    using CameraCompanion.Media.StreamProfiles.Resolutions;
     using CameraCompanion.Recordings.Thumbnails.Private;
     using CameraCompanion.Recordings.Timeline;
     using CameraCompanion.Recordings.Timeline.Private.Rendering;
@@ -127,6 +130,27 @@ namespace ObbeVia.Tests
             Assert.Equal((0, clips[0].ClipLength.TotalMinutes - 1, 20), (drawn[0].Rectangle.X, drawn[0].Rectangle.Width, drawn[0].Rectangle.Height));
             Assert.Equal((clips[1].ClipStartTime - shown.Start).TotalMinutes, drawn[1].Rectangle.X, 6);
             Assert.Equal(RecordingCategory.Continuous, drawn[1].Category);
+        }
+
+        [Fact]
+        public void DualStreamingFollowsTheHighResolutionPickedInTheOpenVideoSettingsDialogOnly()
+        {
+            var channel = new ProfileSettingsChannel();
+            var multistreaming = new MultistreamingControlViewModel(new MultistreamingControlViewModelParameters(true, new Resolution(640, 480)), channel);
+            multistreaming.OnLoaded();
+
+            channel.OnNext(new ProfileData(new Resolution(1920, 1080), 25));
+            Assert.True(multistreaming.IsSelectedResolutionHighEnoughForMultistream);
+            channel.OnNext(new ProfileData(new Resolution(480, 360), 25));
+            Assert.True(multistreaming.IsSelectedResolutionHighEnoughForMultistream);
+            channel.OnNext(new ProfileData(new Resolution(1024, 768), 25));
+            Assert.False(multistreaming.IsSelectedResolutionHighEnoughForMultistream);
+
+            channel.OnCompleted();
+            var next = new MultistreamingControlViewModel(new MultistreamingControlViewModelParameters(true, new Resolution(640, 480)), channel);
+            next.OnLoaded();
+            channel.OnNext(new ProfileData(new Resolution(1920, 1080), 25));
+            Assert.Equal((false, true), (multistreaming.IsSelectedResolutionHighEnoughForMultistream, next.IsSelectedResolutionHighEnoughForMultistream));
         }
 
         private class Store : ISettingsService
