@@ -19,7 +19,7 @@ using Common.KeyboardManagement;
 
 namespace CameraCompanion.Cameras.AddCameras
 {
-    internal class AddCamerasControlViewModel : WizardPageViewModelBase, IAddCamerasControlViewModel
+    internal partial class AddCamerasControlViewModel : WizardPageViewModelBase, IAddCamerasControlViewModel
     {
         private const string FilterBoxElementName = "FilterTextBox";
         private static readonly TimeSpan DiscoveryDuration = TimeSpan.FromSeconds(50);

@@ -22,5 +22,7 @@ namespace CameraCompanion.Cameras.AddCameras
         bool ReplaceAndUpdateItem(IItemViewModel oldItem, IItemViewModel newItem);
         void CleanUpCameras();
         void SelectDeselectAllCameraItems();
+        void Refresh();
+        void DisplayCamerasWithSerialNumber(System.Collections.Generic.IEnumerable<string> serialNumbers);
     }
 }

@@ -11,5 +11,6 @@ namespace CameraCompanion.Devices.Discovery
     /// </summary>
     public interface IFilteredDiscoveryService
     {
+        Task GetCameraDevicesAsync(Action<DiscoveredDevice> deviceFoundAction, CancellationToken ct);
     }
 }

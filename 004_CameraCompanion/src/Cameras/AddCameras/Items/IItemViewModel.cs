@@ -18,5 +18,6 @@ namespace CameraCompanion.Cameras.AddCameras.Items
         /// Cameras typed in by the user are kept apart from ones found by search.
         /// </summary>
         bool IsManuallyAdded { get; }
+        void OnUnloaded();
     }
 }

@@ -15,7 +15,7 @@ using CameraCompanion.Configuration;
 namespace CameraCompanion.Cameras.AddCameras.Private
 {
     [SuppressMessage("StyleCop.CSharp.MaintainabilityRules", "SA1402: FileMayOnlyContainASingleClass", Justification = "Internal classes are allowed in the same file as their primary class.")]
-    internal class AddCameraCollection : CameraCollection, IAddCameraCollection
+    internal partial class AddCameraCollection : CameraCollection, IAddCameraCollection
     {
         private readonly ICameraService cameraService;
         private readonly ICamerasPerSiteLimitService camerasPerSiteLimitService;
@@ -267,7 +267,7 @@ namespace CameraCompanion.Cameras.AddCameras.Private
 
         private bool DoesSiteContainCamera(ICameraItemViewModel cameraItemViewModel)
         {
-            return this.cameraService.Cameras.Contains(c => c.SerialNumber == cameraItemViewModel.SerialNumber && c.VideoSourceIndex == cameraItemViewModel.VideoSourceIndex);
+            return !this.displayedSerialNumbers.Contains(cameraItemViewModel.SerialNumber) && this.cameraService.Cameras.Contains(c => c.SerialNumber == cameraItemViewModel.SerialNumber && c.VideoSourceIndex == cameraItemViewModel.VideoSourceIndex);
         }
 
         private void SelectAllCameraItems()
