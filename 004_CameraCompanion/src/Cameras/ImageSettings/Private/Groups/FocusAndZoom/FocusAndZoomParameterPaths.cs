@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Axis.Vapix;
-using Axis.Vapix.Parameters.PTZ;
+using static Axis.Vapix.Parameters.PTZ;
 
 namespace CameraCompanion.Cameras.ImageSettings.Private.Groups.FocusAndZoom
 {
