@@ -135,7 +135,7 @@ namespace Axis.Vapix.Parameters
         }
     }
 
-    public class PtzLimitGroup
+    public partial class PtzLimitGroup
     {
         private readonly string name;
 
