@@ -25,7 +25,7 @@ namespace CameraCompanion.Cameras.ImageSettings.Private.Groups.PrivacyMask.Group
             Log.Info($"Retrieving group info for {camera}.");
 
             var privacyMaskResolutionString =
-                await resolutionFinderService.TryGetPrivacyMaskResolutionAsync(camera.Device);
+                await resolutionFinderService.TryGetPrivacyMaskResolutionAsync(camera.Device, System.Threading.CancellationToken.None);
             // An empty or unparseable answer yields group info with a null resolution, which makes
             // the parser fall back.
             if (!string.IsNullOrEmpty(privacyMaskResolutionString) &&
