@@ -34,7 +34,7 @@ namespace Axis.Vapix.Parameters
         }
     }
 
-    public static class Image
+    public static partial class Image
     {
         public const string Resolution = "Image.Resolution";
 
