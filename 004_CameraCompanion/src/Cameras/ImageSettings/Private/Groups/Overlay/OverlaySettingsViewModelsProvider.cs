@@ -50,7 +50,7 @@ namespace CameraCompanion.Cameras.ImageSettings.Private.Groups.Overlay
             return imageSettingViewModelProvider.Provide(
                 new ImageSettingViewModelParameter<EnumImageSetting, string>(paramImageSettingsChangedHandler,
                     Properties.Resources.OverlaySetting_DateFormat, 
-                    settings.DateFormat.ToEnumImageSetting(PredefinedDateFormats, ToNiceDateFormatValue, isEditable: false),
+                    settings.DateFormat.ToEnumImageSetting(PredefinedDateFormats, ToNiceDateFormatValue, currentValueAutomaticallyAllowed: false),
                     true));
         }
 
@@ -65,7 +65,7 @@ namespace CameraCompanion.Cameras.ImageSettings.Private.Groups.Overlay
             return imageSettingViewModelProvider.Provide(
                 new ImageSettingViewModelParameter<EnumImageSetting, string>(paramImageSettingsChangedHandler,
                     Properties.Resources.OverlaySetting_TimeFormat,
-                    settings.TimeFormat.ToEnumImageSetting(predefinedTimeFormats, ToNiceTimeFormatValue, isEditable: true),
+                    settings.TimeFormat.ToEnumImageSetting(predefinedTimeFormats, ToNiceTimeFormatValue, currentValueAutomaticallyAllowed: true),
                     true));
         }
 

@@ -56,7 +56,7 @@ namespace CameraCompanion.Cameras.ImageSettings.Private.Groups.PrivacyMask
 
             try
             {
-                await paramClientWrapper.RemoveParametersAsync(camera.Device, parametersToRemove);
+                await paramClientWrapper.RemoveParametersAsync(camera.Device, parametersToRemove, System.Threading.CancellationToken.None);
                 return true;
             }
             catch (VapixException ex)
@@ -83,7 +83,7 @@ namespace CameraCompanion.Cameras.ImageSettings.Private.Groups.PrivacyMask
             {
                 // The group is added under the mask-windows path with the device template, and the
                 // device picks the new group's number. The index in the settings is not sent.
-                await paramClientWrapper.AddParametersAsync(camera.Device, GetMaskWindowGroupPath(imageIndex), MaskWindowsTemplate, parameters);
+                await paramClientWrapper.AddParametersAsync(camera.Device, GetMaskWindowGroupPath(imageIndex), MaskWindowsTemplate, parameters, System.Threading.CancellationToken.None);
                 return true;
             }
             catch (VapixException ex)
