@@ -1,9 +1,9 @@
+using System;
 using System.Collections.Specialized;
 using System.Threading.Tasks;
 using Axis.Core.Logging;
 using Axis.Vapix;
 using CameraCompanion.Cameras.ImageSettings.Private.SettingTypes;
-using CameraCompanion.ComponentFramework.Extensions;
 using CameraCompanion.Wrappers.Vapix.Param;
 using Common.Extensions;
 using static System.FormattableString;

@@ -2,8 +2,6 @@ using System;
 using Axis.Core.Logging;
 using Axis.UI.Mvvm.Validation;
 using CameraCompanion.Cameras.ImageSettings.Private.Controls;
-using CameraCompanion.Cameras.ImageSettings.Private.DataClassConverter.Overlay;
-using CameraCompanion.ComponentFramework.Extensions;
 using CameraCompanion.Properties;
 using static System.FormattableString;
 
