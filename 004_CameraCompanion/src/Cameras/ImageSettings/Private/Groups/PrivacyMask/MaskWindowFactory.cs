@@ -53,19 +53,19 @@ namespace CameraCompanion.Cameras.ImageSettings.Private.Groups.PrivacyMask
         /// New masks get the localized default name until the camera supplies one.
         /// </summary>
         StringImageSetting CreateNameSetting(ImageIndex imageIndex, MaskIndex maskIndex) =>
-            new StringImageSetting(isReadSupported: true,
-                parameterName: parameterPaths.GetNameParameterPath(imageIndex, maskIndex),
-                defaultValue: Properties.Resources.ImageSettings_NewMask);
+            new StringImageSetting(isSupported: true,
+                parameterPath: parameterPaths.GetNameParameterPath(imageIndex, maskIndex),
+                value: Properties.Resources.ImageSettings_NewMask);
 
         /// <summary>
         /// New masks default to enabled. The camera reads and writes this value as "yes" or "no".
         /// </summary>
         BoolImageSetting CreateIsEnabledSetting(ImageIndex imageIndex, MaskIndex maskIndex) =>
-            new BoolImageSetting(isReadSupported: true,
-                parameterName: parameterPaths.GetIsEnabledParameterPath(imageIndex, maskIndex),
-                defaultValue: true,
-                trueFormat: "yes",
-                falseFormat: "no");
+            new BoolImageSetting(isSupported: true,
+                parameterPath: parameterPaths.GetIsEnabledParameterPath(imageIndex, maskIndex),
+                value: true,
+                trueValue: "yes",
+                falseValue: "no");
 
         IntegerImageSetting CreateXPositionSetting(ImageIndex imageIndex,
             MaskIndex maskIndex,
