@@ -24,7 +24,7 @@ namespace Axis.Vapix.Param.ParameterDefinitions
                 : definitions.Where(d => d.Name.Equals(nameOrGroup, StringComparison.OrdinalIgnoreCase) || d.Name.StartsWith(nameOrGroup + ".", StringComparison.OrdinalIgnoreCase));
     }
 
-    public class ParameterDefinition
+    public partial class ParameterDefinition
     {
         public ParameterDefinition(string name, string value)
         {
