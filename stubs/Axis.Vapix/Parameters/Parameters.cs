@@ -34,7 +34,7 @@ namespace Axis.Vapix.Parameters
         }
     }
 
-    public static class Image
+    public static partial class Image
     {
         public const string Resolution = "Image.Resolution";
 
@@ -135,7 +135,7 @@ namespace Axis.Vapix.Parameters
         }
     }
 
-    public class PtzLimitGroup
+    public partial class PtzLimitGroup
     {
         private readonly string name;
 
