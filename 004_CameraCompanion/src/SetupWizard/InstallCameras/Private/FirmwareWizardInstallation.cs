@@ -13,6 +13,7 @@ using CameraCompanion.Cameras.AddCameras;
 using CameraCompanion.Devices;
 using CameraCompanion.Devices.Firmware;
 using CameraCompanion.Devices.Firmware.Nvr;
+using CameraCompanion.Devices.Firmware.Private;
 using WizardFirmwareUpgradeNvr = CameraCompanion.Devices.Firmware.Nvr.WizardFirmwareUpgradeNvr;
 using CameraCompanion.Devices.ProductInfo;
 using CameraCompanion.Devices.Restart;

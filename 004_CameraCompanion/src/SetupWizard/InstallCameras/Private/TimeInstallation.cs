@@ -14,6 +14,7 @@ namespace CameraCompanion.SetupWizard.InstallCameras.Private
     using Axis.Vapix;
     using Axis.Vapix.Parameters;
     using Devices.TimeSettings;
+    using Devices.TimeSettings.Private.Ntp;
 
     /// <summary>
     /// Sets up a camera's clock in a fixed order: manual sync, time zone, start time and NTP
