@@ -8,6 +8,7 @@ namespace CameraCompanion.SetupWizard.InstallCameras.Private {
     using System.Windows;
     using Axis.Core.Contracts;
     using Axis.Core.Logging;
+    using CameraCompanion.Cameras;
     using CameraCompanion.Devices;
     using CameraCompanion.Devices.Applications.Addons;
     using CameraCompanion.Devices.Credentials;
@@ -122,7 +123,7 @@ namespace CameraCompanion.SetupWizard.InstallCameras.Private {
             // recorder's password, which by now is the site password.
             wizardCameras = await EncryptDisksAsync(nvrs, wizardCameras);
 
-            var cloneInformation = await nvrStorageInstallationService.PrepareNvrStorageAndGetUpdatedCamerasAsync(wizardCameras, sitePassword);
+            var cloneInformation = await nvrStorageInstallationService.PrepareNvrStorageAndGetUpdatedCamerasAsync(wizardCameras, sitePassword, CancellationToken.None);
 
             // Done is only reported once storage is prepared; a failure anywhere above propagates
             // without it.
@@ -135,7 +136,7 @@ namespace CameraCompanion.SetupWizard.InstallCameras.Private {
         /// that failed with FailedStorageInfo so later steps keep it off the site.
         /// </summary>
         async Task<IReadOnlyList<WizardCamera>> EncryptDisksAsync(IEnumerable<Device> nvrs, IReadOnlyList<WizardCamera> wizardCameras) {
-            var encryptionTasksWithDevice = nvrs.Select(nvr => (nvr, task: nvrDiskEncryptionService.EncryptDiskIfNeededAsync(nvr, nvr.Credentials.Password))).ToList();
+            var encryptionTasksWithDevice = nvrs.Select(nvr => (nvr, task: nvrDiskEncryptionService.EncryptDiskIfNeededAsync(nvr, nvr.Credentials.Password, CancellationToken.None))).ToList();
             await Task.WhenAll(encryptionTasksWithDevice.Select(kv => kv.task));
 
             foreach (var (device, result) in encryptionTasksWithDevice) {
