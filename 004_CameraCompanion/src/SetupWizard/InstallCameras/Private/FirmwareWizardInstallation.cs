@@ -377,7 +377,7 @@ namespace CameraCompanion.SetupWizard.InstallCameras.Private
                 await this.fileSystemOperations.CopyFileAsync(
                         bundledFirmwareInfo.DownloadFirmwarePath,
                         tempPath,
-                        copyMetaData: false);
+                        overwrite: true); // a ".part" file left by an interrupted copy is replaced
 
                 await this.firmwareFileOperations.RenameFirmwareFileAsync(tempPath, Path.GetFileName(firmwarePath));
             }

@@ -121,14 +121,14 @@ namespace CameraCompanion.SetupWizard.InstallCameras.Private
                     await this.skipAcaWizardInstallation.SetSkipWizardParameterAsync(camera);
                     await this.audioInstallation.InstallAudioAsync(camerasSameSerial);
                     await this.statusInstallation.InstallStatusAsync(camerasSameSerial);
-                    await this.diskInstallation.InstallDisksAsync(camerasSameSerial, password);
+                    await this.diskInstallation.InstallDisksAsync(camerasSameSerial, password, CancellationToken.None);
                     // CameraConfiguration is reported only after disks are installed, just before
                     // the ACAP step; if an earlier step throws, the callback jumps straight to
                     // Done.
                     ReportStatusForCameras(camerasSameSerial, reportStatus, InstallationStatus.CameraConfiguration);
-                    await this.acapInstallationService.InstallAcapsAsync(camerasSameSerial, password);
-                    await this.streamProfileActionRuleInstallation.InstallAsync(camerasSameSerial);
-                    await this.existingShareInstallation.TryConvertStorageAsync(camerasSameSerial);
+                    await this.acapInstallationService.InstallAcapsAsync(camerasSameSerial, password, CancellationToken.None);
+                    await this.streamProfileActionRuleInstallation.InstallAsync(camerasSameSerial, CancellationToken.None);
+                    await this.existingShareInstallation.TryConvertStorageAsync(camerasSameSerial, CancellationToken.None);
 
                     // ToList fixes the results when they are returned, so the Select is not run
                     // again each time the caller enumerates them.
