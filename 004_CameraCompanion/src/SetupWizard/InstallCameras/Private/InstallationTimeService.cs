@@ -88,7 +88,7 @@ namespace CameraCompanion.SetupWizard.InstallCameras.Private
 
             try
             {
-                var timeInfo = await this.nvrDateTimeClientWrapper.GetDateTimeAsync(recorder);
+                var timeInfo = await this.nvrDateTimeClientWrapper.GetDateTimeAsync(recorder, System.Threading.CancellationToken.None);
                 // The recorder's value is marked as local time so later code treats it like the
                 // PC's local time.
                 var result = DateTime.SpecifyKind(timeInfo.DateTime, DateTimeKind.Local);

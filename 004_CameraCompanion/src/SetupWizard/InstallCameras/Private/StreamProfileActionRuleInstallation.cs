@@ -181,7 +181,7 @@ namespace CameraCompanion.SetupWizard.InstallCameras.Private
             try
             {
                 // Create user required for connecting the recorder to the camera
-                await deviceUserService.AddOrUpdateUserAsync(installCamera.ToDevice(), streamStorageInfo.Credential, Axis.Vapix.Users.UserGroup.Admin, ct);
+                await deviceUserService.AddOrUpdateUserAsync(installCamera.ToDevice(), streamStorageInfo.Credential, Axis.Vapix.UserGroup.Admin, ct);
 
                 // Enable event capability for all children devices
                 await nvrEventConfigurationService.EnableEventsAsync(nvrDevice, installCamera.SerialNumber, ct);
@@ -199,7 +199,7 @@ namespace CameraCompanion.SetupWizard.InstallCameras.Private
                     // Only the recorded video provider is replaced; the rest of the cached
                     // connection info is kept through With.
                     deviceConnectionInfoCache.AddOrUpdate(
-                        deviceConnectionInfo.With(recordedVideoProvider: new RecordedVideoProviderInfo(nvrDevice.SerialNumber)));
+                        deviceConnectionInfo.With(externalDeviceInfo: new RecordedVideoProviderInfo(nvrDevice.SerialNumber)));
                 }
 
                 // Stream profiles needs to be on the nvr also, (not only distributed to actual children cameras)
@@ -417,7 +417,7 @@ namespace CameraCompanion.SetupWizard.InstallCameras.Private
             var isEnabled = featureToggleService.ContinuousLowIsEnabled && !camera.IsMultiplePortDevice;
 
             if (isEnabled)
-                isEnabled = await zipStreamClient.IsZipStreamSupportedAsync(camera, Axis.Vapix.Param.UserGroup.Operator, ct);
+                isEnabled = await zipStreamClient.IsZipStreamSupportedAsync(camera, Axis.Vapix.UserGroup.Operator, ct);
 
             return isEnabled;
         }

@@ -1,5 +1,4 @@
 using CameraCompanion.Sites.Access.Password;
-using Common.Account;
 using Axis.Core.Contracts;
 using Axis.Core.Logging;
 using Axis.UI.Mvvm;

@@ -14,7 +14,6 @@ using CameraCompanion.Devices.NetworkSettings;
 using CameraCompanion.Devices.NetworkSettings.NetworkAddress;
 using CameraCompanion.Devices.ProductInfo;
 using CameraCompanion.Devices.Storage.Disks;
-using CameraCompanion.Devices.Storage.Nvr;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Exceptions;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Info;
