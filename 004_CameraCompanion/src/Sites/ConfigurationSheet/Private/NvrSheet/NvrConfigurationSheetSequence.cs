@@ -23,6 +23,8 @@ using CameraCompanion.Wrappers.Vapix.Addon;
 using CameraCompanion.Wrappers.Vapix.Application;
 using CameraCompanion.Wrappers.Vapix.Nvr.Poe;
 using Addon = Axis.Vapix.Addon.Addon;
+using NvrException = CameraCompanion.Devices.Storage.NetworkStorage.Nvr.NvrException;
+using NvrNoContactException = CameraCompanion.Devices.Storage.NetworkStorage.Nvr.NvrNoContactException;
 
 namespace CameraCompanion.Sites.ConfigurationSheet.Private.NvrSheet
 {
@@ -86,10 +88,10 @@ namespace CameraCompanion.Sites.ConfigurationSheet.Private.NvrSheet
         /// </summary>
         public async Task<NvrConfigurationData> GetConfigurationDataAsync(Device device, CancellationToken ct)
         {
-            var connectivityResult = await _connectivityService.TryConnectSilentAsync(device);
-            // Anything but Connected counts as unreachable; going on would send every request
+            var connectivityResult = await _connectivityService.CheckConnectivityAsync(ProductType.PritaRo, device, ct);
+            // Anything but Ok counts as unreachable; going on would send every request
             // below to a device that cannot answer.
-            if (connectivityResult != ConnectivityResult.Connected)
+            if (connectivityResult != ConnectivityResult.Ok)
             {
                 Log.Warn($"Cannot fetch NVR configuration data. Device {device} disconnected");
                 return await CreateEmptyNvrConfigurationDataAsync(device);
@@ -120,8 +122,8 @@ namespace CameraCompanion.Sites.ConfigurationSheet.Private.NvrSheet
                 modelFullName,
                 firmwareVersion,
                 directlyConnectedDevices,
-                ipv6Info.Status,
-                ipv6Info.Address,
+                ipv6Info.Ipv6Status,
+                ipv6Info.Ipv6Address,
                 nvrIpv4InfoConfigurationData,
                 dataRetrievalTimestamp,
                 nvrCapabilitiesInfo,
