@@ -54,7 +54,7 @@ namespace CameraCompanion.Sites.Access.User.Private.CameraUsers.Private
             var connectionInfo = await connectionInfoProvider.CreateAsync(device);
             // The user list is fetched once here and shared by both account lookups, so the two
             // lookups see the same snapshot.
-            var users = await usersClientWrapper.ListAllUsersAsync(device);
+            var users = await usersClientWrapper.ListAllUsersAsync(device, System.Threading.CancellationToken.None);
             var operatorAccountInfo = await CreateAccountInfoAsync(connectionInfo, operatorUserName.Value, users);
             var viewerAccountInfo = await CreateAccountInfoAsync(connectionInfo, viewerUserName.Value, users);
 
@@ -102,7 +102,7 @@ namespace CameraCompanion.Sites.Access.User.Private.CameraUsers.Private
       {
          // The same user object serves both add and update, so an update also resets the password,
          // the PTZ flag and the comment.
-         var user = new VapixUser(userName, Axis.Vapix.Users.UserGroup.User, hasPtzAccess, newPassword, userComment, PrimaryUserGroup.None);
+         var user = new VapixUser(userName, Axis.Vapix.UserGroup.User, hasPtzAccess, newPassword, userComment, PrimaryUserGroup.None);
 
          try
          {
@@ -122,15 +122,15 @@ namespace CameraCompanion.Sites.Access.User.Private.CameraUsers.Private
          // Picks add or update by checking the current list first. If the account appears or
          // disappears between the check and the write, the write raises a camera error and the
          // caller reports false.
-         bool userExists = (await usersClientWrapper.ListAllUsersAsync(device)).FirstOrDefault(u => u.Name == userName) != null;
+         bool userExists = (await usersClientWrapper.ListAllUsersAsync(device, System.Threading.CancellationToken.None)).FirstOrDefault(u => u.Name == userName) != null;
          if (!userExists)
          {
-            await usersClientWrapper.AddUserAsync(device, user);
+            await usersClientWrapper.AddUserAsync(device, user, System.Threading.CancellationToken.None);
             Log.Info($"Added user '{userName}' on device: {device}");
          }
          else
          {
-            await usersClientWrapper.UpdateUserAsync(device, user);
+            await usersClientWrapper.UpdateUserAsync(device, user, System.Threading.CancellationToken.None);
             Log.Info($"Updated user '{userName}' on device: {device}");
          }
       }
@@ -152,10 +152,10 @@ namespace CameraCompanion.Sites.Access.User.Private.CameraUsers.Private
       {
          // A missing account counts as NoSuchUser rather than Failed, so the device is not
          // reported as a failing camera.
-         bool userExists = (await usersClientWrapper.ListAllUsersAsync(device)).Any(u => u.Name == username);
+         bool userExists = (await usersClientWrapper.ListAllUsersAsync(device, System.Threading.CancellationToken.None)).Any(u => u.Name == username);
          if (userExists)
          {
-            await usersClientWrapper.RemoveUserAsync(device, username);
+            await usersClientWrapper.RemoveUserAsync(device, username, System.Threading.CancellationToken.None);
             Log.Info($"Removed user '{username}' on device: {device}");
             return RemoveAccountResult.Succeeded;
          }
@@ -171,7 +171,7 @@ namespace CameraCompanion.Sites.Access.User.Private.CameraUsers.Private
          if (user == null)
             return new AccountInfo(false);
 
-         return new AccountInfo(await HasPasswordAsync(connectionInfo, userName), user.HasPtzPrivileges);
+         return new AccountInfo(await HasPasswordAsync(connectionInfo, userName), user.HasPtzAccess);
       }
 
       /// <summary>
@@ -190,7 +190,7 @@ namespace CameraCompanion.Sites.Access.User.Private.CameraUsers.Private
 
          try
          {
-            await paramClientWrapper.GetParametersAsync(connectionInfo, credentials, Axis.Vapix.Param.UserGroup.User, parameters);
+            await paramClientWrapper.GetParametersAsync(connectionInfo, credentials, Axis.Vapix.UserGroup.User, parameters, System.Threading.CancellationToken.None);
             return false;
          }
          catch (VapixException)
