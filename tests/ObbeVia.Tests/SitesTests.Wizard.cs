@@ -4,15 +4,28 @@ using System.Linq;
 using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
+using Axis.Vapix.Param;
+using Axis.Vapix.Simulation;
+using Axis.Vapix.Users;
 using Axis.Web.FirmwareLegacy;
 using Axis.Web.OAuth;
+using CameraCompanion.Cameras;
+using CameraCompanion.Devices;
 using CameraCompanion.Devices.Cache;
+using CameraCompanion.Devices.DeviceConnection;
+using CameraCompanion.Devices.DeviceConnection.Private;
 using CameraCompanion.Devices.ProductInfo;
 using CameraCompanion.SetupWizard;
+using CameraCompanion.SecurityMode;
+using CameraCompanion.Settings;
 using CameraCompanion.SetupWizard.Finish.Private;
 using CameraCompanion.Sites.Access.Password;
+using CameraCompanion.Sites.Access.User.Private.CameraUsers.Private;
 using CameraCompanion.SignIn.SolmeBex.OAuth.Private;
 using CameraCompanion.SignIn.SolmeBex.Private;
+using CameraCompanion.Wrappers.Vapix.Param;
+using CameraCompanion.Wrappers.Vapix.Users.Private;
+using Common.Settings;
 using Xunit;
 
 namespace ObbeVia.Tests
@@ -53,6 +66,47 @@ namespace ObbeVia.Tests
 
             Assert.Empty(await new FirmwareListService(tokens, new FirmwareService())
                 .GetUpdateableProductsAsync(new[] { Camera("P3245-LVE", "10.12.0") }, CancellationToken.None));
+        }
+
+        [Fact]
+        public async Task SiteAccounts_OperatorAddedWithPassword_IsReportedWithPasswordAndPtzAndRemoved()
+        {
+            SimulatedDevices.Reset();
+            var cache = new DeviceConnectionInfoCache();
+            cache.AddOrUpdate(new DeviceConnectionInfo("ACCC8E000012", "127.0.0.12", new SecurityModeInfo(80, 443, SecurityModePolicies.Http)));
+            var provider = new ConnectionInfoProvider(cache, new DeviceConnectionInfoConverter(null, null, null));
+            var converter = new ToVapixDeviceConverter(new Lazy<IConnectionInfoProvider>(() => provider), null, new UseHttp());
+            var accounts = new AccountService(new UsersClientWrapper(new UsersClient(), converter), Stored(new CameraOperatorUserName()), Stored(new CameraViewerUserName()),
+                                              new ParamClientWrapper(new ParamClient(), converter), provider);
+            var device = new Device("ACCC8E000012", new NetworkCredential("root", "pass"));
+
+            Assert.True(await accounts.AddOrUpdateOperatorAccountAsync(device, "operator-pw", true));
+            var states = await accounts.GetAccountStatesAsync(device);
+
+            Assert.False(states.HasError);
+            Assert.True(states.Operator.Exists && states.Operator.HasPassword && states.Operator.CanUsePtz);
+            Assert.False(states.Viewer.Exists);
+            Assert.Equal(RemoveAccountResult.Succeeded, await accounts.RemoveOperatorAccounts(new[] { device })[device]);
+            Assert.Equal(RemoveAccountResult.NoSuchUser, await accounts.RemoveOperatorAccounts(new[] { device })[device]);
+            SimulatedDevices.Reset();
+        }
+
+        private static T Stored<T>(T setting) where T : ISetting
+        {
+            setting.SetSettingsService(new Store());
+            return setting;
+        }
+
+        private sealed class UseHttp : ApplicationSetting<bool>, IUseHttpSetting
+        {
+            public UseHttp() : base(false) => SetSettingsService(new Store());
+        }
+
+        private sealed class Store : ISettingsService
+        {
+            public T ReadSetting<T>(IReadSetting<T> setting, T defaultValue) => defaultValue;
+
+            public void WriteSetting<T>(IReadSetting<T> setting, T value) { }
         }
 
         private static WizardCamera Camera(string model, string firmware)
