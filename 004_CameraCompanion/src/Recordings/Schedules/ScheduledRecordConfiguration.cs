@@ -52,5 +52,7 @@ namespace CameraCompanion.Recordings.Schedules
         public IEnumerable<EventDescription> ConditionDescriptions { get; }
 
         public RecordingGroupId? RecordingGroupId { get; }
+
+        public ScheduledRecordConfiguration With(string storageId) => new ScheduledRecordConfiguration(RecordingType, storageId, IsEnabled, StreamProfileName, ActiveScheduleIds, PreBuffer, PostBuffer, ConditionDescriptions, RecordingGroupId);
     }
 }
