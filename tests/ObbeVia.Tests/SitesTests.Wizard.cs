@@ -19,6 +19,7 @@ using CameraCompanion.SetupWizard;
 using CameraCompanion.SecurityMode;
 using CameraCompanion.Settings;
 using CameraCompanion.SetupWizard.Finish.Private;
+using CameraCompanion.SetupWizard.InstallCameras.Private;
 using CameraCompanion.Sites.Access.Password;
 using CameraCompanion.Sites.Access.User.Private.CameraUsers.Private;
 using CameraCompanion.SignIn.SolmeBex.OAuth.Private;
@@ -73,9 +74,8 @@ namespace ObbeVia.Tests
         {
             SimulatedDevices.Reset();
             var cache = new DeviceConnectionInfoCache();
-            cache.AddOrUpdate(new DeviceConnectionInfo("ACCC8E000012", "127.0.0.12", new SecurityModeInfo(80, 443, SecurityModePolicies.Http)));
+            var converter = Converter(cache);
             var provider = new ConnectionInfoProvider(cache, new DeviceConnectionInfoConverter(null, null, null));
-            var converter = new ToVapixDeviceConverter(new Lazy<IConnectionInfoProvider>(() => provider), null, new UseHttp());
             var accounts = new AccountService(new UsersClientWrapper(new UsersClient(), converter), Stored(new CameraOperatorUserName()), Stored(new CameraViewerUserName()),
                                               new ParamClientWrapper(new ParamClient(), converter), provider);
             var device = new Device("ACCC8E000012", new NetworkCredential("root", "pass"));
@@ -89,6 +89,38 @@ namespace ObbeVia.Tests
             Assert.Equal(RemoveAccountResult.Succeeded, await accounts.RemoveOperatorAccounts(new[] { device })[device]);
             Assert.Equal(RemoveAccountResult.NoSuchUser, await accounts.RemoveOperatorAccounts(new[] { device })[device]);
             SimulatedDevices.Reset();
+        }
+
+        [Fact]
+        public async Task Install_Dns_StaticCameraKeepsTheServersInUse_AndDhcpCameraIsLeftAlone()
+        {
+            SimulatedDevices.Reset();
+            var simulated = SimulatedDevices.TryFind("127.0.0.12");
+            simulated.SetParameter("Network.Resolver.ObtainFromDHCP", "no");
+            simulated.SetParameter("Network.Resolver.NameServer1", "127.0.0.53");
+            simulated.SetParameter("Network.DNSServer1", "");
+            simulated.SetParameter("Network.DNSServer2", "");
+            var dns = new DnsInstallation(new ParamClientWrapper(new ParamClient(), Converter()));
+            var camera = new CameraCompanion.SetupWizard.InstallCameras.InstallCamera(
+                new WizardCamera("Entrance", "ACCC8E000012", new NetworkCredential("root", "pass"), 0, "P3245-LVE", false, false, 1, "10.12.0",
+                                 "127.0.0.12", new DeviceCapabilities(), ProductType.Camera, false), null);
+
+            await dns.InstallDnsAsync(camera);
+            Assert.Equal("127.0.0.53", simulated.GetParameter("Network.DNSServer1"));
+
+            simulated.SetParameter("Network.Resolver.ObtainFromDHCP", "yes");
+            simulated.SetParameter("Network.DNSServer1", "");
+            await dns.InstallDnsAsync(camera);
+            Assert.Equal("", simulated.GetParameter("Network.DNSServer1"));
+            SimulatedDevices.Reset();
+        }
+
+        private static ToVapixDeviceConverter Converter(DeviceConnectionInfoCache cache = null)
+        {
+            cache = cache ?? new DeviceConnectionInfoCache();
+            cache.AddOrUpdate(new DeviceConnectionInfo("ACCC8E000012", "127.0.0.12", new SecurityModeInfo(80, 443, SecurityModePolicies.Http)));
+            var provider = new ConnectionInfoProvider(cache, new DeviceConnectionInfoConverter(null, null, null));
+            return new ToVapixDeviceConverter(new Lazy<IConnectionInfoProvider>(() => provider), null, new UseHttp());
         }
 
         private static T Stored<T>(T setting) where T : ISetting
