@@ -13,6 +13,7 @@ using CameraCompanion.Cameras.AddCameras;
 using CameraCompanion.Devices;
 using CameraCompanion.Devices.Firmware;
 using CameraCompanion.Devices.Firmware.Nvr;
+using CameraCompanion.Devices.Firmware.Private;
 using WizardFirmwareUpgradeNvr = CameraCompanion.Devices.Firmware.Nvr.WizardFirmwareUpgradeNvr;
 using CameraCompanion.Devices.ProductInfo;
 using CameraCompanion.Devices.Restart;
@@ -376,7 +377,7 @@ namespace CameraCompanion.SetupWizard.InstallCameras.Private
                 await this.fileSystemOperations.CopyFileAsync(
                         bundledFirmwareInfo.DownloadFirmwarePath,
                         tempPath,
-                        copyMetaData: false);
+                        overwrite: true); // a ".part" file left by an interrupted copy is replaced
 
                 await this.firmwareFileOperations.RenameFirmwareFileAsync(tempPath, Path.GetFileName(firmwarePath));
             }
