@@ -33,7 +33,7 @@ namespace CameraCompanion.Configuration.Private.Cameras
         private readonly ICameraSelectionService cameraSelectionService;
         private readonly ICacheRefreshService cacheRefreshService;
         private readonly IViewService viewService;
-        private readonly Func<IRemoveCameraDialogViewModel> removeCameraDialogViewModelProvider;
+        private readonly Func<RemovableCamera, IRemoveCameraDialogViewModel> removeCameraDialogViewModelProvider;
         private readonly Func<IAddCamerasDialogViewModel> addCamerasDialogViewModelProvider;
 
         public CameraSettingsControlViewModel(
@@ -43,7 +43,7 @@ namespace CameraCompanion.Configuration.Private.Cameras
             ICameraSelectionService cameraSelectionService,
             ICacheRefreshService cacheRefreshService,
             IViewService viewService,
-            Func<IRemoveCameraDialogViewModel> removeCameraDialogViewModelProvider,
+            Func<RemovableCamera, IRemoveCameraDialogViewModel> removeCameraDialogViewModelProvider,
             Func<IAddCamerasDialogViewModel> addCamerasDialogViewModelProvider,
             ISchedulerProvider schedulerProvider)
         {
@@ -175,8 +175,8 @@ namespace CameraCompanion.Configuration.Private.Cameras
         private void RemoveSelectedCamera()
         {
             Log.Info("ControlEvent - Remove camera {0}", SelectedCamera.Camera);
-            // The dialog reads the selected camera from this view model and removes it on OK.
-            viewService.ShowDialog<RemoveCameraDialog>(this, removeCameraDialogViewModelProvider());
+            // The dialog gets a snapshot of the selected camera and removes it on OK.
+            viewService.ShowDialog<RemoveCameraDialog>(this, removeCameraDialogViewModelProvider(Private.Convert.To(SelectedCamera)));
         }
 
         private Task RefreshCamerasAsync()

@@ -72,7 +72,7 @@ namespace CameraCompanion.Configuration.Private.Cameras.Private.RemoveCameras
         {
             // The NAS is validated against the host extracted from the share path, not against the
             // full path.
-            return this.nasService.ValidateCredentialsAsync(credentials, Convert.ToHost(networkSharePath), ct);
+            return this.nasService.ValidateCredentialsAsync(credentials, Private.Convert.ToHost(networkSharePath), ct);
         }
 
         /// <inheritdoc />
