@@ -9,7 +9,7 @@ namespace Axis.Vapix.Nvr.ExternalDevice
     using System.Threading.Tasks;
     using Axis.Vapix.Nvr.Storage;
 
-    public class ExternalDeviceClientV2 : IExternalDeviceClientV2
+    public partial class ExternalDeviceClientV2 : IExternalDeviceClientV2
     {
         public async Task CreateDeviceAsync(VapixDevice device, CreateExternalDeviceRequest request, CancellationToken ct)
         {

@@ -5,7 +5,7 @@ namespace Axis.Vapix.Nvr.ExternalDevice
     using System.Threading;
     using System.Threading.Tasks;
 
-    public interface IExternalDeviceClientV2
+    public partial interface IExternalDeviceClientV2
     {
         Task CreateDeviceAsync(VapixDevice device, CreateExternalDeviceRequest request, CancellationToken ct);
 

@@ -16,6 +16,7 @@ using CameraCompanion.Devices.Storage.NetworkStorage.Nvr;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Exceptions;
 using NvrException = CameraCompanion.Devices.Storage.NetworkStorage.Nvr.NvrException;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Info;
+using AccessibleDeviceNvrInfo = CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Info.AccessibleDeviceNvrInfo;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage;
 using Common.Net;
 using Axis.Vapix;

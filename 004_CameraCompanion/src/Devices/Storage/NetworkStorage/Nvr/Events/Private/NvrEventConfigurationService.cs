@@ -4,8 +4,6 @@ using Axis.Vapix;
 using CameraCompanion.Devices.Api;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Exceptions;
 using CameraCompanion.Wrappers.Vapix.Nvr.Event;
-using CameraCompanion.Wrappers.Vapix.Recordings;
-using CameraCompanion.Wrappers.Vapix.Recordings.Storage;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;

@@ -1,6 +1,6 @@
 using Axis.Core.Logging;
 using Axis.Vapix.Recordings.Storage;
-using Axis.Vapix.Remotes.Limited.Storage.Models;
+using CameraCompanion.Devices.Storage.Nvr;
 using ByteSizeLib;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Info;
 using CameraCompanion.Wrappers.Vapix.Nvr.Storage;
