@@ -104,7 +104,7 @@ namespace Axis.Vapix.Param
         public Task<ParameterTree> GetParameterDefinitionsAsync(VapixDevice device, UserGroup userGroup, IReadOnlyList<string> parameters, CancellationToken ct)
         {
             var simulated = SimulatedDevices.Authorize(device, UserGroup.Viewer);
-            var definitions = simulated.GetParameters(parameters).Select(p => ParameterDefinition.FromValue(p.Key, p.Value)).ToList();
+            var definitions = simulated.GetParameters(parameters).Select(p => ParameterDefinition.FromValue(p.Key, p.Value, simulated.GetParameterOptions(p.Key))).ToList();
             return Task.FromResult(new ParameterTree(simulated.Firmware, definitions));
         }
     }

@@ -3,6 +3,6 @@ namespace Axis.Vapix.Param.ParameterDefinitions
 {
     public partial class ParameterDefinition
     {
-        public string FullName => Name;
+        public override string FullName => Name;
     }
 }

@@ -65,13 +65,13 @@ namespace Axis.Vapix.Param.ParameterDefinitions
         public int IntValue => int.Parse(Value);
     }
 
-    public class BoolParameter : ParameterDefinition
+    public partial class BoolParameter : ParameterDefinition
     {
         public BoolParameter(string name, string value)
             : base(name, value)
         {
         }
 
-        public bool BoolValue => Value == "yes";
+        public bool BoolValue => base.Value == "yes";
     }
 }

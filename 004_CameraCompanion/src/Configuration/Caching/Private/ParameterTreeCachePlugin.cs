@@ -6,6 +6,7 @@ using Axis.Core.Contracts;
 using Axis.Core.Logging;
 using Axis.Vapix;
 using Axis.Vapix.Param.ParameterDefinitions;
+using Parameter = Axis.Core.Contracts.Parameter;
 using Common.FeatureToggling;
 using CameraCompanion.Cameras;
 using CameraCompanion.Devices.Parameters;

@@ -25,6 +25,7 @@ using Axis.Vapix.Parameters.Properties;
 using Axis.Vapix.VideoOutput;
 using Axis.Web.FirmwareLegacy;
 using Common.Settings;
+using Parameter = Axis.Vapix.Param.ParameterDefinitions.Parameter;
 
 namespace CameraCompanion.SetupWizard.InstallCameras.Private.HdmiCaptureMode
 {
@@ -91,7 +92,7 @@ namespace CameraCompanion.SetupWizard.InstallCameras.Private.HdmiCaptureMode
         /// </summary>
         public Task SetHdmiCaptureModeIfSupportedAsync(InstallCamera camera)
         {
-            Parameter.RequiresNotNull(camera);
+            Axis.Core.Contracts.Parameter.RequiresNotNull(camera);
 
             return Log.Context(async () =>
             {

@@ -3,6 +3,7 @@ namespace CameraCompanion.Cameras.ImageSettings.Private.Groups.Appearance
     using Axis.Core.Contracts;
     using Axis.Vapix;
     using Axis.Vapix.Param.ParameterDefinitions;
+    using Parameter = Axis.Core.Contracts.Parameter;
 
     using CameraCompanion.Cameras.ImageSettings.Private.GroupInfo;
 

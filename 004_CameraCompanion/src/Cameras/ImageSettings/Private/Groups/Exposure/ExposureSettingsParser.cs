@@ -4,6 +4,7 @@ using System.Linq;
 using Axis.Core.Contracts;
 using Axis.Vapix;
 using Axis.Vapix.Param.ParameterDefinitions;
+using Parameter = Axis.Core.Contracts.Parameter;
 using CameraCompanion.Cameras.ImageSettings.Private.GroupInfo;
 using CameraCompanion.Cameras.ImageSettings.Private.SettingTypes;
 
