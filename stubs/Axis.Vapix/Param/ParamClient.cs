@@ -99,7 +99,7 @@ namespace Axis.Vapix.Param
         }
 
         public Task<ParameterTree> GetParameterDefinitionsAsync(VapixDevice device, UserGroup userGroup, string filter, CancellationToken ct)
-            => GetParameterDefinitionsAsync(device, userGroup, string.IsNullOrEmpty(filter) ? new List<string>() : new List<string> { filter }, ct);
+            => GetParameterDefinitionsAsync(device, userGroup, string.IsNullOrEmpty(filter) ? new List<string>() : filter.Split(',').ToList(), ct); // a filter lists names or groups, comma-separated
 
         public Task<ParameterTree> GetParameterDefinitionsAsync(VapixDevice device, UserGroup userGroup, IReadOnlyList<string> parameters, CancellationToken ct)
         {
