@@ -4,7 +4,7 @@ namespace Axis.Vapix.Param.ParameterDefinitions
     using System.Collections.Generic;
     using System.Linq;
 
-    public class EnumParameter : ParameterDefinition
+    public class EnumParameter : StringParameter
     {
         public EnumParameter()
             : this(null, null, new List<KeyValuePair<string, string>>())

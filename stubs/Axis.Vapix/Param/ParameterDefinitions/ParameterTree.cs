@@ -55,14 +55,14 @@ namespace Axis.Vapix.Param.ParameterDefinitions
         }
     }
 
-    public class IntegerParameter : ParameterDefinition
+    public partial class IntegerParameter : ParameterDefinition
     {
         public IntegerParameter(string name, string value)
             : base(name, value)
         {
         }
 
-        public int IntValue => int.Parse(Value);
+        public int IntValue => int.Parse(base.Value);
     }
 
     public partial class BoolParameter : ParameterDefinition

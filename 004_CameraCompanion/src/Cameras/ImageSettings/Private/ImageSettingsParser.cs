@@ -1,5 +1,6 @@
 using Axis.Core.Contracts;
 using Axis.Vapix.Param.ParameterDefinitions;
+using Parameter = Axis.Vapix.Param.ParameterDefinitions.Parameter;
 using CameraCompanion.Cameras.ImageSettings.Private.SettingTypes;
 using Common.Extensions;
 using System;
