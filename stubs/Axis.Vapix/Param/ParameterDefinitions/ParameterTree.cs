@@ -7,21 +7,23 @@ namespace Axis.Vapix.Param.ParameterDefinitions
 
     public class ParameterTree
     {
-        private readonly IReadOnlyList<ParameterDefinition> definitions;
+        // The definitions are kept as a tree (RootNode): nodes grafted in later are found by Parameters too.
 
         public ParameterTree(string firmwareVersion, IEnumerable<ParameterDefinition> definitions)
         {
             FirmwareVersion = firmwareVersion;
-            this.definitions = definitions.ToList();
+            RootNode = Node.Build(definitions);
         }
+
+        public Node RootNode { get; }
 
         public string FirmwareVersion { get; }
 
         /// <summary>The definitions whose names equal or start with <paramref name="nameOrGroup"/>; all when it is null.</summary>
         public IEnumerable<ParameterDefinition> Parameters(string nameOrGroup = null)
             => nameOrGroup == null
-                ? definitions
-                : definitions.Where(d => d.Name.Equals(nameOrGroup, StringComparison.OrdinalIgnoreCase) || d.Name.StartsWith(nameOrGroup + ".", StringComparison.OrdinalIgnoreCase));
+                ? RootNode.Definitions()
+                : RootNode.Definitions().Where(d => d.Name.Equals(nameOrGroup, StringComparison.OrdinalIgnoreCase) || d.Name.StartsWith(nameOrGroup + ".", StringComparison.OrdinalIgnoreCase));
     }
 
     public partial class ParameterDefinition
