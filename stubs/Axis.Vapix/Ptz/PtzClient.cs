@@ -26,7 +26,13 @@ namespace Axis.Vapix.Ptz
         {
             var device = SimulatedDevices.Authorize(videoSource);
             var prefix = Prefix("Position", videoSource);
-            return Task.FromResult(new PtzPosition(Read(device, prefix + "Pan"), Read(device, prefix + "Tilt"), (int)Read(device, prefix + "Zoom")));
+            var focus = device.GetParameter(prefix + "Focus");
+            var autofocus = device.GetParameter(prefix + "Autofocus");
+            return Task.FromResult(new PtzPosition(Read(device, prefix + "Pan"), Read(device, prefix + "Tilt"), (int)Read(device, prefix + "Zoom"))
+            {
+                Focus = focus == null ? (int?)null : (int)Read(device, prefix + "Focus"),
+                Autofocus = autofocus == null ? (bool?)null : autofocus == "on" || autofocus == "yes",
+            });
         }
 
         public Task CenterAsync(VapixVideoSource videoSource, PtzCenterCoordinates centerCoordinates, CancellationToken ct = default)

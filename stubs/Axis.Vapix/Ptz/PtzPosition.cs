@@ -1,7 +1,7 @@
 // Stand-in for the maker's Axis.Vapix PTZ API: the position of a video source (degrees, zoom steps).
 namespace Axis.Vapix.Ptz
 {
-    public class PtzPosition
+    public partial class PtzPosition
     {
         public PtzPosition(double pan, double tilt, int zoom)
         {
