@@ -99,12 +99,12 @@ namespace Axis.Vapix.Param
         }
 
         public Task<ParameterTree> GetParameterDefinitionsAsync(VapixDevice device, UserGroup userGroup, string filter, CancellationToken ct)
-            => GetParameterDefinitionsAsync(device, userGroup, string.IsNullOrEmpty(filter) ? new List<string>() : new List<string> { filter }, ct);
+            => GetParameterDefinitionsAsync(device, userGroup, string.IsNullOrEmpty(filter) ? new List<string>() : filter.Split(',').ToList(), ct); // a filter lists names or groups, comma-separated
 
         public Task<ParameterTree> GetParameterDefinitionsAsync(VapixDevice device, UserGroup userGroup, IReadOnlyList<string> parameters, CancellationToken ct)
         {
             var simulated = SimulatedDevices.Authorize(device, UserGroup.Viewer);
-            var definitions = simulated.GetParameters(parameters).Select(p => ParameterDefinition.FromValue(p.Key, p.Value)).ToList();
+            var definitions = simulated.GetParameters(parameters).Select(p => ParameterDefinition.FromValue(p.Key, p.Value, simulated.GetParameterOptions(p.Key))).ToList();
             return Task.FromResult(new ParameterTree(simulated.Firmware, definitions));
         }
     }
