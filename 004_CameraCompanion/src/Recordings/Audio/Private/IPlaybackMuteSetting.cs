@@ -1,11 +1,11 @@
-using Common.Settings;
+using CameraCompanion.Media.Audio.Volume;
 
 namespace CameraCompanion.Recordings.Audio.Private
 {
     /// <summary>
     /// Setting kept by <c>Settings.PlaybackMute</c>.
     /// </summary>
-    internal interface IPlaybackMuteSetting : IReadWriteSetting<bool>
+    internal interface IPlaybackMuteSetting : IMuteSetting
     {
     }
 }

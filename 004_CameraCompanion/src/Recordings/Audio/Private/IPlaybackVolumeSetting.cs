@@ -1,11 +1,11 @@
-using Common.Settings;
+using CameraCompanion.Media.Audio.Volume;
 
 namespace CameraCompanion.Recordings.Audio.Private
 {
     /// <summary>
     /// Setting kept by <c>Settings.PlaybackVolume</c>.
     /// </summary>
-    internal interface IPlaybackVolumeSetting : IReadWriteSetting<int>
+    internal interface IPlaybackVolumeSetting : IVolumeSetting
     {
     }
 }
