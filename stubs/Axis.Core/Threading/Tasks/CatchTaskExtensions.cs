@@ -13,7 +13,7 @@ namespace System
         }
     }
 
-    public class TaskCatch
+    public partial class TaskCatch
     {
         private readonly Task task;
 

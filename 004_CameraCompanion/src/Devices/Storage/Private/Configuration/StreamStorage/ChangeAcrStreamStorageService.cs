@@ -89,7 +89,7 @@ namespace CameraCompanion.Devices.Storage.Private.Configuration.StreamStorage
 						await CheckCameraConnectivityAsync(camera, ct);
 						// Rules are read before the uninstall so they can be handed back to the
 						// install of the new storage.
-						var actionRules = await actionRuleService.ListAllRecordingActionRulesOnDeviceAsync(wizardCamera, ct);
+						var actionRules = await actionRuleService.ListAllRecordingActionRulesOnDeviceAsync(wizardCamera.ToDevice(), wizardCamera.SerialNumber, ct);
 
 						// Order matters: old storage is removed, new storage is created on the
 						// recorder, the tunnel is refreshed, then the camera is pointed at the new
