@@ -12,5 +12,7 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.OneClickNas
         Task<NasCommunicationResult> ValidateCredentialsAsync(NetworkCredential credentials, string host, CancellationToken ct);
 
         Task<string> GetDefaultUserNameAsync(string host, CancellationToken ct);
+
+        Task<bool> IsAutoConfigurableNasAsync(string host, CancellationToken ct);
     }
 }
