@@ -15,7 +15,7 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Private.DateTime
         /// <summary>
         /// The time zone and the daylight saving flag are set together in a single call.
         /// </summary>
-        Task SetTimeZoneAndDayLightSavingAsync(
+        Task SetTimeZoneAndDaylightSavingAsync(
             Device device,
             string timeZone,
             bool isDaylightSavingEnabled,
