@@ -4,6 +4,7 @@ namespace Axis.Vapix.Recordings.Storage
     public enum RecordingStorageResult
     {
         Success,
+        OK = Success,
         NotFound,
         Failed,
     }

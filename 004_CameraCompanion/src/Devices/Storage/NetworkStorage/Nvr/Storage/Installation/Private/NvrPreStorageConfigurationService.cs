@@ -50,7 +50,7 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Installatio
 			device.RequiresNotNull();
 			// IPv6 preparation runs before the time setting, one after the other on each NVR; if
 			// it throws, the time is not set.
-			await this.nvrIpv6InstallationService.PrepareNvrForIpv6StorageAsync(device);
+			await this.nvrIpv6InstallationService.PrepareNvrForIpv6StorageAsync(device, CancellationToken.None);
 			// Uses CancellationToken.None, so this step cannot be cancelled once it starts.
 			await this.nvrDateTimeInstallationService.SetDateTimeAsync(device, CancellationToken.None);
 		}
