@@ -3,7 +3,7 @@ using CameraCompanion.RemoteAccess;
 using Axis.Core.Contracts;
 using Axis.UI.Mvvm;
 using System;
-using CameraCompanion.LogOut;
+using CameraCompanion.LogIn;
 using System.Windows;
 
 namespace CameraCompanion.LogIn.Private

@@ -13,8 +13,10 @@ namespace CameraCompanion.SetupWizard.InstallCameras.Private
     using Axis.Core.Threading;
     using Axis.Vapix;
     using Axis.Vapix.Parameters;
+    using Axis.Vapix.Parameters.Time;
     using Devices.TimeSettings;
     using Devices.TimeSettings.Private.Ntp;
+    using IDeviceNtpService = CameraCompanion.Devices.TimeSettings.Private.Ntp.IDeviceNtpService;
 
     /// <summary>
     /// Sets up a camera's clock in a fixed order: manual sync, time zone, start time and NTP
@@ -105,7 +107,7 @@ namespace CameraCompanion.SetupWizard.InstallCameras.Private
         /// </summary>
         private async Task ConfigureNtpAsync(Devices.Device device)
         {
-            var ntpSettings = await this.deviceNtpService.GetNtpSettingsAsync(device);
+            var ntpSettings = await this.deviceNtpService.GetNtpSettingsAsync(device, default);
 
             if (!ntpSettings.IsConfigured || await this.tunnelService.IsTunnelingAsync(device.SerialNumber))
             {
@@ -114,12 +116,12 @@ namespace CameraCompanion.SetupWizard.InstallCameras.Private
                 //see  CC-702
                 var dateTime = await this.installationTimeService.GetInitialDateTimeAsync(device.SerialNumber);
                 Log.Info($"Setting local date and time to {dateTime} on device: {device}");
-                await this.dateClientWrapper.SetLocalDateAndTimeAsync(device, dateTime);
+                await this.dateClientWrapper.SetLocalDateAndTimeAsync(device, dateTime, default);
 
                 Log.Info($"Setting NTP server address on device: {device}");
 
                 // Wait until time or date on client has been set. Configure NTP when time is set to avoid that configuration is turned off. See CC-1450.
-                await this.deviceNtpConfigurationService.SetNtpServerAsync(new[] { device }, this.ntpServerSetting.Value);
+                await this.deviceNtpConfigurationService.SetNtpServerAsync(new[] { device }, this.ntpServerSetting.Value, default);
             }
             else
             {
