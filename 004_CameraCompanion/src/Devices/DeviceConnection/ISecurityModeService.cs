@@ -22,5 +22,7 @@ namespace CameraCompanion.Devices.DeviceConnection
         SecurityModeInfo CreateSecurityModeInfoForLogin(DiscoveredDevice discoveredDevice);
 
         SecurityModeInfo GetRemoteCameraSecurityModeInfo(uint? httpPort = null, uint? httpsPort = null);
+
+        SecurityModeInfo GetNvrSecurityModeInfo(int httpPort);
     }
 }

@@ -72,6 +72,12 @@ namespace CameraCompanion.Devices.DeviceConnection.Private
       return new SecurityModeInfo(httpPort ?? 80, httpsPort ?? 443, SecurityModePolicies.Http);
     }
 
+    public SecurityModeInfo GetNvrSecurityModeInfo(int httpPort)
+    {
+      // Stored recorders keep only their HTTP port; like unknown devices they get HTTPS port 443.
+      return CreateSecurityModeInfo((uint)httpPort, 443);
+    }
+
     private static SecurityModeInfo CreateSecurityModeInfo(uint httpPort, uint httpsPort, SecurityModePolicies? policy = null)
     {
       var secPolicy = policy ?? SecurityModePolicies.HttpAndHttps;
