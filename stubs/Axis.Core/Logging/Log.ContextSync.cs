@@ -1,4 +1,4 @@
-// Stand-in for the maker's Axis.Core logging library: a log context around a synchronous operation with a result.
+// Stand-in for the maker's Axis.Core logging library: a log context around a synchronous operation, with or without a result.
 namespace Axis.Core.Logging
 {
     using System;
@@ -7,6 +7,15 @@ namespace Axis.Core.Logging
 
     public static partial class Log
     {
+        public static void Context(Action operation)
+        {
+            Context(() =>
+            {
+                operation();
+                return true;
+            });
+        }
+
         public static T Context<T>(Func<T> operation)
         {
             var id = Interlocked.Increment(ref contextCounter).ToString(System.Globalization.CultureInfo.InvariantCulture);

@@ -1,4 +1,5 @@
-// Stand-in for the maker's Axis.Core typed task extensions: task.Then(action) runs an action once a task has completed.
+// Stand-in for the maker's Axis.Core typed task extensions: task.Then(action) runs an action once a task has completed
+// (with the task's result, if it has one); a failure passes on and the action is skipped.
 namespace System
 {
     using System.Threading.Tasks;
@@ -9,6 +10,11 @@ namespace System
         {
             await task.ConfigureAwait(false);
             continuation();
+        }
+
+        public static async Task Then<T>(this Task<T> task, Action<T> continuation)
+        {
+            continuation(await task.ConfigureAwait(false));
         }
     }
 }
