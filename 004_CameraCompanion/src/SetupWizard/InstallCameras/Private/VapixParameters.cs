@@ -24,6 +24,12 @@ namespace CameraCompanion.SetupWizard.InstallCameras.Private {
         /// </summary>
         internal const string SyncSourceNtp = "NTP";
         internal const string SyncSourceNone = "None";
+        /// <summary>
+        /// Set to yes during install: the first of these tells the device's web interface that its
+        /// initial setup is done, the second makes the device skip its own setup wizard.
+        /// </summary>
+        internal const string WebGuiInitialSetupDone = "WebGui.InitialSetupDone";
+        internal const string SkipSetupWizard = "System.SkipSetupWizard";
 
     }
 }
