@@ -1,3 +1,4 @@
+using CameraCompanion.Cameras.ImageSettings.Private;
 using CameraCompanion.Cameras.ImageSettings.Private.Groups.PrivacyMask;
 using CameraCompanion.Common.UI.ConsistentDialogs;
 using CameraCompanion.Common.UI;
@@ -16,7 +17,7 @@ namespace CameraCompanion.Cameras.ImageSettings
     /// <summary>
     /// The members of <see cref="CameraCompanion.Cameras.ImageSettings.Private.ImageSettingsDialogViewModel"/> that its callers use.
     /// </summary>
-    public interface IImageSettingsDialogViewModel
+    internal interface IImageSettingsDialogViewModel
     {
         ImageSettingsVideoControlViewModel ImageSettingsVideoControlViewModel { get; }
 

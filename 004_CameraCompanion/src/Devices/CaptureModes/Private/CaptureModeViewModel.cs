@@ -27,8 +27,8 @@ namespace CameraCompanion.Devices.CaptureModes.Private
         {
             // The camera id is read once here, so a view model keeps pointing at the same camera
             // even if the selection changes later.
-            Asserter.Requires(cameraSelectionService.SelectedCamera != null);
-            this.cameraId = cameraSelectionService.SelectedCamera.Value;
+            Asserter.Requires(cameraSelectionService.SelectedCamera != CameraId.None);
+            this.cameraId = cameraSelectionService.SelectedCamera;
             this.captureModeInfoCache = captureModeInfoCache;
             this.selectedCaptureModeSetter = selectedCaptureModeSetter;
         }
