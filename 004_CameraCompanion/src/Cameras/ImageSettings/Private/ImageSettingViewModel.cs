@@ -4,6 +4,7 @@ using Axis.UI.Mvvm.Validation;
 using CameraCompanion.Cameras.ImageSettings.Private.SettingTypes;
 using System.Collections.Specialized;
 using System.Linq.Expressions;
+using System.Threading.Tasks;
 
 namespace CameraCompanion.Cameras.ImageSettings.Private
 {
@@ -60,14 +61,18 @@ namespace CameraCompanion.Cameras.ImageSettings.Private
                 // Demand that Value has been initialized to avoid null reference,
                 // don't update when Value is changed by handler, only by GUI,
                 // and don't update when new value is not valid
-                if (valueHasBeenInitialized && !oldValue.Equals(value) && IsValueValid)
+                if (valueHasBeenInitialized && !Equals(oldValue, value) && IsValueValid)
                 {
+                    var settings = GetCurrentSettingCollection();
                     if (bindableImageSetting != null)
                     {
-                        // Propagates without change tracking so the two bound settings do not keep
-                        // updating each other.
-                        bindableImageSetting.SetValueWithNoChangeTracking(value);
+                        // The bound setting's current value goes to the camera together with this one.
+                        settings.Add(bindableImageSetting.GetCurrentSettingCollection());
                     }
+
+                    // On failure the handler puts the old value back without sending it again.
+                    imageSettingsChangedHandler.HandleImageSettingsChangedAsync(settings, changingRequiresVideoReload,
+                        () => SetValueWithNoChangeTracking(oldValue)).FailOnFaulted();
                 }
             }
         }
@@ -96,15 +101,15 @@ namespace CameraCompanion.Cameras.ImageSettings.Private
             bindableImageSetting = setting;
         }
 
-        /// <summary>
-        /// Builds the name-value pairs to send to the camera from the current, possibly edited,
-        /// Value.
-        /// </summary>
         public void SetValueWithNoChangeTracking(object value)
         {
             Set((TU)value, nameof(Value));
         }
 
+        /// <summary>
+        /// Builds the name-value pairs to send to the camera from the current, possibly edited,
+        /// Value.
+        /// </summary>
         public NameValueCollection GetCurrentSettingCollection()
         {
             return imageSetting.GetSettingsCollection(Value);

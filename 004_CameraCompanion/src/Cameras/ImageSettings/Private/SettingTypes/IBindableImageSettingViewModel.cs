@@ -11,7 +11,7 @@ namespace CameraCompanion.Cameras.ImageSettings.Private.SettingTypes
         NameValueCollection GetCurrentSettingCollection();
 
         /// <summary>
-        /// Takes a value passed on from a bound setting without passing it on again.
+        /// Sets the value without sending it to the camera (puts back a value the camera refused).
         /// </summary>
         void SetValueWithNoChangeTracking(object value);
     }
