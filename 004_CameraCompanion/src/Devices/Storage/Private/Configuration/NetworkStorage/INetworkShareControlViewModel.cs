@@ -15,7 +15,7 @@ namespace CameraCompanion.Devices.Storage.Private.Configuration.NetworkStorage
     /// <summary>
     /// The members of NetworkShareControlViewModel that its callers use.
     /// </summary>
-    internal interface INetworkShareControlViewModel
+    internal interface INetworkShareControlViewModel : IStorageControlViewModel
     {
         IAsyncCommand ConnectNetworkShareCommand { get; }
 

@@ -9,7 +9,7 @@ namespace CameraCompanion.Devices.Storage.Private.Configuration.SDCard
     /// Storage setup contract; the dictionary groups camera ids under each storage configuration
     /// they share.
     /// </summary>
-    internal interface ISDCardStorageControlViewModel : IViewModelBase
+    internal interface ISDCardStorageControlViewModel : IViewModelBase, IStorageControlViewModel
     {
         bool ShouldDisplayInfoMessage { get; }
         IReadOnlyList<ISDCardControlViewModel> SDCardControlViewModels { get; }

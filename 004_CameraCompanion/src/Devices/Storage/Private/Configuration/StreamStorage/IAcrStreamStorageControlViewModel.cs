@@ -27,7 +27,7 @@ namespace CameraCompanion.Devices.Storage.Private.Configuration.StreamStorage
     /// <summary>
     /// The members of AcrStreamStorageControlViewModel that its callers use.
     /// </summary>
-    internal interface IAcrStreamStorageControlViewModel
+    internal interface IAcrStreamStorageControlViewModel : IStorageControlViewModel
     {
         ICommand OpenSelectRecorderDialogCommand { get; }
 

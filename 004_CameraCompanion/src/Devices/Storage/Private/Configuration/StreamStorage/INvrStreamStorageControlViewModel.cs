@@ -21,7 +21,7 @@ namespace CameraCompanion.Devices.Storage.Private.Configuration.StreamStorage
     /// <summary>
     /// The members of NvrStreamStorageControlViewModel that its callers use.
     /// </summary>
-    internal interface INvrStreamStorageControlViewModel
+    internal interface INvrStreamStorageControlViewModel : IStorageControlViewModel
     {
         ICommand OpenSelectRecorderDialogCommand { get; }
 
