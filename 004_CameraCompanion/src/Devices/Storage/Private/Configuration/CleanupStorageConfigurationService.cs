@@ -74,7 +74,7 @@ namespace CameraCompanion.Devices.Storage.Private.Configuration
             {
                 Log.Warn($"Failed to cleanup network share for {camera}. {exception}.");
             }
-            catch (Telvonex.Web.TelvonexWebException exception)
+            catch (Axis.Web.AxisWebException exception)
             {
                 Log.Warn($"Failed to cleanup network share for {camera}. {exception}.");
             }
@@ -102,7 +102,7 @@ namespace CameraCompanion.Devices.Storage.Private.Configuration
             {
                 Log.Warn($"Failed to cleanup network share for {camera}. {exception}.");
             }
-            catch (Telvonex.Web.TelvonexWebException exception)
+            catch (Axis.Web.AxisWebException exception)
             {
                 Log.Warn($"Failed to cleanup network share for {camera}. {exception}.");
             }
@@ -135,7 +135,7 @@ namespace CameraCompanion.Devices.Storage.Private.Configuration
             {
                 Log.Warn($"Failed to cleanup stream storage for {camera}. {exception}.");
             }
-            catch (Telvonex.Web.TelvonexWebException exception)
+            catch (Axis.Web.AxisWebException exception)
             {
                 Log.Warn($"Failed to cleanup stream storage for {camera}. {exception}.");
             }

@@ -12,6 +12,8 @@ namespace CameraCompanion.Devices.Storage.Private.Configuration
     /// </summary>
     internal interface ICameraToDiskAssociationsManager
     {
+        event EventHandler<EventArgs> AssociationsChanged;
+
         void Associate(CameraId cameraId, string diskId);
 
         void Disassociate(CameraId cameraId);

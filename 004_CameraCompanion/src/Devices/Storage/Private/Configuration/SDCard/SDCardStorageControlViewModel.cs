@@ -21,7 +21,7 @@ namespace CameraCompanion.Devices.Storage.Private.Configuration.SDCard
     /// View model for choosing SD cards as recording storage for one camera and every camera that
     /// shares its serial number.
     /// </summary>
-    internal class SDCardStorageControlViewModel : ViewModelBase, ISDCardStorageControlViewModel
+    internal partial class SDCardStorageControlViewModel : ViewModelBase, ISDCardStorageControlViewModel
     {
         private readonly IChangeSDCardStorageService changeSDCardStorageService;
         private readonly ICameraToDiskAssociationsManager cameraToDiskAssociationsManager;

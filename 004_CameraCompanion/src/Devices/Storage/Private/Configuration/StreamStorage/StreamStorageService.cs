@@ -8,7 +8,6 @@ using Axis.Vapix;
 using CameraCompanion.Cameras;
 using CameraCompanion.Configuration;
 using CameraCompanion.Configuration.Caching.Nvr;
-using CameraCompanion.Configuration.Error;
 using CameraCompanion.Devices.ActionRules;
 using CameraCompanion.Devices.Api;
 using CameraCompanion.Devices.Cache;
@@ -25,10 +24,8 @@ using CameraCompanion.Media.StreamProfiles;
 using CameraCompanion.Recordings.RecordedVideoProvider;
 using CameraCompanion.Recordings.RecordingGroups;
 using CameraCompanion.SetupWizard.InstallCameras;
-using CameraCompanion.Storage.StreamStorage;
 using CameraCompanion.Wrappers.Vapix.Nvr.Storage.Volume;
 using ByteSizeLib;
-using CameraCompanion.Storage;
 
 namespace CameraCompanion.Devices.Storage.Private.Configuration.StreamStorage
 {
