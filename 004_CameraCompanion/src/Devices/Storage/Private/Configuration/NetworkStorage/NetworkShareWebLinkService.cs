@@ -7,7 +7,6 @@ using Axis.Core.Contracts;
 using Axis.UI.Mvvm;
 using CameraCompanion.Devices.DeviceConnection;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr;
-using CameraCompanion.Devices.Storage.Private.Configuration.Network.Wizards;
 using CameraCompanion.Properties;
 using CameraCompanion.Sites.Access.Password;
 using Common.OS;

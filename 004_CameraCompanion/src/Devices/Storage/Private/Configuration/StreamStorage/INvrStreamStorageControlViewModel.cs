@@ -12,6 +12,7 @@ using CameraCompanion.Properties;
 using CameraCompanion.Recordings.RecordedVideoProvider;
 using CameraCompanion.SetupWizard;
 using System.Collections.Generic;
+using System.Windows.Input;
 using System.Linq;
 using System.Threading.Tasks;
 using System;

@@ -11,6 +11,7 @@ namespace CameraCompanion.Devices.Storage.Private.Configuration.StreamStorage
     using Devices.Storage.NetworkStorage.Nvr.Events;
     using Devices.Storage.NetworkStorage.Nvr.Storage;
     using Devices.TimeSettings;
+    using Devices.TimeSettings.Private.Ntp;
     using Media.StreamProfiles;
     using Recordings.MotionDetection.VmdLite;
     using System.Collections.Generic;

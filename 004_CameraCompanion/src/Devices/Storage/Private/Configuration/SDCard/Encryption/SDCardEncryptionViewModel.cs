@@ -8,11 +8,6 @@ using CameraCompanion.Cameras;
 using CameraCompanion.Devices.ActionRules;
 using CameraCompanion.Devices.Storage.Disks;
 using CameraCompanion.SetupWizard.InstallCameras;
-using CameraCompanion.UI.Contracts.Private.Validation;
-using CameraCompanion.UI.Contracts.Private.Validation.Filters;
-using CameraCompanion.UI.Framework.Validation;
-using CameraCompanion.UI.Framework.Validation.Common;
-using Common.Disks;
 
 namespace CameraCompanion.Devices.Storage.Private.Configuration.SDCard.Encryption
 {
