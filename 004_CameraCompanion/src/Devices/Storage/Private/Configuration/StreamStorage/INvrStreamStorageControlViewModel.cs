@@ -12,6 +12,7 @@ using CameraCompanion.Properties;
 using CameraCompanion.Recordings.RecordedVideoProvider;
 using CameraCompanion.SetupWizard;
 using System.Collections.Generic;
+using System.Windows.Input;
 using System.Linq;
 using System.Threading.Tasks;
 using System;
@@ -21,7 +22,7 @@ namespace CameraCompanion.Devices.Storage.Private.Configuration.StreamStorage
     /// <summary>
     /// The members of NvrStreamStorageControlViewModel that its callers use.
     /// </summary>
-    internal interface INvrStreamStorageControlViewModel
+    internal interface INvrStreamStorageControlViewModel : IStorageControlViewModel
     {
         ICommand OpenSelectRecorderDialogCommand { get; }
 
