@@ -85,7 +85,7 @@ namespace CloudStandIn
                 var path = context.Request.Url.AbsolutePath.Trim('/').Split('/').Select(Uri.UnescapeDataString).ToArray();
                 lock (sync)
                 {
-                    result = path[0] == "sites" ? Sites(context.Request.HttpMethod, path, context.Request.Headers["Authorization"], body) : Route(context.Request.HttpMethod, path, context.Request.Url.Query.TrimStart('?'), body);
+                    result = path[0] == "sites" ? Sites(context.Request.HttpMethod, path, context.Request.Headers["Authorization"], body) : path[0] == "salt" || path[0] == "notifications" ? Notifications(context.Request.HttpMethod, path, context.Request.Headers["Authorization"], body) : Route(context.Request.HttpMethod, path, context.Request.Url.Query.TrimStart('?'), body);
                 }
             }
             catch (Exception e) when (e is JsonException || e is ArgumentException || e is InvalidCastException)

@@ -10,6 +10,7 @@ namespace Common.FeatureToggling
         public static bool ContinuousLow => false;
         public static bool ImageSettingsFocusZoom => false;
         public static bool NorraRia => false;
+        public static bool ConnectNotifications => false;
         public static bool CaptureMode => false;
 
         /// <summary>

@@ -30,5 +30,10 @@ namespace Common.FeatureToggling
         /// Gets a value indicating whether the NorraRia cloud sites are enabled.
         /// </summary>
         bool NorraRiaIsEnabled { get; }
+
+        /// <summary>
+        /// Gets a value indicating whether cloud push notification topics are set up for installed devices.
+        /// </summary>
+        bool ConnectNotificationsEnabled { get; }
     }
 }

@@ -15,5 +15,7 @@ namespace Common.FeatureToggling.Private
         public bool FrameRateMonitoringEnabled => Features.FrameRateMonitoring;
 
         public bool NorraRiaIsEnabled => Features.NorraRia;
+
+        public bool ConnectNotificationsEnabled => Features.ConnectNotifications;
     }
 }

@@ -8,4 +8,5 @@ namespace CameraCompanion.SetupWizard.InstallCameras;
 public interface IUserInstallation
 {
     Task InstallAdminAndUpdateRootUserAsync(InstallCamera camera, string password);
+    Task InstallNorraRiaUserAsync(InstallCamera camera, System.Security.SecureString password);
 }

@@ -7,7 +7,7 @@ namespace CameraCompanion.Devices.Applications.NorraRiaAgent
     /// <summary>
     /// The members of <see cref="AgentAcapInfoBuilder"/> that its callers use.
     /// </summary>
-    public interface IAgentAcapInfoBuilder
+    internal interface IAgentAcapInfoBuilder : IAcapInfoBuilder
     {
     }
 }

@@ -8,7 +8,7 @@ using CameraCompanion.Sites.Access;
 
 namespace CameraCompanion.SetupWizard.InstallCameras.Private.UserAccount
 {
-    class UserInstallation : IUserInstallation
+    partial class UserInstallation : IUserInstallation
     {
         readonly IDeviceUserAccountService deviceUserAccountService;
 
