@@ -11,7 +11,7 @@ namespace CameraCompanion.Sites.Access.Password
         /// elsewhere.
         /// </summary>
         public static readonly string DefaultAxisPassword = "pass";
-        public static readonly string NorraRiaUserName = "norraria-agent";
+        public static readonly string NorraRiaUserName = "NorraRiaAgent";
         public static readonly string AdminUserComment = "The admin user for Northwind Video Suite";
         public static readonly string OperatorUserComment = "The operator user for Northwind Video Suite";
         public static readonly string ViewerUserComment = "The viewer user for Northwind Video Suite";
