@@ -5,5 +5,6 @@ namespace Axis.UI.Mvvm
     {
         Selected,
         Deselected,
+        Select = Selected,
     }
 }

@@ -84,6 +84,10 @@ namespace CameraCompanion.Recordings.Profiles.Settings
             }
         }
 
+        public Visibility HelpVisibility => Visibility.Visible;
+
+        public Visibility CloseVisibility => Visibility.Visible;
+
         public StreamProfile GetNewHighStreamProfile()
         {
             return ProfileSettingsControlViewModel.GetNewHighStreamProfile();
