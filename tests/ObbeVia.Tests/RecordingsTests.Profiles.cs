@@ -100,7 +100,8 @@ namespace ObbeVia.Tests
             Assert.Equal(new[] { "640x480", "320x240" }, settings.LowResolutions.Select(r => r.Resolution.ToString()));
             Assert.Equal((1280, 960, 0), (written["ACC_High"].VideoResolution.Width, written["ACC_High"].VideoResolution.Height, written["ACC_High"].FrameRate));
             Assert.Equal((640, 480, 5), (written["ACC_Low"].VideoResolution.Width, written["ACC_Low"].VideoResolution.Height, written["ACC_Low"].FrameRate));
-            Assert.Equal(new[] { new Resolution(640, 480), new Resolution(1280, 960) }, picks.Skip(picks.Count - 2).Select(p => p.Resolution));
+            Assert.Contains(picks, p => p.Resolution.Equals(new Resolution(640, 480)) && p.FrameRate == 5);
+            Assert.Equal((new Resolution(1280, 960), 0), (picks.Last().Resolution, picks.Last().FrameRate));
         }
 
         [Fact]

@@ -57,6 +57,8 @@ namespace CameraCompanion.Recordings.Profiles.Settings
 
             LowFrameRateViewModel = frameRateViewModelFactory.CreateLowFrameRateViewModel(GetLowFrameRate(parameters.LowStreamProfile.FrameRate));
             HighFrameRateViewModel = frameRateViewModelFactory.CreateHighFrameRateViewModel(parameters.HighStreamProfile.FrameRate, parameters.IsSultanDevice);
+            LowFrameRateViewModel.PropertyChanged += (sender, e) => OnLowFrameRateChanged(LowFrameRateViewModel.GetFrameRate());
+            HighFrameRateViewModel.PropertyChanged += (sender, e) => OnHighFrameRateChanged(HighFrameRateViewModel.GetFrameRate());
             highStreamProfile = parameters.HighStreamProfile;
             lowStreamProfile = parameters.LowStreamProfile;
             HighBitrateViewModel = bitrateViewModelProvider(parameters.HighVideoId);

@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using Axis.UI.Mvvm;
 
 namespace CameraCompanion.Recordings.Profiles.Settings.Private.FrameRate
@@ -5,7 +6,7 @@ namespace CameraCompanion.Recordings.Profiles.Settings.Private.FrameRate
     /// <summary>
     /// Frame rate choice for one stream.
     /// </summary>
-    internal interface IFrameRateViewModel : IViewModelBase
+    internal interface IFrameRateViewModel : IViewModelBase, INotifyPropertyChanged
     {
         int SelectedFrameRate { get; set; }
         bool IsMaxFrameRate { get; set; }
