@@ -105,6 +105,19 @@ namespace ObbeVia.Tests
         }
 
         [Fact]
+        public void AnUnlimitedHighFrameRateFallsBackToTheDefaultOnDevicesWithoutUnlimitedSupport()
+        {
+            var defaults = new DefaultStreamProfileService(With(new DefaultStreamProfileHighQuality()), With(new DefaultStreamProfileLowQuality()), null, null);
+            var factory = new FrameRateViewModelFactory(defaults, p => new FrameRateViewModel(p));
+
+            var sultan = factory.CreateHighFrameRateViewModel(0, isSultanDevice: true);
+            sultan.IsMaxFrameRate = true;
+
+            Assert.Equal((false, 15), (sultan.IsMaxFrameRate, sultan.GetFrameRate()));
+            Assert.Equal(0, factory.CreateHighFrameRateViewModel(0, isSultanDevice: false).GetFrameRate());
+        }
+
+        [Fact]
         public void TheBitrateShownIsTheDataRateOfItsOwnVideoInBits()
         {
             var rates = new DataRateChannel();
