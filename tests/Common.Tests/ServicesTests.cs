@@ -54,7 +54,7 @@ namespace Common.Tests
         {
             Assert.False(new FeatureToggleService().FeedbackEnabled);
             Assert.Equal(
-                "Feature toggles: Feedback is disabled, ContinuousLow is disabled, ImageSettingsFocusZoom is disabled, NorraRia is disabled, CaptureMode is disabled, FrameRateMonitoring is disabled",
+                "Feature toggles: Feedback is disabled, ContinuousLow is disabled, ImageSettingsFocusZoom is disabled, NorraRia is disabled, ConnectNotifications is disabled, CaptureMode is disabled, FrameRateMonitoring is disabled",
                 new FeatureTogglesDescriptionBuilder().GetFeatureTogglesDescription(typeof(Features)));
         }
 
