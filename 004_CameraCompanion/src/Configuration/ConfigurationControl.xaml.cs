@@ -1,10 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using CameraCompanion.Configuration.ViewModelPanels.Audio;
-using CameraCompanion.Configuration.ViewModelPanels.Basic;
-using CameraCompanion.Configuration.ViewModelPanels.BestShot;
-using CameraCompanion.Configuration.ViewModelPanels.Speakers;
-using CameraCompanion.Configuration.ViewModelPanels.Ssr;
 
 namespace CameraCompanion.Configuration
 {

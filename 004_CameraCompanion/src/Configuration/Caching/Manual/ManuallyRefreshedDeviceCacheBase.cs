@@ -8,7 +8,6 @@ using Axis.Core.Logging;
 using Axis.Core.Threading;
 using CameraCompanion.Cameras;
 using CameraCompanion.Common.Service.Cache;
-using CameraCompanion.Configuration.Caching.Systems;
 using CameraCompanion.Devices;
 
 namespace CameraCompanion.Configuration.Caching.Manual
