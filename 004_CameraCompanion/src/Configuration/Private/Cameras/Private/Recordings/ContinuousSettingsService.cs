@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using CameraCompanion.Cameras;
+using CameraCompanion.Devices.ActionRules;
 using CameraCompanion.Devices.Api;
 using CameraCompanion.Devices.Cache;
 using CameraCompanion.Devices.Storage;
@@ -83,7 +84,7 @@ namespace CameraCompanion.Configuration.Private.Cameras.Private.Recordings
             // the "recording-group" API. Otherwise the id stays null.
             if (device != camera.Device)
             {
-                var isApiAvailable = await apiService.IsApiAvailableAsync(device, "recording-group");
+                var isApiAvailable = await apiService.IsApiAvailableAsync(device, "recording-group", CancellationToken.None);
                 if (isApiAvailable)
                 {
                     var profileQuality =
@@ -101,7 +102,7 @@ namespace CameraCompanion.Configuration.Private.Cameras.Private.Recordings
                 new CameraRecordConfiguration(device.SerialNumber, RecordingType.Continuous,
                     profileDialogViewModel.StreamProfile, storageId.VapixDiskId, true, weeklySchedules,
                     motionDetectionWindow: null, activeScheduleIds, preBuffer: 0, postBuffer: 0, eventDescriptions,
-                    actionRuleNames: cameraRecordConfiguration?.EnabledActionRuleNames,
+                    enabledActionRuleNames: cameraRecordConfiguration?.EnabledActionRuleNames,
                     recordingGroupId: recordingGroupId)
             };
 
@@ -122,7 +123,7 @@ namespace CameraCompanion.Configuration.Private.Cameras.Private.Recordings
                     streamProfile, storageId.VapixDiskId, pushConfiguration?.IsEnabled ?? false,
                     weeklySchedules, pushConfiguration?.MotionDetectionWindow, schedulesIds.ToList(),
                     pushConfiguration?.PreBuffer ?? 0, pushConfiguration?.PostBuffer ?? 0, eventDescriptions,
-                    actionRuleNames: cameraRecordConfiguration?.EnabledActionRuleNames,
+                    enabledActionRuleNames: cameraRecordConfiguration?.EnabledActionRuleNames,
                     recordingGroupId: cameraRecordConfiguration?.RecordingGroupId));
             }
 

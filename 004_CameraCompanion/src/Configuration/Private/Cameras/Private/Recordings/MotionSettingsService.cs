@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Axis.Core.Contracts;
 using CameraCompanion.Cameras;
-using CameraCompanion.Configuration.Private.Cameras.Private.Services;
 using CameraCompanion.Devices.ActionRules;
 using CameraCompanion.Devices.Api;
 using CameraCompanion.Devices.Cache;
@@ -74,7 +73,7 @@ namespace CameraCompanion.Configuration.Private.Cameras.Private.Recordings
             if (newRecordingType == RecordingType.PirMotion)
             {
                 // We want to stop the running VMD only
-                await vmdApplicationService.StopAsync(camera.Device, oldRecordingType);
+                await vmdApplicationService.StopAsync(camera.Device, oldRecordingType, System.Threading.CancellationToken.None);
             }
 
             // Configurations are built only after the detection application is stopped, so the
@@ -85,7 +84,7 @@ namespace CameraCompanion.Configuration.Private.Cameras.Private.Recordings
 
         private async Task<List<CameraRecordConfiguration>> BuildMotionConfigurationsAsync(IProfileDialogViewModel profileDialogViewModel, Camera camera, RecordingType newRecordingType)
         {
-            var cameraRecordConfigurations = await recordConfigurationService.GetCameraRecordConfigurationAsync(camera);
+            var cameraRecordConfigurations = await recordConfigurationService.GetCameraRecordConfigurationAsync(camera, System.Threading.CancellationToken.None);
             var continuousConfiguration = cameraRecordConfigurations.FirstOrDefault(c => c.RecordingType == RecordingType.Continuous);
             var motionConfiguration = cameraRecordConfigurations.FirstOrDefault(c => c.RecordingType.IsMotionOrCustomType());
             var conditionDescriptions = motionConfiguration?.ConditionDescriptions;
@@ -102,7 +101,7 @@ namespace CameraCompanion.Configuration.Private.Cameras.Private.Recordings
             // A recording group is set only when recordings are provided by a different device
             // than the camera itself and that device offers the "recording-group" API; otherwise
             // the group stays null.
-            if (recordedVideoProvider != camera.Device && await apiService.IsApiAvailableAsync(recordedVideoProvider, "recording-group"))
+            if (recordedVideoProvider != camera.Device && await apiService.IsApiAvailableAsync(recordedVideoProvider, "recording-group", System.Threading.CancellationToken.None))
             {
                 // The group id is keyed by the quality of the dialog's stream profile name, looked
                 // up through the default stream profile service.

@@ -13,7 +13,7 @@ namespace CameraCompanion.Configuration.Private.Cameras.Private.RemoveCameras
     using CameraCompanion.Devices;
     using CameraCompanion.Devices.Nvr;
     using CameraCompanion.Devices.Storage;
-    using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.NvrClientWrappers;
+    using CameraCompanion.Devices.Storage.Nvr;
     using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Exceptions;
 
     /// <summary>
