@@ -329,7 +329,7 @@ namespace CameraCompanion.Configuration.Private.Cameras.Private.Recordings
             }
 
             VapixCamera vapixCamera = await this.toVapixDeviceConverter.ToVapixCameraAsync(camera);
-            IEnumerable<CameraRecordConfiguration> cameraRecordConfigurationList = await this.recordConfigurationService.GetCameraRecordConfigurationAsync(camera);
+            IEnumerable<CameraRecordConfiguration> cameraRecordConfigurationList = await this.recordConfigurationService.GetCameraRecordConfigurationAsync(camera, CancellationToken.None);
 
             // The edited configuration is the first one matching this command's type. Motion also
             // accepts custom types.
@@ -357,7 +357,7 @@ namespace CameraCompanion.Configuration.Private.Cameras.Private.Recordings
 
             // Null active schedule ids are treated as empty so the dialog always gets a sequence.
             IEnumerable<string> additionalActiveScheduleIds = additionalRecordConfiguration.ActiveScheduleIds ?? Enumerable.Empty<string>();
-            IEnumerable<StreamProfile> streamProfiles = await this.streamProfileService.GetHighAndLowStreamProfilesAsync(vapixCamera);
+            IEnumerable<StreamProfile> streamProfiles = await this.streamProfileService.GetHighAndLowStreamProfilesAsync(vapixCamera, CancellationToken.None);
             DeviceInfo deviceInfo = await this.deviceInfoCache.GetDeviceInfoAsync(camera.SerialNumber);
             DeviceCapabilities deviceCapabilities = await this.deviceCapabilitiesCache.GetDeviceCapabilitiesAsync(camera.SerialNumber);
 
