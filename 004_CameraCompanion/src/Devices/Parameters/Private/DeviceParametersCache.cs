@@ -30,6 +30,7 @@ namespace CameraCompanion.Devices.Parameters.Private
         private readonly TimeSpan reconnectInterval;
         private readonly IResolutionsService resolutionsService;
         private readonly ICameraService cameraService;
+        private readonly IToVapixDeviceConverter toVapixDeviceConverter;
         private readonly Dictionary<CameraId, CancelableTask> parameterTasks;
         private readonly IList<string> requestParameters = new List<string>
         {
@@ -42,6 +43,7 @@ namespace CameraCompanion.Devices.Parameters.Private
             IResolutionsService resolutionsService,
             ICameraService cameraService,
             ICameraChangedService cameraChangedService,
+            IToVapixDeviceConverter toVapixDeviceConverter,
             double reconnectInterval = DefaultReconnectInterval)
         {
             Parameter.Requires(reconnectInterval > 0.0);
@@ -50,6 +52,7 @@ namespace CameraCompanion.Devices.Parameters.Private
             this.ptzClient = ptzClient;
             this.resolutionsService = resolutionsService;
             this.cameraService = cameraService;
+            this.toVapixDeviceConverter = toVapixDeviceConverter;
             // With the default of 10.0 a failed lookup retries after 10 seconds; values must be
             // above zero.
             this.reconnectInterval = TimeSpan.FromSeconds(reconnectInterval);
@@ -142,15 +145,15 @@ namespace CameraCompanion.Devices.Parameters.Private
 
         private async Task<CachedParameters> StartGetCameraParametersAsync(CameraId cameraId, CancellationToken ct)
         {
-            var camera = this.cameraService.GetCamera(cameraId);
+            var camera = this.cameraService.TryGetCamera(cameraId);
             try
             {
-                Log.Info("Start get camera parameters on {0}:{1} ", camera.Address, camera.Port);
-                var device = camera.ToVapixDevice(VapixSecurityMode.HttpPreferred);
+                var device = await this.toVapixDeviceConverter.ToVapixCameraAsync(camera);
+                Log.Info("Start get camera parameters on {0}:{1} ", device.Address, device.Port);
 
-                var parameters = await this.paramClient.GetParametersAsync(device, this.requestParameters, ct);
-                var ptzCapabilities = await this.GetPtzCapabilitiesAsync(camera, ct);
-                var resolutions = await this.resolutionsService.GetResolutionsAsync(device, camera.VideoSourceIndex, ct);
+                var parameters = await this.paramClient.GetParametersAsync(camera.Device, UserGroup.Viewer, this.requestParameters, ct);
+                var ptzCapabilities = await this.GetPtzCapabilitiesAsync(camera, device, ct);
+                var resolutions = await this.resolutionsService.GetResolutionsAsync(device, ct);
                 return ParseParameters(camera, parameters, ptzCapabilities, resolutions);
             }
             catch (VapixException e)
@@ -216,12 +219,12 @@ namespace CameraCompanion.Devices.Parameters.Private
             return taskSource;
         }
 
-        private async Task<PtzCapabilities> GetPtzCapabilitiesAsync(Camera camera, CancellationToken ct)
+        private async Task<PtzCapabilities> GetPtzCapabilitiesAsync(Camera camera, VapixCamera device, CancellationToken ct)
         {
-            Log.Info("Get PTZ capabilities on {0}:{1} ", camera.Address, camera.Port);
+            Log.Info("Get PTZ capabilities on {0}:{1} ", device.Address, device.Port);
             try
             {
-                return await this.ptzClient.GetPtzCapabilitiesAsync(camera.ToVapixVideoSource(), ct);
+                return await this.ptzClient.GetPtzCapabilitiesAsync(device, ct);
             }
             catch (VapixException e)
             {
