@@ -1,5 +1,5 @@
 // Stand-in for the maker's Axis.UI MVVM library: finds the view of a view model by name
-// (FooControlViewModel -> FooControl, FooViewModel -> Foo, FooDialogViewModel -> FooDialog) in the
+// (FooControlViewModel -> FooControl, FooViewModel -> Foo or FooView, FooDialogViewModel -> FooDialog) in the
 // view model's assembly, preferring its own namespace, and calls the view model's OnLoaded when its view loads.
 namespace Axis.UI.Mvvm
 {
@@ -56,7 +56,8 @@ namespace Axis.UI.Mvvm
             var viewName = name.EndsWith("ViewModel", StringComparison.Ordinal) ? name.Substring(0, name.Length - "ViewModel".Length) : name;
             var views = viewModelType.Assembly.GetTypes()
                 .Where(t => typeof(FrameworkElement).IsAssignableFrom(t) && !t.IsAbstract &&
-                            string.Equals(t.Name, viewName, StringComparison.OrdinalIgnoreCase))
+                            (string.Equals(t.Name, viewName, StringComparison.OrdinalIgnoreCase) ||
+                             string.Equals(t.Name, viewName + "View", StringComparison.OrdinalIgnoreCase)))
                 .ToList();
             return views.FirstOrDefault(t => t.Namespace == viewModelType.Namespace) ??
                    views.FirstOrDefault(t => viewModelType.Namespace != null && viewModelType.Namespace.StartsWith(t.Namespace ?? string.Empty, StringComparison.Ordinal)) ??
