@@ -72,7 +72,7 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Private
                 // A link-local IPv6 host is swapped for an IPv4 address where one is known, before
                 // the brand query is sent.
                 host = await ResolveHostAddressAsync(host, ct);
-                var brandInfo = await deviceBrandClient.GetBrandInfoAsync(host: host, ct);
+                var brandInfo = await deviceBrandClient.GetBrandInfoAsync(address: host, ct);
 
                 return brandInfo.ProductType == ProductType.PritaRo;
             }
