@@ -1,0 +1,78 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
+using Axis.Vapix.Nvr.Info;
+using Axis.Vapix.Recordings;
+using Axis.Vapix.Simulation;
+using CameraCompanion.Devices.Nvr.Authentication.Private;
+using CameraCompanion.Devices.ProductInfo.Private;
+using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Private;
+using CameraCompanion.Devices.Storage.NetworkStorage.OneClickNas;
+using CameraCompanion.Devices.Storage.NetworkStorage.OneClickNas.Private;
+using CameraCompanion.Devices.DeviceConnection.Private;
+using CameraCompanion.Wrappers.Vapix.Nvr.Info.Private;
+using Common.Net;
+using Common.Settings;
+using Xunit;
+
+namespace ObbeVia.Tests
+{
+    /// <summary>One-click NAS jobs: the recorder as an auto-configurable NAS for network shares.</summary>
+    public class StorageNvrSharesTests
+    {
+        private class Version : IProductVersion
+        {
+            public string Value => "1.0";
+        }
+
+        private static NasService CreateNasService() =>
+            new NasService(new NvrApi(
+                new DeviceBrandClient(new BasicAuthenticationWebTaskClient(new BasicAuthenticationHttpTaskClient(new UserAgentConfiguration(new Version()))), null),
+                new NvrAuthenticationClient(new RecordingClient(), new NvrInfoClientWrapper(new InfoClient(), null, null), null),
+                null, null, null, new NvrHostAddressResolver(null), new SecurityModeService(null, null, null), null));
+
+        /// <summary>Answers the brand query of one device on a free loopback port.</summary>
+        private static string ServeBrand(string productType)
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var address = "127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var listener = new HttpListener();
+            listener.Prefixes.Add($"http://{address}/axis-cgi/");
+            listener.Start();
+            Task.Run(async () =>
+            {
+                var context = await listener.GetContextAsync();
+                var body = System.Text.Encoding.UTF8.GetBytes(
+                    "{\"Brand\":{\"Brand\":\"B\",\"ProdFullName\":\"F\",\"ProdShortName\":\"S\",\"ProdNbr\":\"N\",\"ProdType\":\"" + productType + "\"}}");
+                context.Response.OutputStream.Write(body, 0, body.Length);
+                context.Response.Close();
+                listener.Close();
+            });
+            return address;
+        }
+
+        [Fact]
+        public async Task ShareHost_IsAutoConfigurable_OnlyWhenItIsARecorder()
+        {
+            var nas = CreateNasService();
+
+            Assert.True(await nas.IsAutoConfigurableNasAsync(ServeBrand("Network Video Recorder"), CancellationToken.None));
+            Assert.False(await nas.IsAutoConfigurableNasAsync(ServeBrand("Network Camera"), CancellationToken.None));
+        }
+
+        [Fact]
+        public async Task NasCredentials_AreValidatedOnTheRecorder()
+        {
+            SimulatedDevices.Reset();
+            var nas = CreateNasService();
+
+            Assert.Equal(NasCommunicationResult.Ok, await nas.ValidateCredentialsAsync(new NetworkCredential("root", "pass"), "127.0.0.19", CancellationToken.None));
+            Assert.Equal(NasCommunicationResult.AuthenticationError, await nas.ValidateCredentialsAsync(new NetworkCredential("root", "wrong"), "127.0.0.19", CancellationToken.None));
+        }
+    }
+}
