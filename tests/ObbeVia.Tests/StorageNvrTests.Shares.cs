@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -35,25 +34,32 @@ namespace ObbeVia.Tests
                 null, null, null, new NvrHostAddressResolver(null), new SecurityModeService(null, null, null), null));
 
         /// <summary>Answers the brand query of one device on a free loopback port.</summary>
-        private static string ServeBrand(string productType)
+        private sealed class BrandServer : IDisposable
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var address = "127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            var listener = new HttpListener();
-            listener.Prefixes.Add($"http://{address}/axis-cgi/");
-            listener.Start();
-            Task.Run(async () =>
+            private readonly HttpListener listener = new HttpListener();
+
+            public BrandServer(string productType)
             {
-                var context = await listener.GetContextAsync();
-                var body = System.Text.Encoding.UTF8.GetBytes(
-                    "{\"Brand\":{\"Brand\":\"B\",\"ProdFullName\":\"F\",\"ProdShortName\":\"S\",\"ProdNbr\":\"N\",\"ProdType\":\"" + productType + "\"}}");
-                context.Response.OutputStream.Write(body, 0, body.Length);
-                context.Response.Close();
-                listener.Close();
-            });
-            return address;
+                var probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                Address = "127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+                listener.Prefixes.Add($"http://{Address}/axis-cgi/");
+                listener.Start();
+                listener.BeginGetContext(result =>
+                {
+                    var context = listener.EndGetContext(result);
+                    var body = System.Text.Encoding.UTF8.GetBytes(
+                        "{\"Brand\":{\"Brand\":\"B\",\"ProdFullName\":\"F\",\"ProdShortName\":\"S\",\"ProdNbr\":\"N\",\"ProdType\":\"" + productType + "\"}}");
+                    context.Response.ContentLength64 = body.Length;
+                    context.Response.OutputStream.Write(body, 0, body.Length);
+                    context.Response.Close();
+                }, null);
+            }
+
+            public string Address { get; }
+
+            public void Dispose() => listener.Close();
         }
 
         [Fact]
@@ -61,8 +67,12 @@ namespace ObbeVia.Tests
         {
             var nas = CreateNasService();
 
-            Assert.True(await nas.IsAutoConfigurableNasAsync(ServeBrand("Network Video Recorder"), CancellationToken.None));
-            Assert.False(await nas.IsAutoConfigurableNasAsync(ServeBrand("Network Camera"), CancellationToken.None));
+            using (var recorder = new BrandServer("Network Video Recorder"))
+            using (var camera = new BrandServer("Network Camera"))
+            {
+                Assert.True(await nas.IsAutoConfigurableNasAsync(recorder.Address, CancellationToken.None));
+                Assert.False(await nas.IsAutoConfigurableNasAsync(camera.Address, CancellationToken.None));
+            }
         }
 
         [Fact]
