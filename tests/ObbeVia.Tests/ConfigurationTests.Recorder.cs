@@ -88,7 +88,7 @@ namespace ObbeVia.Tests
             await poe.SetPortModeAsync(Recorder, 3, true, None);
 
             Assert.All(await poe.GetPortStatusListAsync(Recorder, None), p => Assert.True(p.Enabled));
-            await Assert.ThrowsAsync<CameraCompanion.Devices.Storage.NetworkStorage.Nvr.NvrProtocolException>(() => poe.SetPortModeAsync(Recorder, 9, true, None));
+            await Assert.ThrowsAsync<CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Exceptions.NvrProtocolException>(() => poe.SetPortModeAsync(Recorder, 9, true, None));
         }
 
         [Fact]
@@ -98,7 +98,7 @@ namespace ObbeVia.Tests
             var storage = new NvrStorageClientWrapper(new StorageClient(), Converter());
             var wrong = new Device(Serial, new NetworkCredential("root", "nope"));
 
-            await Assert.ThrowsAsync<CameraCompanion.Devices.Storage.NetworkStorage.Nvr.NvrInvalidCredentialsException>(() => storage.ListSharesAsync(wrong, None));
+            await Assert.ThrowsAsync<CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Exceptions.NvrInvalidCredentialsException>(() => storage.ListSharesAsync(wrong, None));
         }
     }
 }

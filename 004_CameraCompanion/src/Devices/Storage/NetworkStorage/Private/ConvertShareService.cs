@@ -14,7 +14,7 @@ using CameraCompanion.Devices.Ipv6;
 using CameraCompanion.Devices.Storage.Nvr;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Exceptions;
-using NvrException = CameraCompanion.Devices.Storage.NetworkStorage.Nvr.NvrException;
+using NvrException = CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Exceptions.NvrException;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Info;
 using AccessibleDeviceNvrInfo = CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Info.AccessibleDeviceNvrInfo;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage;

@@ -23,8 +23,8 @@ using CameraCompanion.Wrappers.Vapix.Addon;
 using CameraCompanion.Wrappers.Vapix.Application;
 using CameraCompanion.Wrappers.Vapix.Nvr.Poe;
 using Addon = Axis.Vapix.Addon.Addon;
-using NvrException = CameraCompanion.Devices.Storage.NetworkStorage.Nvr.NvrException;
-using NvrNoContactException = CameraCompanion.Devices.Storage.NetworkStorage.Nvr.NvrNoContactException;
+using NvrException = CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Exceptions.NvrException;
+using NvrNoContactException = CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Exceptions.NvrNoContactException;
 
 namespace CameraCompanion.Sites.ConfigurationSheet.Private.NvrSheet
 {

@@ -9,6 +9,7 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Private
 
     using Axis.Core.Contracts;
     using Axis.Core.Logging;
+    using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Exceptions;
 
     /// <summary>
     /// Responsible for parsing response from Camera Companion NVR API

@@ -8,6 +8,7 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Private
     using System.Net;
     using System.Threading;
     using System.Threading.Tasks;
+    using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Exceptions;
 
     internal class NvrWebClient : INvrWebClient
     {

@@ -5,6 +5,7 @@ using Axis.Core.Contracts;
 using Axis.Core.Logging;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr;
 using CameraCompanion.Devices.Storage.NetworkStorage.OneClickNas.Api;
+using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Exceptions;
 
 namespace CameraCompanion.Devices.Storage.NetworkStorage.OneClickNas.Private
 {
@@ -39,8 +40,7 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.OneClickNas.Private
             catch (NasProtocolException exception)
             {
                 Log.Info($"Could not validate credentials on NAS {host}: {exception.Message}");
-                // The recorder's own failure is carried as the inner exception (NvrClientCallsWrapper throws the
-                // Nvr namespace copies of these exceptions).
+                // The recorder's own failure is carried as the inner exception.
                 if (exception.InnerException is NvrInvalidCredentialsException)
                     return NasCommunicationResult.AuthenticationError;
                 if (exception.InnerException is NvrNoContactException)

@@ -15,7 +15,7 @@ using CameraCompanion.Devices.Private;
 using CameraCompanion.Devices.Refresh;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Exceptions;
-using NvrException = CameraCompanion.Devices.Storage.NetworkStorage.Nvr.NvrException;
+using NvrException = CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Exceptions.NvrException;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Installation;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.UserOperations;

@@ -3,6 +3,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Axis.Core.Contracts;
 using Axis.Core.Logging;
+using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Exceptions;
 
 namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Private.Ipv4
 {

@@ -1,6 +1,7 @@
 using Axis.Core.Contracts;
 using Axis.Core.Contracts.Private;
 using Axis.Core.Logging;
+using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Exceptions;
 
 namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Private.Ntp
 {

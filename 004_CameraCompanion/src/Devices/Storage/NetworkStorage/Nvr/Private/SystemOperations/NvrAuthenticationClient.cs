@@ -6,6 +6,7 @@ using Axis.Core.Contracts;
 using Axis.Core.Logging;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Private.NvrInformation;
 using Common.Net;
+using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Exceptions;
 
 namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Private.SystemOperations
 {

@@ -4,6 +4,7 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Private.SystemOpera
     using System.Xml.Linq;
 
     using Axis.Core.Contracts;
+    using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Exceptions;
 
     internal static class NvrDateTimeResponseParser
     {
