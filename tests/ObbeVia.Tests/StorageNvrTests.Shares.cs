@@ -6,12 +6,18 @@ using System.Threading.Tasks;
 using Axis.Vapix.Nvr.Info;
 using Axis.Vapix.Recordings;
 using Axis.Vapix.Simulation;
+using CameraCompanion.Cameras;
+using CameraCompanion.Devices;
+using CameraCompanion.Devices.DeviceConnection;
 using CameraCompanion.Devices.Nvr.Authentication.Private;
+using CameraCompanion.Devices.ProductInfo;
 using CameraCompanion.Devices.ProductInfo.Private;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Private;
 using CameraCompanion.Devices.Storage.NetworkStorage.OneClickNas;
 using CameraCompanion.Devices.Storage.NetworkStorage.OneClickNas.Private;
 using CameraCompanion.Devices.DeviceConnection.Private;
+using CameraCompanion.SecurityMode;
+using CameraCompanion.Settings;
 using CameraCompanion.Wrappers.Vapix.Nvr.Info.Private;
 using Common.Net;
 using Common.Settings;
@@ -25,6 +31,18 @@ namespace ObbeVia.Tests
         private class Version : IProductVersion
         {
             public string Value => "1.0";
+        }
+
+        private class Store : ISettingsService
+        {
+            public T ReadSetting<T>(IReadSetting<T> setting, T defaultValue) => defaultValue;
+
+            public void WriteSetting<T>(IReadSetting<T> setting, T value) { }
+        }
+
+        private class UseHttp : ApplicationSetting<bool>, IUseHttpSetting
+        {
+            public UseHttp() : base(false) { }
         }
 
         private static NasService CreateNasService() =>
@@ -83,6 +101,22 @@ namespace ObbeVia.Tests
 
             Assert.Equal(NasCommunicationResult.Ok, await nas.ValidateCredentialsAsync(new NetworkCredential("root", "pass"), "127.0.0.19", CancellationToken.None));
             Assert.Equal(NasCommunicationResult.AuthenticationError, await nas.ValidateCredentialsAsync(new NetworkCredential("root", "wrong"), "127.0.0.19", CancellationToken.None));
+        }
+
+        [Fact]
+        public async Task WrongRecorderPassword_IsReportedAsInvalidCredentials()
+        {
+            // The connectivity check catches the recorder exceptions the call wrapper throws (one hierarchy).
+            SimulatedDevices.Reset();
+            var cache = new DeviceConnectionInfoCache();
+            cache.AddOrUpdate(new DeviceConnectionInfo("ACCC8E000099", "127.0.0.19", new SecurityModeInfo(80, 443, SecurityModePolicies.Http)));
+            var useHttp = new UseHttp();
+            useHttp.SetSettingsService(new Store());
+            var converter = new ToVapixDeviceConverter(new Lazy<IConnectionInfoProvider>(() => new ConnectionInfoProvider(cache, new DeviceConnectionInfoConverter(null, null, null))), null, useHttp);
+            var connectivity = new ConnectivityService(null, null, new NvrAuthenticationClient(new RecordingClient(), new NvrInfoClientWrapper(new InfoClient(), converter, null), converter), null, null, null);
+
+            Assert.Equal(ConnectivityResult.Ok, await connectivity.CheckConnectivityAsync(ProductType.PritaRo, new Device("ACCC8E000099", new NetworkCredential("root", "pass")), CancellationToken.None));
+            Assert.Equal(ConnectivityResult.InvalidCredentials, await connectivity.CheckConnectivityAsync(ProductType.PritaRo, new Device("ACCC8E000099", new NetworkCredential("root", "wrong")), CancellationToken.None));
         }
     }
 }
