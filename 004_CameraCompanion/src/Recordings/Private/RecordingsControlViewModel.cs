@@ -22,7 +22,7 @@ namespace CameraCompanion.Recordings.Private
     /// user switches between workspaces.
     /// </summary>
     [SingleInstance]
-    internal class RecordingsControlViewModel : ViewModelBase, IRecordingsControlViewModel
+    internal class RecordingsControlViewModel : ViewModelBase, CameraCompanion.Recordings.IRecordingsControlViewModel
     {
         private readonly PropertyObserver<IMainPlaybackControlViewModel> propertyObserver;
         private readonly ICameraSelectionControlHeightRecordingsSetting selectionControlHeightSetting;
