@@ -44,7 +44,8 @@ namespace ObbeVia.Tests
         {
             var thumbnails = new ThumbnailDisplayService(With(new ShowVideoInThumbnails()));
             var strip = new CameraSelectionControlViewModel(playback, thumbnails, cameraList, new Immediate(),
-                camera => new ItemPlaybackControlViewModel(playback, null, new PlaybackStatusControlViewModel(true, new NoStreaming()), p => null, thumbnails, clock, camera));
+                isThumbnail => new PlaybackStatusControlViewModel(isThumbnail, new NoStreaming()),
+                (status, camera) => new ItemPlaybackControlViewModel(playback, null, status, p => null, thumbnails, clock, camera));
 
             cameraList.NotifyAdding(new[] { Door, Yard });
             cameraList.NotifyAdded(new[] { Door, Yard });

@@ -12,6 +12,7 @@ namespace CameraCompanion.Recordings.Thumbnails.Private
     using CameraCompanion.Cameras.CollectionChanges;
     using CameraCompanion.Common.UI.Scheduling.UI.Scheduling;
     using CameraCompanion.LiveView.Thumbnails.Private;
+    using CameraCompanion.Media.Status;
     using CameraCompanion.Recordings.Playback;
 
     /// <summary>
@@ -23,15 +24,18 @@ namespace CameraCompanion.Recordings.Thumbnails.Private
     {
         private readonly IPlaybackService playbackService;
         private readonly IThumbnailDisplayService thumbnailDisplayService;
-        private readonly Func<Camera, IItemPlaybackControlViewModel> itemProvider;
+        private readonly Func<bool, IPlaybackStatusControlViewModel> statusControlViewModelProvider;
+        private readonly Func<IPlaybackStatusControlViewModel, Camera, IItemPlaybackControlViewModel> itemProvider;
 
         public CameraSelectionControlViewModel(
             IPlaybackService playbackService,
             IThumbnailDisplayService thumbnailDisplayService,
             ICameraCollectionChangeNotifier cameraCollectionChangeNotifier,
             ISchedulerProvider schedulerProvider,
-            Func<Camera, IItemPlaybackControlViewModel> itemProvider)
+            Func<bool, IPlaybackStatusControlViewModel> statusControlViewModelProvider,
+            Func<IPlaybackStatusControlViewModel, Camera, IItemPlaybackControlViewModel> itemProvider)
         {
+            this.statusControlViewModelProvider = statusControlViewModelProvider;
             this.playbackService = playbackService;
             this.thumbnailDisplayService = thumbnailDisplayService;
             this.itemProvider = itemProvider;
@@ -113,7 +117,8 @@ namespace CameraCompanion.Recordings.Thumbnails.Private
             // A camera already in the strip is skipped, so a repeated Added makes no second item.
             foreach (var camera in cameras.Where(camera => this.Find(camera) == null))
             {
-                this.Cameras.Add(this.itemProvider(camera));
+                // Each thumbnail gets its own status, made as a thumbnail one.
+                this.Cameras.Add(this.itemProvider(this.statusControlViewModelProvider(true), camera));
             }
         }
 
