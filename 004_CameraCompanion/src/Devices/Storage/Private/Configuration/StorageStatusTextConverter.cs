@@ -1,3 +1,5 @@
+using System;
+using Axis.Vapix.Disks;
 using CameraCompanion.Properties;
 
 namespace CameraCompanion.Devices.Storage.Private.Configuration
@@ -40,6 +42,56 @@ namespace CameraCompanion.Devices.Storage.Private.Configuration
             }
 
             return storage.IsDatabaseOk ? Resources.StorageDialogViewModel_DiskStatusOk : Resources.StorageDialogViewModel_StatusDiskDatabaseError;
+        }
+
+        /// <summary>
+        /// The same order of checks, read from the configuration's disk; a configuration without
+        /// a disk is not available.
+        /// </summary>
+        internal static string GetStatusText(StorageConfiguration storageConfiguration)
+        {
+            var disk = storageConfiguration.Disk;
+            if (disk == null || disk.Status == DiskStatus.Unavailable)
+            {
+                return Resources.StorageDialogViewModel_StatusDiskNotAvailable;
+            }
+
+            if (disk.Status == DiskStatus.Failed)
+            {
+                return Resources.StorageDialogViewModel_DiskStatusFailed;
+            }
+
+            if (disk.Status != DiskStatus.Mounted)
+            {
+                return Resources.StorageDialogViewModel_DiskStatusConnected;
+            }
+
+            if (disk.IsDiskFull)
+            {
+                return Resources.StorageDialogViewModel_StatusDiskFull;
+            }
+
+            if (disk.IsDiskLocked)
+            {
+                return Resources.StorageDialogViewModel_StatusDiskLocked;
+            }
+
+            if (disk.IsDiskReadOnly)
+            {
+                return Resources.StorageDialogViewModel_StatusDiskReadOnly;
+            }
+
+            return storageConfiguration.HasDatabaseError ? Resources.StorageDialogViewModel_StatusDiskDatabaseError : Resources.StorageDialogViewModel_DiskStatusOk;
+        }
+
+        /// <summary>
+        /// A size in GB (callers divide KB by 1,000,000), shown in TB from 1000 GB on.
+        /// </summary>
+        internal static string FormatStorageSize(long sizeInGB)
+        {
+            return sizeInGB >= 1000
+                ? Resources.StorageDialog_StorageSizeTB.FormatUI(sizeInGB / 1000.0)
+                : Resources.StorageDialog_StorageSizeGB.FormatUI(sizeInGB);
         }
     }
 }

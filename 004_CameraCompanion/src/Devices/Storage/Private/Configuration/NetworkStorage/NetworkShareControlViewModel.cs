@@ -197,7 +197,7 @@ namespace CameraCompanion.Devices.Storage.Private.Configuration.NetworkStorage
                 // used.
                 StorageConfiguration.CleanUpMaxAgeForDisk = getMaxNumberOfDays.Invoke();
 
-                changeNetworkStorageService.ConfigureNewNetworkShareAsync(camera, StorageConfiguration)
+                changeNetworkStorageService.ConfigureNewNetworkShareAsync(camera, StorageConfiguration, System.Threading.CancellationToken.None)
                     .FailOnFaulted();
             }
 

@@ -25,7 +25,7 @@ namespace CameraCompanion.Devices.Storage.Private.Configuration.StreamStorage
         {
             Parameter.RequiresNotNull(parameters, nameof(parameters));
 
-            var deviceAbilities = await deviceAttributesStore.GetDeviceAttributesAsync(parameters.Camera.Device);
+            var deviceAbilities = await deviceAttributesStore.GetDeviceAttributesAsync(parameters.Camera.Device, CameraCompanion.Devices.ProductInfo.ProductType.Camera);
 
             // Either kind of storage support excludes the device; returning null lets other
             // factories supply the control instead.

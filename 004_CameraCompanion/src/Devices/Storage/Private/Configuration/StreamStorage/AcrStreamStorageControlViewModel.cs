@@ -11,7 +11,6 @@ using RelayCommand = Axis.UI.Mvvm.RelayCommand;
 using RelayCommandAsync = Axis.UI.Mvvm.RelayCommandAsync;
 using CameraCompanion.Cameras;
 using CameraCompanion.Configuration.Operations;
-using CameraCompanion.Configuration.Operations.IpAddressSettings;
 using CameraCompanion.Devices.Cache;
 using CameraCompanion.Devices.DeviceConnection;
 using CameraCompanion.Sites.Access.Password;

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Autofac.Features.Indexed;
 using Axis.Core.Logging;
 using CameraCompanion.Cameras;
-using CameraCompanion.Cameras.DisplayableCamera;
 using CameraCompanion.Devices.Cache;
 using CameraCompanion.Devices.DeviceConnection;
 using CameraCompanion.Devices.Private;
@@ -13,7 +12,6 @@ using CameraCompanion.Devices.ProductInfo;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr;
 using CameraCompanion.Devices.Storage.NetworkStorage.Wizard;
 using CameraCompanion.Devices.Storage.Private.Configuration.NetworkStorage;
-using CameraCompanion.Extensions;
 using CameraCompanion.Properties;
 using CameraCompanion.Recordings.RecordedVideoProvider;
 using CameraCompanion.SetupWizard;
@@ -50,7 +48,7 @@ namespace CameraCompanion.Devices.Storage.Private.Configuration.StreamStorage
         private bool isMultipleViewDevice;
         private bool needToReinstall;
         private int videoSourceCount;
-        private Telvonex.Firmware.FirmwareInfo.HardwareId hardwareId;
+        private string hardwareId;
         private bool isConfiguringNewStorage;
 
         public NvrStreamStorageControlViewModel(StorageControlParameters storageControlParameters,
