@@ -61,7 +61,8 @@ namespace CameraCompanion.Devices.Storage.Private.Configuration
                 return Resources.StorageDialogViewModel_DiskStatusFailed;
             }
 
-            if (disk.Status != DiskStatus.Mounted)
+            // A share disk reports OK where a card reports mounted; both are in use.
+            if (disk.Status != DiskStatus.Mounted && disk.Status != DiskStatus.Ok)
             {
                 return Resources.StorageDialogViewModel_DiskStatusConnected;
             }
