@@ -345,8 +345,8 @@ namespace CameraCompanion.LiveView.FullScreen.Split.Private
                 camera,
                 this.quality,
                 this.viewModeAreaIdentityBuilder.ToSplitAndSequenceIdentifier(this.parameters.ActualRows, this.parameters.ActualColumns, this.parameters.Index),
-                this.PtzPresetsMenuItemViewModel.HasPtzSupport,
                 false,
+                this.PtzPresetsMenuItemViewModel.HasPtzSupport,
                 audioIsMute,
                 true,
                 false));

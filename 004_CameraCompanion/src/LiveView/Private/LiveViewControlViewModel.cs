@@ -1,0 +1,128 @@
+namespace CameraCompanion.LiveView.Private
+{
+    using System;
+    using System.Collections.Specialized;
+    using System.Windows.Input;
+
+    using ApplicationWindow.Workspace;
+
+    using Axis.Core.DependencyInjection;
+    using Axis.UI.Mvvm;
+
+    using FullScreen;
+
+    using global::Common.Help;
+
+    using Media.Snapshot;
+    using Media.StreamProfiles;
+    using Media.Video;
+    using Media.ViewModes;
+
+    using Thumbnails;
+    using Thumbnails.Private;
+
+    /// <summary>
+    /// The live view workspace: the thumbnail strip of the site's cameras and, above it, the large
+    /// video of the selected camera, rebuilt whenever the selection changes.
+    /// </summary>
+    [SingleInstance]
+    internal class LiveViewControlViewModel : ViewModelBase, IWorkspace, IHelpSource
+    {
+        private readonly ISelectedLiveCameraService selectedLiveCameraService;
+        private readonly Func<VideoControlViewModelParameters, IMainVideoControlViewModel> videoControlProvider;
+        private readonly IViewModeAreaIdentityBuilder viewModeAreaIdentityBuilder;
+        private readonly ILiveViewVolumeSetting liveViewVolumeSetting;
+        private readonly ILiveViewMuteSetting liveViewMuteSetting;
+        private readonly IVideoStretchSetting videoStretchSetting;
+        private readonly ISnapshotFileNamer snapshotFileNamer;
+
+        public LiveViewControlViewModel(
+            LiveThumbnailsControlViewModel liveThumbnailsControlViewModel,
+            ISelectedLiveCameraService selectedLiveCameraService,
+            Func<VideoControlViewModelParameters, IMainVideoControlViewModel> videoControlProvider,
+            IViewModeAreaIdentityBuilder viewModeAreaIdentityBuilder,
+            ILiveViewVolumeSetting liveViewVolumeSetting,
+            ILiveViewMuteSetting liveViewMuteSetting,
+            IVideoStretchSetting videoStretchSetting,
+            ISnapshotFileNamer snapshotFileNamer)
+        {
+            this.LiveThumbnailsControlViewModel = liveThumbnailsControlViewModel;
+            this.selectedLiveCameraService = selectedLiveCameraService;
+            this.videoControlProvider = videoControlProvider;
+            this.viewModeAreaIdentityBuilder = viewModeAreaIdentityBuilder;
+            this.liveViewVolumeSetting = liveViewVolumeSetting;
+            this.liveViewMuteSetting = liveViewMuteSetting;
+            this.videoStretchSetting = videoStretchSetting;
+            this.snapshotFileNamer = snapshotFileNamer;
+            this.TakeSnapshotCommand = new RelayCommand(this.TakeSnapshot, () => this.MainVideoControlViewModel != null);
+            this.selectedLiveCameraService.CameraSelectionChanged += (sender, e) => this.UpdateMainVideo();
+            // A removed camera or the first added one changes what the selection falls back to.
+            ((INotifyCollectionChanged)liveThumbnailsControlViewModel.Cameras).CollectionChanged += (sender, e) => this.UpdateMainVideo();
+            this.UpdateMainVideo();
+        }
+
+        public LiveThumbnailsControlViewModel LiveThumbnailsControlViewModel { get; }
+
+        /// <summary>
+        /// The large video of the selected camera; null while no camera is selected.
+        /// </summary>
+        public IMainVideoControlViewModel MainVideoControlViewModel
+        {
+            get => this.Get<IMainVideoControlViewModel>();
+            private set => this.Set(value);
+        }
+
+        public ICommand TakeSnapshotCommand { get; }
+
+        public string TrackName => "Live view";
+
+        public HelpId HelpId => HelpId.LiveViewWorkspace;
+
+        public override void OnLoaded()
+        {
+            base.OnLoaded();
+            // Cameras may have been added since the workspace was built; the selection falls back
+            // to the first camera.
+            if (this.MainVideoControlViewModel?.Camera != this.selectedLiveCameraService.SelectedCamera)
+            {
+                this.UpdateMainVideo();
+            }
+        }
+
+        private void UpdateMainVideo()
+        {
+            var camera = this.selectedLiveCameraService.SelectedCamera;
+            if (camera == null)
+            {
+                this.MainVideoControlViewModel = null;
+                return;
+            }
+
+            if (camera.Equals(this.MainVideoControlViewModel?.Camera))
+            {
+                return;
+            }
+
+            // The replaced view is detached before it unloads, so the old stream is stopped here.
+            if (this.MainVideoControlViewModel != null)
+            {
+                this.MainVideoControlViewModel.IsStreamingEnabled = false;
+            }
+
+            var viewModel = this.videoControlProvider(new VideoControlViewModelParameters(
+                camera,
+                StreamProfileQuality.High,
+                this.viewModeAreaIdentityBuilder.ToGlobalIdentifier(camera.Id),
+                true));
+            viewModel.Volume = this.liveViewMuteSetting.Value ? 0 : this.liveViewVolumeSetting.Value;
+            viewModel.IsStretchingVideo = this.videoStretchSetting.Value;
+            this.MainVideoControlViewModel = viewModel;
+        }
+
+        private void TakeSnapshot()
+        {
+            var viewModel = this.MainVideoControlViewModel;
+            viewModel?.TakeSnapshot(this.snapshotFileNamer.CreateSnapshotFilePath(viewModel.Camera.Name));
+        }
+    }
+}
