@@ -10,6 +10,7 @@ namespace CameraCompanion.LiveView.Private
     using Axis.UI.Mvvm;
 
     using FullScreen;
+    using FullScreen.Private;
 
     using global::Common.Help;
 
@@ -35,6 +36,8 @@ namespace CameraCompanion.LiveView.Private
         private readonly ILiveViewMuteSetting liveViewMuteSetting;
         private readonly IVideoStretchSetting videoStretchSetting;
         private readonly ISnapshotFileNamer snapshotFileNamer;
+        private readonly IViewService viewService;
+        private readonly Func<FullScreenWindowViewModel> fullScreenWindowProvider;
 
         public LiveViewControlViewModel(
             LiveThumbnailsControlViewModel liveThumbnailsControlViewModel,
@@ -44,7 +47,9 @@ namespace CameraCompanion.LiveView.Private
             ILiveViewVolumeSetting liveViewVolumeSetting,
             ILiveViewMuteSetting liveViewMuteSetting,
             IVideoStretchSetting videoStretchSetting,
-            ISnapshotFileNamer snapshotFileNamer)
+            ISnapshotFileNamer snapshotFileNamer,
+            IViewService viewService,
+            Func<FullScreenWindowViewModel> fullScreenWindowProvider)
         {
             this.LiveThumbnailsControlViewModel = liveThumbnailsControlViewModel;
             this.selectedLiveCameraService = selectedLiveCameraService;
@@ -54,7 +59,10 @@ namespace CameraCompanion.LiveView.Private
             this.liveViewMuteSetting = liveViewMuteSetting;
             this.videoStretchSetting = videoStretchSetting;
             this.snapshotFileNamer = snapshotFileNamer;
+            this.viewService = viewService;
+            this.fullScreenWindowProvider = fullScreenWindowProvider;
             this.TakeSnapshotCommand = new RelayCommand(this.TakeSnapshot, () => this.MainVideoControlViewModel != null);
+            this.FullScreenCommand = new RelayCommand(() => this.viewService.ShowAsync<FullScreenWindow>(this, this.fullScreenWindowProvider()).FailOnFaulted());
             this.selectedLiveCameraService.CameraSelectionChanged += (sender, e) => this.UpdateMainVideo();
             // A removed camera or the first added one changes what the selection falls back to.
             ((INotifyCollectionChanged)liveThumbnailsControlViewModel.Cameras).CollectionChanged += (sender, e) => this.UpdateMainVideo();
@@ -73,6 +81,8 @@ namespace CameraCompanion.LiveView.Private
         }
 
         public ICommand TakeSnapshotCommand { get; }
+
+        public ICommand FullScreenCommand { get; }
 
         public string TrackName => "Live view";
 
