@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -12,6 +13,10 @@ using CameraCompanion.Cameras;
 using CameraCompanion.Cameras.CollectionChanges;
 using CameraCompanion.Common.UI.Scheduling.UI.Scheduling;
 using CameraCompanion.Devices.DeviceConnection.Private;
+using CameraCompanion.LiveView.FullScreen.Private;
+using CameraCompanion.LiveView.FullScreen.Sequence;
+using CameraCompanion.LiveView.FullScreen.Split.Private;
+using CameraCompanion.LiveView.Joystick.Private;
 using CameraCompanion.LiveView.MechanicalPtz;
 using CameraCompanion.LiveView.Private;
 using CameraCompanion.LiveView.Thumbnails.Private;
@@ -117,5 +122,68 @@ public partial class LiveViewTests
 
         main.IsUsingMechanicalPtz = false;
         Assert.False(main.PtzPanTiltCommand.CanExecute(PtzDirection.Left));
+    }
+
+    /// <summary>The cameras of the open site (its stored list is outside this job).</summary>
+    private class SiteCameras : ICameraService
+    {
+        public IReadOnlyCollection<Camera> Cameras { get; set; }
+        public IReadOnlyCollection<CameraCompanion.Devices.Device> Devices => throw new NotSupportedException();
+        public IReadOnlyCollection<Camera> GetCamerasForDevice(string deviceSerialNumber) => throw new NotSupportedException();
+        public IReadOnlyCollection<Camera> GetCamerasForDevice(CameraCompanion.Devices.Device device) => throw new NotSupportedException();
+        public IReadOnlyCollection<Camera> GetCamerasForDevice(CameraId cameraId) => throw new NotSupportedException();
+        public Camera TryGetCamera(CameraId id) => throw new NotSupportedException();
+        public Camera TryGetCamera(string deviceSerialNumber, uint videoSourceIndex) => throw new NotSupportedException();
+        public bool TryGetCamera(CameraId id, out Camera camera) => throw new NotSupportedException();
+        public CameraCompanion.Devices.Device TryGetDevice(string serialNumber) => throw new NotSupportedException();
+        public bool TryGetDevice(string serialNumber, out CameraCompanion.Devices.Device device) => throw new NotSupportedException();
+        public bool TryGetDevice(CameraId cameraId, out CameraCompanion.Devices.Device device) => throw new NotSupportedException();
+        public void AddRange(IEnumerable<StoredCamera> camerasToAdd) => throw new NotSupportedException();
+        public void Remove(CameraId id) => throw new NotSupportedException();
+        public void NotifyPasswordChanged(CameraId id, string newPassword) => throw new NotSupportedException();
+        public Task ReorderCamerasAsync(IEnumerable<Camera> cameras) => throw new NotSupportedException();
+    }
+
+    /// <summary>A split cell without its video (the cell view model streams and needs WPF views).</summary>
+    private class Cell : ISplitItemControlViewModel
+    {
+        public Camera Camera { get; set; }
+        public bool IsStretchingVideo { get; set; }
+        public FullScreenWindowCommands Commands { get; set; }
+    }
+
+    [Fact]
+    public void FullScreenOpensWithTheDefaultSplitAndSwitchesSizesSequenceAndStretch()
+    {
+        var cameras = new SiteCameras { Cameras = new[] { "Gate", "Yard" }.Select(n => new Camera(CameraId.NewId(), n, Serial, new NetworkCredential("root", "secret"), 0)).ToList() };
+        var size = Setting(new DefaultFullScreenSplitSizeSetting());
+        var stretch = Setting(new VideoStretchSetting());
+        var quality = Setting(new PreferHigherQualityVideo());
+        var settings = new FullScreenSettingsService(cameras, Setting(new FullScreenSplitSetting()), size);
+        var joystick = new CameraJoystickService(new TestJoystick(), new CameraPtzMoveSender(Ptz(), new PanTiltZoom()), new CameraPtzPresetSender(Ptz()));
+        var window = new FullScreenWindowViewModel(
+            p => new SplitControlViewModel(p, item => new Cell { Camera = item.InitialCamera, Commands = item.Commands }, settings, joystick, quality),
+            p => new SequenceControlViewModel(p, null, settings, quality, null), settings, stretch, quality, size);
+
+        // Two cameras and no stored size: a 2 x 2 split with the cameras first and two empty cells.
+        var split = (SplitControlViewModel)window.Content;
+        Assert.Equal(new[] { "Gate", "Yard", null, null }, split.SplitItems.Select(c => c.Camera?.Name));
+
+        // The cells' context menus drive the window: the size chosen is stored for the next full screen.
+        var commands = ((Cell)split.SplitItems[0]).Commands;
+        commands.ShowSplitCommand.Execute("3");
+        Assert.Equal((9, 3u), (((SplitControlViewModel)window.Content).SplitItems.Count, size.Value[0]));
+        commands.ToggleShowSequenceCommand.Execute(null);
+        Assert.IsType<SequenceControlViewModel>(window.Content);
+        commands.ToggleShowSequenceCommand.Execute(null);
+        Assert.IsType<SplitControlViewModel>(window.Content);
+
+        // Stretching is stored and reaches every cell; a single cell has no sequence.
+        var wasStretching = stretch.Value;
+        commands.ChangeStretchModeCommand.Execute(null);
+        Assert.NotEqual(wasStretching, stretch.Value);
+        Assert.All(((SplitControlViewModel)window.Content).SplitItems, c => Assert.Equal(stretch.Value, c.IsStretchingVideo));
+        commands.ShowSplitCommand.Execute(1);
+        Assert.False(commands.ToggleShowSequenceCommand.CanExecute(null));
     }
 }
