@@ -85,7 +85,8 @@ namespace CameraCompanion.LiveView.Private
             this.IsHardwareDecodingEnabled = hardwareDecodingSetting.Value?.IsEnabled ?? false;
             this.AdapterId = hardwareDecodingSetting.Value?.AdapterId ?? 0;
             this.HasPtzSupport = parameters.HasPtzSupport;
-            this.IsUsingMechanicalPtz = parameters.HasPtzSupport;
+            // Mechanical PTZ is the mode until the user turns it off; it acts only on PTZ cameras.
+            this.IsUsingMechanicalPtz = true;
 
             // Mechanical PTZ commands act only while the camera has PTZ and mechanical PTZ is the
             // chosen mode.

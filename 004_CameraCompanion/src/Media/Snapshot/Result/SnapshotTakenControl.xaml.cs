@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using System.Windows.Media.Animation;
 
 namespace CameraCompanion.Media.Snapshot.Result
 {
@@ -48,6 +49,10 @@ namespace CameraCompanion.Media.Snapshot.Result
             // for each new image, and leaves it false for the next one.
             control.IsSnapshotTaken = true;
             control.IsSnapshotTaken = false;
+
+            // No trigger watches IsSnapshotTaken and the markup's Loaded trigger flashes only once,
+            // so each new image starts the flash here.
+            ((Storyboard)control.Resources["SnapshotAnimation"]).Begin(control);
         }
 
         private void OnAnimationCompleted(object sender, EventArgs e)
