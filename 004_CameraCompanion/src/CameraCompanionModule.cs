@@ -83,7 +83,7 @@ namespace CameraCompanion
 	            .As<ISiteService>()
 	            .SingleInstance();
 
-			builder.RegisterType<ConnectSiteListSettingService>()
+			builder.RegisterType<SiteListSettingService>()
 				.As<ISiteListSettingService>()
 				.SingleInstance();
 

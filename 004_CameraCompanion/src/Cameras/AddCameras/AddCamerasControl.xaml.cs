@@ -25,5 +25,14 @@ namespace CameraCompanion.Cameras.AddCameras
             // keyboard focus keeps the surrounding container from taking it.
             Keyboard.Focus(this.FilterTextBox);
         }
+
+        /// <summary>
+        /// A password box cannot be bound, so a typed password is handed to its item here.
+        /// </summary>
+        private void OnItemPasswordChanged(object sender, RoutedEventArgs e)
+        {
+            var passwordBox = (PasswordBox)sender;
+            ((Items.IPasswordItemViewModel)passwordBox.DataContext).Password = passwordBox.Password;
+        }
     }
 }

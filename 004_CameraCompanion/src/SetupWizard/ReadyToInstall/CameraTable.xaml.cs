@@ -20,6 +20,14 @@ namespace CameraCompanion.SetupWizard.ReadyToInstall
             }
         }
 
+        /// <summary>
+        /// A row's address is looked up when the row first shows.
+        /// </summary>
+        private void OnRowLoaded(object sender, RoutedEventArgs e)
+        {
+            Axis.UI.Mvvm.ViewLocator.NotifyLoaded(((FrameworkElement)sender).DataContext);
+        }
+
         private static void AutoSizeColumns(GridView gridView)
         {
             foreach (var column in gridView.Columns)

@@ -121,6 +121,11 @@ namespace CameraCompanion.ApplicationWindow.Menu.Private
     /// </summary>
     public RelayCommandAsync OpenFlyOutCommand { get; }
 
+    /// <summary>
+    /// The site flyout, shown by the menu's view below the menu button.
+    /// </summary>
+    public ISwitchSiteFlyOutControlViewModel SwitchSiteFlyOutControlViewModel => switchSiteFlyOutControlViewModel;
+
     public ICommand ShowContactInformationCommand { get; }
 
     /// <summary>

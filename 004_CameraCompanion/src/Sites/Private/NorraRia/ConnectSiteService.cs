@@ -101,6 +101,12 @@ namespace CameraCompanion.Sites.Private.NorraRia
 
         public async Task<bool> RemoveSiteAsync(string id)
         {
+            // A site that only exists on this computer has no cloud folder: only the list entry goes.
+            if (Sites.Any(site => !site.IsInternetSite && site.Id.ToString() == id))
+            {
+                return this.siteListSettingService.RemoveSite(id);
+            }
+
             // Devices are removed before the folder. If that step fails, the folder and the list
             // entry are left in place.
             if (!await this.norraRiaDeviceRemover.RemoveAllDevicesInSiteAsync(id, CancellationToken.None))
@@ -130,7 +136,13 @@ namespace CameraCompanion.Sites.Private.NorraRia
         public async Task RenameSiteAsync(string newSiteName)
         {
             // Acts on CurrentSite, so it throws if no site is current. The local name changes only
-            // when the cloud update succeeds.
+            // when the cloud update succeeds; a site without a cloud folder is renamed locally.
+            if (!this.CurrentSite.IsInternetSite)
+            {
+                this.siteListSettingService.RenameSite(this.CurrentSite.Id, newSiteName);
+                return;
+            }
+
             var updatedFolder = await this.foldersClientWrapper.UpdateFolderAsync(this.CurrentSite.InternetId, newSiteName, null, CancellationToken.None);
             if (updatedFolder != null)
             {
