@@ -3,7 +3,7 @@ using Common.Settings;
 namespace CameraCompanion.Settings
 {
     /// <summary>
-    /// Implements a read-only user site setting.
+    /// Implements a read-only user setting.
     /// </summary>
     /// <typeparam name="T">Type of stored data.</typeparam>
     public class UserReadOnlySetting<T> : ReadSetting<T>, IUserSetting<T>

@@ -168,8 +168,7 @@ namespace CameraCompanion.ApplicationWindow.Menu.Private
     public Visibility SwitchSiteVisibility => siteSession.IsLoggedIn && siteService.Sites.Count() > 1 ? Visibility.Visible : Visibility.Collapsed;
 
     /// <summary>
-    /// IsInSignIn must be assigned before the view reads this property, or the call throws a
-    /// NullReferenceException.
+    /// Until IsInSignIn is assigned, the sign-in entry is shown.
     /// </summary>
     public Visibility SignInSolmeBexVisibility => IsInSignIn?.Invoke() == true ? Visibility.Collapsed : Visibility.Visible;
 
