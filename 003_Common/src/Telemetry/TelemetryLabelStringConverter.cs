@@ -37,7 +37,18 @@ namespace Common.Telemetry
                 { TelemetryLabel.InvestigationModeOpened, "Investigation mode opened" },
                 { TelemetryLabel.WorkspaceChanged, "Workspace changed" },
                 { TelemetryLabel.ViewChanged, "View changed" },
-                { TelemetryLabel.ApplicationSetting, "Application setting" }
+                { TelemetryLabel.ApplicationSetting, "Application setting" },
+                { TelemetryLabel.AddedCamera, "Added camera" },
+                { TelemetryLabel.AddedCamerasToSite, "Added cameras to site" },
+                { TelemetryLabel.AddedNonCameraDevice, "Added non camera device" },
+                { TelemetryLabel.ConfigurationCustomized, "Configuration customized" },
+                { TelemetryLabel.ConfigurationUnsuccessful, "Configuration unsuccessful" },
+                { TelemetryLabel.MenuChange, "Menu change" },
+                { TelemetryLabel.PeriodicPerformanceUpdate, "Periodic performance update" },
+                { TelemetryLabel.ShowSequenceTriggered, "Show sequence triggered" },
+                { TelemetryLabel.SitesMenuSwitchCamera, "Sites menu switch camera" },
+                { TelemetryLabel.StorageErrorEncountered, "Storage error encountered" },
+                { TelemetryLabel.WorkspaceSwitched, "Workspace switched" }
             };
 
         /// <summary>
