@@ -18,6 +18,7 @@ using CameraCompanion.ApplicationWindow.Menu.Private.Feedback.Private;
 using CameraCompanion.ApplicationWindow.Menu.Private.SystemReport;
 using CameraCompanion.ApplicationWindow.Menu.Private.SystemReport.ZipArchive;
 using CameraCompanion.Cameras;
+using CameraCompanion.Cameras.ErrorStatus.Private;
 using CameraCompanion.Cameras.Private;
 using CameraCompanion.Devices;
 using CameraCompanion.Devices.CollectionChanges.Private;
@@ -213,21 +214,45 @@ namespace ObbeVia.Tests
             public Task<FirmwareVersion> TryGetFirmwareVersionAsync(string serialNumber) => Task.FromResult<FirmwareVersion>(null);
         }
 
+        private class NoStreaming : CameraCompanion.Media.StreamingSessions.IStreamingSessionService
+        {
+            public event EventHandler<CameraCompanion.Media.StreamingSessions.StreamingClientConnectedEventArgs> ClientConnected { add { } remove { } }
+            public event EventHandler<CameraCompanion.Media.StreamingSessions.StreamingSessionErrorEventArgs> SessionErrorOccurred { add { } remove { } }
+            public IPEndPoint GetConnectionEndPoint() => null;
+            public void RegisterConnectionPoint(CameraCompanion.Media.StreamingSessions.ConnectionPoint connectionPoint) { }
+            public void UnregisterConnectionPoint(CameraCompanion.Media.StreamingSessions.ConnectionPoint connectionPoint) { }
+        }
+
         [Fact]
-        public async Task DeviceCrashDumpIsSavedUnderTheTempFolder()
+        public async Task ACrashOfAConnectedDeviceIsSavedAsOneDump()
         {
             var site = OneCameraSite();
+            var monitored = new MonitoredDevices();
+            monitored.Add(CameraSerial);
+            var status = new ConnectionStatusService(monitored, null, null, new CameraErrorService(null), new NoStreaming());
             var dumps = Path.Combine(Path.GetTempPath(), "ACC_device_dumps");
-            var before = Directory.Exists(dumps) ? Directory.GetFiles(dumps, CameraSerial + "_*") : new string[0];
+            var before = Directory.Exists(dumps) ? Directory.GetFiles(dumps) : new string[0];
             var crashes = new CrashService(site.Devices, new NoFirmwareKnown(), new DebugClientWrapper(new DebugClient(), site.Converter),
                 new ProcessDumpSaver(new Common.SystemServices.TimeSource(), new StreamSaver()));
+            List<string> saved = null;
+            using (var listener = new CrashListener(CameraSerial, crashes, status))
+            {
+                listener.Start();
+                monitored.Update(CameraSerial, ConnectionStatus.Ok);
+                SimulatedCrashes.Crash(CameraSerial);
+                for (var i = 0; i < 50 && (saved == null || saved.Count == 0); i++)
+                {
+                    await Task.Delay(100);
+                    saved = Directory.Exists(dumps) ? Directory.GetFiles(dumps, CameraSerial + "_*.lzo").Except(before).ToList() : new List<string>();
+                }
 
-            Assert.True(await crashes.WaitAndSaveAsync(CameraSerial, CancellationToken.None));
+                monitored.Update(CameraSerial, ConnectionStatus.NoContact);
+            }
 
-            var saved = Directory.GetFiles(dumps, CameraSerial + "_*.lzo").Except(before).ToList();
             try
             {
-                Assert.Contains("Serial number: " + CameraSerial, File.ReadAllText(saved.Single()));
+                // The listener waits for the next crash rather than saving again.
+                Assert.Contains("Crash recorded.", File.ReadAllText(saved.Single()));
             }
             finally
             {

@@ -1,5 +1,6 @@
 // Stand-in for the maker's Axis.Vapix crash-debug API: the crash report of a simulated device
-// (admin rights needed), written from its state since the device does not run real software.
+// (admin rights needed), answered when the simulated device crashes (SimulatedCrashes.Crash) and
+// written from its state since the device does not run real software.
 namespace Axis.Vapix.CrashDebug
 {
     using System.IO;
@@ -15,12 +16,13 @@ namespace Axis.Vapix.CrashDebug
 
     public class DebugClient : IDebugClient
     {
-        public Task<Stream> GetCrashDumpAsync(VapixDevice device, CancellationToken ct)
+        public async Task<Stream> GetCrashDumpAsync(VapixDevice device, CancellationToken ct)
         {
             ct.ThrowIfCancellationRequested();
             var simulated = SimulatedDevices.Authorize(device, UserGroup.Admin);
-            var text = $"Serial number: {simulated.SerialNumber}\nModel: {simulated.Model}\nFirmware: {simulated.Firmware}\nRestarts: {simulated.RestartCount}\nNo crashes recorded.\n";
-            return Task.FromResult<Stream>(new MemoryStream(Encoding.UTF8.GetBytes(text)));
+            await SimulatedCrashes.WaitAsync(simulated.SerialNumber, ct).ConfigureAwait(false);
+            var text = $"Serial number: {simulated.SerialNumber}\nModel: {simulated.Model}\nFirmware: {simulated.Firmware}\nRestarts: {simulated.RestartCount}\nCrash recorded.\n";
+            return new MemoryStream(Encoding.UTF8.GetBytes(text));
         }
     }
 }
