@@ -284,6 +284,22 @@ namespace ObbeVia.Tests
             Assert.Equal("True", item.Properties["Autostart in split view"]);
         }
 
+        // The help viewer window is WPF; here the page it would open is kept.
+        private class HelpViewerPage : Common.Help.Private.IHelpLauncherService
+        {
+            public Uri Page;
+            public void ShowHelp(Axis.UI.Controls.HelpViewer.HelpDialogParameters parameters) => Page = parameters.HelpPage;
+        }
+
+        [Fact]
+        public void SignInHelpOpensTheAccountSignInPage()
+        {
+            var viewer = new HelpViewerPage();
+            new Common.Help.Private.HelpService(new English(), new EntryAssemblyPath(), viewer).ShowHelp(null, Common.Help.HelpId.SignInDialog);
+
+            Assert.EndsWith("/en/help/user_account_dialog.html", viewer.Page.AbsolutePath);
+        }
+
         // The system information service reads the screens through WinForms, which needs a display under Mono.
         private class Screenless : ISystemInformationService
         {
