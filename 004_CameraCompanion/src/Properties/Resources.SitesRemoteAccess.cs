@@ -25,6 +25,12 @@ namespace CameraCompanion.Properties {
             }
         }
 
+        public static string NorraRia_FailedToContactServerMessage {
+            get {
+                return ResourceManager.GetString("NorraRia_FailedToContactServerMessage", resourceCulture);
+            }
+        }
+
         public static string NorraRia_FailureCaption {
             get {
                 return ResourceManager.GetString("NorraRia_FailureCaption", resourceCulture);

@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
+using Axis.UI.Mvvm;
 using Axis.Core.Logging;
 using CameraCompanion.ApplicationWindow.Sra;
 using CameraCompanion.ApplicationWindow.Telemetry;
@@ -7,6 +9,10 @@ using CameraCompanion.ApplicationWindow.Workspace;
 using CameraCompanion.LogIn;
 using CameraCompanion.SetupWizard;
 using CameraCompanion.Sites;
+using CameraCompanion.Sites.LogIn.NorraRia;
+using CameraCompanion.Sites.LogIn.NorraRia.Private;
+using CameraCompanion.SignIn.OpenId;
+using Common.FeatureToggling;
 
 namespace CameraCompanion.ApplicationWindow.Private
 {
@@ -26,6 +32,10 @@ namespace CameraCompanion.ApplicationWindow.Private
         private readonly Func<WizardExecuteActions, IWizardControlViewModel> wizardProvider;
         private readonly Lazy<IWorkspaceContainerControlViewModel> workspaceContainer;
         private readonly SignIn.SolmeBex.ISignOutService signOutService;
+        private readonly SignIn.SolmeBex.IInitializeSignInService initializeSignInService;
+        private readonly INorraRiaSignInService norraRiaSignInService;
+        private readonly IFeatureToggleService featureToggleService;
+        private readonly Func<ConnectSitesExecuteActions, IConnectSitesViewModel> connectSitesProvider;
 
         public ContentSelector(IMainWindowViewModel mainWindowViewModel,
             ISiteService siteService,
@@ -35,8 +45,16 @@ namespace CameraCompanion.ApplicationWindow.Private
             Func<LogInExecuteActions, ILogInControlViewModel> logInProvider,
             Func<WizardExecuteActions, IWizardControlViewModel> wizardProvider,
             Lazy<IWorkspaceContainerControlViewModel> workspaceContainer,
-            SignIn.SolmeBex.ISignOutService signOutService)
+            SignIn.SolmeBex.ISignOutService signOutService,
+            SignIn.SolmeBex.IInitializeSignInService initializeSignInService,
+            INorraRiaSignInService norraRiaSignInService,
+            IFeatureToggleService featureToggleService,
+            Func<ConnectSitesExecuteActions, IConnectSitesViewModel> connectSitesProvider)
         {
+            this.initializeSignInService = initializeSignInService;
+            this.norraRiaSignInService = norraRiaSignInService;
+            this.featureToggleService = featureToggleService;
+            this.connectSitesProvider = connectSitesProvider;
             this.signOutService = signOutService;
             this.mainWindowViewModel = mainWindowViewModel;
             this.siteService = siteService;
@@ -53,7 +71,31 @@ namespace CameraCompanion.ApplicationWindow.Private
             mainWindowViewModel.ShowSignInPageAction = ShowLogIn;
             signOutService.ShowSignInPageAction = ShowLogIn;
             signOutService.IsInWizard = () => mainWindowViewModel.CurrentContent is IWizardControlViewModel;
-            Show(telemetryNotificationProvider(() => Show(sraNotificationProvider(ShowFirstPage))));
+            Show(telemetryNotificationProvider(() => Show(sraNotificationProvider(() => SignInAndShowFirstPageAsync().FailOnFaulted()))));
+        }
+
+        /// <summary>
+        /// Once at start: with cloud sites on, the cloud sign-in loads the cloud folders as sites;
+        /// otherwise the vendor account sign-in is asked for when needed. The first page follows either way.
+        /// </summary>
+        private async Task SignInAndShowFirstPageAsync()
+        {
+            var owner = (IViewModelBase)mainWindowViewModel;
+            try
+            {
+                if (featureToggleService.NorraRiaIsEnabled)
+                {
+                    await norraRiaSignInService.SignInIfNeededAsync(owner);
+                }
+                else
+                {
+                    await initializeSignInService.SignInIfNeededAsync(owner);
+                }
+            }
+            finally
+            {
+                ShowFirstPage();
+            }
         }
 
         private void ShowFirstPage()
@@ -75,6 +117,13 @@ namespace CameraCompanion.ApplicationWindow.Private
 
         private void ShowLogIn()
         {
+            // Cloud sites are logged in to from the cloud sites page.
+            if (featureToggleService.NorraRiaIsEnabled)
+            {
+                Show(connectSitesProvider(new ConnectSitesExecuteActions(ShowWorkspaces, ShowWizard)));
+                return;
+            }
+
             Show(logInProvider(new LogInExecuteActions(ShowWizard, ShowWorkspaces, ShowGetStarted, ShowLogIn)));
         }
 

@@ -13,7 +13,7 @@ using CameraCompanion.LogIn;
 using CameraCompanion.Properties;
 using CameraCompanion.Sites.LogIn.Private;
 using Common.KeyboardManagement;
-using CameraCompanion.Log;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 using JetBrains.Annotations;
 using Common.Help;
 using Axis.Core.Logging;
