@@ -108,5 +108,23 @@ namespace CameraCompanion.Properties {
                 return ResourceManager.GetString("RemoteAccess_CameraWaitingForDeactivation", resourceCulture);
             }
         }
+
+        public static string RemoteAccessWarning_DisableTitle {
+            get {
+                return ResourceManager.GetString("RemoteAccessWarning_DisableTitle", resourceCulture);
+            }
+        }
+
+        public static string RemoteAccessWarning_DisableText {
+            get {
+                return ResourceManager.GetString("RemoteAccessWarning_DisableText", resourceCulture);
+            }
+        }
+
+        public static string RemoteAccessWarning_DisableRemoteText {
+            get {
+                return ResourceManager.GetString("RemoteAccessWarning_DisableRemoteText", resourceCulture);
+            }
+        }
     }
 }

@@ -11,5 +11,6 @@ namespace CameraCompanion.Devices.DeviceConnection
     {
         Task<ConnectivityResult> CheckConnectivityAsync(ProductType productType, Device device, CancellationToken ct);
         Task<ConnectivityResult> CheckConnectivityAsync(string serialNumber, ConnectionInfo connectionInfo, System.Net.NetworkCredential credentials, CancellationToken ct, System.TimeSpan? timeout = null);
+        Task<bool> CanConnectToNvrRemotelyAsync(Device device, CancellationToken ct);
     }
 }

@@ -28,6 +28,7 @@ namespace CameraCompanion.Devices.DeviceConnection.Private
     private readonly IDeviceConnectionInfoCache deviceConnectionInfoCache;
     private readonly IConnectionInfoProvider connectionInfoProvider;
     private readonly IParamClientWrapper paramClientWrapper;
+    private readonly IConnectionInfoConverter connectionInfoConverter;
     /// <summary>
     /// Each camera HTTP check is limited to 30 seconds in addition to the caller's token.
     /// </summary>
@@ -38,8 +39,10 @@ namespace CameraCompanion.Devices.DeviceConnection.Private
       INvrAuthenticationClient nvrAuthenticationClient,
       IDeviceConnectionInfoCache deviceConnectionInfoCache,
       IConnectionInfoProvider connectionInfoProvider,
-      IParamClientWrapper paramClientWrapper)
+      IParamClientWrapper paramClientWrapper,
+      IConnectionInfoConverter connectionInfoConverter = null)
     {
+      this.connectionInfoConverter = connectionInfoConverter;
       this.httpConnectivityClientWrapper = httpConnectivityClientWrapper;
       this.currentUserService = currentUserService;
       this.nvrAuthenticationClient = nvrAuthenticationClient;
@@ -62,6 +65,19 @@ namespace CameraCompanion.Devices.DeviceConnection.Private
       var result = await this.CheckHttpConnectivityAsync(serialNumber, connectionInfo, credentials,
         timeout ?? this.connectivityCheckTimeout, ct);
       return GetConnectivityResult(result);
+    }
+
+    /// <summary>
+    /// Tries the recorder at its remote access address, as AcapConnectionService does for cameras;
+    /// any answer other than no contact means the recorder is reachable remotely.
+    /// </summary>
+    public async Task<bool> CanConnectToNvrRemotelyAsync(Device device, CancellationToken ct)
+    {
+      Parameter.RequiresNotNull(device, nameof(device));
+
+      var connectionInfo = await this.deviceConnectionInfoCache.GetAsync(device);
+      var remoteInfo = this.connectionInfoConverter.ConvertToRemote(device.SerialNumber, connectionInfo?.ExternalDeviceInfo);
+      return await this.CheckConnectivityAsync(device.SerialNumber, remoteInfo, device.Credentials, ct) != ConnectivityResult.NoContact;
     }
 
     private async Task<ConnectivityResult> CheckNvrConnectivityAsync(Device device, CancellationToken ct)
