@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Linq;
 using System.Net;
 using System.Security.Cryptography.X509Certificates;
@@ -30,7 +31,12 @@ using CameraCompanion.RemoteAccess.Installation.Private.Net;
 using CameraCompanion.RemoteAccess.Installation.Upgrade.Private;
 using CameraCompanion.RemoteAccess.Private;
 using CameraCompanion.SecurityMode;
+using CameraCompanion.NorraRia.Private;
 using CameraCompanion.Settings;
+using CameraCompanion.SignIn.OpenId.Private;
+using CameraCompanion.SignIn.OpenId.Web;
+using CameraCompanion.Sites.Private.NorraRia;
+using CameraCompanion.Wrappers.Connect.Folders.Private;
 using CameraCompanion.Sites.Access;
 using CameraCompanion.Sites.Access.Password;
 using CameraCompanion.Sites.Access.User;
@@ -141,6 +147,51 @@ namespace ObbeVia.Tests
 
             Assert.False(await upnp.IsCameraUpnpConnectedAsync(At(CameraSerial), CancellationToken.None));
             Assert.True(await upnp.IsCameraUpnpConnectedAsync(At("ACCC8E000012"), CancellationToken.None));
+        }
+
+        [Fact]
+        public async Task Signing_in_to_the_cloud_loads_its_folders_as_sites()
+        {
+            using (var server = new CloudStandIn.CloudServer(FreePort()))
+            {
+                server.Start();
+                var session = new OpenIdSessionService();
+                session.StoreSessionId(new RedirectData(server.BaseAddress + "/oidc/callback", new NameValueCollection { { "Set-Cookie", "session-id=s1" } }));
+                var json = new NorraRia.Common.Private.JsonSerializer();
+                var client = new NorraRia.Internal.Private.NorraRiaClient(new NorraRia.Internal.Private.AppendHeadersHttpClient(new NorraRiaHeaderProvider(session)), json);
+                var folders = new FoldersClientWrapper(new NorraRia.Folders.Private.FoldersClient(client,
+                    new NorraRia.Folders.Private.FolderRequestBuilder(new NorraRia.Internal.Private.UriHelper(new EnvironmentProvider(new Environment(server.BaseAddress + "/"))), json)));
+                await folders.CreateFolderAsync("Shop", CancellationToken.None);
+                var list = new ConnectSiteListSettingService();
+                var defaultName = new DefaultSiteName();
+                var signIn = new NorraRiaSignInService(null, session, folders, new ConnectSiteService(defaultName, null, list, folders, null, null), list);
+
+                Assert.True(await signIn.SignInIfNeededAsync(new Owner()));
+                Assert.Equal("Shop", list.Sites.Single().Name);
+            }
+        }
+
+        private static int FreePort()
+        {
+            var listener = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        private sealed class Owner : Axis.UI.Mvvm.IViewModelBase
+        {
+            public Axis.UI.Mvvm.IView View { get; set; }
+        }
+
+        private sealed class Environment : INorraRiaEnvironmentSetting
+        {
+            public Environment(string value) => Value = value;
+            public string DefaultValue => "prod";
+            public string Value { get; }
+            public void WriteSetting() { }
+            public void SetSettingsService(ISettingsService settingsService) { }
         }
 
         /// <summary>The stand-in's self-signed certificate needs CertificateRequest, which Mono lacks.</summary>
