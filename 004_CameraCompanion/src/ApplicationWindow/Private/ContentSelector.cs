@@ -17,7 +17,8 @@ using Common.FeatureToggling;
 namespace CameraCompanion.ApplicationWindow.Private
 {
     /// <summary>
-    /// Chooses the page of the main window: first the one-time telemetry and remote access notices,
+    /// Chooses the page of the main window: first the one-time telemetry and remote access notices
+    /// and the account sign-in,
     /// then the sign-in page when sites exist (else the get-started page), from there the setup
     /// wizard or the workspaces.
     /// </summary>
