@@ -25,6 +25,12 @@ namespace CameraCompanion.Properties {
             }
         }
 
+        public static string NorraRia_FailedToContactServerMessage {
+            get {
+                return ResourceManager.GetString("NorraRia_FailedToContactServerMessage", resourceCulture);
+            }
+        }
+
         public static string NorraRia_FailureCaption {
             get {
                 return ResourceManager.GetString("NorraRia_FailureCaption", resourceCulture);
@@ -100,6 +106,24 @@ namespace CameraCompanion.Properties {
         public static string RemoteAccess_CameraWaitingForDeactivation {
             get {
                 return ResourceManager.GetString("RemoteAccess_CameraWaitingForDeactivation", resourceCulture);
+            }
+        }
+
+        public static string RemoteAccessWarning_DisableTitle {
+            get {
+                return ResourceManager.GetString("RemoteAccessWarning_DisableTitle", resourceCulture);
+            }
+        }
+
+        public static string RemoteAccessWarning_DisableText {
+            get {
+                return ResourceManager.GetString("RemoteAccessWarning_DisableText", resourceCulture);
+            }
+        }
+
+        public static string RemoteAccessWarning_DisableRemoteText {
+            get {
+                return ResourceManager.GetString("RemoteAccessWarning_DisableRemoteText", resourceCulture);
             }
         }
     }
