@@ -1,6 +1,8 @@
 namespace CameraCompanion.Configuration.NonCameraDeviceConfig.Views
 {
+    using System.Windows;
     using System.Windows.Controls;
+    using System.Windows.Controls.Primitives;
 
     /// <summary>
     /// The configuration tool bar.
@@ -14,6 +16,16 @@ namespace CameraCompanion.Configuration.NonCameraDeviceConfig.Views
         {
             // Builds the settings button whose context menu holds the toolbar actions.
             this.InitializeComponent();
+        }
+
+        /// <summary>
+        /// Opens the context menu below the button on a normal click.
+        /// </summary>
+        private void ContextButton_OnClick(object sender, RoutedEventArgs e)
+        {
+            this.ButtonContextMenu.Placement = PlacementMode.Bottom;
+            this.ButtonContextMenu.PlacementTarget = this.ContextButton;
+            this.ButtonContextMenu.IsOpen = true;
         }
     }
 }

@@ -17,6 +17,9 @@ namespace CameraCompanion.Configuration.NonCameraDeviceConfig.Private.ViewModels
     using CameraCompanion.Common.UI.Scheduling.UI.Scheduling;
     using CameraCompanion.Configuration.NonCameraDeviceConfig.Private.ViewModels.Item;
     using CameraCompanion.Devices.CollectionChanges;
+    using CameraCompanion.Devices.Restart;
+    using CameraCompanion.Devices.Restore;
+    using CameraCompanion.Devices.TimeSettings;
     using CameraCompanion.NonCameraDevices;
     using CameraCompanion.Properties;
 
@@ -51,8 +54,15 @@ namespace CameraCompanion.Configuration.NonCameraDeviceConfig.Private.ViewModels
             Func<string, IDeviceItemViewModel> deviceItemViewModelProvider,
             IDeviceSelectionPublisher deviceSelectionPublisher,
             INonCamerasCacheRefresher nonCamerasCacheRefresher,
-            ISchedulerProvider schedulerProvider)
+            ISchedulerProvider schedulerProvider,
+            IRestartCommand restartCommand,
+            IRestoreCommand restoreCommand,
+            ITimeSettingsCommand timeSettingsCommand)
         {
+            // The tool bar's commands act on the device published through deviceSelectionPublisher.
+            this.RestartCommand = restartCommand;
+            this.RestoreCommand = restoreCommand;
+            this.TimeSettingsCommand = timeSettingsCommand;
             this.nonCameraDeviceSettingService = nonCameraDeviceSettingService;
             this.globalKeyboardService = globalKeyboardService;
             this.deviceItemViewModelProvider = deviceItemViewModelProvider;
@@ -80,6 +90,15 @@ namespace CameraCompanion.Configuration.NonCameraDeviceConfig.Private.ViewModels
         /// <inheritdoc />
         public ObservableCollection<IDeviceItemViewModel> Devices { get; } =
             new ObservableCollection<IDeviceItemViewModel>();
+
+        /// <inheritdoc />
+        public IRestartCommand RestartCommand { get; }
+
+        /// <inheritdoc />
+        public IRestoreCommand RestoreCommand { get; }
+
+        /// <inheritdoc />
+        public ITimeSettingsCommand TimeSettingsCommand { get; }
 
         /// <inheritdoc />
         public IDeviceItemViewModel SelectedDevice

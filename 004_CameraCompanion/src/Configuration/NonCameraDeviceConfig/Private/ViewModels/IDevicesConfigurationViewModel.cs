@@ -31,5 +31,11 @@ namespace CameraCompanion.Configuration.NonCameraDeviceConfig
         ObservableCollection<IDeviceItemViewModel> Devices { get; }
 
         IDeviceItemViewModel SelectedDevice { get; set; }
+
+        CameraCompanion.Devices.Restart.IRestartCommand RestartCommand { get; }
+
+        CameraCompanion.Devices.Restore.IRestoreCommand RestoreCommand { get; }
+
+        CameraCompanion.Devices.TimeSettings.ITimeSettingsCommand TimeSettingsCommand { get; }
     }
 }
