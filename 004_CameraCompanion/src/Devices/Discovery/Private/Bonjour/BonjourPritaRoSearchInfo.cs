@@ -9,7 +9,7 @@ namespace CameraCompanion.Devices.Discovery.Private.Bonjour
     /// </summary>
     internal class BonjourPritaRoSearchInfo : IBonjourSearchInfo
     {
-        private const string PritaRo = "pritaro";
+        private const string PritaRo = "axis-nvr"; // the service PritaRoAnnounceRequestPacket asks for
 
         public BonjourPritaRoSearchInfo()
         {
