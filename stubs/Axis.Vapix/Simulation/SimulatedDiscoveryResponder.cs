@@ -1,5 +1,5 @@
 // Stand-in for the devices' own network announcement (mDNS/Bonjour, 224.0.0.251:5353): answers the
-// program's Bonjour queries for "_axis-video._tcp.local" (cameras) and "_pritaro._tcp.local"
+// program's Bonjour queries for "_axis-video._tcp.local" (cameras) and "_axis-nvr._tcp.local"
 // (recorders) with one reply per simulated device (name, serial number as "macaddress=", HTTP port,
 // address), sent to the asking socket only. Started with the container (Autofac IStartable) or by a test.
 namespace Axis.Vapix.Simulation
