@@ -1,20 +1,157 @@
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
+using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
+using Axis.Vapix;
+using Axis.Vapix.Maintenance;
+using Axis.Vapix.Nvr.Info;
+using Axis.Vapix.Param;
+using Axis.Vapix.Recordings;
 using Axis.Vapix.Simulation;
+using Axis.Vapix.Users;
+using CameraCompanion.Cameras;
+using CameraCompanion.Cameras.Private;
+using CameraCompanion.Cameras.Rotation.Private;
+using CameraCompanion.Common.Delay;
+using CameraCompanion.Common.Service.Cache.Private;
+using CameraCompanion.Configuration.Caching;
+using CameraCompanion.Configuration.Caching.Private;
+using CameraCompanion.Configuration.Private;
+using CameraCompanion.Devices;
+using CameraCompanion.Devices.Cache.Private;
+using CameraCompanion.Devices.CollectionChanges.Private;
+using CameraCompanion.Devices.DeviceConnection;
+using CameraCompanion.Devices.DeviceConnection.Private;
 using CameraCompanion.Devices.Discovery;
 using CameraCompanion.Devices.Discovery.Private;
 using CameraCompanion.Devices.Discovery.Private.Bonjour;
 using CameraCompanion.Devices.Discovery.Private.Bonjour.Private;
+using CameraCompanion.Devices.Maintenance;
+using CameraCompanion.Devices.Nvr.Authentication.Private;
+using CameraCompanion.Devices.Parameters.Private;
+using CameraCompanion.Devices.Private;
+using CameraCompanion.Devices.ProductInfo;
+using CameraCompanion.Devices.Refresh.Private;
+using CameraCompanion.Devices.Restart.Private;
+using CameraCompanion.Devices.Restore.Private;
+using CameraCompanion.Metadata.SystemReady.Private;
+using CameraCompanion.SecurityMode;
+using CameraCompanion.Settings;
+using CameraCompanion.Sites;
+using CameraCompanion.Sites.Access;
+using CameraCompanion.Sites.Access.Password;
+using CameraCompanion.Sites.Access.User;
+using CameraCompanion.Sites.Access.User.Private.CameraUsers.Private;
+using CameraCompanion.Sites.Private;
+using CameraCompanion.Wrappers.Vapix.Nvr.Info.Private;
+using CameraCompanion.Wrappers.Vapix.Param;
+using CameraCompanion.Wrappers.Vapix.Users.Private;
 using Common.Net;
+using Common.Settings;
 using Xunit;
 
 namespace ObbeVia.Tests
 {
     public class DevicesCommandsTests
     {
+        private const string Camera = "ACCC8E000011";
+        private const string Recorder = "ACCC8E000099";
+        private static readonly NetworkCredential Root = new NetworkCredential("root", "pass");
+        private readonly Store store = new Store();
+
+        private T In<T>(T setting) where T : ISetting
+        {
+            setting.SetSettingsService(store);
+            return setting;
+        }
+
+        /// <summary>The devices' connection data (every simulated device over HTTP) and the program's conversion to the stand-in's devices.</summary>
+        private (DeviceConnectionInfoCache, ToVapixDeviceConverter) Connections()
+        {
+            var cache = new DeviceConnectionInfoCache();
+            foreach (var d in SimulatedDevices.All)
+            {
+                cache.AddOrUpdate(new DeviceConnectionInfo(d.SerialNumber, d.Address, new SecurityModeInfo(80, 443, SecurityModePolicies.Http)));
+            }
+
+            var provider = new ConnectionInfoProvider(cache, new DeviceConnectionInfoConverter(null, null, null));
+            return (cache, new ToVapixDeviceConverter(new Lazy<IConnectionInfoProvider>(() => provider), null, In(new UseHttpSetting())));
+        }
+
+        /// <summary>The restarter as the program joins it (recorder connectivity, rediscovery, system ready), with short waits.</summary>
+        private static DeviceRestarter Restarter(DeviceConnectionInfoCache cache, ToVapixDeviceConverter converter)
+        {
+            var provider = new ConnectionInfoProvider(cache, new DeviceConnectionInfoConverter(null, null, null));
+            var connectivity = new ConnectivityService(null, null,
+                new NvrAuthenticationClient(new RecordingClient(), new NvrInfoClientWrapper(new InfoClient(), converter, null), converter), cache, provider, null);
+            var rediscovery = new RediscoveryService(null, cache, connectivity, new ShortDelay(), new Common.SystemServices.TimeSource(),
+                new SystemReadyService(null, null, null, new ShortDelay()));
+            return new DeviceRestarter(new MaintenanceClientWrapper(new MaintenanceClient(), converter), new ShortDelay(), rediscovery);
+        }
+
+        [Fact]
+        public async Task Restart_Recorder_WaitsUntilItAnswers_AndRefusedCredentialsAfterwardsThrow()
+        {
+            SimulatedDevices.Reset();
+            var (cache, converter) = Connections();
+            var restarter = Restarter(cache, converter);
+
+            await restarter.RestartAsync(ProductType.PritaRo, new Device(Recorder, Root), CancellationToken.None);
+
+            Assert.Equal(1, SimulatedDevices.TryFindBySerialNumber(Recorder).RestartCount);
+            await Assert.ThrowsAsync<InvalidCredentialsException>(() =>
+                restarter.WaitForDeviceRestartAsync(ProductType.PritaRo, new Device(Recorder, new NetworkCredential("root", "wrong")), CancellationToken.None));
+        }
+
+        [Fact]
+        public async Task FactoryDefault_Recorder_IsSetUpAgainWithTheDefaultAccount()
+        {
+            SimulatedDevices.Reset();
+            var (cache, converter) = Connections();
+            var service = new FactoryDefaultService(new MaintenanceClientWrapper(new MaintenanceClient(), converter), Restarter(cache, converter),
+                new DeviceFactory(cache, null, null, (s, c) => new Device(s, c)), cache, new UsersClientWrapper(new UsersClient(), converter));
+
+            await service.FactoryDefaultAsync(new Device(Recorder, Root), ProductType.PritaRo, CancellationToken.None);
+
+            var recorder = SimulatedDevices.TryFindBySerialNumber(Recorder);
+            Assert.Equal("root", Assert.Single(recorder.Users).Name);
+            SimulatedDevices.Reset();
+        }
+
+        [Fact]
+        public async Task RefreshDevice_ReadsTheModelAndRotationSupportFromTheCamera()
+        {
+            SimulatedDevices.Reset();
+            var changes = new DeviceCollectionChangeMediator();
+            var passwords = new PasswordService(In(new SitePassword()), new StringProtector());
+            var admin = In(new CameraAdminUserName());
+            store.WriteSetting(admin, "root");
+            var users = new CurrentUserService(admin, In(new CameraOperatorUserName()), In(new CameraViewerUserName()));
+            var session = new SiteSession(passwords, users, new Common.Mediating.Private.Mediator());
+            session.StartSession(UserAccessLevel.Administrator, "pass", false);
+            var list = new CameraListSettingService(In(new CameraList()), new CamerasPerSiteLimitService(In(new CameraLimit())));
+            list.AddRange(new[] { new StoredCamera(CameraId.NewId(), "Door", "127.0.0.11", 80, null, Camera, 0) });
+            var cameras = new CameraService(list, new CameraListComposer(null, new NetworkCredentialsService(users, passwords), null),
+                                            Enumerable.Empty<ICameraSettingHandler>(), session, changes);
+            var (_, converter) = Connections();
+            var info = new DeviceInfoCache(new DeviceInfoParser(new VapixParametersParser(In(new ConfigureHdmiSetting()))), new TaskCache<string, DeviceInfo>(new Common.SystemServices.TimeSource()));
+            var rotation = new RotationSupportCache(new TaskCache<string, bool>(new Common.SystemServices.TimeSource()));
+            var plugin = new ParameterCachePlugin(new ParamClientWrapper(new ParamClient(), converter), cameras, new ICameraParameterCache[0], new IDeviceParameterCache[] { info, rotation });
+            var refresh = new RefreshDeviceOperation(new CacheRefreshService(new DeviceCacheService(new IDeviceCachePlugin[0]),
+                new CameraCacheService(cameras, new ICachePlugin[] { plugin }, new ConfigurationLocker<Camera>()), new RemovingCancellationProvider(changes, changes)));
+
+            await refresh.RunAsync(new Device(Camera, Root));
+            Assert.Equal("M3106-L Mk II", (await info.GetDeviceInfoAsync(Camera)).ModelName);
+            Assert.True(await rotation.HasRotationSupportAsync(Camera));
+
+            SimulatedDevices.TryFindBySerialNumber(Camera).SetParameter("Properties.Image.Rotation", "0");
+            await refresh.RunAsync(new Device(Camera, Root));
+            Assert.False(await rotation.HasRotationSupportAsync(Camera));
+            SimulatedDevices.Reset();
+        }
+
         [Fact]
         public async Task Discovery_Bonjour_FindsTheSimulatedCamerasAndRecorder()
         {
@@ -31,9 +168,26 @@ namespace ObbeVia.Tests
                 }
 
                 Assert.Equal(SimulatedDevices.All.Select(d => d.SerialNumber).OrderBy(s => s), found.Keys.OrderBy(s => s));
-                Assert.Equal("127.0.0.11", found["ACCC8E000011"].Ipv4Address);
-                Assert.Equal(DeviceType.PritaRo, found.Values.Single(d => SimulatedDevices.TryFindBySerialNumber(d.Identifier).ProductType == "Recorder").DeviceType);
+                Assert.Equal("127.0.0.11", found[Camera].Ipv4Address);
+                Assert.Equal(DeviceType.PritaRo, found[Recorder].DeviceType);
             }
+        }
+
+        /// <summary>Waits of the restart and rediscovery steps (seconds to minutes on real devices) cut to a few milliseconds.</summary>
+        private class ShortDelay : IDelayService
+        {
+            public Task WaitAsync(TimeSpan time) => WaitAsync(time, CancellationToken.None);
+
+            public Task WaitAsync(TimeSpan time, CancellationToken ct) => Task.Delay(TimeSpan.FromMilliseconds(Math.Min(time.TotalMilliseconds, 20)), ct);
+        }
+
+        private class Store : ISettingsService
+        {
+            private readonly System.Collections.Generic.Dictionary<object, object> values = new System.Collections.Generic.Dictionary<object, object>();
+
+            public T ReadSetting<T>(IReadSetting<T> setting, T defaultValue) => values.TryGetValue(setting, out var v) ? (T)v : defaultValue;
+
+            public void WriteSetting<T>(IReadSetting<T> setting, T value) => values[setting] = value;
         }
     }
 }

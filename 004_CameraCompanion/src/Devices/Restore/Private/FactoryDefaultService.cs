@@ -141,7 +141,9 @@ namespace CameraCompanion.Devices.Restore.Private
 			// over.
 			var newModeInfo = securityModeInfo.With(securityModePolicies: SecurityModePolicies.Http);
 
-			var newConnectionInfo = connectionInfo.With(securityModeInfo: newModeInfo, ipv4Address: default(string), externalDeviceInfo: null);
+			// The address is kept (a device's address may not be null): a device that comes back
+			// elsewhere is not reached there, and the restart wait rediscovers it.
+			var newConnectionInfo = connectionInfo.With(securityModeInfo: newModeInfo, externalDeviceInfo: null);
 
 			this.connectionInfoCache.AddOrUpdate(newConnectionInfo);
 		}
