@@ -29,7 +29,7 @@ namespace CameraCompanion.Configuration.NonCameraDeviceConfig.Views
         /// </summary>
         public DevicesConfigurationView()
         {
-            // Loads the markup with the single TouchSafeListView named List.
+            // Loads the markup: the tool bar and the TouchSafeListView named List.
             this.InitializeComponent();
         }
     }
