@@ -17,9 +17,6 @@ using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 using JetBrains.Annotations;
 using Common.Help;
 using Axis.Core.Logging;
-using Axis.Core.Logging.Settings;
-using Axis.UI.Mvvm.Commands;
-using Axis.UI.Mvvm.Extender;
 using CameraCompanion.ApplicationWindow.Private;
 using System.Diagnostics.CodeAnalysis;
 
