@@ -2,6 +2,7 @@ namespace CameraCompanion.LiveView.Private
 {
     using System;
     using System.Collections.Specialized;
+    using System.Threading.Tasks;
     using System.Windows.Input;
 
     using ApplicationWindow.Workspace;
@@ -38,6 +39,7 @@ namespace CameraCompanion.LiveView.Private
         private readonly ISnapshotFileNamer snapshotFileNamer;
         private readonly IViewService viewService;
         private readonly Func<FullScreenWindowViewModel> fullScreenWindowProvider;
+        private readonly ILiveCamerasService liveCamerasService;
 
         public LiveViewControlViewModel(
             LiveThumbnailsControlViewModel liveThumbnailsControlViewModel,
@@ -49,7 +51,9 @@ namespace CameraCompanion.LiveView.Private
             IVideoStretchSetting videoStretchSetting,
             ISnapshotFileNamer snapshotFileNamer,
             IViewService viewService,
-            Func<FullScreenWindowViewModel> fullScreenWindowProvider)
+            Func<FullScreenWindowViewModel> fullScreenWindowProvider,
+            ILiveCamerasService liveCamerasService,
+            ISplitViewOpenedNotifier splitViewOpenedNotifier)
         {
             this.LiveThumbnailsControlViewModel = liveThumbnailsControlViewModel;
             this.selectedLiveCameraService = selectedLiveCameraService;
@@ -61,8 +65,10 @@ namespace CameraCompanion.LiveView.Private
             this.snapshotFileNamer = snapshotFileNamer;
             this.viewService = viewService;
             this.fullScreenWindowProvider = fullScreenWindowProvider;
+            this.liveCamerasService = liveCamerasService;
             this.TakeSnapshotCommand = new RelayCommand(this.TakeSnapshot, () => this.MainVideoControlViewModel != null);
-            this.FullScreenCommand = new RelayCommand(() => this.viewService.ShowAsync<FullScreenWindow>(this, this.fullScreenWindowProvider()).FailOnFaulted());
+            this.FullScreenCommand = new RelayCommand(() => this.ShowFullScreenAsync().FailOnFaulted());
+            splitViewOpenedNotifier.SplitViewOpened += (sender, e) => this.SetStreaming(false);
             this.selectedLiveCameraService.CameraSelectionChanged += (sender, e) => this.UpdateMainVideo();
             // A removed camera or the first added one changes what the selection falls back to.
             ((INotifyCollectionChanged)liveThumbnailsControlViewModel.Cameras).CollectionChanged += (sender, e) => this.UpdateMainVideo();
@@ -127,6 +133,33 @@ namespace CameraCompanion.LiveView.Private
             viewModel.Volume = this.liveViewMuteSetting.Value ? 0 : this.liveViewVolumeSetting.Value;
             viewModel.IsStretchingVideo = this.videoStretchSetting.Value;
             this.MainVideoControlViewModel = viewModel;
+        }
+
+        /// <summary>
+        /// The full screen streams the cameras itself; the live view behind it stops streaming when
+        /// the split opens and starts again once the window has closed.
+        /// </summary>
+        private async Task ShowFullScreenAsync()
+        {
+            await this.viewService.ShowAsync<FullScreenWindow>(this, this.fullScreenWindowProvider());
+            this.SetStreaming(true);
+        }
+
+        private void SetStreaming(bool isStreaming)
+        {
+            if (isStreaming)
+            {
+                this.liveCamerasService.StartStreaming();
+            }
+            else
+            {
+                this.liveCamerasService.StopStreaming();
+            }
+
+            if (this.MainVideoControlViewModel != null)
+            {
+                this.MainVideoControlViewModel.IsStreamingEnabled = isStreaming;
+            }
         }
 
         private void TakeSnapshot()

@@ -1,6 +1,8 @@
 namespace CameraCompanion.LiveView.Private
 {
     using System;
+    using System.Collections.Generic;
+    using System.Threading.Tasks;
     using System.Windows;
     using System.Windows.Input;
 
@@ -21,6 +23,7 @@ namespace CameraCompanion.LiveView.Private
 
     using Media.Snapshot.Result;
     using Media.Status;
+    using Media.Streaming;
     using Media.StreamingSessions;
     using Media.StreamProfiles;
     using Media.Video;
@@ -41,6 +44,7 @@ namespace CameraCompanion.LiveView.Private
         private readonly ISnapshotResultService snapshotResultService;
         private readonly IFileSystemOperations fileSystemOperations;
         private readonly Func<ViewModeCollectionViewModelParameters, IViewModeCollectionViewModel> viewModeProvider;
+        private readonly Media.Video.ITurnVideoTimeoutService turnVideoTimeoutService;
 
         public MainVideoControlViewModel(
             VideoControlViewModelParameters parameters,
@@ -61,7 +65,8 @@ namespace CameraCompanion.LiveView.Private
             ISnapshotResultService snapshotResultService,
             IFileSystemOperations fileSystemOperations,
             IHardwareDecodingSetting hardwareDecodingSetting,
-            Func<ViewModeCollectionViewModelParameters, IViewModeCollectionViewModel> viewModeProvider) : base(
+            Func<ViewModeCollectionViewModelParameters, IViewModeCollectionViewModel> viewModeProvider,
+            Media.Video.ITurnVideoTimeoutService turnVideoTimeoutService) : base(
                 parameters,
                 streamingSessionService,
                 ptzCapabilitiesCache,
@@ -82,6 +87,7 @@ namespace CameraCompanion.LiveView.Private
             this.snapshotResultService = snapshotResultService;
             this.fileSystemOperations = fileSystemOperations;
             this.viewModeProvider = viewModeProvider;
+            this.turnVideoTimeoutService = turnVideoTimeoutService;
             this.IsHardwareDecodingEnabled = hardwareDecodingSetting.Value?.IsEnabled ?? false;
             this.AdapterId = hardwareDecodingSetting.Value?.AdapterId ?? 0;
             this.HasPtzSupport = parameters.HasPtzSupport;
@@ -195,9 +201,17 @@ namespace CameraCompanion.LiveView.Private
             this.SnapshotTakenPath = path;
         }
 
+        public override async Task OnLoadedAsync()
+        {
+            this.turnVideoTimeoutService.HighQualityTimeout += this.OnHighQualityTimeout;
+            await base.OnLoadedAsync();
+        }
+
         public override void OnUnloaded()
         {
             base.OnUnloaded();
+            this.turnVideoTimeoutService.HighQualityTimeout -= this.OnHighQualityTimeout;
+            this.turnVideoTimeoutService.StopCountdown(this.Camera.Id);
             this.ViewModeCollectionViewModel?.Dispose();
             this.ViewModeCollectionViewModel = null;
         }
@@ -222,6 +236,38 @@ namespace CameraCompanion.LiveView.Private
                     this.parameters.IsViewModesLinked,
                     this.parameters.ViewModeIdentifier,
                     this.NotifyAllPropertiesChanged));
+        }
+
+        /// <summary>
+        /// High quality over a relayed (TURN) connection is limited in time: each high-quality
+        /// start counts down, and a stream restarted just after the time ran out gets the low profile.
+        /// </summary>
+        protected override async Task<ILiveMediaConfiguration> GetLiveViewConfigAsync(IEnumerable<StreamProfile> streamProfiles, Devices.DeviceInfo deviceInfo, uint videoSourceIndex)
+        {
+            if (this.StreamProfileQuality == StreamProfileQuality.High && !this.turnVideoTimeoutService.IsHighQualityAllowed(this.Camera.Id))
+            {
+                return new LiveMediaConfiguration(await this.GetSelectedStreamProfileAsync(StreamProfileQuality.Low, streamProfiles), this.AudioDisabled);
+            }
+
+            if (this.StreamProfileQuality == StreamProfileQuality.High)
+            {
+                await this.turnVideoTimeoutService.StartCountdownAsync(this.Camera);
+            }
+
+            return await base.GetLiveViewConfigAsync(streamProfiles, deviceInfo, videoSourceIndex);
+        }
+
+        private void OnHighQualityTimeout(object sender, Media.Video.HighQualityTimeoutEventArgs e)
+        {
+            // Only a stream still connected (not stopped meanwhile) is restarted, while the
+            // time-out is fresh, so the new stream takes the low profile.
+            if (e.CameraId != this.Camera.Id || this.ConnectionUrl == null)
+            {
+                return;
+            }
+
+            this.StopLiveView();
+            this.StartLiveViewAsync().FailOnFaulted();
         }
 
         private static TiltOrientation ConvertTiltOrientation(CameraCompanion.Devices.TiltOrientations.TiltOrientation tiltOrientation)

@@ -26,6 +26,7 @@ namespace CameraCompanion.LiveView.FullScreen.Private
         private readonly IVideoStretchSetting videoStretchSetting;
         private readonly IPreferHigherQualityVideoSetting preferHigherQualityVideoSetting;
         private readonly IDefaultFullScreenSplitSizeSetting splitSizeSetting;
+        private readonly LiveView.Private.SplitViewOpenedNotifier splitViewOpenedNotifier;
         private readonly FullScreenWindowCommands fullScreenWindowCommands;
         private readonly SequenceWindowCommands sequenceWindowCommands;
         private uint rows;
@@ -37,7 +38,8 @@ namespace CameraCompanion.LiveView.FullScreen.Private
             IFullScreenSettingsService fullScreenSettingsService,
             IVideoStretchSetting videoStretchSetting,
             IPreferHigherQualityVideoSetting preferHigherQualityVideoSetting,
-            IDefaultFullScreenSplitSizeSetting splitSizeSetting)
+            IDefaultFullScreenSplitSizeSetting splitSizeSetting,
+            LiveView.Private.SplitViewOpenedNotifier splitViewOpenedNotifier)
         {
             this.splitProvider = splitProvider;
             this.sequenceProvider = sequenceProvider;
@@ -45,6 +47,7 @@ namespace CameraCompanion.LiveView.FullScreen.Private
             this.videoStretchSetting = videoStretchSetting;
             this.preferHigherQualityVideoSetting = preferHigherQualityVideoSetting;
             this.splitSizeSetting = splitSizeSetting;
+            this.splitViewOpenedNotifier = splitViewOpenedNotifier;
 
             // The split size comes as the command parameter: the number of rows (and columns).
             var showSplitCommand = new RelayCommand(p => this.ShowSplit(Convert.ToUInt32(p, CultureInfo.InvariantCulture)));
@@ -74,6 +77,12 @@ namespace CameraCompanion.LiveView.FullScreen.Private
         {
             get => this.Get<object>();
             private set => this.Set(value);
+        }
+
+        public override void OnLoaded()
+        {
+            base.OnLoaded();
+            this.splitViewOpenedNotifier.NotifySplitViewOpened();
         }
 
         private void ShowSplit(uint size)

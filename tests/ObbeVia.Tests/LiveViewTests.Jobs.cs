@@ -1,0 +1,94 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Threading.Tasks;
+using Axis.RemoteAccess.Connection;
+using CameraCompanion.Cameras;
+using CameraCompanion.Cameras.CollectionChanges;
+using CameraCompanion.Devices;
+using CameraCompanion.Devices.Cache;
+using CameraCompanion.Devices.DeviceConnection;
+using CameraCompanion.Devices.DeviceConnection.Private;
+using CameraCompanion.LiveView.FullScreen.Private;
+using CameraCompanion.LiveView.Private;
+using CameraCompanion.LiveView.Thumbnails.Private;
+using CameraCompanion.Media.Status.Private;
+using CameraCompanion.Media.Streaming;
+using CameraCompanion.Media.StreamProfiles;
+using CameraCompanion.Media.StreamProfiles.Resolutions;
+using CameraCompanion.Media.Video;
+using CameraCompanion.Media.Video.Private;
+using CameraCompanion.Media.ViewModes.Private;
+using CameraCompanion.RemoteAccess.Private;
+using CameraCompanion.SecurityMode;
+using CameraCompanion.Settings;
+using Xunit;
+
+public partial class LiveViewTests
+{
+    /// <summary>Device parameters of a single-view camera (read from the device in the program).</summary>
+    private class SingleView : IDeviceInfoCache
+    {
+        public Task<DeviceInfo> GetDeviceInfoAsync(string serialNumber) => Task.FromResult(new DeviceInfo("M3106", false, false, 1, "1", CameraCompanion.Devices.ProductInfo.ProductType.Camera));
+        public Task<DeviceInfo> GetDeviceInfoAsync(CameraCompanion.Devices.Device device) => GetDeviceInfoAsync(device.SerialNumber);
+    }
+
+    private class Dispatcher : Axis.UI.UIDispatcher.IDispatcherService
+    {
+        public void BeginDispatchOnUIThread(Action action) => action();
+        public void DispatchOnUIThread(Action action) => action();
+        public Task DispatchOnUIThreadAsync(Action action) { action(); return Task.CompletedTask; }
+        public Task<T> DispatchOnUIThreadAsync<T>(Func<T> function) => Task.FromResult(function());
+    }
+
+    [Fact]
+    public async Task MainVideoOfARelayedCameraFallsBackToTheLowProfileWhenItsHighQualityTimeRunsOut()
+    {
+        var connections = new DeviceConnectionInfoCache();
+        connections.AddOrUpdate(new DeviceConnectionInfo("ACCC8E000031", "accc8e000031.remote", new SecurityModeInfo(80, 443, SecurityModePolicies.Http)));
+        var timeout = Setting(new HighQualityTimeoutSetting());
+        timeout.Value = new HighQualityTimeoutSerializable { HighQualityTimeoutSeconds = 0 };
+        var turn = new TurnVideoTimeoutService(new PeerToPeerStatusService(), new RemoteAccessInformationService(connections, Setting(new RemoteAccessTopLevelDomainNameSetting())), timeout);
+        var defaults = new DefaultStreamProfileService(Setting(new DefaultStreamProfileHighQuality()), Setting(new DefaultStreamProfileLowQuality()), connections, null);
+        var converter = new ToVapixDeviceConverter(new Lazy<IConnectionInfoProvider>(() => new ConnectionInfoProvider(connections, new DeviceConnectionInfoConverter(null, null, null))), new SingleView(), new UseHttp());
+        var camera = new Camera(CameraId.NewId(), "Remote", "ACCC8E000031", new NetworkCredential("root", "pass"), 0);
+        var main = new MainVideoControlViewModel(new VideoControlViewModelParameters(camera, StreamProfileQuality.High, "global", true), Streaming, null, null, null,
+            new CameraStatusControlViewModel(Streaming), null, defaults, null, Status(), null, null, null, converter, null, null, null, Setting(new HardwareDecodingSettings()), null, turn);
+        var names = new[] { await defaults.GetDefaultHighProfileNameAsync(camera.SerialNumber, 0, false, false), await defaults.GetDefaultLowProfileNameAsync(camera.SerialNumber, 0, false, false) };
+        var profiles = names.Select(n => new StreamProfile(n, n, n, 0, new Resolution(640, 480), "h264", null)).ToList();
+        var configure = typeof(MainVideoControlViewModel).GetMethod("GetLiveViewConfigAsync", BindingFlags.NonPublic | BindingFlags.Instance);
+        Func<Task<ILiveMediaConfiguration>> start = () => (Task<ILiveMediaConfiguration>)configure.Invoke(main, new object[] { profiles, null, 0u });
+        var timedOut = false;
+        turn.HighQualityTimeout += (sender, e) => timedOut = e.CameraId == camera.Id;
+
+        // Streaming in high quality over the relay starts the clock; a restart just after it ran out takes the low profile.
+        Assert.Equal(names[0], (await start()).StreamProfile.Name);
+        await WaitUntil(() => timedOut);
+        Assert.Equal(names[1], (await start()).StreamProfile.Name);
+    }
+
+    [Fact]
+    public void OpeningTheFullScreenSplitStopsTheLiveViewStreamsBehindIt()
+    {
+        var changes = new CameraChanges();
+        var display = new ThumbnailDisplayService(Setting(new ShowVideoInThumbnails()));
+        var areas = new ViewModeAreaIdentityBuilder();
+        var live = new LiveCamerasService(new Dispatcher(), changes, camera => new LiveCameraViewModel(camera, p => new ThumbnailVideoControlViewModel(p, Streaming, null, null, null,
+            new CameraStatusControlViewModel(Streaming), null, null, null, display, Status(), null, null, null, null, null), areas), changes);
+        var selected = new SelectedLiveCameraService(live);
+        var notifier = new SplitViewOpenedNotifier();
+        var workspace = new LiveViewControlViewModel(new LiveThumbnailsControlViewModel(display, selected, live), selected, p => MainVideo(p), areas, Setting(new LiveViewVolume()),
+            Setting(new LiveViewMute()), Setting(new VideoStretchSetting()), null, null, null, live, notifier);
+        changes.Changes.OnNext(new CameraCollectionChangeNotification(CameraCollectionChangeAction.Added, new[] { new Camera(CameraId.NewId(), "Gate", Serial, new NetworkCredential("root", "secret"), 0) }));
+        var videos = new List<IVideoControlViewModel> { workspace.MainVideoControlViewModel, live.Cameras[0].Video };
+        Assert.All(videos, v => Assert.Equal(ActualState.None, v.ActualState));
+
+        var window = new FullScreenWindowViewModel(p => null, p => null, new FullScreenSettingsService(new SiteCameras { Cameras = new Camera[0] }, Setting(new FullScreenSplitSetting()), Setting(new DefaultFullScreenSplitSizeSetting())),
+            Setting(new VideoStretchSetting()), Setting(new PreferHigherQualityVideo()), Setting(new DefaultFullScreenSplitSizeSetting()), notifier);
+        window.OnLoaded();
+
+        Assert.All(videos, v => Assert.Equal((ActualState.Stopped, null), (v.ActualState, v.ConnectionUrl)));
+    }
+}
