@@ -80,7 +80,7 @@ public partial class LiveViewTests
         var selected = new SelectedLiveCameraService(live);
         var notifier = new SplitViewOpenedNotifier();
         var workspace = new LiveViewControlViewModel(new LiveThumbnailsControlViewModel(display, selected, live), selected, p => MainVideo(p), areas, Setting(new LiveViewVolume()),
-            Setting(new LiveViewMute()), Setting(new VideoStretchSetting()), null, null, null, live, notifier);
+            Setting(new LiveViewMute()), Setting(new VideoStretchSetting()), null, null, null, live, notifier, null);
         changes.Changes.OnNext(new CameraCollectionChangeNotification(CameraCollectionChangeAction.Added, new[] { new Camera(CameraId.NewId(), "Gate", Serial, new NetworkCredential("root", "secret"), 0) }));
         var videos = new List<IVideoControlViewModel> { workspace.MainVideoControlViewModel, live.Cameras[0].Video };
         Assert.All(videos, v => Assert.Equal(ActualState.None, v.ActualState));

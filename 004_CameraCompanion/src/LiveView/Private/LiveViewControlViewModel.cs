@@ -10,6 +10,8 @@ namespace CameraCompanion.LiveView.Private
     using Axis.Core.DependencyInjection;
     using Axis.UI.Mvvm;
 
+    using DoorStation.Private;
+
     using FullScreen;
     using FullScreen.Private;
 
@@ -53,7 +55,8 @@ namespace CameraCompanion.LiveView.Private
             IViewService viewService,
             Func<FullScreenWindowViewModel> fullScreenWindowProvider,
             ILiveCamerasService liveCamerasService,
-            ISplitViewOpenedNotifier splitViewOpenedNotifier)
+            ISplitViewOpenedNotifier splitViewOpenedNotifier,
+            LiveViewOpenDoorButtonViewModel openDoorButtonViewModel)
         {
             this.LiveThumbnailsControlViewModel = liveThumbnailsControlViewModel;
             this.selectedLiveCameraService = selectedLiveCameraService;
@@ -66,6 +69,7 @@ namespace CameraCompanion.LiveView.Private
             this.viewService = viewService;
             this.fullScreenWindowProvider = fullScreenWindowProvider;
             this.liveCamerasService = liveCamerasService;
+            this.OpenDoorButtonViewModel = openDoorButtonViewModel;
             this.TakeSnapshotCommand = new RelayCommand(this.TakeSnapshot, () => this.MainVideoControlViewModel != null);
             this.FullScreenCommand = new RelayCommand(() => this.ShowFullScreenAsync().FailOnFaulted());
             splitViewOpenedNotifier.SplitViewOpened += (sender, e) => this.SetStreaming(false);
@@ -85,6 +89,11 @@ namespace CameraCompanion.LiveView.Private
             get => this.Get<IMainVideoControlViewModel>();
             private set => this.Set(value);
         }
+
+        /// <summary>
+        /// Unlocks the selected camera's door when it is a door station.
+        /// </summary>
+        public LiveViewOpenDoorButtonViewModel OpenDoorButtonViewModel { get; }
 
         public ICommand TakeSnapshotCommand { get; }
 
