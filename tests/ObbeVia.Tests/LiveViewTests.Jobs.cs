@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
 using Axis.RemoteAccess.Connection;
 using CameraCompanion.Cameras;
@@ -11,7 +12,11 @@ using CameraCompanion.Devices;
 using CameraCompanion.Devices.Cache;
 using CameraCompanion.Devices.DeviceConnection;
 using CameraCompanion.Devices.DeviceConnection.Private;
+using Axis.Vapix.LightControl;
+using Axis.Vapix.Simulation;
+using CameraCompanion.LiveView.DoorStation.Private;
 using CameraCompanion.LiveView.FullScreen.Private;
+using CameraCompanion.LiveView.Light.Private;
 using CameraCompanion.LiveView.Private;
 using CameraCompanion.LiveView.Thumbnails.Private;
 using CameraCompanion.Media.Status.Private;
@@ -33,6 +38,12 @@ public partial class LiveViewTests
     {
         public Task<DeviceInfo> GetDeviceInfoAsync(string serialNumber) => Task.FromResult(new DeviceInfo("M3106", false, false, 1, "1", CameraCompanion.Devices.ProductInfo.ProductType.Camera));
         public Task<DeviceInfo> GetDeviceInfoAsync(CameraCompanion.Devices.Device device) => GetDeviceInfoAsync(device.SerialNumber);
+    }
+
+    /// <summary>Capabilities as the device's parameters give them (read by the capabilities cache in the program).</summary>
+    private class WithLight : IDeviceCapabilitiesCache
+    {
+        public Task<DeviceCapabilities> GetDeviceCapabilitiesAsync(string serialNumber) => Task.FromResult(new DeviceCapabilities(hasLightSupport: true));
     }
 
     private class Dispatcher : Axis.UI.UIDispatcher.IDispatcherService
@@ -90,5 +101,23 @@ public partial class LiveViewTests
         window.OnLoaded();
 
         Assert.All(videos, v => Assert.Equal((ActualState.Stopped, null), (v.ActualState, v.ConnectionUrl)));
+    }
+
+    [Fact]
+    public async Task CameraLightIsTurnedOnAtTheSetLevelAndOffAgain()
+    {
+        // The light menu's view model holds WPF visibility and does not load here; this is the service it calls.
+        SimulatedDevices.Reset();
+        var device = SimulatedDevices.TryFindBySerialNumber(Serial);
+        device.SetParameter("Properties.LightControl.LightControl2", "yes");
+        var light = new LightControlService(new LightControlClient(), new WithLight(), Converter(Serial, "127.0.0.13"));
+        var gate = new Camera(CameraId.NewId(), "Gate", Serial, new NetworkCredential("root", "secret"), 0);
+
+        Assert.True(await light.GetLightExistsAsync(gate) && !await new DoorStationService(new SingleView()).IsDoorStationAsync(gate.Device));
+        await light.TurnLightOnAsync(gate, 60, CancellationToken.None);
+        Assert.Equal(("yes", "60", true), (device.GetParameter("LightControl.L0.Enabled"), device.GetParameter("LightControl.L0.Intensity"), await light.IsLightOnAsync(gate, CancellationToken.None)));
+        await light.TurnLightOffAsync(gate, CancellationToken.None);
+        Assert.False(await light.IsLightOnAsync(gate, CancellationToken.None));
+        SimulatedDevices.Reset();
     }
 }
