@@ -80,8 +80,8 @@ public partial class LiveViewTests
         Assert.Equal(names[1], (await start()).StreamProfile.Name);
     }
 
-    [Fact]
-    public void OpeningTheFullScreenSplitStopsTheLiveViewStreamsBehindIt()
+    /// <summary>The live view workspace with one camera ("Gate") added.</summary>
+    private static (LiveViewControlViewModel, LiveCamerasService) LiveView(SplitViewOpenedNotifier notifier, Func<Action<int>, CameraCompanion.LiveView.Audio.Private.ILiveViewVolumeIndicatorViewModel> volume)
     {
         var changes = new CameraChanges();
         var display = new ThumbnailDisplayService(Setting(new ShowVideoInThumbnails()));
@@ -89,10 +89,29 @@ public partial class LiveViewTests
         var live = new LiveCamerasService(new Dispatcher(), changes, camera => new LiveCameraViewModel(camera, p => new ThumbnailVideoControlViewModel(p, Streaming, null, null, null,
             new CameraStatusControlViewModel(Streaming), null, null, null, display, Status(), null, null, null, null, null), areas), changes);
         var selected = new SelectedLiveCameraService(live);
-        var notifier = new SplitViewOpenedNotifier();
         var workspace = new LiveViewControlViewModel(new LiveThumbnailsControlViewModel(display, selected, live), selected, p => MainVideo(p), areas, Setting(new LiveViewVolume()),
-            Setting(new LiveViewMute()), Setting(new VideoStretchSetting()), null, null, null, live, notifier, null);
+            Setting(new LiveViewMute()), Setting(new VideoStretchSetting()), null, null, null, live, notifier, null, volume);
         changes.Changes.OnNext(new CameraCollectionChangeNotification(CameraCollectionChangeAction.Added, new[] { new Camera(CameraId.NewId(), "Gate", Serial, new NetworkCredential("root", "secret"), 0) }));
+        return (workspace, live);
+    }
+
+    [Fact]
+    public void LiveViewVolumeReachesTheMainVideoAndADoorStationCallMutesIt()
+    {
+        var calls = new DoorStationCallNotifier();
+        var (workspace, _) = LiveView(new SplitViewOpenedNotifier(), update => new CameraCompanion.LiveView.Audio.LiveViewVolumeIndicatorViewModel(update, Setting(new LiveViewVolume()), Setting(new LiveViewMute()), calls));
+
+        workspace.VolumeIndicatorControlViewModel.Volume = 30;
+        Assert.Equal(30, workspace.MainVideoControlViewModel.Volume);
+        calls.NotifyCallAnswered(Serial);
+        Assert.Equal(0, workspace.MainVideoControlViewModel.Volume);
+    }
+
+    [Fact]
+    public void OpeningTheFullScreenSplitStopsTheLiveViewStreamsBehindIt()
+    {
+        var notifier = new SplitViewOpenedNotifier();
+        var (workspace, live) = LiveView(notifier, a => null);
         var videos = new List<IVideoControlViewModel> { workspace.MainVideoControlViewModel, live.Cameras[0].Video };
         Assert.All(videos, v => Assert.Equal(ActualState.None, v.ActualState));
 

@@ -7,6 +7,8 @@ namespace CameraCompanion.LiveView.Private
 
     using ApplicationWindow.Workspace;
 
+    using Audio.Private;
+
     using Axis.Core.DependencyInjection;
     using Axis.UI.Mvvm;
 
@@ -56,7 +58,8 @@ namespace CameraCompanion.LiveView.Private
             Func<FullScreenWindowViewModel> fullScreenWindowProvider,
             ILiveCamerasService liveCamerasService,
             ISplitViewOpenedNotifier splitViewOpenedNotifier,
-            LiveViewOpenDoorButtonViewModel openDoorButtonViewModel)
+            LiveViewOpenDoorButtonViewModel openDoorButtonViewModel,
+            Func<Action<int>, ILiveViewVolumeIndicatorViewModel> volumeIndicatorProvider)
         {
             this.LiveThumbnailsControlViewModel = liveThumbnailsControlViewModel;
             this.selectedLiveCameraService = selectedLiveCameraService;
@@ -70,6 +73,7 @@ namespace CameraCompanion.LiveView.Private
             this.fullScreenWindowProvider = fullScreenWindowProvider;
             this.liveCamerasService = liveCamerasService;
             this.OpenDoorButtonViewModel = openDoorButtonViewModel;
+            this.VolumeIndicatorControlViewModel = volumeIndicatorProvider(this.UpdateVolume);
             this.TakeSnapshotCommand = new RelayCommand(this.TakeSnapshot, () => this.MainVideoControlViewModel != null);
             this.FullScreenCommand = new RelayCommand(() => this.ShowFullScreenAsync().FailOnFaulted());
             splitViewOpenedNotifier.SplitViewOpened += (sender, e) => this.SetStreaming(false);
@@ -94,6 +98,11 @@ namespace CameraCompanion.LiveView.Private
         /// Unlocks the selected camera's door when it is a door station.
         /// </summary>
         public LiveViewOpenDoorButtonViewModel OpenDoorButtonViewModel { get; }
+
+        /// <summary>
+        /// Volume and mute of the large video (muted while a door-station call is active).
+        /// </summary>
+        public ILiveViewVolumeIndicatorViewModel VolumeIndicatorControlViewModel { get; }
 
         public ICommand TakeSnapshotCommand { get; }
 
@@ -168,6 +177,14 @@ namespace CameraCompanion.LiveView.Private
             if (this.MainVideoControlViewModel != null)
             {
                 this.MainVideoControlViewModel.IsStreamingEnabled = isStreaming;
+            }
+        }
+
+        private void UpdateVolume(int volume)
+        {
+            if (this.MainVideoControlViewModel != null)
+            {
+                this.MainVideoControlViewModel.Volume = volume;
             }
         }
 
