@@ -14,7 +14,14 @@ using CameraCompanion.Devices.DeviceConnection;
 using CameraCompanion.Devices.DeviceConnection.Private;
 using Axis.Vapix.LightControl;
 using Axis.Vapix.Simulation;
+using Axis.Vapix.ActionRules;
+using Axis.Vapix.ActionRules.Actions.V1;
+using CameraCompanion.Devices.ActionRules.CustomAction.Private;
+using CameraCompanion.Devices.IOPorts;
+using CameraCompanion.LiveView.CustomActions.Private;
 using CameraCompanion.LiveView.DoorStation.Private;
+using CameraCompanion.Metadata.VirtualInputStateNotification.Private;
+using CameraCompanion.Wrappers.Vapix.ActionRules.Private;
 using CameraCompanion.LiveView.FullScreen.Private;
 using CameraCompanion.LiveView.Light.Private;
 using CameraCompanion.LiveView.Private;
@@ -44,6 +51,14 @@ public partial class LiveViewTests
     private class WithLight : IDeviceCapabilitiesCache
     {
         public Task<DeviceCapabilities> GetDeviceCapabilitiesAsync(string serialNumber) => Task.FromResult(new DeviceCapabilities(hasLightSupport: true));
+    }
+
+    /// <summary>The device's action rules as the (refreshed) action rule cache holds them.</summary>
+    private class DeviceRules : CameraCompanion.Recordings.ActionRules.IActionRuleCache
+    {
+        public ActionRuleClientWrapper Wrapper { get; set; }
+        public Camera Camera { get; set; }
+        public Task<IReadOnlyCollection<ActionRule>> GetActionRulesAsync(string serialNumber) => Wrapper.ListActionRulesAsync(Camera.Device, CancellationToken.None);
     }
 
     private class Dispatcher : Axis.UI.UIDispatcher.IDispatcherService
@@ -137,6 +152,29 @@ public partial class LiveViewTests
         Assert.Equal(("yes", "60", true), (device.GetParameter("LightControl.L0.Enabled"), device.GetParameter("LightControl.L0.Intensity"), await light.IsLightOnAsync(gate, CancellationToken.None)));
         await light.TurnLightOffAsync(gate, CancellationToken.None);
         Assert.False(await light.IsLightOnAsync(gate, CancellationToken.None));
+        SimulatedDevices.Reset();
+    }
+
+    [Fact]
+    public async Task CustomActionIsListedForTheCameraTriggeredOnItsVirtualInputAndCheckedFromTheEvent()
+    {
+        SimulatedDevices.Reset();
+        var wrapper = new ActionRuleClientWrapper(new ActionRuleClient(), Converter(Serial, "127.0.0.13"));
+        var gate = new Camera(CameraId.NewId(), "Gate", Serial, new NetworkCredential("root", "secret"), 0);
+        await wrapper.AddActionRuleAsync(gate.Device, new ActionRule("Record gate", true, new RecordToLocalStorageUnlimited("Record gate", "", 0, 0, "SD_DISK"),
+            startEventDescription: new EventDescription("tns1:Device/tnsaxis:IO/VirtualInput", "boolean(//SimpleItem[@Name=\"port\" and @Value=\"5\"])")), CancellationToken.None);
+        var inputs = new VirtualInputMediator();
+        var service = new CustomActionService(new DeviceRules { Wrapper = wrapper, Camera = gate }, new VirtualInputService(wrapper), inputs, new CameraChanges(), null);
+        var menu = new CustomActionMenuItemViewModel(gate, service, new CustomActionViewModelBuilder(p => new CustomActionViewModel(p, service, null)), Status());
+        await WaitUntil(() => menu.CustomActionViewModels != null);
+        var action = menu.CustomActionViewModels.Single();
+
+        // Triggering an unlimited action turns its virtual input on (as its command does; the command needs WPF); the device's event then shows it checked.
+        Assert.True(await service.TriggerCustomActionAsync(gate.Device, 5, action.CustomActionType, action.PortState));
+        var rules = SimulatedActionRules.Of(SimulatedDevices.TryFindBySerialNumber(Serial));
+        Assert.Equal(("Record gate", true, false), (action.Name, rules.VirtualInputs[5], action.IsChecked));
+        inputs.Publish(Serial, 5, PortState.Active);
+        Assert.True(action.IsChecked);
         SimulatedDevices.Reset();
     }
 }
