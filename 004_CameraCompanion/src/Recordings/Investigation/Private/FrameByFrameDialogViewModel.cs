@@ -10,6 +10,14 @@ namespace CameraCompanion.Recordings.Investigation.Private
     /// </summary>
     internal class FrameByFrameDialogViewModel : DialogViewModelBase, IFrameByFrameDialogViewModel
     {
+        public FrameByFrameDialogViewModel(IFrameByFrameControlViewModel frameByFrameControlViewModel)
+        {
+            this.FrameByFrameControlViewModel = frameByFrameControlViewModel;
+            frameByFrameControlViewModel.Closed += (sender, e) => this.Close(false);
+        }
+
+        public IFrameByFrameControlViewModel FrameByFrameControlViewModel { get; }
+
         public DewarpData DewarpData
         {
             get => this.Get<DewarpData>();
@@ -19,6 +27,7 @@ namespace CameraCompanion.Recordings.Investigation.Private
         public void SetInitialDewarpData(DewarpData dewarpData)
         {
             this.DewarpData = dewarpData;
+            this.FrameByFrameControlViewModel.DewarpData = dewarpData;
         }
     }
 }

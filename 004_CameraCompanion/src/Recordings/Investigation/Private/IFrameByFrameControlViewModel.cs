@@ -18,6 +18,10 @@ namespace CameraCompanion.Recordings.Investigation.Private
         RelayCommandAsync SaveSnapshotCommand { get; }
         ICommand RetryCommand { get; }
         ICommand CloseCommand { get; }
+        /// <summary>
+        /// Raised by CloseCommand; the dialog closes on it.
+        /// </summary>
+        event System.EventHandler Closed;
         ObservableCollection<IFrameItemViewModel> UpperThumbnails { get; }
         ObservableCollection<IFrameItemViewModel> LowerThumbnails { get; }
         /// <summary>

@@ -1,4 +1,5 @@
 using Axis.Core.Threading;
+using Axis.MediaStreaming;
 using CameraCompanion.Cameras;
 using System;
 using System.Collections.Generic;

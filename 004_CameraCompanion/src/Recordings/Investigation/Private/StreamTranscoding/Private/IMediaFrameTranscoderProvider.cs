@@ -1,4 +1,5 @@
 using Axis.MediaStreaming;
+using CameraCompanion.Media.Streaming;
 
 namespace CameraCompanion.Recordings.Investigation.Private.StreamTranscoding.Private
 {
