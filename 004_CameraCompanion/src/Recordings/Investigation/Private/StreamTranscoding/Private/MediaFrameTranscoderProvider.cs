@@ -1,42 +1,48 @@
 using System;
+using Axis.Core.Logging;
 using Axis.MediaStreaming;
 using CameraCompanion.Media.Streaming;
+using CameraCompanion.Recordings.Investigation.Private.StreamTranscoding.Private.DirectShow;
 
 namespace CameraCompanion.Recordings.Investigation.Private.StreamTranscoding.Private
 {
     /// <summary>
-    /// Picks the transcoder for the stream's video type. Motion JPEG frames are JPEG pictures
-    /// already and pass on as they are; no decoder is available here for other video types
-    /// (H.264/H.265 need the system's decoder media object), so those raise a MediaException.
+    /// Builds the transcoder for the stream's video type: H.264 is decoded by the system's H.264
+    /// decoder media object; other video types have no decoder here and raise a MediaException.
     /// </summary>
     internal class MediaFrameTranscoderProvider : IMediaFrameTranscoderProvider
     {
-        public IMediaFrameTranscoder CreateTranscoder(AxisMediaType videoMediaType, VideoInformation videoInformation, IWriteFilter<MediaFrame> outputFilter)
-        {
-            if (videoMediaType != null && videoMediaType.MediaType.Equals("video/JPEG", StringComparison.OrdinalIgnoreCase))
-            {
-                return new JpegFrameTranscoder(outputFilter);
-            }
+        private const string H264MediaType = "video/H264";
+        /// <summary>
+        /// The system's H.264 video decoder, which is a DirectX media object as well.
+        /// </summary>
+        private static readonly Guid H264DecoderClassId = new Guid("62CE7E72-4C71-4D20-B15D-452831A87D9D");
+        private readonly IJpegEncoder jpegEncoder;
 
-            throw new MediaException($"No decoder is available for the video type {videoMediaType?.MediaType ?? "(unknown)"}.");
+        public MediaFrameTranscoderProvider(IJpegEncoder jpegEncoder)
+        {
+            this.jpegEncoder = jpegEncoder;
         }
 
-        private class JpegFrameTranscoder : IMediaFrameTranscoder
+        public IMediaFrameTranscoder CreateTranscoder(AxisMediaType videoMediaType, VideoInformation videoInformation, IWriteFilter<MediaFrame> outputFilter)
         {
-            private readonly IWriteFilter<MediaFrame> outputFilter;
-
-            public JpegFrameTranscoder(IWriteFilter<MediaFrame> outputFilter)
+            if (videoMediaType == null || !videoMediaType.MediaType.Equals(H264MediaType, StringComparison.OrdinalIgnoreCase))
             {
-                this.outputFilter = outputFilter;
+                throw new MediaException($"No decoder is available for the video type {videoMediaType?.MediaType ?? "(none given)"}.");
             }
 
-            public void Transcode(MediaFrame mediaFrame)
-            {
-                outputFilter.Write(new JpegFrame(mediaFrame.StartTime, mediaFrame.GetData()));
-            }
+            return new MediaFrameTranscoder(CreateH264Decoder(), jpegEncoder, outputFilter);
+        }
 
-            public void FlushDecoder()
+        protected virtual IMediaObject CreateH264Decoder()
+        {
+            try
             {
+                return (IMediaObject)Activator.CreateInstance(Type.GetTypeFromCLSID(H264DecoderClassId, true));
+            }
+            catch (Exception e) when (e.IsNotFatal())
+            {
+                throw new MediaException(e, "The system's H.264 decoder is not available.");
             }
         }
     }

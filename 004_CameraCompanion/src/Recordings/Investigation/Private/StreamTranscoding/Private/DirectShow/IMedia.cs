@@ -37,6 +37,7 @@ namespace CameraCompanion.Recordings.Investigation.Private.StreamTranscoding.Pri
     /// COM media object interface; as with IMediaBuffer the member order mirrors the native vtable
     /// and must not change.
     /// </summary>
+    [ComImport]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     [Guid("D8AD0F58-5494-4102-97C5-EC798E59BCF4")]
     internal interface IMediaObject
