@@ -6,7 +6,7 @@ using CameraCompanion.Media.Streaming;
 namespace CameraCompanion.Recordings.Investigation.Private.StreamTranscoding.Private
 {
     /// <summary>
-    /// Takes the recording stream: the VideoFormat frame gives the media type, the video info frame
+    /// Takes the recording stream: the media type (or VideoFormat) frame gives the video type, the video info frame
     /// the video details, and the first video frame creates the transcoder, which then gets every
     /// video frame. Stopping the stream drains the decoder before Output stops.
     /// </summary>
@@ -44,6 +44,7 @@ namespace CameraCompanion.Recordings.Investigation.Private.StreamTranscoding.Pri
         {
             switch (item.MajorFormat)
             {
+                case MajorFormat.MediaType:
                 case MajorFormat.VideoFormat:
                     var videoType = mediaTypeService.TryGetVideoType(mediaTypeService.GetMediaTypes(item));
                     if (videoType != null)
