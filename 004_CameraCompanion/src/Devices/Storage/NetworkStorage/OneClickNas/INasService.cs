@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
@@ -14,5 +15,11 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.OneClickNas
         Task<string> GetDefaultUserNameAsync(string host, CancellationToken ct);
 
         Task<bool> IsAutoConfigurableNasAsync(string host, CancellationToken ct);
+
+        Task<bool> DeleteCameraFromNasAsync(CameraNasInfo cameraNasInfo, CancellationToken ct);
+
+        Task<NasConfiguration> BuildNasConfigurationAsync(string host, NetworkCredential credentials, string shareName, IEnumerable<CameraNasInfo> cameraNasInfos, CancellationToken ct);
+
+        Task ConfigureNasAsync(NasConfiguration configuration, CancellationToken ct);
     }
 }

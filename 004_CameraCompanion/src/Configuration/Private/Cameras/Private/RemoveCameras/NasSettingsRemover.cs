@@ -4,6 +4,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using CameraCompanion.Cameras;
 using CameraCompanion.Configuration.Operations.RemoveCameras;
+using CameraCompanion.Devices.Storage.NetworkStorage;
 using CameraCompanion.Devices.Storage.NetworkStorage.ListShares;
 using CameraCompanion.Devices.Storage.NetworkStorage.OneClickNas;
 using Axis.Core;
@@ -44,7 +45,7 @@ namespace CameraCompanion.Configuration.Private.Cameras.Private.RemoveCameras
             // A camera with no cached share has nothing on a NAS to delete.
             if (networkSharePath != null)
             {
-                var cameraNasInfo = CreateCameraNasInfo(camera, options.NasCredentials, networkSharePath.Path);
+                var cameraNasInfo = CreateCameraNasInfo(camera, options.NasCredentials, networkSharePath);
                 var deleted = await nasService.DeleteCameraFromNasAsync(cameraNasInfo, ct);
                 // A failed delete is only logged, and the step still returns true so that later
                 // removal steps are not blocked.
@@ -57,11 +58,11 @@ namespace CameraCompanion.Configuration.Private.Cameras.Private.RemoveCameras
             return true;
         }
 
-        private static CameraNasInfo CreateCameraNasInfo(Camera camera, NetworkCredential nasCredentials, string networkSharePath)
+        private static CameraNasInfo CreateCameraNasInfo(Camera camera, NetworkCredential nasCredentials, NetworkShareInfo networkSharePath)
         {
-            // The share path is split into share name and host, which the NAS service takes as
-            // separate values.
-            return new CameraNasInfo(camera.SerialNumber, nasCredentials, Convert.ToShareName(networkSharePath), Convert.ToHost(networkSharePath));
+            // The cached share holds the host and the share name apart (its Path is the share
+            // parameter, without the host), as the NAS service takes them.
+            return new CameraNasInfo(camera.SerialNumber, nasCredentials, networkSharePath.ShareName, networkSharePath.Address);
         }
     }
 }
