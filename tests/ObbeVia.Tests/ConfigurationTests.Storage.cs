@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Net;
 using System.Threading;
@@ -5,6 +6,7 @@ using System.Threading.Tasks;
 using Axis.Vapix;
 using Axis.Vapix.Nvr;
 using Axis.Vapix.Nvr.Storage;
+using Axis.Vapix.Shares;
 using Axis.Vapix.Simulation;
 using CameraCompanion.Cameras;
 using CameraCompanion.Configuration;
@@ -16,6 +18,11 @@ using CameraCompanion.Devices.Storage.NetworkStorage.ListShares;
 using CameraCompanion.Devices.Storage.Nvr.Private;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Private;
 using CameraCompanion.Devices.Storage.NetworkStorage.OneClickNas.Private;
+using CameraCompanion.Devices;
+using CameraCompanion.Devices.Private;
+using CameraCompanion.Devices.Storage.NetworkStorage.ListShares.Private;
+using CameraCompanion.Devices.Storage.NetworkStorage.Private;
+using CameraCompanion.Devices.Storage.NetworkStorage.Wizard.Private;
 using CameraCompanion.SecurityMode;
 using Xunit;
 
@@ -67,6 +74,33 @@ namespace ObbeVia.Tests
             var state = SimulatedRecorder.Of(recorder);
             Assert.DoesNotContain(state.StorageDevices, d => d.MacAddress == Serial);
             Assert.Empty(state.Shares);
+        }
+
+        /// <summary>
+        /// The add-share wizard's share page (its view model needs WPF, which mono lacks) through what it calls:
+        /// the recorder's shares are listed and the camera tests the chosen one.
+        /// </summary>
+        [Fact]
+        public async Task ShareSelection_ListsTheRecorderShares_AndTheCameraTestsTheChosenOne()
+        {
+            SimulatedDevices.Reset();
+            await new StorageClient().AddShareAsync(new VapixDevice("127.0.0.19", 80, new NetworkCredential("root", "pass")), Serial, "Door", "secret", 1000, CancellationToken.None);
+            var useHttp = new UseHttp();
+            useHttp.SetSettingsService(new Store());
+            var connections = new DeviceConnectionInfoCache();
+            connections.AddOrUpdate(new DeviceConnectionInfo("ACCC8E000099", "127.0.0.19", new SecurityModeInfo(80, 443, SecurityModePolicies.Http)));
+            connections.AddOrUpdate(new DeviceConnectionInfo(Serial, "127.0.0.11", new SecurityModeInfo(80, 443, SecurityModePolicies.Http)));
+            var provider = new ConnectionInfoProvider(connections, new DeviceConnectionInfoConverter(null, null, null));
+            var converter = new ToVapixDeviceConverter(new Lazy<IConnectionInfoProvider>(() => provider), null, useHttp);
+            var lister = new ListSharesClient(connections, new DeviceFactory(connections, null, null, (s, c) => new Device(s, c)), new NvrStorageService(new StorageClient(), converter, null, null));
+            var tester = new NetworkShareTester(new NetworkShareService(new ShareClient(), converter, null, null));
+            var camera = new Device(Serial, new NetworkCredential("root", "pass"));
+
+            var share = Assert.Single(await lister.ListSharesAsync("127.0.0.19", "root", "pass"));
+
+            Assert.Equal(Serial, share);
+            Assert.Equal(NetworkShareStatus.Ok, await tester.TestShareAsync(new NetworkShareInfo("Recorder", "127.0.0.19", share, "root", "pass"), camera, CancellationToken.None));
+            Assert.Equal(NetworkShareStatus.MountError, await tester.TestShareAsync(new NetworkShareInfo("Recorder", "127.0.0.19", share, "root", "wrong"), camera, CancellationToken.None));
         }
     }
 }
