@@ -78,9 +78,9 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Wizard.Private.ShareCre
 			var credentials = new NetworkCredential(adminUserNameSetting.Value, configuration.SitePassword);
 			device = await deviceFactory.CreateAsync(
 				serialNumber: deviceViewModel.SerialNumber,
-				credentials: credentials,
+				credential: credentials,
 				address: deviceViewModel.Address,
-				discoveryPort: 80,
+				port: 80,
 				ipv6Address: deviceViewModel.Ipv6Address);
 
 			// Returns whatever the credentials service finds, and is not cancellable because it
@@ -130,7 +130,7 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Wizard.Private.ShareCre
 				Log.Warn("Trust could not be established with device: " + serialNumber + ". Trying to configure certificate with provided credentials.");
 				return false;
 			}
-			catch (NoContactException)
+			catch (Axis.Vapix.NoContactException)
 			{
 				throw;
 			}
@@ -147,7 +147,7 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Wizard.Private.ShareCre
 		{
 			// The firmware version is read over plain HTTP so the check still works when the
 			// certificate is not yet trusted.
-			var httpDeviceConnectionInfo = connectionInfo.With(securityModeInfo: connectionInfo.SecurityModeInfo.With(policy: SecurityModePolicies.Http));
+			var httpDeviceConnectionInfo = connectionInfo.With(securityModeInfo: connectionInfo.SecurityModeInfo.With(securityModePolicies: SecurityModePolicies.Http));
 
 			FirmwareVersion firmwareVersion;
 			try
