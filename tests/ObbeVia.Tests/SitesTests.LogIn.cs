@@ -3,11 +3,33 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using Axis.Vapix.Applications;
+using Axis.Vapix.Disks;
 using Axis.Vapix.Param;
+using Axis.Vapix.Users;
 using Axis.Vapix.Simulation;
 using CameraCompanion.Cameras;
 using CameraCompanion.Cameras.Private;
 using CameraCompanion.Common.Delay.Private;
+using CameraCompanion.Devices.Applications.Private;
+using CameraCompanion.Devices.Cache;
+using CameraCompanion.Devices.Firmware.Private;
+using CameraCompanion.Devices.Storage;
+using CameraCompanion.SetupWizard.Finish;
+using CameraCompanion.Devices.ProductInfo;
+using CameraCompanion.Devices.TimeSettings.Private.Installation;
+using CameraCompanion.Recordings.RecordedVideoProvider.Private;
+using CameraCompanion.SecurityMode;
+using CameraCompanion.SetupWizard;
+using CameraCompanion.SetupWizard.InstallCameras;
+using CameraCompanion.SetupWizard.InstallCameras.Private;
+using CameraCompanion.SetupWizard.InstallCameras.Private.CaptureFrequency.Private;
+using CameraCompanion.SetupWizard.InstallCameras.Private.HdmiCaptureMode;
+using CameraCompanion.SetupWizard.InstallCameras.Private.UserAccount;
+using CameraCompanion.Sites.Access;
+using CameraCompanion.Wrappers.Vapix.Application.Private;
+using CameraCompanion.Wrappers.Vapix.Disks.Private;
+using CameraCompanion.Wrappers.Vapix.Users.Private;
 using CameraCompanion.Devices.CollectionChanges.Private;
 using CameraCompanion.Devices.Credentials;
 using CameraCompanion.Devices.DeviceConnection;
@@ -84,6 +106,50 @@ namespace ObbeVia.Tests
             Assert.Equal("127.0.0.11", (await cache.GetAsync("ACCC8E000011")).Address);
         }
 
+        [Fact]
+        public async Task Install_TwoCamerasOneOutOfReach_InstallsTheOtherAndGivesAResultPerCamera()
+        {
+            SimulatedDevices.Reset();
+            var door = SimulatedDevices.TryFindBySerialNumber("ACCC8E000011");
+            foreach (var name in new[] { "Network.Resolver.ObtainFromDHCP", "Network.Resolver.NameServer1", "Network.Resolver.NameServer2", "Network.DNSServer1", "Network.DNSServer2" })
+            {
+                door.SetParameter(name, name.EndsWith("DHCP") ? "yes" : "");
+            }
+
+            var cache = new DeviceConnectionInfoCache();
+            cache.AddOrUpdate(new DeviceConnectionInfo("ACCC8E000011", "127.0.0.11", new SecurityModeInfo(80, 443, SecurityModePolicies.Http)));
+            cache.AddOrUpdate(new DeviceConnectionInfo("ACCC8E000050", "127.0.0.50", new SecurityModeInfo(80, 443, SecurityModePolicies.Http)));
+            var converter = new ToVapixDeviceConverter(new Lazy<IConnectionInfoProvider>(() => new ConnectionInfoProvider(cache, new DeviceConnectionInfoConverter(null, null, null))), null, In(new UseHttp()));
+            var param = new ParamClientWrapper(new ParamClient(), converter);
+            var admin = In(new CameraAdminUserName());
+            var accounts = new DeviceUserAccountService(new UsersClientWrapper(new UsersClient(), converter), new CredentialsVerifier(param, converter), admin, converter);
+            var sites = new ConnectSiteService(new DefaultName(), new SiteNameHelper(), new ConnectSiteListSettingService(), null, null, null);
+            var steps = new InstallSequence(new UserInstallation(accounts), new DiskInstallation(new DiskClientWrapper(new DiskClient(), null, converter, null, null, null, null)),
+                new HdmiCaptureModeInstallation(param, null, null, converter, null, null, null, In(new ConfigureHdmiSetting())), new DnsInstallation(param), new NotRun(),
+                new StatusInstallation(null, null, null, null, null), new NotRun(), new CaptureFrequencyInstallation(new CaptureFrequencyService(param, new PowerLineFrequency()), new LocationService()),
+                new AudioInstallation(param), new InitialWebGuiParametersInstallation(param), new SkipAcaWizardInstallation(param, converter),
+                new AcapInstallationService(Enumerable.Empty<IAcapInstallationPlugin>(), new AcapService(null, new ApplicationClientWrapper(new ApplicationClient(), converter))),
+                new ExistingShareInstallation(null, null, null, null, null, null), new TiltOrientationInstallation(param, new DelayService()), admin,
+                new RecordedVideoProviderService(sites, null, new DeviceCollectionChangeMediator(), null));
+            var noUpgrades = In(new FirmwareUpgradeEnabledSetting());
+            stored[noUpgrades] = false;
+            var install = new InstallService(steps, null, null, new WizardDevicesToInstallAndUpgradeService(null, null, null, noUpgrades),
+                null, new NotRun(), null, admin, new WizardCameraComparer(), null);
+            WizardCamera Camera(string name, string serial, string address) => new WizardCamera(name, serial, new System.Net.NetworkCredential("root", "pass"), 0, "P3245-LVE",
+                false, false, 1, "10.12.0", address, new DeviceCapabilities(), ProductType.Camera, false);
+            var done = new List<string>();
+
+            var results = (await install.InstallDevicesAsync(new[] { Camera("Door", "ACCC8E000011", "127.0.0.11"), Camera("Gone", "ACCC8E000050", "127.0.0.50") }, "site-pw",
+                (status, camera) => { if (status == InstallationStatus.Done) done.Add(camera.SerialNumber); }, (status, nvr) => { }, progress => { }, (cameras, nvrs) => { },
+                CancellationToken.None)).ToList();
+
+            Assert.Equal(new[] { "ACCC8E000011 Ok", "ACCC8E000050 UserInstallationError" }, results.Select(r => $"{r.Camera.SerialNumber} {r.Status}").OrderBy(r => r));
+            Assert.Equal(new[] { "ACCC8E000011", "ACCC8E000050" }, done.OrderBy(d => d));
+            Assert.Contains(door.Users, u => u.Name == "ACCAdmin" && u.Password == "site-pw");
+            Assert.Equal("yes", door.GetParameter(VapixParameters.SkipSetupWizard));
+            SimulatedDevices.Reset();
+        }
+
         private T In<T>(T setting) where T : ISetting
         {
             setting.SetSettingsService(new Store(stored));
@@ -117,6 +183,17 @@ namespace ObbeVia.Tests
             public Task GetCameraDevicesAsync(Action<DiscoveredDevice> deviceFoundAction, CancellationToken ct) => throw new NotSupportedException();
             public Task GetNasDevicesAsync(Action<DiscoveredDevice> progress, CancellationToken ct) => throw new NotSupportedException();
             public Task GetNvrDevicesAsync(Action<DiscoveredDevice> progress, DiscoveryTypes discoveryTypes, CancellationToken ct) => throw new NotSupportedException();
+        }
+
+        // Steps with their own large chains (camera time, stream profiles and recording rules, firmware downloads): not run by this test.
+        private sealed class NotRun : ICameraTimeInstallation, IStreamProfileActionRuleInstallation, IWizardFirmwareInstallationService
+        {
+            public Task InstallTimeAsync(CameraCompanion.Devices.Device device, ProductType productType, IStorageInformation storageInformation, CancellationToken ct) => Task.CompletedTask;
+            public Task InstallAsync(IEnumerable<InstallCamera> camerasSameSerial, CancellationToken ct) => Task.CompletedTask;
+            public Task InstallAsync(VapixCamera camera, DeviceCapabilities deviceCapabilities, string diskId, CancellationToken ct) => throw new NotSupportedException();
+            public Task SetupStreamStorageOnRecorderAsync(InstallCamera installCamera, StreamStorageInfo streamStorageInfo, CancellationToken ct) => throw new NotSupportedException();
+            public Task FirmwareUpgradeCamerasAsync(InstallationCameras installationCameras, Action<InstallationStatus, InstallCamera> cameraInstallationStatus, CancellationToken skipDownloadToken) => Task.CompletedTask;
+            public Task FirmwareUpgradeNvrsAsync(IReadOnlyList<CameraCompanion.Devices.Firmware.Nvr.WizardFirmwareUpgradeNvr> nvrs, Action<InstallationStatus, CameraCompanion.Devices.Device> nvrInstallationStatus, IReadOnlyList<WizardCamera> wizardCameras, CancellationToken skipDownloadToken) => throw new NotSupportedException();
         }
     }
 }
