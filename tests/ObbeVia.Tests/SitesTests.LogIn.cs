@@ -197,3 +197,164 @@ namespace ObbeVia.Tests
         }
     }
 }
+
+namespace ObbeVia.Tests
+{
+    using System.Net;
+    using Axis.Vapix.Addon;
+    using Axis.Vapix.ApiDiscovery;
+    using Axis.Vapix.BasicDeviceInformation;
+    using Axis.Vapix.DateAndTime;
+    using Axis.Vapix.Maintenance;
+    using Axis.Vapix.Nvr.ExternalDevice;
+    using Axis.Vapix.Nvr.Info;
+    using Axis.Vapix.Nvr.Ipv4;
+    using Axis.Vapix.Nvr.Ipv6;
+    using Axis.Vapix.Nvr.Poe;
+    using Axis.Vapix.Nvr.Storage;
+    using Axis.Vapix.Recordings;
+    using CameraCompanion.Cameras.CameraSnapshot.Private;
+    using CameraCompanion.Common.Service.Cache.Private;
+    using CameraCompanion.Configuration.Caching;
+    using CameraCompanion.Configuration.Caching.Nvr.Private;
+    using CameraCompanion.Devices;
+    using CameraCompanion.Devices.Ipv6.Private;
+    using CameraCompanion.Devices.Nvr.Authentication.Private;
+    using CameraCompanion.Devices.Discovery.Private;
+    using CameraCompanion.Devices.Storage.Nvr.Private;
+    using CameraCompanion.Configuration.ConfigurationTasks;
+    using CameraCompanion.Wrappers.Vapix.Addon.Private;
+    using ImageClient = Axis.Vapix.Image.ImageClient;
+    using CameraCompanion.Devices.Api.Private;
+    using CameraCompanion.Devices.Https.Private;
+    using CameraCompanion.Devices.NetworkSettings.Private;
+    using CameraCompanion.Devices.Nvr.Private;
+    using CameraCompanion.Devices.Private;
+    using CameraCompanion.Devices.Storage.Disks.Private;
+    using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Private;
+    using CameraCompanion.Devices.TimeSettings.Private;
+    using CameraCompanion.Media.Audio.Configuration.Private;
+    using CameraCompanion.Media.StreamProfiles.Resolutions.Private;
+    using CameraCompanion.NonCameraDevices;
+    using CameraCompanion.Recordings.ActionRules;
+    using CameraCompanion.Sites.ConfigurationSheet;
+    using CameraCompanion.Sites.ConfigurationSheet.Private;
+    using CameraCompanion.Sites.ConfigurationSheet.Private.CameraSheet;
+    using CameraCompanion.Sites.ConfigurationSheet.Private.Composer;
+    using CameraCompanion.Sites.ConfigurationSheet.Private.Composer.Pdf;
+    using CameraCompanion.Sites.ConfigurationSheet.Private.NvrSheet;
+    using CameraCompanion.Wrappers.Vapix.BasicDeviceInformation.Private;
+    using CameraCompanion.Wrappers.Vapix.Image.Private;
+    using CameraCompanion.Wrappers.Vapix.Maintenance.Private;
+    using CameraCompanion.Wrappers.Vapix.NetworkSettings.Private;
+    using CameraCompanion.Wrappers.Vapix.Nvr.Info.Private;
+    using CameraCompanion.Wrappers.Vapix.Nvr.Ipv4.Private;
+    using CameraCompanion.Wrappers.Vapix.Nvr.Ipv6.Private;
+    using CameraCompanion.Wrappers.Vapix.Nvr.Poe.Private;
+
+    /// <summary>The configuration sheet data of a site with one simulated camera and the simulated recorder.</summary>
+    public class SitesConfigurationSheetTests
+    {
+        private readonly Dictionary<object, object> stored = new Dictionary<object, object>();
+
+        [Fact]
+        public async Task ConfigurationSheet_ReadsTheSiteCameraAndRecorderFromTheDevices()
+        {
+            SimulatedDevices.Reset();
+            var passwords = new PasswordService(In(new SitePassword()), new StringProtector());
+            var admin = In(new CameraAdminUserName());
+            stored[admin] = "root";
+            var users = new CurrentUserService(admin, In(new CameraOperatorUserName()), In(new CameraViewerUserName()));
+            var session = new SiteSession(passwords, users, new Mediator());
+            session.StartSession(UserAccessLevel.Administrator, "pass", false);
+            var connections = new DeviceConnectionInfoCache();
+            connections.AddOrUpdate(new DeviceConnectionInfo("ACCC8E000011", "127.0.0.11", new SecurityModeInfo(80, 443, SecurityModePolicies.Http)));
+            var recorderInfo = new DeviceConnectionInfo("ACCC8E000099", "127.0.0.19", new SecurityModeInfo(80, 443, SecurityModePolicies.Http));
+            connections.AddOrUpdate(recorderInfo);
+            var changes = new DeviceCollectionChangeMediator();
+            var credentials = new NetworkCredentialsService(users, passwords);
+            var cameras = new CameraService(new CameraListSettingService(In(new CameraList()), new CamerasPerSiteLimitService(In(new CameraLimit()))),
+                new CameraListComposer(null, credentials, null), Enumerable.Empty<ICameraSettingHandler>(), session, changes);
+            cameras.AddRange(new[] { new StoredCamera(CameraId.NewId(), "Door", "127.0.0.11", 80, null, "ACCC8E000011", 0) });
+            var recorders = new NonCameraDeviceSettingService(In(new NonCameraDeviceList()), changes, session);
+            recorders.AddOrUpdate(new[] { new NonCameraDevice("Recorder", recorderInfo, ProductType.PritaRo) });
+            var devices = new DeviceFactory(connections, credentials, null, (s, c) => new Device(s, c));
+            var nvrs = new NvrService(recorders, devices, session, connections);
+            var provider = new ConnectionInfoProvider(connections, new DeviceConnectionInfoConverter(null, null, null));
+            var converter = new ToVapixDeviceConverter(new Lazy<IConnectionInfoProvider>(() => provider), null, In(new UseHttp()));
+            var param = new ParamClientWrapper(new ParamClient(), converter);
+            var apis = new ApiService(new ApiDescriptionsRetriever(new ApiDiscoveryClient(), param, new InfoClient(), new BasicDeviceInformationClientWrapper(new BasicDeviceInformationClient(), converter)), converter);
+            var dates = new DateTimeService(converter, new DateClient(), new Axis.Vapix.Nvr.DateAndTime.DateTimeClient(), new TimeClient(), apis, users);
+            var connectivity = new ConnectivityService(new HttpConnectivityClientWrapper(converter, new HttpConnectivityClient()), users,
+                new NvrAuthenticationClient(new RecordingClient(), new NvrInfoClientWrapper(new InfoClient(), converter, null), converter), connections, provider, param);
+            var disks = new DiskClientWrapper(new DiskClient(), null, converter, null, null, null, null);
+            var ipv6 = new NvrIpv6ClientWrapper(new Ipv6Client(), converter, new NvrIpv6AddressCache());
+            var cameraSheets = new CameraConfigurationSheetSequence(param, new NoRecording(), new CameraSnapshotService(new ImageClientWrapper(new ImageClient(), converter), converter, new ResolutionsService(param, converter), null, null),
+                new AudioConfigurationService(cameras, param), users, new IpAddressDeviceClient(param, new CameraAddressParser(), converter), dates, connections, connectivity,
+                new NoRecording(), new NoRecording(), recorders, ipv6, devices, new DiskCapabilitiesCache(disks, null, users, cameras),
+                new HttpsStatusService(new FirmwareVersionCache(new FirmwareVersionParser(), null), connections, new ProductTypeService(session, recorders, new CameraCompanion.Devices.Cache.Private.DeviceInfoCache(null, null))), apis);
+            var recorderSheets = new NvrConfigurationSheetSequence(dates, new AddonClientWrapper(new AddonClient(), converter, new DelayService()), new NvrPoeClientWrapper(new PoeClient(), converter),
+                new NoRecording(), new NvrStorageService(new StorageClient(), converter, apis, new ExternalDeviceClientV2()), connectivity, connections,
+                new NvrBrandInfoCache(nvrs, new DeviceSerialLocker(), new OngoingTaskCache<string>(), null), new NvrFirmwareVersionCache(null, nvrs, new DeviceSerialLocker(), new OngoingTaskCache<string>()),
+                new NvrNetworkSettingsService(ipv6, new NvrIpv4ClientWrapper(new Ipv4Client(), converter), new NetworkSettingsClientWrapper(new Axis.Vapix.NetworkSettings.NetworkSettingsClient(), converter), apis),
+                new ApplicationClientWrapper(new ApplicationClient(), converter), new DiskHealthService(disks),
+                new NvrCapabilitiesCache(nvrs, new DeviceSerialLocker(), new OngoingTaskCache<string>(), null), new NvrDirectlyConnectedDevicesCache(nvrs, new DeviceSerialLocker(), new OngoingTaskCache<string>(), null));
+            var sites = new ConnectSiteService(new DefaultName(), new SiteNameHelper(), new ConnectSiteListSettingService(), null, null, null);
+            sites.AddNewCurrentSite("Shop");
+            var sheets = new ConfigurationSheetService(cameras, cameraSheets, recorderSheets, new SheetComposerService(new PdfCreatorService(), new ImageFileService()), nvrs,
+                new ConfigurationSheetBuilder(sites, new VersionInfo(), new CameraConfigurationSheetBuilder(connections), new NvrConfigurationSheetBuilder(connections)));
+            var data = await sheets.GetConfigurationDataAsync(CancellationToken.None);
+
+            // The PDF is built from this data by ConfigurationSheetBuilder, whose logo is a WPF pack resource (not under Mono);
+            // SitesTests.SheetComposer_WritesAPdfForTheSiteCameras writes the PDF itself.
+            var camera = Assert.Single(data.CameraConfigurations);
+            Assert.Equal((ConfigurationStatus.Ok, "ACCC8E000011"), (camera.Status, camera.Camera.SerialNumber));
+            Assert.False(string.IsNullOrEmpty(camera.GeneralData.ModelName));
+            Assert.NotNull(camera.SnapshotStream);
+            var recorder = Assert.Single(data.NvrConfigurations);
+            Assert.Equal("127.0.0.19", recorder.Address);
+            Assert.NotNull(recorder.DataRetrievalTimestamp);
+            Assert.NotEmpty(recorder.PortStatusList);
+            SimulatedDevices.Reset();
+        }
+
+        private T In<T>(T setting) where T : ISetting
+        {
+            setting.SetSettingsService(new Store(stored));
+            return setting;
+        }
+
+        private sealed class Store : ISettingsService
+        {
+            private readonly Dictionary<object, object> values;
+            public Store(Dictionary<object, object> values) => this.values = values;
+            public T ReadSetting<T>(IReadSetting<T> setting, T defaultValue) => values.TryGetValue(setting, out var v) ? (T)v : defaultValue;
+            public void WriteSetting<T>(IReadSetting<T> setting, T value) => values[setting] = value;
+        }
+
+        private sealed class UseHttp : ApplicationSetting<bool>, IUseHttpSetting
+        {
+            public UseHttp() : base(false) { }
+        }
+
+        private sealed class DefaultName : ProductSetting<string>, IDefaultSiteName
+        {
+            public DefaultName() : base("My site") { }
+        }
+
+        // The recording side (action rules, stream profiles, storage selection and the cache refresh plugins) has its own
+        // chains and tests: here the camera records nowhere and the caches keep what a fresh start holds.
+        private sealed class NoRecording : IRecordConfigurationService, CameraCompanion.Devices.Storage.ISelectedStorageService, ICacheRefreshService
+        {
+            public Task<IEnumerable<CameraRecordConfiguration>> GetCameraRecordConfigurationAsync(Camera camera, CancellationToken ct) => Task.FromResult(Enumerable.Empty<CameraRecordConfiguration>());
+            public Task SetCameraRecordConfigurationAsync(Camera camera, CameraRecordConfiguration cameraRecordConfiguration, DeviceCapabilities deviceCapabilities, bool isStorageUpdated) => throw new NotSupportedException();
+            public Task SetCameraRecordConfigurationStorageAsync(Camera camera, IEnumerable<CameraRecordConfiguration> cameraRecordConfigurations, DeviceCapabilities deviceCapabilities) => throw new NotSupportedException();
+            public Task SetCameraRecordConfigurationsAsync(IList<CameraRecordConfiguration> recordConfigurations, Camera camera, DeviceCapabilities deviceCapabilities, CameraCompanion.Media.StreamProfiles.UpdateStreamProfileParameters streamProfileParameters) => throw new NotSupportedException();
+            public Task<Dictionary<IStorage, IEnumerable<Camera>>> GetSelectedStoragesAsync(string serialNumber) => Task.FromResult(new Dictionary<IStorage, IEnumerable<Camera>>());
+            public Task<IStorage> GetSelectedStorageAsync(CameraId cameraId) => Task.FromResult<IStorage>(null);
+            public Task<Axis.Vapix.Disks.Disk> TryGetSelectedDiskAsync(Camera camera) => throw new NotSupportedException();
+            public Task RefreshCachesAsync(string serialNumber, bool includeManualCaches = false) => Task.CompletedTask;
+            public Task RefreshCachesAsync(Camera camera, bool includeManualCaches = false) => Task.CompletedTask;
+        }
+    }
+}
