@@ -20,6 +20,7 @@ using CameraCompanion.Devices.ProductInfo;
 using CameraCompanion.Devices.TimeSettings.Private.Installation;
 using CameraCompanion.Recordings.RecordedVideoProvider.Private;
 using CameraCompanion.SecurityMode;
+using CameraCompanion.SecurityMode.Private;
 using CameraCompanion.SetupWizard;
 using CameraCompanion.SetupWizard.InstallCameras;
 using CameraCompanion.SetupWizard.InstallCameras.Private;
@@ -38,7 +39,6 @@ using CameraCompanion.Devices.Discovery;
 using CameraCompanion.LogIn;
 using CameraCompanion.LogIn.Private;
 using CameraCompanion.NonCameraDevices.Private;
-using CameraCompanion.SecurityMode.Private;
 using CameraCompanion.Settings;
 using CameraCompanion.SignIn.SolmeBex.OAuth.Private;
 using CameraCompanion.SignIn.SolmeBex.Private;
@@ -147,6 +147,32 @@ namespace ObbeVia.Tests
             Assert.Equal(new[] { "ACCC8E000011", "ACCC8E000050" }, done.OrderBy(d => d));
             Assert.Contains(door.Users, u => u.Name == "ACCAdmin" && u.Password == "site-pw");
             Assert.Equal("yes", door.GetParameter(VapixParameters.SkipSetupWizard));
+            SimulatedDevices.Reset();
+        }
+
+        [Fact]
+        public async Task AddCameraByAddress_WrongPasswordIsRefused_RightOneDescribesTheCamera()
+        {
+            // The add-cameras page's address item (AddCameraItemViewModel.CreateCameraItemsAsync: WPF, not under Mono) runs these three.
+            SimulatedDevices.Reset();
+            SimulatedDevices.TryFindBySerialNumber("ACCC8E000012").FindUser("root").Password = "yard-pw";
+            var converter = new ToVapixDeviceConverter(null, null, In(new UseHttp()));
+            var param = new ParamClientWrapper(new ParamClient(), converter);
+            var securityModes = new SecurityModeService(new SecurityModeDeviceClient(param, new VapixDeviceForSecurityModeFactory()), null, null);
+            var verifier = new CredentialsVerifier(param, converter);
+            var proposer = new CameraCompanion.Cameras.AddCameras.CredentialsProposer(In(new CameraAdminUserName()));
+            var parameters = new CameraCompanion.Cameras.AddCameras.Private.ParameterService(param, new CameraCompanion.Devices.Parameters.Private.VapixParametersParser(In(new ConfigureHdmiSetting())),
+                new CameraCompanion.Devices.Cache.Private.DeviceCapabilitiesParser(new CameraCompanion.Recordings.MotionDetection.Private.VmdSupportService(In(new MinAcapVmd2()), In(new MinAcapVmd3()), In(new MinAcapVmd4()))),
+                new CameraCompanion.Devices.Ipv6.Private.CameraAddressParser(), converter);
+
+            var mode = await securityModes.GetSecurityModeInfoAsync("127.0.0.12", 80, 443, CancellationToken.None);
+            await Assert.ThrowsAsync<Axis.Vapix.InvalidCredentialsException>(() =>
+                verifier.GetCorrectAdminCredentialsAsync("127.0.0.12", mode, proposer.CreateSuggestedCredentials("wrong", true), CancellationToken.None));
+            var credentials = await verifier.GetCorrectAdminCredentialsAsync("127.0.0.12", mode, proposer.CreateSuggestedCredentials("yard-pw", true), CancellationToken.None);
+            var info = await parameters.GetCameraInfoAsync("127.0.0.12", mode, credentials, CancellationToken.None);
+
+            Assert.Equal(("root", "yard-pw"), (credentials.UserName, credentials.Password));
+            Assert.Equal("ACCC8E000012 P3245-LVE 11.0.89 1", $"{info.SerialNumber} {info.ModelName} {info.FirmwareVersion} {info.VideoSourceCount}");
             SimulatedDevices.Reset();
         }
 

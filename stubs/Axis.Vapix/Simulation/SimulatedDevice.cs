@@ -134,6 +134,7 @@ namespace Axis.Vapix.Simulation
             SetDefault("Properties.System.SerialNumber", SerialNumber);
             SetDefault("Brand.ProdNbr", Model);
             SetDefault("Brand.ProdShortName", Model);
+            SetDefault("Brand.ProdType", ProductType == "Recorder" ? "Network Video Recorder" : ProductType == "DoorStation" ? "Network Video Door Station" : "Network Camera");
             SetDefault("Properties.Firmware.Version", Firmware);
             SetDefault("Properties.System.HardwareID", HardwareId);
             SetDefault("Network.eth0.IPAddress", Address);
