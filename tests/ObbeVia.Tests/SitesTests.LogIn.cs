@@ -110,12 +110,6 @@ namespace ObbeVia.Tests
         public async Task Install_TwoCamerasOneOutOfReach_InstallsTheOtherAndGivesAResultPerCamera()
         {
             SimulatedDevices.Reset();
-            var door = SimulatedDevices.TryFindBySerialNumber("ACCC8E000011");
-            foreach (var name in new[] { "Network.Resolver.ObtainFromDHCP", "Network.Resolver.NameServer1", "Network.Resolver.NameServer2", "Network.DNSServer1", "Network.DNSServer2" })
-            {
-                door.SetParameter(name, name.EndsWith("DHCP") ? "yes" : "");
-            }
-
             var cache = new DeviceConnectionInfoCache();
             cache.AddOrUpdate(new DeviceConnectionInfo("ACCC8E000011", "127.0.0.11", new SecurityModeInfo(80, 443, SecurityModePolicies.Http)));
             cache.AddOrUpdate(new DeviceConnectionInfo("ACCC8E000050", "127.0.0.50", new SecurityModeInfo(80, 443, SecurityModePolicies.Http)));
@@ -145,6 +139,7 @@ namespace ObbeVia.Tests
 
             Assert.Equal(new[] { "ACCC8E000011 Ok", "ACCC8E000050 UserInstallationError" }, results.Select(r => $"{r.Camera.SerialNumber} {r.Status}").OrderBy(r => r));
             Assert.Equal(new[] { "ACCC8E000011", "ACCC8E000050" }, done.OrderBy(d => d));
+            var door = SimulatedDevices.TryFindBySerialNumber("ACCC8E000011");
             Assert.Contains(door.Users, u => u.Name == "ACCAdmin" && u.Password == "site-pw");
             Assert.Equal("yes", door.GetParameter(VapixParameters.SkipSetupWizard));
             SimulatedDevices.Reset();

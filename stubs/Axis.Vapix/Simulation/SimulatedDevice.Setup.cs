@@ -1,5 +1,5 @@
 // Stand-in for the maker's Axis.Vapix device API: the first-time setup parameters of a simulated
-// device (web interface setup and the device's own setup wizard), not yet done when seeded.
+// device (web interface setup and the device's own setup wizard, not yet done when seeded; name servers from DHCP).
 namespace Axis.Vapix.Simulation
 {
     public partial class SimulatedDevice
@@ -8,6 +8,12 @@ namespace Axis.Vapix.Simulation
         {
             SetDefault("WebGui.InitialSetupDone", "no");
             SetDefault("System.SkipSetupWizard", "no");
+            // Name servers from DHCP, as a device out of the box (the install's DNS step reads these).
+            SetDefault("Network.Resolver.ObtainFromDHCP", "yes");
+            SetDefault("Network.Resolver.NameServer1", "");
+            SetDefault("Network.Resolver.NameServer2", "");
+            SetDefault("Network.DNSServer1", "");
+            SetDefault("Network.DNSServer2", "");
         }
     }
 }
