@@ -110,10 +110,7 @@ namespace ObbeVia.Tests
         public async Task Install_TwoCamerasOneOutOfReach_InstallsTheOtherAndGivesAResultPerCamera()
         {
             SimulatedDevices.Reset();
-            var cache = new DeviceConnectionInfoCache();
-            cache.AddOrUpdate(new DeviceConnectionInfo("ACCC8E000011", "127.0.0.11", new SecurityModeInfo(80, 443, SecurityModePolicies.Http)));
-            cache.AddOrUpdate(new DeviceConnectionInfo("ACCC8E000050", "127.0.0.50", new SecurityModeInfo(80, 443, SecurityModePolicies.Http)));
-            var converter = new ToVapixDeviceConverter(new Lazy<IConnectionInfoProvider>(() => new ConnectionInfoProvider(cache, new DeviceConnectionInfoConverter(null, null, null))), null, In(new UseHttp()));
+            var converter = Converter();
             var param = new ParamClientWrapper(new ParamClient(), converter);
             var admin = In(new CameraAdminUserName());
             var accounts = new DeviceUserAccountService(new UsersClientWrapper(new UsersClient(), converter), new CredentialsVerifier(param, converter), admin, converter);
@@ -169,6 +166,39 @@ namespace ObbeVia.Tests
             Assert.Equal(("root", "yard-pw"), (credentials.UserName, credentials.Password));
             Assert.Equal("ACCC8E000012 P3245-LVE 11.0.89 1", $"{info.SerialNumber} {info.ModelName} {info.FirmwareVersion} {info.VideoSourceCount}");
             SimulatedDevices.Reset();
+        }
+
+        [Fact]
+        public async Task TiltStep_AsksOnlyForAFisheyeWhoseOrientationIsUnset_OnceForAllItsViews()
+        {
+            SimulatedDevices.Reset();
+            foreach (var (address, dewarp) in new[] { ("127.0.0.13", "yes"), ("127.0.0.12", "") })
+            {
+                SimulatedDevices.TryFind(address).SetParameter("System.CameraOrientationSet", "no");
+                SimulatedDevices.TryFind(address).SetParameter("Properties.Image.Dewarp", dewarp);
+            }
+
+            var tilt = new CameraCompanion.SetupWizard.TiltOrientationSelection.Private.TiltOrientationService(new ParamClientWrapper(new ParamClient(), Converter()));
+            WizardCamera Camera(string name, string serial, string address, uint view) => new WizardCamera(name, serial, new System.Net.NetworkCredential("root", serial.EndsWith("13") ? "secret" : "pass"), view,
+                "Q3819-PVE", false, true, 1, "11.0.89", address, new DeviceCapabilities(), ProductType.Camera, false);
+
+            var unset = (await tilt.GetUnsetDevicesAsync(new[] { Camera("Hall", "ACCC8E000013", "127.0.0.13", 0), Camera("Hall 2", "ACCC8E000013", "127.0.0.13", 1),
+                Camera("Yard", "ACCC8E000012", "127.0.0.12", 0), Camera("Gone", "ACCC8E000050", "127.0.0.50", 0) }, CancellationToken.None)).ToList();
+
+            Assert.Equal("ACCC8E000013: Hall, Hall 2", string.Join(";", unset.Select(d => $"{d.SerialNumber}: {string.Join(", ", d.CameraNames)}")));
+            SimulatedDevices.Reset();
+        }
+
+        // The program's conversion from a device to its known address (the simulated cameras, and 127.0.0.50 where nothing answers).
+        private ToVapixDeviceConverter Converter()
+        {
+            var cache = new DeviceConnectionInfoCache();
+            foreach (var (serial, address) in new[] { ("ACCC8E000011", "127.0.0.11"), ("ACCC8E000012", "127.0.0.12"), ("ACCC8E000013", "127.0.0.13"), ("ACCC8E000050", "127.0.0.50") })
+            {
+                cache.AddOrUpdate(new DeviceConnectionInfo(serial, address, new SecurityModeInfo(80, 443, SecurityModePolicies.Http)));
+            }
+
+            return new ToVapixDeviceConverter(new Lazy<IConnectionInfoProvider>(() => new ConnectionInfoProvider(cache, new DeviceConnectionInfoConverter(null, null, null))), null, In(new UseHttp()));
         }
 
         private T In<T>(T setting) where T : ISetting
