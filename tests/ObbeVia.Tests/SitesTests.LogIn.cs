@@ -104,6 +104,7 @@ namespace ObbeVia.Tests
             Assert.Equal(UserAccessLevel.Administrator, users.CurrentUserAccessLevel);
             Assert.Equal("site-pw", passwords.Password);
             Assert.Equal("127.0.0.11", (await cache.GetAsync("ACCC8E000011")).Address);
+            SimulatedDevices.Reset();
         }
 
         [Fact]
