@@ -1,5 +1,5 @@
 // Stand-in for the maker's Axis.MediaStreaming library: the media type of a stream, as carried by its
-// VideoFormat frame (the stand-in writes it as an ASCII line such as "video/H264").
+// MediaType frame (the stand-in writes it as an ASCII line such as "video/H264").
 namespace Axis.MediaStreaming
 {
     using System;

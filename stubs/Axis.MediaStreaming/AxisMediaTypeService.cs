@@ -1,4 +1,4 @@
-// Stand-in for the maker's Axis.MediaStreaming library: media types carried by VideoFormat frames
+// Stand-in for the maker's Axis.MediaStreaming library: media types carried by MediaType (and VideoFormat) frames
 // (the stand-in writes them as ASCII lines such as "video/H264" and "audio/AAC").
 namespace Axis.MediaStreaming
 {
@@ -25,6 +25,6 @@ namespace Axis.MediaStreaming
             mediaTypes.FirstOrDefault(t => t.StartsWith("video/", StringComparison.OrdinalIgnoreCase));
 
         public MediaFrame CreateMediaTypeFrame(string mediaType) =>
-            new MediaFrame(MajorFormat.VideoFormat, DateTime.UtcNow, Encoding.ASCII.GetBytes(mediaType ?? string.Empty));
+            new MediaFrame(MajorFormat.MediaType, DateTime.UtcNow, Encoding.ASCII.GetBytes(mediaType ?? string.Empty));
     }
 }

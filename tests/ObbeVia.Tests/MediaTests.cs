@@ -81,6 +81,7 @@ public class MediaTests
                 await stream.WriteAsync(request, 0, request.Length);
 
                 Assert.Equal("HTTP/1.0 200 OK\r\n\r\n", Encoding.ASCII.GetString(ReadExactly(stream, 19)));
+                Assert.Equal(MajorFormat.MediaType, ReadFrameFormat(stream));
                 Assert.Equal(MajorFormat.VideoInfo, ReadFrameFormat(stream));
                 Assert.Equal(MajorFormat.Video, ReadFrameFormat(stream));
                 Assert.Equal(MajorFormat.Video, ReadFrameFormat(stream));

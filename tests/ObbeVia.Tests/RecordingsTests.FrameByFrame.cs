@@ -48,7 +48,7 @@ namespace ObbeVia.Tests
             var start = recording.StartTime.Value.AddSeconds(10);
             var progress = new List<double>();
 
-            var frames = await Service(new StandInDecoderProvider(), "video/H264").GetImagesAsync(
+            var frames = await Service(new StandInDecoderProvider(), null).GetImagesAsync(
                 Cam, recording.RecordingId, start, start.AddSeconds(2), new Axis.Core.Threading.Progress<double>(progress.Add));
 
             // The recording streams at 30 frames per second; the span's end is not included.
@@ -68,12 +68,12 @@ namespace ObbeVia.Tests
         public async Task AStreamWithoutAnH264VideoTypeIsNotDecoded()
         {
             SimulatedDevices.Reset();
-            var error = await Assert.ThrowsAsync<MediaException>(() => Service(new MediaFrameTranscoderProvider(new JpegEncoder()), null)
+            var error = await Assert.ThrowsAsync<MediaException>(() => Service(new MediaFrameTranscoderProvider(new JpegEncoder()), "video/H265")
                 .GetImagesAsync(Cam, "rec", DateTime.UtcNow.AddMinutes(-5), DateTime.UtcNow.AddMinutes(-4)));
             Assert.Contains("No decoder", error.Message);
         }
 
-        private static StreamTranscodeService Service(IMediaFrameTranscoderProvider transcoders, string announcedType)
+        private static StreamTranscodeService Service(IMediaFrameTranscoderProvider transcoders, string recordedType)
         {
             var connections = new DeviceConnectionInfoCache();
             connections.AddOrUpdate(new DeviceConnectionInfo(Serial, "127.0.0.11", new SecurityModeInfo(80, 443, SecurityModePolicies.Http)));
@@ -86,7 +86,8 @@ namespace ObbeVia.Tests
                 new UserAgentConfiguration(new ProductVersion()), connectionInfo, () => new AudioDiscarder(new AxisMediaTypeService()),
                 new TunnelAddressHandler(), new HttpsCertificateValidationService(null, null));
             return new StreamTranscodeService(threads, thread => new FilterChainRunner(thread),
-                () => new TypeAnnouncer(announcedType, new MediaFrameTranscodeFilter(transcoders, new AxisMediaTypeService())), () => new MediaFrameReceiver());
+                () => recordedType == null ? new MediaFrameTranscodeFilter(transcoders, new AxisMediaTypeService()) : new TypeReplacer(recordedType, new MediaFrameTranscodeFilter(transcoders, new AxisMediaTypeService())),
+                () => new MediaFrameReceiver());
         }
 
         private class Store : ISettingsService
@@ -96,30 +97,24 @@ namespace ObbeVia.Tests
             public void WriteSetting<T>(IReadSetting<T> setting, T value) { }
         }
 
-        /// <summary>Real streams name their video type in a VideoFormat frame ahead of the media; the simulated source sends none.</summary>
-        private class TypeAnnouncer : IMediaFrameTranscodeFilter
+        /// <summary>The simulated recordings are H.264: this names another recorded type in the stream's media type frame.</summary>
+        private class TypeReplacer : IMediaFrameTranscodeFilter
         {
             private readonly string videoType;
             private readonly IMediaFrameTranscodeFilter next;
 
-            public TypeAnnouncer(string videoType, IMediaFrameTranscodeFilter next) => (this.videoType, this.next) = (videoType, next);
+            public TypeReplacer(string videoType, IMediaFrameTranscodeFilter next) => (this.videoType, this.next) = (videoType, next);
 
             public IWriteFilter<MediaFrame> Output { get => next.Output; set => next.Output = value; }
 
-            public void Start()
-            {
-                next.Start();
-                if (videoType != null)
-                {
-                    next.Write(new AxisMediaTypeService().CreateMediaTypeFrame(videoType));
-                }
-            }
+            public void Start() => next.Start();
 
             public void Stop() => next.Stop();
 
             public FilterInfo GetFilterInfo() => next.GetFilterInfo();
 
-            public void Write(MediaFrame item) => next.Write(item);
+            public void Write(MediaFrame item) =>
+                next.Write(item.MajorFormat == MajorFormat.MediaType ? new AxisMediaTypeService().CreateMediaTypeFrame(videoType) : item);
         }
 
         private class StandInDecoderProvider : MediaFrameTranscoderProvider

@@ -1,7 +1,10 @@
 // Stand-in for the maker's Axis.MediaStreaming library: attaches the RTSP-over-HTTP client to a filter thread.
 // No camera is contacted: the client is a simulated media source that makes the frames the session URL asks for
-// (video=0, audio=1, event=on, fps=N, resolution=WxH; Range start/stop for recordings) and hands on the metadata
-// events published for the camera's address through SimulatedMetadataEvents.
+// (video=0, audio=1, videocodec=x, event=on, fps=N, resolution=WxH; Range start/stop for recordings) and hands on the
+// metadata events published for the camera's address through SimulatedMetadataEvents. Like a real stream, a media
+// stream begins with a MediaType frame naming its media (one ASCII line each, e.g. "video/H264", "audio/AAC"); open-ended
+// streams (live, playback), whose chains hand the video info to the view, then send a VideoInfo frame; a recording
+// span read to its end (export, frame by frame) carries only the media type and the media.
 namespace Axis.MediaStreaming.RtspClient
 {
     using System;
@@ -76,7 +79,11 @@ namespace Axis.MediaStreaming.RtspClient
             var isPaced = rangeHeader?.Stop == null;
             var interval = TimeSpan.FromSeconds(1 / fps);
 
-            if (hasVideo)
+            var mediaTypes = (hasVideo ? "video/" + (query["videocodec"] ?? "h264").ToUpperInvariant() + "\n" : string.Empty)
+                             + (hasAudio ? "audio/AAC\n" : string.Empty);
+            output.Write(new MediaFrame(MajorFormat.MediaType, time, Encoding.ASCII.GetBytes(mediaTypes)));
+
+            if (hasVideo && isPaced)
             {
                 output.Write(new VideoInfo(new double[] { 1, 0, 0, 0, 1, 0, 0, 0, 1 }).ToMediaFrame(time));
             }

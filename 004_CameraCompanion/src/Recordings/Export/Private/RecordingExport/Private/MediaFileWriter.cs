@@ -147,8 +147,9 @@ namespace CameraCompanion.Recordings.Export.Private.RecordingExport.Private
             finally
             {
                 // Runs even when EndRecording throws, so the COM object is always released and the
-                // writer can be started again.
-                Marshal.FinalReleaseComObject(this.axisFileWriter);
+                // writer can be started again. Only a COM object can be released (the file writer
+                // stand-in is a managed object).
+                if (Marshal.IsComObject(this.axisFileWriter)) Marshal.FinalReleaseComObject(this.axisFileWriter);
                 this.axisFileWriter = null;
             }
         }
@@ -274,7 +275,7 @@ namespace CameraCompanion.Recordings.Export.Private.RecordingExport.Private
             {
                 AxisFileWriter axisFileWriter = new AxisFileWriter();
                 bool result = axisFileWriter.CheckRecordingCapability();
-                Marshal.FinalReleaseComObject(axisFileWriter);
+                if (Marshal.IsComObject(axisFileWriter)) Marshal.FinalReleaseComObject(axisFileWriter);
                 return result;
             }
             catch (FileNotFoundException e)
