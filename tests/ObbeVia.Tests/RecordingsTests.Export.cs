@@ -1,0 +1,141 @@
+namespace ObbeVia.Tests
+{
+    using System;
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Linq;
+    using System.Net;
+    using System.Text;
+    using System.Threading.Tasks;
+    using Axis.MediaStreaming;
+    using Axis.Vapix;
+    using Axis.Vapix.Recordings;
+    using Axis.Vapix.Simulation;
+    using CameraCompanion.Cameras;
+    using CameraCompanion.Cameras.ErrorStatus.Private;
+    using CameraCompanion.Cameras.Private;
+    using CameraCompanion.Common.Net.Private;
+    using CameraCompanion.Devices.Cache;
+    using CameraCompanion.Devices.CollectionChanges.Private;
+    using CameraCompanion.Devices.DeviceConnection;
+    using CameraCompanion.Devices.DeviceConnection.Private;
+    using CameraCompanion.Devices.Storage.Private;
+    using CameraCompanion.Devices.TiltOrientations.Private;
+    using CameraCompanion.Media.Streaming;
+    using CameraCompanion.Media.Streaming.Private;
+    using CameraCompanion.Media.StreamProfiles.Private;
+    using CameraCompanion.Recordings;
+    using CameraCompanion.Recordings.Export.Private.RecordingExport;
+    using CameraCompanion.Recordings.Export.Private.RecordingExport.Private;
+    using CameraCompanion.Recordings.Playback.Scheduling;
+    using CameraCompanion.Recordings.RecordedVideoProvider.Private;
+    using CameraCompanion.SecurityMode;
+    using CameraCompanion.Settings;
+    using CameraCompanion.Sites.Private;
+    using CameraCompanion.Sites.Private.NorraRia;
+    using Common.FileSystem.Private;
+    using Common.Net;
+    using Common.OS.Private;
+    using Common.Settings;
+    using Xunit;
+
+    /// <summary>
+    /// Export: a span of the simulated camera's recording read through the program's filter thread provider and written by
+    /// the ASF writer through the file writer stand-in. The file player the export copies beside the files is the maker's
+    /// program, not part of this build, so the test's exporter copies none.
+    /// </summary>
+    public class RecordingsExportTests
+    {
+        private const string Serial = "ACCC8E000011";
+        private static readonly Camera Cam = new Camera(CameraId.NewId(), "Door", Serial, new NetworkCredential("root", "pass"), 0);
+
+        [Fact]
+        public async Task ASpanOfARecordingIsExportedToAFileHoldingItsFrames()
+        {
+            SimulatedDevices.Reset();
+            var clip = await ClipAsync(2);
+            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            var progress = new List<double>();
+
+            var result = await Service().ExportRecordingsAsync(new Dictionary<Camera, IList<RecordingClip>> { [Cam] = new[] { clip } },
+                folder, "secret", new Axis.Core.Threading.Progress<double>(progress.Add));
+
+            Assert.Equal(ExportResult.AllExportsSuccessful, result);
+            var file = Assert.Single(Directory.GetFiles(folder));
+            Assert.Equal(".asf", Path.GetExtension(file));
+            var bytes = System.IO.File.ReadAllBytes(file);
+            var text = Encoding.ASCII.GetString(bytes);
+            Assert.StartsWith("AXFW", text);
+            Assert.Contains("video/H264", text);
+            Assert.Contains("Axis/CameraName=Door", text);
+            Assert.Contains("Signed=True", text);
+            // 30 frames per second of 640x480/20 bytes each.
+            Assert.InRange(bytes.Length, 60 * 15360, 61 * 15360 + 4096);
+            Assert.InRange(progress.Last(), 0.95, 1.0); // media time from the first to the last frame
+        }
+
+        [Fact]
+        public async Task AnotherExportOfTheSameSpanGoesToANewFile()
+        {
+            SimulatedDevices.Reset();
+            var clip = await ClipAsync(1);
+            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            var export = new Dictionary<Camera, IList<RecordingClip>> { [Cam] = new[] { clip } };
+
+            await Service().ExportRecordingsAsync(export, folder, null);
+            await Service().ExportRecordingsAsync(export, folder, null);
+
+            Assert.Equal(2, Directory.GetFiles(folder, "*.asf").Select(System.IO.File.ReadAllBytes).Count(b => b.Length > 30 * 15360));
+        }
+
+        private static async Task<RecordingClip> ClipAsync(int seconds)
+        {
+            var r = (await new RecordingClient().ListRecordingsAsync(new VapixDevice("127.0.0.11", 80, Cam.Credentials), new SearchOptions(), default)).First();
+            var recording = new Recording(r.RecordingId, r.DiskId, r.VideoInfo.Width, r.VideoInfo.Height, 30f, r.StartTime.Value, r.StopTime.Value,
+                RecordingCategory.Continuous, r.Status, r.Locked);
+            var start = r.StartTime.Value.AddSeconds(10);
+            return new RecordingClip(recording, start, start.AddSeconds(seconds));
+        }
+
+        private static RecordingExportService Service()
+        {
+            var store = new Store();
+            T In<T>(T setting) where T : ISetting { setting.SetSettingsService(store); return setting; }
+            var openFolder = In(new OpenExportFolderSetting());
+            store.WriteSetting(openFolder, false);
+            var format = In(new ExportFormatSetting());
+
+            var connections = new DeviceConnectionInfoCache();
+            connections.AddOrUpdate(new DeviceConnectionInfo(Serial, "127.0.0.11", new SecurityModeInfo(80, 443, SecurityModePolicies.Http)));
+            var connectionInfo = new ConnectionInfoProvider(connections, new DeviceConnectionInfoConverter(null, null, null));
+            // No site is open, so the camera stores its own video and has no selected storage.
+            var storage = new RecordedVideoProviderService(new ConnectSiteService(new DefaultSiteName(), new SiteNameHelper(), new ConnectSiteListSettingService(), null, null, null), null, new DeviceCollectionChangeMediator(), null);
+            var threads = new FilterThreadProvider(In(new MediaStreamingConfigurationSetting()), () => new RtspUrlBuilder(connections, connectionInfo, new TunnelAddressHandler(), storage),
+                new UserAgentConfiguration(new ProductVersion()), connectionInfo, () => new AudioDiscarder(new AxisMediaTypeService()),
+                new TunnelAddressHandler(), new HttpsCertificateValidationService(null, null));
+            var profiles = new StreamProfilesCache(null, null, null, null, null);
+            var writers = new FileWriterFactory(p => new AsfWriter(p, new MediaFileWriter(new FileAttributesWriter())), p => new Mp4Writer(p, new MediaFileWriter(new FileAttributesWriter())));
+            var sessions = new FilterThreadSessionHelper(new TiltOrientationCache(), writers, thread => new FilterChainRunner(thread), threads, profiles, format);
+            var cameras = new CameraService(null, null, null, new SiteSession(null, null, null), null);
+            return new RecordingExportService(p => new CameraCompanion.Recordings.Export.Private.RecordingExport.Private.File(p), new NoPlayer(), new Shell(null),
+                new FileSystemOperations(), openFolder, format, new CameraErrorService(null), profiles,
+                new ExportGroupService(new SelectedStorageService(null, cameras, null, null, null, null, null, null)), sessions);
+        }
+
+        private class NoPlayer : IFilePlayerExporter
+        {
+            public Task<bool> CopyFilePlayerAsync(string destinationFolder) => Task.FromResult(true);
+
+            public void CleanupDestinationFolder(string destinationFolder) { }
+        }
+
+        private class Store : ISettingsService
+        {
+            private readonly Dictionary<object, object> values = new Dictionary<object, object>();
+
+            public T ReadSetting<T>(IReadSetting<T> setting, T defaultValue) => values.TryGetValue(setting, out var v) ? (T)v : defaultValue;
+
+            public void WriteSetting<T>(IReadSetting<T> setting, T value) => values[setting] = value;
+        }
+    }
+}
