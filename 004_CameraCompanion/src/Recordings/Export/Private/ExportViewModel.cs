@@ -325,6 +325,8 @@ namespace CameraCompanion.Recordings.Export.Private
 
             // The chosen name becomes the export folder; its parent is where the next export starts.
             this.recordingsDirectorySetting.Value = Path.GetDirectoryName(settings.FileName);
+            // The export service copies the file player into the folder first, so the folder must exist.
+            Directory.CreateDirectory(settings.FileName);
 
             var result = await this.recordingExportService.ExportRecordingsAsync(recordingsToExport, settings.FileName, signaturePassword);
             var message = ToMessage(result);
