@@ -88,6 +88,19 @@ namespace ObbeVia.Tests
             Assert.Equal(2, Directory.GetFiles(folder, "*.asf").Select(System.IO.File.ReadAllBytes).Count(b => b.Length > 30 * 15360));
         }
 
+        [Fact]
+        public async Task ACanceledExportWritesNoFile()
+        {
+            SimulatedDevices.Reset();
+            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+
+            var result = await Service().ExportRecordingsAsync(new Dictionary<Camera, IList<RecordingClip>> { [Cam] = new[] { await ClipAsync(1) } },
+                folder, null, null, new System.Threading.CancellationToken(true));
+
+            Assert.Equal(ExportResult.Canceled, result);
+            Assert.Empty(Directory.GetFiles(folder, "*.asf"));
+        }
+
         private static async Task<RecordingClip> ClipAsync(int seconds)
         {
             var r = (await new RecordingClient().ListRecordingsAsync(new VapixDevice("127.0.0.11", 80, Cam.Credentials), new SearchOptions(), default)).First();
