@@ -75,7 +75,7 @@ namespace ObbeVia.Tests
         }
 
         [Fact]
-        public async Task AnotherExportOfTheSameSpanGoesToANewFile()
+        public async Task AnotherExportOfTheSameSpanGoesToANewFileInTheChosenFormat()
         {
             SimulatedDevices.Reset();
             var clip = await ClipAsync(1);
@@ -83,9 +83,13 @@ namespace ObbeVia.Tests
             var export = new Dictionary<Camera, IList<RecordingClip>> { [Cam] = new[] { clip } };
 
             await Service().ExportRecordingsAsync(export, folder, null);
-            await Service().ExportRecordingsAsync(export, folder, null);
+            await Service(ExportFormat.Mp4).ExportRecordingsAsync(export, folder, null);
 
-            Assert.Equal(2, Directory.GetFiles(folder, "*.asf").Select(System.IO.File.ReadAllBytes).Count(b => b.Length > 30 * 15360));
+            // File names are made unique without their extensions; the MP4 file is unsigned and has no attributes.
+            var mp4 = Assert.Single(Directory.GetFiles(folder, "*.mp4"));
+            Assert.Equal(Path.GetFileNameWithoutExtension(Assert.Single(Directory.GetFiles(folder, "*.asf"))) + " (1)", Path.GetFileNameWithoutExtension(mp4));
+            Assert.InRange(new FileInfo(mp4).Length, 30 * 15360, 31 * 15360 + 1024);
+            Assert.EndsWith("Signed=False", Encoding.ASCII.GetString(System.IO.File.ReadAllBytes(mp4)));
         }
 
         [Fact]
@@ -110,13 +114,14 @@ namespace ObbeVia.Tests
             return new RecordingClip(recording, start, start.AddSeconds(seconds));
         }
 
-        private static RecordingExportService Service()
+        private static RecordingExportService Service(ExportFormat exportFormat = ExportFormat.Asf)
         {
             var store = new Store();
             T In<T>(T setting) where T : ISetting { setting.SetSettingsService(store); return setting; }
             var openFolder = In(new OpenExportFolderSetting());
             store.WriteSetting(openFolder, false);
             var format = In(new ExportFormatSetting());
+            store.WriteSetting(format, new ExportFormatSerializable { ExportFormat = exportFormat });
 
             var connections = new DeviceConnectionInfoCache();
             connections.AddOrUpdate(new DeviceConnectionInfo(Serial, "127.0.0.11", new SecurityModeInfo(80, 443, SecurityModePolicies.Http)));
