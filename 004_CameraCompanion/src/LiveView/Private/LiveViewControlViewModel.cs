@@ -44,6 +44,7 @@ namespace CameraCompanion.LiveView.Private
         private readonly IViewService viewService;
         private readonly Func<FullScreenWindowViewModel> fullScreenWindowProvider;
         private readonly ILiveCamerasService liveCamerasService;
+        private bool startInFullScreen;
 
         public LiveViewControlViewModel(
             LiveThumbnailsControlViewModel liveThumbnailsControlViewModel,
@@ -59,7 +60,10 @@ namespace CameraCompanion.LiveView.Private
             ILiveCamerasService liveCamerasService,
             ISplitViewOpenedNotifier splitViewOpenedNotifier,
             LiveViewOpenDoorButtonViewModel openDoorButtonViewModel,
-            Func<Action<int>, ILiveViewVolumeIndicatorViewModel> volumeIndicatorProvider)
+            Func<Action<int>, ILiveViewVolumeIndicatorViewModel> volumeIndicatorProvider,
+            ApplicationStartup.AutoStart.IStartInFullScreenSetting startInFullScreenSetting = null,
+            LogIn.ILogOutService logOutService = null,
+            TwoWayAudio.TalkButtonViewModel talkButtonViewModel = null)
         {
             this.LiveThumbnailsControlViewModel = liveThumbnailsControlViewModel;
             this.selectedLiveCameraService = selectedLiveCameraService;
@@ -73,6 +77,10 @@ namespace CameraCompanion.LiveView.Private
             this.fullScreenWindowProvider = fullScreenWindowProvider;
             this.liveCamerasService = liveCamerasService;
             this.OpenDoorButtonViewModel = openDoorButtonViewModel;
+            this.TalkButtonViewModel = talkButtonViewModel;
+            // As with the automatic sign-in, only the first workspace after the application started (never after a
+            // log-out) opens the full screen.
+            this.startInFullScreen = startInFullScreenSetting?.Value == true && logOutService?.HasLoggedOutAtLeastOnce != true;
             this.VolumeIndicatorControlViewModel = volumeIndicatorProvider(this.UpdateVolume);
             this.TakeSnapshotCommand = new RelayCommand(this.TakeSnapshot, () => this.MainVideoControlViewModel != null);
             this.FullScreenCommand = new RelayCommand(() => this.ShowFullScreenAsync().FailOnFaulted());
@@ -100,6 +108,11 @@ namespace CameraCompanion.LiveView.Private
         public LiveViewOpenDoorButtonViewModel OpenDoorButtonViewModel { get; }
 
         /// <summary>
+        /// Talks to the selected camera through the computer's microphone (two-way audio).
+        /// </summary>
+        public TwoWayAudio.TalkButtonViewModel TalkButtonViewModel { get; }
+
+        /// <summary>
         /// Volume and mute of the large video (muted while a door-station call is active).
         /// </summary>
         public ILiveViewVolumeIndicatorViewModel VolumeIndicatorControlViewModel { get; }
@@ -120,6 +133,12 @@ namespace CameraCompanion.LiveView.Private
             if (this.MainVideoControlViewModel?.Camera != this.selectedLiveCameraService.SelectedCamera)
             {
                 this.UpdateMainVideo();
+            }
+
+            if (this.startInFullScreen)
+            {
+                this.startInFullScreen = false;
+                this.ShowFullScreenAsync().FailOnFaulted();
             }
         }
 
