@@ -41,8 +41,10 @@ namespace CameraCompanion.Configuration.Private.Customize
             IContactInformationSetting contactInformationSetting,
             IOpenSnapshotFolderSetting openSnapshotFolderSetting,
             ISnapshotEnabledSetting snapshotEnabledSetting,
-            ISaveRecordingsEnabledSetting saveRecordingsEnabled)
+            ISaveRecordingsEnabledSetting saveRecordingsEnabled,
+            LiveView.FullScreen.Sequence.Private.SequenceSettingsControlViewModel sequenceSettingsControlViewModel)
         {
+            this.SequenceSettingsControlViewModel = sequenceSettingsControlViewModel;
             this.snapshotDirectorySetting = snapshotDirectorySetting;
             this.viewService = viewService;
             this.addEditContactInformationViewModelProvider = addEditContactInformationViewModelProvider;
@@ -112,6 +114,11 @@ namespace CameraCompanion.Configuration.Private.Customize
         }
 
         public IFolderBrowserControlViewModel SnapshotDirectoryViewModel { get; }
+
+        /// <summary>
+        /// How long the full-screen sequence shows each camera.
+        /// </summary>
+        public LiveView.FullScreen.Sequence.Private.SequenceSettingsControlViewModel SequenceSettingsControlViewModel { get; }
 
         public bool IsOpeningSnapshotFolder
         {
