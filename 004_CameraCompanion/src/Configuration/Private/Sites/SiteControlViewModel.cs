@@ -1,6 +1,9 @@
 using Axis.UI.Mvvm;
 using CameraCompanion.Properties;
 using CameraCompanion.Sites.Access.Workspace;
+using CameraCompanion.Sites.ConfigurationSheet.Private;
+using CameraCompanion.Sites.Export.Private;
+using CameraCompanion.Sites.Name.Private;
 using Common.Help;
 using Common.Telemetry;
 
@@ -12,12 +15,23 @@ namespace CameraCompanion.Configuration.Private.Sites
     /// </summary>
     internal class SiteControlViewModel : ViewModelBase, ISiteControlViewModel
     {
-        public SiteControlViewModel(IConfigurationAccessControlViewModel configurationAccessControlViewModel)
+        public SiteControlViewModel(IConfigurationAccessControlViewModel configurationAccessControlViewModel,
+                                    NameControlViewModel nameControlViewModel,
+                                    SiteExportViewModel siteExportViewModel,
+                                    ConfigurationSheetControlViewModel configurationSheetControlViewModel)
         {
             ConfigurationAccessControlViewModel = configurationAccessControlViewModel;
+            NameControlViewModel = nameControlViewModel;
+            SiteExportViewModel = siteExportViewModel;
+            ConfigurationSheetControlViewModel = configurationSheetControlViewModel;
         }
 
         public IConfigurationAccessControlViewModel ConfigurationAccessControlViewModel { get; }
+
+        // The site's own screens the page holds: rename, export to file, configuration sheet.
+        public NameControlViewModel NameControlViewModel { get; }
+        public SiteExportViewModel SiteExportViewModel { get; }
+        public ConfigurationSheetControlViewModel ConfigurationSheetControlViewModel { get; }
 
         public string Title => Resources.SiteControlViewModel_Title;
         public string ToolTip => Resources.SiteControlViewModel_ToolTip;
