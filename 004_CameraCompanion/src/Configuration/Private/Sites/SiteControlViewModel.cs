@@ -4,6 +4,7 @@ using CameraCompanion.Sites.Access.Workspace;
 using CameraCompanion.Sites.ConfigurationSheet.Private;
 using CameraCompanion.Sites.Export.Private;
 using CameraCompanion.Sites.Name.Private;
+using CameraCompanion.Sites.PelleTro.Private;
 using Common.Help;
 using Common.Telemetry;
 
@@ -18,20 +19,23 @@ namespace CameraCompanion.Configuration.Private.Sites
         public SiteControlViewModel(IConfigurationAccessControlViewModel configurationAccessControlViewModel,
                                     NameControlViewModel nameControlViewModel,
                                     SiteExportViewModel siteExportViewModel,
-                                    ConfigurationSheetControlViewModel configurationSheetControlViewModel)
+                                    ConfigurationSheetControlViewModel configurationSheetControlViewModel,
+                                    IPelleTroViewModel pelleTroViewModel)
         {
             ConfigurationAccessControlViewModel = configurationAccessControlViewModel;
             NameControlViewModel = nameControlViewModel;
             SiteExportViewModel = siteExportViewModel;
             ConfigurationSheetControlViewModel = configurationSheetControlViewModel;
+            PelleTroViewModel = pelleTroViewModel;
         }
 
         public IConfigurationAccessControlViewModel ConfigurationAccessControlViewModel { get; }
 
-        // The site's own screens the page holds: rename, export to file, configuration sheet.
+        // The site's own screens the page holds: rename, export to file, configuration sheet, collaborators.
         public NameControlViewModel NameControlViewModel { get; }
         public SiteExportViewModel SiteExportViewModel { get; }
         public ConfigurationSheetControlViewModel ConfigurationSheetControlViewModel { get; }
+        public IPelleTroViewModel PelleTroViewModel { get; }
 
         public string Title => Resources.SiteControlViewModel_Title;
         public string ToolTip => Resources.SiteControlViewModel_ToolTip;
