@@ -11,7 +11,7 @@ using Common.Telemetry;
 namespace CameraCompanion.Configuration.Private.Sites
 {
     /// <summary>
-    /// A page without settings of its own: it supplies only the title, tooltip, help id and
+    /// A page without settings of its own: besides the site screens it holds, it supplies only the title, tooltip, help id and
     /// telemetry name.
     /// </summary>
     internal class SiteControlViewModel : ViewModelBase, ISiteControlViewModel
