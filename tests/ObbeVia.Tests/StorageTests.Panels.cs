@@ -104,7 +104,8 @@ namespace ObbeVia.Tests
                 new NvrConnectedDevicesService(new NetworkSettingsClientWrapper(new NetworkSettingsClient(), converter), new DiscoveryClient(), converter, factory, apis),
                 new NvrSystemService(apis, new RecorderInfoWrapper(new InfoClient(), converter, apis), basicInfo, null, converter));
             return new AddNetworkShareWizardDialogViewModel(new AddNetworkShareWizardParams(new List<IWizardStorageCameraViewModel>(), "pass"),
-                new NvrService(recorders, factory, session, connections), selectable, recorders, new StreamStorageFactory(new SecurePasswordGenerator()), In(new NetworkShareName()));
+                new NvrService(recorders, factory, session, connections), selectable, recorders, new StreamStorageFactory(new SecurePasswordGenerator()), In(new NetworkShareName()),
+                new ShareWizardTests.LoadablePages(In(new NetworkShareName()), null));
         }
 
         /// <summary>The site's recorder is offered and picked first; no shared folder goes with it.</summary>
@@ -123,18 +124,28 @@ namespace ObbeVia.Tests
             Assert.Null(dialog.GetShareInformation("ACCC8E000011"));
         }
 
-        /// <summary>A site without recorders opens on the shared folder, which is what the camera gets.</summary>
+        /// <summary>A site without recorders opens on the shared folder; the wizard pages for a share entered
+        /// manually (discovery, manual entry, summary) give what the camera gets.</summary>
         [Fact]
         public async Task AddShareDialog_OnASiteWithoutRecorders_GivesTheEnteredSharedFolder()
         {
             var dialog = Dialog(false);
 
             await dialog.OnLoadedAsync();
-            dialog.Address = " 127.0.0.30 ";
-            dialog.ShareName = "recordings";
-            dialog.UserName = "nas";
-            dialog.Password = "secret";
+            await dialog.NavigateToNextAsync();
+            ((CameraCompanion.Devices.Storage.NetworkStorage.Wizard.Private.Discovery.INetworkShareDiscoveryControlViewModel)dialog.CurrentPage).IsEnteringManually = true;
+            await dialog.NavigateToNextAsync();
+            var manual = (CameraCompanion.Devices.Storage.NetworkStorage.Wizard.Private.AddManually.INetworkShareControlViewModel)dialog.CurrentPage;
+            Assert.False(manual.CanNavigateToNext);
+            manual.Address = " 127.0.0.30 ";
+            manual.ShareName = "recordings";
+            manual.UserName = "nas";
+            manual.Password = "secret";
+            await dialog.NavigateToNextAsync();
+            Assert.IsAssignableFrom<CameraCompanion.Devices.Storage.NetworkStorage.Wizard.Private.Information.INetworkShareInfoControlViewModel>(dialog.CurrentPage);
+            await dialog.NavigateToNextAsync();
 
+            Assert.True(dialog.IsWizardFinished);
             Assert.True(dialog.IsNetworkShareSelected);
             Assert.Null(dialog.TryGetSelectedNvr());
             var share = dialog.GetShareInformation("ACCC8E000011");

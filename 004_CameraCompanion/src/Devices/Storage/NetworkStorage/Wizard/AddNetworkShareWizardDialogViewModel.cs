@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
@@ -7,13 +8,16 @@ using CameraCompanion.Devices.Nvr;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage;
 using CameraCompanion.Devices.Storage.NetworkStorage.Wizard.Private;
+using CameraCompanion.Devices.Storage.NetworkStorage.Wizard.Private.AddUsers;
 using CameraCompanion.NonCameraDevices;
 
 namespace CameraCompanion.Devices.Storage.NetworkStorage.Wizard
 {
     /// <summary>
     /// Lets the user pick one of the site's recorders, or enter a shared folder, as storage for
-    /// the cameras it was opened with. Recorders that cannot be reached are not offered.
+    /// the cameras it was opened with. Recorders that cannot be reached are not offered. A shared
+    /// folder is set up by stepping through the add-network-share wizard pages; pages the
+    /// configuration does not need are passed by, and OK is enabled after the last page.
     /// </summary>
     internal class AddNetworkShareWizardDialogViewModel : DialogViewModelBase, IAddNetworkShareWizardDialogViewModel
     {
@@ -22,6 +26,11 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Wizard
         private readonly INonCameraDeviceSettingService nonCameraDeviceSettingService;
         private readonly IStreamStorageFactory streamStorageFactory;
         private readonly INetworkShareNameSetting shareNameSetting;
+        private readonly NetworkShareWizardConfiguration configuration;
+        private readonly IWizardPagesProvider wizardPagesProvider;
+        private readonly bool someCamerasRequireAcr;
+        private IReadOnlyList<IWizardPage> pages;
+        private int pageIndex = -1;
 
         public AddNetworkShareWizardDialogViewModel(
             AddNetworkShareWizardParams parameters,
@@ -29,7 +38,8 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Wizard
             ISelectableNvrProvider selectableNvrProvider,
             INonCameraDeviceSettingService nonCameraDeviceSettingService,
             IStreamStorageFactory streamStorageFactory,
-            INetworkShareNameSetting shareNameSetting)
+            INetworkShareNameSetting shareNameSetting,
+            IWizardPagesProvider wizardPagesProvider)
         {
             this.nvrService = nvrService;
             this.selectableNvrProvider = selectableNvrProvider;
@@ -38,7 +48,46 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Wizard
             this.shareNameSetting = shareNameSetting;
             CameraNames = string.Join(", ", parameters.WizardStorageCameras.Select(c => c.CameraName));
             Nvrs = new List<SelectableNvr>();
+            configuration = new NetworkShareWizardConfiguration
+            {
+                WizardCameras = parameters.WizardStorageCameras,
+                SitePassword = parameters.Password
+            };
+            this.wizardPagesProvider = wizardPagesProvider;
+            someCamerasRequireAcr = parameters.WizardStorageCameras.Any(c => !c.Camera.DeviceCapabilities.HasNetworkStorageSupport);
+            NextCommand = new RelayCommandAsync(NavigateToNextAsync, () => CanNavigateToNext);
+            PreviousCommand = new RelayCommandAsync(NavigateToPreviousAsync, () => pageIndex >= 0);
         }
+
+        public RelayCommandAsync NextCommand { get; }
+
+        public RelayCommandAsync PreviousCommand { get; }
+
+        /// <summary>
+        /// The wizard page shown, or null while the user chooses between a recorder and a shared folder.
+        /// </summary>
+        public IWizardPage CurrentPage
+        {
+            get => Get<IWizardPage>();
+            private set
+            {
+                Set(value);
+                OnPageChanged();
+            }
+        }
+
+        public bool IsChoosingStorage => CurrentPage == null;
+
+        /// <summary>
+        /// True after the last wizard page has been passed.
+        /// </summary>
+        public bool IsWizardFinished
+        {
+            get => Get<bool>();
+            private set => Set(value);
+        }
+
+        public bool CanNavigateToNext => !IsWizardFinished && (CurrentPage?.CanNavigateToNext ?? IsNetworkShareSelected);
 
         public string CameraNames { get; }
 
@@ -60,31 +109,11 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Wizard
         public bool IsNetworkShareSelected
         {
             get => Get<bool>();
-            set => Set(value);
-        }
-
-        public string Address
-        {
-            get => Get<string>();
-            set => Set(value);
-        }
-
-        public string ShareName
-        {
-            get => Get<string>();
-            set => Set(value);
-        }
-
-        public string UserName
-        {
-            get => Get<string>();
-            set => Set(value);
-        }
-
-        public string Password
-        {
-            get => Get<string>();
-            set => Set(value);
+            set
+            {
+                Set(value);
+                OnPageChanged();
+            }
         }
 
         public override async Task OnLoadedAsync()
@@ -119,7 +148,9 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Wizard
                 return null;
             }
 
-            return new NetworkShareInfo(shareNameSetting.Value, Address?.Trim(), ShareName?.Trim(), UserName, Password);
+            // A camera that got its own user on the NAS uses that user; the others use the share's.
+            var storageCamera = configuration.StorageCameras?.FirstOrDefault(c => c.SerialNumber == serialNumber);
+            return storageCamera?.ShareDeviceInfo ?? configuration.CurrentNetworkShareInfo;
         }
 
         /// <summary>
@@ -148,13 +179,78 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Wizard
         }
 
         /// <summary>
-        /// OK needs a recorder, or a shared folder with host and share name.
+        /// OK needs a recorder, or a shared folder the wizard pages have been passed for.
         /// </summary>
         protected override bool OnOk()
         {
             return IsNetworkShareSelected
-                ? !string.IsNullOrWhiteSpace(Address) && !string.IsNullOrWhiteSpace(ShareName)
+                ? IsWizardFinished && configuration.CurrentNetworkShareInfo != null
                 : SelectedNvr != null;
+        }
+
+        /// <summary>
+        /// Lets the page add its result, then shows the next page the configuration needs.
+        /// </summary>
+        public async Task NavigateToNextAsync()
+        {
+            if (!CanNavigateToNext)
+            {
+                return;
+            }
+
+            var page = CurrentPage;
+            if (page != null)
+            {
+                if (!await page.OnNavigatingToNextAsync() || page != CurrentPage)
+                {
+                    return;
+                }
+
+                page.AppendConfigurationResult(configuration);
+            }
+
+            // The pages are made when the user first moves on from the storage choice.
+            pages = pages ?? wizardPagesProvider.GetPages(NavigateToNextAsync, OnPageChanged, someCamerasRequireAcr);
+
+            for (var index = pageIndex + 1; index < pages.Count; index++)
+            {
+                await pages[index].ApplyConfigurationResultAsync(configuration);
+                if (!pages[index].IsSkipped)
+                {
+                    pageIndex = index;
+                    CurrentPage = pages[index];
+                    pages[index].OnLoaded();
+                    return;
+                }
+            }
+
+            IsWizardFinished = true;
+            OnPageChanged();
+        }
+
+        public async Task NavigateToPreviousAsync()
+        {
+            CurrentPage?.Cancel();
+            IsWizardFinished = false;
+            for (var index = pageIndex - 1; index >= 0; index--)
+            {
+                if (!pages[index].IsSkipped)
+                {
+                    pageIndex = index;
+                    await pages[index].ApplyConfigurationResultAsync(configuration, navigatesToPrevious: true);
+                    CurrentPage = pages[index];
+                    return;
+                }
+            }
+
+            pageIndex = -1;
+            CurrentPage = null;
+        }
+
+        private void OnPageChanged()
+        {
+            OnPropertyChanged(nameof(IsChoosingStorage));
+            OnPropertyChanged(nameof(CanNavigateToNext));
         }
     }
 }

@@ -4,6 +4,9 @@ using CameraCompanion.Devices.Storage.NetworkStorage.Wizard.Private.Discovery;
 using CameraCompanion.Devices.Storage.NetworkStorage.Wizard.Private.ShareCredentials;
 using CameraCompanion.Devices.Storage.NetworkStorage.Wizard.Private.ShareSelection;
 using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using CameraCompanion.Devices.Storage.NetworkStorage.Wizard.Private;
 
 namespace CameraCompanion.Devices.Storage.NetworkStorage.Wizard
 {
@@ -12,6 +15,10 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Wizard
     /// </summary>
     internal interface IWizardPagesProvider
     {
-
+        /// <summary>
+        /// The wizard's pages in order; a page calls navigateTriggeredAction to move on by itself and
+        /// pageChangedAction when what it allows has changed.
+        /// </summary>
+        IReadOnlyList<IWizardPage> GetPages(Func<Task> navigateTriggeredAction, Action pageChangedAction, bool someCamerasRequireAcr);
     }
 }

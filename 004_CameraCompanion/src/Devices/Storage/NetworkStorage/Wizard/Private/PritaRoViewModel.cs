@@ -1,4 +1,3 @@
-using Axis.Common.Extensions;
 
 using CameraCompanion.Devices.Storage.NetworkStorage.Wizard.Private.Discovery;
 

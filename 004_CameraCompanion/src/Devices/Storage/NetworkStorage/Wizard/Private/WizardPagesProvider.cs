@@ -1,8 +1,8 @@
 using System;
+using System.Collections.Generic;
 
 using Axis.UI.Mvvm;
 
-using CameraCompanion.Camera.Core;
 using CameraCompanion.Devices.Storage.NetworkStorage.Wizard.Private.AddManually;
 using CameraCompanion.Devices.Storage.NetworkStorage.Wizard.Private.AddUsers;
 using CameraCompanion.Devices.Storage.NetworkStorage.Wizard.Private.Discovery;
@@ -65,6 +65,31 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Wizard.Private
 			this.networkShareInfoControlViewModel = networkShareInfoControlViewModel;
 			this.userControlViewModelProvider = userControlViewModelProvider;
 			this.commandManagerService = commandManagerService;
+		}
+
+		/// <summary>
+		/// Discovery, then credentials for other devices or for a NAS administrator, share selection,
+		/// manual entry, the automatic NAS check, the camera users and the summary; each page skips
+		/// itself when the configuration does not need it.
+		/// </summary>
+		public IReadOnlyList<IWizardPage> GetPages(Func<System.Threading.Tasks.Task> navigateTriggeredAction, Action pageChangedAction, bool someCamerasRequireAcr)
+		{
+			Action changed = () =>
+			{
+				commandManagerService.InvalidateRequerySuggested();
+				pageChangedAction();
+			};
+			return new List<IWizardPage>
+			{
+				discoveryProvider(new NetworkShareDiscoveryParameters(navigateTriggeredAction, changed, someCamerasRequireAcr)),
+				shareCredentialsControlViewModelProvider(false),
+				shareCredentialsControlViewModelProvider(true),
+				shareSelectionProvider(navigateTriggeredAction, changed),
+				networkShareControlViewModel,
+				shareAutoConfigProvider(navigateTriggeredAction, changed),
+				userControlViewModelProvider(changed),
+				networkShareInfoControlViewModel
+			};
 		}
 	}
 }

@@ -18,5 +18,16 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Wizard.Private.ShareCre
 			Keyboard.Focus(UserNameBox);
 			UserNameBox.SelectAll();
 		}
+
+		/// <summary>
+		/// A password box cannot be bound, so its text is handed to the view model here.
+		/// </summary>
+		private void OnPasswordChanged(object sender, RoutedEventArgs e)
+		{
+			if (DataContext is IShareCredentialsControlViewModel viewModel)
+			{
+				viewModel.Password = PasswordBox.Password;
+			}
+		}
 	}
 }

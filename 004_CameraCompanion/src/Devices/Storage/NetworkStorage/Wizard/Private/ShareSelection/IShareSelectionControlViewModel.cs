@@ -19,7 +19,7 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Wizard.Private.ShareSel
     /// <summary>
     /// The members of ShareSelectionControlViewModel that its callers use.
     /// </summary>
-    internal interface IShareSelectionControlViewModel
+    internal interface IShareSelectionControlViewModel : IWizardPage
     {
         RelayCommandAsync ListNetworkSharesCommand { get; }
 
