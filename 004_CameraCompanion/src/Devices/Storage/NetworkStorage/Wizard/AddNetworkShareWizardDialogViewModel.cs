@@ -189,6 +189,19 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Wizard
         }
 
         /// <summary>
+        /// OK on the last wizard page moves on from it first, so the page adds its result.
+        /// </summary>
+        protected override async Task<bool> OnOkAsync()
+        {
+            if (IsNetworkShareSelected && !IsWizardFinished && CurrentPage != null && CurrentPage == pages.LastOrDefault(p => !p.IsSkipped))
+            {
+                await NavigateToNextAsync();
+            }
+
+            return OnOk();
+        }
+
+        /// <summary>
         /// Lets the page add its result, then shows the next page the configuration needs.
         /// </summary>
         public async Task NavigateToNextAsync()
