@@ -85,7 +85,7 @@ namespace ObbeVia.Tests
         {
             var provider = new ConnectionInfoProvider(cache, new DeviceConnectionInfoConverter(null, null, null));
             var connectivity = new ConnectivityService(null, null,
-                new NvrAuthenticationClient(new RecordingClient(), new NvrInfoClientWrapper(new InfoClient(), converter, null), converter), cache, provider, null);
+                new NvrAuthenticationClient(new RecordingClient(), new NvrInfoClientWrapper(new InfoClient(), converter, null), converter), cache, provider, null, null);
             var rediscovery = new RediscoveryService(null, cache, connectivity, new ShortDelay(), new Common.SystemServices.TimeSource(),
                 new SystemReadyService(null, null, null, new ShortDelay()));
             return new DeviceRestarter(new MaintenanceClientWrapper(new MaintenanceClient(), converter), new ShortDelay(), rediscovery);

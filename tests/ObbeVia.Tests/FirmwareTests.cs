@@ -150,7 +150,7 @@ namespace ObbeVia.Tests
             var converter = Converter(cache);
             var user = new CurrentUserService(null, null, null);
             user.SetCurrentUser(UserAccessLevel.Administrator);
-            var connectivity = new ConnectivityService(new HttpConnectivityClientWrapper(converter, new HttpConnectivityClient()), user, null, cache, provider, null);
+            var connectivity = new ConnectivityService(new HttpConnectivityClientWrapper(converter, new HttpConnectivityClient()), user, null, cache, provider, null, null);
             return new CertificateConfigurationService(trusted, connectivity,
                 new DeviceCertificateClient(null, new CertificateClient(), new Common.SystemServices.TimeSource()), new DelayService(), dialog);
         }

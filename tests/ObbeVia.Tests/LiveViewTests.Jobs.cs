@@ -105,7 +105,7 @@ public partial class LiveViewTests
             new CameraStatusControlViewModel(Streaming), null, null, null, display, Status(), null, null, null, null, null), areas), changes);
         var selected = new SelectedLiveCameraService(live);
         var workspace = new LiveViewControlViewModel(new LiveThumbnailsControlViewModel(display, selected, live), selected, p => MainVideo(p), areas, Setting(new LiveViewVolume()),
-            Setting(new LiveViewMute()), Setting(new VideoStretchSetting()), null, null, null, live, notifier, null, volume);
+            Setting(new LiveViewMute()), Setting(new VideoStretchSetting()), null, null, null, live, notifier, null, volume, null, null, null);
         changes.Changes.OnNext(new CameraCollectionChangeNotification(CameraCollectionChangeAction.Added, new[] { new Camera(CameraId.NewId(), "Gate", Serial, new NetworkCredential("root", "secret"), 0) }));
         return (workspace, live);
     }

@@ -77,7 +77,7 @@ public partial class LiveViewTests
         var volume = Setting(new LiveViewVolume());
         volume.Value = 40;
         var workspace = new LiveViewControlViewModel(new LiveThumbnailsControlViewModel(display, selected, live), selected, p => MainVideo(p), areas, volume,
-            Setting(new LiveViewMute()), Setting(new VideoStretchSetting()), new SnapshotFileNamer(new FileSystemOperations(), new Common.SystemServices.TimeSource(), directory), null, null, live, new SplitViewOpenedNotifier(), null, a => null);
+            Setting(new LiveViewMute()), Setting(new VideoStretchSetting()), new SnapshotFileNamer(new FileSystemOperations(), new Common.SystemServices.TimeSource(), directory), null, null, live, new SplitViewOpenedNotifier(), null, a => null, null, null, null);
         var gate = new Camera(CameraId.NewId(), "Gate", Serial, new NetworkCredential("root", "secret"), 0);
         var yard = new Camera(CameraId.NewId(), "Yard", "ACCC8E000012", new NetworkCredential("root", "pass"), 0);
         Assert.Null(workspace.MainVideoControlViewModel);

@@ -338,7 +338,7 @@ namespace ObbeVia.Tests
             var apis = new ApiService(new ApiDescriptionsRetriever(new ApiDiscoveryClient(), param, new InfoClient(), new BasicDeviceInformationClientWrapper(new BasicDeviceInformationClient(), converter)), converter);
             var dates = new DateTimeService(converter, new DateClient(), new Axis.Vapix.Nvr.DateAndTime.DateTimeClient(), new TimeClient(), apis, users);
             var connectivity = new ConnectivityService(new HttpConnectivityClientWrapper(converter, new HttpConnectivityClient()), users,
-                new NvrAuthenticationClient(new RecordingClient(), new NvrInfoClientWrapper(new InfoClient(), converter, null), converter), connections, provider, param);
+                new NvrAuthenticationClient(new RecordingClient(), new NvrInfoClientWrapper(new InfoClient(), converter, null), converter), connections, provider, param, null);
             var disks = new DiskClientWrapper(new DiskClient(), null, converter, null, null, null, null);
             var ipv6 = new NvrIpv6ClientWrapper(new Ipv6Client(), converter, new NvrIpv6AddressCache());
             var cameraSheets = new CameraConfigurationSheetSequence(param, new NoRecording(), new CameraSnapshotService(new ImageClientWrapper(new ImageClient(), converter), converter, new ResolutionsService(param, converter), null, null),

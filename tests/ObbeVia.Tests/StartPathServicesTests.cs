@@ -67,7 +67,7 @@ public class StartPathServicesTests
         var converter = new ToVapixDeviceConverter(new Lazy<IConnectionInfoProvider>(() => provider), null, new UseHttp());
         var user = new CurrentUserService(null, null, null);
         user.SetCurrentUser(UserAccessLevel.Administrator);
-        var service = new ConnectivityService(new HttpConnectivityClientWrapper(converter, new HttpConnectivityClient()), user, null, cache, provider, null);
+        var service = new ConnectivityService(new HttpConnectivityClientWrapper(converter, new HttpConnectivityClient()), user, null, cache, provider, null, null);
         Task<ConnectivityResult> Check(string password) => service.CheckConnectivityAsync(ProductType.Camera,
             new CameraCompanion.Devices.Device("ACCC8E000012", new NetworkCredential("root", password)), CancellationToken.None);
 

@@ -113,7 +113,7 @@ namespace ObbeVia.Tests
             var useHttp = new UseHttp();
             useHttp.SetSettingsService(new Store());
             var converter = new ToVapixDeviceConverter(new Lazy<IConnectionInfoProvider>(() => new ConnectionInfoProvider(cache, new DeviceConnectionInfoConverter(null, null, null))), null, useHttp);
-            var connectivity = new ConnectivityService(null, null, new NvrAuthenticationClient(new RecordingClient(), new NvrInfoClientWrapper(new InfoClient(), converter, null), converter), null, null, null);
+            var connectivity = new ConnectivityService(null, null, new NvrAuthenticationClient(new RecordingClient(), new NvrInfoClientWrapper(new InfoClient(), converter, null), converter), null, null, null, null);
 
             Assert.Equal(ConnectivityResult.Ok, await connectivity.CheckConnectivityAsync(ProductType.PritaRo, new Device("ACCC8E000099", new NetworkCredential("root", "pass")), CancellationToken.None));
             Assert.Equal(ConnectivityResult.InvalidCredentials, await connectivity.CheckConnectivityAsync(ProductType.PritaRo, new Device("ACCC8E000099", new NetworkCredential("root", "wrong")), CancellationToken.None));

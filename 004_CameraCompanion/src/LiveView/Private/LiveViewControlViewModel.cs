@@ -61,9 +61,9 @@ namespace CameraCompanion.LiveView.Private
             ISplitViewOpenedNotifier splitViewOpenedNotifier,
             LiveViewOpenDoorButtonViewModel openDoorButtonViewModel,
             Func<Action<int>, ILiveViewVolumeIndicatorViewModel> volumeIndicatorProvider,
-            ApplicationStartup.AutoStart.IStartInFullScreenSetting startInFullScreenSetting = null,
-            LogIn.ILogOutService logOutService = null,
-            TwoWayAudio.TalkButtonViewModel talkButtonViewModel = null)
+            ApplicationStartup.AutoStart.IStartInFullScreenSetting startInFullScreenSetting,
+            LogIn.ILogOutService logOutService,
+            TwoWayAudio.TalkButtonViewModel talkButtonViewModel)
         {
             this.LiveThumbnailsControlViewModel = liveThumbnailsControlViewModel;
             this.selectedLiveCameraService = selectedLiveCameraService;

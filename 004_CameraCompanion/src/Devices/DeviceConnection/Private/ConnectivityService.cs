@@ -40,7 +40,7 @@ namespace CameraCompanion.Devices.DeviceConnection.Private
       IDeviceConnectionInfoCache deviceConnectionInfoCache,
       IConnectionInfoProvider connectionInfoProvider,
       IParamClientWrapper paramClientWrapper,
-      IConnectionInfoConverter connectionInfoConverter = null)
+      IConnectionInfoConverter connectionInfoConverter)
     {
       this.connectionInfoConverter = connectionInfoConverter;
       this.httpConnectivityClientWrapper = httpConnectivityClientWrapper;
