@@ -1,8 +1,10 @@
 // Stand-in helper for the maker's Axis.Web library: one JSON call to the REST host the program's
-// web-service setting names (the cloud stand-in on 127.0.0.1), failures as AxisWebException.
+// web-service setting names (the cloud stand-in on 127.0.0.1), failures as AxisWebException (or the
+// exception the caller maps an answer's status to).
 namespace Axis.Web
 {
     using System;
+    using System.Net;
     using System.Net.Http;
     using System.Net.Http.Headers;
     using System.Text;
@@ -16,7 +18,8 @@ namespace Axis.Web
     {
         private static readonly HttpClient Http = new HttpClient();
 
-        public static async Task<string> SendAsync(IAxisWebServiceHostsService hosts, string method, string path, object body, TokenCredentials credentials, CancellationToken ct)
+        public static async Task<string> SendAsync(IAxisWebServiceHostsService hosts, string method, string path, object body, TokenCredentials credentials, CancellationToken ct,
+            Func<HttpStatusCode, Exception> refusal = null)
         {
             var host = hosts.GetAxisRestWebServiceHost();
             if (string.IsNullOrEmpty(host))
@@ -48,6 +51,12 @@ namespace Axis.Web
             using (response)
             {
                 var text = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+                var refused = refusal?.Invoke(response.StatusCode);
+                if (refused != null)
+                {
+                    throw refused;
+                }
+
                 if (!response.IsSuccessStatusCode)
                 {
                     throw new AxisWebException($"The web service answered {(int)response.StatusCode} to {method} {path}.");

@@ -7,8 +7,6 @@ namespace Axis.Web.Sites.Rest
     using System.Collections.Generic;
     using System.Net;
     using System.Net.Http;
-    using System.Net.Http.Headers;
-    using System.Text;
     using System.Threading;
     using System.Threading.Tasks;
     using Axis.Web.OAuth;
@@ -18,7 +16,6 @@ namespace Axis.Web.Sites.Rest
 
     public class SiteClient : ISiteClient
     {
-        private static readonly HttpClient Http = new HttpClient();
         private readonly IAxisWebServiceHostsService hostsService;
 
         public SiteClient(IAxisWebServiceHostsService hostsService)
@@ -55,49 +52,12 @@ namespace Axis.Web.Sites.Rest
             return SendAsync(HttpMethod.Delete, "sites/" + Uri.EscapeDataString(id), null, credentials, ct);
         }
 
-        private async Task<string> SendAsync(HttpMethod method, string path, object body, TokenCredentials credentials, CancellationToken ct)
+        private Task<string> SendAsync(HttpMethod method, string path, object body, TokenCredentials credentials, CancellationToken ct)
         {
-            var host = hostsService.GetAxisRestWebServiceHost();
-            if (string.IsNullOrEmpty(host))
-            {
-                throw new AxisWebException("No site web service host is set.");
-            }
-
-            var request = new HttpRequestMessage(method, new Uri(new Uri(host.TrimEnd('/') + "/"), path));
-            request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", credentials?.Token ?? string.Empty);
-            if (body != null)
-            {
-                request.Content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json");
-            }
-
-            HttpResponseMessage response;
-            try
-            {
-                response = await Http.SendAsync(request, ct).ConfigureAwait(false);
-            }
-            catch (HttpRequestException e)
-            {
-                throw new AxisWebException("The site web service could not be reached.", e);
-            }
-
-            using (response)
-            {
-                var text = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
-                switch (response.StatusCode)
-                {
-                    case HttpStatusCode.Unauthorized:
-                        throw new InvalidCredentialsWebException("The site web service refused the token.");
-                    case HttpStatusCode.Conflict:
-                        throw new SiteNameExistsWebException("A site with that name already exists.");
-                }
-
-                if (!response.IsSuccessStatusCode)
-                {
-                    throw new AxisWebException($"The site web service answered {(int)response.StatusCode}.");
-                }
-
-                return text;
-            }
+            return RestCall.SendAsync(hostsService, method.Method, path, body, credentials, ct, status =>
+                status == HttpStatusCode.Unauthorized ? new InvalidCredentialsWebException("The site web service refused the token.")
+                : status == HttpStatusCode.Conflict ? new SiteNameExistsWebException("A site with that name already exists.")
+                : (Exception)null);
         }
     }
 }
