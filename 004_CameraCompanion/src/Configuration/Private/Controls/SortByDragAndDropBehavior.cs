@@ -424,7 +424,7 @@ namespace CameraCompanion.Configuration.Private.Controls
         /// A hit-test-invisible rectangle painted with the item's image, positioned by an extra
         /// translate appended to the layout transform.
         /// </summary>
-        private class DragAdorner : Adorner
+        internal class DragAdorner : Adorner
         {
             private readonly Rectangle child;
             private double offsetLeft;

@@ -6,6 +6,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Axis.UI.Mvvm;
 using CameraCompanion.Devices.Storage.Private.Configuration.SDCard;
+using DragAdorner = CameraCompanion.Configuration.Private.Controls.SortByDragAndDropBehavior.DragAdorner;
 
 namespace CameraCompanion.Devices.Storage.Private.Configuration
 {
