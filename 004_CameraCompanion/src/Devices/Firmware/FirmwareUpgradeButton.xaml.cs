@@ -1,6 +1,8 @@
 namespace CameraCompanion.Devices.Firmware
 {
+    using System.Windows;
     using System.Windows.Controls;
+    using Axis.UI.Mvvm;
 
     public partial class FirmwareUpgradeButton : Button
     {
@@ -10,6 +12,19 @@ namespace CameraCompanion.Devices.Firmware
         public FirmwareUpgradeButton()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// The count follows the available upgrades while the button is shown.
+        /// </summary>
+        private void OnLoaded(object sender, RoutedEventArgs e)
+        {
+            ViewLocator.NotifyLoaded(DataContext);
+        }
+
+        private void OnUnloaded(object sender, RoutedEventArgs e)
+        {
+            ViewLocator.NotifyUnloaded(DataContext);
         }
     }
 }

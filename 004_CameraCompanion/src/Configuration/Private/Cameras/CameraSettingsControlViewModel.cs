@@ -15,6 +15,8 @@ using CameraCompanion.Configuration.Caching;
 using CameraCompanion.Configuration.Private.Cameras.Private;
 using CameraCompanion.Configuration.Private.Cameras.Private.AddCameras;
 using CameraCompanion.Configuration.Private.Cameras.Private.RemoveCameras;
+using CameraCompanion.Devices.Firmware;
+using CameraCompanion.Devices.Firmware.Private;
 using CameraCompanion.Properties;
 using Common.Help;
 
@@ -45,7 +47,9 @@ namespace CameraCompanion.Configuration.Private.Cameras
             IViewService viewService,
             Func<RemovableCamera, IRemoveCameraDialogViewModel> removeCameraDialogViewModelProvider,
             Func<IAddCamerasDialogViewModel> addCamerasDialogViewModelProvider,
-            ISchedulerProvider schedulerProvider)
+            ISchedulerProvider schedulerProvider,
+            IOpenFirmwareDialogCommand openFirmwareDialogCommand,
+            FirmwareUpgradeCountViewModel firmwareUpgradeCountViewModel)
         {
             this.cameraService = cameraService;
             this.cameraConfigurationViewModelProvider = cameraConfigurationViewModelProvider;
@@ -60,6 +64,9 @@ namespace CameraCompanion.Configuration.Private.Cameras
             RemoveCameraCommand = new RelayCommand(RemoveSelectedCamera, () => SelectedCamera != null);
             RefreshCamerasCommand = new RelayCommandAsync(RefreshCamerasAsync);
             AddCamerasCommand = new RelayCommand(AddCameras);
+            // The firmware upgrade of all the site's devices, with the count of available upgrades.
+            OpenFirmwareDialogCommand = openFirmwareDialogCommand;
+            FirmwareUpgradeCountViewModel = firmwareUpgradeCountViewModel;
 
             // The list is bound to the view, so changes are applied on the UI scheduler.
             cameraCollectionChangeNotifier.CameraCollectionChanges
@@ -98,6 +105,10 @@ namespace CameraCompanion.Configuration.Private.Cameras
 
         public string AddToolTip => Resources.CameraSettings_AddMoreCameras;
 
+        public IOpenFirmwareDialogCommand OpenFirmwareDialogCommand { get; }
+
+        public FirmwareUpgradeCountViewModel FirmwareUpgradeCountViewModel { get; }
+
         public bool ItemDropped
         {
             get => Get<bool>();
@@ -108,6 +119,9 @@ namespace CameraCompanion.Configuration.Private.Cameras
                 {
                     // A drop reorders the list in the view; the camera service takes the new order.
                     cameraService.ReorderCamerasAsync(Cameras.Select(c => c.Camera).ToList()).FailOnFaulted();
+                    // The view's drop flag is only ever set to true: cleared here so the next drop
+                    // is reported too.
+                    Set(false);
                 }
             }
         }

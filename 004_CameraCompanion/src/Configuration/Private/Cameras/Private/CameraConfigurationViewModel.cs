@@ -8,6 +8,9 @@ using Axis.UI.Mvvm;
 using CameraCompanion.Cameras;
 using CameraCompanion.Cameras.CameraSnapshot;
 using CameraCompanion.Cameras.CollectionChanges;
+using CameraCompanion.Cameras.ImageSettings;
+using CameraCompanion.Cameras.Rotation;
+using CameraCompanion.Configuration.NetworkSettings;
 using CameraCompanion.Configuration.Private.Cameras.Private.DoorStation;
 using CameraCompanion.Configuration.Private.Cameras.Private.GeneralSettings;
 using CameraCompanion.Configuration.Private.Cameras.Private.Recordings;
@@ -15,9 +18,14 @@ using CameraCompanion.Configuration.Private.Cameras.Private.Status;
 using CameraCompanion.Devices;
 using CameraCompanion.Devices.Cache;
 using CameraCompanion.Devices.DeviceConnection;
+using CameraCompanion.Devices.FactoryDefault;
+using CameraCompanion.Devices.Notifications;
 using CameraCompanion.Devices.ProductInfo;
+using CameraCompanion.Devices.Restart;
+using CameraCompanion.Devices.Restore;
 using CameraCompanion.Devices.Storage;
 using CameraCompanion.Devices.Storage.SDCard;
+using CameraCompanion.Devices.TimeSettings;
 using CameraCompanion.Media.Audio.Configuration;
 using CameraCompanion.Recordings.Info;
 using CameraCompanion.Recordings.Profiles.Settings;
@@ -47,7 +55,16 @@ namespace CameraCompanion.Configuration.Private.Cameras.Private {
                                             IConnectionStatusService connectionStatusService,
                                             IDisposer disposer,
                                             ISultanDeviceService sultanDeviceService,
-                                            IRecordedVideoProviderService recordedVideoProviderService) {
+                                            IRecordedVideoProviderService recordedVideoProviderService,
+                                            IRotateClockwiseCommand rotateClockwiseCommand,
+                                            IRotateCounterclockwiseCommand rotateCounterclockwiseCommand,
+                                            IOpenImageSettingsDialogCommand openImageSettingsDialogCommand,
+                                            IOpenNetworkSettingsDialogCommand openNetworkSettingsDialogCommand,
+                                            IOpenNotificationSettingsDialogCommand openNotificationSettingsDialogCommand,
+                                            IFactoryDefaultCommand factoryDefaultCommand,
+                                            IRestartCommand restartCommand,
+                                            IRestoreCommand restoreCommand,
+                                            ITimeSettingsCommand timeSettingsCommand) {
             this.sultanDeviceService = sultanDeviceService;
             // Camera must be set first, because BuildToggleParameter and the later providers read
             // Camera.Id.
@@ -66,6 +83,17 @@ namespace CameraCompanion.Configuration.Private.Cameras.Private {
             OpenVideoSettingsDialogCommand = openVideoSettingsDialogCommandProvider(Camera.Id);
             FormatSDCardCommand = formatSDCardCommandProvider(Camera.Id);
             OpenDoorStationSettingsDialogCommand = doorStationSettingsDialogCmdProvider(Camera.Id);
+            // These act on the selected camera (or device), which the list selects before a button
+            // of its row runs.
+            RotateClockwiseCommand = rotateClockwiseCommand;
+            RotateCounterclockwiseCommand = rotateCounterclockwiseCommand;
+            OpenImageSettingsDialogCommand = openImageSettingsDialogCommand;
+            OpenNetworkSettingsDialogCommand = openNetworkSettingsDialogCommand;
+            OpenNotificationSettingsDialogCommand = openNotificationSettingsDialogCommand;
+            FactoryDefaultCommand = factoryDefaultCommand;
+            RestartCommand = restartCommand;
+            RestoreCommand = restoreCommand;
+            TimeSettingsCommand = timeSettingsCommand;
 
             // Started without awaiting, so the capability flags read false until the device
             // queries complete. A fault is passed to FailOnFaulted and is not rethrown into the
@@ -92,6 +120,15 @@ namespace CameraCompanion.Configuration.Private.Cameras.Private {
         public IOpenVideoSettingsDialogCommand OpenVideoSettingsDialogCommand { get; }
         public IFormatSDCardCommand FormatSDCardCommand { get; }
         public IOpenDoorStationSettingsDialogCommand OpenDoorStationSettingsDialogCommand { get; }
+        public IRotateClockwiseCommand RotateClockwiseCommand { get; }
+        public IRotateCounterclockwiseCommand RotateCounterclockwiseCommand { get; }
+        public IOpenImageSettingsDialogCommand OpenImageSettingsDialogCommand { get; }
+        public IOpenNetworkSettingsDialogCommand OpenNetworkSettingsDialogCommand { get; }
+        public IOpenNotificationSettingsDialogCommand OpenNotificationSettingsDialogCommand { get; }
+        public IFactoryDefaultCommand FactoryDefaultCommand { get; }
+        public IRestartCommand RestartCommand { get; }
+        public IRestoreCommand RestoreCommand { get; }
+        public ITimeSettingsCommand TimeSettingsCommand { get; }
 
         public IAudioConfigurationViewModel AudioConfigurationViewModel { get; }
 
