@@ -12,7 +12,6 @@ namespace CameraCompanion.Configuration.NonCameraDeviceConfig.Views
         /// </summary>
         public DeviceStatusView()
         {
-            // The markup is empty; content comes from templates or the data context.
             this.InitializeComponent();
         }
     }

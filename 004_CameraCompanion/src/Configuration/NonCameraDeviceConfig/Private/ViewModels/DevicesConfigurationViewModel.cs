@@ -15,6 +15,7 @@ namespace CameraCompanion.Configuration.NonCameraDeviceConfig.Private.ViewModels
     using global::Common.Telemetry;
 
     using CameraCompanion.Common.UI.Scheduling.UI.Scheduling;
+    using CameraCompanion.Configuration.NonCameraDeviceConfig.Private.Commands;
     using CameraCompanion.Configuration.NonCameraDeviceConfig.Private.ViewModels.Item;
     using CameraCompanion.Devices.CollectionChanges;
     using CameraCompanion.Devices.Restart;
@@ -57,12 +58,14 @@ namespace CameraCompanion.Configuration.NonCameraDeviceConfig.Private.ViewModels
             ISchedulerProvider schedulerProvider,
             IRestartCommand restartCommand,
             IRestoreCommand restoreCommand,
-            ITimeSettingsCommand timeSettingsCommand)
+            ITimeSettingsCommand timeSettingsCommand,
+            IRefreshNonCameraDevicesCommand refreshCommand)
         {
             // The tool bar's commands act on the device published through deviceSelectionPublisher.
             this.RestartCommand = restartCommand;
             this.RestoreCommand = restoreCommand;
             this.TimeSettingsCommand = timeSettingsCommand;
+            this.RefreshCommand = refreshCommand;
             this.nonCameraDeviceSettingService = nonCameraDeviceSettingService;
             this.globalKeyboardService = globalKeyboardService;
             this.deviceItemViewModelProvider = deviceItemViewModelProvider;
@@ -99,6 +102,11 @@ namespace CameraCompanion.Configuration.NonCameraDeviceConfig.Private.ViewModels
 
         /// <inheritdoc />
         public ITimeSettingsCommand TimeSettingsCommand { get; }
+
+        /// <summary>
+        /// Refreshes the recorders' caches, as F5 does.
+        /// </summary>
+        public IRefreshNonCameraDevicesCommand RefreshCommand { get; }
 
         /// <inheritdoc />
         public IDeviceItemViewModel SelectedDevice
