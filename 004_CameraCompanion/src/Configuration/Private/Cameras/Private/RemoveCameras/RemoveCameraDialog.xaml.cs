@@ -9,12 +9,20 @@ namespace CameraCompanion.Configuration.Private.Cameras.Private.RemoveCameras
     internal partial class RemoveCameraDialog : Window
     {
         /// <summary>
-        /// The dialog only holds a user name box and a private password box, and has no behaviour
-        /// of its own beyond loading its XAML.
+        /// The dialog has no behaviour of its own beyond loading its XAML and passing the password
+        /// on.
         /// </summary>
         public RemoveCameraDialog()
         {
             this.InitializeComponent();
+        }
+
+        /// <summary>
+        /// A PasswordBox does not bind, so its text is passed on here.
+        /// </summary>
+        private void OnPasswordChanged(object sender, RoutedEventArgs e)
+        {
+            ((IRemoveCameraDialogViewModel)this.DataContext).Password = this.PasswordBox.Password;
         }
     }
 }
