@@ -13,14 +13,23 @@ namespace CameraCompanion.Devices.Firmware.Private.UpgradeDialog
     internal class FirmwareUpgradeDialogViewModel : HelpEnabledDialogViewModelBase, IFirmwareUpgradeDialogViewModel
     {
         private readonly IViewService viewService;
+        private readonly Lazy<SelectFileLinkViewModel> selectFileLinkViewModel;
 
+        /// <summary>
+        /// The file link is made when the dialog first shows it: it opens the file content through
+        /// the firmware dialog service, which holds this dialog.
+        /// </summary>
         public FirmwareUpgradeDialogViewModel(
             IHelpService helpService,
-            IViewService viewService)
+            IViewService viewService,
+            Lazy<SelectFileLinkViewModel> selectFileLinkViewModel)
             : base(HelpId.FirmwareUpgradeDialog, helpService)
         {
             this.viewService = viewService;
+            this.selectFileLinkViewModel = selectFileLinkViewModel;
         }
+
+        public SelectFileLinkViewModel SelectFileLinkViewModel => selectFileLinkViewModel.Value;
 
         public IUpgradeContentViewModel UpgradeContentViewModel
         {
