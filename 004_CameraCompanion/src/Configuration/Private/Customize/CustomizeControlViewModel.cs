@@ -6,6 +6,7 @@ using CameraCompanion.Media.Snapshot;
 using CameraCompanion.Settings;
 using Common.Help;
 using System;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using System.Linq.Expressions;
@@ -31,6 +32,7 @@ namespace CameraCompanion.Configuration.Private.Customize
         private readonly ISaveRecordingsEnabledSetting saveRecordingsEnabled;
         private readonly Func<IAddEditContactInformationViewModel> addEditContactInformationViewModelProvider;
         private readonly Func<ContactInformationViewModelData, IContactInformationViewModel> contactViewModelProvider;
+        private readonly IContactInformationService contactInformationService;
 
         public CustomizeControlViewModel(
             ISnapshotDirectorySetting snapshotDirectorySetting, 
@@ -42,7 +44,8 @@ namespace CameraCompanion.Configuration.Private.Customize
             IOpenSnapshotFolderSetting openSnapshotFolderSetting,
             ISnapshotEnabledSetting snapshotEnabledSetting,
             ISaveRecordingsEnabledSetting saveRecordingsEnabled,
-            LiveView.FullScreen.Sequence.Private.SequenceSettingsControlViewModel sequenceSettingsControlViewModel)
+            LiveView.FullScreen.Sequence.Private.SequenceSettingsControlViewModel sequenceSettingsControlViewModel,
+            IContactInformationService contactInformationService)
         {
             this.SequenceSettingsControlViewModel = sequenceSettingsControlViewModel;
             this.snapshotDirectorySetting = snapshotDirectorySetting;
@@ -53,6 +56,7 @@ namespace CameraCompanion.Configuration.Private.Customize
             this.openSnapshotFolderSetting = openSnapshotFolderSetting;
             this.snapshotEnabledSetting = snapshotEnabledSetting;
             this.saveRecordingsEnabled = saveRecordingsEnabled;
+            this.contactInformationService = contactInformationService;
             // A fresh folder browser view model is made per page and seeded with the stored
             // snapshot directory before the observer is attached, so the initial path is not
             // written back.
@@ -65,6 +69,7 @@ namespace CameraCompanion.Configuration.Private.Customize
             this.snapshotPathPropertyObserver.RegisterHandler(source => source.Path, this.SnapshotDirectoryChanged);
             this.ShowAddEditContactInformationCommand = new RelayCommand(this.ShowAddEditContactInformation);
             this.ShowContactInformationCommand = new RelayCommand(this.ShowContactInformation);
+            this.ImportContactInformationCommand = new RelayCommandAsync(this.ImportContactInformationAsync);
         }
 
         #region ICustomizeControlViewModel Members
@@ -165,6 +170,11 @@ namespace CameraCompanion.Configuration.Private.Customize
 
         public ICommand ShowContactInformationCommand { get; }
 
+        /// <summary>
+        /// Takes the contact information prepared in the user's documents, where there is one.
+        /// </summary>
+        public ICommand ImportContactInformationCommand { get; }
+
         private void SnapshotDirectoryChanged(IFolderBrowserControlViewModel browserControlViewModel)
         {
             Log.Info("ControlEvent - Snapshot directory changed to {0}", browserControlViewModel.Path);
@@ -179,6 +189,14 @@ namespace CameraCompanion.Configuration.Private.Customize
         {
             var viewModel = this.addEditContactInformationViewModelProvider();
             this.viewService.ShowDialog<AddEditContactInformationDialog>(viewModel);
+            this.OnPropertiesChanged(() => this.AddChangeContactInformationText);
+            this.OnPropertiesChanged(() => this.ViewContactInformationVisibility);
+        }
+
+        private async Task ImportContactInformationAsync()
+        {
+            Log.Info("ControlEvent - Import contact information");
+            await this.contactInformationService.ImportContactInformationAsync();
             this.OnPropertiesChanged(() => this.AddChangeContactInformationText);
             this.OnPropertiesChanged(() => this.ViewContactInformationVisibility);
         }
