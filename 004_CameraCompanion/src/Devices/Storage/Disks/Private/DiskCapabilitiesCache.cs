@@ -23,7 +23,7 @@ namespace CameraCompanion.Devices.Storage.Disks.Private
     /// Caches the disk capabilities retrieved from the devices.
     /// </summary>
     [SingleInstance]
-    internal class DiskCapabilitiesCache : DeviceCacheBase<DiskCapabilitiesInfo>, IDiskCapabilitiesCache, IDiskCache
+    internal class DiskCapabilitiesCache : DeviceCacheBase<DiskCapabilitiesInfo>, ICachePlugin, IDiskCapabilitiesCache, IDiskCache
     {
         /// <summary>
         /// One lock per serial number serializes refreshes and removal of the same device; entries
