@@ -92,15 +92,15 @@ namespace ObbeVia.Tests
             connections.AddOrUpdate(new DeviceConnectionInfo(Serial, "127.0.0.11", new SecurityModeInfo(80, 443, SecurityModePolicies.Http)));
             var provider = new ConnectionInfoProvider(connections, new DeviceConnectionInfoConverter(null, null, null));
             var converter = new ToVapixDeviceConverter(new Lazy<IConnectionInfoProvider>(() => provider), null, useHttp);
-            var lister = new ListSharesClient(connections, new DeviceFactory(connections, null, null, (s, c) => new Device(s, c)), new NvrStorageService(new StorageClient(), converter, null, null));
+            var lister = new ListSharesClient(connections, new DeviceFactory(connections, null, null, (s, c) => new Device(s, c)), new CameraCompanion.Wrappers.Vapix.Nvr.Storage.Private.NvrStorageClientWrapper(new StorageClient(), converter));
             var tester = new NetworkShareTester(new NetworkShareService(new ShareClient(), converter, null, null));
             var camera = new Device(Serial, new NetworkCredential("root", "pass"));
 
             var share = Assert.Single(await lister.ListSharesAsync("127.0.0.19", "root", "pass"));
 
             Assert.Equal(Serial, share);
-            Assert.Equal(NetworkShareStatus.Ok, await tester.TestShareAsync(new NetworkShareInfo("Recorder", "127.0.0.19", share, "root", "pass"), camera, CancellationToken.None));
-            Assert.Equal(NetworkShareStatus.MountError, await tester.TestShareAsync(new NetworkShareInfo("Recorder", "127.0.0.19", share, "root", "wrong"), camera, CancellationToken.None));
+            Assert.Equal(NetworkShareStatus.Ok, await tester.TestShareAsync(new NetworkShareInfo("Recorder", "127.0.0.19", share, Serial.ToLowerInvariant(), "secret"), camera, CancellationToken.None));
+            Assert.Equal(NetworkShareStatus.MountError, await tester.TestShareAsync(new NetworkShareInfo("Recorder", "127.0.0.19", share, "root", "pass"), camera, CancellationToken.None));
         }
     }
 }

@@ -90,7 +90,7 @@ namespace ObbeVia.Tests
             connections.AddOrUpdate(new DeviceConnectionInfo("ACCC8E000099", "127.0.0.19", new SecurityModeInfo(80, 443, SecurityModePolicies.Http)));
             var provider = new ConnectionInfoProvider(connections, new DeviceConnectionInfoConverter(null, null, null));
             var converter = new ToVapixDeviceConverter(new Lazy<IConnectionInfoProvider>(() => provider), null, useHttp);
-            return new ListSharesClient(connections, new DeviceFactory(connections, null, null, (s, c) => new Device(s, c)), new NvrStorageService(new StorageClient(), converter, null, null));
+            return new ListSharesClient(connections, new DeviceFactory(connections, null, null, (s, c) => new Device(s, c)), new CameraCompanion.Wrappers.Vapix.Nvr.Storage.Private.NvrStorageClientWrapper(new StorageClient(), converter));
         }
 
         /// <summary>Job: after the device and its credentials, the wizard has the device's shares for the share selection page.</summary>
