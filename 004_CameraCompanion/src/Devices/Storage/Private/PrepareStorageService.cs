@@ -85,6 +85,7 @@ namespace CameraCompanion.Devices.Storage.Private
                 var disk = await GetDiskAsync(device, diskId, ct);
                 if (disk == null || disk.Status == DiskStatus.Failed)
                 {
+                    await UnbindAndRemoveExistingNetworkShareAsync(device, networkShareInfo.NiceName, ct);
                     throw new PrepareStorageException($"The network share {networkShareInfo.NiceName} could not be mounted on {device}.");
                 }
 
