@@ -1,5 +1,6 @@
 // Stand-in for the maker's Axis.Vapix device API: answers parameter requests from the simulated
-// device at the request's address (see Simulation/SimulatedDevices).
+// device at the request's address (see Simulation/SimulatedDevices). A disk's cleanup settings
+// (Storage.<disk group>.Cleanup*) can be set for each disk the device has, and set the disk's cleanup age.
 namespace Axis.Vapix.Param
 {
     using System;
@@ -39,7 +40,7 @@ namespace Axis.Vapix.Param
         {
             ct.ThrowIfCancellationRequested();
             var simulated = SimulatedDevices.Authorize(device, UserGroup.Admin);
-            var unknown = parameters.AllKeys.Where(name => simulated.GetParameter(name) == null).ToList();
+            var unknown = parameters.AllKeys.Where(name => simulated.GetParameter(name) == null && CleanedDisk(simulated, name) == null).ToList();
             if (unknown.Count > 0)
             {
                 throw new VapixProtocolException($"# Error: Error setting '{string.Join(",", unknown)}'");
@@ -48,9 +49,22 @@ namespace Axis.Vapix.Param
             foreach (var name in parameters.AllKeys)
             {
                 simulated.SetParameter(name, parameters[name]);
+                if (name.EndsWith(".CleanupMaxAge", StringComparison.OrdinalIgnoreCase) && CleanedDisk(simulated, name) is Disks.SimulatedDisk disk)
+                {
+                    disk.CleanupMaxAge = int.Parse(parameters[name], System.Globalization.CultureInfo.InvariantCulture);
+                }
             }
 
             return Task.CompletedTask;
+        }
+
+        /// <summary>The disk whose cleanup a name like Storage.S0.CleanupMaxAge sets, or null.</summary>
+        private static Disks.SimulatedDisk CleanedDisk(SimulatedDevice device, string name)
+        {
+            var parts = name.Split('.');
+            return parts.Length == 3 && parts[0] == "Storage" && parts[2].StartsWith("Cleanup", StringComparison.Ordinal)
+                ? Disks.SimulatedDisks.Of(device).FirstOrDefault(d => d.Group == parts[1])
+                : null;
         }
 
         public async Task TrySetParametersAsync(VapixDevice device, UserGroup userGroup, NameValueCollection parameters, CancellationToken ct)
