@@ -73,7 +73,7 @@ namespace ObbeVia.Tests
         public async Task FailedRecorderDisk_IsReportedNotOk()
         {
             SimulatedDevices.Reset();
-            SimulatedDisks.Find(SimulatedDevices.TryFind("127.0.0.19"), "hdd1").Status = DiskStatus.Failed;
+            SimulatedDisks.Find(SimulatedDevices.TryFind("127.0.0.19"), "HDD_DISK").Status = DiskStatus.Failed;
             Assert.False((await Service().GetNvrDiskHealthAsync(Recorder, CancellationToken.None)).DiskStatus);
         }
     }

@@ -47,6 +47,7 @@ using CameraCompanion.Sites.Access.User;
 using CameraCompanion.Sites.Access.User.Private.CameraUsers.Private;
 using CameraCompanion.Sites.Private;
 using CameraCompanion.Wrappers.Vapix.BasicDeviceInformation.Private;
+using CameraCompanion.Wrappers.Vapix.Disks.Private;
 using CameraCompanion.Wrappers.Vapix.NetworkSettings.Private;
 using CameraCompanion.Wrappers.Vapix.Param;
 using Common.Security.Private;
@@ -102,7 +103,7 @@ namespace ObbeVia.Tests
             var apis = new ApiService(new ApiDescriptionsRetriever(new ApiDiscoveryClient(), new ParamClientWrapper(new ParamClient(), converter), new InfoClient(), basicInfo), converter);
             var selectable = new SelectableNvrProvider(new NvrStorageService(new StorageClient(), converter, apis, new ExternalDeviceClientV2()),
                 new NvrConnectedDevicesService(new NetworkSettingsClientWrapper(new NetworkSettingsClient(), converter), new DiscoveryClient(), converter, factory, apis),
-                new NvrSystemService(apis, new RecorderInfoWrapper(new InfoClient(), converter, apis), basicInfo, null, converter));
+                new NvrSystemService(apis, new RecorderInfoWrapper(new InfoClient(), converter, apis), basicInfo, new DiskClientWrapper(new DiskClient(), null, converter, null, null, apis, null), converter));
             return new AddNetworkShareWizardDialogViewModel(new AddNetworkShareWizardParams(new List<IWizardStorageCameraViewModel>(), "pass"),
                 new NvrService(recorders, factory, session, connections), selectable, recorders, new StreamStorageFactory(new SecurePasswordGenerator()), In(new NetworkShareName()),
                 new ShareWizardTests.LoadablePages(In(new NetworkShareName()), null));

@@ -1,8 +1,10 @@
 // Stand-in for the maker's Axis.Vapix API discovery: the APIs a simulated device offers. Cameras and
-// door stations offer basic device information and param.cgi; recorders offer neither.
+// door stations offer basic device information and param.cgi; recorders offer neither, but disk
+// management when they have disks.
 namespace Axis.Vapix.ApiDiscovery
 {
     using System.Collections.Generic;
+    using System.Linq;
     using System.Threading;
     using System.Threading.Tasks;
     using Axis.Vapix.Simulation;
@@ -35,7 +37,7 @@ namespace Axis.Vapix.ApiDiscovery
             ct.ThrowIfCancellationRequested();
             var d = SimulatedDevices.Authorize(device);
             IReadOnlyList<ApiInformation> apis = d.ProductType == "Recorder"
-                ? new List<ApiInformation>()
+                ? Disks.SimulatedDisks.Of(d).Any() ? new List<ApiInformation> { new ApiInformation("disk-management", "Disk Management", "1.0") } : new List<ApiInformation>()
                 : new List<ApiInformation>
                 {
                     new ApiInformation("api-discovery", "API Discovery Service", "1.0"),

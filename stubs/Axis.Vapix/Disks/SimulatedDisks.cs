@@ -35,7 +35,7 @@ namespace Axis.Vapix.Disks
             }
             else if (device.HasCapability("Storage"))
             {
-                disks.Add(new SimulatedDisk { Id = "hdd1", Group = "S0", TotalSize = 976_562_500, FreeSize = 976_000_000, FileSystem = DiskFileSystem.Ext4, Encryptable = true });
+                disks.Add(new SimulatedDisk { Id = "HDD_DISK", Group = "S0", TotalSize = 976_562_500, FreeSize = 976_000_000, FileSystem = DiskFileSystem.Ext4, Encryptable = true });
             }
 
             return disks;

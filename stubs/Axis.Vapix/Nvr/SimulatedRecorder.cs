@@ -13,8 +13,6 @@ namespace Axis.Vapix.Nvr
 
         public const int PortCount = 8;
 
-        public const int CapacityInMB = 976_562;
-
         public List<Storage.NvrStorageDevice> StorageDevices { get; } = new List<Storage.NvrStorageDevice>();
 
         public List<Storage.NvrListedNetworkShare> Shares { get; } = new List<Storage.NvrListedNetworkShare>();
@@ -40,7 +38,10 @@ namespace Axis.Vapix.Nvr
                 throw new VapixProtocolException($"{vapixDevice} is no recorder.");
             }
 
-            return Recorders.GetValue(device, _ => new SimulatedRecorder());
+            return Of(device);
         }
+
+        /// <summary>The recorder state of a simulated recorder, as its own services (share host, gateway) see it.</summary>
+        public static SimulatedRecorder Of(SimulatedDevice device) => Recorders.GetValue(device, _ => new SimulatedRecorder());
     }
 }

@@ -1,6 +1,8 @@
-// Stand-in for the maker's Axis.Vapix recorder info API: facts of the simulated recorder.
+// Stand-in for the maker's Axis.Vapix recorder info API: facts of the simulated recorder (its PoE
+// ports, and the capacity of its mounted disks, given in KB).
 namespace Axis.Vapix.Nvr.Info
 {
+    using System.Linq;
     using System.Threading;
     using System.Threading.Tasks;
     using Axis.Vapix.Simulation;
@@ -9,8 +11,9 @@ namespace Axis.Vapix.Nvr.Info
     {
         public async Task<NvrCapabilities> GetCapabilitiesAsync(VapixDevice device, CancellationToken ct)
         {
-            SimulatedRecorder.Of(device, UserGroup.Viewer);
-            return new NvrCapabilities(SimulatedRecorder.PortCount, SimulatedRecorder.CapacityInMB);
+            var recorder = SimulatedRecorder.Of(device, UserGroup.Viewer);
+            var disks = Disks.SimulatedDisks.Of(SimulatedDevices.Reach(device)).Where(d => d.Status == Disks.DiskStatus.Mounted);
+            return new NvrCapabilities(recorder.PortPower.Length, (int)(disks.Sum(d => d.TotalSize) / 1024));
         }
 
         public async Task<string> GetHardwareIdAsync(VapixDevice device, CancellationToken ct) => Recorder(device).HardwareId;
