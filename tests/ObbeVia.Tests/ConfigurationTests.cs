@@ -93,16 +93,17 @@ namespace ObbeVia.Tests
         }
 
         [Fact]
-        public async Task NetworkShare_WithTheRecordersCredentials_BindsAndMounts()
+        public async Task NetworkShare_WithTheShareUserTheRecorderMade_BindsAndMounts()
         {
             SimulatedDevices.Reset();
             var shares = new ShareClient();
             var camera = Admin("127.0.0.12");
+            var share = await new Axis.Vapix.Nvr.Storage.StorageClient().AddShareAsync(Admin("127.0.0.19"), "ACCC8E000012", "Door", "secret", 1000, None);
 
-            Assert.False((await shares.TestNetworkStorageAsync(camera, "ACC_Share", "127.0.0.19", "share", "root", "wrong", None)).Passed);
-            Assert.True((await shares.TestNetworkStorageAsync(camera, "ACC_Share", "127.0.0.19", "share", "root", "pass", None)).Passed);
+            Assert.False((await shares.TestNetworkStorageAsync(camera, "ACC_Share", "127.0.0.19", share.SharePath, "root", "pass", None)).Passed);
+            Assert.True((await shares.TestNetworkStorageAsync(camera, "ACC_Share", "127.0.0.19", share.SharePath, share.UserName, "secret", None)).Passed);
 
-            string shareId = await shares.AddNetworkShareAsync(camera, "ACC_Share", "127.0.0.19", "share", "root", "pass", None);
+            string shareId = await shares.AddNetworkShareAsync(camera, "ACC_Share", "127.0.0.19", "ACCC8E000012", share.UserName, "secret", None);
             string diskId = await shares.BindNetworkShareAsync(camera, shareId, None, autoMount: true);
             await Assert.ThrowsAsync<VapixProtocolException>(() => shares.RemoveNetworkShareAsync(camera, shareId, None));
 

@@ -1,6 +1,7 @@
 // Stand-in for the maker's Axis.Vapix network share API: keeps each simulated device's shares in
 // memory. A share is reachable when a simulated device (the recorder) answers at its address and
-// has an account with the share's user name and password; binding mounts the device's NetworkShare disk.
+// holds that share (the last part of its path), and the log-in is the user and password the recorder
+// created for the share; binding mounts the device's NetworkShare disk.
 namespace Axis.Vapix.Shares
 {
     using System.Collections.Generic;
@@ -124,8 +125,17 @@ namespace Axis.Vapix.Shares
                 return "No share name.";
             }
 
-            var user = host.FindUser(userName ?? string.Empty);
-            return user != null && user.Password == password ? null : $"The credentials were refused by {address}.";
+            var recorder = Nvr.SimulatedRecorder.Of(host);
+            var name = shareName.Split('\\', '/').LastOrDefault(part => part.Length > 0);
+            var share = recorder.Shares.FirstOrDefault(s => string.Equals(s.Path.Split('\\').Last(), name, System.StringComparison.OrdinalIgnoreCase));
+            if (share == null)
+            {
+                return $"No share {name} on {address}.";
+            }
+
+            return share.UserName == userName && recorder.SharePasswords.TryGetValue(share.Mac, out var secret) && secret == password
+                ? null
+                : $"The credentials were refused by {address}.";
         }
 
         private static List<NetworkShare> Of(VapixDevice device) => Shares.GetValue(SimulatedDevices.Authorize(device, UserGroup.Admin), _ => new List<NetworkShare>());
