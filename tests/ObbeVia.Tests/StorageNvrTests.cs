@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net.Sockets;
 using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
@@ -24,7 +22,6 @@ using CameraCompanion.SecurityMode.Private;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.UserOperations.Private;
 using CameraCompanion.Wrappers.Vapix.Nvr.Users.Private;
 using Common.Net;
-using Newtonsoft.Json.Linq;
 using CameraCompanion.SecurityMode;
 using CameraCompanion.Settings;
 using CameraCompanion.Wrappers.Vapix.Nvr.Info.Private;
@@ -92,43 +89,6 @@ namespace ObbeVia.Tests
             Assert.False(await credentials.IsAuthenticationValidAsync("127.0.0.19", 80, new NetworkCredential("root", "wrong"), CancellationToken.None));
         }
 
-        /// <summary>Stands in for the gateway add-on on the recorder: keeps the posted device list and hands it back.</summary>
-        private sealed class Gateway : IDisposable
-        {
-            private readonly HttpListener listener = new HttpListener();
-            private readonly JArray devices = new JArray();
-
-            public Gateway()
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                Address = "127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-                listener.Prefixes.Add($"http://{Address}/gateway/devices/");
-                listener.Start();
-                Task.Run(async () =>
-                {
-                    while (listener.IsListening)
-                    {
-                        var context = await listener.GetContextAsync();
-                        if (context.Request.HttpMethod == "POST")
-                        {
-                            foreach (var device in JArray.Parse(new StreamReader(context.Request.InputStream).ReadToEnd()))
-                                devices.Add(device);
-                        }
-
-                        var body = System.Text.Encoding.UTF8.GetBytes(devices.ToString());
-                        context.Response.OutputStream.Write(body, 0, body.Length);
-                        context.Response.Close();
-                    }
-                });
-            }
-
-            public string Address { get; }
-
-            public void Dispose() => listener.Close();
-        }
-
         [Fact]
         public async Task CamerasAddedToTheRecorderGateway_AreListedByIt()
         {
@@ -136,16 +96,16 @@ namespace ObbeVia.Tests
             var modes = new SecurityModeInfo(80, 443, SecurityModePolicies.Http);
             cache.AddOrUpdate(new DeviceConnectionInfo(Camera, "127.0.0.11", modes));
             var service = new NvrGatewayConfigurationService(cache, new HttpClientWrapper(), new TrustedDeviceCertificateCache());
-            using (var gateway = new Gateway())
-            {
-                cache.AddOrUpdate(new DeviceConnectionInfo(Serial, gateway.Address, modes));
-                Assert.Equal(GatewayConfigurationResult.Success, await service.AddDevicesAsync(Recorder, new[] { Camera }, CancellationToken.None));
+            SimulatedDevices.Reset();
+            SimulatedHttpResponder.EnsureStarted();
+            cache.AddOrUpdate(new DeviceConnectionInfo(Serial, "127.0.0.19", modes));
+            Assert.Equal(GatewayConfigurationResult.Success, await service.AddDevicesAsync(Recorder, new[] { Camera }, CancellationToken.None));
 
-                Assert.True((await service.GetConfiguredDevicesAsync(Recorder, CancellationToken.None)).TryGetResponse(out var listed));
-                Assert.Equal("127.0.0.11", listed.Single(d => d.Serial == Camera).Address);
-            }
+            Assert.True((await service.GetConfiguredDevicesAsync(Recorder, CancellationToken.None)).TryGetResponse(out var listed));
+            Assert.Equal("127.0.0.11", listed.Single(d => d.Serial == Camera).Address);
 
             // A gateway that does not answer fails the add and the listing.
+            cache.AddOrUpdate(new DeviceConnectionInfo(Serial, "127.0.0.1:1", modes));
             Assert.Equal(GatewayConfigurationResult.Failed, await service.AddDevicesAsync(Recorder, new[] { Camera }, CancellationToken.None));
             Assert.False((await service.GetConfiguredDevicesAsync(Recorder, CancellationToken.None)).TryGetResponse(out _));
         }
