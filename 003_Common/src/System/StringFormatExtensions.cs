@@ -19,9 +19,9 @@ namespace System
         public static string FormatInvariant(this string source, params object[] values)
         {
             // Placeholders and numbers always use the invariant culture, so 1.5 prints as "1.5"
-            // even where the UI culture writes "1,5". A null source makes string.Format throw
-            // ArgumentNullException.
-            return string.Format(Globalization.CultureInfo.InvariantCulture, source, values);
+            // even where the UI culture writes "1,5". A string given no values comes back
+            // unchanged, braces and all (telemetry data such as "Site {north}").
+            return values?.Length == 0 ? source : string.Format(Globalization.CultureInfo.InvariantCulture, source, values);
         }
 
         /// <summary>
