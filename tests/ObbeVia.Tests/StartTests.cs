@@ -12,7 +12,7 @@ using Xunit;
 
 namespace ObbeVia.Tests
 {
-    public class StartTests
+    public partial class StartTests
     {
         /// <summary>
         /// Every string the designer names is found in the embedded Resources.resx, in the
