@@ -21,6 +21,9 @@ namespace Telvonex.Localization.Components.Resources
          Parameter.RequiresNotNullOrWhiteSpace(sourceFile);
          Parameter.RequiresNotNullOrWhiteSpace(logFileFolder);
 
+         // A relative path (bin\App.exe) is taken from the current folder, as the input check
+         // does: Assembly.LoadFile in the new domain takes full paths only.
+         sourceFile = Path.GetFullPath(sourceFile);
          this.sourceFile = sourceFile;
          this.logFileFolder = logFileFolder;
          var fileName = Path.GetFileName(sourceFile);
