@@ -34,7 +34,7 @@ namespace CameraCompanion.Devices.Restart.Private
             deviceCommandService.RegisterPredicates(
                 CommandPredicates.DeviceIsConfigurable,
                 CommandPredicates.CameraIsConfigurable,
-                CommandPredicates.ConnectionStatusOkNoMaintenance);
+                status => !CommandPredicates.ConnectionStatusOkNoMaintenance(status));
         }
 
         public override string TrackName { get; } = "Restart command";

@@ -42,7 +42,7 @@ namespace CameraCompanion.Devices.Restore.Private
             // connection status is OK and no maintenance is running. This blocks a second restore
             // from starting while one is already running.
             this.deviceCommandService.RegisterPredicates(CommandPredicates.DeviceIsConfigurable,
-                CommandPredicates.CameraIsConfigurable, CommandPredicates.ConnectionStatusOkNoMaintenance);
+                CommandPredicates.CameraIsConfigurable, status => !CommandPredicates.ConnectionStatusOkNoMaintenance(status));
         }
 
         public override bool CanExecute(object parameter = null)
