@@ -57,7 +57,7 @@ namespace CameraCompanion.Devices.Maintenance
                    deviceInfo.ModelName,
                    deviceInfo.IsMultiplePortDevice,
                    deviceInfo.IsMultipleViewDevice,
-                   (int)camera.VideoSourceIndex,
+                   deviceInfo.VideoSourceCount,
                    firmware.ToString(),
                    string.Empty,
                    capabilities,
