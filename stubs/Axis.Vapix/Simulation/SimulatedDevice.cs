@@ -101,7 +101,8 @@ namespace Axis.Vapix.Simulation
             }
         }
 
-        /// <summary>Restore keeps network settings and accounts; every other parameter goes back to its seeded value.</summary>
+        /// <summary>Restore keeps network settings only: every other parameter goes back to its seeded value and the accounts
+        /// are dropped, as on a device out of the box, so the device must be set up again.</summary>
         public void Restore()
         {
             lock (sync)
@@ -113,6 +114,7 @@ namespace Axis.Vapix.Simulation
                     Parameters[p.Key] = p.Value;
                 }
 
+                Users = new List<SimulatedUser>();
                 RestartCount++;
             }
         }
