@@ -15,6 +15,7 @@ using CameraCompanion.SetupWizard;
 using CameraCompanion.SetupWizard.Finish;
 using CameraCompanion.SetupWizard.ReadyToInstall;
 using CameraCompanion.SetupWizard.TiltOrientationSelection;
+using CameraCompanion.Sites.Access.Password;
 using Common.Help;
 
 namespace CameraCompanion.Configuration.Private.Cameras.Private.AddCameras
@@ -42,7 +43,8 @@ namespace CameraCompanion.Configuration.Private.Cameras.Private.AddCameras
             IAddableCameraConverter addableCameraConverter,
             INonCameraDeviceConverter nonCameraDeviceConverter,
             IAddDeviceToSiteService addDeviceToSiteService,
-            IErrorMessageService errorMessageService)
+            IErrorMessageService errorMessageService,
+            IPasswordService passwordService)
             : base(executeActions.CancelWizardAction, commandManagerService)
         {
             this.executeActions = executeActions;
@@ -51,6 +53,9 @@ namespace CameraCompanion.Configuration.Private.Cameras.Private.AddCameras
             this.addDeviceToSiteService = addDeviceToSiteService;
             this.errorMessageService = errorMessageService;
 
+            // The pages try the site password on the cameras found, as the setup wizard's pages try the one its first page asks for.
+            ConfigurationResult.Password = passwordService.Password;
+            ConfigurationResult.IsDefaultPasswordUsed = ConfigurationResult.Password == DefaultCredentials.DefaultAxisPassword;
             SetPages(new List<IWizardPage>
             {
                 addCamerasControl,
