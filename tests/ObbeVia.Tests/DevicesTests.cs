@@ -118,7 +118,7 @@ namespace ObbeVia.Tests
         }
 
         [Fact]
-        public async Task RestartRestoreAndFactoryDefault_ReachTheDevice_AndFactoryDefaultDropsItsAccounts()
+        public async Task RestartRestoreAndFactoryDefault_ReachTheDevice_AndRestoreAndFactoryDefaultDropItsAccounts()
         {
             SimulatedDevices.Reset();
             var device = new Device(Serial, new NetworkCredential("root", "pass"));
@@ -130,7 +130,9 @@ namespace ObbeVia.Tests
             await maintenance.RestoreSettingsAsync(device, CancellationToken.None);
             Assert.Equal("0", simulated.GetParameter("Image.I0.Appearance.Rotation"));
             Assert.Equal(2, simulated.RestartCount);
+            await Assert.ThrowsAsync<UserSetupRequiredException>(() => maintenance.RestartAsync(device, CancellationToken.None));
 
+            simulated.Users.Add(new SimulatedUser { Name = "root", Password = "pass" });
             await maintenance.SetFactoryDefaultSettingsAsync(device, CancellationToken.None);
             await Assert.ThrowsAsync<UserSetupRequiredException>(() => maintenance.RestartAsync(device, CancellationToken.None));
             SimulatedDevices.Reset();
