@@ -53,6 +53,7 @@ using CameraCompanion.Sites;
 using CameraCompanion.Sites.Access;
 using CameraCompanion.Sites.Access.Password;
 using CameraCompanion.Sites.Access.User;
+using CameraCompanion.Sites.Access.User.Private.CameraUsers;
 using CameraCompanion.Sites.Access.User.Private.CameraUsers.Private;
 using CameraCompanion.Sites.InternetSites.Private;
 using CameraCompanion.Sites.Private;
@@ -163,6 +164,25 @@ namespace ObbeVia.Tests
             SimulatedDevices.Reset();
         }
 
+        [Fact]
+        public async Task OperatorAndViewerAccounts_AreSetUpOnTheSiteDevices_EachInItsOwnGroup()
+        {
+            // What the account dialog's OK runs for the whole site.
+            var site = await LogInAsync();
+            var access = new UserAccessService(site.Cameras, new AccountService(new UsersClientWrapper(new UsersClient(), site.Converter), In(new CameraOperatorUserName()),
+                In(new CameraViewerUserName()), new ParamClientWrapper(new ParamClient(), site.Converter), site.Provider),
+                new CameraCompanion.Devices.Nvr.Private.NvrService(site.Recorders, site.Devices, site.Session, site.Cache));
+
+            Assert.True((await access.AddOrUpdateOperatorAccountAsync("operator-pw", true)).Succeeded);
+            Assert.True((await access.AddOrUpdateViewerAccountAsync("viewer-pw", false)).Succeeded);
+
+            var camera = SimulatedDevices.TryFindBySerialNumber(Hall);
+            Assert.Equal("ACCOperator:Operator, ACCViewer:Viewer", string.Join(", ", camera.Users.Where(u => u.Name.StartsWith("ACC")).Select(u => $"{u.Name}:{u.Group}")));
+            var states = await access.GetAccountStatesAsync();
+            Assert.True(states.Operator.Exists == AccountExist.OnAllCameras && states.Operator.HasPassword);
+            SimulatedDevices.Reset();
+        }
+
         /// <summary>
         /// The program's site chain logged in with the site password: the two-view camera's views in the site (unless told otherwise),
         /// its connection status, configuration, maintenance, restart and rediscovery, and its caches refreshed once as after a log-in.
@@ -175,7 +195,7 @@ namespace ObbeVia.Tests
             var admin = In(new CameraAdminUserName());
             stored[admin] = "root";
             var users = new CurrentUserService(admin, In(new CameraOperatorUserName()), In(new CameraViewerUserName()));
-            var session = new SiteSession(site.Passwords, users, new Mediator());
+            var session = site.Session = new SiteSession(site.Passwords, users, new Mediator());
             session.StartSession(UserAccessLevel.Administrator, SitePassword, false);
             var list = new CameraListSettingService(In(new CameraList()), new CamerasPerSiteLimitService(In(new CameraLimit())));
             if (cameraInSite)
@@ -186,7 +206,7 @@ namespace ObbeVia.Tests
 
             site.Credentials = new NetworkCredentialsService(users, site.Passwords);
             site.Cameras = new CameraService(list, new CameraListComposer(null, site.Credentials, null), Enumerable.Empty<ICameraSettingHandler>(), session, site.Changes);
-            var provider = new ConnectionInfoProvider(site.Cache, new DeviceConnectionInfoConverter(null, null, null));
+            var provider = site.Provider = new ConnectionInfoProvider(site.Cache, new DeviceConnectionInfoConverter(null, null, null));
             site.Converter = new ToVapixDeviceConverter(new Lazy<IConnectionInfoProvider>(() => provider), null, In(new UseHttpSetting()));
             var param = new ParamClientWrapper(new ParamClient(), site.Converter);
             var errors = new CameraErrorService(null);
@@ -240,6 +260,8 @@ namespace ObbeVia.Tests
             public DeviceCollectionChangeMediator Changes;
             public DeviceConnectionInfoCache Cache;
             public PasswordService Passwords;
+            public SiteSession Session;
+            public ConnectionInfoProvider Provider;
             public NetworkCredentialsService Credentials;
             public CameraService Cameras;
             public ToVapixDeviceConverter Converter;

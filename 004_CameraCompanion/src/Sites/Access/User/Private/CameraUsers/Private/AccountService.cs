@@ -69,13 +69,13 @@ namespace CameraCompanion.Sites.Access.User.Private.CameraUsers.Private
 
       public Task<bool> AddOrUpdateOperatorAccountAsync(Device device, string newPassword, bool hasPtzAccess)
       {
-         return SetUserAccountAsync(device, operatorUserName.Value, newPassword, hasPtzAccess,
+         return SetUserAccountAsync(device, operatorUserName.Value, Axis.Vapix.UserGroup.Operator, newPassword, hasPtzAccess,
                                     DefaultCredentials.OperatorUserComment);
       }
 
       public Task<bool> AddOrUpdateViewerAccountAsync(Device device, string newPassword, bool hasPtzAccess)
       {
-         return SetUserAccountAsync(device, viewerUserName.Value, newPassword, hasPtzAccess,
+         return SetUserAccountAsync(device, viewerUserName.Value, Axis.Vapix.UserGroup.User, newPassword, hasPtzAccess,
                                     DefaultCredentials.ViewerUserComment);
       }
 
@@ -97,12 +97,12 @@ namespace CameraCompanion.Sites.Access.User.Private.CameraUsers.Private
          return devices.ToDictionary(device => device, removeUserDelegate);
       }
 
-      private async Task<bool> SetUserAccountAsync(Device device, string userName, string newPassword,
+      private async Task<bool> SetUserAccountAsync(Device device, string userName, Axis.Vapix.UserGroup userGroup, string newPassword,
                                                    bool hasPtzAccess, string userComment)
       {
          // The same user object serves both add and update, so an update also resets the password,
          // the PTZ flag and the comment.
-         var user = new VapixUser(userName, Axis.Vapix.UserGroup.User, hasPtzAccess, newPassword, userComment, PrimaryUserGroup.None);
+         var user = new VapixUser(userName, userGroup, hasPtzAccess, newPassword, userComment, PrimaryUserGroup.None);
 
          try
          {
