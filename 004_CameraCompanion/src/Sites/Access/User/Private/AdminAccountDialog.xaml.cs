@@ -11,5 +11,16 @@ namespace CameraCompanion.Sites.Access.User.Private
             // this call.
             InitializeComponent();
         }
+
+        /// <summary>
+        /// A PasswordBox does not bind, so the three boxes pass their text on to the view model here.
+        /// </summary>
+        private void OnPasswordChanged(object sender, RoutedEventArgs e)
+        {
+            var viewModel = (IAdminAccountDialogViewModel)DataContext;
+            viewModel.CurrentPassword = CurrentPasswordBox.Password;
+            viewModel.Password = PasswordBox.Password;
+            viewModel.ConfirmPassword = ConfirmPasswordBox.Password;
+        }
     }
 }
