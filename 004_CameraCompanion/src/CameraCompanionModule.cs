@@ -11,7 +11,6 @@ using CameraCompanion.NonCameraDevices.Private;
 using CameraCompanion.Settings;
 using CameraCompanion.Sites;
 using CameraCompanion.Sites.Private;
-using CameraCompanion.Sites.Private.NorraRia;
 using Common.Settings;
 
 namespace CameraCompanion
@@ -79,7 +78,7 @@ namespace CameraCompanion
 
 			// These explicit registrations come after the scans, so they win as the default for
 			// their interfaces.
-			builder.RegisterType<ConnectSiteService>()
+			builder.RegisterType<SiteService>()
 	            .As<ISiteService>()
 	            .SingleInstance();
 

@@ -124,8 +124,8 @@ namespace CameraCompanion.Sites.LogIn.Private
 
         private async Task<bool> RemoveSiteAsync(Site site)
         {
-            // The site service takes the cloud folder id of the site; a site without one by its local id.
-            if (await siteService.RemoveSiteAsync(site.InternetId ?? site.Id.ToString()))
+            // The site service takes the id as a string.
+            if (await siteService.RemoveSiteAsync(site.Id.ToString()))
             {
                 return true;
             }
