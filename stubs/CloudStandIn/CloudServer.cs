@@ -72,6 +72,12 @@ namespace CloudStandIn
 
         private void Answer(HttpListenerContext context)
         {
+            if (context.Request.Url.AbsolutePath == "/oauth/authorize")
+            {
+                Authorize(context);
+                return;
+            }
+
             (int Status, JToken Body) result;
             try
             {

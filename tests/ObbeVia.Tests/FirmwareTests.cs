@@ -171,7 +171,7 @@ namespace ObbeVia.Tests
         {
             var client = new ClientCredentialsService();
             var tokens = new TokenCredentialsService(new SignInTests.TokenSetting(), new StringProtector(), client);
-            tokens.StoreCredentials(await SignInTests.SignInAsync(new OAuthService(), new AxisOAuthEndpointsService(), client));
+            tokens.StoreCredentials(await SignInTests.SignInAsync(new OAuthService(), SignInTests.Endpoints(), client));
             return tokens;
         }
 

@@ -85,7 +85,7 @@ namespace ObbeVia.Tests
 
             var client = new ClientCredentialsService();
             var tokens = new TokenCredentialsService(new SignInTests.TokenSetting(), new StringProtector(), client);
-            tokens.StoreCredentials(await SignInTests.SignInAsync(new OAuthService(), new AxisOAuthEndpointsService(), client));
+            tokens.StoreCredentials(await SignInTests.SignInAsync(new OAuthService(), SignInTests.Endpoints(), client));
 
             // The device answers VAPIX and its add-on's CGI on one HTTP port.
             var address = IPAddress.Parse(door.Address);

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using Axis.Web.Account;
@@ -9,10 +12,12 @@ using CameraCompanion.Sites.InternetSites;
 using CameraCompanion.SignIn.SolmeBex.UserAccount.Private;
 using Axis.Web;
 using Axis.Web.OAuth;
+using Axis.Web.WebService;
 using CameraCompanion.Sites.Access.Password;
 using CameraCompanion.SignIn.SolmeBex.OAuth;
 using CameraCompanion.SignIn.SolmeBex.OAuth.Private;
 using CameraCompanion.SignIn.SolmeBex.Private;
+using CloudStandIn;
 using Common.Settings;
 using Xunit;
 using OAuthCredentials = CameraCompanion.SignIn.SolmeBex.OAuth.OAuthCredentials;
@@ -27,7 +32,7 @@ namespace ObbeVia.Tests
         public async Task Signing_in_keeps_the_token_a_new_sign_in_replaces_it_and_signing_out_clears_it()
         {
             var oauth = new OAuthService();
-            var endpoints = new AxisOAuthEndpointsService();
+            var endpoints = Endpoints();
             var client = new ClientCredentialsService();
             var tokens = new TokenCredentialsService(new TokenSetting(), new StringProtector(), client);
 
@@ -46,7 +51,7 @@ namespace ObbeVia.Tests
         }
 
         [Fact]
-        public async Task A_callback_without_verifier_gets_no_token()
+        public async Task A_callback_without_a_verifier_the_sign_in_page_issued_gets_no_token()
         {
             var oauth = new OAuthService();
             var client = new ClientCredentialsService();
@@ -57,6 +62,8 @@ namespace ObbeVia.Tests
             Assert.False(result.IsSuccessful);
             await Assert.ThrowsAsync<AxisWebException>(() => oauth.AcquireTokenCredentialsAsync(
                 new Uri("http://127.0.0.1/a"), client.GetClientCredentials(), temporary, result.Verifier));
+            await Assert.ThrowsAsync<AxisWebException>(() => oauth.AcquireTokenCredentialsAsync(
+                new Uri("http://127.0.0.1/a"), client.GetClientCredentials(), temporary, "v1"));
         }
 
         [Fact]
@@ -64,7 +71,7 @@ namespace ObbeVia.Tests
         {
             var client = new ClientCredentialsService();
             var tokens = new TokenCredentialsService(new TokenSetting(), new StringProtector(), client);
-            tokens.StoreCredentials(await SignInAsync(new OAuthService(), new AxisOAuthEndpointsService(), client));
+            tokens.StoreCredentials(await SignInAsync(new OAuthService(), Endpoints(), client));
             var users = new UserService(new UserClient(), tokens);
             Assert.Equal("owner@localhost", (await users.GetUserAccountInfoAsync(CancellationToken.None)).Email);
 
@@ -86,10 +93,53 @@ namespace ObbeVia.Tests
                 await endpoints.GetTemporaryCredentialsEndpointAsync(), client.GetClientCredentials(), Callback);
 
             // The sign-in page sends the browser back to the callback with the verifier.
-            var result = new VerifierParser(new UrlService()).Parse(new Uri(Callback, "?oauth_token=" + temporary.Token + "&oauth_verifier=v1"));
+            var result = new VerifierParser(new UrlService()).Parse(await FollowAsync(new Uri(await endpoints.GetAuthorizeEndpointAsync() + "?oauth_token=" + temporary.Token)));
 
             return await oauth.AcquireTokenCredentialsAsync(
                 await endpoints.GetTokenCredentialsEndpointAsync(), client.GetClientCredentials(), temporary, result.Verifier);
+        }
+
+        /// <summary>The OAuth endpoints under a cloud stand-in started once for the tests (the web-service setting pointing at it).</summary>
+        internal static IAxisOAuthEndpointsService Endpoints() => new AxisOAuthEndpointsService(new Hosts(Page.Value.BaseAddress));
+
+        /// <summary>What the browser does with an address: one plain request, whose redirect names where it goes next.</summary>
+        internal static async Task<Uri> FollowAsync(Uri address)
+        {
+            using (var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
+            using (var response = await http.GetAsync(address))
+            {
+                return response.Headers.Location ?? throw new HttpRequestException(response.StatusCode.ToString());
+            }
+        }
+
+        internal static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        private static readonly Lazy<CloudServer> Page = new Lazy<CloudServer>(() =>
+        {
+            var server = new CloudServer(FreePort());
+            server.Start();
+            return server;
+        });
+
+        /// <summary>The program's web-service setting, pointed at a cloud stand-in.</summary>
+        internal sealed class Hosts : IAxisWebServiceHostsService
+        {
+            private readonly string rest;
+
+            public Hosts(string rest) => this.rest = rest;
+
+            public IEnumerable<Uri> GetAxisWebServiceHosts() => new[] { new Uri(rest) };
+
+            public Uri GetAxisSoapWebServiceHost() => new Uri(rest);
+
+            public string GetAxisRestWebServiceHost() => rest;
         }
 
         /// <summary>The stored token setting as the settings file keeps it.</summary>

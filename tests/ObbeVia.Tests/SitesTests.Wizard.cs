@@ -46,7 +46,7 @@ namespace ObbeVia.Tests
             {
                 var client = new ClientCredentialsService();
                 var tokens = new TokenCredentialsService(new SignInTests.TokenSetting(), new StringProtector(), client);
-                tokens.StoreCredentials(await SignInTests.SignInAsync(new OAuthService(), new AxisOAuthEndpointsService(), client));
+                tokens.StoreCredentials(await SignInTests.SignInAsync(new OAuthService(), SignInTests.Endpoints(), client));
 
                 var products = await new FirmwareListService(tokens, new FirmwareService())
                     .GetUpdateableProductsAsync(new[] { Camera("P3245-LVE", "10.12.0"), Camera("M3106-L", "10.0.0") }, CancellationToken.None);

@@ -1,5 +1,6 @@
-// Stand-in for the maker's Axis.Web account library: answers for access tokens the in-process
-// sign-in stand-in (OAuthService) issued, with the one local account; any other token is refused.
+// Stand-in for the maker's Axis.Web account library: answers for access tokens the sign-in stand-in
+// (OAuthService) issued, with the account each was issued for (the e-mail of the cloud stand-in's
+// sign-in page); any other token is refused.
 namespace Axis.Web.Account
 {
     using System.Threading;
@@ -11,12 +12,13 @@ namespace Axis.Web.Account
         public Task<UserInfo> GetUserInfoAsync(TokenCredentials tokenCredentials, CancellationToken ct)
         {
             ct.ThrowIfCancellationRequested();
-            if (tokenCredentials == null || !OAuthService.IsIssued(tokenCredentials.Token))
+            var email = OAuthService.AccountOf(tokenCredentials?.Token);
+            if (email == null)
             {
                 throw new UserAccountWebException("The access token is not valid.");
             }
 
-            return Task.FromResult(new UserInfo("owner@localhost", "Site", "Owner"));
+            return Task.FromResult(new UserInfo(email, null, null));
         }
     }
 }

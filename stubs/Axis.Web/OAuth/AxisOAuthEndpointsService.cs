@@ -1,17 +1,35 @@
-// Stand-in for the maker's Axis.Web OAuth library: the OAuth endpoints, on this machine only.
+// Stand-in for the maker's Axis.Web OAuth library: the OAuth endpoints, under the REST host the
+// program's web-service setting names (the cloud stand-in, which serves the sign-in page).
 namespace Axis.Web.OAuth
 {
     using System;
     using System.Threading.Tasks;
+    using Axis.Web.WebService;
 
     public class AxisOAuthEndpointsService : IAxisOAuthEndpointsService
     {
-        private static readonly Uri Base = new Uri("http://127.0.0.1/oauth/");
+        private readonly IAxisWebServiceHostsService hostsService;
 
-        public Task<Uri> GetTemporaryCredentialsEndpointAsync() => Task.FromResult(new Uri(Base, "request_token"));
+        public AxisOAuthEndpointsService(IAxisWebServiceHostsService hostsService)
+        {
+            this.hostsService = hostsService;
+        }
 
-        public Task<Uri> GetAuthorizeEndpointAsync() => Task.FromResult(new Uri(Base, "authorize"));
+        public Task<Uri> GetTemporaryCredentialsEndpointAsync() => Endpoint("request_token");
 
-        public Task<Uri> GetTokenCredentialsEndpointAsync() => Task.FromResult(new Uri(Base, "access_token"));
+        public Task<Uri> GetAuthorizeEndpointAsync() => Endpoint("authorize");
+
+        public Task<Uri> GetTokenCredentialsEndpointAsync() => Endpoint("access_token");
+
+        private Task<Uri> Endpoint(string name)
+        {
+            var host = hostsService.GetAxisRestWebServiceHost();
+            if (string.IsNullOrEmpty(host))
+            {
+                throw new AxisWebException("No web service host is set.");
+            }
+
+            return Task.FromResult(new Uri(new Uri(host.TrimEnd('/') + "/"), "oauth/" + name));
+        }
     }
 }

@@ -1,12 +1,12 @@
-// Stand-in for the maker's Axis.Web OAuth library: the access tokens this sign-in authority issued.
+// Stand-in for the maker's Axis.Web OAuth library: the access tokens this sign-in authority issued,
+// recognised by their keyed hash (SignInTokens), so a stored token stays valid after a restart.
 namespace Axis.Web.OAuth
 {
-    using System.Collections.Concurrent;
-
     public partial class OAuthService
     {
-        private static readonly ConcurrentDictionary<string, bool> AccessTokens = new ConcurrentDictionary<string, bool>();
+        public static bool IsIssued(string accessToken) => AccountOf(accessToken) != null;
 
-        public static bool IsIssued(string accessToken) => accessToken != null && AccessTokens.ContainsKey(accessToken);
+        /// <summary>The e-mail of the account an access token was issued for, or null for a token not issued here.</summary>
+        public static string AccountOf(string accessToken) => SignInTokens.Read("access", accessToken)?[0];
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for the maker's Axis.Web OAuth library: a plain in-process sign-in authority. It hands out
-// request tokens and swaps a request token it issued, with a verifier, for a new access token once.
-// No real account is checked and no outside server is called.
+// request tokens naming the callback, and swaps a request token it issued, with the verifier that the
+// sign-in page (the cloud stand-in's /oauth/authorize) issued for it, for an access token of the
+// verifier's account once. No real account is checked and no outside server is called.
 namespace Axis.Web.OAuth
 {
     using System;
@@ -14,22 +15,22 @@ namespace Axis.Web.OAuth
         public Task<TemporaryCredentials> AcquireTemporaryCredentialsAsync(Uri endpoint, ClientCredentials clientCredentials, Uri callback)
         {
             Check(endpoint, clientCredentials);
-            var credentials = new TemporaryCredentials(NewToken(), NewToken());
-            Issued[credentials.Token] = callback ?? throw new AxisWebException("No callback address.");
+            var credentials = new TemporaryCredentials(SignInTokens.Issue("request", (callback ?? throw new AxisWebException("No callback address.")).AbsoluteUri, NewToken()), NewToken());
+            Issued[credentials.Token] = callback;
             return Task.FromResult(credentials);
         }
 
         public Task<TokenCredentials> AcquireTokenCredentialsAsync(Uri endpoint, ClientCredentials clientCredentials, TemporaryCredentials temporaryCredentials, string verifier)
         {
             Check(endpoint, clientCredentials);
-            if (temporaryCredentials == null || string.IsNullOrEmpty(verifier) || !Issued.TryRemove(temporaryCredentials.Token, out _))
+            var issuedFor = SignInTokens.Read("verifier", verifier);
+            if (temporaryCredentials == null || issuedFor == null || issuedFor.Length != 2 || issuedFor[0] != temporaryCredentials.Token
+                || !Issued.TryRemove(temporaryCredentials.Token, out _))
             {
                 throw new AxisWebException("The request token or verifier is not valid.");
             }
 
-            var token = new TokenCredentials(NewToken(), NewToken(), clientCredentials);
-            AccessTokens[token.Token] = true;
-            return Task.FromResult(token);
+            return Task.FromResult(new TokenCredentials(SignInTokens.Issue("access", issuedFor[1], NewToken()), NewToken(), clientCredentials));
         }
 
         private static void Check(Uri endpoint, ClientCredentials clientCredentials)

@@ -5,8 +5,8 @@ using CameraCompanion.SignIn.Private;
 namespace CameraCompanion.SignIn.SolmeBex.Private
 {
     /// <summary>
-    /// The embedded browser of the sign-in page: shows the view model's address and hands its
-    /// navigation events to the view model's commands.
+    /// The embedded browser of the sign-in page: loads its view model, shows the view model's address
+    /// and hands its navigation events to the view model's commands.
     /// </summary>
     internal partial class SignInView
     {
@@ -14,6 +14,9 @@ namespace CameraCompanion.SignIn.SolmeBex.Private
         {
             InitializeComponent();
             DataContextChanged += (s, e) => Navigate();
+            // The view model fetches the request token and sets the address once its view loads.
+            Loaded += (s, e) => Axis.UI.Mvvm.ViewLocator.NotifyLoaded(DataContext);
+            Unloaded += (s, e) => Axis.UI.Mvvm.ViewLocator.NotifyUnloaded(DataContext);
             Browser.Navigating += (s, e) =>
                 ViewModel?.NavigatingCommand.Execute(new NavigatingData(e.Uri, () => e.Cancel = true));
             Browser.LoadCompleted += (s, e) => ViewModel?.LoadCompletedCommand.Execute(e);
