@@ -50,7 +50,8 @@ namespace CameraCompanion.ApplicationWindow.Menu.Private
       ICurrentUserService currentUserService, Func<ContactInformationViewModelData, IContactInformationViewModel> contactViewModelProvider,
       IContactInformationSetting contactInformationSetting, ILogOutService logOutService, ISignInService signInService,
       ITokenCredentialsService tokenCredentialsService, IUserAccountDialogViewModel userAccountDialogViewModel, IInternetSiteSyncService internetSiteSyncService,
-      ISwitchSiteFlyOutControlViewModel switchSiteFlyOutControlViewModel, IFeedbackService feedbackService, IOngoingBlockingOperationsService ongoingBlockingOperationsService, ISiteSession siteSession)
+      ISwitchSiteFlyOutControlViewModel switchSiteFlyOutControlViewModel, IFeedbackService feedbackService, IOngoingBlockingOperationsService ongoingBlockingOperationsService, ISiteSession siteSession,
+      IInternetCameraDownloadService internetCameraDownloadService)
     {
       AboutDialogViewModel = aboutDialogViewModel;
       TelemetrySettingDialogViewModel = telemetrySettingDialogViewModel;
@@ -90,6 +91,7 @@ namespace CameraCompanion.ApplicationWindow.Menu.Private
       this.switchSiteFlyOutControlViewModel = switchSiteFlyOutControlViewModel;
       this.ongoingBlockingOperationsService = ongoingBlockingOperationsService;
       this.siteSession = siteSession;
+      this.internetCameraDownloadService = internetCameraDownloadService;
     }
 
     #endregion
@@ -210,6 +212,9 @@ namespace CameraCompanion.ApplicationWindow.Menu.Private
           // ShowSignInPageAction must be set by the owner before this command runs.
           ShowSignInPageAction();
         }
+
+        // The account's internet cameras are fetched for the add-cameras page (the site list is synchronized first).
+        internetCameraDownloadService.UpdateAsync().FailOnFaulted();
       }
     }
 
@@ -371,6 +376,7 @@ namespace CameraCompanion.ApplicationWindow.Menu.Private
     private readonly ISwitchSiteFlyOutControlViewModel switchSiteFlyOutControlViewModel;
     private readonly IOngoingBlockingOperationsService ongoingBlockingOperationsService;
     private readonly ISiteSession siteSession;
+    private readonly IInternetCameraDownloadService internetCameraDownloadService;
 
     #endregion
   }

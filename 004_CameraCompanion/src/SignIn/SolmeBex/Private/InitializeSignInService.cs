@@ -39,6 +39,7 @@ namespace CameraCompanion.SignIn.SolmeBex.Private
         private readonly IAxisOAuthEndpointsService axisOAuthEndpointsService;
         private readonly IInternetSiteSyncService internetSiteSyncService;
         private readonly IShowSolmeBexInformationSetting showSolmeBexInformationSetting;
+        private readonly IInternetCameraDownloadService internetCameraDownloadService;
         private readonly Uri callbackUrl = new Uri("https://www.vendor.example/");
 
         public InitializeSignInService(
@@ -50,7 +51,8 @@ namespace CameraCompanion.SignIn.SolmeBex.Private
             IViewService viewService,
             IAxisOAuthEndpointsService axisOAuthEndpointsService,
             IInternetSiteSyncService internetSiteSyncService,
-            IShowSolmeBexInformationSetting showSolmeBexInformationSetting)
+            IShowSolmeBexInformationSetting showSolmeBexInformationSetting,
+            IInternetCameraDownloadService internetCameraDownloadService)
         {
             this.oAuthService = oAuthService;
             this.clientCredentialsService = clientCredentialsService;
@@ -61,6 +63,7 @@ namespace CameraCompanion.SignIn.SolmeBex.Private
             this.axisOAuthEndpointsService = axisOAuthEndpointsService;
             this.internetSiteSyncService = internetSiteSyncService;
             this.showSolmeBexInformationSetting = showSolmeBexInformationSetting;
+            this.internetCameraDownloadService = internetCameraDownloadService;
         }
 
         public async Task SignInIfNeededAsync(IViewModelBase owner)
@@ -94,6 +97,10 @@ namespace CameraCompanion.SignIn.SolmeBex.Private
                     await WaitForOauthTokenReplicationAsync();
                 }
             }
+
+            // The site list is in step with the account now (the token check synchronizes it): the
+            // internet sites' cameras are fetched for the add-cameras page in the background.
+            internetCameraDownloadService.DownloadAsync().FailOnFaulted();
         }
 
         private async Task<bool> IsSignInRequiredAsync()
