@@ -1,6 +1,40 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.IO;
+using System.Net;
+using System.Security.Cryptography.X509Certificates;
+using Axis.RemoteAccess;
+using Axis.Vapix.Addon;
+using Axis.Vapix.BasicDeviceInformation;
+using Axis.Vapix.Common.Net;
+using Axis.Vapix.Simulation;
+using CameraCompanion.Common.Delay;
+using CameraCompanion.Devices;
+using CameraCompanion.Devices.Addons.Private;
+using CameraCompanion.Devices.Applications.Addons;
+using CameraCompanion.Devices.Applications.Addons.Private;
+using CameraCompanion.Devices.DeviceConnection;
+using CameraCompanion.Devices.DeviceConnection.Private;
+using CameraCompanion.Devices.Cache;
+using CameraCompanion.Devices.Nvr;
+using CameraCompanion.Devices.ProductInfo;
+using CameraCompanion.Wrappers.Vapix.Nvr.Users.Private;
+using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage;
+using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Installation;
+using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.UserOperations.Private;
+using CameraCompanion.Devices.Firmware.Private;
+using CameraCompanion.RemoteAccess.Installation.Addons.Private;
+using CameraCompanion.RemoteAccess.Installation.Private;
+using CameraCompanion.RemoteAccess.Installation.Private.Net;
+using CameraCompanion.RemoteAccess.Private;
+using CameraCompanion.SetupWizard;
+using CameraCompanion.SetupWizard.Finish;
+using CameraCompanion.SetupWizard.InstallCameras;
+using CameraCompanion.SetupWizard.InstallCameras.Private;
+using CameraCompanion.Wrappers.Vapix.BasicDeviceInformation.Private;
+using Common.FileSystem;
+using Common.Net;
 using System.Threading;
 using System.Threading.Tasks;
 using Axis.Web.Account;
@@ -26,9 +60,10 @@ using Xunit;
 
 namespace ObbeVia.Tests
 {
-    /// <summary>Signing in to the account, and the account's internet sites.</summary>
+    /// <summary>Signing in to the account, the account's internet sites, and the recorder add-ons that need the account.</summary>
     public class SignInJobTests
     {
+        private const string Recorder = "ACCC8E000098";
         private readonly Dictionary<object, object> stored = new Dictionary<object, object>();
 
         [Fact]
@@ -91,6 +126,57 @@ namespace ObbeVia.Tests
             }
         }
 
+        [Fact]
+        public async Task The_wizard_installs_an_armv7hf_recorder_with_its_gateway_and_remote_access_add_ons_and_its_admin_user()
+        {
+            SimulatedDevices.Reset();
+            SimulatedHttpResponder.EnsureStarted();
+            var cache = new DeviceConnectionInfoCache();
+            cache.AddOrUpdate(new DeviceConnectionInfo(Recorder, "127.0.0.18", new SecurityModeInfo(80, 443, SecurityModePolicies.Http)));
+            var converter = new ToVapixDeviceConverter(new Lazy<IConnectionInfoProvider>(() => new ConnectionInfoProvider(cache, new DeviceConnectionInfoConverter(null, null, null))),
+                null, In(new UseHttp()));
+            var client = new ClientCredentialsService();
+            var tokens = new TokenCredentialsService(new SignInTests.TokenSetting(), new StringProtector(), client);
+            tokens.StoreCredentials(await SignInTests.SignInAsync(new OAuthService(), SignInTests.Endpoints(), client));
+            var addons = new CameraCompanion.Wrappers.Vapix.Addon.Private.AddonClientWrapper(new AddonClient(), converter, new NoDelay());
+            var addonService = new AddonService(new RemoteAccessInformationService(cache, In(new RemoteAccessTopLevelDomainNameSetting())),
+                new AddonClientWrapper(new AddonClient(), converter, new NoDelay()), new NoDelay());
+            var gatewayCertificates = new TrustedGatewayCertificateCache();
+            var oneTimeSetup = new AddonOneTimeSetupService(null, null, null, null, null, null, new IpAddressRetriever(cache, new DnsAddressResolver()));
+            var plugins = new IAddonInstallationPlugin[]
+            {
+                new GatewayAddonInstallationPlugin(new ProgramResources(), addonService, new BundledVersionParser(),
+                    new GatewayCertificateClient(cache, new HttpClientWrapper(), new NoDelay()), gatewayCertificates),
+                new RemoteAccessAddonInstallationPlugin(new RemoteAccessAddonInstallationService(
+                    new RemoteAccessAddonService(addons, addonService, new BundledVersionParser(), new ProgramResources()),
+                    new ConfigureRemoteAccessService(() => new TcpClientWrapper(), new NoCertificate(), null, oneTimeSetup), new NoDelay(), addons, new BundledVersionParser(), tokens)),
+            };
+            var noUpgrades = In(new FirmwareUpgradeEnabledSetting());
+            noUpgrades.Value = false;
+            var passwords = new PasswordService(In(new SitePassword()), new StringProtector());
+            var recorderUsers = new NvrUserClientWrapper(new Axis.Vapix.Nvr.Users.UserClient(), converter);
+            var install = new InstallService(new NotRun(), new NvrUserInstallation(recorderUsers, In(new NvrAdminUserSetting()), passwords),
+                new AddonInstallationService(addons, plugins, new BasicDeviceInformationClientWrapper(new BasicDeviceInformationClient(), converter)),
+                new WizardDevicesToInstallAndUpgradeService(null, null, null, noUpgrades), new NotRun(), new NotRun(), new NotRun(), In(new CameraAdminUserName()), new WizardCameraComparer(), new NotRun());
+            var camera = new WizardCamera("Door", "ACCC8E000011", new NetworkCredential("root", "pass"), 0, "M3106-L Mk II", false, false, 1, "10.12.114", "127.0.0.11",
+                new DeviceCapabilities(), ProductType.Camera, false)
+            {
+                StorageInformation = new NvrDeviceStorageInfo(new Device(Recorder, new NetworkCredential("root", "pass")), "Recorder", null, 1000, 8),
+            };
+            var recorderDone = false;
+
+            await install.InstallDevicesAsync(new[] { camera }, "Site-Pass1", (status, installed) => { }, (status, nvr) => recorderDone |= status == InstallationStatus.Done,
+                progress => { }, (cameras, nvrs) => { }, CancellationToken.None);
+
+            var recorder = SimulatedDevices.TryFindBySerialNumber(Recorder);
+            Assert.Equal(new[] { "axis-remoteaccess 1.18.1 True", "axis-sultangateway 0.3.16 True" },
+                recorder.Applications.Select(a => $"{a.Name} {a.Version} {a.Running}").OrderBy(a => a));
+            Assert.True(gatewayCertificates.TryGetCertificate(Recorder, out var certificate) && certificate.Thumbprint.Length == 40);
+            Assert.Contains("admin", await recorderUsers.ListUsersAsync(new Device(Recorder, new NetworkCredential("root", "pass")), CancellationToken.None));
+            Assert.True(recorderDone);
+            SimulatedDevices.Reset();
+        }
+
         private T In<T>(T setting) where T : ISetting
         {
             setting.SetSettingsService(new Store(stored));
@@ -103,6 +189,51 @@ namespace ObbeVia.Tests
             public Store(Dictionary<object, object> values) => this.values = values;
             public T ReadSetting<T>(IReadSetting<T> setting, T defaultValue) => values.TryGetValue(setting, out var v) ? (T)v : defaultValue;
             public void WriteSetting<T>(IReadSetting<T> setting, T value) => values[setting] = value;
+        }
+
+        /// <summary>The entry assembly's resources: under the test runner there is no entry assembly, so the program's own (ObbeVia) is read.</summary>
+        private sealed class ProgramResources : IAssemblyResourceLoader
+        {
+            public Stream GetResourceStreamFromName(string resourceName)
+            {
+                var program = typeof(InstallService).Assembly;
+                return program.GetManifestResourceStream(program.GetManifestResourceNames().First(r => r.EndsWith(resourceName, StringComparison.OrdinalIgnoreCase)));
+            }
+        }
+
+        /// <summary>The stand-in's self-signed certificate needs CertificateRequest, which Mono lacks.</summary>
+        private sealed class NoCertificate : IApplicationCertificateService
+        {
+            public Task<X509Certificate2> GetApplicationCertificateAsync(CancellationToken ct) => Task.FromResult(new X509Certificate2());
+        }
+
+        private sealed class NoDelay : IDelayService
+        {
+            public Task WaitAsync(TimeSpan time) => Task.CompletedTask;
+
+            public Task WaitAsync(TimeSpan time, CancellationToken ct) => Task.CompletedTask;
+        }
+
+        private sealed class UseHttp : ApplicationSetting<bool>, IUseHttpSetting
+        {
+            public UseHttp() : base(false) { }
+        }
+
+        // The recorder's own chains (configuration, disk encryption, storage, firmware) and the camera's install: not run by this test.
+        private sealed class NotRun : IInstallSequence, INvrConfigurationService, INvrDiskEncryptionService, INvrStorageInstallationService, IWizardFirmwareInstallationService
+        {
+            public Task<IEnumerable<CameraCompanion.SetupWizard.InstallCameras.CameraInstallResult>> SetupSequenceAsync(IEnumerable<InstallCamera> camerasSameSerial, string password,
+                Action<InstallationStatus, InstallCamera> reportStatus)
+                => Task.FromResult(camerasSameSerial.Select(c => new CameraCompanion.SetupWizard.InstallCameras.CameraInstallResult(c, CameraInstallStatus.Ok)));
+            public Task InstallAsync(IReadOnlyList<Device> nvrDevices, CancellationToken ct) => Task.CompletedTask;
+            public Task InstallAsync(Device device, CancellationToken ct) => Task.CompletedTask;
+            public Task<bool> EncryptDiskIfNeededAsync(Device device, string diskPassword, CancellationToken ct) => Task.FromResult(true);
+            public Task<List<WizardCamera>> PrepareNvrStorageAndGetUpdatedCamerasAsync(IEnumerable<WizardCamera> cameras, string password, CancellationToken ct)
+                => Task.FromResult(cameras.ToList());
+            public Task FirmwareUpgradeCamerasAsync(InstallationCameras installationCameras, Action<InstallationStatus, InstallCamera> cameraInstallationStatus, CancellationToken skipDownloadToken)
+                => Task.CompletedTask;
+            public Task FirmwareUpgradeNvrsAsync(IReadOnlyList<CameraCompanion.Devices.Firmware.Nvr.WizardFirmwareUpgradeNvr> nvrs, Action<InstallationStatus, Device> nvrInstallationStatus,
+                IReadOnlyList<WizardCamera> wizardCameras, CancellationToken skipDownloadToken) => Task.CompletedTask;
         }
 
         private sealed class DefaultName : ProductSetting<string>, IDefaultSiteName

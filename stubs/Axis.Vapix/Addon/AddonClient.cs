@@ -1,5 +1,6 @@
 // Stand-in for the maker's Axis.Vapix device API: the add-on client answered by the simulated
-// device. An add-on file is named <id>_<version>.<ext>; it is installed active. Kept as
+// device. An add-on file is a package as an application's (package.conf: APPNAME is the add-on id,
+// APPMAJORVERSION.APPMINORVERSION.APPMICROVERSION its version); it is installed active. Kept as
 // applications of the simulated device.
 namespace Axis.Vapix.Addon
 {
@@ -27,16 +28,25 @@ namespace Axis.Vapix.Addon
         {
             ct.ThrowIfCancellationRequested();
             var simulated = SimulatedDevices.Authorize(device, UserGroup.Admin);
-            if (!File.Exists(filePath))
+            Dictionary<string, string> conf = null;
+            if (File.Exists(filePath))
+            {
+                using (var file = File.OpenRead(filePath))
+                {
+                    conf = Applications.ApplicationClient.ReadPackageConf(file);
+                }
+            }
+
+            if (conf == null || !conf.TryGetValue("APPNAME", out var id))
             {
                 throw new VapixProtocolException($"Add-on file {filePath} could not be read.");
             }
 
-            var parts = Path.GetFileNameWithoutExtension(filePath).Split(new[] { '_' }, 2);
+            var version = string.Join(".", new[] { "APPMAJORVERSION", "APPMINORVERSION", "APPMICROVERSION" }.Select(k => conf.TryGetValue(k, out var v) ? v : "0"));
             lock (simulated.Applications)
             {
-                simulated.Applications.RemoveAll(a => a.Name == parts[0]);
-                simulated.Applications.Add(new SimulatedApplication { Name = parts[0], NiceName = parts[0], Version = parts.Length > 1 ? parts[1] : "0.0.0", Running = true });
+                simulated.Applications.RemoveAll(a => a.Name == id);
+                simulated.Applications.Add(new SimulatedApplication { Name = id, NiceName = id, Version = version, Running = true });
             }
 
             return Task.CompletedTask;

@@ -155,7 +155,7 @@ namespace Axis.Vapix.Applications
         }
 
         /// <summary>The KEY="value" lines of package.conf in a gzip'ed tar, or null when the package holds none.</summary>
-        private static Dictionary<string, string> ReadPackageConf(Stream package)
+        internal static Dictionary<string, string> ReadPackageConf(Stream package)
         {
             try
             {
