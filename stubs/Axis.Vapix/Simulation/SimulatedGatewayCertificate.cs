@@ -14,7 +14,7 @@ namespace Axis.Vapix.Simulation
         internal byte[] GatewayCertificate { get; set; }
     }
 
-    internal static class SimulatedGateway
+    internal static class SimulatedGatewayCertificate
     {
         [SimulatedHttpRoute("/gateway/certificate")]
         private static SimulatedHttpResponse Certificate(SimulatedDevice device, SimulatedHttpRequest request)
