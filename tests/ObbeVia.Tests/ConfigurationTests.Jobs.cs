@@ -167,7 +167,7 @@ namespace ObbeVia.Tests
             try
             {
                 var tokens = new TokenCredentialsService(new SignInTests.TokenSetting(), new StringProtector(), new ClientCredentialsService());
-                tokens.StoreCredentials(await SignInTests.SignInAsync(new OAuthService(), new AxisOAuthEndpointsService(), new ClientCredentialsService()));
+                tokens.StoreCredentials(await SignInTests.SignInAsync(new OAuthService(), SignInTests.Endpoints(), new ClientCredentialsService()));
                 var models = await site.RecorderModelsAsync();
                 var monitored = new MonitoredDevices();
                 monitored.Add(RecorderSerial);
