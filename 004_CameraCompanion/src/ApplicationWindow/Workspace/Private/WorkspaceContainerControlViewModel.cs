@@ -13,7 +13,7 @@ using Common.Help;
 namespace CameraCompanion.ApplicationWindow.Workspace.Private
 {
     /// <summary>
-    /// Holds every registered workspace, shows the first at start, and reports each switch to the
+    /// Holds every registered workspace, the live view first, shows the first at start, and reports each switch to the
     /// time tracker. Help is that of the workspace shown. While configuration protection is on and the site has a
     /// password, switching to the configuration workspace asks for that password first.
     /// </summary>
@@ -34,7 +34,7 @@ namespace CameraCompanion.ApplicationWindow.Workspace.Private
             this.changePasswordService = changePasswordService;
             this.viewService = viewService;
             this.enterPasswordDialogProvider = enterPasswordDialogProvider;
-            Workspaces = workspaces.ToList();
+            Workspaces = workspaces.OrderBy(workspace => !(workspace is LiveView.Private.LiveViewControlViewModel)).ToList();
             CurrentWorkspace = Workspaces.FirstOrDefault();
         }
 

@@ -10,19 +10,25 @@ namespace CameraCompanion.LiveView.Thumbnails.Private
     using Axis.Core.Logging;
     using Axis.UI.UIDispatcher;
 
+    using ApplicationStartup.Services;
+
     using Cameras;
     using Cameras.CollectionChanges;
 
     using CameraCompanion.Common.UI.Scheduling.UI.Scheduling;
 
-    /// <inheritdoc />
+    /// <summary>
+    /// The live view's camera list. Built with the application (an auto-started plugin), so the
+    /// cameras announced when the first session starts are listed before the live view is shown.
+    /// </summary>
     [SingleInstance]
-    internal class LiveCamerasService : LiveView.Private.ILiveCamerasService
+    internal class LiveCamerasService : LiveView.Private.ILiveCamerasService, IAutoStartedPlugin
     {
         private readonly IDispatcherService dispatcherService;
         private readonly Func<Camera, LiveView.Private.ILiveCameraViewModel> liveCameraViewModelProvider;
         private readonly ObservableCollection<LiveView.Private.ILiveCameraViewModel> cameras;
         private readonly ReadOnlyObservableCollection<LiveView.Private.ILiveCameraViewModel> readOnlyCameras;
+        private readonly IDisposable subscription;
 
         public LiveCamerasService(
             IDispatcherService dispatcherService,
@@ -38,13 +44,22 @@ namespace CameraCompanion.LiveView.Thumbnails.Private
 
             // Collection changes are moved onto the provided scheduler before they touch the
             // observable collection, which bound views watch.
-            cameraCollectionChangeNotifier.CameraCollectionChanges
+            this.subscription = cameraCollectionChangeNotifier.CameraCollectionChanges
                 .ObserveOn(schedulerProvider.GetScheduler())
                 .Subscribe(this.OnCameraCollectionChanged);
         }
 
         /// <inheritdoc />
         public ReadOnlyObservableCollection<LiveView.Private.ILiveCameraViewModel> Cameras => this.readOnlyCameras;
+
+        /// <summary>
+        /// Being built is what subscribes to the camera list changes.
+        /// </summary>
+        public void Start()
+        {
+        }
+
+        public void Dispose() => this.subscription.Dispose();
 
         /// <inheritdoc />
         public void StartStreaming()
