@@ -19,7 +19,8 @@ namespace CameraCompanion.Cameras
             SerialNumber = serialNumber;
             Credentials = credentials;
             VideoSourceIndex = videoSourceIndex;
-            Device = new Device(serialNumber, credentials);
+            // The "no camera" of a full-screen cell (EmptyCamera) has no serial number and no device.
+            Device = serialNumber.Length == 0 ? null : new Device(serialNumber, credentials);
         }
 
         public CameraId Id { get; }

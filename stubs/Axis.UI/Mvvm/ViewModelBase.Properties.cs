@@ -6,6 +6,7 @@ namespace Axis.UI.Mvvm
     using System.Collections.Generic;
     using System.ComponentModel;
     using System.Linq.Expressions;
+    using System.Reflection;
     using System.Runtime.CompilerServices;
 
     public abstract partial class ViewModelBase : INotifyPropertyChanged
@@ -26,14 +27,21 @@ namespace Axis.UI.Mvvm
         }
 
         /// <summary>
-        /// The value last set under the name, typed by the property it is read into.
+        /// The value last set under the name, typed by the property it is read into; a value-typed
+        /// property never set reads as its type's default.
         /// </summary>
         protected dynamic Get([CallerMemberName] string propertyName = null)
         {
             lock (values)
             {
-                return values.TryGetValue(propertyName, out var value) ? value : null;
+                if (values.TryGetValue(propertyName, out var value))
+                {
+                    return value;
+                }
             }
+
+            var type = GetType().GetProperty(propertyName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.PropertyType;
+            return type != null && type.IsValueType ? Activator.CreateInstance(type) : null;
         }
 
         /// <summary>

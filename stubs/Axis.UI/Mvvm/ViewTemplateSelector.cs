@@ -1,6 +1,6 @@
 // Stand-in for the maker's Axis.UI MVVM library: a content template selector that shows a view
-// model through the view ViewLocator finds for it (an empty element when it has none), and calls
-// the view model's OnLoaded when that element loads.
+// model through the view ViewLocator finds for it (an empty element when it has none), and, when that
+// element loads, gives the view model its view and calls its OnLoaded.
 namespace Axis.UI.Mvvm
 {
     using System.Windows;
@@ -18,13 +18,28 @@ namespace Axis.UI.Mvvm
             }
 
             var factory = new FrameworkElementFactory(ViewLocator.FindViewType(item) ?? typeof(ContentControl));
-            factory.AddHandler(FrameworkElement.LoadedEvent,
-                new RoutedEventHandler((sender, e) => ViewLocator.NotifyLoaded(((FrameworkElement)sender).DataContext)));
+            factory.AddHandler(FrameworkElement.LoadedEvent, new RoutedEventHandler((sender, e) =>
+            {
+                var element = (FrameworkElement)sender;
+                if (element.DataContext is ViewModelBase viewModel)
+                {
+                    viewModel.View = new ElementView(element);
+                }
+
+                ViewLocator.NotifyLoaded(element.DataContext);
+            }));
             factory.AddHandler(FrameworkElement.UnloadedEvent,
                 new RoutedEventHandler((sender, e) => ViewLocator.NotifyUnloaded(((FrameworkElement)sender).DataContext)));
             var template = new DataTemplate { VisualTree = factory };
             template.Seal();
             return template;
+        }
+
+        private sealed class ElementView : IView
+        {
+            public ElementView(FrameworkElement element) => Element = element;
+
+            public FrameworkElement Element { get; }
         }
     }
 }

@@ -27,6 +27,7 @@ namespace CameraCompanion.LiveView.FullScreen.Private
         private readonly IPreferHigherQualityVideoSetting preferHigherQualityVideoSetting;
         private readonly IDefaultFullScreenSplitSizeSetting splitSizeSetting;
         private readonly LiveView.Private.SplitViewOpenedNotifier splitViewOpenedNotifier;
+        private readonly IMouseCursorHandler mouseCursorHandler;
         private readonly FullScreenWindowCommands fullScreenWindowCommands;
         private readonly SequenceWindowCommands sequenceWindowCommands;
         private uint rows;
@@ -39,7 +40,8 @@ namespace CameraCompanion.LiveView.FullScreen.Private
             IVideoStretchSetting videoStretchSetting,
             IPreferHigherQualityVideoSetting preferHigherQualityVideoSetting,
             IDefaultFullScreenSplitSizeSetting splitSizeSetting,
-            LiveView.Private.SplitViewOpenedNotifier splitViewOpenedNotifier)
+            LiveView.Private.SplitViewOpenedNotifier splitViewOpenedNotifier,
+            IMouseCursorHandler mouseCursorHandler)
         {
             this.splitProvider = splitProvider;
             this.sequenceProvider = sequenceProvider;
@@ -48,6 +50,7 @@ namespace CameraCompanion.LiveView.FullScreen.Private
             this.preferHigherQualityVideoSetting = preferHigherQualityVideoSetting;
             this.splitSizeSetting = splitSizeSetting;
             this.splitViewOpenedNotifier = splitViewOpenedNotifier;
+            this.mouseCursorHandler = mouseCursorHandler;
 
             // The split size comes as the command parameter: the number of rows (and columns).
             var showSplitCommand = new RelayCommand(p => this.ShowSplit(Convert.ToUInt32(p, CultureInfo.InvariantCulture)));
@@ -83,6 +86,14 @@ namespace CameraCompanion.LiveView.FullScreen.Private
         {
             base.OnLoaded();
             this.splitViewOpenedNotifier.NotifySplitViewOpened();
+            // The cursor hides while the mouse rests over the full screen, and shows again once it has closed.
+            this.mouseCursorHandler.StartHideCursorTimer();
+        }
+
+        public override void OnUnloaded()
+        {
+            this.mouseCursorHandler.StopHideCursorTimer();
+            base.OnUnloaded();
         }
 
         private void ShowSplit(uint size)

@@ -26,7 +26,7 @@ namespace CameraCompanion.LiveView.FullScreen.Sequence.Private
         private readonly IViewModeAreaIdentityBuilder viewModeAreaIdentityBuilder;
         private readonly Camera selectedCamera;
 
-        public SequenceItemControlViewModel(SequenceItemParameters parameters, IMouseCursorHandler mouseCursorHandler, Func<VideoControlViewModelParameters, IMainVideoControlViewModel> cameraControlProvider, ICameraService cameraService, IVideoStretchSetting videoStretchSetting, IResolutionFormatLookup resolutionFormat, IOverlayViewModel overlayViewModel, IViewModeAreaIdentityBuilder viewModeAreaIdentityBuilder)
+        public SequenceItemControlViewModel(SequenceItemParameters parameters, IMouseCursorHandler mouseCursorHandler, Func<VideoControlViewModelParameters, IMainVideoControlViewModel> cameraControlProvider, ICameraService cameraService, IVideoStretchSetting videoStretchSetting, IResolutionFormatLookup resolutionFormat, IOverlayViewModel overlayViewModel, IViewModeAreaIdentityBuilder viewModeAreaIdentityBuilder, ToggleOverlayCommand toggleOverlayCommand)
         {
             Parameter.RequiresNotNull(parameters);
 
@@ -42,9 +42,15 @@ namespace CameraCompanion.LiveView.FullScreen.Sequence.Private
             selectedCamera = parameters.Camera;
 
             OverlayViewModel = overlayViewModel;
+            ToggleOverlayCommand = toggleOverlayCommand;
         }
 
         public IOverlayViewModel OverlayViewModel { get => Get(); private set => Set(value); }
+
+        /// <summary>
+        /// Shows or hides the camera name over the video (the stored overlay setting).
+        /// </summary>
+        public System.Windows.Input.ICommand ToggleOverlayCommand { get; }
 
         public int CameraCount => cameraService.Cameras.Count;
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.Linq;
 
 using Axis.Core.Logging;
@@ -117,6 +118,20 @@ namespace CameraCompanion.LiveView.FullScreen.Split.Private
 
         // In the multi-cell layout the joystick is detached from any camera.
         cameraJoystickService.DeactivateJoystickSetCamera();
+      }
+
+      // A camera picked in a cell is kept in this size's layout.
+      foreach (var item in SplitItems.OfType<INotifyPropertyChanged>())
+      {
+        item.PropertyChanged += SaveCameras;
+      }
+    }
+
+    private void SaveCameras(object sender, PropertyChangedEventArgs e)
+    {
+      if (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == nameof(ISplitItemControlViewModel.Camera))
+      {
+        fullScreenSettingsService.SaveSplitConfiguration(SplitItems.Select(item => item.Camera).ToList(), currentRows, currentColumns);
       }
     }
 

@@ -12,6 +12,14 @@ namespace CameraCompanion.LiveView.FullScreen.Split.Private
         }
 
         /// <summary>
+        /// A mouse move shows the cursor again; the cell's command takes the event.
+        /// </summary>
+        private void ForwardMouseMove(object sender, MouseEventArgs e)
+        {
+            (DataContext as SplitItemControlViewModel)?.MouseMoveCommand.Execute(e);
+        }
+
+        /// <summary>
         /// A touch hold or a two-finger tap opens the cell's context menu, anchored on the cell,
         /// since touch gives no right click.
         /// </summary>

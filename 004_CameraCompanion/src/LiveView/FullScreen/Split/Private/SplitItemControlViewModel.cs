@@ -42,13 +42,15 @@ namespace CameraCompanion.LiveView.FullScreen.Split.Private
         private readonly Func<VideoControlViewModelParameters, IMainVideoControlViewModel> videoControlProvider;
         private readonly Func<Camera, ICustomActionMenuItemViewModel> customActionMenuItemViewModelProvider;
         private readonly ICameraJoystickService cameraJoystickService;
-        private readonly IFullScreenSettingsService fullScreenSettingsService;
         private readonly ILiveViewVolumeSetting liveViewVolumeSetting;
+        private readonly ILiveViewMuteSetting liveViewMuteSetting;
+        private readonly IDoorStationCallNotifier doorStationCallNotifier;
         private readonly IVideoStretchSetting videoStretchSetting;
         private readonly IResolutionFormatLookup resolutionFormat;
         private readonly Func<CameraId, IOpenDoorButtonViewModel> openDoorButtonViewModelProvider;
         private readonly IViewModeAreaIdentityBuilder viewModeAreaIdentityBuilder;
         private Point lastMousePosition;
+        private bool isDoorStationCallActive;
 
         public SplitItemControlViewModel(
             SplitItemParameters parameters,
@@ -60,13 +62,15 @@ namespace CameraCompanion.LiveView.FullScreen.Split.Private
             Func<Camera, ICustomActionMenuItemViewModel> customActionMenuItemViewModelProvider,
             ILightControlViewModel lightControlViewModel,
             ICameraJoystickService cameraJoystickService,
-            IFullScreenSettingsService fullScreenSettingsService,
             ILiveViewVolumeSetting liveViewVolumeSetting,
             IVideoStretchSetting videoStretchSetting,
             IResolutionFormatLookup resolutionFormat,
             IOverlayViewModel overlayViewModel,
             Func<CameraId, IOpenDoorButtonViewModel> openDoorButtonViewModelProvider,
-            IViewModeAreaIdentityBuilder viewModeAreaIdentityBuilder)
+            IViewModeAreaIdentityBuilder viewModeAreaIdentityBuilder,
+            ILiveViewMuteSetting liveViewMuteSetting,
+            IDoorStationCallNotifier doorStationCallNotifier,
+            ToggleOverlayCommand toggleOverlayCommand)
         {
             Parameter.RequiresNotNull(parameters);
 
@@ -79,8 +83,10 @@ namespace CameraCompanion.LiveView.FullScreen.Split.Private
             this.OverlayViewModel = overlayViewModel;
             this.LightControlViewModel = lightControlViewModel;
             this.cameraJoystickService = cameraJoystickService;
-            this.fullScreenSettingsService = fullScreenSettingsService;
             this.liveViewVolumeSetting = liveViewVolumeSetting;
+            this.liveViewMuteSetting = liveViewMuteSetting;
+            this.doorStationCallNotifier = doorStationCallNotifier;
+            this.ToggleOverlayCommand = toggleOverlayCommand;
             this.videoStretchSetting = videoStretchSetting;
             this.resolutionFormat = resolutionFormat;
             this.openDoorButtonViewModelProvider = openDoorButtonViewModelProvider;
@@ -116,6 +122,11 @@ namespace CameraCompanion.LiveView.FullScreen.Split.Private
 
         public ICommand MouseMoveCommand { get; }
 
+        /// <summary>
+        /// Shows or hides the camera names over the cells (the stored overlay setting).
+        /// </summary>
+        public ICommand ToggleOverlayCommand { get; }
+
         public IMainVideoControlViewModel VideoControlViewModel
         {
             get { return this.Get<IMainVideoControlViewModel>(); }
@@ -129,21 +140,11 @@ namespace CameraCompanion.LiveView.FullScreen.Split.Private
             get { return this.Get<bool>(); }
             set
             {
-                // This runs on every set, before the value is checked. Opening or closing the menu
-                // flips the hide-cursor timer between running and stopped.
-                this.UpdateMouseCursorState();
+                // An open menu keeps the cursor shown; closing it starts the hide countdown again.
+                this.UpdateMouseCursorState(value);
                 if (value)
                 {
                     this.LightControlViewModel.UpdateCameraAsync(this.Camera).FailOnFaulted();
-                    if (!(this.Camera is EmptyCamera))
-                    {
-                        // Opening the menu on a real camera stores a 1x1 split that holds only
-                        // this camera.
-                        this.fullScreenSettingsService.SaveSplitConfiguration(
-                            new List<Camera> { this.Camera },
-                            1,
-                            1);
-                    }
                 }
             }
         }
@@ -197,6 +198,9 @@ namespace CameraCompanion.LiveView.FullScreen.Split.Private
 
         public override async Task OnLoadedAsync()
         {
+            this.doorStationCallNotifier.FirstCall += this.OnFirstCall;
+            this.doorStationCallNotifier.NoMoreCalls += this.OnNoMoreCalls;
+
             // SelectedCamera may be the EmptyCamera. In that case CreateVideoControlViewModelAsync
             // only clears the PTZ state.
             if (this.SelectedCamera != null)
@@ -214,6 +218,8 @@ namespace CameraCompanion.LiveView.FullScreen.Split.Private
             // The custom action model is disposed on unload, and also each time the camera
             // changes.
             this.CustomActionMenuItemViewModel?.Dispose();
+            this.doorStationCallNotifier.FirstCall -= this.OnFirstCall;
+            this.doorStationCallNotifier.NoMoreCalls -= this.OnNoMoreCalls;
         }
 
         public void StartStreaming()
@@ -268,9 +274,9 @@ namespace CameraCompanion.LiveView.FullScreen.Split.Private
             this.lastMousePosition = mousePosition;
         }
 
-        private void UpdateMouseCursorState()
+        private void UpdateMouseCursorState(bool contextMenuIsOpen)
         {
-            if (this.mouseCursorHandler.IsTimerActive())
+            if (contextMenuIsOpen)
             {
                 this.mouseCursorHandler.StopHideCursorTimer();
             }
@@ -352,10 +358,35 @@ namespace CameraCompanion.LiveView.FullScreen.Split.Private
                 false));
 
             this.VideoControlViewModel.IsStretchingVideo = this.videoStretchSetting.Value;
-            this.VideoControlViewModel.Volume = audioIsMute ? 0 : this.liveViewVolumeSetting.Value;
+            this.UpdateVolume();
 
             // Light control follows the new camera only after the video control has been created.
             await this.LightControlViewModel.UpdateCameraAsync(this.Camera);
+        }
+
+        /// <summary>
+        /// Only a single cell plays audio, at the live view volume, unless the live view is muted
+        /// or a door station call is active.
+        /// </summary>
+        private void UpdateVolume()
+        {
+            if (this.VideoControlViewModel != null)
+            {
+                var isMuted = this.parameters.ActualRows != 1 || this.liveViewMuteSetting.Value || this.isDoorStationCallActive;
+                this.VideoControlViewModel.Volume = isMuted ? 0 : this.liveViewVolumeSetting.Value;
+            }
+        }
+
+        private void OnFirstCall(object sender, EventArgs e)
+        {
+            this.isDoorStationCallActive = true;
+            this.UpdateVolume();
+        }
+
+        private void OnNoMoreCalls(object sender, EventArgs e)
+        {
+            this.isDoorStationCallActive = false;
+            this.UpdateVolume();
         }
 
         private void UpdateCameraSelection(ISelectable selectedCamera)
