@@ -12,6 +12,10 @@ namespace CameraCompanion.LiveView.Private
     using Axis.Core.DependencyInjection;
     using Axis.UI.Mvvm;
 
+    using Cameras;
+
+    using CustomActions;
+
     using DoorStation.Private;
 
     using FullScreen;
@@ -24,12 +28,15 @@ namespace CameraCompanion.LiveView.Private
     using Media.Video;
     using Media.ViewModes;
 
+    using MechanicalPtz;
+
     using Thumbnails;
     using Thumbnails.Private;
 
     /// <summary>
     /// The live view workspace: the thumbnail strip of the site's cameras and, above it, the large
-    /// video of the selected camera, rebuilt whenever the selection changes.
+    /// video of the selected camera, rebuilt whenever the selection changes. The joystick, the PTZ
+    /// presets and the custom actions follow the selected camera.
     /// </summary>
     [SingleInstance]
     internal class LiveViewControlViewModel : ViewModelBase, IWorkspace, IHelpSource
@@ -44,6 +51,8 @@ namespace CameraCompanion.LiveView.Private
         private readonly IViewService viewService;
         private readonly Func<FullScreenWindowViewModel> fullScreenWindowProvider;
         private readonly ILiveCamerasService liveCamerasService;
+        private readonly Func<Camera, ICustomActionMenuItemViewModel> customActionMenuItemViewModelProvider;
+        private readonly Joystick.ICameraJoystickService cameraJoystickService;
         private bool startInFullScreen;
 
         public LiveViewControlViewModel(
@@ -63,7 +72,10 @@ namespace CameraCompanion.LiveView.Private
             Func<Action<int>, ILiveViewVolumeIndicatorViewModel> volumeIndicatorProvider,
             ApplicationStartup.AutoStart.IStartInFullScreenSetting startInFullScreenSetting,
             LogIn.ILogOutService logOutService,
-            TwoWayAudio.TalkButtonViewModel talkButtonViewModel)
+            TwoWayAudio.TalkButtonViewModel talkButtonViewModel,
+            IPtzPresetsControlViewModel ptzPresetsControlViewModel,
+            Func<Camera, ICustomActionMenuItemViewModel> customActionMenuItemViewModelProvider,
+            Joystick.ICameraJoystickService cameraJoystickService)
         {
             this.LiveThumbnailsControlViewModel = liveThumbnailsControlViewModel;
             this.selectedLiveCameraService = selectedLiveCameraService;
@@ -78,12 +90,17 @@ namespace CameraCompanion.LiveView.Private
             this.liveCamerasService = liveCamerasService;
             this.OpenDoorButtonViewModel = openDoorButtonViewModel;
             this.TalkButtonViewModel = talkButtonViewModel;
+            this.PtzPresetsControlViewModel = ptzPresetsControlViewModel;
+            this.customActionMenuItemViewModelProvider = customActionMenuItemViewModelProvider;
+            this.cameraJoystickService = cameraJoystickService;
             // As with the automatic sign-in, only the first workspace after the application started (never after a
             // log-out) opens the full screen.
             this.startInFullScreen = startInFullScreenSetting?.Value == true && logOutService?.HasLoggedOutAtLeastOnce != true;
             this.VolumeIndicatorControlViewModel = volumeIndicatorProvider(this.UpdateVolume);
             this.TakeSnapshotCommand = new RelayCommand(this.TakeSnapshot, () => this.MainVideoControlViewModel != null);
             this.FullScreenCommand = new RelayCommand(() => this.ShowFullScreenAsync().FailOnFaulted());
+            this.NextCameraCommand = new RelayCommand(this.selectedLiveCameraService.SelectNextCamera);
+            this.PreviousCameraCommand = new RelayCommand(this.selectedLiveCameraService.SelectPreviousCamera);
             splitViewOpenedNotifier.SplitViewOpened += (sender, e) => this.SetStreaming(false);
             this.selectedLiveCameraService.CameraSelectionChanged += (sender, e) => this.UpdateMainVideo();
             // A removed camera or the first added one changes what the selection falls back to.
@@ -121,6 +138,24 @@ namespace CameraCompanion.LiveView.Private
 
         public ICommand FullScreenCommand { get; }
 
+        public ICommand NextCameraCommand { get; }
+
+        public ICommand PreviousCameraCommand { get; }
+
+        /// <summary>
+        /// The PTZ presets of the selected camera.
+        /// </summary>
+        public IPtzPresetsControlViewModel PtzPresetsControlViewModel { get; }
+
+        /// <summary>
+        /// The custom actions of the selected camera; null while no camera is selected.
+        /// </summary>
+        public ICustomActionMenuItemViewModel CustomActionMenuItemViewModel
+        {
+            get => this.Get<ICustomActionMenuItemViewModel>();
+            private set => this.Set(value);
+        }
+
         public string TrackName => "Live view";
 
         public HelpId HelpId => HelpId.LiveViewWorkspace;
@@ -145,14 +180,18 @@ namespace CameraCompanion.LiveView.Private
         private void UpdateMainVideo()
         {
             var camera = this.selectedLiveCameraService.SelectedCamera;
-            if (camera == null)
+            if (camera?.Equals(this.MainVideoControlViewModel?.Camera) == true)
             {
-                this.MainVideoControlViewModel = null;
                 return;
             }
 
-            if (camera.Equals(this.MainVideoControlViewModel?.Camera))
+            this.cameraJoystickService.SetCamera(camera);
+            this.PtzPresetsControlViewModel?.UpdatePtzCapabilities(camera);
+            this.CustomActionMenuItemViewModel?.Dispose();
+            this.CustomActionMenuItemViewModel = camera == null ? null : this.customActionMenuItemViewModelProvider(camera);
+            if (camera == null)
             {
+                this.MainVideoControlViewModel = null;
                 return;
             }
 
@@ -180,6 +219,8 @@ namespace CameraCompanion.LiveView.Private
         {
             await this.viewService.ShowAsync<FullScreenWindow>(this, this.fullScreenWindowProvider());
             this.SetStreaming(true);
+            // A single full-screen cell took the joystick.
+            this.cameraJoystickService.SetCamera(this.MainVideoControlViewModel?.Camera);
         }
 
         private void SetStreaming(bool isStreaming)
