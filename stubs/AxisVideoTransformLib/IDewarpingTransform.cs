@@ -25,8 +25,8 @@ namespace AxisVideoTransformLib
         /// <summary>Three lens coefficients relative to the native image height.</summary>
         double[] LensProfile { set; }
 
-        /// <summary>A <see cref="AxisVideoTransformLib.ViewType"/> value.</summary>
-        int ViewType { get; }
+        /// <summary>A <see cref="AxisVideoTransformLib.ViewType"/> value: the view the transform renders.</summary>
+        int ViewType { get; set; }
 
         void SetPTZPosition(double pan, double tilt, double fieldOfView, bool relative);
     }
