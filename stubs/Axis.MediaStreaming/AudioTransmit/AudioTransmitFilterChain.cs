@@ -1,7 +1,8 @@
 // Stand-in for the maker's Axis.MediaStreaming library: the audio-transmit filter chain (microphone capture -> encoder ->
 // RTSP session set up as Input over SDES/TCP to the device's speaker). No microphone is captured and nothing is sent:
 // the session is set up with the simulated device at the address (contact, credentials, a duplex mode that takes audio),
-// reports started and then runs until cancelled, as a transmission does while the user talks.
+// reports started and then runs until cancelled, as a transmission does while the user talks (answering a door station's
+// call while it lasts).
 namespace Axis.MediaStreaming.AudioTransmit
 {
     using System;
@@ -43,7 +44,17 @@ namespace Axis.MediaStreaming.AudioTransmit
             }
 
             startedAction?.Invoke();
-            await Task.Delay(Timeout.Infinite, ct).ConfigureAwait(false);
+
+            // Talking to a ringing door station answers its call; stopping hangs up.
+            device.Answer();
+            try
+            {
+                await Task.Delay(Timeout.Infinite, ct).ConfigureAwait(false);
+            }
+            finally
+            {
+                device.HangUp();
+            }
         }
     }
 }

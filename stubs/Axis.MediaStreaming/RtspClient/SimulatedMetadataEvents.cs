@@ -1,6 +1,6 @@
 // Stand-in for the maker's Axis.MediaStreaming library: the event side of a simulated camera. Whoever simulates a
-// device (the Axis.Vapix stand-in, a test) publishes event documents for its address; every open metadata stream to
-// that address delivers them in order.
+// device (the Axis.Vapix stand-in, whose devices send the events of their state changes, or a test) publishes event
+// documents for its address; every open metadata stream to that address delivers them in order.
 namespace Axis.MediaStreaming.RtspClient
 {
     using System;
@@ -11,6 +11,11 @@ namespace Axis.MediaStreaming.RtspClient
     {
         private static readonly object SyncRoot = new object();
         private static readonly List<Subscription> Subscriptions = new List<Subscription>();
+
+        static SimulatedMetadataEvents()
+        {
+            Axis.Vapix.Simulation.SimulatedDevice.EventSent += (device, document) => Publish(device.Address, document);
+        }
 
         /// <summary>Hands the event document to every open metadata stream of the address; returns how many took it.</summary>
         public static int Publish(string address, string eventDocument)

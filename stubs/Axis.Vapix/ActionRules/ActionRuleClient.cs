@@ -137,10 +137,20 @@ namespace Axis.Vapix.ActionRules
 
         public Task ChangeVirtualInputStateAsync(VapixDevice device, uint virtualPort, bool state, CancellationToken ct)
         {
-            var rules = SimulatedActionRules.Of(SimulatedDevices.Authorize(device, UserGroup.Operator));
+            var simulated = SimulatedDevices.Authorize(device, UserGroup.Operator);
+            var rules = SimulatedActionRules.Of(simulated);
+            bool changed;
             lock (rules.Sync)
             {
+                rules.VirtualInputs.TryGetValue(virtualPort, out var old);
+                changed = old != state;
                 rules.VirtualInputs[virtualPort] = state;
+            }
+
+            // The device announces the input's new state.
+            if (changed)
+            {
+                simulated.SendEvent("tns1:Device/tnsaxis:IO/VirtualInput", "port", virtualPort.ToString(System.Globalization.CultureInfo.InvariantCulture), "active", state ? "1" : "0");
             }
 
             return Task.CompletedTask;

@@ -1,5 +1,5 @@
 // Stand-in for the maker's Axis.Vapix light control API on the simulated devices. A device has a light when its
-// parameter Properties.LightControl.LightControl2 is "yes"; the state is kept in LightControl.L0.Enabled and
+// parameter Properties.LightControl.LightControl is "yes"; the state is kept in LightControl.L0.Enabled and
 // LightControl.L0.Intensity (percent).
 namespace Axis.Vapix.LightControl
 {
@@ -32,7 +32,7 @@ namespace Axis.Vapix.LightControl
         {
             ct.ThrowIfCancellationRequested();
             var simulated = SimulatedDevices.Authorize(device, required);
-            if (!string.Equals(simulated.GetParameter("Properties.LightControl.LightControl2"), "yes", StringComparison.OrdinalIgnoreCase))
+            if (!string.Equals(simulated.GetParameter("Properties.LightControl.LightControl"), "yes", StringComparison.OrdinalIgnoreCase))
             {
                 throw new VapixProtocolException($"{device} has no light control.");
             }

@@ -1,5 +1,5 @@
 // Stand-in for the devices' own network announcement (mDNS/Bonjour, 224.0.0.251:5353): answers the
-// program's Bonjour queries for "_axis-video._tcp.local" (cameras) and "_axis-nvr._tcp.local"
+// program's Bonjour queries for "_axis-video._tcp.local" (cameras, door stations) and "_axis-nvr._tcp.local"
 // (recorders) with one reply per simulated device (name, serial number as "macaddress=", HTTP port,
 // address), sent to the asking socket only. Started with the container (Autofac IStartable) or by a test.
 namespace Axis.Vapix.Simulation
@@ -78,9 +78,9 @@ namespace Axis.Vapix.Simulation
                 return new byte[0][];
             }
 
-            var productType = service == CameraService ? "Camera" : "Recorder";
+            // Cameras and door stations announce video; recorders announce the recorder service.
             return SimulatedDevices.All
-                .Where(d => string.Equals(d.ProductType, productType, StringComparison.OrdinalIgnoreCase))
+                .Where(d => string.Equals(d.ProductType, "Recorder", StringComparison.OrdinalIgnoreCase) == (service == RecorderService))
                 .Where(d => IPAddress.TryParse(d.Address, out var a) && a.AddressFamily == AddressFamily.InterNetwork)
                 .Select(d => Reply(d, service))
                 .ToList();
