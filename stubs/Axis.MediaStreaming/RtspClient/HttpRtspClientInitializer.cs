@@ -1,7 +1,9 @@
 // Stand-in for the maker's Axis.MediaStreaming library: attaches the RTSP-over-HTTP client to a filter thread.
-// No camera is contacted: the client is a simulated media source that makes the frames the session URL asks for
-// (video=0, audio=1, videocodec=x, event=on, fps=N, resolution=WxH; Range start/stop for recordings) and hands on the
-// metadata events published for the camera's address through SimulatedMetadataEvents. Like a real stream, a media
+// The client reaches the simulated device at the connection's address with its credentials (no such device: a contact
+// error; refused credentials: an unauthorized error), then is a media source that makes the frames the session URL asks
+// for (video=0, audio=1, videocodec=x, event=on, fps=N, resolution=WxH, and a streamprofile=name of the device, whose
+// parameters the URL's own override; the device's largest resolution when none is named; Range start/stop for
+// recordings), or hands on the metadata events of the device (SimulatedMetadataEvents). Like a real stream, a media
 // stream begins with a MediaType frame naming its media (one ASCII line each, e.g. "video/H264", "audio/AAC"); open-ended
 // streams (live, playback), whose chains hand the video info to the view, then send a VideoInfo frame; a recording
 // span read to its end (export, frame by frame) carries only the media type and the media.
@@ -10,11 +12,15 @@ namespace Axis.MediaStreaming.RtspClient
     using System;
     using System.Collections.Specialized;
     using System.Globalization;
+    using System.Linq;
     using System.Text;
     using System.Threading;
     using System.Web;
     using Axis.MediaStreaming.Protocols.Rtsp;
+    using Axis.MediaStreaming.RtspClient.HttpConnection;
     using Axis.MediaStreaming.ServerClientConnection;
+    using Axis.Vapix;
+    using Axis.Vapix.Simulation;
 
     public static class HttpRtspClientInitializer
     {
@@ -28,16 +34,17 @@ namespace Axis.MediaStreaming.RtspClient
             var query = HttpUtility.ParseQueryString(configuration.SessionParameters.SessionUrl.Query);
             filterThread.Source = ct =>
             {
+                var device = Connect(configuration.HttpConnectionConfiguration);
                 output.Start();
                 try
                 {
                     if (query["event"] == "on")
                     {
-                        RunMetadata(configuration.HttpConnectionConfiguration.Uri.Host, output, ct);
+                        RunMetadata(device.Address, output, ct);
                     }
                     else
                     {
-                        RunMedia(query, configuration, output, ct);
+                        RunMedia(WithStreamProfile(query, device), device, configuration, output, ct);
                     }
                 }
                 finally
@@ -45,6 +52,42 @@ namespace Axis.MediaStreaming.RtspClient
                     output.Stop();
                 }
             };
+        }
+
+        private static SimulatedDevice Connect(HttpConnectionConfiguration connection)
+        {
+            try
+            {
+                return SimulatedDevices.Authorize(new VapixDevice(connection.Uri.Host, connection.Uri.Port, connection.Credentials));
+            }
+            catch (Axis.Vapix.NoContactException e)
+            {
+                throw new ContactException($"No contact with {connection.Uri.Authority}.", e);
+            }
+            catch (VapixException e)
+            {
+                throw new UnauthorizedMediaAccessException($"{connection.Uri.Authority} refused the media session: {e.Message}");
+            }
+        }
+
+        /// <summary>The stream profile's parameters under those of the URL; a profile the device lacks is refused.</summary>
+        private static NameValueCollection WithStreamProfile(NameValueCollection query, SimulatedDevice device)
+        {
+            var name = query["streamprofile"];
+            if (name == null)
+            {
+                return query;
+            }
+
+            var profile = device.GetParameter($"StreamProfile.{name}.Parameters")
+                ?? throw new MediaException($"{device.Address} has no stream profile {name}.");
+            var parameters = HttpUtility.ParseQueryString(profile);
+            foreach (var key in query.AllKeys.Where(k => k != null))
+            {
+                parameters[key] = query[key];
+            }
+
+            return parameters;
         }
 
         private static void RunMetadata(string address, IWriteFilter<MediaFrame> output, CancellationToken ct)
@@ -58,14 +101,14 @@ namespace Axis.MediaStreaming.RtspClient
             }
         }
 
-        private static void RunMedia(NameValueCollection query, HttpRtspClientConfiguration configuration, IWriteFilter<MediaFrame> output, CancellationToken ct)
+        private static void RunMedia(NameValueCollection query, SimulatedDevice device, HttpRtspClientConfiguration configuration, IWriteFilter<MediaFrame> output, CancellationToken ct)
         {
             var hasVideo = query["video"] != "0";
             var hasAudio = query["audio"] == "1";
             var fps = double.TryParse(query["fps"], NumberStyles.Float, CultureInfo.InvariantCulture, out var asked) && asked > 0
                 ? asked
                 : configuration.DefaultFrameRate;
-            var frameSize = FrameSize(query["resolution"]);
+            var frameSize = FrameSize(query["resolution"] ?? device.GetParameter("Properties.Image.Resolution")?.Split(',')[0]);
 
             var range = configuration.SessionParameters.RangeHeaderValue;
             var rangeHeader = range == null ? null : RangeHeader.Parse(range);
@@ -113,7 +156,7 @@ namespace Axis.MediaStreaming.RtspClient
             }
         }
 
-        /// <summary>A compressed frame is taken as 1/20 of the raw 8-bit picture; 640x480 without a resolution.</summary>
+        /// <summary>A compressed frame is taken as 1/20 of the raw 8-bit picture; 640x480 for a device without images.</summary>
         private static int FrameSize(string resolution)
         {
             var parts = (resolution ?? "640x480").Split('x');
