@@ -24,7 +24,8 @@ public partial class LiveViewTests
         notifier.FirstCall += (s, e) => events.Add("first call");
         notifier.NoMoreCalls += (s, e) => events.Add("no more calls");
         var camera = new Camera(CameraId.NewId(), "Door", "ACCC8E000077", new NetworkCredential("root", "pass"), 0);
-        var window = new DoorStationWindowViewModel(camera, ringer, notifier, new CallStateMediator(new WindowService()), id => null);
+        var window = new DoorStationWindowViewModel(camera, ringer, notifier, new CallStateMediator(new WindowService()), id => null,
+            p => MainVideo(p), new CameraCompanion.Media.ViewModes.Private.ViewModeAreaIdentityBuilder(), null, Setting(new CameraCompanion.Settings.DoorStationVolume()), Setting(new CameraCompanion.Settings.DoorStationMute()));
 
         window.OnLoaded();
         Assert.Contains(window, ringer.Ringing);

@@ -105,7 +105,7 @@ public partial class LiveViewTests
             new CameraStatusControlViewModel(Streaming), null, null, null, display, Status(), null, null, null, null, null), areas), changes);
         var selected = new SelectedLiveCameraService(live);
         var workspace = new LiveViewControlViewModel(new LiveThumbnailsControlViewModel(display, selected, live), selected, p => MainVideo(p), areas, Setting(new LiveViewVolume()),
-            Setting(new LiveViewMute()), Setting(new VideoStretchSetting()), null, null, null, live, notifier, null, volume, null, null, null);
+            Setting(new LiveViewMute()), Setting(new VideoStretchSetting()), null, null, null, live, notifier, null, volume, null, null, null, null, c => null, Joystick());
         changes.Changes.OnNext(new CameraCollectionChangeNotification(CameraCollectionChangeAction.Added, new[] { new Camera(CameraId.NewId(), "Gate", Serial, new NetworkCredential("root", "secret"), 0) }));
         return (workspace, live);
     }
@@ -131,7 +131,7 @@ public partial class LiveViewTests
         Assert.All(videos, v => Assert.Equal(ActualState.None, v.ActualState));
 
         var window = new FullScreenWindowViewModel(p => null, p => null, new FullScreenSettingsService(new SiteCameras { Cameras = new Camera[0] }, Setting(new FullScreenSplitSetting()), Setting(new DefaultFullScreenSplitSizeSetting())),
-            Setting(new VideoStretchSetting()), Setting(new PreferHigherQualityVideo()), Setting(new DefaultFullScreenSplitSizeSetting()), notifier);
+            Setting(new VideoStretchSetting()), Setting(new PreferHigherQualityVideo()), Setting(new DefaultFullScreenSplitSizeSetting()), notifier, new Cursor());
         window.OnLoaded();
 
         Assert.All(videos, v => Assert.Equal((ActualState.Stopped, null), (v.ActualState, v.ConnectionUrl)));
@@ -141,11 +141,12 @@ public partial class LiveViewTests
     public async Task CameraLightIsTurnedOnAtTheSetLevelAndOffAgain()
     {
         // The light menu's view model holds WPF visibility and does not load here; this is the service it calls.
+        // The simulated M3106-L (127.0.0.11) has a light, under the parameter the capabilities parser reads.
         SimulatedDevices.Reset();
-        var device = SimulatedDevices.TryFindBySerialNumber(Serial);
-        device.SetParameter("Properties.LightControl.LightControl2", "yes");
-        var light = new LightControlService(new LightControlClient(), new WithLight(), Converter(Serial, "127.0.0.13"));
-        var gate = new Camera(CameraId.NewId(), "Gate", Serial, new NetworkCredential("root", "secret"), 0);
+        var device = SimulatedDevices.TryFindBySerialNumber("ACCC8E000011");
+        Assert.Equal("yes", device.GetParameter(Axis.Vapix.Parameters.Properties.LightControl.LightControl_));
+        var light = new LightControlService(new LightControlClient(), new WithLight(), Converter("ACCC8E000011", "127.0.0.11"));
+        var gate = new Camera(CameraId.NewId(), "Door", "ACCC8E000011", new NetworkCredential("root", "pass"), 0);
 
         Assert.True(await light.GetLightExistsAsync(gate) && !await new DoorStationService(new SingleView()).IsDoorStationAsync(gate.Device));
         await light.TurnLightOnAsync(gate, 60, CancellationToken.None);
@@ -170,11 +171,16 @@ public partial class LiveViewTests
         var action = menu.CustomActionViewModels.Single();
 
         // Triggering an unlimited action turns its virtual input on (as its command does; the command needs WPF); the device's event then shows it checked.
-        Assert.True(await service.TriggerCustomActionAsync(gate.Device, 5, action.CustomActionType, action.PortState));
-        var rules = SimulatedActionRules.Of(SimulatedDevices.TryFindBySerialNumber(Serial));
-        Assert.Equal(("Record gate", true, false), (action.Name, rules.VirtualInputs[5], action.IsChecked));
-        inputs.Publish(Serial, 5, PortState.Active);
-        Assert.True(action.IsChecked);
+        using (var stop = new CancellationTokenSource())
+        {
+            var streaming = await MetadataAsync(Serial, "127.0.0.13", gate.Credentials, stop.Token, new VirtualInputEventProcessor(inputs));
+            Assert.True(await service.TriggerCustomActionAsync(gate.Device, 5, action.CustomActionType, action.PortState));
+            Assert.Equal(("Record gate", true), (action.Name, SimulatedActionRules.Of(SimulatedDevices.TryFindBySerialNumber(Serial)).VirtualInputs[5]));
+            await WaitUntil(() => action.IsChecked);
+            stop.Cancel();
+            await streaming;
+        }
+
         SimulatedDevices.Reset();
     }
 }

@@ -77,7 +77,7 @@ public partial class LiveViewTests
         var volume = Setting(new LiveViewVolume());
         volume.Value = 40;
         var workspace = new LiveViewControlViewModel(new LiveThumbnailsControlViewModel(display, selected, live), selected, p => MainVideo(p), areas, volume,
-            Setting(new LiveViewMute()), Setting(new VideoStretchSetting()), new SnapshotFileNamer(new FileSystemOperations(), new Common.SystemServices.TimeSource(), directory), null, null, live, new SplitViewOpenedNotifier(), null, a => null, null, null, null);
+            Setting(new LiveViewMute()), Setting(new VideoStretchSetting()), new SnapshotFileNamer(new FileSystemOperations(), new Common.SystemServices.TimeSource(), directory), null, null, live, new SplitViewOpenedNotifier(), null, a => null, null, null, null, null, c => null, Joystick());
         var gate = new Camera(CameraId.NewId(), "Gate", Serial, new NetworkCredential("root", "secret"), 0);
         var yard = new Camera(CameraId.NewId(), "Yard", "ACCC8E000012", new NetworkCredential("root", "pass"), 0);
         Assert.Null(workspace.MainVideoControlViewModel);
@@ -163,7 +163,7 @@ public partial class LiveViewTests
         var joystick = new CameraJoystickService(new TestJoystick(), new CameraPtzMoveSender(Ptz(), new PanTiltZoom()), new CameraPtzPresetSender(Ptz()));
         var window = new FullScreenWindowViewModel(
             p => new SplitControlViewModel(p, item => new Cell { Camera = item.InitialCamera, Commands = item.Commands }, settings, joystick, quality),
-            p => new SequenceControlViewModel(p, null, settings, quality, null), settings, stretch, quality, size, new SplitViewOpenedNotifier());
+            p => new SequenceControlViewModel(p, null, settings, quality, null), settings, stretch, quality, size, new SplitViewOpenedNotifier(), new Cursor());
 
         // Two cameras and no stored size: a 2 x 2 split with the cameras first and two empty cells.
         var split = (SplitControlViewModel)window.Content;

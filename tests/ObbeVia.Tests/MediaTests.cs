@@ -33,10 +33,11 @@ using TargetWriter = CameraCompanion.Media.Streaming.Private.TargetWriter;
 
 public class MediaTests
 {
-    private static HttpRtspClientConfiguration Configuration(string query, string address = "127.0.0.1") =>
+    /// <summary>A session with the simulated P3245-LVE.</summary>
+    private static HttpRtspClientConfiguration Configuration(string query) =>
         new HttpRtspClientConfiguration(
             new RtspClientSessionParameters(new Uri("rtsp://127.0.0.1/axis-media/media.amp?" + query), "tests"),
-            new HttpConnectionConfiguration(new Uri($"http://{address}:80/axis-media/media.amp"), null, TimeSpan.FromSeconds(5), TimeSpan.FromSeconds(5), "tests"),
+            new HttpConnectionConfiguration(new Uri("http://127.0.0.12:80/axis-media/media.amp"), new System.Net.NetworkCredential("root", "pass"), TimeSpan.FromSeconds(5), TimeSpan.FromSeconds(5), "tests"),
             ClockDriftSettings.Inactive, 2500, null);
 
     [Fact]
@@ -131,17 +132,17 @@ public class MediaTests
         {
             // The metadata stream of the simulated camera at this address, as FilterThreadCreator sets it up.
             var thread = new ByteFilterThread(ThreadPriority.AboveNormal, 8192);
-            HttpRtspClientInitializer.InitializeHttpRtspClient(thread, receiver, Configuration("video=0&audio=0&event=on", "192.0.2.7"));
+            HttpRtspClientInitializer.InitializeHttpRtspClient(thread, receiver, Configuration("video=0&audio=0&event=on"));
             var stopped = new ManualResetEventSlim();
             thread.Stopped += (s, e) => stopped.Set();
             var started = new ManualResetEventSlim();
             thread.Started += (s, e) => started.Set();
             thread.Start();
             started.Wait(5000);
-            SpinWait.SpinUntil(() => SimulatedMetadataEvents.Publish("192.0.2.7", Event("tnsaxis:Storage/Recording", "", "recording", "1")) == 1, 5000);
-            SimulatedMetadataEvents.Publish("192.0.2.7", Event("tnsaxis:Storage/Disruption", "disk_id=SD_DISK", "disruption", "1"));
-            SimulatedMetadataEvents.Publish("192.0.2.7", Event("tns1:Device/tnsaxis:IO/VirtualInput", "port=3", "active", "1"));
-            SimulatedMetadataEvents.Publish("192.0.2.7", Event("tns1:Device/Trigger/Relay", "RelayToken=1", "LogicalState", "inactive"));
+            SpinWait.SpinUntil(() => SimulatedMetadataEvents.Publish("127.0.0.12", Event("tnsaxis:Storage/Recording", "", "recording", "1")) == 1, 5000);
+            SimulatedMetadataEvents.Publish("127.0.0.12", Event("tnsaxis:Storage/Disruption", "disk_id=SD_DISK", "disruption", "1"));
+            SimulatedMetadataEvents.Publish("127.0.0.12", Event("tns1:Device/tnsaxis:IO/VirtualInput", "port=3", "active", "1"));
+            SimulatedMetadataEvents.Publish("127.0.0.12", Event("tns1:Device/Trigger/Relay", "RelayToken=1", "LogicalState", "inactive"));
             SpinWait.SpinUntil(() => seen.Count == 4, 5000);
             thread.Interrupt();
             Assert.True(stopped.Wait(5000));

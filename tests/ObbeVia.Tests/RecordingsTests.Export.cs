@@ -69,8 +69,8 @@ namespace ObbeVia.Tests
             Assert.Contains("video/H264", text);
             Assert.Contains("Axis/CameraName=Door", text);
             Assert.Contains("Signed=True", text);
-            // 30 frames per second of 640x480/20 bytes each.
-            Assert.InRange(bytes.Length, 60 * 15360, 61 * 15360 + 4096);
+            // 30 frames per second of 1920x1080/20 bytes each (the camera records at its largest resolution).
+            Assert.InRange(bytes.Length, 60 * 103680, 61 * 103680 + 4096);
             Assert.InRange(progress.Last(), 0.95, 1.0); // media time from the first to the last frame
         }
 
@@ -88,7 +88,7 @@ namespace ObbeVia.Tests
             // File names are made unique without their extensions; the MP4 file is unsigned and has no attributes.
             var mp4 = Assert.Single(Directory.GetFiles(folder, "*.mp4"));
             Assert.Equal(Path.GetFileNameWithoutExtension(Assert.Single(Directory.GetFiles(folder, "*.asf"))) + " (1)", Path.GetFileNameWithoutExtension(mp4));
-            Assert.InRange(new FileInfo(mp4).Length, 30 * 15360, 31 * 15360 + 1024);
+            Assert.InRange(new FileInfo(mp4).Length, 30 * 103680, 31 * 103680 + 1024);
             Assert.EndsWith("Signed=False", Encoding.ASCII.GetString(System.IO.File.ReadAllBytes(mp4)));
         }
 

@@ -1,0 +1,125 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Threading;
+using System.Threading.Tasks;
+using Axis.MediaStreaming;
+using Axis.Vapix;
+using Axis.Vapix.Param;
+using Axis.Vapix.Simulation;
+using CameraCompanion.Cameras;
+using CameraCompanion.Common.Net.Private;
+using CameraCompanion.Devices.DeviceConnection;
+using CameraCompanion.Devices.DeviceConnection.Private;
+using CameraCompanion.Devices.IOPorts;
+using CameraCompanion.Devices.IOPorts.Private;
+using CameraCompanion.LiveView.DoorStation;
+using CameraCompanion.LiveView.DoorStation.Private;
+using CameraCompanion.LiveView.Private.AudioTransmission;
+using CameraCompanion.Media.Audio.Transmit;
+using CameraCompanion.Media.Streaming;
+using CameraCompanion.Media.ViewModes.Private;
+using CameraCompanion.Metadata.CallStateNotification.Private;
+using CameraCompanion.Metadata.DoorEvent.Private;
+using CameraCompanion.Metadata.Private;
+using CameraCompanion.SecurityMode;
+using CameraCompanion.Settings;
+using Common.Net;
+using Xunit;
+
+public partial class LiveViewTests
+{
+    /// <summary>Opens the call window as the view service does (the window is WPF): its view model, loaded.</summary>
+    private class CallWindows : IDoorStationWindowService
+    {
+        public Func<DoorStationWindowViewModel> Window { get; set; }
+        public DoorStationWindowViewModel Shown { get; private set; }
+
+        public void ShowDoorStationWindow(string serialNumber)
+        {
+            Shown = Window();
+            Shown.OnLoaded();
+        }
+    }
+
+    /// <summary>
+    /// The device's metadata stream as the metadata service opens it, its events handed to the processors; open once the
+    /// returned task completes, until the token is cancelled.
+    /// </summary>
+    private static async Task<Task> MetadataAsync(string serial, string address, NetworkCredential credentials, CancellationToken ct, params IMetaDataEventProcessor[] processors)
+    {
+        var connections = new DeviceConnectionInfoCache();
+        connections.AddOrUpdate(new DeviceConnectionInfo(serial, address, new SecurityModeInfo(80, 443, SecurityModePolicies.Http)));
+        var connectionInfo = new ConnectionInfoProvider(connections, new DeviceConnectionInfoConverter(null, null, null));
+        var metadata = new FilterThreadCreator(new UserAgentConfiguration(new ProductVersion()), s => new MetadataReceiver(s, new MetadataEventParser(), processors),
+            connectionInfo, new TunnelAddressHandler(), new RtspUrlBuilder(connections, connectionInfo, new TunnelAddressHandler(), null), new HttpsCertificateValidationService(null, null));
+        var streaming = new FilterChainRunner(await metadata.CreateFilterThreadAsync(new CameraCompanion.Devices.Device(serial, credentials))).ExecuteAsync(ct);
+        await WaitUntil(() => Axis.MediaStreaming.RtspClient.SimulatedMetadataEvents.Publish(address, "<MetadataStream/>") == 1);
+        return streaming;
+    }
+
+    private class DoorCameras : TalkCameras, ICameraService
+    {
+        public new CameraCompanion.Devices.Device TryGetDevice(string serialNumber) => Cameras.FirstOrDefault(c => c.SerialNumber == serialNumber)?.Device;
+    }
+
+    [Fact]
+    public async Task DoorCallRingsAnsweringTalksAndTheUnlockOpensTheSimulatedDoor()
+    {
+        // The simulated door station (127.0.0.17) reports its call and its door relay on its metadata stream.
+        SimulatedDevices.Reset();
+        SimulatedHttpResponder.EnsureStarted();
+        const string serial = "ACCC8E000017";
+        var door = SimulatedDevices.TryFindBySerialNumber(serial);
+        var camera = new Camera(CameraId.NewId(), "Front door", serial, new NetworkCredential("root", "pass"), 0);
+        var cameras = new DoorCameras { Cameras = new[] { camera } };
+        var connections = new DeviceConnectionInfoCache();
+        connections.AddOrUpdate(new DeviceConnectionInfo(serial, "127.0.0.17", new SecurityModeInfo(80, 443, SecurityModePolicies.Http)));
+        var ports = new IOPortCache(new IOPortParamParser(new PulseTimeValueParser()), null);
+        ports.InitializeCachedValue(serial);
+        ports.UpdateCachedValue(serial, await new ParamClient().GetParametersAsync(new VapixDevice("127.0.0.17", 80, camera.Credentials), UserGroup.Viewer, ports.RequestParameters.ToList(), CancellationToken.None));
+
+        var ringer = new Ringer();
+        var calls = new DoorStationCallNotifier();
+        var windows = new CallWindows();
+        var callStates = new CallStateMediator(windows);
+        var runner = new AudioTransmitFilterChainRunner(Setting(new AudioTransmitDigestTimeout()));
+        windows.Window = () => new DoorStationWindowViewModel(camera, ringer, calls, callStates, id => null, p => MainVideo(p), new ViewModeAreaIdentityBuilder(),
+            new AudioTransmissionProvider(cameras, connections, (info, credentials) => new AudioTransmission(info, credentials, runner)), Setting(new DoorStationVolume()), Setting(new DoorStationMute()));
+        var doorEvents = new DoorEventMediator();
+        var seen = new List<object>();
+        using (callStates.CallStateChanged.Subscribe(n => seen.Add(n.NewCallState)))
+        using (doorEvents.DoorEventChanged.Subscribe(n => seen.Add(n.State)))
+        using (var stop = new CancellationTokenSource())
+        {
+            var streaming = await MetadataAsync(serial, "127.0.0.17", camera.Credentials, stop.Token, new CallEventProcessor(callStates), new DoorEventProcessor(doorEvents));
+
+            // A visitor rings: the call window opens ringing, with the door station's video.
+            door.Ring();
+            await WaitUntil(() => windows.Shown != null);
+            var window = windows.Shown;
+            Assert.Contains(window, ringer.Ringing);
+            Assert.Equal(camera, window.VideoControlViewModel.Camera);
+
+            // Answering talks to the door station, which takes the call.
+            window.AnswerCommand.Execute(null);
+            await WaitUntil(() => seen.Contains(CallState.OngoingCall));
+            Assert.Empty(ringer.Ringing);
+
+            // The unlock (what the window's unlock button runs; its command needs WPF) opens the door for its pulse time.
+            var doorControl = new DoorControlService(new DoorStationPortFinder(ports),
+                new BasicAuthenticationWebTaskClient(new BasicAuthenticationHttpTaskClient(new UserAgentConfiguration(new ProductVersion()))), connections, cameras, doorEvents);
+            Assert.True(await doorControl.OpenDoorAsync(serial));
+            Assert.Equal((1, false), (door.OutputActivations[2], door.IsOutputActive(2)));
+
+            // Closing the window hangs up.
+            window.OnUnloaded();
+            await WaitUntil(() => seen.Contains(CallState.NoCall));
+            stop.Cancel();
+            await streaming;
+        }
+
+        Assert.Equal(new object[] { CallState.IncomingCall, CallState.OngoingCall, PortState.Active, PortState.Inactive, CallState.NoCall }, seen);
+    }
+}
