@@ -26,7 +26,7 @@ using Xunit;
 
 namespace ObbeVia.Tests
 {
-    public class SitesStoreTests
+    public partial class SitesStoreTests
     {
         [Fact]
         public async Task CreatedSites_AreStoredInTheSettingsFiles_AndReadBackAfterARestart()
@@ -80,12 +80,16 @@ namespace ObbeVia.Tests
             var upgrade = new SettingsUpgradeService();
             var version = new SettingsVersion();
             var path = new Value(folder);
+            ApplicationSiteSettingsRepository siteRepository = null;
             var service = new SettingsService(
                 new ApplicationSettingsRepository(new ApplicationSettingsFileHandler(path, new Value("ApplicationSettings.xml")), serializer, upgrade, version),
                 new UserSettingsRepository(new UserSettingsFileHandler(path, new Value("UserSettings.xml")), serializer, upgrade, version),
                 new Lazy<IUserSiteSettingsRepository>(() => new UserSiteSettingsRepository(new UserSiteSettingsFileHandler(path, new Value("UserSiteSettings.xml")), serializer, upgrade, version, currentSite)),
-                new Lazy<IApplicationSiteSettingsRepository>(() => new ApplicationSiteSettingsRepository(new ApplicationSiteSettingsFileHandler(path, new Value("ApplicationSiteSettings.xml")), serializer, upgrade, version, currentSite)));
+                new Lazy<IApplicationSiteSettingsRepository>(() => siteRepository));
             currentSite.SetSettingsService(service);
+
+            // The (single) site repository, taken directly at the start, before a site exists (as CamerasFromOtherSitesService does).
+            siteRepository = new ApplicationSiteSettingsRepository(new ApplicationSiteSettingsFileHandler(path, new Value("ApplicationSiteSettings.xml")), serializer, upgrade, version, currentSite);
             return service;
         }
 

@@ -42,18 +42,12 @@ namespace Common.Settings.Private
             Parameter.RequiresNotNull(setting, nameof(setting));
             GetRepository(setting).WriteSetting(GetName(setting), value);
 
-            // Switching site switches the group that site settings are kept in.
+            // Switching site switches the group that site settings are kept in, also for whoever
+            // took the (single) repository directly.
             if (setting is ICurrentSettingsGroupSetting && value is ISettingsGroup group)
             {
-                if (userSiteSettingsRepository.IsValueCreated)
-                {
-                    userSiteSettingsRepository.Value.SetSettingsGroup(group.Id, group.Name);
-                }
-
-                if (applicationSiteSettingsRepository.IsValueCreated)
-                {
-                    applicationSiteSettingsRepository.Value.SetSettingsGroup(group.Id, group.Name);
-                }
+                userSiteSettingsRepository.Value.SetSettingsGroup(group.Id, group.Name);
+                applicationSiteSettingsRepository.Value.SetSettingsGroup(group.Id, group.Name);
             }
         }
 
