@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
@@ -85,6 +86,18 @@ namespace CameraCompanion.SetupWizard
         protected void SetPages(IEnumerable<IWizardPage> wizardPages)
         {
             pages = wizardPages.ToList();
+            foreach (var page in pages.OfType<INotifyPropertyChanged>())
+            {
+                // The shown page's own changes (its input, its work ending) refresh the navigation buttons.
+                page.PropertyChanged += (sender, e) =>
+                {
+                    if (sender == CurrentWizardPage)
+                    {
+                        OnPropertiesChanged(() => CanNavigateToNext, () => CanNavigateToPrevious, () => CanCancel);
+                    }
+                };
+            }
+
             if (pages.Any())
             {
                 ShowPage(0, WizardDirection.Next);
