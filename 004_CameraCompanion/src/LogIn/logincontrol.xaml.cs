@@ -39,6 +39,14 @@ namespace CameraCompanion.LogIn
 		}
 
 		/// <summary>
+		/// A password box does not bind its password: the typed password is handed to the view model here.
+		/// </summary>
+		private void OnPasswordChanged(object sender, RoutedEventArgs e)
+		{
+			((ILogInControlViewModel)this.DataContext).Password = this.PasswordBox.Password;
+		}
+
+		/// <summary>
 		/// Selecting all on focus lets a retyped password replace the old one.
 		/// </summary>
 		private void PasswordBoxGotFocus(object sender, RoutedEventArgs e)

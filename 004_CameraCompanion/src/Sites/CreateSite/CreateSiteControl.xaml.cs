@@ -1,5 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Input;
 
 namespace CameraCompanion.Sites.CreateSite
@@ -21,6 +22,17 @@ namespace CameraCompanion.Sites.CreateSite
             // Focus and select the suggested name on load so typing replaces it at once.
             Keyboard.Focus(this.SiteNameTextBox);
             this.SiteNameTextBox.SelectAll();
+        }
+
+        // A password box does not bind its password: the typed passwords are handed to the view model here.
+        private void OnPasswordChanged(object sender, RoutedEventArgs e)
+        {
+            ((ICreateSiteControlViewModel)this.DataContext).Password = ((PasswordBox)sender).Password;
+        }
+
+        private void OnConfirmPasswordChanged(object sender, RoutedEventArgs e)
+        {
+            ((ICreateSiteControlViewModel)this.DataContext).ConfirmPassword = ((PasswordBox)sender).Password;
         }
     }
 }
