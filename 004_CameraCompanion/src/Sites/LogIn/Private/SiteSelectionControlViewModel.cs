@@ -45,6 +45,11 @@ namespace CameraCompanion.Sites.LogIn.Private
 
         public Visibility SiteComboBoxVisibility => Sites.Count > 1 ? Visibility.Visible : Visibility.Collapsed;
 
+        /// <summary>
+        /// The list is filled each time the log-in page shows the picker.
+        /// </summary>
+        public override Task OnLoadedAsync() => RefreshSitesFromServiceAsync();
+
         public Task RefreshSitesFromServiceAsync()
         {
             Sites.Clear();
