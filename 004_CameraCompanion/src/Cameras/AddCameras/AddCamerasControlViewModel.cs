@@ -199,12 +199,11 @@ namespace CameraCompanion.Cameras.AddCameras
             }
 
             // Cancel the running search only when navigation actually proceeds. If the user
-            // answers No, discovery keeps running on this page.
-            if (proceed && searchCts != null)
+            // answers No, discovery keeps running on this page. The search disposes and clears
+            // its token source itself when it ends (maybe at once, inside Cancel).
+            if (proceed)
             {
-                searchCts.Cancel();
-                searchCts.Dispose();
-                searchCts = null;
+                searchCts?.Cancel();
             }
 
             return proceed;
