@@ -1,5 +1,6 @@
 // Stand-in for the maker's Axis.Vapix device API: the first-time setup parameters of a simulated
-// device (web interface setup and the device's own setup wizard, not yet done when seeded; name servers from DHCP).
+// device (web interface setup and the device's own setup wizard, not yet done when seeded; name servers from DHCP;
+// plain HTTP for every user group).
 namespace Axis.Vapix.Simulation
 {
     public partial class SimulatedDevice
@@ -14,6 +15,11 @@ namespace Axis.Vapix.Simulation
             SetDefault("Network.Resolver.NameServer2", "");
             SetDefault("Network.DNSServer1", "");
             SetDefault("Network.DNSServer2", "");
+            // Every user group reaches the device over plain HTTP until the program sets up HTTPS.
+            foreach (var group in new[] { "admin", "operator", "viewer" })
+            {
+                SetDefault("System.BoaGroupPolicy." + group, "http");
+            }
         }
     }
 }

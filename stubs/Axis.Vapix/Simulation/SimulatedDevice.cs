@@ -140,6 +140,8 @@ namespace Axis.Vapix.Simulation
             SetDefault("Network.eth0.IPAddress", Address);
             SetDefault("Network.HTTP.Port", HttpPort.ToString());
             SetDefault("Network.HTTPS.Port", HttpsPort.ToString());
+            SetDefault("System.BoaPort", HttpPort.ToString());
+            SetDefault("HTTPS.Port", HttpsPort.ToString());
             SeedSetupParameters();
             SeedParameters = new Dictionary<string, string>(Parameters);
             SeedUsers = Users.Select(u => new SimulatedUser { Name = u.Name, Password = u.Password, Group = u.Group }).ToList();
