@@ -1,5 +1,6 @@
 // Stand-in for the maker's Axis.Vapix device API: the simulated devices of this machine, kept in
-// memory and seeded from SimulatedDevices.json beside this assembly. Every client of the stand-in
+// memory and seeded from SimulatedDevices.json beside this assembly (accounts and parameters from the
+// state file of the program's former run, when there is one). Every client of the stand-in
 // reaches its device through here: an unknown address is no contact, wrong credentials are refused.
 namespace Axis.Vapix.Simulation
 {
@@ -27,7 +28,27 @@ namespace Axis.Vapix.Simulation
             }
         }
 
-        /// <summary>Throws the data away, so the next call reads the data file again.</summary>
+        /// <summary>
+        /// The file the devices' accounts and parameters are kept in across starts of the program (set at its start,
+        /// see SimulatedDevicesState); null, as in tests unless one sets it, keeps them in memory only.
+        /// </summary>
+        public static string StateFile { get; set; }
+
+        /// <summary>Writes the devices' accounts and parameters to <see cref="StateFile"/>, when set.</summary>
+        public static void SaveState()
+        {
+            lock (Sync)
+            {
+                if (StateFile != null && devices != null)
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(StateFile)));
+                    File.WriteAllText(StateFile, JsonConvert.SerializeObject(
+                        devices.Select(d => new SimulatedDevice { SerialNumber = d.SerialNumber, Users = d.Users, Parameters = d.Parameters }), Formatting.Indented));
+                }
+            }
+        }
+
+        /// <summary>Throws the data away, so the next call reads the data file (and the state file) again.</summary>
         public static void Reset()
         {
             lock (Sync)
@@ -106,9 +127,19 @@ namespace Axis.Vapix.Simulation
             var loaded = File.Exists(path)
                 ? JsonConvert.DeserializeObject<List<SimulatedDevice>>(File.ReadAllText(path)) ?? new List<SimulatedDevice>()
                 : new List<SimulatedDevice>();
+            // The state a former run left wins over the seed; the seed stays what a factory default goes back to.
+            var saved = StateFile != null && File.Exists(StateFile)
+                ? JsonConvert.DeserializeObject<List<SimulatedDevice>>(File.ReadAllText(StateFile)) ?? new List<SimulatedDevice>()
+                : new List<SimulatedDevice>();
             foreach (var device in loaded)
             {
                 device.Seed();
+                var state = saved.FirstOrDefault(d => d.SerialNumber == device.SerialNumber);
+                if (state != null)
+                {
+                    device.Users = state.Users;
+                    device.Parameters = state.Parameters;
+                }
             }
 
             return loaded;
