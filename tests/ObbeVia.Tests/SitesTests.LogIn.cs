@@ -305,7 +305,7 @@ namespace ObbeVia.Tests
     using CameraCompanion.Wrappers.Vapix.Nvr.Poe.Private;
 
     /// <summary>The configuration sheet data of a site with one simulated camera and the simulated recorder.</summary>
-    public class SitesConfigurationSheetTests
+    public partial class SitesConfigurationSheetTests
     {
         private readonly Dictionary<object, object> stored = new Dictionary<object, object>();
 
@@ -313,6 +313,23 @@ namespace ObbeVia.Tests
         public async Task ConfigurationSheet_ReadsTheSiteCameraAndRecorderFromTheDevices()
         {
             SimulatedDevices.Reset();
+            var (sheets, _, _) = SiteSheets();
+            var data = await sheets.GetConfigurationDataAsync(CancellationToken.None);
+
+            var camera = Assert.Single(data.CameraConfigurations);
+            Assert.Equal((ConfigurationStatus.Ok, "ACCC8E000011"), (camera.Status, camera.Camera.SerialNumber));
+            Assert.False(string.IsNullOrEmpty(camera.GeneralData.ModelName));
+            Assert.NotNull(camera.SnapshotStream);
+            var recorder = Assert.Single(data.NvrConfigurations);
+            Assert.Equal("127.0.0.19", recorder.Address);
+            Assert.NotNull(recorder.DataRetrievalTimestamp);
+            Assert.NotEmpty(recorder.PortStatusList);
+            SimulatedDevices.Reset();
+        }
+
+        /// <summary>The program's configuration sheet of the current site "Shop": the camera "Door" (127.0.0.11) and the recorder (127.0.0.19).</summary>
+        private (ConfigurationSheetService, ConnectSiteService, CameraService) SiteSheets()
+        {
             var passwords = new PasswordService(In(new SitePassword()), new StringProtector());
             var admin = In(new CameraAdminUserName());
             stored[admin] = "root";
@@ -355,19 +372,7 @@ namespace ObbeVia.Tests
             sites.AddNewCurrentSite("Shop");
             var sheets = new ConfigurationSheetService(cameras, cameraSheets, recorderSheets, new SheetComposerService(new PdfCreatorService(), new ImageFileService()), nvrs,
                 new ConfigurationSheetBuilder(sites, new VersionInfo(), new CameraConfigurationSheetBuilder(connections), new NvrConfigurationSheetBuilder(connections)));
-            var data = await sheets.GetConfigurationDataAsync(CancellationToken.None);
-
-            // The PDF is built from this data by ConfigurationSheetBuilder, whose logo is a WPF pack resource (not under Mono);
-            // SitesTests.SheetComposer_WritesAPdfForTheSiteCameras writes the PDF itself.
-            var camera = Assert.Single(data.CameraConfigurations);
-            Assert.Equal((ConfigurationStatus.Ok, "ACCC8E000011"), (camera.Status, camera.Camera.SerialNumber));
-            Assert.False(string.IsNullOrEmpty(camera.GeneralData.ModelName));
-            Assert.NotNull(camera.SnapshotStream);
-            var recorder = Assert.Single(data.NvrConfigurations);
-            Assert.Equal("127.0.0.19", recorder.Address);
-            Assert.NotNull(recorder.DataRetrievalTimestamp);
-            Assert.NotEmpty(recorder.PortStatusList);
-            SimulatedDevices.Reset();
+            return (sheets, sites, cameras);
         }
 
         private T In<T>(T setting) where T : ISetting
