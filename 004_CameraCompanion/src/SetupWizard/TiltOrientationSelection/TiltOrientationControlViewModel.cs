@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -160,6 +161,12 @@ namespace CameraCompanion.SetupWizard.TiltOrientationSelection
             foreach (var device in unsetDevices)
             {
                 var tiltOrientationDevice = this.deviceViewModelProvider(device);
+                if (tiltOrientationDevice is INotifyPropertyChanged choice)
+                {
+                    // A device's choice decides whether the page can be left.
+                    choice.PropertyChanged += (sender, e) => this.OnPropertyChanged(nameof(this.CanNavigateToNext));
+                }
+
                 this.Devices.Add(tiltOrientationDevice);
             }
 
