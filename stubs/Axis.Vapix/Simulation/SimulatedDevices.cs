@@ -43,7 +43,7 @@ namespace Axis.Vapix.Simulation
                 {
                     Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(StateFile)));
                     File.WriteAllText(StateFile, JsonConvert.SerializeObject(
-                        devices.Select(d => new SimulatedDevice { SerialNumber = d.SerialNumber, Users = d.Users, Parameters = d.Parameters }), Formatting.Indented));
+                        devices.Select(d => new { d.SerialNumber, d.Users, d.Parameters }), Formatting.Indented));
                 }
             }
         }
