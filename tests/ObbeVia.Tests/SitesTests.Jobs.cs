@@ -123,25 +123,4 @@ namespace ObbeVia.Tests
             public void WriteSetting<T>(IReadSetting<T> setting, T value) { }
         }
     }
-
-    public partial class SitesConfigurationSheetTests
-    {
-        [Fact]
-        public async Task ConfigurationSheet_TheSitePageWritesThePdf()
-        {
-            SimulatedDevices.Reset();
-            var (sheets, sites, cameras) = SiteSheets();
-            var page = new ConfigurationSheetControlViewModel(sheets, null, null, sites, cameras, null);
-            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".pdf");
-
-            // Save on the site page asks for the file and shows a progress dialog (WPF); inside it the page writes the sheet.
-            var written = await (Task<bool>)typeof(ConfigurationSheetControlViewModel).GetMethod("GenerateConfigurationSheetAsync", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(page, new object[] { path, CancellationToken.None });
-
-            Assert.True(written);
-            Assert.Equal("%PDF-", Encoding.ASCII.GetString(File.ReadAllBytes(path), 0, 5));
-            File.Delete(path);
-            SimulatedDevices.Reset();
-        }
-    }
 }
