@@ -53,6 +53,7 @@ namespace ObbeVia.Tests
         public async Task ASpanOfARecordingIsExportedToAFileHoldingItsFrames()
         {
             SimulatedDevices.Reset();
+            RecordingHistory.Motion("127.0.0.11");
             var clip = await ClipAsync(2);
             var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
             var progress = new List<double>();
@@ -78,6 +79,7 @@ namespace ObbeVia.Tests
         public async Task AnotherExportOfTheSameSpanGoesToANewFileInTheChosenFormat()
         {
             SimulatedDevices.Reset();
+            RecordingHistory.Motion("127.0.0.11");
             var clip = await ClipAsync(1);
             var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
             var export = new Dictionary<Camera, IList<RecordingClip>> { [Cam] = new[] { clip } };
@@ -96,6 +98,7 @@ namespace ObbeVia.Tests
         public async Task ACanceledExportWritesNoFile()
         {
             SimulatedDevices.Reset();
+            RecordingHistory.Motion("127.0.0.11");
             var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
 
             var result = await Service().ExportRecordingsAsync(new Dictionary<Camera, IList<RecordingClip>> { [Cam] = new[] { await ClipAsync(1) } },

@@ -44,6 +44,7 @@ namespace ObbeVia.Tests
         public async Task TheFramesOfARecordingSpanComeAsJpegPicturesInTimeOrder()
         {
             SimulatedDevices.Reset();
+            RecordingHistory.Motion("127.0.0.11");
             var recording = (await new RecordingClient().ListRecordingsAsync(new VapixDevice("127.0.0.11", 80, Cam.Credentials), new SearchOptions(), default)).First();
             var start = recording.StartTime.Value.AddSeconds(10);
             var progress = new List<double>();

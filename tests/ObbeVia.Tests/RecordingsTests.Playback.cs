@@ -46,6 +46,7 @@ namespace ObbeVia.Tests
         public RecordingsPlaybackTests()
         {
             SimulatedDevices.Reset();
+            RecordingHistory.Motion("127.0.0.11");
             PlaybackService service = null;
             service = new PlaybackService(new ScheduleService(aggregator, search, new Lazy<IPlaybackService>(() => service)), clock);
             playback = service;
@@ -122,13 +123,13 @@ namespace ObbeVia.Tests
         public async Task TheTimelineDrawsTheClipsInsideTheShownIntervalOnePixelAMinute()
         {
             var clips = await SearchYesterdayAsync();
-            var shown = new DateTimeInterval(clips[0].ClipStartTime.AddMinutes(1), clips[1].ClipStopTime);
+            var shown = new DateTimeInterval(clips[1].ClipStartTime.AddSeconds(30), clips[2].ClipStopTime);
 
             var drawn = new GeometryCalculator().CalculateGeometryData(clips, shown, shown.Duration.TotalMinutes, 20).ToList();
 
             Assert.Equal(2, drawn.Count);
-            Assert.Equal((0, clips[0].ClipLength.TotalMinutes - 1, 20), (drawn[0].Rectangle.X, drawn[0].Rectangle.Width, drawn[0].Rectangle.Height));
-            Assert.Equal((clips[1].ClipStartTime - shown.Start).TotalMinutes, drawn[1].Rectangle.X, 6);
+            Assert.Equal((0, clips[1].ClipLength.TotalMinutes - 0.5, 20), (drawn[0].Rectangle.X, drawn[0].Rectangle.Width, drawn[0].Rectangle.Height));
+            Assert.Equal((clips[2].ClipStartTime - shown.Start).TotalMinutes, drawn[1].Rectangle.X, 6);
             Assert.Equal(RecordingCategory.Continuous, drawn[1].Category);
         }
 

@@ -76,9 +76,10 @@ namespace ObbeVia.Tests
         private static DateTimeInterval Yesterday => new DateTimeInterval(DateTime.UtcNow.Date.AddDays(-1), DateTime.UtcNow.Date);
 
         [Fact]
-        public async Task ASearchFindsEachCamerasContinuousRecordingsOfTheDay()
+        public async Task ASearchFindsEachCamerasRecordingsOfTheDay()
         {
             SimulatedDevices.Reset();
+            RecordingHistory.Motion("127.0.0.11");
             var door = AddCamera("ACCC8E000011", "127.0.0.11");
             var listed = (await new RecordingClient().ListRecordingsAsync(new Axis.Vapix.VapixDevice("127.0.0.11", 80, Root), new SearchOptions(startTime: Yesterday.Start, endTime: Yesterday.End), CancellationToken.None)).ToList();
 
@@ -86,7 +87,7 @@ namespace ObbeVia.Tests
 
             Assert.Equal(SearchResultType.Ok, result.ResultType);
             Assert.Equal(listed.Select(r => r.RecordingId), result.FoundRecordings.Select(r => r.RecordingId));
-            Assert.All(result.FoundRecordings, r => Assert.Equal((RecordingCategory.Continuous, 25f), (r.RecordingCategory, (float)Math.Round(r.FrameRate))));
+            Assert.All(result.FoundRecordings, r => Assert.Equal((RecordingCategory.Motion, 25f), (r.RecordingCategory, (float)Math.Round(r.FrameRate))));
         }
 
         [Fact]
@@ -98,6 +99,7 @@ namespace ObbeVia.Tests
             var refused = AddCamera("ACCC8E000011", "127.0.0.11");
             var gone = AddCamera("ACCC8E000099", "127.0.0.99");
             var fine = AddCamera("ACCC8E000012", "127.0.0.12");
+            RecordingHistory.Motion("127.0.0.12");
 
             var results = await SearchAsync(Service(), Yesterday);
 

@@ -169,6 +169,7 @@ namespace ObbeVia.Tests
         public async Task OneDaysRecordingsOfACameraAreScheduledOntoTheTimeline()
         {
             SimulatedDevices.Reset();
+            RecordingHistory.Motion("127.0.0.11");
             var day = DateTime.UtcNow.Date.AddDays(-1);
             var interval = new DateTimeInterval(day, day.AddDays(1));
             var recordings = await ListedAsync(interval);
@@ -184,7 +185,7 @@ namespace ObbeVia.Tests
             var schedule = aggregator.TryGetSchedule(cameraId);
             var covered = schedule.TimelineClips.Sum(c => c.ClipLength.Ticks);
             Assert.Equal(recordings.Sum(r => (Math.Min(r.StopTime.Ticks, interval.End.Ticks) - Math.Max(r.StartTime.Ticks, interval.Start.Ticks))), covered);
-            Assert.True(schedule.IsPositionWithinAnyRecording(recordings[0].StartTime.AddSeconds(1)));
+            Assert.True(schedule.IsPositionWithinAnyRecording(recordings[1].StartTime.AddSeconds(1)));
         }
 
         private static async Task<List<Recording>> ListedAsync(DateTimeInterval interval)
@@ -207,6 +208,7 @@ namespace ObbeVia.Tests
         public async Task ASearchIsHandedToTheSchedulesAndPlayedOnTheClockRecordingByRecording()
         {
             SimulatedDevices.Reset();
+            RecordingHistory.Motion("127.0.0.11");
             var day = DateTime.UtcNow.Date.AddDays(-1);
             var clock = new ClockService();
             var search = new DaySearch();
@@ -239,11 +241,13 @@ namespace ObbeVia.Tests
         public async Task AnExportSpanTakesTheClipsRecordedWithinItOnceTheSearchIsDone()
         {
             SimulatedDevices.Reset();
+            RecordingHistory.Motion("127.0.0.11");
             var day = DateTime.UtcNow.Date.AddDays(-1);
             var search = new DaySearch();
             var aggregator = new ScheduleAggregator(new RecordingScheduler(new RecordingClipComparer()), clips => new Schedule(clips));
-            var export = new RecordingClipService(search, aggregator);
+            // In the program's order: the playback's schedule service subscribes to the search first.
             new ScheduleService(aggregator, search, new Lazy<IPlaybackService>(() => null));
+            var export = new RecordingClipService(search, aggregator);
             var completed = new TaskCompletionSource<bool>();
             aggregator.SearchStatusUpdated += (s, e) => { if (e.SearchStatus == SearchStatus.Completed) completed.TrySetResult(true); };
 

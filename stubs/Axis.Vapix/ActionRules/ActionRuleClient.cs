@@ -1,5 +1,6 @@
 // Stand-in for the maker's Axis.Vapix.ActionRules API: keeps the rules and schedules in the simulated
-// device's state. Reading needs an operator account, writing an admin account.
+// device's state (a recording rule records from when it is added until it is removed, SimulatedRecordings).
+// Reading needs an operator account, writing an admin account.
 namespace Axis.Vapix.ActionRules
 {
     using System;
@@ -12,13 +13,15 @@ namespace Axis.Vapix.ActionRules
     using Axis.Vapix.ActionRules.Actions.V2;
     using Axis.Vapix.ActionRules.Events;
     using Axis.Vapix.ActionRules.Schedules;
+    using Axis.Vapix.Recordings;
     using Axis.Vapix.Simulation;
 
     public class ActionRuleClient : IActionRuleClient
     {
         public Task AddActionRuleAsync(VapixDevice device, ActionRule actionRule, CancellationToken ct)
         {
-            var state = SimulatedActionRules.Of(SimulatedDevices.Authorize(device, UserGroup.Admin));
+            var simulated = SimulatedDevices.Authorize(device, UserGroup.Admin);
+            var state = SimulatedActionRules.Of(simulated);
             lock (state.Sync)
             {
                 if (actionRule.Action == null)
@@ -34,6 +37,7 @@ namespace Axis.Vapix.ActionRules
 
                 actionRule.Id = (state.NextId++).ToString(CultureInfo.InvariantCulture);
                 state.Rules.Add(actionRule);
+                SimulatedRecordings.RuleAdded(simulated, actionRule, simulated.UtcNow);
             }
 
             return Task.CompletedTask;
@@ -41,7 +45,8 @@ namespace Axis.Vapix.ActionRules
 
         public Task RemoveActionRuleAsync(VapixDevice device, ActionRule actionRule, CancellationToken ct)
         {
-            var state = SimulatedActionRules.Of(SimulatedDevices.Authorize(device, UserGroup.Admin));
+            var simulated = SimulatedDevices.Authorize(device, UserGroup.Admin);
+            var state = SimulatedActionRules.Of(simulated);
             lock (state.Sync)
             {
                 var stored = state.Rules.FirstOrDefault(r => actionRule.Id != null ? r.Id == actionRule.Id : r.Name == actionRule.Name);
@@ -51,6 +56,7 @@ namespace Axis.Vapix.ActionRules
                 }
 
                 state.Rules.Remove(stored);
+                SimulatedRecordings.RuleRemoved(simulated, stored, simulated.UtcNow);
             }
 
             return Task.CompletedTask;

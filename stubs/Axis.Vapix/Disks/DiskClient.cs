@@ -28,6 +28,8 @@ namespace Axis.Vapix.Disks
             disk.FileSystem = fileSystem;
             disk.FreeSize = disk.TotalSize;
             disk.Status = DiskStatus.Mounted;
+            var simulated = SimulatedDevices.Authorize(device);
+            Recordings.SimulatedRecordings.DiskFormatted(simulated, diskId, simulated.UtcNow);
             return Task.CompletedTask;
         }
 
