@@ -90,7 +90,7 @@ namespace Axis.MediaStreaming
         Task ExecuteAsync(CancellationToken ct);
     }
 
-    /// <summary>Starts the thread and completes when it stops; an error of the thread is thrown from ExecuteAsync.</summary>
+    /// <summary>Starts the thread and completes when it stops; an error of the thread is thrown from ExecuteAsync, and a cancelled run ends in OperationCanceledException.</summary>
     public class FilterChainRunner : IFilterChainRunner
     {
         private readonly IFilterThread filterThread;
@@ -122,6 +122,7 @@ namespace Axis.MediaStreaming
                 filterThread.Stopped -= onStopped;
             }
 
+            ct.ThrowIfCancellationRequested();
             if (error != null)
             {
                 throw error as MediaException ?? new MediaException("The filter chain failed.", error);

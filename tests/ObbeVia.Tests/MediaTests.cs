@@ -87,7 +87,7 @@ public class MediaTests
                 Assert.Equal(MajorFormat.Video, ReadFrameFormat(stream));
 
                 stop.Cancel();
-                await await served.Task;
+                await Assert.ThrowsAsync<OperationCanceledException>(async () => await await served.Task);
                 Assert.Equal(MajorFormat.Generic, ReadFrameFormat(stream, skipTo: MajorFormat.Generic));
             }
         }

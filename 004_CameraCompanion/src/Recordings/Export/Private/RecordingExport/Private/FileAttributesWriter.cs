@@ -33,9 +33,10 @@ namespace CameraCompanion.Recordings.Export.Private.RecordingExport.Private
 
         public void WriteAttributes(IAxisAttributeStore attributeStore, Camera camera, AsfFileAttributes fileAttributes)
         {
-            // Orientation and the fisheye flag are written only when the orientation is known, so
-            // the flag is never written as false.
-            if (fileAttributes.TiltOrientation != Devices.TiltOrientations.TiltOrientation.Unknown)
+            // Orientation and the fisheye flag are written only for a fisheye (a known mount;
+            // NotApplicable is an ordinary camera), so the flag is never written as false.
+            if (fileAttributes.TiltOrientation != Devices.TiltOrientations.TiltOrientation.Unknown &&
+                fileAttributes.TiltOrientation != Devices.TiltOrientations.TiltOrientation.NotApplicable)
             {
                 attributeStore.Set(AxisTiltOrientation, (uint)AmcTiltOrientationConverter.Convert(fileAttributes.TiltOrientation));
                 attributeStore.Set(AxisIsFisheye, true);
