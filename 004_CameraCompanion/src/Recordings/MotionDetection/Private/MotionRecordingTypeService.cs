@@ -66,7 +66,8 @@ namespace CameraCompanion.Recordings.MotionDetection.Private
       // Multi-port and multi-view flags are passed separately, together with the video source
       // index, so the parser can match the rule belonging to this camera's channel.
       var motionActionRule = await this.recordActionRuleParser.ParseMotionActionRuleAsync(camera.Device.SerialNumber, actionRules, camera.VideoSourceIndex, deviceInfo.IsMultiplePortDevice, deviceInfo.IsMultipleViewDevice);
-      return motionActionRule.RecordingType;
+      // A camera without a motion rule yet has no type from its events.
+      return motionActionRule?.RecordingType ?? RecordingType.None;
     }
 
     private async Task<RecordingType> GetMotionRecordingTypeFromInstalledApplicationsAsync(Camera camera, CancellationToken ct)

@@ -78,10 +78,11 @@ namespace CameraCompanion.Recordings.MotionDetection.Private
         }
 
         /// <summary>
-        /// Picks the highest supported version, VMD4 over VMD3, and falls back to VMD2. A failed
-        /// VMD2 install is only logged and still reported as success, so a camera without newer
-        /// support is not blocked from being added; a failed VMD3 or VMD4 install returns false
-        /// with the message.
+        /// Picks the highest supported version, VMD4 over VMD3, and falls back to VMD2. A VMD2
+        /// install the camera fails is only logged and still reported as success, so a camera
+        /// without newer support is not blocked from being added; a failed VMD3 or VMD4 install,
+        /// or any install on a camera that refuses the credentials or cannot be reached, returns
+        /// false with the message.
         /// </summary>
         public async Task<(bool isOk, string errorMessage)> InstallLatestSupportedVmdAsync(Device device, Devices.Cache.DeviceCapabilities deviceCapabilities, CancellationToken ct)
         {
@@ -96,7 +97,7 @@ namespace CameraCompanion.Recordings.MotionDetection.Private
             if (installationResult != CameraApplicationStatus.Ok)
             {
                 string message = FormattableString.Invariant($"Failed to install latest {type} on: {device}");
-                if (type != RecordingType.Vmd2)
+                if (type != RecordingType.Vmd2 || installationResult == CameraApplicationStatus.InvalidCredentials || installationResult == CameraApplicationStatus.NoContact)
                 {
                     return (false, message);
                 }
