@@ -1,9 +1,12 @@
+using System.Windows;
 using System.Windows.Controls;
+using Axis.UI.Mvvm;
 
 namespace CameraCompanion.Recordings.Private
 {
     /// <summary>
-    /// Interaction logic for PlaybackVideoControl.xaml: the video element of the played recording.
+    /// Interaction logic for PlaybackVideoControl.xaml: the video element of the played recording;
+    /// its view model streams while the element is loaded.
     /// </summary>
     internal partial class PlaybackVideoControl : UserControl
     {
@@ -11,5 +14,9 @@ namespace CameraCompanion.Recordings.Private
         {
             InitializeComponent();
         }
+
+        private void PlaybackVideoControlLoaded(object sender, RoutedEventArgs e) => ViewLocator.NotifyLoaded(DataContext);
+
+        private void PlaybackVideoControlUnloaded(object sender, RoutedEventArgs e) => ViewLocator.NotifyUnloaded(DataContext);
     }
 }
