@@ -96,6 +96,20 @@ namespace CameraCompanion.Recordings
 			descriptor.RemoveValueChanged(MainPlaybackControl.PlaybackContentControl, ContentChanged);
 		}
 
+		/// <summary>
+		/// A part shown with its view model as DataContext loads that view model, as the views the
+		/// template selector finds do.
+		/// </summary>
+		private void PartLoaded(object sender, RoutedEventArgs e)
+		{
+			Axis.UI.Mvvm.ViewLocator.NotifyLoaded(((FrameworkElement) sender).DataContext);
+		}
+
+		private void PartUnloaded(object sender, RoutedEventArgs e)
+		{
+			Axis.UI.Mvvm.ViewLocator.NotifyUnloaded(((FrameworkElement) sender).DataContext);
+		}
+
 		private void SystemGesture(object sender, StylusSystemGestureEventArgs e)
 		{
 			// Press-and-hold or a two-finger tap opens the context menu, placed on the playback

@@ -26,6 +26,8 @@ namespace CameraCompanion.Recordings.Timeline
         public TimelineControl()
         {
             this.InitializeComponent();
+            // A drag of the position thumb tells the view model, which then moves playback along.
+            this.SetBinding(IsMouseDownProperty, new System.Windows.Data.Binding(nameof(IsMouseDown)) { Mode = System.Windows.Data.BindingMode.OneWayToSource });
         }
 
         public static readonly DependencyProperty IsMouseDownProperty = DependencyProperty.Register(nameof(IsMouseDown), typeof(bool), typeof(TimelineControl));
@@ -39,6 +41,11 @@ namespace CameraCompanion.Recordings.Timeline
         private void DragStarted(object sender, System.Windows.Controls.Primitives.DragStartedEventArgs e)
         {
             this.IsMouseDown = true;
+        }
+
+        private void DragDelta(object sender, System.Windows.Controls.Primitives.DragDeltaEventArgs e)
+        {
+            this.ScrollBehavior.PerformTimelineClick(System.Windows.Controls.Canvas.GetLeft(this.PositionThumb) + e.HorizontalChange);
         }
 
         private void DragCompleted(object sender, System.Windows.Controls.Primitives.DragCompletedEventArgs e)

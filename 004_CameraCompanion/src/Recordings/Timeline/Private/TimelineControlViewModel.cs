@@ -132,6 +132,8 @@ namespace CameraCompanion.Recordings.Timeline.Private
                     // capped at one day. For example, a 1500 px timeline gives 15/1500 = 0.01
                     // days, about 14.4 minutes; any width below 15 px gives the full day.
                     this.ExportViewModel.MarkerWidth = TimeSpan.FromDays(Math.Min(ExportMarkerSpacing / value, 1));
+                    // The export markers are placed over the same width as the timeline image.
+                    this.ExportViewModel.TimelineWidthInPixels = value;
                 }
             }
         }

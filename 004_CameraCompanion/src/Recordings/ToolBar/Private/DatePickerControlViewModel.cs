@@ -57,9 +57,8 @@ namespace CameraCompanion.Recordings.ToolBar.Private
 
 		public bool IsNextDaySelectable
 		{
-			// Compares a local date against today converted to UTC. Stepping forward is allowed
-			// only while CurrentDate is before that instant.
-			get { return CurrentDate < DateTime.Today.ToUniversalTime(); }
+			// Both are local dates: stepping forward is allowed only up to today.
+			get { return CurrentDate < DateTime.Today; }
 		}
 
 		public string DateString
