@@ -4,6 +4,7 @@ namespace CameraCompanion.Recordings.Export.Private
     using System.Collections.Generic;
     using System.IO;
     using System.Linq;
+    using System.Threading;
     using System.Threading.Tasks;
     using System.Windows;
     using System.Windows.Input;
@@ -12,8 +13,11 @@ namespace CameraCompanion.Recordings.Export.Private
     using Axis.UI.Mvvm;
 
     using CameraCompanion.Cameras;
+    using CameraCompanion.Common.UI.Progress;
     using CameraCompanion.Properties;
     using CameraCompanion.Recordings.Export.DigitalSignature;
+    using CameraCompanion.Recordings.Export.DigitalSignature.Private;
+    using CameraCompanion.Recordings.Export.ExportFormatSelection.Private;
     using CameraCompanion.Recordings.Export.Private.RecordingExport;
     using CameraCompanion.Recordings.Playback.Scheduling;
     using CameraCompanion.Recordings.Timeline;
@@ -24,7 +28,8 @@ namespace CameraCompanion.Recordings.Export.Private
     /// their positions are fractions (0 to 1) of that interval, and their pixel offsets are taken
     /// against the part of it the timeline shows (ZoomStart to ZoomEnd) at TimelineWidthInPixels.
     /// The recordings of the cameras marked for export (else of the selected camera) inside the
-    /// span are written to a folder the user chooses.
+    /// span are written to a folder the user chooses, under a progress dialog that can cancel it.
+    /// The export options (file format, signature options) are shown with the export.
     /// Single instance: the timeline, its rows and the recordings page share this one.
     /// </summary>
     [SingleInstance]
@@ -38,6 +43,7 @@ namespace CameraCompanion.Recordings.Export.Private
         private readonly IRecordingsDirectorySetting recordingsDirectorySetting;
         private readonly IShowDigitalSignatureOptions showDigitalSignatureOptions;
         private readonly IDigitalSignatureDialogViewModel digitalSignatureDialogViewModel;
+        private readonly IProgressService progressService;
         private readonly List<IExportItem> exportItems = new List<IExportItem>();
         private IExportItem selectedExportItem;
 
@@ -47,7 +53,10 @@ namespace CameraCompanion.Recordings.Export.Private
             IViewService viewService,
             IRecordingsDirectorySetting recordingsDirectorySetting,
             IShowDigitalSignatureOptions showDigitalSignatureOptions,
-            IDigitalSignatureDialogViewModel digitalSignatureDialogViewModel)
+            IDigitalSignatureDialogViewModel digitalSignatureDialogViewModel,
+            IProgressService progressService,
+            ExportFormatControlViewModel exportFormatControlViewModel,
+            DigitalSignatureControlViewModel digitalSignatureControlViewModel)
         {
             this.recordingClipService = recordingClipService;
             this.recordingExportService = recordingExportService;
@@ -55,6 +64,9 @@ namespace CameraCompanion.Recordings.Export.Private
             this.recordingsDirectorySetting = recordingsDirectorySetting;
             this.showDigitalSignatureOptions = showDigitalSignatureOptions;
             this.digitalSignatureDialogViewModel = digitalSignatureDialogViewModel;
+            this.progressService = progressService;
+            this.ExportFormatControlViewModel = exportFormatControlViewModel;
+            this.DigitalSignatureControlViewModel = digitalSignatureControlViewModel;
 
             this.DateTimeInterval = new DateTimeInterval(DateTime.Now.Date.AddDays(-1), DateTime.Now.Date);
 
@@ -68,6 +80,10 @@ namespace CameraCompanion.Recordings.Export.Private
         }
 
         public RelayCommandAsync ExportCommand { get; }
+
+        public ExportFormatControlViewModel ExportFormatControlViewModel { get; }
+
+        public DigitalSignatureControlViewModel DigitalSignatureControlViewModel { get; }
 
         public ICommand CloseExportModeCommand { get; }
 
@@ -328,7 +344,17 @@ namespace CameraCompanion.Recordings.Export.Private
             // The export service copies the file player into the folder first, so the folder must exist.
             Directory.CreateDirectory(settings.FileName);
 
-            var result = await this.recordingExportService.ExportRecordingsAsync(recordingsToExport, settings.FileName, signaturePassword);
+            // The dialog shows the export's progress; its cancel stops the export, which then deletes
+            // the file it was writing.
+            var progress = new Axis.Core.Threading.Progress<double>();
+            var cancellation = new CancellationTokenSource();
+            var result = await this.progressService.ShowProgressDialogAsync(
+                this,
+                this.recordingExportService.ExportRecordingsAsync(recordingsToExport, settings.FileName, signaturePassword, progress, cancellation.Token),
+                Resources.ExportViewModel_Export_Title,
+                this.ExportTimeText,
+                progressNotifier: progress,
+                cancelAction: cancellation.Cancel);
             var message = ToMessage(result);
             if (message != null)
             {
