@@ -16,6 +16,8 @@ using CameraCompanion.Configuration.Private.Cameras.Private;
 using CameraCompanion.Configuration.Private.Cameras.Private.AddCameras;
 using CameraCompanion.Configuration.Private.Cameras.Private.RemoveCameras;
 using CameraCompanion.Properties;
+using CameraCompanion.Recordings.Continuous.DetailsPane;
+using CameraCompanion.Recordings.MotionDetection.DetailsPane;
 using Common.Help;
 
 namespace CameraCompanion.Configuration.Private.Cameras
@@ -45,7 +47,9 @@ namespace CameraCompanion.Configuration.Private.Cameras
             IViewService viewService,
             Func<RemovableCamera, IRemoveCameraDialogViewModel> removeCameraDialogViewModelProvider,
             Func<IAddCamerasDialogViewModel> addCamerasDialogViewModelProvider,
-            ISchedulerProvider schedulerProvider)
+            ISchedulerProvider schedulerProvider,
+            IContinuousSettingsControlViewModel continuousSettingsControlViewModel,
+            IMotionSettingsControlViewModel motionSettingsControlViewModel)
         {
             this.cameraService = cameraService;
             this.cameraConfigurationViewModelProvider = cameraConfigurationViewModelProvider;
@@ -54,6 +58,8 @@ namespace CameraCompanion.Configuration.Private.Cameras
             this.viewService = viewService;
             this.removeCameraDialogViewModelProvider = removeCameraDialogViewModelProvider;
             this.addCamerasDialogViewModelProvider = addCamerasDialogViewModelProvider;
+            ContinuousSettingsControlViewModel = continuousSettingsControlViewModel;
+            MotionSettingsControlViewModel = motionSettingsControlViewModel;
 
             Cameras = new ObservableCollection<ICameraConfigurationViewModel>(cameraService.Cameras.Select(cameraConfigurationViewModelProvider));
             DetailsHeight = new GridLength(1, GridUnitType.Star);
@@ -113,6 +119,14 @@ namespace CameraCompanion.Configuration.Private.Cameras
         }
 
         public Visibility SelectionVisibility => Cameras.Any() ? Visibility.Visible : Visibility.Collapsed;
+
+        /// <summary>
+        /// The details pane under the list: the selected camera's continuous and motion recording
+        /// settings, each with the command that opens its settings dialog.
+        /// </summary>
+        public IContinuousSettingsControlViewModel ContinuousSettingsControlViewModel { get; }
+
+        public IMotionSettingsControlViewModel MotionSettingsControlViewModel { get; }
 
         public GridLength DetailsHeight
         {

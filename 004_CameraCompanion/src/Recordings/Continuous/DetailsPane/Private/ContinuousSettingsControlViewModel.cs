@@ -16,12 +16,12 @@ namespace CameraCompanion.Recordings.Continuous.DetailsPane.Private
 {
     /// <summary>
     /// Registered as a single instance, so one view model follows the camera selection rather than
-    /// each camera getting its own.
+    /// each camera getting its own. Its command opens the continuous recording settings.
     /// </summary>
     [SingleInstance]
     internal class ContinuousSettingsControlViewModel : RecordingSettingsControlViewModel, IContinuousSettingsControlViewModel
     {
-        public ContinuousSettingsControlViewModel(Func<Camera, ICommand> openContinuousSettingsDialogCommandProvider, 
+        public ContinuousSettingsControlViewModel(Func<Camera, CameraCompanion.Configuration.Private.Cameras.Private.Recordings.OpenContinuousProfileDialogCommand> openContinuousSettingsDialogCommandProvider, 
             ICameraSelectionService cameraSelectionService, 
             ICameraService cameraService, 
             IProfileDescriptionBuilder profileDescriptionBuilder, 

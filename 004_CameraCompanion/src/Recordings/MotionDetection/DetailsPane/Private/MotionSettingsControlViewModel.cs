@@ -15,13 +15,14 @@ namespace CameraCompanion.Recordings.MotionDetection.DetailsPane.Private
 {
     /// <summary>
     /// Details-pane panel for motion-triggered recording; all behaviour comes from the base view
-    /// model except the title and which recording info counts.
+    /// model except the title and which recording info counts. Its command opens the motion
+    /// recording settings.
     /// </summary>
     [SingleInstance]
     internal class MotionSettingsControlViewModel : RecordingSettingsControlViewModel, IMotionSettingsControlViewModel
     {
         public MotionSettingsControlViewModel(
-            Func<Camera, System.Windows.Input.ICommand> openMotionSettingsDialogCommandProvider,
+            Func<Camera, CameraCompanion.Configuration.Private.Cameras.Private.Recordings.OpenMotionProfileDialogCommand> openMotionSettingsDialogCommandProvider,
             ICameraSelectionService cameraSelectionService,
             ICameraService cameraService,
             IProfileDescriptionBuilder profileDescriptionBuilder,
