@@ -1,5 +1,5 @@
 // Stand-in for the maker's Axis.Vapix device API: the application (ACAP) client answered by the
-// simulated device. An upload is a gzip'ed tar package holding package.conf (APPNAME, PACKAGENAME,
+// simulated device. An upload is a gzip'ed tar package holding package.conf (APPNAME, APPID, PACKAGENAME,
 // APPMAJORVERSION, APPMINORVERSION, APPMICROVERSION); the device installs it stopped.
 namespace Axis.Vapix.Applications
 {
@@ -68,6 +68,7 @@ namespace Axis.Vapix.Applications
                 simulated.Applications.Add(new SimulatedApplication
                 {
                     Name = name,
+                    ApplicationId = conf.TryGetValue("APPID", out var id) ? id : null,
                     NiceName = conf.TryGetValue("PACKAGENAME", out var nice) ? nice : name,
                     Version = string.Join(".", new[] { "APPMAJORVERSION", "APPMINORVERSION", "APPMICROVERSION" }.Select(k => conf.TryGetValue(k, out var v) ? v : "0")),
                 });
@@ -115,7 +116,7 @@ namespace Axis.Vapix.Applications
             => Task.FromResult(List(device, ct).Select(a => new CameraApplication(a.Name, a.NiceName, a.Version, Status(a), a.Name)).ToList().AsEnumerable());
 
         public Task<IEnumerable<CameraApplicationV2>> ListInstalledApplicationsV2Async(VapixDevice device, CancellationToken ct)
-            => Task.FromResult(List(device, ct).Select(a => new CameraApplicationV2(a.Name, string.Empty, Status(a), a.Licensed ? ApplicationLicenseStatus.Valid : ApplicationLicenseStatus.Invalid, a.Name, a.Version, string.Empty, a.NiceName, DateTime.MaxValue, string.Empty)).ToList().AsEnumerable());
+            => Task.FromResult(List(device, ct).Select(a => new CameraApplicationV2(a.Name, string.Empty, Status(a), a.Licensed ? ApplicationLicenseStatus.Valid : ApplicationLicenseStatus.Invalid, a.ApplicationId ?? a.Name, a.Version, string.Empty, a.NiceName, DateTime.MaxValue, string.Empty)).ToList().AsEnumerable());
 
         private static ApplicationStatus Status(SimulatedApplication app)
             => !app.Licensed ? ApplicationStatus.LicenseError : app.Running ? ApplicationStatus.Running : ApplicationStatus.Stopped;

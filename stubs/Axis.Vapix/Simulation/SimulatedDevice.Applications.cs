@@ -13,6 +13,9 @@ namespace Axis.Vapix.Simulation
     {
         public string Name { get; set; }
 
+        /// <summary>The id the package gives (APPID), if any.</summary>
+        public string ApplicationId { get; set; }
+
         public string NiceName { get; set; }
 
         public string Version { get; set; }
