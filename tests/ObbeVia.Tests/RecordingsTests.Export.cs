@@ -44,7 +44,7 @@ namespace ObbeVia.Tests
     /// the ASF writer through the file writer stand-in. The file player the export copies beside the files is the maker's
     /// program, not part of this build, so the test's exporter copies none.
     /// </summary>
-    public class RecordingsExportTests
+    public partial class RecordingsExportTests
     {
         private const string Serial = "ACCC8E000011";
         private static readonly Camera Cam = new Camera(CameraId.NewId(), "Door", Serial, new NetworkCredential("root", "pass"), 0);
@@ -69,6 +69,7 @@ namespace ObbeVia.Tests
             Assert.StartsWith("AXFW", text);
             Assert.Contains("video/H264", text);
             Assert.Contains("Axis/CameraName=Door", text);
+            Assert.DoesNotContain("Axis/IsFisheye", text);
             Assert.Contains("Signed=True", text);
             // 30 frames per second of 640x480/20 bytes each.
             Assert.InRange(bytes.Length, 60 * 15360, 61 * 15360 + 4096);
@@ -108,16 +109,16 @@ namespace ObbeVia.Tests
             Assert.Empty(Directory.GetFiles(folder, "*.asf"));
         }
 
-        private static async Task<RecordingClip> ClipAsync(int seconds)
+        private static async Task<RecordingClip> ClipAsync(int seconds, string address = "127.0.0.11")
         {
-            var r = (await new RecordingClient().ListRecordingsAsync(new VapixDevice("127.0.0.11", 80, Cam.Credentials), new SearchOptions(), default)).First();
+            var r = (await new RecordingClient().ListRecordingsAsync(new VapixDevice(address, 80, Cam.Credentials), new SearchOptions(), default)).First();
             var recording = new Recording(r.RecordingId, r.DiskId, r.VideoInfo.Width, r.VideoInfo.Height, 30f, r.StartTime.Value, r.StopTime.Value,
                 RecordingCategory.Continuous, r.Status, r.Locked);
             var start = r.StartTime.Value.AddSeconds(10);
             return new RecordingClip(recording, start, start.AddSeconds(seconds));
         }
 
-        private static RecordingExportService Service(ExportFormat exportFormat = ExportFormat.Asf)
+        private static RecordingExportService Service(ExportFormat exportFormat = ExportFormat.Asf, TiltOrientationCache tiltOrientations = null)
         {
             var store = new Store();
             T In<T>(T setting) where T : ISetting { setting.SetSettingsService(store); return setting; }
@@ -128,6 +129,7 @@ namespace ObbeVia.Tests
 
             var connections = new DeviceConnectionInfoCache();
             connections.AddOrUpdate(new DeviceConnectionInfo(Serial, "127.0.0.11", new SecurityModeInfo(80, 443, SecurityModePolicies.Http)));
+            connections.AddOrUpdate(new DeviceConnectionInfo(FisheyeSerial, "127.0.0.14", new SecurityModeInfo(80, 443, SecurityModePolicies.Http)));
             var connectionInfo = new ConnectionInfoProvider(connections, new DeviceConnectionInfoConverter(null, null, null));
             // No site is open, so the camera stores its own video and has no selected storage.
             var storage = new RecordedVideoProviderService(new ConnectSiteService(new DefaultSiteName(), new SiteNameHelper(), new ConnectSiteListSettingService(), null, null, null), null, new DeviceCollectionChangeMediator(), null);
@@ -136,7 +138,7 @@ namespace ObbeVia.Tests
                 new TunnelAddressHandler(), new HttpsCertificateValidationService(null, null));
             var profiles = new StreamProfilesCache(null, null, null, null, null);
             var writers = new FileWriterFactory(p => new AsfWriter(p, new MediaFileWriter(new FileAttributesWriter())), p => new Mp4Writer(p, new MediaFileWriter(new FileAttributesWriter())));
-            var sessions = new FilterThreadSessionHelper(new TiltOrientationCache(), writers, thread => new FilterChainRunner(thread), threads, profiles, format);
+            var sessions = new FilterThreadSessionHelper(tiltOrientations ?? new TiltOrientationCache(), writers, thread => new FilterChainRunner(thread), threads, profiles, format);
             var cameras = new CameraService(null, null, null, new SiteSession(null, null, null), null);
             return new RecordingExportService(p => new CameraCompanion.Recordings.Export.Private.RecordingExport.Private.File(p), new NoPlayer(), new Shell(null),
                 new FileSystemOperations(), openFolder, format, new CameraErrorService(null), profiles,

@@ -34,7 +34,7 @@ namespace ObbeVia.Tests
     using Xunit;
 
     /// <summary>The playback views (main and thumbnail) on the playback service's schedules for the simulated camera's recordings.</summary>
-    public class RecordingsPlaybackTests
+    public partial class RecordingsPlaybackTests
     {
         private static readonly Camera Cam = new Camera(CameraId.NewId(), "Door", "ACCC8E000011", new NetworkCredential("root", "pass"), 0);
         private readonly List<Video> videos = new List<Video>();

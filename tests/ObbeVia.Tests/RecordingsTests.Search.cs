@@ -28,7 +28,7 @@ namespace ObbeVia.Tests
     using Xunit;
 
     /// <summary>The recording search (RecordingSearchService) on the simulated cameras.</summary>
-    public class RecordingsSearchTests
+    public partial class RecordingsSearchTests
     {
         private static readonly NetworkCredential Root = new NetworkCredential("root", "pass");
         private readonly List<Camera> cameras = new List<Camera>();

@@ -39,7 +39,7 @@ namespace ObbeVia.Tests
     using Xunit;
     using Point = System.Windows.Point;
 
-    public class RecordingsTests
+    public partial class RecordingsTests
     {
         private static readonly VapixDevice Camera = new VapixDevice("127.0.0.11", 80, new NetworkCredential("root", "pass"));
 
