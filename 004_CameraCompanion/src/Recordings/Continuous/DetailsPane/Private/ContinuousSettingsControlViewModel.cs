@@ -10,7 +10,6 @@ using CameraCompanion.Recordings.Private.DetailsPane;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows.Input;
 
 namespace CameraCompanion.Recordings.Continuous.DetailsPane.Private
 {
