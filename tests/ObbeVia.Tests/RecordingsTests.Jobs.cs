@@ -73,7 +73,7 @@ namespace ObbeVia.Tests
             playback = new PlaybackService(new ScheduleService(aggregator, search, new Lazy<IPlaybackService>(() => playback)), new ClockService());
             var export = new RecordingClipService(search, aggregator);
             var done = new TaskCompletionSource<SearchStatusEventArgs>();
-            playback.SearchStatusUpdated += (s, e) => { if (e.SearchStatus == SearchStatus.Completed) done.TrySetResult(e); };
+            aggregator.SearchStatusUpdated += (s, e) => { if (e.SearchStatus == SearchStatus.Completed) done.TrySetResult(e); };
             playback.SetSelectedCamera(door);
 
             // The date picker searches the local day it shows: here the day before yesterday.
