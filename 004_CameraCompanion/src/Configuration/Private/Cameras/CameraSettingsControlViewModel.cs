@@ -18,6 +18,8 @@ using CameraCompanion.Configuration.Private.Cameras.Private.RemoveCameras;
 using CameraCompanion.Devices.Firmware;
 using CameraCompanion.Devices.Firmware.Private;
 using CameraCompanion.Properties;
+using CameraCompanion.Recordings.Continuous.DetailsPane;
+using CameraCompanion.Recordings.MotionDetection.DetailsPane;
 using Common.Help;
 
 namespace CameraCompanion.Configuration.Private.Cameras
@@ -49,7 +51,9 @@ namespace CameraCompanion.Configuration.Private.Cameras
             Func<IAddCamerasDialogViewModel> addCamerasDialogViewModelProvider,
             ISchedulerProvider schedulerProvider,
             IOpenFirmwareDialogCommand openFirmwareDialogCommand,
-            FirmwareUpgradeCountViewModel firmwareUpgradeCountViewModel)
+            FirmwareUpgradeCountViewModel firmwareUpgradeCountViewModel,
+            IContinuousSettingsControlViewModel continuousSettingsControlViewModel,
+            IMotionSettingsControlViewModel motionSettingsControlViewModel)
         {
             this.cameraService = cameraService;
             this.cameraConfigurationViewModelProvider = cameraConfigurationViewModelProvider;
@@ -58,6 +62,8 @@ namespace CameraCompanion.Configuration.Private.Cameras
             this.viewService = viewService;
             this.removeCameraDialogViewModelProvider = removeCameraDialogViewModelProvider;
             this.addCamerasDialogViewModelProvider = addCamerasDialogViewModelProvider;
+            ContinuousSettingsControlViewModel = continuousSettingsControlViewModel;
+            MotionSettingsControlViewModel = motionSettingsControlViewModel;
 
             Cameras = new ObservableCollection<ICameraConfigurationViewModel>(cameraService.Cameras.Select(cameraConfigurationViewModelProvider));
             DetailsHeight = new GridLength(1, GridUnitType.Star);
@@ -127,6 +133,14 @@ namespace CameraCompanion.Configuration.Private.Cameras
         }
 
         public Visibility SelectionVisibility => Cameras.Any() ? Visibility.Visible : Visibility.Collapsed;
+
+        /// <summary>
+        /// The details pane under the list: the selected camera's continuous and motion recording
+        /// settings, each with the command that opens its settings dialog.
+        /// </summary>
+        public IContinuousSettingsControlViewModel ContinuousSettingsControlViewModel { get; }
+
+        public IMotionSettingsControlViewModel MotionSettingsControlViewModel { get; }
 
         public GridLength DetailsHeight
         {
