@@ -239,7 +239,7 @@ namespace ObbeVia.Tests
                 var param = new ParamClientWrapper(new ParamClient(), Converter);
                 Apis = new ApiService(new ApiDescriptionsRetriever(new ApiDiscoveryClient(), param, new InfoClient(), new BasicDeviceInformationClientWrapper(new BasicDeviceInformationClient(), Converter)), Converter);
                 ProductTypes = new ProductTypeService(Session, Recorders, new DeviceInfoCache(null, null));
-                Attributes = new DeviceAttributesStore(null, new StaticDeviceInfoCacheRetriever(param, new DeviceCapabilitiesParser(new VmdSupportService(null, null, null))), Devices,
+                Attributes = new DeviceAttributesStore(null, new StaticDeviceInfoCacheRetriever(param, new DeviceCapabilitiesParser(new VmdSupportService(In(new CameraCompanion.Settings.MinAcapVmd2()), In(new CameraCompanion.Settings.MinAcapVmd3()), In(new CameraCompanion.Settings.MinAcapVmd4())))), Devices,
                     new NvrAttributeRetriever(new ApiDiscoveryClient(), Converter), ProductTypes);
                 Disks = new DiskClientWrapper(new DiskClient(), param, Converter, null, Attributes, Apis, ProductTypes);
             }

@@ -117,7 +117,7 @@ public partial class LiveViewTests
             window.OnUnloaded();
             await WaitUntil(() => seen.Contains(CallState.NoCall));
             stop.Cancel();
-            await streaming;
+            await Assert.ThrowsAnyAsync<OperationCanceledException>(() => streaming);
         }
 
         Assert.Equal(new object[] { CallState.IncomingCall, CallState.OngoingCall, PortState.Active, PortState.Inactive, CallState.NoCall }, seen);

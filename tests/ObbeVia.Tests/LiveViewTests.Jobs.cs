@@ -178,7 +178,7 @@ public partial class LiveViewTests
             Assert.Equal(("Record gate", true), (action.Name, SimulatedActionRules.Of(SimulatedDevices.TryFindBySerialNumber(Serial)).VirtualInputs[5]));
             await WaitUntil(() => action.IsChecked);
             stop.Cancel();
-            await streaming;
+            await Assert.ThrowsAnyAsync<OperationCanceledException>(() => streaming);
         }
 
         SimulatedDevices.Reset();

@@ -67,7 +67,8 @@ public partial class LiveViewTests
         var live = new Channel();
         using (var stop = new CancellationTokenSource(TimeSpan.FromMilliseconds(400)))
         {
-            await new FilterChainRunner(await Live("pass", live)).ExecuteAsync(stop.Token);
+            var runner = new FilterChainRunner(await Live("pass", live));
+            await Assert.ThrowsAnyAsync<OperationCanceledException>(() => runner.ExecuteAsync(stop.Token));
         }
 
         var video = live.Frames().Where(f => f.Format == MajorFormat.Video).ToList();
