@@ -15,8 +15,33 @@ namespace CameraCompanion.Recordings.Private
             InitializeComponent();
         }
 
-        private void PlaybackVideoControlLoaded(object sender, RoutedEventArgs e) => ViewLocator.NotifyLoaded(DataContext);
+        /// <summary>
+        /// The view model loaded with this view: the one unloaded when the view unloads, even if the
+        /// data context has already left it.
+        /// </summary>
+        private object viewModel;
 
-        private void PlaybackVideoControlUnloaded(object sender, RoutedEventArgs e) => ViewLocator.NotifyUnloaded(DataContext);
+        private void PlaybackVideoControlLoaded(object sender, RoutedEventArgs e) => Load(DataContext);
+
+        private void PlaybackVideoControlUnloaded(object sender, RoutedEventArgs e) => Load(null);
+
+        /// <summary>
+        /// The DataTemplate keeps this view when another video of the same type replaces the shown
+        /// one (another camera): the old one is unloaded and the new one loaded.
+        /// </summary>
+        private void PlaybackVideoControlDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            if (IsLoaded)
+            {
+                Load(e.NewValue);
+            }
+        }
+
+        private void Load(object newViewModel)
+        {
+            ViewLocator.NotifyUnloaded(viewModel);
+            viewModel = newViewModel;
+            ViewLocator.NotifyLoaded(viewModel);
+        }
     }
 }
