@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -31,13 +32,40 @@ namespace CameraCompanion.Recordings.Timeline.Private
             base.Initialize();
             AssociatedObject.PreviewMouseWheel += OnPreviewMouseWheel;
             AssociatedObject.SizeChanged += OnSizeChanged;
+            AssociatedObject.DataContextChanged += OnDataContextChanged;
         }
 
         protected override void Uninitialize()
         {
             AssociatedObject.PreviewMouseWheel -= OnPreviewMouseWheel;
             AssociatedObject.SizeChanged -= OnSizeChanged;
+            AssociatedObject.DataContextChanged -= OnDataContextChanged;
             base.Uninitialize();
+        }
+
+        /// <summary>
+        /// A zoom that does not come from the wheel (the context menu, the reset on log-out) sizes the image too.
+        /// </summary>
+        private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            if (e.OldValue is INotifyPropertyChanged oldViewModel)
+            {
+                oldViewModel.PropertyChanged -= OnViewModelPropertyChanged;
+            }
+
+            if (e.NewValue is INotifyPropertyChanged newViewModel)
+            {
+                newViewModel.PropertyChanged += OnViewModelPropertyChanged;
+            }
+        }
+
+        private void OnViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            // A new date resets the zoom off the UI thread.
+            if (e.PropertyName == nameof(TimelineControlViewModel.ZoomLevel))
+            {
+                AssociatedObject?.Dispatcher.BeginInvoke(new Action(UpdateImageWidth));
+            }
         }
 
         private void OnSizeChanged(object sender, SizeChangedEventArgs e)
