@@ -52,6 +52,15 @@ namespace CameraCompanion.LogIn
 		private void PasswordBoxGotFocus(object sender, RoutedEventArgs e)
 		{
 			((PasswordBox)sender).SelectAll();
+			this.UpdateCapsLockMessage(sender, e);
+		}
+
+		/// <summary>
+		/// The caps lock message shows only while Caps Lock is on.
+		/// </summary>
+		private void UpdateCapsLockMessage(object sender, RoutedEventArgs e)
+		{
+			this.CapsLockTextBlock.Visibility = Keyboard.IsKeyToggled(Key.CapsLock) ? Visibility.Visible : Visibility.Collapsed;
 		}
 
 		/// <summary>

@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Controls;
 
 namespace CameraCompanion.SetupWizard.TiltOrientationSelection
@@ -13,6 +14,14 @@ namespace CameraCompanion.SetupWizard.TiltOrientationSelection
         public TiltOrientationControl()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// A device's snapshot is fetched when its row first shows.
+        /// </summary>
+        private void OnDeviceLoaded(object sender, RoutedEventArgs e)
+        {
+            Axis.UI.Mvvm.ViewLocator.NotifyLoaded(((FrameworkElement)sender).DataContext);
         }
     }
 }
