@@ -61,6 +61,24 @@ namespace Axis.Vapix.Simulation
         public string ContentType { get; }
 
         public static SimulatedHttpResponse Json(string body) => new SimulatedHttpResponse(200, body, "application/json");
+
+        /// <summary>The device's answer to a request whose log-in is not of the group (401, or 403 for too low a group), else null.</summary>
+        public static SimulatedHttpResponse Refusal(SimulatedDevice device, SimulatedHttpRequest request, UserGroup required)
+        {
+            try
+            {
+                SimulatedDevices.Authorize(new VapixDevice(device.Address, device.HttpPort, request.Credentials), required);
+                return null;
+            }
+            catch (VapixForbiddenException e)
+            {
+                return new SimulatedHttpResponse(403, e.Message);
+            }
+            catch (VapixException e)
+            {
+                return new SimulatedHttpResponse(401, e.Message);
+            }
+        }
     }
 
     [SingleInstance]

@@ -14,17 +14,10 @@ namespace Axis.Vapix.Simulation
         [SimulatedHttpRoute("/axis-cgi/io/port.cgi")]
         internal static SimulatedHttpResponse Port(SimulatedDevice device, SimulatedHttpRequest request)
         {
-            try
+            var refusal = SimulatedHttpResponse.Refusal(device, request, UserGroup.Operator);
+            if (refusal != null)
             {
-                SimulatedDevices.Authorize(new VapixDevice(device.Address, device.HttpPort, request.Credentials), UserGroup.Operator);
-            }
-            catch (VapixForbiddenException e)
-            {
-                return new SimulatedHttpResponse(403, e.Message);
-            }
-            catch (VapixException e)
-            {
-                return new SimulatedHttpResponse(401, e.Message);
+                return refusal;
             }
 
             var match = Action.Match(request.Query.TryGetValue("action", out var action) ? action : string.Empty);

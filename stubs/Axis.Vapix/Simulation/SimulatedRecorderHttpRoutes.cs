@@ -39,17 +39,10 @@ namespace Axis.Vapix.Simulation
                 return new SimulatedHttpResponse(404, "Not found");
             }
 
-            try
+            var refusal = SimulatedHttpResponse.Refusal(device, request, UserGroup.Admin);
+            if (refusal != null)
             {
-                SimulatedDevices.Authorize(new VapixDevice(device.Address, device.HttpPort, request.Credentials), UserGroup.Admin);
-            }
-            catch (VapixForbiddenException e)
-            {
-                return new SimulatedHttpResponse(403, e.Message);
-            }
-            catch (VapixException e)
-            {
-                return new SimulatedHttpResponse(401, e.Message);
+                return refusal;
             }
 
             var devices = GatewayDevices.GetValue(device, _ => new JArray());
