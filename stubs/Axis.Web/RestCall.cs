@@ -1,6 +1,6 @@
-// Stand-in helper for the maker's Axis.Web library: one JSON call to the REST host the program's
-// web-service setting names (the cloud stand-in on 127.0.0.1), failures as AxisWebException (or the
-// exception the caller maps an answer's status to).
+// Stand-in helper for the maker's Axis.Web library: the address of a path under, and one JSON call to,
+// the REST host the program's web-service setting names (the cloud stand-in on 127.0.0.1), failures as
+// AxisWebException (or the exception the caller maps an answer's status to).
 namespace Axis.Web
 {
     using System;
@@ -18,8 +18,8 @@ namespace Axis.Web
     {
         private static readonly HttpClient Http = new HttpClient();
 
-        public static async Task<string> SendAsync(IAxisWebServiceHostsService hosts, string method, string path, object body, TokenCredentials credentials, CancellationToken ct,
-            Func<HttpStatusCode, Exception> refusal = null)
+        /// <summary>The address of the path under the REST host the setting names.</summary>
+        public static Uri Address(IAxisWebServiceHostsService hosts, string path)
         {
             var host = hosts.GetAxisRestWebServiceHost();
             if (string.IsNullOrEmpty(host))
@@ -27,7 +27,13 @@ namespace Axis.Web
                 throw new AxisWebException("No web service host is set.");
             }
 
-            var request = new HttpRequestMessage(new HttpMethod(method), new Uri(new Uri(host.TrimEnd('/') + "/"), path));
+            return new Uri(new Uri(host.TrimEnd('/') + "/"), path);
+        }
+
+        public static async Task<string> SendAsync(IAxisWebServiceHostsService hosts, string method, string path, object body, TokenCredentials credentials, CancellationToken ct,
+            Func<HttpStatusCode, Exception> refusal = null)
+        {
+            var request = new HttpRequestMessage(new HttpMethod(method), Address(hosts, path));
             if (credentials != null)
             {
                 request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", credentials.Token ?? string.Empty);

@@ -21,15 +21,6 @@ namespace Axis.Web.OAuth
 
         public Task<Uri> GetTokenCredentialsEndpointAsync() => Endpoint("access_token");
 
-        private Task<Uri> Endpoint(string name)
-        {
-            var host = hostsService.GetAxisRestWebServiceHost();
-            if (string.IsNullOrEmpty(host))
-            {
-                throw new AxisWebException("No web service host is set.");
-            }
-
-            return Task.FromResult(new Uri(new Uri(host.TrimEnd('/') + "/"), "oauth/" + name));
-        }
+        private Task<Uri> Endpoint(string name) => Task.FromResult(RestCall.Address(hostsService, "oauth/" + name));
     }
 }
