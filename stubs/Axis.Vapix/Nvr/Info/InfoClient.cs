@@ -11,9 +11,8 @@ namespace Axis.Vapix.Nvr.Info
     {
         public async Task<NvrCapabilities> GetCapabilitiesAsync(VapixDevice device, CancellationToken ct)
         {
-            var recorder = SimulatedRecorder.Of(device, UserGroup.Viewer);
-            var disks = Disks.SimulatedDisks.Of(SimulatedDevices.Reach(device)).Where(d => d.Status == Disks.DiskStatus.Mounted);
-            return new NvrCapabilities(recorder.PortPower.Length, (int)(disks.Sum(d => d.TotalSize) / 1024));
+            var disks = Disks.SimulatedDisks.Of(Recorder(device)).Where(d => d.Status == Disks.DiskStatus.Mounted);
+            return new NvrCapabilities(SimulatedRecorder.PortCount, (int)(disks.Sum(d => d.TotalSize) / 1024));
         }
 
         public async Task<string> GetHardwareIdAsync(VapixDevice device, CancellationToken ct) => Recorder(device).HardwareId;
