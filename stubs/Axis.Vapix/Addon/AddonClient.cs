@@ -42,11 +42,10 @@ namespace Axis.Vapix.Addon
                 throw new VapixProtocolException($"Add-on file {filePath} could not be read.");
             }
 
-            var version = string.Join(".", new[] { "APPMAJORVERSION", "APPMINORVERSION", "APPMICROVERSION" }.Select(k => conf.TryGetValue(k, out var v) ? v : "0"));
             lock (simulated.Applications)
             {
                 simulated.Applications.RemoveAll(a => a.Name == id);
-                simulated.Applications.Add(new SimulatedApplication { Name = id, NiceName = id, Version = version, Running = true });
+                simulated.Applications.Add(new SimulatedApplication { Name = id, NiceName = id, Version = Applications.ApplicationClient.PackageVersion(conf), Running = true });
             }
 
             return Task.CompletedTask;

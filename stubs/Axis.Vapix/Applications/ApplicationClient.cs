@@ -70,7 +70,7 @@ namespace Axis.Vapix.Applications
                     Name = name,
                     ApplicationId = conf.TryGetValue("APPID", out var id) ? id : null,
                     NiceName = conf.TryGetValue("PACKAGENAME", out var nice) ? nice : name,
-                    Version = string.Join(".", new[] { "APPMAJORVERSION", "APPMINORVERSION", "APPMICROVERSION" }.Select(k => conf.TryGetValue(k, out var v) ? v : "0")),
+                    Version = PackageVersion(conf),
                 });
             }
 
@@ -154,6 +154,10 @@ namespace Axis.Vapix.Applications
                 return Task.FromResult(action(simulated, app));
             }
         }
+
+        /// <summary>APPMAJORVERSION.APPMINORVERSION.APPMICROVERSION of a package.conf (0 for a part it lacks).</summary>
+        internal static string PackageVersion(Dictionary<string, string> conf)
+            => string.Join(".", new[] { "APPMAJORVERSION", "APPMINORVERSION", "APPMICROVERSION" }.Select(k => conf.TryGetValue(k, out var v) ? v : "0"));
 
         /// <summary>The KEY="value" lines of package.conf in a gzip'ed tar, or null when the package holds none.</summary>
         internal static Dictionary<string, string> ReadPackageConf(Stream package)
