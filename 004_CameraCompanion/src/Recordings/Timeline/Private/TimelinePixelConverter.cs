@@ -1,6 +1,6 @@
 using System;
 using System.Globalization;
-using System.Windows.Data;
+using CameraCompanion.Common.UI.Converters;
 
 namespace CameraCompanion.Recordings.Timeline.Private
 {
@@ -8,13 +8,11 @@ namespace CameraCompanion.Recordings.Timeline.Private
     /// Places an offset into the shown interval on the timeline image: the values are the offset,
     /// the interval's length (both TimeSpan) and the image width in pixels.
     /// </summary>
-    internal class TimelinePixelConverter : IMultiValueConverter
+    internal class TimelinePixelConverter : OneWayMultiValueConverter
     {
-        public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
+        public override object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
             => values.Length == 3 && values[0] is TimeSpan offset && values[1] is TimeSpan length && values[2] is double width && length > TimeSpan.Zero
                 ? offset.Ticks / (double)length.Ticks * width
                 : 0.0;
-
-        public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture) => throw new NotSupportedException();
     }
 }
