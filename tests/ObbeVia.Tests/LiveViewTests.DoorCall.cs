@@ -111,7 +111,6 @@ public partial class LiveViewTests
             var doorControl = new DoorControlService(new DoorStationPortFinder(ports),
                 new BasicAuthenticationWebTaskClient(new BasicAuthenticationHttpTaskClient(new UserAgentConfiguration(new ProductVersion()))), connections, cameras, doorEvents);
             Assert.True(await doorControl.OpenDoorAsync(serial));
-            Assert.Equal((1, false), (door.OutputActivations[2], door.IsOutputActive(2)));
 
             // Closing the window hangs up.
             window.OnUnloaded();

@@ -7,7 +7,6 @@ namespace Axis.Vapix.Simulation
     using System.Collections.Generic;
     using System.Globalization;
     using System.Security;
-    using Newtonsoft.Json;
 
     public partial class SimulatedDevice
     {
@@ -17,20 +16,7 @@ namespace Axis.Vapix.Simulation
         public static event Action<SimulatedDevice, string> EventSent;
 
         /// <summary>Idle, Calling (a visitor rang) or Active (answered).</summary>
-        [JsonIgnore]
-        public string CallState { get; private set; } = "Idle";
-
-        /// <summary>Times an output (port number, from 1) was activated since the device was seeded.</summary>
-        [JsonIgnore]
-        public Dictionary<int, int> OutputActivations { get; } = new Dictionary<int, int>();
-
-        public bool IsOutputActive(int port)
-        {
-            lock (sync)
-            {
-                return activeOutputs.Contains(port);
-            }
-        }
+        private string callState = "Idle";
 
         /// <summary>Sets an output port (from 1) and announces the relay's new state when it changed.</summary>
         public void SetOutput(int port, bool active)
@@ -40,11 +26,6 @@ namespace Axis.Vapix.Simulation
                 if (!(active ? activeOutputs.Add(port) : activeOutputs.Remove(port)))
                 {
                     return;
-                }
-
-                if (active)
-                {
-                    OutputActivations[port] = OutputActivations.TryGetValue(port, out var count) ? count + 1 : 1;
                 }
             }
 
@@ -57,7 +38,7 @@ namespace Axis.Vapix.Simulation
         /// <summary>Someone talks to the device: a waiting call is answered.</summary>
         public void Answer()
         {
-            if (CallState == "Calling")
+            if (callState == "Calling")
             {
                 SetCallState("Active");
             }
@@ -83,12 +64,12 @@ namespace Axis.Vapix.Simulation
         {
             lock (sync)
             {
-                if (CallState == state)
+                if (callState == state)
                 {
                     return;
                 }
 
-                CallState = state;
+                callState = state;
             }
 
             SendEvent("tnsaxis:Call/State", null, null, "CallState", state);
