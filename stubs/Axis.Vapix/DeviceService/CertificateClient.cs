@@ -14,11 +14,11 @@ namespace Axis.Vapix.DeviceService
         public Task<CreateCertificateResponse> GenerateCertificatesAsync(VapixDevice device, CreateCertificateRequest request, CancellationToken ct)
         {
             var simulated = Seed(SimulatedDevices.Authorize(device, UserGroup.Admin));
-            var der = SelfSignedCertificate.Create(request.Subject, request.ValidFrom, request.ValidTo);
+            var der = SelfSignedCertificate.Create(request.Subject, request.ValidFrom, request.ValidTo, out var key);
             lock (simulated.DeviceCertificates)
             {
                 simulated.DeviceCertificates.RemoveAll(c => c.Id == request.CertificateId);
-                simulated.DeviceCertificates.Add(new SimulatedCertificate { Id = request.CertificateId, Der = der });
+                simulated.DeviceCertificates.Add(new SimulatedCertificate { Id = request.CertificateId, Der = der, Key = key });
             }
 
             return Task.FromResult(new CreateCertificateResponse(request.CertificateId, new BinaryData(der)));
@@ -76,15 +76,15 @@ namespace Axis.Vapix.DeviceService
             return Task.CompletedTask;
         }
 
-        private static SimulatedDevice Seed(SimulatedDevice simulated)
+        internal static SimulatedDevice Seed(SimulatedDevice simulated)
         {
             lock (simulated.DeviceCertificates)
             {
                 if (!simulated.DefaultCertificateMade)
                 {
                     simulated.DefaultCertificateMade = true;
-                    var der = SelfSignedCertificate.Create(simulated.Address, DateTime.UtcNow.AddDays(-1), DateTime.UtcNow.AddYears(5));
-                    simulated.DeviceCertificates.Add(new SimulatedCertificate { Id = "default", Der = der, Active = true });
+                    var der = SelfSignedCertificate.Create(simulated.Address, DateTime.UtcNow.AddDays(-1), DateTime.UtcNow.AddYears(5), out var key);
+                    simulated.DeviceCertificates.Add(new SimulatedCertificate { Id = "default", Der = der, Key = key, Active = true });
                 }
             }
 

@@ -1,6 +1,6 @@
 // Stand-in for the maker's Axis.Vapix device-service (certificate) API: makes the DER bytes of a
-// self-signed X.509 v3 certificate (RSA 2048, SHA-256) for a simulated device. Written out by hand
-// because Mono has no CertificateRequest.
+// self-signed X.509 v3 certificate (RSA 2048, SHA-256) for a simulated device, and its RSA key for the
+// device's TLS server. Written out by hand because Mono has no CertificateRequest.
 namespace Axis.Vapix.DeviceService
 {
     using System;
@@ -17,10 +17,13 @@ namespace Axis.Vapix.DeviceService
         private static readonly byte[] RsaEncryption = Oid(0x2A, 0x86, 0x48, 0x86, 0xF7, 0x0D, 0x01, 0x01, 0x01);
         private static readonly byte[] CommonName = Oid(0x55, 0x04, 0x03);
 
-        public static byte[] Create(string commonName, DateTime validFrom, DateTime validTo)
+        public static byte[] Create(string commonName, DateTime validFrom, DateTime validTo) => Create(commonName, validFrom, validTo, out _);
+
+        public static byte[] Create(string commonName, DateTime validFrom, DateTime validTo, out RSAParameters privateKey)
         {
             using (var rsa = new RSACryptoServiceProvider(2048))
             {
+                privateKey = rsa.ExportParameters(true);
                 var key = rsa.ExportParameters(false);
                 var algorithm = Tlv(0x30, Sha256WithRsa, Tlv(0x05));
                 var name = Tlv(0x30, Tlv(0x31, Tlv(0x30, CommonName, Tlv(0x0C, Encoding.UTF8.GetBytes(commonName)))));

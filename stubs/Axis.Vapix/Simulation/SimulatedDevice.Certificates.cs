@@ -2,6 +2,7 @@
 namespace Axis.Vapix.Simulation
 {
     using System.Collections.Generic;
+    using System.Security.Cryptography;
     using Newtonsoft.Json;
 
     public partial class SimulatedDevice
@@ -18,6 +19,9 @@ namespace Axis.Vapix.Simulation
         public string Id { get; set; }
 
         public byte[] Der { get; set; }
+
+        /// <summary>The certificate's RSA key with its private part, which the device's TLS server signs with.</summary>
+        public RSAParameters Key { get; set; }
 
         public bool Active { get; set; }
     }
