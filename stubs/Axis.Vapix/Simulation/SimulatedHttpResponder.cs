@@ -1,8 +1,9 @@
 // Stand-in for the devices' own plain HTTP server: answers the requests the program sends straight over
 // HTTP (not through the Vapix clients) to a simulated device's address and port. Each answer is a static
 // method of this assembly marked [SimulatedHttpRoute("/path")], computed from the device's state; a path
-// no route names is 404. Listens on every simulated device's address at its HTTP port and at each port a
-// route names. Started with the container (Autofac IStartable) or by a test; a taken port stays silent.
+// no route names is 404. Listens on every simulated device's address at its HTTP port, at its HTTPS port
+// (the same routes over TLS, see SimulatedTls) and at each port a route names. Started with the container
+// (Autofac IStartable) or by a test; a taken port stays silent.
 namespace Axis.Vapix.Simulation
 {
     using System;
@@ -12,6 +13,7 @@ namespace Axis.Vapix.Simulation
     using System.Net;
     using System.Net.Sockets;
     using System.Reflection;
+    using System.Security.Authentication;
     using System.Text;
     using System.Threading.Tasks;
     using Autofac;
@@ -25,7 +27,7 @@ namespace Axis.Vapix.Simulation
 
         public string Path { get; }
 
-        /// <summary>The port the route is served on; 0 is the device's HTTP port.</summary>
+        /// <summary>The port the route is served on; 0 is the device's HTTP port and its HTTPS port.</summary>
         public int Port { get; set; }
     }
 
@@ -102,7 +104,7 @@ namespace Axis.Vapix.Simulation
             {
                 foreach (var device in SimulatedDevices.All.Where(d => IPAddress.TryParse(d.Address, out _)))
                 {
-                    foreach (var port in Routes.Select(r => r.Route.Port == 0 ? device.HttpPort : r.Route.Port).Append(device.HttpPort).Distinct())
+                    foreach (var port in Routes.Select(r => r.Route.Port == 0 ? device.HttpPort : r.Route.Port).Append(device.HttpPort).Append(device.HttpsPort).Distinct())
                     {
                         Listen(device.Address, port);
                     }
@@ -115,7 +117,7 @@ namespace Axis.Vapix.Simulation
         {
             var device = SimulatedDevices.TryFind(address);
             var route = Routes.FirstOrDefault(r => string.Equals(r.Route.Path, request.Path, StringComparison.OrdinalIgnoreCase)
-                && (r.Route.Port == 0 ? device?.HttpPort : r.Route.Port) == port);
+                && (r.Route.Port == 0 ? device?.HttpPort == port || device?.HttpsPort == port : r.Route.Port == port));
             if (device == null || route.Method == null)
             {
                 return new SimulatedHttpResponse(404, "Not found");
@@ -170,7 +172,8 @@ namespace Axis.Vapix.Simulation
             {
                 try
                 {
-                    var stream = client.GetStream();
+                    var device = SimulatedDevices.TryFind(address);
+                    var stream = device != null && port == device.HttpsPort ? SimulatedTls.AuthenticateAsServer(device, client.GetStream()) : (Stream)client.GetStream();
                     var request = Read(stream);
                     if (request == null)
                     {
@@ -195,7 +198,7 @@ namespace Axis.Vapix.Simulation
                     stream.Write(headBytes, 0, headBytes.Length);
                     stream.Write(body, 0, body.Length);
                 }
-                catch (IOException)
+                catch (Exception e) when (e is IOException || e is AuthenticationException)
                 {
                 }
             }
