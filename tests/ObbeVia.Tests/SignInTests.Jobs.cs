@@ -56,6 +56,22 @@ using CameraCompanion.Sites.InternetSites.Private;
 using CameraCompanion.Sites.Private;
 using CloudStandIn;
 using Common.Settings;
+using Axis.Vapix.ApiDiscovery;
+using Axis.Vapix.Disks;
+using Axis.Vapix.Nvr.Info;
+using Axis.Vapix.Param;
+using Axis.Web;
+using Axis.Web.Unil;
+using CameraCompanion.Devices.Api.Private;
+using CameraCompanion.Devices.Nvr.Private;
+using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Installation.Private;
+using CameraCompanion.RemoteAccess.Acap.Private.Net;
+using CameraCompanion.RemoteAccess.Certificates.Private;
+using CameraCompanion.RemoteAccess.Installation.Private.Net.Security;
+using CameraCompanion.RemoteAccess.Installation.Private.Net.Security.OAuth;
+using CameraCompanion.Wrappers.Vapix.Disks.Private;
+using CameraCompanion.Wrappers.Vapix.Param;
+using Common.SystemServices;
 using Xunit;
 
 namespace ObbeVia.Tests
@@ -127,7 +143,7 @@ namespace ObbeVia.Tests
         }
 
         [Fact]
-        public async Task The_wizard_installs_an_armv7hf_recorder_with_its_gateway_and_remote_access_add_ons_and_its_admin_user()
+        public async Task The_wizard_installs_an_armv7hf_recorder_with_its_add_ons_and_admin_user_sets_up_remote_access_and_adds_its_cameras()
         {
             SimulatedDevices.Reset();
             SimulatedHttpResponder.EnsureStarted();
@@ -142,7 +158,13 @@ namespace ObbeVia.Tests
             var addonService = new AddonService(new RemoteAccessInformationService(cache, In(new RemoteAccessTopLevelDomainNameSetting())),
                 new AddonClientWrapper(new AddonClient(), converter, new NoDelay()), new NoDelay());
             var gatewayCertificates = new TrustedGatewayCertificateCache();
-            var oneTimeSetup = new AddonOneTimeSetupService(null, null, null, null, null, null, new IpAddressRetriever(cache, new DnsAddressResolver()));
+            var (writer, reader) = (new MessageWriter(), new MessageReader());
+            var parameters = new RemoteAccessParameterService(writer, reader);
+            var oneTimeSetup = new AddonOneTimeSetupService(
+                new TokenConfigurationService(writer, reader, new PasswordGenerator(), new OAuthCredentialsResolver(new UnilService(), new DeviceSignInService(), tokens, new SignInDelay())),
+                new AddressConfigurationService(writer, reader, new SignInTests.Hosts("https://127.0.0.1/")),
+                new SslConnectionService(new DeviceCertificateService(), ssl => new SslStreamWrapper(ssl, new TimeSource())), new SaltConfigurationService(writer, reader),
+                new PortConfigurationService(parameters), new ProxyConfigurationService(new ProxyProvider(), parameters), new IpAddressRetriever(cache, new DnsAddressResolver()));
             var plugins = new IAddonInstallationPlugin[]
             {
                 new GatewayAddonInstallationPlugin(new ProgramResources(), addonService, new BundledVersionParser(),
@@ -155,9 +177,14 @@ namespace ObbeVia.Tests
             noUpgrades.Value = false;
             var passwords = new PasswordService(In(new SitePassword()), new StringProtector());
             var recorderUsers = new NvrUserClientWrapper(new Axis.Vapix.Nvr.Users.UserClient(), converter);
-            var install = new InstallService(new NotRun(), new NvrUserInstallation(recorderUsers, In(new NvrAdminUserSetting()), passwords),
+            var apis = new ApiService(new ApiDescriptionsRetriever(new ApiDiscoveryClient(), new ParamClientWrapper(new ParamClient(), converter), new InfoClient(),
+                new BasicDeviceInformationClientWrapper(new BasicDeviceInformationClient(), converter)), converter);
+            // The container gives the recorder's admin user the one admin name the wizard then logs in with (CameraAdminUserName, registered last).
+            var install = new InstallService(new NotRun(), new NvrUserInstallation(recorderUsers, In(new CameraAdminUserName()), passwords),
                 new AddonInstallationService(addons, plugins, new BasicDeviceInformationClientWrapper(new BasicDeviceInformationClient(), converter)),
-                new WizardDevicesToInstallAndUpgradeService(null, null, null, noUpgrades), new NotRun(), new NotRun(), new NotRun(), In(new CameraAdminUserName()), new WizardCameraComparer(), new NotRun());
+                new WizardDevicesToInstallAndUpgradeService(null, null, null, noUpgrades), new NvrStorageInstallationService(new INvrStorageInstallerPlugin[0], new NotRun()),
+                new NotRun(), new NotRun(), In(new CameraAdminUserName()), new WizardCameraComparer(),
+                new NvrDiskEncryptionService(apis, new DiskClientWrapper(new DiskClient(), null, converter, null, null, apis, null)));
             var camera = new WizardCamera("Door", "ACCC8E000011", new NetworkCredential("root", "pass"), 0, "M3106-L Mk II", false, false, 1, "10.12.114", "127.0.0.11",
                 new DeviceCapabilities(), ProductType.Camera, false)
             {
@@ -165,15 +192,20 @@ namespace ObbeVia.Tests
             };
             var recorderDone = false;
 
-            await install.InstallDevicesAsync(new[] { camera }, "Site-Pass1", (status, installed) => { }, (status, nvr) => recorderDone |= status == InstallationStatus.Done,
+            var results = await install.InstallDevicesAsync(new[] { camera }, "Site-Pass1", (status, installed) => { }, (status, nvr) => recorderDone |= status == InstallationStatus.Done,
                 progress => { }, (cameras, nvrs) => { }, CancellationToken.None);
 
             var recorder = SimulatedDevices.TryFindBySerialNumber(Recorder);
             Assert.Equal(new[] { "axis-remoteaccess 1.18.1 True", "axis-sultangateway 0.3.16 True" },
                 recorder.Applications.Select(a => $"{a.Name} {a.Version} {a.Running}").OrderBy(a => a));
             Assert.True(gatewayCertificates.TryGetCertificate(Recorder, out var certificate) && certificate.Thumbprint.Length == 40);
-            Assert.Contains("admin", await recorderUsers.ListUsersAsync(new Device(Recorder, new NetworkCredential("root", "pass")), CancellationToken.None));
+            Assert.Contains("ACCAdmin", await recorderUsers.ListUsersAsync(new Device(Recorder, new NetworkCredential("ACCAdmin", "Site-Pass1")), CancellationToken.None));
             Assert.True(recorderDone);
+
+            // The add-on took each step of its one-time setup (the token step last), and the camera on the recorder's disk was installed.
+            Assert.Equal(("8080", "https://127.0.0.1/"), (recorder.RemoteAccessSetup["WebPort"], recorder.RemoteAccessSetup["Address"]));
+            Assert.All(new[] { "Salt", "Password", "Token", "Secret" }, step => Assert.NotEmpty(recorder.RemoteAccessSetup[step]));
+            Assert.Equal(CameraInstallStatus.Ok, Assert.Single(results).Status);
             SimulatedDevices.Reset();
         }
 
@@ -219,17 +251,15 @@ namespace ObbeVia.Tests
             public UseHttp() : base(false) { }
         }
 
-        // The recorder's own chains (configuration, disk encryption, storage, firmware) and the camera's install: not run by this test.
-        private sealed class NotRun : IInstallSequence, INvrConfigurationService, INvrDiskEncryptionService, INvrStorageInstallationService, IWizardFirmwareInstallationService
+        // The recorder's own chains (configuration, storage quota, firmware) and the camera's install: not run by this test.
+        private sealed class NotRun : IInstallSequence, INvrConfigurationService, INvrQuotaService, IWizardFirmwareInstallationService
         {
             public Task<IEnumerable<CameraCompanion.SetupWizard.InstallCameras.CameraInstallResult>> SetupSequenceAsync(IEnumerable<InstallCamera> camerasSameSerial, string password,
                 Action<InstallationStatus, InstallCamera> reportStatus)
                 => Task.FromResult(camerasSameSerial.Select(c => new CameraCompanion.SetupWizard.InstallCameras.CameraInstallResult(c, CameraInstallStatus.Ok)));
             public Task InstallAsync(IReadOnlyList<Device> nvrDevices, CancellationToken ct) => Task.CompletedTask;
             public Task InstallAsync(Device device, CancellationToken ct) => Task.CompletedTask;
-            public Task<bool> EncryptDiskIfNeededAsync(Device device, string diskPassword, CancellationToken ct) => Task.FromResult(true);
-            public Task<List<WizardCamera>> PrepareNvrStorageAndGetUpdatedCamerasAsync(IEnumerable<WizardCamera> cameras, string password, CancellationToken ct)
-                => Task.FromResult(cameras.ToList());
+            public Task<bool> UpdateQuotaAsync(Device nvr, CancellationToken ct) => Task.FromResult(true);
             public Task FirmwareUpgradeCamerasAsync(InstallationCameras installationCameras, Action<InstallationStatus, InstallCamera> cameraInstallationStatus, CancellationToken skipDownloadToken)
                 => Task.CompletedTask;
             public Task FirmwareUpgradeNvrsAsync(IReadOnlyList<CameraCompanion.Devices.Firmware.Nvr.WizardFirmwareUpgradeNvr> nvrs, Action<InstallationStatus, Device> nvrInstallationStatus,

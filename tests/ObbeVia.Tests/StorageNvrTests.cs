@@ -120,9 +120,11 @@ namespace ObbeVia.Tests
             var installation = new NvrUserInstallation(users, adminName, null);
 
             await installation.InstallAdminAndUpdateRootUserAsync(new[] { Recorder }, "Site-Pass1");
-            await installation.InstallAdminAndUpdateRootUserAsync(Recorder, CancellationToken.None, "Site-Pass2");
+            // The recorder's users are its accounts: root now logs in with the new password.
+            var root = new Device(Recorder.SerialNumber, new NetworkCredential("root", "Site-Pass1"));
+            await installation.InstallAdminAndUpdateRootUserAsync(root, CancellationToken.None, "Site-Pass2");
 
-            var listed = await users.ListUsersAsync(Recorder, CancellationToken.None);
+            var listed = await users.ListUsersAsync(new Device(Recorder.SerialNumber, new NetworkCredential("admin", "Site-Pass2")), CancellationToken.None);
             Assert.Equal(1, listed.Count(u => u == "admin"));
             Assert.Equal(1, listed.Count(u => u == "root"));
         }

@@ -1,7 +1,7 @@
 // Stand-in for the maker's Axis.Vapix device API: the add-on client answered by the simulated
 // device. An add-on file is a package as an application's (package.conf: APPNAME is the add-on id,
 // APPMAJORVERSION.APPMINORVERSION.APPMICROVERSION its version); it is installed active. Kept as
-// applications of the simulated device.
+// applications of the simulated device; the remote-access add-on's setup port follows it (SimulatedRemoteAccessSetup).
 namespace Axis.Vapix.Addon
 {
     using System;
@@ -48,6 +48,7 @@ namespace Axis.Vapix.Addon
                 simulated.Applications.Add(new SimulatedApplication { Name = id, NiceName = id, Version = Applications.ApplicationClient.PackageVersion(conf), Running = true });
             }
 
+            SimulatedRemoteAccessSetup.Follow(simulated);
             return Task.CompletedTask;
         }
 
@@ -75,6 +76,7 @@ namespace Axis.Vapix.Addon
                 change(simulated, addon);
             }
 
+            SimulatedRemoteAccessSetup.Follow(simulated);
             return Task.CompletedTask;
         }
     }

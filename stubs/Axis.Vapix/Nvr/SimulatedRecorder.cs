@@ -1,6 +1,6 @@
 // Stand-in for the maker's Axis.Vapix recorder (NVR) API: the recorder-side state of each
 // simulated device with the Storage capability (storage devices, shares, volumes, recording limits,
-// PoE ports, recorder users). It lives as long as the simulated device (SimulatedDevices.Reset drops it).
+// PoE ports; its users are the device's accounts). It lives as long as the simulated device (SimulatedDevices.Reset drops it).
 namespace Axis.Vapix.Nvr
 {
     using System.Collections.Generic;
@@ -26,8 +26,6 @@ namespace Axis.Vapix.Nvr
         public bool[] PortPower { get; } = { true, true, true, true, true, true, true, true };
 
         public int[] PortCycles { get; } = new int[PortCount];
-
-        public Dictionary<string, string> Users { get; } = new Dictionary<string, string>();
 
         /// <summary>The recorder state of the device; no contact unless it is a recorder with storage.</summary>
         public static SimulatedRecorder Of(VapixDevice vapixDevice, UserGroup required = UserGroup.Admin)

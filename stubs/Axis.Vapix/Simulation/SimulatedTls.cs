@@ -22,6 +22,12 @@ namespace Axis.Vapix.Simulation
                          ?? throw new AuthenticationException($"No active certificate on {device.Address}.");
             }
 
+            return AuthenticateAsServer(active, inner);
+        }
+
+        /// <summary>Runs the server handshake on <paramref name="inner"/> with <paramref name="active"/> and its key.</summary>
+        internal static SslStream AuthenticateAsServer(SimulatedCertificate active, Stream inner)
+        {
             X509Certificate2 certificate;
             using (var key = new RSACryptoServiceProvider())
             {
