@@ -12,6 +12,8 @@ using CameraCompanion.Cameras;
 using CameraCompanion.Common.Net.Private;
 using CameraCompanion.Devices.DeviceConnection;
 using CameraCompanion.Devices.DeviceConnection.Private;
+using CameraCompanion.Devices.Https;
+using CameraCompanion.Devices.Https.Private;
 using CameraCompanion.Devices.IOPorts;
 using CameraCompanion.Devices.IOPorts.Private;
 using CameraCompanion.LiveView.DoorStation;
@@ -24,6 +26,10 @@ using CameraCompanion.Metadata.CallStateNotification.Private;
 using CameraCompanion.Metadata.DoorEvent.Private;
 using CameraCompanion.Metadata.Private;
 using CameraCompanion.SecurityMode;
+using CameraCompanion.SecurityMode.Private;
+using CameraCompanion.Devices.ProductInfo;
+using CameraCompanion.Wrappers.Vapix.Param;
+using Axis.Vapix.DeviceService;
 using CameraCompanion.Settings;
 using Common.Net;
 using Xunit;
@@ -47,16 +53,23 @@ public partial class LiveViewTests
     /// The device's metadata stream as the metadata service opens it, its events handed to the processors; open once the
     /// returned task completes, until the token is cancelled.
     /// </summary>
-    private static async Task<Task> MetadataAsync(string serial, string address, NetworkCredential credentials, CancellationToken ct, params IMetaDataEventProcessor[] processors)
+    private static async Task<Task> MetadataAsync(DeviceConnectionInfo connection, NetworkCredential credentials, CancellationToken ct, params IMetaDataEventProcessor[] processors)
     {
+        var (serial, address) = (connection.SerialNumber, connection.Address);
         var connections = new DeviceConnectionInfoCache();
-        connections.AddOrUpdate(new DeviceConnectionInfo(serial, address, new SecurityModeInfo(80, 443, SecurityModePolicies.Http)));
+        connections.AddOrUpdate(connection);
         var connectionInfo = new ConnectionInfoProvider(connections, new DeviceConnectionInfoConverter(null, null, null));
         var metadata = new FilterThreadCreator(new UserAgentConfiguration(new ProductVersion()), s => new MetadataReceiver(s, new MetadataEventParser(), processors),
             connectionInfo, new TunnelAddressHandler(), new RtspUrlBuilder(connections, connectionInfo, new TunnelAddressHandler(), null), new HttpsCertificateValidationService(null, null));
         var streaming = new FilterChainRunner(await metadata.CreateFilterThreadAsync(new CameraCompanion.Devices.Device(serial, credentials))).ExecuteAsync(ct);
         await WaitUntil(() => Axis.MediaStreaming.RtspClient.SimulatedMetadataEvents.Publish(address, "<MetadataStream/>") == 1);
         return streaming;
+    }
+
+    /// <summary>The certificate dialog as the user leaves it: the certificate it proposes, the device's active one, is kept.</summary>
+    private class KeepProposedCertificate : ICertificateSelectorDialogService
+    {
+        public CertificateData ShowCertificateSelectorDialog(string serialNumber, IEnumerable<CertificateData> certificatesCollection, CertificateData selectedCertificate) => selectedCertificate;
     }
 
     private class DoorCameras : TalkCameras, ICameraService
@@ -74,8 +87,18 @@ public partial class LiveViewTests
         var door = SimulatedDevices.TryFindBySerialNumber(serial);
         var camera = new Camera(CameraId.NewId(), "Front door", serial, new NetworkCredential("root", "pass"), 0);
         var cameras = new DoorCameras { Cameras = new[] { camera } };
+        // Its connection info as the program sets it up on install: the policy its HTTPS port answers with (HTTPS only), and its certificate,
+        // trusted by the program's certificate check.
+        var param = new ParamClientWrapper(new ParamClient(), null);
+        var mode = await new SecurityModeService(new SecurityModeDeviceClient(param, new VapixDeviceForSecurityModeFactory()), null, null).GetSecurityModeInfoAsync("127.0.0.17", 80, 443, CancellationToken.None);
         var connections = new DeviceConnectionInfoCache();
-        connections.AddOrUpdate(new DeviceConnectionInfo(serial, "127.0.0.17", new SecurityModeInfo(80, 443, SecurityModePolicies.Http)));
+        connections.AddOrUpdate(new DeviceConnectionInfo(serial, "127.0.0.17", mode));
+        var trusted = new TrustedDeviceCertificateCache();
+        await new CertificateConfigurationService(trusted, null, new DeviceCertificateClient(null, new CertificateClient(), new Common.SystemServices.TimeSource()), null, new KeepProposedCertificate())
+            .ConfigureCertificateAsync(ProductType.DoorStation, new VapixDevice("127.0.0.17", 80, camera.Credentials), serial);
+        new CameraCompanion.ApplicationStartup.Services.Private.AutoStartPlugins.ServicePointConfigurator(new HttpsCertificateValidationService(trusted, new TrustedGatewayCertificateCache())).Start();
+        var connection = await connections.GetAsync(serial);
+        Assert.Equal("https:443", $"{connection.Protocol}:{connection.Port}");
         var ports = new IOPortCache(new IOPortParamParser(new PulseTimeValueParser()), null);
         ports.InitializeCachedValue(serial);
         ports.UpdateCachedValue(serial, await new ParamClient().GetParametersAsync(new VapixDevice("127.0.0.17", 80, camera.Credentials), UserGroup.Viewer, ports.RequestParameters.ToList(), CancellationToken.None));
@@ -93,7 +116,7 @@ public partial class LiveViewTests
         using (doorEvents.DoorEventChanged.Subscribe(n => seen.Add(n.State)))
         using (var stop = new CancellationTokenSource())
         {
-            var streaming = await MetadataAsync(serial, "127.0.0.17", camera.Credentials, stop.Token, new CallEventProcessor(callStates), new DoorEventProcessor(doorEvents));
+            var streaming = await MetadataAsync(connection, camera.Credentials, stop.Token, new CallEventProcessor(callStates), new DoorEventProcessor(doorEvents));
 
             // A visitor rings: the call window opens ringing, with the door station's video.
             door.Ring();

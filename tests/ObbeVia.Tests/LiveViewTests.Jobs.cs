@@ -173,7 +173,7 @@ public partial class LiveViewTests
         // Triggering an unlimited action turns its virtual input on (as its command does; the command needs WPF); the device's event then shows it checked.
         using (var stop = new CancellationTokenSource())
         {
-            var streaming = await MetadataAsync(Serial, "127.0.0.13", gate.Credentials, stop.Token, new VirtualInputEventProcessor(inputs));
+            var streaming = await MetadataAsync(new DeviceConnectionInfo(Serial, "127.0.0.13", new SecurityModeInfo(80, 443, SecurityModePolicies.Http)), gate.Credentials, stop.Token, new VirtualInputEventProcessor(inputs));
             Assert.True(await service.TriggerCustomActionAsync(gate.Device, 5, action.CustomActionType, action.PortState));
             Assert.Equal(("Record gate", true), (action.Name, SimulatedActionRules.Of(SimulatedDevices.TryFindBySerialNumber(Serial)).VirtualInputs[5]));
             await WaitUntil(() => action.IsChecked);
