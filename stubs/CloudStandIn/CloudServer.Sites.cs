@@ -1,12 +1,13 @@
 // Stand-in for the maker's cloud site service (the REST host the program's web-service setting
 // names): the account's sites with their devices and certificates, kept in memory. Each write
 // raises the site's version by one; a name taken by another site is refused with 409; a request
-// without a bearer token with 401.
+// without a bearer token that the sign-in stand-in issued with 401.
 namespace CloudStandIn
 {
     using System;
     using System.Collections.Generic;
     using System.Linq;
+    using Axis.Web.OAuth;
     using Newtonsoft.Json.Linq;
 
     public sealed partial class CloudServer
@@ -15,7 +16,7 @@ namespace CloudStandIn
 
         private (int, JToken) Sites(string method, string[] p, string authorization, JObject body)
         {
-            if (string.IsNullOrWhiteSpace(authorization) || authorization.Trim() == "Bearer")
+            if (authorization == null || !authorization.StartsWith("Bearer ") || SignInTokens.Read("access", authorization.Substring(7).Trim()) == null)
             {
                 return (401, null);
             }

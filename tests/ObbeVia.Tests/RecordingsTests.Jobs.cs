@@ -19,6 +19,7 @@ namespace ObbeVia.Tests
     using CameraCompanion.Devices.Applications.Private.Characteristics;
     using CameraCompanion.Devices.Applications.Vmd4;
     using CameraCompanion.Devices.Cache;
+    using CameraCompanion.Devices.Cache.Private;
     using CameraCompanion.Devices.DeviceConnection;
     using CameraCompanion.Devices.DeviceConnection.Private;
     using CameraCompanion.Devices.CollectionChanges.Private;
@@ -211,7 +212,8 @@ namespace ObbeVia.Tests
                 new ActionRuleFilterer(With(new CameraMotionActionRuleName()), With(new CameraContinuousActionRuleName()), With(new CameraLowQualityActionRuleName()), With(new CameraLedActionRuleName()), names), converter, null, null);
             var parameters = new ParamClientWrapper(new ParamClient(), converter);
             var applications = new ApplicationClientWrapper(new ApplicationClient(), converter);
-            var types = new MotionRecordingTypeService(rules, new SupportedMotionRecordingTypeService(new VmdSupportService(With(new MinAcapVmd2()), With(new MinAcapVmd3()), With(new MinAcapVmd4())), parameters, new SingleSource()),
+            var support = new VmdSupportService(With(new MinAcapVmd2()), With(new MinAcapVmd3()), With(new MinAcapVmd4()));
+            var types = new MotionRecordingTypeService(rules, new SupportedMotionRecordingTypeService(support, parameters, new SingleSource()),
                 parser, applications, new SingleSource(), provider);
             var lookup = new AcapCharacteristicsLookup(parameters);
             var apps = new VmdApplicationService(new Vmd2ApplicationService(applications, new ProgramResources(), new CameraCompanion.Recordings.MotionDetection.Private.Vmd2.XmlBuilder(), lookup, new NoDelay()),
@@ -222,6 +224,12 @@ namespace ObbeVia.Tests
             Assert.Equal(RecordingType.Vmd4, await types.GetVideoMotionRecordingTypeAsync(Cam, ct));
             Assert.Equal((true, null), await install.InstallLatestSupportedVmdAsync(Cam.Device, new DeviceCapabilities(hasVmd4Support: true), ct));
             Assert.Equal(InstalledVmd.Vmd4, await apps.GetInstalledVmdAsync(Cam.Device, ct));
+
+            // No VMD4 is bundled for the aarch64 camera: it ships with VMD4 running, which its install finds.
+            connections.AddOrUpdate(new DeviceConnectionInfo("ACCC8E000012", "127.0.0.12", new SecurityModeInfo(80, 443, SecurityModePolicies.Http)));
+            var yard = new CameraCompanion.Cameras.Camera(CameraId.NewId(), "Yard", "ACCC8E000012", Root, 0);
+            var capabilities = new DeviceCapabilitiesParser(support);
+            Assert.Equal((true, null), await install.InstallLatestSupportedVmdAsync(yard.Device, capabilities.ParseValue(await parameters.GetParametersAsync(yard.Device, capabilities.RequestParameters, ct)), ct));
 
             // A camera that refuses the site's credentials gets nothing, and is not told it has motion detection.
             var refused = new CameraCompanion.Cameras.Camera(CameraId.NewId(), "Gate", "ACCC8E000013", Root, 0);

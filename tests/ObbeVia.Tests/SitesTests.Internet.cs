@@ -12,6 +12,7 @@ using Axis.Web.WebService;
 using CameraCompanion.Cameras;
 using CameraCompanion.NonCameraDevices;
 using CameraCompanion.SecurityMode;
+using CameraCompanion.SignIn.SolmeBex.Private;
 using CameraCompanion.Sites;
 using CameraCompanion.Sites.InternetSites.Models;
 using CameraCompanion.Sites.InternetSites.Private;
@@ -24,7 +25,8 @@ namespace ObbeVia.Tests
 {
     public class InternetSitesTests
     {
-        private static readonly TokenCredentials Token = new TokenCredentials("token", "secret", null);
+        // An access token the sign-in stand-in issued (the site list refuses any other).
+        private static readonly TokenCredentials Token = Task.Run(() => SignInTests.SignInAsync(new OAuthService(), SignInTests.Endpoints(), new ClientCredentialsService())).GetAwaiter().GetResult();
 
         [Fact]
         public async Task A_site_added_to_the_cloud_from_one_computer_is_listed_with_its_cameras_on_another()
@@ -61,7 +63,8 @@ namespace ObbeVia.Tests
                 var e = await Assert.ThrowsAsync<ExistingSiteException>(() => cloud.AddSiteAsync(shop, Enumerable.Empty<StoredCamera>(),
                     Enumerable.Empty<NonCameraDevice>(), Enumerable.Empty<CertificateInfo>(), Token, CancellationToken.None));
                 Assert.Equal("Shop", Assert.Single(e.ExistingSites).Name);
-                await Assert.ThrowsAsync<InvalidCredentialsWebException>(() => cloud.ListSitesAsync(new TokenCredentials(null, null, null), CancellationToken.None));
+                // A token the sign-in stand-in never issued is refused.
+                await Assert.ThrowsAsync<InvalidCredentialsWebException>(() => cloud.ListSitesAsync(new TokenCredentials(Guid.NewGuid().ToString("N"), "secret", null), CancellationToken.None));
             }
         }
 
