@@ -432,11 +432,12 @@ namespace Telvonex.Dewarp
         private void OnVideoStreamOpened()
         {
             // Without a transform dewarp is reported as unsupported, and the service is left
-            // uninitialized, so navigation stays blocked.
+            // uninitialized, so navigation stays blocked. SetCurrentValue keeps the view's binding,
+            // so the next camera shown in the same view still gets its own value.
             var dewarpingTransform = GetDewarpingTransformFunc?.Invoke();
             if (dewarpingTransform == null)
             {
-                IsDewarpSupported = false;
+                SetCurrentValue(IsDewarpSupportedProperty, false);
 
                 return;
             }

@@ -18,11 +18,12 @@ namespace CameraCompanion.LiveView.Private
         }
 
         /// <summary>
-        /// A click centres a PTZ camera on that point, given in pixels of the video's own resolution.
+        /// A click centres a PTZ camera on that point, given in pixels of the video's own resolution. Under digital PTZ
+        /// the dewarp behaviour takes the click and the wheel instead.
         /// </summary>
         private void VideoMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            if (DataContext is IMainVideoControlViewModel viewModel && VideoControl.ActualWidth > 0 && VideoControl.ActualHeight > 0)
+            if (DataContext is IMainVideoControlViewModel viewModel && !viewModel.IsUsingDigitalPtz && VideoControl.ActualWidth > 0 && VideoControl.ActualHeight > 0)
             {
                 var position = e.GetPosition(VideoControl);
                 var point = new Point(position.X * viewModel.Resolution.Width / VideoControl.ActualWidth,
@@ -37,7 +38,7 @@ namespace CameraCompanion.LiveView.Private
         private void VideoMouseWheel(object sender, MouseWheelEventArgs e)
         {
             var steps = e.Delta / WheelNotch;
-            if (DataContext is IMainVideoControlViewModel viewModel && steps != 0 && viewModel.PtzZoomCommand.CanExecute(steps))
+            if (DataContext is IMainVideoControlViewModel viewModel && !viewModel.IsUsingDigitalPtz && steps != 0 && viewModel.PtzZoomCommand.CanExecute(steps))
             {
                 viewModel.PtzZoomCommand.Execute(steps);
             }

@@ -225,7 +225,7 @@ namespace CameraCompanion.LiveView.Private
         protected override void OnDewarpTransformChanged(IDewarpingTransform dewarpingTransform)
         {
             // The previous view mode collection is disposed before it is replaced; a null transform
-            // leaves no view modes.
+            // leaves no view modes. Digital PTZ follows the new collection's selected mode.
             this.ViewModeCollectionViewModel?.Dispose();
             this.ViewModeCollectionViewModel = dewarpingTransform == null
                 ? null
@@ -236,6 +236,7 @@ namespace CameraCompanion.LiveView.Private
                     this.parameters.IsViewModesLinked,
                     this.parameters.ViewModeIdentifier,
                     this.NotifyAllPropertiesChanged));
+            this.OnPropertyChanged(nameof(this.IsUsingDigitalPtz));
         }
 
         /// <summary>

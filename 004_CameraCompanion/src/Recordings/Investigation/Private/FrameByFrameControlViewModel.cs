@@ -7,6 +7,7 @@ namespace CameraCompanion.Recordings.Investigation.Private
     using System.Threading;
     using System.Threading.Tasks;
     using System.Windows.Input;
+    using System.Windows.Media;
     using System.Windows.Media.Imaging;
 
     using Axis.Core.Logging;
@@ -24,6 +25,7 @@ namespace CameraCompanion.Recordings.Investigation.Private
 
     using TiltOrientation = Telvonex.Dewarp.TiltOrientation;
     using DewarpData = Telvonex.Dewarp.DewarpData;
+    using IDewarpSnapshotHelper = Telvonex.Dewarp.IDewarpSnapshotHelper;
 
     /// <summary>
     /// Decodes the frames of the selected camera's recording around the playback position when its
@@ -47,6 +49,7 @@ namespace CameraCompanion.Recordings.Investigation.Private
         private readonly ISnapshotFileNamer snapshotFileNamer;
         private readonly ISnapshotFileWriter snapshotFileWriter;
         private readonly ISnapshotResultService snapshotResultService;
+        private readonly IDewarpSnapshotHelper dewarpSnapshotHelper;
         private readonly List<Tuple<BitmapSource, DateTime>> frames = new List<Tuple<BitmapSource, DateTime>>();
         private CancellationTokenSource transcoding;
 
@@ -59,7 +62,8 @@ namespace CameraCompanion.Recordings.Investigation.Private
             ITiltOrientationCache tiltOrientationCache,
             ISnapshotFileNamer snapshotFileNamer,
             ISnapshotFileWriter snapshotFileWriter,
-            ISnapshotResultService snapshotResultService)
+            ISnapshotResultService snapshotResultService,
+            IDewarpSnapshotHelper dewarpSnapshotHelper)
         {
             this.playbackService = playbackService;
             this.clockService = clockService;
@@ -70,6 +74,7 @@ namespace CameraCompanion.Recordings.Investigation.Private
             this.snapshotFileNamer = snapshotFileNamer;
             this.snapshotFileWriter = snapshotFileWriter;
             this.snapshotResultService = snapshotResultService;
+            this.dewarpSnapshotHelper = dewarpSnapshotHelper;
 
             this.NextFrameCommand = new RelayCommand(() => this.Position++, () => this.Position < this.LastFramePosition);
             this.PreviousFrameCommand = new RelayCommand(() => this.Position--, () => this.Position > 0);
@@ -146,7 +151,11 @@ namespace CameraCompanion.Recordings.Investigation.Private
         public TiltOrientation TiltOrientation
         {
             get => this.Get<TiltOrientation>();
-            set => this.Set(value);
+            set
+            {
+                this.Set(value);
+                this.OnPropertyChanged(nameof(this.IsUsingDigitalPtz));
+            }
         }
 
         public bool DisableDewarpKeyboardCapturing => true;
@@ -256,7 +265,11 @@ namespace CameraCompanion.Recordings.Investigation.Private
         private async Task SaveSnapshotAsync()
         {
             var path = this.snapshotFileNamer.CreateSnapshotFilePath(this.playbackService.SelectedCamera.Name, this.FrameItem.FrameTime);
-            var isSaved = await this.snapshotFileWriter.SaveSnapshotAsync(this.FrameItem.Frame, path);
+            // A fisheye frame seen dewarped is saved as seen; the helper reads four bytes a pixel.
+            var frame = this.IsUsingDigitalPtz
+                ? await this.dewarpSnapshotHelper.CreateDewarpedSnapshotAsync(this.DewarpData, new FormatConvertedBitmap(this.FrameItem.Frame, PixelFormats.Pbgra32, null, 0))
+                : this.FrameItem.Frame;
+            var isSaved = await this.snapshotFileWriter.SaveSnapshotAsync(frame, path);
             this.snapshotResultService.GetPresenter(this, isSaved).ShowResult(path);
         }
     }
