@@ -63,6 +63,20 @@ namespace ObbeVia.Tests
         }
 
         /// <summary>
+        /// The texts the program shows in a message box or as a result are sentences, not their
+        /// key's words ("Result text success" after a good system report).
+        /// </summary>
+        [Fact]
+        public void MessageBoxTextsAreSentences()
+        {
+            foreach (var text in new[] { Resources.SystemReport_ResultText_Success, Resources.SystemReport_ResultText_Failed, Resources.HelpButtonControlViewModel_FeedbackSent,
+                Resources.HelpButtonControlViewModel_FeedbackError, Resources.UserAccount_NoSignOutInWizard, Resources.UserAccount_NoSignOutWhenLoggedIn, Resources.ExportViewModel_Export_SomeFailed })
+            {
+                Assert.Matches(@"^[A-Z].*[.?]$", text);
+            }
+        }
+
+        /// <summary>
         /// A telemetry value is kept as it is, braces and all (error messages, site names).
         /// </summary>
         [Fact]
