@@ -38,14 +38,14 @@ namespace Axis.Vapix.Simulation
             lock (Listeners)
             {
                 Listeners.TryGetValue(device.Address, out var listener);
+                if (IsRunning(device) && device.RemoteAccessCertificate == null)
+                {
+                    var der = SelfSignedCertificate.Create("Remote Access", DateTime.UtcNow.AddDays(-1), DateTime.UtcNow.AddYears(5), out var key);
+                    device.RemoteAccessCertificate = new SimulatedCertificate { Der = der, Key = key };
+                }
+
                 if (IsRunning(device) && listener == null && IPAddress.TryParse(device.Address, out var address))
                 {
-                    if (device.RemoteAccessCertificate == null)
-                    {
-                        var der = SelfSignedCertificate.Create("Remote Access", DateTime.UtcNow.AddDays(-1), DateTime.UtcNow.AddYears(5), out var key);
-                        device.RemoteAccessCertificate = new SimulatedCertificate { Der = der, Key = key };
-                    }
-
                     try
                     {
                         listener = new TcpListener(address, Port);
