@@ -143,7 +143,11 @@ namespace CameraCompanion.Recordings.Investigation.Private
         public DewarpData DewarpData
         {
             get => this.Get<DewarpData>();
-            set => this.Set(value);
+            set
+            {
+                this.Set(value);
+                this.OnPropertyChanged(nameof(this.IsUsingDigitalPtz));
+            }
         }
 
         public bool IsUsingDigitalPtz => this.IsDewarpEffectSupported && this.DewarpData != null;
@@ -154,6 +158,7 @@ namespace CameraCompanion.Recordings.Investigation.Private
             set
             {
                 this.Set(value);
+                this.OnPropertyChanged(nameof(this.IsDewarpEffectSupported));
                 this.OnPropertyChanged(nameof(this.IsUsingDigitalPtz));
             }
         }
