@@ -3,6 +3,7 @@ namespace Axis.Vapix.Simulation
 {
     using System.Collections.Generic;
     using System.Security.Cryptography;
+    using System.Security.Cryptography.X509Certificates;
     using Newtonsoft.Json;
 
     public partial class SimulatedDevice
@@ -24,5 +25,8 @@ namespace Axis.Vapix.Simulation
         public RSAParameters Key { get; set; }
 
         public bool Active { get; set; }
+
+        /// <summary>The certificate with its key as the device's TLS server presents it (see SimulatedTls).</summary>
+        internal X509Certificate2 Server { get; set; }
     }
 }

@@ -28,17 +28,23 @@ namespace Axis.Vapix.Simulation
         /// <summary>Runs the server handshake on <paramref name="inner"/> with <paramref name="active"/> and its key.</summary>
         internal static SslStream AuthenticateAsServer(SimulatedCertificate active, Stream inner)
         {
-            X509Certificate2 certificate;
-            using (var key = new RSACryptoServiceProvider())
+            lock (active)
             {
-                // Mono has no PrivateKey setter; a PKCS#12 round trip gives SslStream a key it can use on Windows too.
-                key.ImportParameters(active.Key);
-                const string password = "simulated";
-                certificate = new X509Certificate2(new X509Certificate2(active.Der).CopyWithPrivateKey(key).Export(X509ContentType.Pfx, password), password);
+                // Made once per certificate and kept: the round trip is not repeated on every connection.
+                if (active.Server == null)
+                {
+                    using (var key = new RSACryptoServiceProvider())
+                    {
+                        // Mono has no PrivateKey setter; a PKCS#12 round trip gives SslStream a key it can use on Windows too.
+                        key.ImportParameters(active.Key);
+                        const string password = "simulated";
+                        active.Server = new X509Certificate2(new X509Certificate2(active.Der).CopyWithPrivateKey(key).Export(X509ContentType.Pfx, password), password);
+                    }
+                }
             }
 
             var ssl = new SslStream(inner, false);
-            ssl.AuthenticateAsServer(certificate, false, SslProtocols.Tls12, false);
+            ssl.AuthenticateAsServer(active.Server, false, SslProtocols.Tls12, false);
             return ssl;
         }
     }
