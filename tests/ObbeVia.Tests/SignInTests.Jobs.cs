@@ -224,7 +224,7 @@ namespace ObbeVia.Tests
         }
 
         /// <summary>The entry assembly's resources: under the test runner there is no entry assembly, so the program's own (ObbeVia) is read.</summary>
-        private sealed class ProgramResources : IAssemblyResourceLoader
+        internal sealed class ProgramResources : IAssemblyResourceLoader
         {
             public Stream GetResourceStreamFromName(string resourceName)
             {
