@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Threading;
@@ -143,5 +144,50 @@ public partial class LiveViewTests
         }
 
         Assert.Equal(new object[] { CallState.IncomingCall, CallState.OngoingCall, PortState.Active, PortState.Inactive, CallState.NoCall }, seen);
+    }
+
+    [Fact]
+    public async Task DoorUnlocksAfterTheProgramAndTheDoorStationStartAgain()
+    {
+        // Installed as above: the door station's connection info and the thumbprint of its certificate, kept by the program.
+        SimulatedDevices.Reset();
+        SimulatedHttpResponder.EnsureStarted();
+        const string serial = "ACCC8E000017";
+        var camera = new Camera(CameraId.NewId(), "Front door", serial, new NetworkCredential("root", "pass"), 0);
+        var param = new ParamClientWrapper(new ParamClient(), null);
+        var mode = await new SecurityModeService(new SecurityModeDeviceClient(param, new VapixDeviceForSecurityModeFactory()), null, null).GetSecurityModeInfoAsync("127.0.0.17", 80, 443, CancellationToken.None);
+        var connections = new DeviceConnectionInfoCache();
+        connections.AddOrUpdate(new DeviceConnectionInfo(serial, "127.0.0.17", mode));
+        var trusted = new TrustedDeviceCertificateCache();
+        await new CertificateConfigurationService(trusted, null, new DeviceCertificateClient(null, new CertificateClient(), new Common.SystemServices.TimeSource()), null, new KeepProposedCertificate())
+            .ConfigureCertificateAsync(ProductType.DoorStation, new VapixDevice("127.0.0.17", 80, camera.Credentials), serial);
+        new CameraCompanion.ApplicationStartup.Services.Private.AutoStartPlugins.ServicePointConfigurator(new HttpsCertificateValidationService(trusted, new TrustedGatewayCertificateCache())).Start();
+
+        // The program and the door station start again, the device from the state its former run left.
+        var state = Path.GetTempFileName();
+        SimulatedDevices.StateFile = state;
+        try
+        {
+            SimulatedDevices.SaveState();
+            SimulatedDevices.Reset();
+            var ports = new IOPortCache(new IOPortParamParser(new PulseTimeValueParser()), null);
+            ports.InitializeCachedValue(serial);
+            ports.UpdateCachedValue(serial, await new ParamClient().GetParametersAsync(new VapixDevice("127.0.0.17", 80, camera.Credentials), UserGroup.Viewer, ports.RequestParameters.ToList(), CancellationToken.None));
+            var doorEvents = new DoorEventMediator();
+            using (var stop = new CancellationTokenSource())
+            {
+                await MetadataAsync(await connections.GetAsync(serial), camera.Credentials, stop.Token, new DoorEventProcessor(doorEvents));
+                var doorControl = new DoorControlService(new DoorStationPortFinder(ports),
+                    new BasicAuthenticationWebTaskClient(new BasicAuthenticationHttpTaskClient(new UserAgentConfiguration(new ProductVersion()))), connections, new DoorCameras { Cameras = new[] { camera } }, doorEvents);
+                Assert.True(await doorControl.OpenDoorAsync(serial));
+                stop.Cancel();
+            }
+        }
+        finally
+        {
+            SimulatedDevices.StateFile = null;
+            SimulatedDevices.Reset();
+            File.Delete(state);
+        }
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for the maker's Axis.Vapix device-service (certificate) API, answered from the simulated
 // device: generating makes a real self-signed certificate (RSA 2048, see SelfSignedCertificate) under the given id, one
-// certificate at a time is active, and the device starts with its own self-signed default.
+// certificate at a time is active, and the device starts with its own self-signed default (made once: the certificates
+// are kept in its saved state).
 namespace Axis.Vapix.DeviceService
 {
     using System;

@@ -8,10 +8,9 @@ namespace Axis.Vapix.Simulation
 
     public partial class SimulatedDevice
     {
-        [JsonIgnore]
         public List<SimulatedCertificate> DeviceCertificates { get; } = new List<SimulatedCertificate>();
 
-        [JsonIgnore]
+        [JsonProperty]
         internal bool DefaultCertificateMade { get; set; }
     }
 
@@ -22,7 +21,31 @@ namespace Axis.Vapix.Simulation
         public byte[] Der { get; set; }
 
         /// <summary>The certificate's RSA key with its private part, which the device's TLS server signs with.</summary>
+        [JsonIgnore]
         public RSAParameters Key { get; set; }
+
+        /// <summary>The key with its private part as the device state keeps it (serializers leave out RSAParameters' private part).</summary>
+        [JsonProperty(nameof(Key))]
+        private byte[] KeyBlob
+        {
+            get
+            {
+                using (var key = new RSACryptoServiceProvider())
+                {
+                    key.ImportParameters(Key);
+                    return key.ExportCspBlob(true);
+                }
+            }
+
+            set
+            {
+                using (var key = new RSACryptoServiceProvider())
+                {
+                    key.ImportCspBlob(value);
+                    Key = key.ExportParameters(true);
+                }
+            }
+        }
 
         public bool Active { get; set; }
 

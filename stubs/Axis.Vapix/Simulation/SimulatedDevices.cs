@@ -1,6 +1,6 @@
 // Stand-in for the maker's Axis.Vapix device API: the simulated devices of this machine, kept in
-// memory and seeded from SimulatedDevices.json beside this assembly (accounts and parameters from the
-// state file of the program's former run, when there is one). Every client of the stand-in
+// memory and seeded from SimulatedDevices.json beside this assembly (accounts, parameters and certificates with
+// their keys from the state file of the program's former run, when there is one). Every client of the stand-in
 // reaches its device through here: an unknown address is no contact, wrong credentials are refused.
 namespace Axis.Vapix.Simulation
 {
@@ -29,12 +29,12 @@ namespace Axis.Vapix.Simulation
         }
 
         /// <summary>
-        /// The file the devices' accounts and parameters are kept in across starts of the program (set at its start,
+        /// The file the devices' accounts, parameters and certificates are kept in across starts of the program (set at its start,
         /// see SimulatedDevicesState); null, as in tests unless one sets it, keeps them in memory only.
         /// </summary>
         public static string StateFile { get; set; }
 
-        /// <summary>Writes the devices' accounts and parameters to <see cref="StateFile"/>, when set.</summary>
+        /// <summary>Writes the devices' accounts, parameters and certificates to <see cref="StateFile"/>, when set.</summary>
         public static void SaveState()
         {
             lock (Sync)
@@ -43,7 +43,7 @@ namespace Axis.Vapix.Simulation
                 {
                     Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(StateFile)));
                     File.WriteAllText(StateFile, JsonConvert.SerializeObject(
-                        devices.Select(d => new { d.SerialNumber, d.Users, d.Parameters }), Formatting.Indented));
+                        devices.Select(d => new { d.SerialNumber, d.Users, d.Parameters, d.DeviceCertificates, d.DefaultCertificateMade }), Formatting.Indented));
                 }
             }
         }
@@ -139,6 +139,8 @@ namespace Axis.Vapix.Simulation
                 {
                     device.Users = state.Users;
                     device.Parameters = state.Parameters;
+                    device.DeviceCertificates.AddRange(state.DeviceCertificates);
+                    device.DefaultCertificateMade = state.DefaultCertificateMade;
                 }
             }
 
