@@ -24,6 +24,13 @@ namespace Axis.Vapix.DeviceService
             using (var rsa = new RSACryptoServiceProvider(2048))
             {
                 privateKey = rsa.ExportParameters(true);
+                if (new[] { privateKey.D, privateKey.DP, privateKey.DQ, privateKey.InverseQ }.Any(part => part[0] == 0 && part[1] < 0x80))
+                {
+                    // Mono hands its TLS server (BoringSSL) each private part at full length, and it refuses a part led by a zero
+                    // byte that DER does not allow: such a key (about one in a hundred) is made again.
+                    return Create(commonName, validFrom, validTo, out privateKey);
+                }
+
                 var key = rsa.ExportParameters(false);
                 var algorithm = Tlv(0x30, Sha256WithRsa, Tlv(0x05));
                 var name = Tlv(0x30, Tlv(0x31, Tlv(0x30, CommonName, Tlv(0x0C, Encoding.UTF8.GetBytes(commonName)))));

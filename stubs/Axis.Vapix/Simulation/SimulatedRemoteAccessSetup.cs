@@ -100,6 +100,7 @@ namespace Axis.Vapix.Simulation
                 var certificate = device?.RemoteAccessCertificate;
                 if (certificate == null || !IsRunning(device))
                 {
+                    Log.Warn("Simulated remote-access setup on {0}:{1} closed a connection: no certificate, or the add-on does not run.", address, Port);
                     return;
                 }
 
@@ -120,6 +121,7 @@ namespace Axis.Vapix.Simulation
                 }
                 catch (Exception e) when (e is IOException || e is AuthenticationException)
                 {
+                    Log.Warn(e, "Simulated remote-access setup on {0}:{1} ended a connection.", address, Port);
                 }
             }
         }
