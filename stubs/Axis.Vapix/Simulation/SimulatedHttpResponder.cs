@@ -200,6 +200,7 @@ namespace Axis.Vapix.Simulation
                 }
                 catch (Exception e) when (e is IOException || e is AuthenticationException)
                 {
+                    Log.Warn(e, "Simulated device HTTP on {0}:{1} ended a connection.", address, port);
                 }
             }
         }
