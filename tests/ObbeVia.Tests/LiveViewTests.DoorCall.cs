@@ -67,6 +67,32 @@ public partial class LiveViewTests
         return streaming;
     }
 
+    /// <summary>
+    /// The door station's connection info as the program sets it up on install: the policy its HTTPS port answers with (HTTPS
+    /// only), and its certificate, trusted by the program's certificate check.
+    /// </summary>
+    private static async Task<DeviceConnectionInfoCache> InstallAsync(Camera camera)
+    {
+        var param = new ParamClientWrapper(new ParamClient(), null);
+        var mode = await new SecurityModeService(new SecurityModeDeviceClient(param, new VapixDeviceForSecurityModeFactory()), null, null).GetSecurityModeInfoAsync("127.0.0.17", 80, 443, CancellationToken.None);
+        var connections = new DeviceConnectionInfoCache();
+        connections.AddOrUpdate(new DeviceConnectionInfo(camera.SerialNumber, "127.0.0.17", mode));
+        var trusted = new TrustedDeviceCertificateCache();
+        await new CertificateConfigurationService(trusted, null, new DeviceCertificateClient(null, new CertificateClient(), new Common.SystemServices.TimeSource()), null, new KeepProposedCertificate())
+            .ConfigureCertificateAsync(ProductType.DoorStation, new VapixDevice("127.0.0.17", 80, camera.Credentials), camera.SerialNumber);
+        new CameraCompanion.ApplicationStartup.Services.Private.AutoStartPlugins.ServicePointConfigurator(new HttpsCertificateValidationService(trusted, new TrustedGatewayCertificateCache())).Start();
+        return connections;
+    }
+
+    /// <summary>The door station's I/O ports as the program reads them.</summary>
+    private static async Task<IOPortCache> PortsAsync(Camera camera)
+    {
+        var ports = new IOPortCache(new IOPortParamParser(new PulseTimeValueParser()), null);
+        ports.InitializeCachedValue(camera.SerialNumber);
+        ports.UpdateCachedValue(camera.SerialNumber, await new ParamClient().GetParametersAsync(new VapixDevice("127.0.0.17", 80, camera.Credentials), UserGroup.Viewer, ports.RequestParameters.ToList(), CancellationToken.None));
+        return ports;
+    }
+
     /// <summary>The certificate dialog as the user leaves it: the certificate it proposes, the device's active one, is kept.</summary>
     private class KeepProposedCertificate : ICertificateSelectorDialogService
     {
@@ -88,21 +114,10 @@ public partial class LiveViewTests
         var door = SimulatedDevices.TryFindBySerialNumber(serial);
         var camera = new Camera(CameraId.NewId(), "Front door", serial, new NetworkCredential("root", "pass"), 0);
         var cameras = new DoorCameras { Cameras = new[] { camera } };
-        // Its connection info as the program sets it up on install: the policy its HTTPS port answers with (HTTPS only), and its certificate,
-        // trusted by the program's certificate check.
-        var param = new ParamClientWrapper(new ParamClient(), null);
-        var mode = await new SecurityModeService(new SecurityModeDeviceClient(param, new VapixDeviceForSecurityModeFactory()), null, null).GetSecurityModeInfoAsync("127.0.0.17", 80, 443, CancellationToken.None);
-        var connections = new DeviceConnectionInfoCache();
-        connections.AddOrUpdate(new DeviceConnectionInfo(serial, "127.0.0.17", mode));
-        var trusted = new TrustedDeviceCertificateCache();
-        await new CertificateConfigurationService(trusted, null, new DeviceCertificateClient(null, new CertificateClient(), new Common.SystemServices.TimeSource()), null, new KeepProposedCertificate())
-            .ConfigureCertificateAsync(ProductType.DoorStation, new VapixDevice("127.0.0.17", 80, camera.Credentials), serial);
-        new CameraCompanion.ApplicationStartup.Services.Private.AutoStartPlugins.ServicePointConfigurator(new HttpsCertificateValidationService(trusted, new TrustedGatewayCertificateCache())).Start();
+        var connections = await InstallAsync(camera);
         var connection = await connections.GetAsync(serial);
         Assert.Equal("https:443", $"{connection.Protocol}:{connection.Port}");
-        var ports = new IOPortCache(new IOPortParamParser(new PulseTimeValueParser()), null);
-        ports.InitializeCachedValue(serial);
-        ports.UpdateCachedValue(serial, await new ParamClient().GetParametersAsync(new VapixDevice("127.0.0.17", 80, camera.Credentials), UserGroup.Viewer, ports.RequestParameters.ToList(), CancellationToken.None));
+        var ports = await PortsAsync(camera);
 
         var ringer = new Ringer();
         var calls = new DoorStationCallNotifier();
@@ -149,19 +164,12 @@ public partial class LiveViewTests
     [Fact]
     public async Task DoorUnlocksAfterTheProgramAndTheDoorStationStartAgain()
     {
-        // Installed as above: the door station's connection info and the thumbprint of its certificate, kept by the program.
+        // Installed: the door station's connection info and the thumbprint of its certificate, kept by the program.
         SimulatedDevices.Reset();
         SimulatedHttpResponder.EnsureStarted();
         const string serial = "ACCC8E000017";
         var camera = new Camera(CameraId.NewId(), "Front door", serial, new NetworkCredential("root", "pass"), 0);
-        var param = new ParamClientWrapper(new ParamClient(), null);
-        var mode = await new SecurityModeService(new SecurityModeDeviceClient(param, new VapixDeviceForSecurityModeFactory()), null, null).GetSecurityModeInfoAsync("127.0.0.17", 80, 443, CancellationToken.None);
-        var connections = new DeviceConnectionInfoCache();
-        connections.AddOrUpdate(new DeviceConnectionInfo(serial, "127.0.0.17", mode));
-        var trusted = new TrustedDeviceCertificateCache();
-        await new CertificateConfigurationService(trusted, null, new DeviceCertificateClient(null, new CertificateClient(), new Common.SystemServices.TimeSource()), null, new KeepProposedCertificate())
-            .ConfigureCertificateAsync(ProductType.DoorStation, new VapixDevice("127.0.0.17", 80, camera.Credentials), serial);
-        new CameraCompanion.ApplicationStartup.Services.Private.AutoStartPlugins.ServicePointConfigurator(new HttpsCertificateValidationService(trusted, new TrustedGatewayCertificateCache())).Start();
+        var connections = await InstallAsync(camera);
 
         // The program and the door station start again, the device from the state its former run left.
         var state = Path.GetTempFileName();
@@ -170,9 +178,7 @@ public partial class LiveViewTests
         {
             SimulatedDevices.SaveState();
             SimulatedDevices.Reset();
-            var ports = new IOPortCache(new IOPortParamParser(new PulseTimeValueParser()), null);
-            ports.InitializeCachedValue(serial);
-            ports.UpdateCachedValue(serial, await new ParamClient().GetParametersAsync(new VapixDevice("127.0.0.17", 80, camera.Credentials), UserGroup.Viewer, ports.RequestParameters.ToList(), CancellationToken.None));
+            var ports = await PortsAsync(camera);
             var doorEvents = new DoorEventMediator();
             using (var stop = new CancellationTokenSource())
             {
