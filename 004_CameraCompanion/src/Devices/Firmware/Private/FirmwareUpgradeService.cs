@@ -341,7 +341,7 @@ namespace CameraCompanion.Devices.Firmware.Private
             var upgradeTasks = new List<Task>();
             foreach (Device connectedDevice in connectedDevices)
             {
-                bool deviceIsBeingUpgraded = upgradeTasksForCameras.Any(upgradeTask => upgradeTask.Device == connectedDevice);
+                bool deviceIsBeingUpgraded = upgradeTasksForCameras.Any(upgradeTask => upgradeTask.Device.Equals(connectedDevice));
                 var deviceOperations = new List<IDeviceOperation>();
 
                 // Camera install tasks are already running, having been created before this
