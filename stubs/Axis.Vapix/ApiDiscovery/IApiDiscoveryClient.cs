@@ -1,6 +1,7 @@
 // Stand-in for the maker's Axis.Vapix API discovery: the APIs a simulated device offers. Cameras and
 // door stations offer basic device information and param.cgi; recorders offer neither, but disk
-// management when they have disks.
+// management when they have disks and network settings (1.9, switch ports with what is plugged in)
+// when they have the NetworkSettings capability.
 namespace Axis.Vapix.ApiDiscovery
 {
     using System.Collections.Generic;
@@ -37,7 +38,11 @@ namespace Axis.Vapix.ApiDiscovery
             ct.ThrowIfCancellationRequested();
             var d = SimulatedDevices.Authorize(device);
             IReadOnlyList<ApiInformation> apis = d.ProductType == "Recorder"
-                ? Disks.SimulatedDisks.Of(d).Any() ? new List<ApiInformation> { new ApiInformation("disk-management", "Disk Management", "1.0") } : new List<ApiInformation>()
+                ? new[]
+                    {
+                        Disks.SimulatedDisks.Of(d).Any() ? new ApiInformation("disk-management", "Disk Management", "1.0") : null,
+                        d.HasCapability("NetworkSettings") ? new ApiInformation("network-settings", "Network Settings", "1.9") : null,
+                    }.Where(a => a != null).ToList()
                 : new List<ApiInformation>
                 {
                     new ApiInformation("api-discovery", "API Discovery Service", "1.0"),

@@ -1,7 +1,9 @@
 // Stand-in for the maker's Axis.Vapix network-settings API: a simulated device has one bridge
 // "br0" built from its Network.* parameters (eth0 address and mask, BootProto, IPv6.Enabled, the
 // same state the recorder IPv6 client reads) and, when it has the Poe capability, one switch
-// port per recorder port; no remote addresses are seen on them. Writes need an admin account.
+// port per recorder port, whose remote addresses are the MAC addresses (colon-separated) of the
+// simulated devices seeded as plugged into it (SwitchPorts). API discovery lists this API only for
+// a recorder with the NetworkSettings capability. Writes need an admin account.
 namespace Axis.Vapix.NetworkSettings
 {
     using System;
@@ -34,7 +36,7 @@ namespace Axis.Vapix.NetworkSettings
             var devices = new List<NetworkDeviceDto> { new BridgeDeviceDto(BridgeName, ipv4, ipv6) };
             if (simulated.HasCapability("Poe"))
             {
-                devices.AddRange(Enumerable.Range(1, SimulatedRecorderPorts).Select(p => new SwitchPortDeviceDto("port" + p, new SwitchPortDto(p, new string[0]))));
+                devices.AddRange(Enumerable.Range(1, SimulatedRecorderPorts).Select(p => new SwitchPortDeviceDto("port" + p, new SwitchPortDto(p, simulated.PluggedInto(p).Select(d => d.MacAddress)))));
             }
 
             return Task.FromResult(new NetworkInfoDto(devices));
