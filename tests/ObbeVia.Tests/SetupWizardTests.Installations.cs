@@ -1,16 +1,78 @@
+using System;
+using System.Collections.Generic;
 using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
+using Axis.Vapix.ActionRules;
+using Axis.Vapix.ApiDiscovery;
+using Axis.Vapix.BasicDeviceInformation;
 using Axis.Vapix.Disks;
+using Axis.Vapix.NetworkSettings;
+using Axis.Vapix.Nvr.Discovery;
+using Axis.Vapix.Nvr.ExternalDevice;
+using Axis.Vapix.Nvr.Info;
+using Axis.Vapix.Nvr.Storage;
 using Axis.Vapix.Param;
+using Axis.Vapix.Recordings;
 using Axis.Vapix.Simulation;
+using Axis.Vapix.Users;
+using CameraCompanion.Cameras;
+using CameraCompanion.Devices;
+using CameraCompanion.Devices.ActionRules.Private;
+using CameraCompanion.Devices.Api.Private;
+using CameraCompanion.Devices.Attributes.Private;
+using CameraCompanion.Devices.Cache;
+using CameraCompanion.Devices.Cache.Private;
+using CameraCompanion.Devices.CollectionChanges.Private;
+using CameraCompanion.Devices.DeviceConnection;
+using CameraCompanion.Devices.DeviceConnection.Private;
+using CameraCompanion.Devices.Discovery.Private;
+using CameraCompanion.Devices.Discovery.Private.Bonjour;
+using CameraCompanion.Devices.Discovery.Private.Bonjour.Private;
+using CameraCompanion.Devices.Discovery.Private.SimpleServiceDiscovery;
+using CameraCompanion.Devices.Discovery.Private.SimpleServiceDiscovery.Private;
+using CameraCompanion.Devices.Nvr.Private;
+using CameraCompanion.Devices.Private;
 using CameraCompanion.Devices.ProductInfo;
+using CameraCompanion.Devices.Storage;
+using CameraCompanion.Devices.Storage.NetworkStorage.ListShares.Private;
+using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Private;
+using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Private.SystemOperations;
+using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Private;
+using CameraCompanion.Devices.Storage.Nvr.Private;
+using CameraCompanion.Devices.Storage.Private;
 using CameraCompanion.Devices.Storage.SDCard;
+using CameraCompanion.Devices.Storage.SDCard.Private;
+using CameraCompanion.NonCameraDevices.Private;
+using CameraCompanion.Recordings.ActionRules.Private;
+using CameraCompanion.Recordings.MotionDetection.Private;
+using CameraCompanion.Recordings.RecordedVideoProvider.Private;
+using CameraCompanion.Recordings.Schedules.Private;
+using CameraCompanion.SecurityMode;
+using CameraCompanion.Settings;
+using CameraCompanion.SetupWizard;
 using CameraCompanion.SetupWizard.InstallCameras;
 using CameraCompanion.SetupWizard.InstallCameras.Private;
+using CameraCompanion.Sites.Access;
+using CameraCompanion.Sites.Access.Password;
+using CameraCompanion.Sites.Access.User.Private.CameraUsers.Private;
+using CameraCompanion.Sites.Private;
+using CameraCompanion.Sites.Private.NorraRia;
+using CameraCompanion.Wrappers.Vapix.ActionRules.Private;
+using CameraCompanion.Wrappers.Vapix.BasicDeviceInformation.Private;
 using CameraCompanion.Wrappers.Vapix.Disks.Private;
+using CameraCompanion.Wrappers.Vapix.NetworkSettings.Private;
 using CameraCompanion.Wrappers.Vapix.Param;
+using CameraCompanion.Wrappers.Vapix.Users.Private;
+using Common.Mediating.Private;
+using Common.Net;
+using Common.Security.Private;
+using Common.Settings;
 using Xunit;
+using NvrAuthenticationClient = CameraCompanion.Devices.Nvr.Authentication.Private.NvrAuthenticationClient;
+using NvrConnectedDevicesService = CameraCompanion.Devices.Nvr.ConnectedDevices.Private.NvrConnectedDevicesService;
+using NvrInfoClientWrapper = CameraCompanion.Wrappers.Vapix.Nvr.Info.Private.NvrInfoClientWrapper;
+using NvrSystemService = CameraCompanion.Devices.Nvr.System.Private.NvrSystemService;
 
 namespace ObbeVia.Tests
 {
@@ -51,6 +113,102 @@ namespace ObbeVia.Tests
 
             Assert.Equal((true, "pass", DiskStatus.Mounted), (card.EncryptionEnabled, card.Passphrase, card.Status));
             SimulatedDevices.Reset();
+        }
+
+        /// <summary>
+        /// The wizard's storage step (its page, StorageSetupControlViewModel, is WPF: this goes through the service it calls) on a new site,
+        /// with the recorders found on the network: "Door" is plugged into port 1 of recorder ACCC8E000098's switch, "Hall" into no switch.
+        /// </summary>
+        [Fact]
+        public async Task StorageStep_TheCameraOnARecordersSwitchRecordsOnThatRecordersDisk_TheOtherOnItsSdCard()
+        {
+            SimulatedDevices.Reset();
+            var stored = new Dictionary<object, object>();
+            T In<T>(T setting) where T : ISetting { setting.SetSettingsService(new Store(stored)); return setting; }
+            var connections = new DeviceConnectionInfoCache();
+            connections.AddOrUpdate(new DeviceConnectionInfo(Serial, "127.0.0.11", new SecurityModeInfo(80, 443, SecurityModePolicies.Http)));
+            connections.AddOrUpdate(new DeviceConnectionInfo("ACCC8E000013", "127.0.0.13", new SecurityModeInfo(80, 443, SecurityModePolicies.Http)));
+            var converter = new ToVapixDeviceConverter(new Lazy<IConnectionInfoProvider>(() => new ConnectionInfoProvider(connections, new DeviceConnectionInfoConverter(null, null, null))), null, In(new UseHttp()));
+            var admin = In(new CameraAdminUserName());
+            var passwords = new PasswordService(In(new SitePassword()), new StringProtector());
+            var users = new CurrentUserService(admin, In(new CameraOperatorUserName()), In(new CameraViewerUserName()));
+            var session = new SiteSession(passwords, users, new Mediator());
+            var changes = new DeviceCollectionChangeMediator();
+            var recorders = new NonCameraDeviceSettingService(In(new NonCameraDeviceList()), changes, session);
+            var modes = new SecurityModeService(null, null, recorders);
+            var credentials = new NetworkCredentialsService(users, passwords);
+            var factory = new DeviceFactory(connections, credentials, modes, (s, c) => new Device(s, c));
+            var param = new ParamClientWrapper(new ParamClient(), converter);
+            var info = new BasicDeviceInformationClientWrapper(new BasicDeviceInformationClient(), converter);
+            var apis = new ApiService(new ApiDescriptionsRetriever(new ApiDiscoveryClient(), param, new InfoClient(), info), converter);
+            var capabilities = new DeviceCapabilitiesParser(new VmdSupportService(In(new MinAcapVmd2()), In(new MinAcapVmd3()), In(new MinAcapVmd4())));
+            var productTypes = new ProductTypeService(session, recorders, new DeviceInfoCache(null, null));
+            var attributes = new DeviceAttributesStore(null, new StaticDeviceInfoCacheRetriever(param, capabilities), factory, new NvrAttributeRetriever(new ApiDiscoveryClient(), converter), productTypes);
+            var disks = new DiskClientWrapper(new DiskClient(), param, converter, null, attributes, apis, productTypes);
+            var provider = new RecordedVideoProviderService(new ConnectSiteService(new DefaultName(), new SiteNameHelper(), new ConnectSiteListSettingService(), null, null, null), null, changes, factory);
+            var names = new RecordActionRuleNameBuilder(In(new CameraContinuousActionName()), In(new CameraMotionActionName()), In(new CameraContinuousActionRuleName()), In(new CameraMotionActionRuleName()),
+                In(new CameraLowQualityActionRuleName()), provider);
+            var parser = new RecordActionRuleParser(names, null);
+            var rules = new ActionRuleService(new ActionRuleClientWrapper(new ActionRuleClient(), converter), null, null, null, parser, names, new ActionRuleFilterer(In(new CameraMotionActionRuleName()),
+                In(new CameraContinuousActionRuleName()), In(new CameraLowQualityActionRuleName()), In(new CameraLedActionRuleName()), names), converter, null, null);
+            var schedules = new ScheduledRecordingService(null, parser, names, rules, null, null, null, null, null, null, provider, converter, null);
+            var searchInfos = new ISsdpSearchInfo[] { new SsdpCameraSearchInfo(), new SsdpNasSearchInfo(), new SsdpPritaRoSearchInfo() };
+            var ssdp = new SsdpService(new IPAddressHelper(), new SearchAgent(end => new ActiveReceiver(new Sender(searchInfos), e => new UdpClientWrapper(e), end), (end, group) => new PassiveReceiver(e => new UdpClientWrapper(e), end, group)),
+                new SsdpDeviceFactory(new BasicAuthenticationWebTaskClient(new BasicAuthenticationHttpTaskClient(new UserAgentConfiguration(new ProductVersion()))), new DeviceXmlParser()),
+                new SsdpPacketParser(), searchInfos);
+            var bonjour = new BonjourService(new BonjourParser(), new NetworkHelper(), new IBonjourSearchInfo[] { new BonjourCameraSearchInfo(), new BonjourNasSearchInfo(), new BonjourPritaRoSearchInfo() }, new DiscoveryMediator());
+            var discovery = new NvrDiscoveryService(new DiscoveryService(new AddressRangeFilter(In(new DiscoveryOptions())), ssdp, bonjour, new SerialNumberFilter(In(new SerialNumberFilterListSetting()))));
+            var nvrCredentials = new NvrCredentialsService(new NvrAuthenticationClient(new RecordingClient(), new NvrInfoClientWrapper(new InfoClient(), converter, null), converter), connections, modes, credentials);
+            var switches = new SelectableNvrProvider(new NvrStorageService(new StorageClient(), converter, apis, new ExternalDeviceClientV2()),
+                new NvrConnectedDevicesService(new NetworkSettingsClientWrapper(new NetworkSettingsClient(), converter), new DiscoveryClient(), converter, factory, apis),
+                new NvrSystemService(apis, new NvrInfoClientWrapper(new InfoClient(), converter, apis), info, disks, converter));
+            var identifier = new NvrIdentifier();
+            // The container's four selectors; what is left null is reached only for cameras that already have recording rules.
+            var storage = new StorageSetupService(rules, disks, new IStorageSelectorPlugin[]
+            {
+                new AlreadyInstalledStorageSelector(schedules, null, discovery, nvrCredentials, factory, identifier, recorders, session),
+                new InheritDeviceStorageSelector(null, identifier),
+                new NvrStorageSelector(discovery, switches, admin, nvrCredentials, factory, new NvrService(recorders, factory, session, connections), recorders, session,
+                    new UsersClientWrapper(new UsersClient(), converter), modes, new StreamStorageFactory(new SecurePasswordGenerator())),
+                new SdCardStorageSelector(new SDCardAssignmentService(schedules, param)),
+            }, schedules, new NetworkShareParser(), param, identifier);
+            // The cameras as the add-cameras page gives them: found at their address, logged in to, capabilities read from the camera.
+            async Task<DeviceCapabilities> CapabilitiesAsync(string serial, string password)
+                => capabilities.ParseValue(await param.GetParametersAsync(new Device(serial, new NetworkCredential("root", password)), capabilities.RequestParameters, CancellationToken.None));
+            var door = new WizardCamera("Door", Serial, new NetworkCredential("root", "pass"), 0, "M3106-L Mk II", false, false, 1, "10.12.114", "127.0.0.11",
+                await CapabilitiesAsync(Serial, "pass"), ProductType.Camera, false);
+            var hall = new WizardCamera("Hall", "ACCC8E000013", new NetworkCredential("root", "secret"), 0, "Q3819-PVE", false, true, 1, "10.12.114", "127.0.0.13",
+                await CapabilitiesAsync("ACCC8E000013", "secret"), ProductType.Camera, false);
+            // The recorder search (Bonjour and SSDP) runs its full eight seconds; the simulated devices answer Bonjour.
+            using (var responder = new SimulatedDiscoveryResponder())
+            {
+                responder.Start();
+                await storage.DetermineAndSetupStorageAsync(new[] { door, hall }, "Site-Pass1", CancellationToken.None);
+            }
+
+            // The recorder takes the camera's stream onto its own disk; the other camera records on its SD card.
+            var onRecorder = Assert.IsType<StreamStorageInfo>(door.StorageInformation);
+            Assert.Equal(("ACCC8E000098", "HDD_DISK"), (onRecorder.NvrDevice.SerialNumber, onRecorder.DiskId));
+            Assert.Equal(Disk.SDCardId, Assert.IsType<SdCardStorageInformation>(hall.StorageInformation).DiskId);
+            SimulatedDevices.Reset();
+        }
+
+        private sealed class Store : ISettingsService
+        {
+            private readonly Dictionary<object, object> values;
+            public Store(Dictionary<object, object> values) => this.values = values;
+            public T ReadSetting<T>(IReadSetting<T> setting, T defaultValue) => values.TryGetValue(setting, out var v) ? (T)v : defaultValue;
+            public void WriteSetting<T>(IReadSetting<T> setting, T value) => values[setting] = value;
+        }
+
+        private sealed class UseHttp : ApplicationSetting<bool>, IUseHttpSetting
+        {
+            public UseHttp() : base(false) { }
+        }
+
+        private sealed class DefaultName : ProductSetting<string>, IDefaultSiteName
+        {
+            public DefaultName() : base("My site") { }
         }
 
         private static DiskInstallation Disks() => new DiskInstallation(new DiskClientWrapper(new DiskClient(), null, StorageDiskHealthTests.Converter(), null, null, null, null));
