@@ -1,5 +1,7 @@
-// Stand-in for the maker's Axis.Vapix recorder PoE API: ports 1..8 of the simulated recorder;
-// switching a port off and on again counts as one power cycle of that port.
+// Stand-in for the maker's Axis.Vapix recorder PoE API: ports 1..8 of the simulated recorder, each
+// enabled while its power is on; it delivers power (class 3, 15.4 W) only while it is on and a simulated
+// device is seeded as plugged into it (SwitchPorts), else it is searching (0 W) or disabled (0 W).
+// Switching a port off and on again counts as one power cycle of that port.
 namespace Axis.Vapix.Nvr.Poe
 {
     using System.Collections.Generic;
@@ -12,8 +14,10 @@ namespace Axis.Vapix.Nvr.Poe
         public async Task<IEnumerable<PortStatus>> GetPortStatusListAsync(VapixDevice device, CancellationToken ct)
         {
             var recorder = SimulatedRecorder.Of(device, UserGroup.Viewer);
+            var simulated = Simulation.SimulatedDevices.Reach(device);
             var ports = Enumerable.Range(0, SimulatedRecorder.PortCount)
-                .Select(i => new PortStatus((uint)i + 1, recorder.PortPower[i], recorder.PortPower[i] ? "Delivering power" : "Disabled", string.Empty, 15.4))
+                .Select(i => (On: recorder.PortPower[i], Powered: recorder.PortPower[i] && simulated.PluggedInto(i + 1).Any()))
+                .Select((p, i) => new PortStatus((uint)i + 1, p.On, p.Powered ? "Delivering power" : p.On ? "Searching" : "Disabled", string.Empty, p.Powered ? 15.4 : 0))
                 .ToList();
             return ports;
         }
