@@ -17,11 +17,11 @@ using Axis.Vapix.Recordings;
 using Axis.Vapix.Simulation;
 using Axis.Vapix.Users;
 using CameraCompanion.Cameras;
+using CameraCompanion.Cameras.AddCameras.Private;
 using CameraCompanion.Devices;
 using CameraCompanion.Devices.ActionRules.Private;
 using CameraCompanion.Devices.Api.Private;
 using CameraCompanion.Devices.Attributes.Private;
-using CameraCompanion.Devices.Cache;
 using CameraCompanion.Devices.Cache.Private;
 using CameraCompanion.Devices.CollectionChanges.Private;
 using CameraCompanion.Devices.DeviceConnection;
@@ -31,7 +31,9 @@ using CameraCompanion.Devices.Discovery.Private.Bonjour;
 using CameraCompanion.Devices.Discovery.Private.Bonjour.Private;
 using CameraCompanion.Devices.Discovery.Private.SimpleServiceDiscovery;
 using CameraCompanion.Devices.Discovery.Private.SimpleServiceDiscovery.Private;
+using CameraCompanion.Devices.Ipv6.Private;
 using CameraCompanion.Devices.Nvr.Private;
+using CameraCompanion.Devices.Parameters.Private;
 using CameraCompanion.Devices.Private;
 using CameraCompanion.Devices.ProductInfo;
 using CameraCompanion.Devices.Storage;
@@ -117,7 +119,7 @@ namespace ObbeVia.Tests
 
         /// <summary>
         /// The wizard's storage step (its page, StorageSetupControlViewModel, is WPF: this goes through the service it calls) on a new site,
-        /// with the recorders found on the network: "Door" is plugged into port 1 of recorder ACCC8E000098's switch, "Hall" into no switch.
+        /// with the recorders found on the network: "Door" is plugged into port 1 of recorder ACCC8E000098's switch, "Gate" into no switch.
         /// </summary>
         [Fact]
         public async Task StorageStep_TheCameraOnARecordersSwitchRecordsOnThatRecordersDisk_TheOtherOnItsSdCard()
@@ -126,9 +128,7 @@ namespace ObbeVia.Tests
             var stored = new Dictionary<object, object>();
             T In<T>(T setting) where T : ISetting { setting.SetSettingsService(new Store(stored)); return setting; }
             var connections = new DeviceConnectionInfoCache();
-            connections.AddOrUpdate(new DeviceConnectionInfo(Serial, "127.0.0.11", new SecurityModeInfo(80, 443, SecurityModePolicies.Http)));
-            connections.AddOrUpdate(new DeviceConnectionInfo("ACCC8E000013", "127.0.0.13", new SecurityModeInfo(80, 443, SecurityModePolicies.Http)));
-            var converter = new ToVapixDeviceConverter(new Lazy<IConnectionInfoProvider>(() => new ConnectionInfoProvider(connections, new DeviceConnectionInfoConverter(null, null, null))), null, In(new UseHttp()));
+            var converter = new ToVapixDeviceConverter(new Lazy<IConnectionInfoProvider>(() => new ConnectionInfoProvider(connections, new DeviceConnectionInfoConverter(null, null, null))), null, In(new UseHttpSetting()));
             var admin = In(new CameraAdminUserName());
             var passwords = new PasswordService(In(new SitePassword()), new StringProtector());
             var users = new CurrentUserService(admin, In(new CameraOperatorUserName()), In(new CameraViewerUserName()));
@@ -141,11 +141,12 @@ namespace ObbeVia.Tests
             var param = new ParamClientWrapper(new ParamClient(), converter);
             var info = new BasicDeviceInformationClientWrapper(new BasicDeviceInformationClient(), converter);
             var apis = new ApiService(new ApiDescriptionsRetriever(new ApiDiscoveryClient(), param, new InfoClient(), info), converter);
+            var recorderInfo = new NvrInfoClientWrapper(new InfoClient(), converter, apis);
             var capabilities = new DeviceCapabilitiesParser(new VmdSupportService(In(new MinAcapVmd2()), In(new MinAcapVmd3()), In(new MinAcapVmd4())));
             var productTypes = new ProductTypeService(session, recorders, new DeviceInfoCache(null, null));
             var attributes = new DeviceAttributesStore(null, new StaticDeviceInfoCacheRetriever(param, capabilities), factory, new NvrAttributeRetriever(new ApiDiscoveryClient(), converter), productTypes);
             var disks = new DiskClientWrapper(new DiskClient(), param, converter, null, attributes, apis, productTypes);
-            var provider = new RecordedVideoProviderService(new ConnectSiteService(new DefaultName(), new SiteNameHelper(), new ConnectSiteListSettingService(), null, null, null), null, changes, factory);
+            var provider = new RecordedVideoProviderService(new ConnectSiteService(new DefaultSiteName(), new SiteNameHelper(), new ConnectSiteListSettingService(), null, null, null), null, changes, factory);
             var names = new RecordActionRuleNameBuilder(In(new CameraContinuousActionName()), In(new CameraMotionActionName()), In(new CameraContinuousActionRuleName()), In(new CameraMotionActionRuleName()),
                 In(new CameraLowQualityActionRuleName()), provider);
             var parser = new RecordActionRuleParser(names, null);
@@ -158,10 +159,10 @@ namespace ObbeVia.Tests
                 new SsdpPacketParser(), searchInfos);
             var bonjour = new BonjourService(new BonjourParser(), new NetworkHelper(), new IBonjourSearchInfo[] { new BonjourCameraSearchInfo(), new BonjourNasSearchInfo(), new BonjourPritaRoSearchInfo() }, new DiscoveryMediator());
             var discovery = new NvrDiscoveryService(new DiscoveryService(new AddressRangeFilter(In(new DiscoveryOptions())), ssdp, bonjour, new SerialNumberFilter(In(new SerialNumberFilterListSetting()))));
-            var nvrCredentials = new NvrCredentialsService(new NvrAuthenticationClient(new RecordingClient(), new NvrInfoClientWrapper(new InfoClient(), converter, null), converter), connections, modes, credentials);
+            var nvrCredentials = new NvrCredentialsService(new NvrAuthenticationClient(new RecordingClient(), recorderInfo, converter), connections, modes, credentials);
             var switches = new SelectableNvrProvider(new NvrStorageService(new StorageClient(), converter, apis, new ExternalDeviceClientV2()),
                 new NvrConnectedDevicesService(new NetworkSettingsClientWrapper(new NetworkSettingsClient(), converter), new DiscoveryClient(), converter, factory, apis),
-                new NvrSystemService(apis, new NvrInfoClientWrapper(new InfoClient(), converter, apis), info, disks, converter));
+                new NvrSystemService(apis, recorderInfo, info, disks, converter));
             var identifier = new NvrIdentifier();
             // The container's four selectors; what is left null is reached only for cameras that already have recording rules.
             var storage = new StorageSetupService(rules, disks, new IStorageSelectorPlugin[]
@@ -172,24 +173,30 @@ namespace ObbeVia.Tests
                     new UsersClientWrapper(new UsersClient(), converter), modes, new StreamStorageFactory(new SecurePasswordGenerator())),
                 new SdCardStorageSelector(new SDCardAssignmentService(schedules, param)),
             }, schedules, new NetworkShareParser(), param, identifier);
-            // The cameras as the add-cameras page gives them: found at their address, logged in to, capabilities read from the camera.
-            async Task<DeviceCapabilities> CapabilitiesAsync(string serial, string password)
-                => capabilities.ParseValue(await param.GetParametersAsync(new Device(serial, new NetworkCredential("root", password)), capabilities.RequestParameters, CancellationToken.None));
-            var door = new WizardCamera("Door", Serial, new NetworkCredential("root", "pass"), 0, "M3106-L Mk II", false, false, 1, "10.12.114", "127.0.0.11",
-                await CapabilitiesAsync(Serial, "pass"), ProductType.Camera, false);
-            var hall = new WizardCamera("Hall", "ACCC8E000013", new NetworkCredential("root", "secret"), 0, "Q3819-PVE", false, true, 1, "10.12.114", "127.0.0.13",
-                await CapabilitiesAsync("ACCC8E000013", "secret"), ProductType.Camera, false);
+            // The cameras as the add-cameras page gives a single-view camera it found (ParameterService, then WizardCameraFactory, which caches its connection).
+            var described = new ParameterService(param, new VapixParametersParser(In(new ConfigureHdmiSetting())), capabilities, new CameraAddressParser(), converter);
+            async Task<WizardCamera> FoundAsync(string name, string address)
+            {
+                var (mode, root) = (new SecurityModeInfo(80, 443, SecurityModePolicies.Http), new NetworkCredential("root", "pass"));
+                var camera = await described.GetCameraInfoAsync(address, mode, root, CancellationToken.None);
+                connections.AddOrUpdate(new DeviceConnectionInfo(camera.SerialNumber, address, mode));
+                return new WizardCamera(name, camera.SerialNumber, root, 0, camera.ModelName, camera.VideoSourceCount > 1, camera.IsMultipleViewDevice, camera.VideoSourceCount,
+                    camera.FirmwareVersion, string.Empty, camera.DeviceCapabilities, camera.ProductType, false);
+            }
+
+            var door = await FoundAsync("Door", "127.0.0.11");
+            var gate = await FoundAsync("Gate", "127.0.0.16");
             // The recorder search (Bonjour and SSDP) runs its full eight seconds; the simulated devices answer Bonjour.
             using (var responder = new SimulatedDiscoveryResponder())
             {
                 responder.Start();
-                await storage.DetermineAndSetupStorageAsync(new[] { door, hall }, "Site-Pass1", CancellationToken.None);
+                await storage.DetermineAndSetupStorageAsync(new[] { door, gate }, "Site-Pass1", CancellationToken.None);
             }
 
             // The recorder takes the camera's stream onto its own disk; the other camera records on its SD card.
             var onRecorder = Assert.IsType<StreamStorageInfo>(door.StorageInformation);
             Assert.Equal(("ACCC8E000098", "HDD_DISK"), (onRecorder.NvrDevice.SerialNumber, onRecorder.DiskId));
-            Assert.Equal(Disk.SDCardId, Assert.IsType<SdCardStorageInformation>(hall.StorageInformation).DiskId);
+            Assert.Equal(Disk.SDCardId, Assert.IsType<SdCardStorageInformation>(gate.StorageInformation).DiskId);
             SimulatedDevices.Reset();
         }
 
@@ -199,16 +206,6 @@ namespace ObbeVia.Tests
             public Store(Dictionary<object, object> values) => this.values = values;
             public T ReadSetting<T>(IReadSetting<T> setting, T defaultValue) => values.TryGetValue(setting, out var v) ? (T)v : defaultValue;
             public void WriteSetting<T>(IReadSetting<T> setting, T value) => values[setting] = value;
-        }
-
-        private sealed class UseHttp : ApplicationSetting<bool>, IUseHttpSetting
-        {
-            public UseHttp() : base(false) { }
-        }
-
-        private sealed class DefaultName : ProductSetting<string>, IDefaultSiteName
-        {
-            public DefaultName() : base("My site") { }
         }
 
         private static DiskInstallation Disks() => new DiskInstallation(new DiskClientWrapper(new DiskClient(), null, StorageDiskHealthTests.Converter(), null, null, null, null));
