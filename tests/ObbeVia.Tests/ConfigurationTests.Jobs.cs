@@ -21,6 +21,7 @@ using CameraCompanion.Cameras.ErrorStatus.Private;
 using CameraCompanion.Cameras.Private;
 using CameraCompanion.Common.Service.Cache.Private;
 using CameraCompanion.Configuration.Caching;
+using CameraCompanion.Configuration.Caching.CacheService.Private;
 using CameraCompanion.Configuration.Caching.Nvr.Private;
 using CameraCompanion.Configuration.Caching.Private;
 using CameraCompanion.Configuration.Private;
@@ -52,6 +53,8 @@ using CameraCompanion.Devices.Storage.NetworkStorage.Wizard.Private.ShareCredent
 using CameraCompanion.Devices.Storage.Nvr.Private;
 using CameraCompanion.Devices.Storage.Private;
 using CameraCompanion.LogIn.Private;
+using CameraCompanion.Media.StreamProfiles;
+using CameraCompanion.Media.StreamProfiles.Private;
 using CameraCompanion.NonCameraDevices;
 using CameraCompanion.NonCameraDevices.Private;
 using CameraCompanion.Recordings.MotionDetection.Private;
@@ -70,6 +73,7 @@ using CameraCompanion.Wrappers.Vapix.Disks.Private;
 using CameraCompanion.Wrappers.Vapix.FirmwareUpgrade.Private;
 using CameraCompanion.Wrappers.Vapix.Nvr.Storage.Private;
 using CameraCompanion.Wrappers.Vapix.Param;
+using CameraCompanion.Wrappers.Vapix.StreamProfiles.Private;
 using Common.FileSystem.Private;
 using Common.Net;
 using Common.Settings;
@@ -77,6 +81,7 @@ using Xunit;
 using NvrSystemService = CameraCompanion.Devices.Nvr.System.Private.NvrSystemService;
 using RecorderInfoWrapper = CameraCompanion.Wrappers.Vapix.Nvr.Info.Private.NvrInfoClientWrapper;
 using Resources = CameraCompanion.Properties.Resources;
+using StreamProfileClient = Axis.Vapix.StreamProfiles.StreamProfileClient;
 
 namespace ObbeVia.Tests
 {
@@ -135,6 +140,34 @@ namespace ObbeVia.Tests
 
             Assert.Equal((Disk.NetworkShareId, DiskStatus.Mounted, 14), (recording.Disk.Id, recording.Disk.Status, recording.Disk.CleanupMaxAge));
             Assert.True(recording.IsAutoConfigurable);
+        }
+
+        /// <summary>
+        /// The camera's storage moved off the recorder: the stream-storage uninstall removes the camera's stream profiles
+        /// that the wizard put on the recorder, naming the recorder as the uninstall does (a Device made from its serial).
+        /// </summary>
+        [Fact]
+        public async Task StreamStorageUninstall_RemovesTheCamerasStreamProfilesFromTheRecorder()
+        {
+            var site = new Site();
+            var store = new Store(new Dictionary<object, object>());
+            T In<T>(T setting) where T : ISetting { setting.SetSettingsService(store); return setting; }
+            var converter = new ToVapixDeviceConverter(new Lazy<IConnectionInfoProvider>(() => site.Provider), new DeviceInfoCache(null, null), In(new UseHttp()));
+            var defaults = new DefaultStreamProfileService(In(new DefaultStreamProfileHighQuality()), In(new DefaultStreamProfileLowQuality()), site.Connections, new TunnelService(site.Connections, site.Cameras));
+            var wrapper = new StreamProfileClientWrapper(new StreamProfileClient(), converter);
+            var profiles = new StreamProfileService(site.Connections, new StreamProfileServiceV1(wrapper), new StreamProfileServiceV2(wrapper), wrapper, defaults);
+            var recorderProfiles = new NvrStreamProfilesCache(wrapper, site.Nvrs, new DeviceSerialLocker(), new OngoingTaskCache<string>());
+            var camera = site.Cameras.Cameras.Single();
+            var onRecorder = await defaults.GetDefaultHighStreamProfileAsync(await converter.ToVapixCameraAsync(camera));
+            await profiles.CreateStreamProfilesAsync(site.Recorder, false, new[] { onRecorder }, None);
+            recorderProfiles.Initialize(RecorderSerial);
+            await recorderProfiles.RefreshAsync(RecorderSerial, None);
+            var service = new StreamProfilesConfigurationService(null, profiles, converter,
+                new StreamProfilesCacheService(site.Cameras, site.Nvrs, defaults, new StreamProfilesCache(null, null, null, null, null), recorderProfiles, converter), null);
+
+            await service.RemoveStreamProfilesAsync(site.Devices.Create(RecorderSerial), camera, None);
+
+            Assert.Null(await profiles.TryGetStreamProfileAsync(site.Recorder, onRecorder.Name, None));
         }
 
         [Fact]

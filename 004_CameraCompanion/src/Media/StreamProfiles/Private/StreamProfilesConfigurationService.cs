@@ -58,7 +58,7 @@ namespace CameraCompanion.Media.StreamProfiles.Private
 
             // The cached profile sets for the camera are filtered by the device they were
             // installed on, and each set is removed in parallel.
-            var streamProfilesForDevice = (await streamProfilesCacheService.GetStreamProfilesAsync(camera.SerialNumber)).Where(d => d.OnDevice == onDevice);
+            var streamProfilesForDevice = (await streamProfilesCacheService.GetStreamProfilesAsync(camera.SerialNumber)).Where(d => d.OnDevice.Equals(onDevice));
             await Task.WhenAll(streamProfilesForDevice.Select(d => streamProfileService.RemoveStreamProfilesAsync(d.OnDevice, d.StreamProfiles, ct)));
         }
     }

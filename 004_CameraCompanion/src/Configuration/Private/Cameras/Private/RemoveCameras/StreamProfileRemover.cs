@@ -83,7 +83,7 @@ namespace CameraCompanion.Configuration.Private.Cameras.Private.RemoveCameras
                 {
                     // SingleOrDefault throws if the cache holds more than one entry for the
                     // device; that exception is caught below and the step returns false.
-                    var tunnellsdec = cameraStreamProfiles.SingleOrDefault(p => p.OnDevice == camera.Device);
+                    var tunnellsdec = cameraStreamProfiles.SingleOrDefault(p => p.OnDevice.Equals(camera.Device));
                     if (tunnellsdec != null)
                     {
                         await this.streamProfileService.RemoveStreamProfilesAsync(
