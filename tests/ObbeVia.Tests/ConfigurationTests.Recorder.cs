@@ -73,7 +73,7 @@ namespace ObbeVia.Tests
             Assert.Equal(@"\\127.0.0.19\" + Camera, share.SharePath);
             Assert.Equal(Camera, (await storage.ListStorageDevicesAsync(Recorder, None)).Single().MacAddress);
             Assert.Equal(Camera, (await volumes.ListStorageVolumesAsync(Recorder, None)).Single().MacAddress);
-            Assert.Equal(2_000_000, (await limits.GetRecordingStorageLimitsAsync(Recorder, None)).Data.Single().Size);
+            Assert.Equal(2_000_000, (await limits.GetRecordingStorageLimitsAsync(Recorder, None, volume.StorageId)).Data.Single().Size);
             Assert.True(await storage.DeleteStorageDeviceAsync(Recorder, Camera, None));
         }
 

@@ -91,6 +91,15 @@ namespace Axis.Vapix.Recordings
                 .ToList();
         }
 
+        /// <summary>What the recordings that <paramref name="stored"/> picks take on their disk at <paramref name="now"/>, in KB: the video at 0.1 bit a pixel and frame.</summary>
+        public long SizeInKB(Func<VapixRecording, bool> stored, DateTime now)
+            => (long)List(DateTime.MinValue, now, now).Where(stored).Sum(r =>
+            {
+                var rate = r.VideoInfo.FrameRate.Split(':');
+                var frames = ((r.StopTime ?? now) - r.StartTime.Value).TotalSeconds * double.Parse(rate[0], CultureInfo.InvariantCulture) / double.Parse(rate[1], CultureInfo.InvariantCulture);
+                return r.VideoInfo.Width * r.VideoInfo.Height * frames * 0.1 / 8 / 1024;
+            });
+
         private static bool IsMotion(ActionRule rule)
             => rule.ConditionDescriptions.Concat(new[] { rule.StartEventDescription }).Where(e => e != null)
                 .Any(e => new[] { "Motion", "VMD", "PIR" }.Any(word => e.TopicFilter.IndexOf(word, StringComparison.OrdinalIgnoreCase) >= 0));
