@@ -352,7 +352,7 @@ namespace ObbeVia.Tests
         }
 
         /// <summary>No streaming sessions (the streaming server needs its sockets).</summary>
-        private sealed class NoStreaming : CameraCompanion.Media.StreamingSessions.IStreamingSessionService
+        internal sealed class NoStreaming : CameraCompanion.Media.StreamingSessions.IStreamingSessionService
         {
             public event EventHandler<CameraCompanion.Media.StreamingSessions.StreamingClientConnectedEventArgs> ClientConnected { add { } remove { } }
 

@@ -253,7 +253,7 @@ namespace ObbeVia.Tests
             public System.Net.NetworkCredential GetCurrentUserCredentials() => Root;
         }
 
-        private class NoDelay : IDelayService
+        internal class NoDelay : IDelayService
         {
             public Task WaitAsync(TimeSpan time) => Task.CompletedTask;
 

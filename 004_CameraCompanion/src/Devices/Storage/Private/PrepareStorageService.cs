@@ -8,13 +8,17 @@ using Axis.Core.Logging;
 using Axis.Vapix;
 using Axis.Vapix.Disks;
 using CameraCompanion.Devices.Storage.NetworkStorage;
+using CameraCompanion.Devices.Storage.SDCard;
 using CameraCompanion.Wrappers.Vapix.Disks;
 
 namespace CameraCompanion.Devices.Storage.Private
 {
     /// <summary>
     /// Gets a device's SD cards and network share ready for recording: the disk is mounted and its
-    /// automatic cleanup set. Share steps that fail with a Vapix error raise PrepareStorageException.
+    /// automatic cleanup set. An SD card that the confirm step warned about (mounted and not EXT4,
+    /// see <see cref="SdCardFormatWarningHelper"/>) is first unmounted and formatted to EXT4, which
+    /// deletes its recordings; an EXT4 card keeps them. Share steps that fail with a Vapix error
+    /// raise PrepareStorageException.
     /// </summary>
     internal class PrepareStorageService : IPrepareStorageService
     {
@@ -35,7 +39,20 @@ namespace CameraCompanion.Devices.Storage.Private
             var ids = disks.Select(d => d.Id).ToList();
             foreach (var disk in disks)
             {
-                await MountAndSetCleanupAsync(device, disk, maxCleanUpAge, ct);
+                var card = disk;
+                if (SdCardFormatWarningHelper.ShouldDisplayFormatWarning(card))
+                {
+                    if (card.Status == DiskStatus.Mounted)
+                    {
+                        await diskClientWrapper.UnmountDiskAsync(device, card.Id, ct);
+                    }
+
+                    Log.Info($"Formatting {card.Id} on {device}.");
+                    await diskClientWrapper.FormatDiskAsync(device, card.Id, DiskFileSystem.Ext4, ct);
+                    card = await GetDiskAsync(device, card.Id, ct);
+                }
+
+                await MountAndSetCleanupAsync(device, card, maxCleanUpAge, ct);
             }
 
             return (await diskClientWrapper.ListDisksAsync(device, ct)).Where(d => ids.Contains(d.Id)).ToList();
