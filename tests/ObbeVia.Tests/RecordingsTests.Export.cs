@@ -53,12 +53,12 @@ namespace ObbeVia.Tests
         public async Task ASpanOfARecordingIsExportedToAFileHoldingItsFrames()
         {
             SimulatedDevices.Reset();
-            RecordingHistory.Motion("127.0.0.11");
-            var clip = await ClipAsync(2);
+            RecordingHistory.Motion("127.0.0.18", camera: Serial);
+            var clip = await ClipAsync(2, "127.0.0.18");
             var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
             var progress = new List<double>();
 
-            var result = await Service().ExportRecordingsAsync(new Dictionary<Camera, IList<RecordingClip>> { [Cam] = new[] { clip } },
+            var result = await Service(recorder: "ACCC8E000098").ExportRecordingsAsync(new Dictionary<Camera, IList<RecordingClip>> { [Cam] = new[] { clip } },
                 folder, "secret", new Axis.Core.Threading.Progress<double>(progress.Add));
 
             Assert.Equal(ExportResult.AllExportsSuccessful, result);
@@ -71,7 +71,7 @@ namespace ObbeVia.Tests
             Assert.Contains("Axis/CameraName=Door", text);
             Assert.DoesNotContain("Axis/IsFisheye", text);
             Assert.Contains("Signed=True", text);
-            // 30 frames per second of 1920x1080/20 bytes each (the camera records at its largest resolution).
+            // 30 frames per second of 1920x1080/20 bytes each (the recorder holds the camera's recording at the camera's largest resolution).
             Assert.InRange(bytes.Length, 60 * 103680, 61 * 103680 + 4096);
             Assert.InRange(progress.Last(), 0.95, 1.0); // media time from the first to the last frame
         }
@@ -118,7 +118,7 @@ namespace ObbeVia.Tests
             return new RecordingClip(recording, start, start.AddSeconds(seconds));
         }
 
-        private static RecordingExportService Service(ExportFormat exportFormat = ExportFormat.Asf, TiltOrientationCache tiltOrientations = null)
+        private static RecordingExportService Service(ExportFormat exportFormat = ExportFormat.Asf, TiltOrientationCache tiltOrientations = null, string recorder = null)
         {
             var store = new Store();
             T In<T>(T setting) where T : ISetting { setting.SetSettingsService(store); return setting; }
@@ -130,9 +130,16 @@ namespace ObbeVia.Tests
             var connections = new DeviceConnectionInfoCache();
             connections.AddOrUpdate(new DeviceConnectionInfo(Serial, "127.0.0.11", new SecurityModeInfo(80, 443, SecurityModePolicies.Http)));
             connections.AddOrUpdate(new DeviceConnectionInfo(FisheyeSerial, "127.0.0.14", new SecurityModeInfo(80, 443, SecurityModePolicies.Http)));
+            connections.AddOrUpdate(new DeviceConnectionInfo("ACCC8E000098", "127.0.0.18", new SecurityModeInfo(80, 443, SecurityModePolicies.Http)));
             var connectionInfo = new ConnectionInfoProvider(connections, new DeviceConnectionInfoConverter(null, null, null));
-            // No site is open, so the camera stores its own video and has no selected storage.
+            // No site is open, so the camera stores its own video and has no selected storage, unless a recorder was named to
+            // provide its recordings, as the wizard's install names the recorder it puts the camera on.
             var storage = new RecordedVideoProviderService(new ConnectSiteService(new DefaultSiteName(), new SiteNameHelper(), new ConnectSiteListSettingService(), null, null, null), null, new DeviceCollectionChangeMediator(), null);
+            if (recorder != null)
+            {
+                storage.AddOrUpdate(Serial, recorder);
+            }
+
             var threads = new FilterThreadProvider(In(new MediaStreamingConfigurationSetting()), () => new RtspUrlBuilder(connections, connectionInfo, new TunnelAddressHandler(), storage),
                 new UserAgentConfiguration(new ProductVersion()), connectionInfo, () => new AudioDiscarder(new AxisMediaTypeService()),
                 new TunnelAddressHandler(), new HttpsCertificateValidationService(null, null));

@@ -69,8 +69,10 @@ namespace ObbeVia.Tests
         public async Task AStreamWithoutAnH264VideoTypeIsNotDecoded()
         {
             SimulatedDevices.Reset();
+            RecordingHistory.Motion("127.0.0.11");
+            var recording = (await new RecordingClient().ListRecordingsAsync(new VapixDevice("127.0.0.11", 80, Cam.Credentials), new SearchOptions(), default)).First();
             var error = await Assert.ThrowsAsync<MediaException>(() => Service(new MediaFrameTranscoderProvider(new JpegEncoder()), "video/H265")
-                .GetImagesAsync(Cam, "rec", DateTime.UtcNow.AddMinutes(-5), DateTime.UtcNow.AddMinutes(-4)));
+                .GetImagesAsync(Cam, recording.RecordingId, recording.StartTime.Value, recording.StartTime.Value.AddMinutes(1)));
             Assert.Contains("No decoder", error.Message);
         }
 

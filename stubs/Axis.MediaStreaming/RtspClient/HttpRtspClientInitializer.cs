@@ -2,11 +2,13 @@
 // The client reaches the simulated device at the connection's address with its credentials (no such device: a contact
 // error; refused credentials: an unauthorized error), then is a media source that makes the frames the session URL asks
 // for (video=0, audio=1, videocodec=x, event=on, fps=N, resolution=WxH, and a streamprofile=name of the device, whose
-// parameters the URL's own override; the device's largest resolution when none is named; Range start/stop for
-// recordings), or hands on the metadata events of the device (SimulatedMetadataEvents). Like a real stream, a media
-// stream begins with a MediaType frame naming its media (one ASCII line each, e.g. "video/H264", "audio/AAC"); open-ended
-// streams (live, playback), whose chains hand the video info to the view, then send a VideoInfo frame; a recording
-// span read to its end (export, frame by frame) carries only the media type and the media.
+// parameters the URL's own override; the device's largest resolution when none is named), or, for recordingid=x, the
+// recording x that the device holds of the camera device=serial (SimulatedRecordings: its resolution, within its span and
+// the Range start/stop; one the device does not hold is refused, as DESCRIBE's 404 Not Found), or hands on the metadata
+// events of the device (SimulatedMetadataEvents). Like a real stream, a media stream begins with a MediaType frame
+// naming its media (one ASCII line each, e.g. "video/H264", "audio/AAC"); open-ended streams (live, playback), whose
+// chains hand the video info to the view, then send a VideoInfo frame; a recording span read to its end (export, frame
+// by frame) carries only the media type and the media.
 namespace Axis.MediaStreaming.RtspClient
 {
     using System;
@@ -20,6 +22,7 @@ namespace Axis.MediaStreaming.RtspClient
     using Axis.MediaStreaming.RtspClient.HttpConnection;
     using Axis.MediaStreaming.ServerClientConnection;
     using Axis.Vapix;
+    using Axis.Vapix.Recordings;
     using Axis.Vapix.Simulation;
 
     public static class HttpRtspClientInitializer
@@ -35,6 +38,7 @@ namespace Axis.MediaStreaming.RtspClient
             filterThread.Source = ct =>
             {
                 var device = Connect(configuration.HttpConnectionConfiguration);
+                var recording = query["recordingid"] == null ? null : Recording(device, query["recordingid"], query["device"]);
                 output.Start();
                 try
                 {
@@ -44,7 +48,7 @@ namespace Axis.MediaStreaming.RtspClient
                     }
                     else
                     {
-                        RunMedia(WithStreamProfile(query, device), device, configuration, output, ct);
+                        RunMedia(WithStreamProfile(query, device), device, recording, configuration, output, ct);
                     }
                 }
                 finally
@@ -68,6 +72,16 @@ namespace Axis.MediaStreaming.RtspClient
             {
                 throw new UnauthorizedMediaAccessException($"{connection.Uri.Authority} refused the media session: {e.Message}");
             }
+        }
+
+        /// <summary>The recording of that id the device lists (of the camera named, when one is); any other is not found.</summary>
+        private static VapixRecording Recording(SimulatedDevice device, string recordingId, string camera)
+        {
+            // A recorder keeps a camera's recordings on "<serial>:<source>"; a camera its own.
+            var recording = SimulatedRecordings.Of(device).List(DateTime.MinValue, DateTime.MaxValue, device.UtcNow)
+                .FirstOrDefault(r => r.RecordingId == recordingId
+                                     && (camera == null || string.Equals(camera, r.DiskId.Contains(":") ? r.DiskId.Split(':')[0] : device.SerialNumber, StringComparison.OrdinalIgnoreCase)));
+            return recording ?? throw new MediaException($"{device.Address} answered DESCRIBE with 404 Not Found: no recording {recordingId}{(camera == null ? null : " of " + camera)}.");
         }
 
         /// <summary>The stream profile's parameters under those of the URL; a profile the device lacks is refused.</summary>
@@ -101,14 +115,15 @@ namespace Axis.MediaStreaming.RtspClient
             }
         }
 
-        private static void RunMedia(NameValueCollection query, SimulatedDevice device, HttpRtspClientConfiguration configuration, IWriteFilter<MediaFrame> output, CancellationToken ct)
+        private static void RunMedia(NameValueCollection query, SimulatedDevice device, VapixRecording recording, HttpRtspClientConfiguration configuration, IWriteFilter<MediaFrame> output, CancellationToken ct)
         {
             var hasVideo = query["video"] != "0";
             var hasAudio = query["audio"] == "1";
             var fps = double.TryParse(query["fps"], NumberStyles.Float, CultureInfo.InvariantCulture, out var asked) && asked > 0
                 ? asked
                 : configuration.DefaultFrameRate;
-            var frameSize = FrameSize(query["resolution"] ?? device.GetParameter("Properties.Image.Resolution")?.Split(',')[0]);
+            var frameSize = FrameSize(recording != null ? $"{recording.VideoInfo.Width}x{recording.VideoInfo.Height}"
+                : query["resolution"] ?? device.GetParameter("Properties.Image.Resolution")?.Split(',')[0]);
 
             var range = configuration.SessionParameters.RangeHeaderValue;
             var rangeHeader = range == null ? null : RangeHeader.Parse(range);
@@ -116,6 +131,14 @@ namespace Axis.MediaStreaming.RtspClient
             if (time == DateTime.MinValue)
             {
                 time = DateTime.UtcNow;
+            }
+
+            // A recording is played from its start at the earliest and ends where it was stopped.
+            var stop = rangeHeader?.Stop;
+            if (recording != null)
+            {
+                time = rangeHeader == null || rangeHeader.Start < recording.StartTime.Value ? recording.StartTime.Value : time;
+                stop = recording.StopTime != null && (stop == null || recording.StopTime < stop) ? recording.StopTime : stop;
             }
 
             // Recordings with an end are delivered as fast as the chain takes them; live streams are paced in real time.
@@ -133,7 +156,7 @@ namespace Axis.MediaStreaming.RtspClient
 
             for (var n = 0L; !ct.IsCancellationRequested; n++)
             {
-                if (rangeHeader?.Stop != null && time >= rangeHeader.Stop.Value)
+                if (stop != null && time >= stop.Value)
                 {
                     return;
                 }
