@@ -15,8 +15,8 @@ namespace CameraCompanion.Devices.Storage.Private
 {
     /// <summary>
     /// Gets a device's SD cards and network share ready for recording: the disk is mounted and its
-    /// automatic cleanup set. An SD card that the confirm step warned about (mounted and not EXT4,
-    /// see <see cref="SdCardFormatWarningHelper"/>) is first unmounted and formatted to EXT4, which
+    /// automatic cleanup set. An SD card that the confirm step warns about (not EXT4 and not
+    /// unmounted, see <see cref="SdCardFormatWarningHelper"/>) is first formatted to EXT4, which
     /// deletes its recordings; an EXT4 card keeps them. Share steps that fail with a Vapix error
     /// raise PrepareStorageException.
     /// </summary>
