@@ -335,7 +335,7 @@ namespace ObbeVia.Tests
             }
         }
 
-        private sealed class Store : ISettingsService
+        internal sealed class Store : ISettingsService
         {
             private readonly Dictionary<object, object> values;
 

@@ -305,16 +305,8 @@ namespace ObbeVia.Tests
 
         private T In<T>(T setting) where T : ISetting
         {
-            setting.SetSettingsService(new Store(stored));
+            setting.SetSettingsService(new ConfigurationJobsTests.Store(stored));
             return setting;
-        }
-
-        private sealed class Store : ISettingsService
-        {
-            private readonly Dictionary<object, object> values;
-            public Store(Dictionary<object, object> values) => this.values = values;
-            public T ReadSetting<T>(IReadSetting<T> setting, T defaultValue) => values.TryGetValue(setting, out var v) ? (T)v : defaultValue;
-            public void WriteSetting<T>(IReadSetting<T> setting, T value) => values[setting] = value;
         }
 
         /// <summary>The user answers yes to every warning the dialog shows.</summary>
