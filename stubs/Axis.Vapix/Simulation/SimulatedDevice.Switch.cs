@@ -16,6 +16,9 @@ namespace Axis.Vapix.Simulation
         [JsonIgnore]
         public string MacAddress => string.Join(":", Enumerable.Range(0, SerialNumber.Length / 2).Select(i => SerialNumber.Substring(i * 2, 2))).ToLowerInvariant();
 
+        /// <summary>The simulated device of that serial number when this recorder's gateway relays it (lists it), else null.</summary>
+        public SimulatedDevice RelayedDevice(string serialNumber) => SimulatedRecorderHttpRoutes.Relayed(this, serialNumber);
+
         /// <summary>The simulated devices plugged into <paramref name="port"/> of the device's switch (a serial no simulated device has is not seen).</summary>
         public IList<SimulatedDevice> PluggedInto(int port)
             => SwitchPorts.TryGetValue(port, out var serials)

@@ -3,6 +3,7 @@
 // which lists and adds the devices it relays (Basic log-in of a recorder administrator).
 namespace Axis.Vapix.Simulation
 {
+    using System;
     using System.Linq;
     using System.Runtime.CompilerServices;
     using Newtonsoft.Json;
@@ -29,6 +30,18 @@ namespace Axis.Vapix.Simulation
                 },
             };
             return SimulatedHttpResponse.Json(answer.ToString(Formatting.None));
+        }
+
+        /// <summary>The simulated device of that serial number when the recorder's gateway lists it (the recorder relays it), else null.</summary>
+        internal static SimulatedDevice Relayed(SimulatedDevice recorder, string serialNumber)
+        {
+            var devices = GatewayDevices.GetValue(recorder, _ => new JArray());
+            lock (devices)
+            {
+                return devices.Any(d => string.Equals((string)d["Serial"], serialNumber, StringComparison.OrdinalIgnoreCase))
+                    ? SimulatedDevices.TryFindBySerialNumber(serialNumber)
+                    : null;
+            }
         }
 
         [SimulatedHttpRoute("/gateway/devices")]
