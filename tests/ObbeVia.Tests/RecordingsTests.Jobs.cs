@@ -107,16 +107,15 @@ namespace ObbeVia.Tests
             volume.Volume = 40;
 
             // The slider's steps are the toolbar's speeds: step 4 is 2x, the last step (6) 8x.
+            // The service stores the speed, then its handlers give it to the video and the status and (last) mute the sound.
             toolbar.SpeedRatio = 4;
-            await WaitUntil(() => playback.SpeedRatio == 2);
             var video = videos.Single();
-            Assert.Equal((2.0, "2x", true, 0), (video.SpeedRatio, Assert.IsType<PlaybackSpeedStatus>(status.Status).PlaybackSpeedText, volume.IsMuted, video.Volume));
+            await WaitUntil(() => (video.SpeedRatio, (status.Status as PlaybackSpeedStatus)?.PlaybackSpeedText, volume.IsMuted, video.Volume) == (2.0, "2x", true, 0));
             toolbar.SpeedRatio = 6;
             await WaitUntil(() => video.SpeedRatio == 8);
 
             toolbar.SpeedRatio = toolbar.DefaultSpeedRatio;
-            await WaitUntil(() => video.SpeedRatio == 1);
-            Assert.Equal((false, 40), (volume.IsMuted, video.Volume));
+            await WaitUntil(() => (video.SpeedRatio, volume.IsMuted, video.Volume) == (1.0, false, 40));
         }
 
         private static async Task WaitUntil(Func<bool> condition)
