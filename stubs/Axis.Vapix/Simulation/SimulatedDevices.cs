@@ -8,6 +8,7 @@ namespace Axis.Vapix.Simulation
     using System.Collections.Generic;
     using System.IO;
     using System.Linq;
+    using Axis.Vapix.Common.Net;
     using Newtonsoft.Json;
 
     public static class SimulatedDevices
@@ -16,6 +17,8 @@ namespace Axis.Vapix.Simulation
 
         private static readonly object Sync = new object();
         private static List<SimulatedDevice> devices;
+        private static IUriBuilderProvider uriBuilderProvider;
+        private static IHeaderProvider headerProvider;
 
         public static IReadOnlyList<SimulatedDevice> All
         {
@@ -63,7 +66,11 @@ namespace Axis.Vapix.Simulation
         public static SimulatedDevice TryFindBySerialNumber(string serialNumber)
             => All.FirstOrDefault(d => string.Equals(d.SerialNumber, serialNumber, StringComparison.OrdinalIgnoreCase));
 
-        /// <summary>The device at the address and port of <paramref name="vapixDevice"/>, whatever the credentials.</summary>
+        /// <summary>
+        /// The device at the address and port of <paramref name="vapixDevice"/>, whatever the credentials; built with the program's
+        /// URI builder and headers once handed over (see SimulatedVapixRequests): a recorder's gateway ports relay to the device
+        /// an x-device-id header names when its gateway lists it, else refuse (404).
+        /// </summary>
         public static SimulatedDevice Reach(VapixDevice vapixDevice)
         {
             if (vapixDevice == null)
@@ -71,13 +78,27 @@ namespace Axis.Vapix.Simulation
                 throw new ArgumentNullException(nameof(vapixDevice));
             }
 
-            var device = TryFind(vapixDevice.Address);
-            if (device == null || (vapixDevice.Port != device.HttpPort && vapixDevice.Port != device.HttpsPort && vapixDevice.Port != 0))
+            var uri = uriBuilderProvider?.GetUriBuilder(vapixDevice.SecurityMode.HasFlag(VapixSecurityMode.Https) ? "https" : "http", vapixDevice.Address, vapixDevice.Port, "/");
+            var port = uri?.Port ?? vapixDevice.Port;
+            var device = TryFind(uri?.Host ?? vapixDevice.Address);
+            string serial = null;
+            var relayed = device != null && (port == device.GatewayHttpPort || port == device.GatewayHttpsPort)
+                && headerProvider?.GetHeaders(vapixDevice.Address).TryGetValue("x-device-id", out serial) == true;
+            if (device == null || (!relayed && port != device.HttpPort && port != device.HttpsPort && port != 0))
             {
                 throw new NoContactException($"No contact with {vapixDevice}.", new System.Net.WebException("Unable to connect.", System.Net.WebExceptionStatus.ConnectFailure));
             }
 
-            return device;
+            return relayed
+                ? device.RelayedDevice(serial) ?? throw new VapixProtocolException($"{vapixDevice}: {device.SerialNumber} relays no device {serial}.", System.Net.HttpStatusCode.NotFound)
+                : device;
+        }
+
+        /// <summary>Builds each request's address with <paramref name="uriBuilder"/> and sends the headers of <paramref name="headers"/> (the program's, from the container).</summary>
+        internal static void UseRequestBuilders(IUriBuilderProvider uriBuilder, IHeaderProvider headers)
+        {
+            uriBuilderProvider = uriBuilder;
+            headerProvider = headers;
         }
 
         /// <summary>The device, when the credentials of <paramref name="vapixDevice"/> name one of its accounts in at least <paramref name="required"/>.</summary>
