@@ -1,14 +1,16 @@
 // Stand-in for the maker's Axis.MediaStreaming library: attaches the RTSP-over-HTTP client to a filter thread.
 // The client reaches the simulated device at the connection's address with its credentials (no such device: a contact
-// error; refused credentials: an unauthorized error), then is a media source that makes the frames the session URL asks
-// for (video=0, audio=1, videocodec=x, event=on, fps=N, resolution=WxH, and a streamprofile=name of the device, whose
-// parameters the URL's own override; the device's largest resolution when none is named), or, for recordingid=x, the
-// recording x that the device holds of the camera device=serial (SimulatedRecordings: its resolution, within its span and
-// the Range start/stop; one the device does not hold is refused, as DESCRIBE's 404 Not Found), or hands on the metadata
-// events of the device (SimulatedMetadataEvents). Like a real stream, a media stream begins with a MediaType frame
-// naming its media (one ASCII line each, e.g. "video/H264", "audio/AAC"); open-ended streams (live, playback), whose
-// chains hand the video info to the view, then send a VideoInfo frame; a recording span read to its end (export, frame
-// by frame) carries only the media type and the media.
+// error; refused credentials: an unauthorized error; a live device=serial of another device: the device a recorder's
+// gateway relays, which checks the credentials passed on, and any other refused, as DESCRIBE's 404 Not Found), then is a
+// media source that makes the frames the session URL asks for (video=0, audio=1, videocodec=x, event=on, fps=N,
+// resolution=WxH, and a streamprofile=name of the device, whose parameters the URL's own override; the device's largest
+// resolution when none is named), or, for recordingid=x, the recording x that the device holds of the camera
+// device=serial (SimulatedRecordings: its resolution, within its span and the Range start/stop; one the device does not
+// hold is refused, as DESCRIBE's 404 Not Found), or hands on the metadata events of the device (SimulatedMetadataEvents).
+// Like a real stream, a media stream begins with a MediaType frame naming its media (one ASCII line each, e.g.
+// "video/H264", "audio/AAC"); open-ended streams (live, playback), whose chains hand the video info to the view, then
+// send a VideoInfo frame; a recording span read to its end (export, frame by frame) carries only the media type and the
+// media.
 namespace Axis.MediaStreaming.RtspClient
 {
     using System;
@@ -37,7 +39,7 @@ namespace Axis.MediaStreaming.RtspClient
             var query = HttpUtility.ParseQueryString(configuration.SessionParameters.SessionUrl.Query);
             filterThread.Source = ct =>
             {
-                var device = Connect(configuration.HttpConnectionConfiguration);
+                var device = Connect(configuration.HttpConnectionConfiguration, query["recordingid"] == null ? query["device"] : null);
                 var recording = query["recordingid"] == null ? null : Recording(device, query["recordingid"], query["device"]);
                 output.Start();
                 try
@@ -58,11 +60,21 @@ namespace Axis.MediaStreaming.RtspClient
             };
         }
 
-        private static SimulatedDevice Connect(HttpConnectionConfiguration connection)
+        /// <summary>The device reached, or the one it relays for a live stream of <paramref name="camera"/>; one it does not relay is not found.</summary>
+        private static SimulatedDevice Connect(HttpConnectionConfiguration connection, string camera)
         {
             try
             {
-                return SimulatedDevices.Authorize(new VapixDevice(connection.Uri.Host, connection.Uri.Port, connection.Credentials));
+                var vapixDevice = new VapixDevice(connection.Uri.Host, connection.Uri.Port, connection.Credentials);
+                var device = SimulatedDevices.Reach(vapixDevice);
+                if (camera != null && !string.Equals(camera, device.SerialNumber, StringComparison.OrdinalIgnoreCase))
+                {
+                    var relayed = device.RelayedDevice(camera)
+                        ?? throw new MediaException($"{device.Address} answered DESCRIBE with 404 Not Found: it relays no device {camera}.");
+                    vapixDevice = new VapixDevice(relayed.Address, relayed.HttpPort, connection.Credentials);
+                }
+
+                return SimulatedDevices.Authorize(vapixDevice);
             }
             catch (Axis.Vapix.NoContactException e)
             {
