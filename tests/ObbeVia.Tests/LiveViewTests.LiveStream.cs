@@ -26,7 +26,7 @@ using StreamProfileClient = Axis.Vapix.StreamProfiles.StreamProfileClient;
 public partial class LiveViewTests
 {
     /// <summary>The video element's end of the loopback connection: the frames the live thread writes to it.</summary>
-    private class Channel : IExtendedDataChannel
+    internal class Channel : IExtendedDataChannel
     {
         private readonly List<byte> bytes = new List<byte>();
 

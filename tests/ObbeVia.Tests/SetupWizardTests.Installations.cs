@@ -1,8 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Linq;
 using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
+using Axis.MediaStreaming;
+using Axis.MediaStreaming.DataStreaming;
+using Axis.Vapix;
 using Axis.Vapix.ActionRules;
 using Axis.Vapix.ApiDiscovery;
 using Axis.Vapix.BasicDeviceInformation;
@@ -11,13 +16,19 @@ using Axis.Vapix.NetworkSettings;
 using Axis.Vapix.Nvr.Discovery;
 using Axis.Vapix.Nvr.ExternalDevice;
 using Axis.Vapix.Nvr.Info;
+using Axis.Vapix.Nvr.Ipv4;
+using Axis.Vapix.Nvr.Ipv6;
 using Axis.Vapix.Nvr.Storage;
+using Axis.Vapix.Nvr.Storage.Volume;
 using Axis.Vapix.Param;
 using Axis.Vapix.Recordings;
+using Axis.Vapix.Recordings.Storage;
 using Axis.Vapix.Simulation;
 using Axis.Vapix.Users;
 using CameraCompanion.Cameras;
 using CameraCompanion.Cameras.AddCameras.Private;
+using CameraCompanion.Common.Net.Private;
+using CameraCompanion.Common.Service.Cache.Private;
 using CameraCompanion.Devices;
 using CameraCompanion.Devices.ActionRules.Private;
 using CameraCompanion.Devices.Api.Private;
@@ -32,25 +43,35 @@ using CameraCompanion.Devices.Discovery.Private.Bonjour.Private;
 using CameraCompanion.Devices.Discovery.Private.SimpleServiceDiscovery;
 using CameraCompanion.Devices.Discovery.Private.SimpleServiceDiscovery.Private;
 using CameraCompanion.Devices.Ipv6.Private;
+using CameraCompanion.Devices.NetworkSettings.Private;
 using CameraCompanion.Devices.Nvr.Private;
 using CameraCompanion.Devices.Parameters.Private;
 using CameraCompanion.Devices.Private;
 using CameraCompanion.Devices.ProductInfo;
 using CameraCompanion.Devices.Storage;
 using CameraCompanion.Devices.Storage.NetworkStorage.ListShares.Private;
+using CameraCompanion.Devices.Storage.NetworkStorage.Nvr;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Private;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Private.SystemOperations;
+using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Installation.Gateway.Private;
+using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Installation.Private;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Private;
+using CameraCompanion.Devices.Storage.NetworkStorage.Private;
 using CameraCompanion.Devices.Storage.Nvr.Private;
 using CameraCompanion.Devices.Storage.Private;
 using CameraCompanion.Devices.Storage.SDCard;
 using CameraCompanion.Devices.Storage.SDCard.Private;
+using CameraCompanion.Media.Streaming;
+using CameraCompanion.Media.Streaming.Private;
+using CameraCompanion.Media.StreamingSessions;
 using CameraCompanion.NonCameraDevices.Private;
+using CameraCompanion.NorraRia.Private;
 using CameraCompanion.Recordings.ActionRules.Private;
 using CameraCompanion.Recordings.MotionDetection.Private;
 using CameraCompanion.Recordings.RecordedVideoProvider.Private;
 using CameraCompanion.Recordings.Schedules.Private;
 using CameraCompanion.SecurityMode;
+using CameraCompanion.SecurityMode.Private;
 using CameraCompanion.Settings;
 using CameraCompanion.SetupWizard;
 using CameraCompanion.SetupWizard.InstallCameras;
@@ -64,6 +85,10 @@ using CameraCompanion.Wrappers.Vapix.ActionRules.Private;
 using CameraCompanion.Wrappers.Vapix.BasicDeviceInformation.Private;
 using CameraCompanion.Wrappers.Vapix.Disks.Private;
 using CameraCompanion.Wrappers.Vapix.NetworkSettings.Private;
+using CameraCompanion.Wrappers.Vapix.Nvr.Ipv4.Private;
+using CameraCompanion.Wrappers.Vapix.Nvr.Ipv6.Private;
+using CameraCompanion.Wrappers.Vapix.Nvr.Storage.Private;
+using CameraCompanion.Wrappers.Vapix.Nvr.Storage.Volume.Private;
 using CameraCompanion.Wrappers.Vapix.Param;
 using CameraCompanion.Wrappers.Vapix.Users.Private;
 using Common.Mediating.Private;
@@ -119,16 +144,20 @@ namespace ObbeVia.Tests
 
         /// <summary>
         /// The wizard's storage step (its page, StorageSetupControlViewModel, is WPF: this goes through the service it calls) on a new site,
-        /// with the recorders found on the network: "Door" is plugged into port 1 of recorder ACCC8E000098's switch, "Gate" into no switch.
+        /// with the recorders found on the network: "Door" is plugged into port 1 of recorder ACCC8E000098's switch, "Porch" into port 1 of
+        /// the older recorder ACCC8E000097 (firmware 9.40: no disk management), "Gate" into no switch; then the install's recorder storage
+        /// step (InstallService.SetupNvrsAsync), after which the program reaches "Porch" through the older recorder's tunnel.
         /// </summary>
         [Fact]
-        public async Task StorageStep_TheCameraOnARecordersSwitchRecordsOnThatRecordersDisk_TheOtherOnItsSdCard()
+        public async Task StorageStepAndInstall_SwitchCamerasRecordOnTheirRecorders_TheOlderOnesThroughAVolumeAndTunnel_TheOtherOnItsSdCard()
         {
             SimulatedDevices.Reset();
             var stored = new Dictionary<object, object>();
             T In<T>(T setting) where T : ISetting { setting.SetSettingsService(new Store(stored)); return setting; }
             var connections = new DeviceConnectionInfoCache();
-            var converter = new ToVapixDeviceConverter(new Lazy<IConnectionInfoProvider>(() => new ConnectionInfoProvider(connections, new DeviceConnectionInfoConverter(null, null, null))), null, In(new UseHttpSetting()));
+            var tunnels = new TunnelAddressHandler();
+            var connectionInfo = new ConnectionInfoProvider(connections, new DeviceConnectionInfoConverter(null, tunnels, null));
+            var converter = new ToVapixDeviceConverter(new Lazy<IConnectionInfoProvider>(() => connectionInfo), null, In(new UseHttpSetting()));
             var admin = In(new CameraAdminUserName());
             var passwords = new PasswordService(In(new SitePassword()), new StringProtector());
             var users = new CurrentUserService(admin, In(new CameraOperatorUserName()), In(new CameraViewerUserName()));
@@ -160,9 +189,10 @@ namespace ObbeVia.Tests
             var bonjour = new BonjourService(new BonjourParser(), new NetworkHelper(), new IBonjourSearchInfo[] { new BonjourCameraSearchInfo(), new BonjourNasSearchInfo(), new BonjourPritaRoSearchInfo() }, new DiscoveryMediator());
             var discovery = new NvrDiscoveryService(new DiscoveryService(new AddressRangeFilter(In(new DiscoveryOptions())), ssdp, bonjour, new SerialNumberFilter(In(new SerialNumberFilterListSetting()))));
             var nvrCredentials = new NvrCredentialsService(new NvrAuthenticationClient(new RecordingClient(), recorderInfo, converter), connections, modes, credentials);
-            var switches = new SelectableNvrProvider(new NvrStorageService(new StorageClient(), converter, apis, new ExternalDeviceClientV2()),
-                new NvrConnectedDevicesService(new NetworkSettingsClientWrapper(new NetworkSettingsClient(), converter), new DiscoveryClient(), converter, factory, apis),
-                new NvrSystemService(apis, recorderInfo, info, disks, converter));
+            var recorderStorage = new NvrStorageService(new StorageClient(), converter, apis, new ExternalDeviceClientV2());
+            var system = new NvrSystemService(apis, recorderInfo, info, disks, converter);
+            var switches = new SelectableNvrProvider(recorderStorage,
+                new NvrConnectedDevicesService(new NetworkSettingsClientWrapper(new NetworkSettingsClient(), converter), new DiscoveryClient(), converter, factory, apis), system);
             var identifier = new NvrIdentifier();
             // The container's four selectors; what is left null is reached only for cameras that already have recording rules.
             var storage = new StorageSetupService(rules, disks, new IStorageSelectorPlugin[]
@@ -186,17 +216,67 @@ namespace ObbeVia.Tests
 
             var door = await FoundAsync("Door", "127.0.0.11");
             var gate = await FoundAsync("Gate", "127.0.0.16");
+            var porch = await FoundAsync("Porch", "127.0.0.15");
             // The recorder search (Bonjour and SSDP) runs its full eight seconds; the simulated devices answer Bonjour.
             using (var responder = new SimulatedDiscoveryResponder())
             {
                 responder.Start();
-                await storage.DetermineAndSetupStorageAsync(new[] { door, gate }, "Site-Pass1", CancellationToken.None);
+                await storage.DetermineAndSetupStorageAsync(new[] { door, gate, porch }, "Site-Pass1", CancellationToken.None);
             }
 
-            // The recorder takes the camera's stream onto its own disk; the other camera records on its SD card.
+            // The recorder takes the camera's stream onto its own disk; the older recorder onto a volume for it; the other camera records on its SD card.
             var onRecorder = Assert.IsType<StreamStorageInfo>(door.StorageInformation);
             Assert.Equal(("ACCC8E000098", "HDD_DISK"), (onRecorder.NvrDevice.SerialNumber, onRecorder.DiskId));
+            var onOlder = Assert.IsType<StreamStorageInfo>(porch.StorageInformation);
+            Assert.Equal(("ACCC8E000097", "storage_ACCC8E000015"), (onOlder.NvrDevice.SerialNumber, onOlder.DiskId));
             Assert.Equal(Disk.SDCardId, Assert.IsType<SdCardStorageInformation>(gate.StorageInformation).DiskId);
+
+            // The install's recorder storage step: the device on the recorder, then (older recorder) its volume, tunnel and gateway entry, and the quotas.
+            var volumes = new NvrStorageVolumeClientWrapper(new StorageVolumeClient(), converter);
+            var recorderNetwork = new NvrNetworkSettingsService(new NvrIpv6ClientWrapper(new Ipv6Client(), converter, new NvrIpv6AddressCache()), new NvrIpv4ClientWrapper(new Ipv4Client(), converter),
+                new NetworkSettingsClientWrapper(new NetworkSettingsClient(), converter), apis);
+            var recorderIpv6 = new NvrIpv6InstallationService(recorderNetwork, new NvrIpv4AddressCache(), new NvrIpv6AddressCache(), discovery, new DiscoveryMediator(), new TaskCache<Device, bool>(new Common.SystemServices.TimeSource()), null, connections);
+            var install = new NvrStorageInstallationService(new INvrStorageInstallerPlugin[]
+            {
+                new NvrStreamStorageInstallationService(new NvrStorageDeviceService(recorderStorage, connections, admin, recorderIpv6), volumes,
+                    new NvrGatewayConfigurationService(connections, new HttpClientWrapper(), new TrustedDeviceCertificateCache()), connections,
+                    new Ipv6DeviceStorageService(null, new IpAddressDeviceClient(param, new CameraAddressParser(), converter), null, converter, null, null, null, connections), new TrustedGatewayCertificateCache(), apis, passwords),
+            }, new NvrQuotaService(recorderStorage, volumes, new NvrRecordingStorageClientWrapper(new RecordingStorageClient(), converter), new StorageSegmentFilterer(), system));
+            SimulatedHttpResponder.EnsureStarted();
+            var installed = await install.PrepareNvrStorageAndGetUpdatedCamerasAsync(new[] { door, gate, porch }, "Site-Pass1", CancellationToken.None);
+
+            Assert.Equal(new[] { door, gate, porch }, installed);
+            Assert.Same(onOlder, porch.StorageInformation);
+            var older = SimulatedDevices.TryFindBySerialNumber("ACCC8E000097");
+            Assert.Equal("storage_ACCC8E000015", Assert.Single(Axis.Vapix.Nvr.SimulatedRecorder.Of(older).Volumes).StorageId);
+            Assert.NotNull(older.RelayedDevice("ACCC8E000015"));
+            var tunnel = (await connections.GetAsync("ACCC8E000015")).Tunnel;
+            Assert.Equal(("ACCC8E000097", 8080u, 8443u), (tunnel.SerialNumber, tunnel.HttpPort, tunnel.HttpsPort));
+
+            // The device library's requests as the container sets them up: the program's URI builder and headers take the tunnel.
+            new SimulatedVapixRequests(new CustomUriBuilderProvider(new NorraRiaDeviceAddressService(In(new NorraRiaEnvironmentSetting())), tunnels),
+                new VapixHeaderProvider(new UserAgentConfiguration(new ProductVersion()), tunnels)).Start();
+            await param.SetParametersAsync(porch.ToDevice(), new NameValueCollection { { "Image.I0.Appearance.Rotation", "180" } }, CancellationToken.None);
+            var read = await param.GetParametersAsync(porch.ToDevice(), UserGroup.Admin, new[] { "Image.I0.Appearance.Rotation" }, CancellationToken.None);
+            Assert.Equal(("180", "180"), (read["Image.I0.Appearance.Rotation"], SimulatedDevices.TryFindBySerialNumber("ACCC8E000015").GetParameter("Image.I0.Appearance.Rotation")));
+
+            // Live view asks the recorder for the camera's stream, which comes at the camera's resolution.
+            var threads = new FilterThreadProvider(In(new MediaStreamingConfigurationSetting()), () => new RtspUrlBuilder(connections, connectionInfo, tunnels, null),
+                new UserAgentConfiguration(new ProductVersion()), connectionInfo, () => new AudioDiscarder(new AxisMediaTypeService()), tunnels, new HttpsCertificateValidationService(null, null));
+            var live = new LiveViewTests.Channel();
+            using (var stop = new CancellationTokenSource(TimeSpan.FromMilliseconds(400)))
+            {
+                var runner = new FilterChainRunner(await threads.CreateLiveThreadAsync(new LiveConnectionPoint(new MediaServerInformation("ACCC8E000015", porch.Credentials, 0), Guid.NewGuid(),
+                    v => { }, r => { }, new LiveMediaConfiguration(null, audioDisabled: true)), live));
+                await Assert.ThrowsAnyAsync<OperationCanceledException>(() => runner.ExecuteAsync(stop.Token));
+            }
+
+            Assert.Equal(new[] { 1280 * 720 / 20 }, live.Frames().Where(f => f.Format == MajorFormat.Video).Select(f => f.Length).Distinct());
+
+            // A camera the recorder's gateway does not list is refused through its tunnel.
+            connections.AddOrUpdate((await connections.GetAsync("ACCC8E000011")).With(externalDeviceInfo: tunnel));
+            await Assert.ThrowsAsync<VapixProtocolException>(() => param.GetParametersAsync(door.ToDevice(), UserGroup.Admin, new[] { "Image.I0.Appearance.Rotation" }, CancellationToken.None));
+            new SimulatedVapixRequests(null, null).Start();
             SimulatedDevices.Reset();
         }
 
