@@ -82,7 +82,7 @@ namespace Axis.Vapix.Simulation
             var port = uri?.Port ?? vapixDevice.Port;
             var device = TryFind(uri?.Host ?? vapixDevice.Address);
             string serial = null;
-            var relayed = device != null && (port == device.GatewayHttpPort || port == device.GatewayHttpsPort)
+            var relayed = device != null && device.HasCapability("Storage") && (port == device.GatewayHttpPort || port == device.GatewayHttpsPort)
                 && headerProvider?.GetHeaders(vapixDevice.Address).TryGetValue("x-device-id", out serial) == true;
             if (device == null || (!relayed && port != device.HttpPort && port != device.HttpsPort && port != 0))
             {
