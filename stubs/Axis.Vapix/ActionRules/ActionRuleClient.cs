@@ -1,6 +1,7 @@
 // Stand-in for the maker's Axis.Vapix.ActionRules API: keeps the rules and schedules in the simulated
 // device's state (a recording rule records from when it is added until it is removed, SimulatedRecordings).
-// Reading needs an operator account, writing an admin account.
+// Reading needs an operator account, writing an admin account. A recorder answers a request it relays through its
+// gateway with its own rules and schedules (SimulatedDevices.AuthorizeActionRules).
 namespace Axis.Vapix.ActionRules
 {
     using System;
@@ -20,7 +21,7 @@ namespace Axis.Vapix.ActionRules
     {
         public Task AddActionRuleAsync(VapixDevice device, ActionRule actionRule, CancellationToken ct)
         {
-            var simulated = SimulatedDevices.Authorize(device, UserGroup.Admin);
+            var simulated = SimulatedDevices.AuthorizeActionRules(device, UserGroup.Admin);
             var state = SimulatedActionRules.Of(simulated);
             lock (state.Sync)
             {
@@ -45,7 +46,7 @@ namespace Axis.Vapix.ActionRules
 
         public Task RemoveActionRuleAsync(VapixDevice device, ActionRule actionRule, CancellationToken ct)
         {
-            var simulated = SimulatedDevices.Authorize(device, UserGroup.Admin);
+            var simulated = SimulatedDevices.AuthorizeActionRules(device, UserGroup.Admin);
             var state = SimulatedActionRules.Of(simulated);
             lock (state.Sync)
             {
@@ -64,7 +65,7 @@ namespace Axis.Vapix.ActionRules
 
         public Task<IList<ActionRule>> ListActionRulesAsync(VapixDevice device, CancellationToken ct)
         {
-            var state = SimulatedActionRules.Of(SimulatedDevices.Authorize(device, UserGroup.Operator));
+            var state = SimulatedActionRules.Of(SimulatedDevices.AuthorizeActionRules(device, UserGroup.Operator));
             lock (state.Sync)
             {
                 return Task.FromResult<IList<ActionRule>>(state.Rules.ToList());
@@ -73,7 +74,7 @@ namespace Axis.Vapix.ActionRules
 
         public Task<string> AddScheduleAsync(VapixDevice device, Schedule schedule, CancellationToken ct)
         {
-            var state = SimulatedActionRules.Of(SimulatedDevices.Authorize(device, UserGroup.Admin));
+            var state = SimulatedActionRules.Of(SimulatedDevices.AuthorizeActionRules(device, UserGroup.Admin));
             lock (state.Sync)
             {
                 var id = string.IsNullOrEmpty(schedule.Id) || state.Schedules.Any(s => s.Id == schedule.Id)
@@ -86,7 +87,7 @@ namespace Axis.Vapix.ActionRules
 
         public Task RemoveScheduleAsync(VapixDevice device, string scheduleId, CancellationToken ct)
         {
-            var state = SimulatedActionRules.Of(SimulatedDevices.Authorize(device, UserGroup.Admin));
+            var state = SimulatedActionRules.Of(SimulatedDevices.AuthorizeActionRules(device, UserGroup.Admin));
             lock (state.Sync)
             {
                 if (state.Schedules.RemoveAll(s => s.Id == scheduleId) == 0)
@@ -100,7 +101,7 @@ namespace Axis.Vapix.ActionRules
 
         public Task<IList<Schedule>> ListSchedulesAsync(VapixDevice device, CancellationToken ct)
         {
-            var state = SimulatedActionRules.Of(SimulatedDevices.Authorize(device, UserGroup.Operator));
+            var state = SimulatedActionRules.Of(SimulatedDevices.AuthorizeActionRules(device, UserGroup.Operator));
             lock (state.Sync)
             {
                 return Task.FromResult<IList<Schedule>>(state.Schedules.ToList());
@@ -110,7 +111,7 @@ namespace Axis.Vapix.ActionRules
         /// <summary>The storage and motion topics every simulated device declares.</summary>
         public Task<IList<Topic>> GetEventDescriptionsAsync(VapixDevice device, CancellationToken ct)
         {
-            SimulatedDevices.Authorize(device, UserGroup.Operator);
+            SimulatedDevices.AuthorizeActionRules(device, UserGroup.Operator);
             IList<Topic> topics = new List<Topic>
             {
                 new Topic(Namespace.Tns1, "Storage", new List<Topic>
@@ -131,7 +132,7 @@ namespace Axis.Vapix.ActionRules
         /// <summary>Cameras record to their own disks; a recorder also records into recording groups.</summary>
         public Task<IList<string>> GetActionTemplateIdsAsync(VapixDevice device, CancellationToken ct)
         {
-            var simulated = SimulatedDevices.Authorize(device, UserGroup.Operator);
+            var simulated = SimulatedDevices.AuthorizeActionRules(device, UserGroup.Operator);
             IList<string> templates = new List<string> { RecordToLocalStorage.TemplateId, RecordToLocalStorageUnlimited.TemplateId };
             if (string.Equals(simulated.ProductType, "Recorder", StringComparison.OrdinalIgnoreCase))
             {
@@ -143,7 +144,7 @@ namespace Axis.Vapix.ActionRules
 
         public Task ChangeVirtualInputStateAsync(VapixDevice device, uint virtualPort, bool state, CancellationToken ct)
         {
-            var simulated = SimulatedDevices.Authorize(device, UserGroup.Operator);
+            var simulated = SimulatedDevices.AuthorizeActionRules(device, UserGroup.Operator);
             var rules = SimulatedActionRules.Of(simulated);
             bool changed;
             lock (rules.Sync)

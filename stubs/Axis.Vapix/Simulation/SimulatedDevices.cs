@@ -71,7 +71,10 @@ namespace Axis.Vapix.Simulation
         /// URI builder and headers once handed over (see SimulatedVapixRequests): a recorder's gateway ports relay to the device
         /// an x-device-id header names when its gateway lists it, else refuse (404).
         /// </summary>
-        public static SimulatedDevice Reach(VapixDevice vapixDevice)
+        public static SimulatedDevice Reach(VapixDevice vapixDevice) => Reach(vapixDevice, out _);
+
+        /// <summary>As <see cref="Reach(VapixDevice)"/>; <paramref name="gateway"/> is the recorder that relayed the request, else null.</summary>
+        public static SimulatedDevice Reach(VapixDevice vapixDevice, out SimulatedDevice gateway)
         {
             if (vapixDevice == null)
             {
@@ -89,6 +92,7 @@ namespace Axis.Vapix.Simulation
                 throw new NoContactException($"No contact with {vapixDevice}.", new System.Net.WebException("Unable to connect.", System.Net.WebExceptionStatus.ConnectFailure));
             }
 
+            gateway = relayed ? device : null;
             return relayed
                 ? device.RelayedDevice(serial) ?? throw new VapixProtocolException($"{vapixDevice}: {device.SerialNumber} relays no device {serial}.", System.Net.HttpStatusCode.NotFound)
                 : device;
@@ -123,6 +127,18 @@ namespace Axis.Vapix.Simulation
             }
 
             return device;
+        }
+
+        /// <summary>
+        /// The device whose action rules answer the request, when <see cref="Authorize"/> lets it through: a recorder answers a
+        /// request it relays with its own rules (those of the recordings it makes of the devices it relays, which the program
+        /// writes on the recorder); any other request is answered by the device reached.
+        /// </summary>
+        public static SimulatedDevice AuthorizeActionRules(VapixDevice vapixDevice, UserGroup required)
+        {
+            var device = Authorize(vapixDevice, required);
+            Reach(vapixDevice, out var gateway);
+            return gateway ?? device;
         }
 
         private static int Rank(UserGroup group)
