@@ -111,7 +111,7 @@ namespace Axis.Vapix.ActionRules
         /// <summary>The storage and motion topics every simulated device declares.</summary>
         public Task<IList<Topic>> GetEventDescriptionsAsync(VapixDevice device, CancellationToken ct)
         {
-            SimulatedDevices.AuthorizeActionRules(device, UserGroup.Operator);
+            SimulatedDevices.Authorize(device, UserGroup.Operator);
             IList<Topic> topics = new List<Topic>
             {
                 new Topic(Namespace.Tns1, "Storage", new List<Topic>

@@ -21,9 +21,9 @@ namespace Axis.Vapix.Simulation
         public int HttpsPort { get; set; } = 443;
 
         /// <summary>The ports on which a recorder's gateway relays a request to the device its x-device-id header names.</summary>
-        public int GatewayHttpPort { get; set; } = 8080;
+        public const int GatewayHttpPort = 8080;
 
-        public int GatewayHttpsPort { get; set; } = 8443;
+        public const int GatewayHttpsPort = 8443;
 
         public string Model { get; set; }
 

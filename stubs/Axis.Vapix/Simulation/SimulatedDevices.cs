@@ -74,7 +74,7 @@ namespace Axis.Vapix.Simulation
         public static SimulatedDevice Reach(VapixDevice vapixDevice) => Reach(vapixDevice, out _);
 
         /// <summary>As <see cref="Reach(VapixDevice)"/>; <paramref name="gateway"/> is the recorder that relayed the request, else null.</summary>
-        public static SimulatedDevice Reach(VapixDevice vapixDevice, out SimulatedDevice gateway)
+        private static SimulatedDevice Reach(VapixDevice vapixDevice, out SimulatedDevice gateway)
         {
             if (vapixDevice == null)
             {
@@ -85,7 +85,7 @@ namespace Axis.Vapix.Simulation
             var port = uri?.Port ?? vapixDevice.Port;
             var device = TryFind(uri?.Host ?? vapixDevice.Address);
             string serial = null;
-            var relayed = device != null && device.HasCapability("Storage") && (port == device.GatewayHttpPort || port == device.GatewayHttpsPort)
+            var relayed = device != null && device.HasCapability("Storage") && (port == SimulatedDevice.GatewayHttpPort || port == SimulatedDevice.GatewayHttpsPort)
                 && headerProvider?.GetHeaders(vapixDevice.Address).TryGetValue("x-device-id", out serial) == true;
             if (device == null || (!relayed && port != device.HttpPort && port != device.HttpsPort && port != 0))
             {
