@@ -93,8 +93,8 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Private
                     tasks.Add(TryAddSelectableNvrAsync(discoveredNvr, suggestedCredentials, ct));
                 }
 
-                // The tasks add to the shared list without a lock of their own. The outer lock
-                // only stops other callers, not these sibling tasks.
+                // The tasks add to the shared list under a lock on it. The outer lock only stops
+                // other callers, not these sibling tasks.
                 await Task.WhenAll(tasks);
             }
         }
@@ -208,7 +208,10 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Private
             var selectableNvr = await selectableNvrProvider.TryGetSelectableNvrAsync(nvrDevice, nvrName, ct);
             if (selectableNvr != null)
             {
-                selectableNvrs.Add(selectableNvr);
+                lock (selectableNvrs)
+                {
+                    selectableNvrs.Add(selectableNvr);
+                }
             }
         }
 
