@@ -273,7 +273,7 @@ namespace ObbeVia.Tests
                 Apis = new ApiService(new ApiDescriptionsRetriever(new ApiDiscoveryClient(), param, new InfoClient(), new BasicDeviceInformationClientWrapper(new BasicDeviceInformationClient(), Converter)), Converter);
                 ProductTypes = new ProductTypeService(Session, Recorders, new DeviceInfoCache(null, null));
                 Attributes = new DeviceAttributesStore(null, new StaticDeviceInfoCacheRetriever(param, new DeviceCapabilitiesParser(new VmdSupportService(In(new CameraCompanion.Settings.MinAcapVmd2()), In(new CameraCompanion.Settings.MinAcapVmd3()), In(new CameraCompanion.Settings.MinAcapVmd4())))), Devices,
-                    new NvrAttributeRetriever(new ApiDiscoveryClient(), Converter), ProductTypes);
+                    new NvrAttributeRetriever(Apis), ProductTypes);
                 Disks = new DiskClientWrapper(new DiskClient(), param, Converter, null, Attributes, Apis, ProductTypes);
             }
 

@@ -173,7 +173,7 @@ namespace ObbeVia.Tests
             var recorderInfo = new NvrInfoClientWrapper(new InfoClient(), converter, apis);
             var capabilities = new DeviceCapabilitiesParser(new VmdSupportService(In(new MinAcapVmd2()), In(new MinAcapVmd3()), In(new MinAcapVmd4())));
             var productTypes = new ProductTypeService(session, recorders, new DeviceInfoCache(null, null));
-            var attributes = new DeviceAttributesStore(null, new StaticDeviceInfoCacheRetriever(param, capabilities), factory, new NvrAttributeRetriever(new ApiDiscoveryClient(), converter), productTypes);
+            var attributes = new DeviceAttributesStore(null, new StaticDeviceInfoCacheRetriever(param, capabilities), factory, new NvrAttributeRetriever(apis), productTypes);
             var disks = new DiskClientWrapper(new DiskClient(), param, converter, null, attributes, apis, productTypes);
             var provider = new RecordedVideoProviderService(new ConnectSiteService(new DefaultSiteName(), new SiteNameHelper(), new ConnectSiteListSettingService(), null, null, null), null, changes, factory);
             var names = new RecordActionRuleNameBuilder(In(new CameraContinuousActionName()), In(new CameraMotionActionName()), In(new CameraContinuousActionRuleName()), In(new CameraMotionActionRuleName()),

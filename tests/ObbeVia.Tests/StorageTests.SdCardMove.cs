@@ -170,7 +170,7 @@ namespace ObbeVia.Tests
             var apis = new ApiService(new ApiDescriptionsRetriever(new ApiDiscoveryClient(), param, new InfoClient(), basicInfo), converter);
             var productTypes = new ProductTypeService(session, recorders, info);
             var vmd = new VmdSupportService(In(new MinAcapVmd2()), In(new MinAcapVmd3()), In(new MinAcapVmd4()));
-            var attributes = new DeviceAttributesStore(null, new StaticDeviceInfoCacheRetriever(param, new DeviceCapabilitiesParser(vmd)), devices, new NvrAttributeRetriever(new ApiDiscoveryClient(), converter), productTypes);
+            var attributes = new DeviceAttributesStore(null, new StaticDeviceInfoCacheRetriever(param, new DeviceCapabilitiesParser(vmd)), devices, new NvrAttributeRetriever(apis), productTypes);
             var disks = new DiskClientWrapper(new DiskClient(), param, converter, null, attributes, apis, productTypes);
 
             // The site's caches, refreshed as a log-in and a configuration's refresh step do.

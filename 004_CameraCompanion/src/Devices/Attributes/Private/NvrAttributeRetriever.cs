@@ -1,12 +1,11 @@
 namespace CameraCompanion.Devices.Attributes.Private
 {
-    using System.Linq;
     using System.Threading;
     using System.Threading.Tasks;
 
     using Axis.Core.Contracts;
-    using Axis.Vapix.ApiDiscovery;
 
+    using CameraCompanion.Devices.Api;
     using CameraCompanion.Devices.Cache;
     using CameraCompanion.Devices.Chipset;
     using CameraCompanion.Wrappers.Vapix.Param;
@@ -15,15 +14,11 @@ namespace CameraCompanion.Devices.Attributes.Private
 
     internal class NvrAttributeRetriever : INvrAttributeRetriever
     {
-        private readonly IApiDiscoveryClient apiDiscoveryClient;
-        private readonly Cameras.IToVapixDeviceConverter toVapixDeviceConverter;
+        private readonly IApiService apiService;
 
-        public NvrAttributeRetriever(
-            IApiDiscoveryClient apiDiscoveryClient,
-            Cameras.IToVapixDeviceConverter toVapixDeviceConverter)
+        public NvrAttributeRetriever(IApiService apiService)
         {
-            this.apiDiscoveryClient = apiDiscoveryClient;
-            this.toVapixDeviceConverter = toVapixDeviceConverter;
+            this.apiService = apiService;
         }
 
         /// <summary>
@@ -35,11 +30,9 @@ namespace CameraCompanion.Devices.Attributes.Private
         {
             device.RequiresNotNull(nameof(device));
 
-            var vapixDevice = await this.toVapixDeviceConverter.ToVapixDeviceAsync(device);
-            // Network disks count as supported when the device's API list contains an entry with
-            // the id "disk-management".
-            var isNetworkDisksSupported = (await this.apiDiscoveryClient.GetApiListAsync(vapixDevice, ct).ConfigureAwait(false)).Any(
-                a => a.Id == "disk-management");
+            // Network disks count as supported when the API service reports "disk-management", which
+            // applies the firmware overrides the other disk paths see.
+            var isNetworkDisksSupported = await this.apiService.IsApiAvailableAsync(device, "disk-management", ct).ConfigureAwait(false);
             return new DeviceAttributes(
                 device.SerialNumber,
                 Architecture.ArmV7Hf,
