@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Threading;
@@ -64,6 +65,7 @@ using CameraCompanion.Devices.Storage;
 using CameraCompanion.Devices.Storage.Disks;
 using CameraCompanion.Devices.Storage.Disks.Private;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Events.Private;
+using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Installation.Gateway.Private;
 using CameraCompanion.Devices.Storage.NetworkStorage.Private;
 using CameraCompanion.Devices.Storage.Nvr.Private;
 using CameraCompanion.Devices.Storage.Private;
@@ -83,14 +85,17 @@ using CameraCompanion.NonCameraDevices;
 using CameraCompanion.NonCameraDevices.Private;
 using CameraCompanion.Recordings.ActionRules.Private;
 using CameraCompanion.Recordings.Cache.Private;
+using CameraCompanion.Recordings.Info.Private;
 using CameraCompanion.Recordings.MotionDetection.Private;
 using CameraCompanion.Recordings.MotionDetection.Private.Vmd1;
 using CameraCompanion.Recordings.MotionDetection.Private.Vmd4;
 using CameraCompanion.Recordings.Private;
 using CameraCompanion.Recordings.RecordedVideoProvider.Private;
 using CameraCompanion.Recordings.RecordingGroups.Private;
+using CameraCompanion.Recordings.Schedules.Cache.Private;
 using CameraCompanion.Recordings.Schedules.Private;
 using CameraCompanion.SecurityMode;
+using CameraCompanion.SecurityMode.Private;
 using CameraCompanion.Settings;
 using CameraCompanion.SetupWizard.InstallCameras;
 using CameraCompanion.SetupWizard.InstallCameras.Private;
@@ -115,6 +120,7 @@ using CameraCompanion.Wrappers.Vapix.StreamProfiles.Private;
 using CameraCompanion.Wrappers.Vapix.Users.Private;
 using Common.FeatureToggling.Private;
 using Common.Mediating.Private;
+using Common.Net;
 using Common.Settings;
 using Xunit;
 using NvrEventsEnabledClientWrapper = CameraCompanion.Wrappers.Vapix.Nvr.Event.Private.NvrEventsEnabledClientWrapper;
@@ -125,7 +131,7 @@ namespace ObbeVia.Tests
 {
     /// <summary>
     /// Storage dialog (issue 39): a camera the wizard put on recorder ACCC8E000098 is moved to its SD card through the SD card
-    /// panel, as its OK button runs it; the card the seed gives it is not EXT4.
+    /// panel, as its OK button runs it; the card the seed gives it is not EXT4. The program starts again between the two (issue 46).
     /// </summary>
     public class StorageSdCardMoveTests
     {
@@ -282,6 +288,40 @@ namespace ObbeVia.Tests
                 Assert.True(panel.FinishStorageConfiguration());
                 await progress.Task;
             }
+
+            // The wizard also gives the older recorder's gateway its switch camera. The program ends and starts again, the devices
+            // from the state file its run left: the recorders keep the gateway entry and the camera's recording rules, so its record
+            // configuration is valid.
+            var gateway = new NvrGatewayConfigurationService(connections, new HttpClientWrapper(), new TrustedDeviceCertificateCache());
+            connections.AddOrUpdate(new DeviceConnectionInfo("ACCC8E000015", "127.0.0.15", modes));
+            connections.AddOrUpdate(new DeviceConnectionInfo("ACCC8E000097", "127.0.0.20", modes));
+            SimulatedHttpResponder.EnsureStarted();
+            await gateway.AddDevicesAsync(devices.Create("ACCC8E000097"), new[] { "ACCC8E000015" }, CancellationToken.None);
+            var state = Path.GetTempFileName();
+            SimulatedDevices.StateFile = state;
+            try
+            {
+                SimulatedDevices.SaveState();
+                SimulatedDevices.Reset();
+                _ = SimulatedDevices.All;
+            }
+            finally
+            {
+                SimulatedDevices.StateFile = null;
+                File.Delete(state);
+            }
+
+            Assert.True((await gateway.GetConfiguredDevicesAsync(devices.Create("ACCC8E000097"), CancellationToken.None)).TryGetResponse(out var relayed));
+            Assert.Equal("ACCC8E000015", Assert.Single(relayed).Serial);
+            await cacheRefresh.RefreshCachesAsync(Recorder);
+            var schedulesCache = new ScheduleCache(cameras, new OngoingTaskCache<string>(), new RecordScheduleService(ruleClient, new Rfc5545VeventConverter(new Rfc5545DateTimeConverter(), new Rfc5544RecurrenceRuleConverter()), names, info));
+            var profilesCache = new StreamProfilesCache(profiles, param, converter, new VapixParametersParser(In(new ConfigureHdmiSetting())), cameras);
+            schedulesCache.Initialize(cameras.Cameras);
+            profilesCache.Initialize(cameras.Cameras);
+            await Task.WhenAll(schedulesCache.RefreshAsync(camera, CancellationToken.None), profilesCache.RefreshAsync(camera, CancellationToken.None));
+            var recordValidator = new RecordConfigurationValidator(new RecordingInfoService(cameras, schedulesCache, recordRules, profilesCache, parser, defaults, info), selected,
+                new RecordingGroupService(new RecordingGroupClientWrapper(converter, new RecordingGroupClient()), defaults, In(new DefaultMotionDetectionBufferDurations()), vmds), provider, recordingGroups, info);
+            Assert.True((await recordValidator.ValidateAsync(camera)).IsOk);
 
             await MoveToTheSdCardAsync();
 

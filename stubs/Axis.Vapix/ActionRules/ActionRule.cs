@@ -4,6 +4,7 @@ namespace Axis.Vapix.ActionRules
 {
     using System.Collections.Generic;
     using Axis.Vapix.ActionRules.Events;
+    using Newtonsoft.Json;
     using Action = Axis.Vapix.ActionRules.Actions.Action;
 
     public partial class ActionRule
@@ -29,6 +30,7 @@ namespace Axis.Vapix.ActionRules
         }
 
         /// <summary>The id the device gave the rule; null until the rule was added or listed.</summary>
+        [JsonProperty]
         public string Id { get; internal set; }
 
         public string Name { get; }

@@ -1,16 +1,15 @@
 // Stand-in for the maker's Axis.Vapix.ActionRules API: the action rules, schedules and virtual inputs
-// one simulated device holds. Kept beside the device object, so SimulatedDevices.Reset() drops it too.
+// one simulated device holds, one of the device's tables (SimulatedDevice.Table).
 namespace Axis.Vapix.ActionRules
 {
     using System.Collections.Generic;
-    using System.Runtime.CompilerServices;
     using Axis.Vapix.ActionRules.Schedules;
     using Axis.Vapix.Simulation;
+    using Newtonsoft.Json;
 
     public class SimulatedActionRules
     {
-        private static readonly ConditionalWeakTable<SimulatedDevice, SimulatedActionRules> States = new ConditionalWeakTable<SimulatedDevice, SimulatedActionRules>();
-
+        [JsonIgnore]
         public object Sync { get; } = new object();
 
         public List<ActionRule> Rules { get; } = new List<ActionRule>();
@@ -21,6 +20,6 @@ namespace Axis.Vapix.ActionRules
 
         public int NextId { get; set; } = 1;
 
-        public static SimulatedActionRules Of(SimulatedDevice device) => States.GetValue(device, d => new SimulatedActionRules());
+        public static SimulatedActionRules Of(SimulatedDevice device) => device.Table(nameof(SimulatedActionRules), () => new SimulatedActionRules());
     }
 }

@@ -1,18 +1,15 @@
 // Stand-in for the maker's Axis.Vapix disk API: the disks of each simulated device. Cameras have
 // an SD card slot and a network share entry; a recorder with the Storage capability has an
-// internal disk. The state lives as long as the simulated device (SimulatedDevices.Reset drops it).
+// internal disk. One of the device's tables (SimulatedDevice.Table).
 namespace Axis.Vapix.Disks
 {
     using System.Collections.Generic;
     using System.Linq;
-    using System.Runtime.CompilerServices;
     using Axis.Vapix.Simulation;
 
     public static class SimulatedDisks
     {
-        private static readonly ConditionalWeakTable<SimulatedDevice, List<SimulatedDisk>> Disks = new ConditionalWeakTable<SimulatedDevice, List<SimulatedDisk>>();
-
-        public static List<SimulatedDisk> Of(SimulatedDevice device) => Disks.GetValue(device, Seed);
+        public static List<SimulatedDisk> Of(SimulatedDevice device) => device.Table(nameof(SimulatedDisks), () => Seed(device));
 
         public static SimulatedDisk Find(SimulatedDevice device, string diskId)
         {

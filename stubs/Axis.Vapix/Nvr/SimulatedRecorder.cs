@@ -1,16 +1,14 @@
 // Stand-in for the maker's Axis.Vapix recorder (NVR) API: the recorder-side state of each
 // simulated device with the Storage capability (storage devices, shares, volumes, recording limits,
-// PoE ports; its users are the device's accounts). It lives as long as the simulated device (SimulatedDevices.Reset drops it).
+// PoE ports; its users are the device's accounts). One of the device's tables (SimulatedDevice.Table).
 namespace Axis.Vapix.Nvr
 {
     using System.Collections.Generic;
-    using System.Runtime.CompilerServices;
     using Axis.Vapix.Simulation;
+    using Newtonsoft.Json;
 
     public class SimulatedRecorder
     {
-        private static readonly ConditionalWeakTable<SimulatedDevice, SimulatedRecorder> Recorders = new ConditionalWeakTable<SimulatedDevice, SimulatedRecorder>();
-
         public const int PortCount = 8;
 
         public List<Storage.NvrStorageDevice> StorageDevices { get; } = new List<Storage.NvrStorageDevice>();
@@ -23,9 +21,11 @@ namespace Axis.Vapix.Nvr
 
         public Dictionary<string, long> Limits { get; } = new Dictionary<string, long>();
 
-        public bool[] PortPower { get; } = { true, true, true, true, true, true, true, true };
+        [JsonProperty]
+        public bool[] PortPower { get; private set; } = { true, true, true, true, true, true, true, true };
 
-        public int[] PortCycles { get; } = new int[PortCount];
+        [JsonProperty]
+        public int[] PortCycles { get; private set; } = new int[PortCount];
 
         /// <summary>The recorder state of the device; no contact unless it is a recorder with storage.</summary>
         public static SimulatedRecorder Of(VapixDevice vapixDevice, UserGroup required = UserGroup.Admin)
@@ -40,6 +40,6 @@ namespace Axis.Vapix.Nvr
         }
 
         /// <summary>The recorder state of a simulated recorder, as its own services (share host, gateway) see it.</summary>
-        public static SimulatedRecorder Of(SimulatedDevice device) => Recorders.GetValue(device, _ => new SimulatedRecorder());
+        public static SimulatedRecorder Of(SimulatedDevice device) => device.Table(nameof(SimulatedRecorder), () => new SimulatedRecorder());
     }
 }

@@ -9,22 +9,22 @@ namespace Axis.Vapix.Recordings
     using System.Collections.Generic;
     using System.Globalization;
     using System.Linq;
-    using System.Runtime.CompilerServices;
     using Axis.Vapix.ActionRules;
     using Axis.Vapix.ActionRules.Actions.V1;
     using Axis.Vapix.ActionRules.Actions.V2;
     using Axis.Vapix.Disks;
     using Axis.Vapix.Simulation;
+    using Newtonsoft.Json;
 
     public class SimulatedRecordings
     {
-        private static readonly ConditionalWeakTable<SimulatedDevice, SimulatedRecordings> States = new ConditionalWeakTable<SimulatedDevice, SimulatedRecordings>();
         private static readonly TimeSpan MotionInterval = TimeSpan.FromMinutes(10);
         private static readonly TimeSpan MotionLength = TimeSpan.FromMinutes(1);
 
+        [JsonProperty]
         private readonly List<Run> runs = new List<Run>();
 
-        public static SimulatedRecordings Of(SimulatedDevice device) => States.GetValue(device, d => new SimulatedRecordings());
+        public static SimulatedRecordings Of(SimulatedDevice device) => device.Table(nameof(SimulatedRecordings), () => new SimulatedRecordings());
 
         /// <summary>The device took the rule at its time <paramref name="now"/>.</summary>
         public static void RuleAdded(SimulatedDevice device, ActionRule rule, DateTime now)

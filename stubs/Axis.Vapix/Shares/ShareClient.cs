@@ -7,7 +7,6 @@ namespace Axis.Vapix.Shares
     using System.Collections.Generic;
     using System.Globalization;
     using System.Linq;
-    using System.Runtime.CompilerServices;
     using System.Threading;
     using System.Threading.Tasks;
     using Axis.Vapix.Disks;
@@ -15,8 +14,6 @@ namespace Axis.Vapix.Shares
 
     public class ShareClient : IShareClient
     {
-        private static readonly ConditionalWeakTable<SimulatedDevice, List<NetworkShare>> Shares = new ConditionalWeakTable<SimulatedDevice, List<NetworkShare>>();
-
         public Task<NetworkShareTestResult> TestNetworkStorageAsync(VapixDevice device, string niceName, string address, string shareName, string userName, string password, CancellationToken ct)
         {
             SimulatedDevices.Authorize(device, UserGroup.Admin);
@@ -104,7 +101,7 @@ namespace Axis.Vapix.Shares
 
         public Task<IEnumerable<NetworkShare>> ListNetworkSharesAsync(VapixDevice device, CancellationToken ct)
         {
-            var shares = Shares.GetValue(SimulatedDevices.Authorize(device), _ => new List<NetworkShare>());
+            var shares = SimulatedDevices.Authorize(device).Table(nameof(NetworkShare), () => new List<NetworkShare>());
             lock (shares)
             {
                 return Task.FromResult<IEnumerable<NetworkShare>>(shares.ToList());
@@ -138,7 +135,7 @@ namespace Axis.Vapix.Shares
                 : $"The credentials were refused by {address}.";
         }
 
-        private static List<NetworkShare> Of(VapixDevice device) => Shares.GetValue(SimulatedDevices.Authorize(device, UserGroup.Admin), _ => new List<NetworkShare>());
+        private static List<NetworkShare> Of(VapixDevice device) => SimulatedDevices.Authorize(device, UserGroup.Admin).Table(nameof(NetworkShare), () => new List<NetworkShare>());
 
         private static NetworkShare Find(List<NetworkShare> shares, string shareId)
             => shares.FirstOrDefault(s => s.ShareId == shareId) ?? throw new VapixProtocolException($"No share {shareId}.");

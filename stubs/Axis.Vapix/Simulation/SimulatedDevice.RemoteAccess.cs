@@ -9,9 +9,9 @@ namespace Axis.Vapix.Simulation
     {
         /// <summary>By step: each parameter by its name (ProxyEnable, ProxyHost, ProxyPort, WebPort), Salt, Address, Password, Token and Secret.</summary>
         [JsonIgnore]
-        public Dictionary<string, string> RemoteAccessSetup { get; } = new Dictionary<string, string>();
+        public Dictionary<string, string> RemoteAccessSetup => Table(nameof(RemoteAccessSetup), () => new Dictionary<string, string>());
 
-        [JsonIgnore]
+        [JsonProperty]
         internal SimulatedCertificate RemoteAccessCertificate { get; set; }
     }
 }

@@ -45,7 +45,6 @@ namespace Axis.Vapix.Simulation
         public int RestartCount { get; private set; }
 
         /// <summary>The device clock runs this far from the PC clock; setting the time changes it.</summary>
-        [JsonIgnore]
         public TimeSpan ClockOffset { get; set; }
 
         [JsonIgnore]
@@ -106,8 +105,8 @@ namespace Axis.Vapix.Simulation
             }
         }
 
-        /// <summary>Restore keeps network settings only: every other parameter goes back to its seeded value and the accounts
-        /// are dropped, as on a device out of the box, so the device must be set up again.</summary>
+        /// <summary>Restore keeps network settings only: every other parameter goes back to its seeded value, the accounts
+        /// and tables are dropped, as on a device out of the box, so the device must be set up again.</summary>
         public void Restore()
         {
             lock (sync)
@@ -120,17 +119,19 @@ namespace Axis.Vapix.Simulation
                 }
 
                 Users = new List<SimulatedUser>();
+                Tables.Clear();
                 RestartCount++;
             }
         }
 
-        /// <summary>Factory default drops the accounts too, so the device must be set up again.</summary>
+        /// <summary>Factory default drops the accounts and tables too, so the device must be set up again.</summary>
         public void FactoryDefault()
         {
             lock (sync)
             {
                 Parameters = new Dictionary<string, string>(SeedParameters);
                 Users = new List<SimulatedUser>();
+                Tables.Clear();
                 ClockOffset = TimeSpan.Zero;
                 RestartCount++;
             }

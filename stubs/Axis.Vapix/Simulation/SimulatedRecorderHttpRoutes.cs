@@ -5,14 +5,11 @@ namespace Axis.Vapix.Simulation
 {
     using System;
     using System.Linq;
-    using System.Runtime.CompilerServices;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
 
     internal static class SimulatedRecorderHttpRoutes
     {
-        private static readonly ConditionalWeakTable<SimulatedDevice, JArray> GatewayDevices = new ConditionalWeakTable<SimulatedDevice, JArray>();
-
         [SimulatedHttpRoute("/axis-cgi/prod_brand_info/getbrand.cgi")]
         private static SimulatedHttpResponse Brand(SimulatedDevice device, SimulatedHttpRequest request)
         {
@@ -35,7 +32,7 @@ namespace Axis.Vapix.Simulation
         /// <summary>The simulated device of that serial number when the recorder's gateway lists it (the recorder relays it), else null.</summary>
         internal static SimulatedDevice Relayed(SimulatedDevice recorder, string serialNumber)
         {
-            var devices = GatewayDevices.GetValue(recorder, _ => new JArray());
+            var devices = recorder.Table("GatewayDevices", () => new JArray());
             lock (devices)
             {
                 return devices.Any(d => string.Equals((string)d["Serial"], serialNumber, StringComparison.OrdinalIgnoreCase))
@@ -58,7 +55,7 @@ namespace Axis.Vapix.Simulation
                 return refusal;
             }
 
-            var devices = GatewayDevices.GetValue(device, _ => new JArray());
+            var devices = device.Table("GatewayDevices", () => new JArray());
             lock (devices)
             {
                 if (request.Method == "POST")

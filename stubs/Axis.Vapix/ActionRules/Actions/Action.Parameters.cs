@@ -3,6 +3,7 @@ namespace Axis.Vapix.ActionRules.Actions
 {
     using System.Collections.Specialized;
     using System.Globalization;
+    using Newtonsoft.Json;
 
     public abstract partial class Action
     {
@@ -10,6 +11,7 @@ namespace Axis.Vapix.ActionRules.Actions
         /// The action's parameters as the device lists them (stream_options, pre_duration,
         /// post_duration, storage_id, recording_group); a name the action lacks gives null.
         /// </summary>
+        [JsonIgnore]
         public NameValueCollection Parameters
         {
             get

@@ -5,15 +5,12 @@ namespace Axis.Vapix.Recordings.RecordingGroups
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using System.Runtime.CompilerServices;
     using System.Threading;
     using System.Threading.Tasks;
     using Axis.Vapix.Simulation;
 
     public class RecordingGroupClient : IRecordingGroupClient
     {
-        private static readonly ConditionalWeakTable<SimulatedDevice, List<RecordingGroup>> Groups = new ConditionalWeakTable<SimulatedDevice, List<RecordingGroup>>();
-
         public Task CreateRecordingGroupAsync(VapixDevice device, CreateRecordingGroupRequest request, string diskId, CancellationToken ct)
         {
             var groups = Of(device, UserGroup.Admin);
@@ -89,7 +86,7 @@ namespace Axis.Vapix.Recordings.RecordingGroups
                 throw new VapixProtocolException($"{device} has no recording groups.");
             }
 
-            return Groups.GetValue(simulated, d => new List<RecordingGroup>());
+            return simulated.Table(nameof(RecordingGroup), () => new List<RecordingGroup>());
         }
     }
 }
