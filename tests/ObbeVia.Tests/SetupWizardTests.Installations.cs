@@ -3,10 +3,13 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
 using System.Net;
+using System.Reactive.Linq;
+using System.Reactive.Threading.Tasks;
 using System.Threading;
 using System.Threading.Tasks;
 using Axis.MediaStreaming;
 using Axis.MediaStreaming.DataStreaming;
+using Axis.MediaStreaming.RtspClient;
 using Axis.Vapix;
 using Axis.Vapix.ActionRules;
 using Axis.Vapix.ApiDiscovery;
@@ -64,6 +67,9 @@ using CameraCompanion.Devices.Storage.SDCard.Private;
 using CameraCompanion.Media.Streaming;
 using CameraCompanion.Media.Streaming.Private;
 using CameraCompanion.Media.StreamingSessions;
+using CameraCompanion.Metadata.Private;
+using CameraCompanion.Metadata.VirtualInputStateNotification;
+using CameraCompanion.Metadata.VirtualInputStateNotification.Private;
 using CameraCompanion.NonCameraDevices.Private;
 using CameraCompanion.NorraRia.Private;
 using CameraCompanion.Recordings.ActionRules.Private;
@@ -273,9 +279,26 @@ namespace ObbeVia.Tests
 
             Assert.Equal(new[] { 1280 * 720 / 20 }, live.Frames().Where(f => f.Format == MajorFormat.Video).Select(f => f.Length).Distinct());
 
-            // A camera the recorder's gateway does not list is refused through its tunnel.
+            // The metadata stream goes to the recorder's gateway port naming the camera in its headers: the camera's events come through it, and it stays open.
+            var inputs = new VirtualInputMediator();
+            var metadata = new FilterThreadCreator(new UserAgentConfiguration(new ProductVersion()), s => new MetadataReceiver(s, new MetadataEventParser(), new IMetaDataEventProcessor[] { new VirtualInputEventProcessor(inputs) }),
+                connectionInfo, tunnels, new RtspUrlBuilder(connections, connectionInfo, tunnels, null), new HttpsCertificateValidationService(null, null));
+            var input = ((IVirtualInputStateChangedNotifier)inputs).VirtualInputChanged.FirstAsync().Timeout(TimeSpan.FromSeconds(5)).ToTask();
+            using (var stop = new CancellationTokenSource())
+            {
+                var events = new FilterChainRunner(await metadata.CreateFilterThreadAsync(porch.ToDevice())).ExecuteAsync(stop.Token);
+                Assert.True(SpinWait.SpinUntil(() => SimulatedMetadataEvents.Publish("127.0.0.15", "<MetadataStream/>") == 1, 5000));
+                await new ActionRuleClient().ChangeVirtualInputStateAsync(new VapixDevice("127.0.0.15", 80, porch.Credentials), 3, true, CancellationToken.None);
+                Assert.Equal(("ACCC8E000015", 3u), ((await input).SerialNumber, (await input).VirtualPort));
+                Assert.False(events.IsCompleted);
+                stop.Cancel();
+                await Assert.ThrowsAnyAsync<OperationCanceledException>(() => events);
+            }
+
+            // A camera the recorder's gateway does not list is refused through its tunnel, its metadata stream too.
             connections.AddOrUpdate((await connections.GetAsync("ACCC8E000011")).With(externalDeviceInfo: tunnel));
             await Assert.ThrowsAsync<VapixProtocolException>(() => param.GetParametersAsync(door.ToDevice(), UserGroup.Admin, new[] { "Image.I0.Appearance.Rotation" }, CancellationToken.None));
+            await Assert.ThrowsAsync<MediaException>(async () => await new FilterChainRunner(await metadata.CreateFilterThreadAsync(door.ToDevice())).ExecuteAsync(CancellationToken.None));
             new SimulatedVapixRequests(null, null).Start();
             SimulatedDevices.Reset();
         }

@@ -1,7 +1,9 @@
 // Stand-in for the maker's Axis.MediaStreaming library: attaches the RTSP-over-HTTP client to a filter thread.
-// The client reaches the simulated device at the connection's address with its credentials (no such device: a contact
-// error; refused credentials: an unauthorized error; a live device=serial of another device: the device a recorder's
-// gateway relays, which checks the credentials passed on, and any other refused, as DESCRIBE's 404 Not Found), then is a
+// The client reaches the simulated device at the connection's address with its credentials and additional headers (no
+// such device: a contact error; refused credentials: an unauthorized error; on a recorder's gateway port, the device its
+// x-device-id header names, as SimulatedDevices.Reach relays it, and any other refused as 404 Not Found; a live
+// device=serial of another device: the device a recorder's gateway relays, which checks the credentials passed on, and
+// any other refused, as DESCRIBE's 404 Not Found), then is a
 // media source that makes the frames the session URL asks for (video=0, audio=1, videocodec=x, event=on, fps=N,
 // resolution=WxH, and a streamprofile=name of the device, whose parameters the URL's own override; the device's largest
 // resolution when none is named), or, for recordingid=x, the recording x that the device holds of the camera
@@ -65,8 +67,8 @@ namespace Axis.MediaStreaming.RtspClient
         {
             try
             {
-                var vapixDevice = new VapixDevice(connection.Uri.Host, connection.Uri.Port, connection.Credentials);
-                var device = SimulatedDevices.Reach(vapixDevice);
+                var device = SimulatedDevices.Reach(connection.Uri.Host, connection.Uri.Port, connection.AdditionalHeaders, connection.Uri.Authority, out _);
+                var vapixDevice = new VapixDevice(device.Address, device.HttpPort, connection.Credentials);
                 if (camera != null && !string.Equals(camera, device.SerialNumber, StringComparison.OrdinalIgnoreCase))
                 {
                     var relayed = device.RelayedDevice(camera)
@@ -79,6 +81,10 @@ namespace Axis.MediaStreaming.RtspClient
             catch (Axis.Vapix.NoContactException e)
             {
                 throw new ContactException($"No contact with {connection.Uri.Authority}.", e);
+            }
+            catch (VapixProtocolException e) when (e.StatusCode == System.Net.HttpStatusCode.NotFound)
+            {
+                throw new MediaException(e.Message, e);
             }
             catch (VapixException e)
             {

@@ -82,19 +82,27 @@ namespace Axis.Vapix.Simulation
             }
 
             var uri = uriBuilderProvider?.GetUriBuilder(vapixDevice.SecurityMode.HasFlag(VapixSecurityMode.Https) ? "https" : "http", vapixDevice.Address, vapixDevice.Port, "/");
-            var port = uri?.Port ?? vapixDevice.Port;
-            var device = TryFind(uri?.Host ?? vapixDevice.Address);
+            return Reach(uri?.Host ?? vapixDevice.Address, uri?.Port ?? vapixDevice.Port, headerProvider?.GetHeaders(vapixDevice.Address), vapixDevice.ToString(), out gateway);
+        }
+
+        /// <summary>
+        /// The device a request to <paramref name="host"/>:<paramref name="port"/> with <paramref name="headers"/> reaches (a client that sends
+        /// its own headers, as the streaming library does, passes them here); <paramref name="name"/> names the request in errors.
+        /// </summary>
+        public static SimulatedDevice Reach(string host, int port, IReadOnlyDictionary<string, string> headers, string name, out SimulatedDevice gateway)
+        {
+            var device = TryFind(host);
             string serial = null;
             var relayed = device != null && device.HasCapability("Storage") && (port == SimulatedDevice.GatewayHttpPort || port == SimulatedDevice.GatewayHttpsPort)
-                && headerProvider?.GetHeaders(vapixDevice.Address).TryGetValue("x-device-id", out serial) == true;
+                && headers?.TryGetValue("x-device-id", out serial) == true;
             if (device == null || (!relayed && port != device.HttpPort && port != device.HttpsPort && port != 0))
             {
-                throw new NoContactException($"No contact with {vapixDevice}.", new System.Net.WebException("Unable to connect.", System.Net.WebExceptionStatus.ConnectFailure));
+                throw new NoContactException($"No contact with {name}.", new System.Net.WebException("Unable to connect.", System.Net.WebExceptionStatus.ConnectFailure));
             }
 
             gateway = relayed ? device : null;
             return relayed
-                ? device.RelayedDevice(serial) ?? throw new VapixProtocolException($"{vapixDevice}: {device.SerialNumber} relays no device {serial}.", System.Net.HttpStatusCode.NotFound)
+                ? device.RelayedDevice(serial) ?? throw new VapixProtocolException($"{name}: {device.SerialNumber} relays no device {serial}.", System.Net.HttpStatusCode.NotFound)
                 : device;
         }
 
