@@ -6,7 +6,8 @@ namespace Axis.Vapix.Simulation
 
     public partial class SimulatedDevice
     {
-        public List<SimulatedApplication> Applications { get; set; } = new List<SimulatedApplication>();
+        /// <summary>Null only in a state file of the earlier kind, which did not keep them (see SimulatedDevices.Load).</summary>
+        public List<SimulatedApplication> Applications { get; set; }
     }
 
     public class SimulatedApplication

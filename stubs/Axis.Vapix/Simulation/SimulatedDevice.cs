@@ -151,6 +151,7 @@ namespace Axis.Vapix.Simulation
             SetDefault("System.BoaPort", HttpPort.ToString());
             SetDefault("HTTPS.Port", HttpsPort.ToString());
             SeedSetupParameters();
+            Applications ??= new List<SimulatedApplication>();
             SeedParameters = new Dictionary<string, string>(Parameters);
             SeedUsers = Users.Select(u => new SimulatedUser { Name = u.Name, Password = u.Password, Group = u.Group }).ToList();
         }

@@ -175,9 +175,10 @@ namespace Axis.Vapix.Simulation
             var loaded = File.Exists(path)
                 ? JsonConvert.DeserializeObject<List<SimulatedDevice>>(File.ReadAllText(path)) ?? new List<SimulatedDevice>()
                 : new List<SimulatedDevice>();
-            // The state a former run left wins over the seed; the seed stays what a factory default goes back to.
+            // The state a former run left wins over the seed; the seed stays what a factory default goes back to. Its tables stay JSON
+            // until asked for, their text as written (no dates read into them).
             var saved = StateFile != null && File.Exists(StateFile)
-                ? JsonConvert.DeserializeObject<List<SimulatedDevice>>(File.ReadAllText(StateFile)) ?? new List<SimulatedDevice>()
+                ? JsonConvert.DeserializeObject<List<SimulatedDevice>>(File.ReadAllText(StateFile), new JsonSerializerSettings { DateParseHandling = DateParseHandling.None }) ?? new List<SimulatedDevice>()
                 : new List<SimulatedDevice>();
             foreach (var device in loaded)
             {
@@ -189,7 +190,7 @@ namespace Axis.Vapix.Simulation
                     device.Parameters = state.Parameters;
                     device.DeviceCertificates.AddRange(state.DeviceCertificates);
                     device.DefaultCertificateMade = state.DefaultCertificateMade;
-                    device.Applications = state.Applications;
+                    device.Applications = state.Applications ?? device.Applications;
                     device.ClockOffset = state.ClockOffset;
                     device.RemoteAccessCertificate = state.RemoteAccessCertificate;
                     device.Tables = state.Tables;
