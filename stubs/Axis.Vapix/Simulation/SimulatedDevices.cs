@@ -48,7 +48,8 @@ namespace Axis.Vapix.Simulation
                     File.WriteAllText(StateFile, JsonConvert.SerializeObject(
                         devices.Select(d => new
                         {
-                            d.SerialNumber, d.Users, d.Parameters, d.DeviceCertificates, d.DefaultCertificateMade, d.Applications, d.ClockOffset, d.RemoteAccessCertificate, Tables = d.SavedTables(),
+                            d.SerialNumber, d.Users, d.Parameters, d.DeviceCertificates, d.DefaultCertificateMade, d.Applications, d.ClockOffset, d.RemoteAccessCertificate, d.GatewayCertificate, d.NotifierConfiguration, d.NotifierSecret,
+                            Tables = d.SavedTables(),
                         }), Formatting.Indented));
                 }
             }
@@ -193,6 +194,9 @@ namespace Axis.Vapix.Simulation
                     device.Applications = state.Applications ?? device.Applications;
                     device.ClockOffset = state.ClockOffset;
                     device.RemoteAccessCertificate = state.RemoteAccessCertificate;
+                    device.GatewayCertificate = state.GatewayCertificate;
+                    device.NotifierConfiguration = state.NotifierConfiguration;
+                    device.NotifierSecret = state.NotifierSecret;
                     device.Tables = state.Tables;
                     SimulatedRemoteAccessSetup.Follow(device);
                 }

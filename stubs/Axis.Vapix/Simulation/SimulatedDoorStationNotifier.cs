@@ -16,11 +16,9 @@ namespace Axis.Vapix.Simulation
     public partial class SimulatedDevice
     {
         /// <summary>The parameters the notifier add-on was last configured with (salt, notificationServiceNode, proxy), or null.</summary>
-        [JsonIgnore]
         public JObject NotifierConfiguration { get; set; }
 
         /// <summary>The notifier add-on's secret, made when it is first configured.</summary>
-        [JsonIgnore]
         public string NotifierSecret { get; set; }
     }
 

@@ -10,7 +10,7 @@ namespace Axis.Vapix.Simulation
 
     public partial class SimulatedDevice
     {
-        [Newtonsoft.Json.JsonIgnore]
+        [Newtonsoft.Json.JsonProperty]
         internal byte[] GatewayCertificate { get; set; }
     }
 
