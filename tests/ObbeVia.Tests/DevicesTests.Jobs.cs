@@ -136,7 +136,7 @@ namespace ObbeVia.Tests
         }
 
         [Fact]
-        public async Task AddACameraWithTheSitePassword_LogsInWithIt_AndAddsBothViewsToTheSite()
+        public async Task AddACameraWithTheSitePassword_LogsInWithIt_AndAddsBothViewsToTheSite_WithItsRecorderCheckedAgain()
         {
             // The add-cameras pages and items (Visibility: WPF, not under Mono) propose the site password first, then the defaults.
             var site = await LogInAsync(cameraInSite: false);
@@ -153,12 +153,23 @@ namespace ObbeVia.Tests
             var views = Enumerable.Range(0, info.VideoSourceCount).Select(i => new WizardCamera("Hall " + i, info.SerialNumber, credentials, (uint)i, info.ModelName,
                 info.VideoSourceCount > 1, info.IsMultipleViewDevice, info.VideoSourceCount, info.FirmwareVersion, string.Empty, info.DeviceCapabilities, info.ProductType, false));
 
+            // The recorder the wizard stores to is put in the site by its lookups before the install gives it the site password: refused.
+            var atRecorder = new DeviceConnectionInfo("ACCC8E000097", "127.0.0.20", new SecurityModeInfo(80, 443, SecurityModePolicies.Http));
+            var recorder = new CameraCompanion.NonCameraDevices.NonCameraDevice("Recorder", atRecorder, CameraCompanion.Devices.ProductInfo.ProductType.PritaRo);
+            site.Cache.AddOrUpdate(atRecorder);
+            site.Connections.Start();
+            site.Recorders.AddOrUpdate(new[] { recorder });
+            for (var i = 0; i < 50 && site.Connections.GetStatus("ACCC8E000097") != ConnectionStatus.InvalidCredentials; i++) await Task.Delay(100);
+            SimulatedDevices.TryFindBySerialNumber("ACCC8E000097").Users.Single(u => u.Name == "root").Password = SitePassword;
+
             // What the add cameras wizard does on finishing.
             var converterToSite = new AddableCameraConverter(site.Cache);
             var cameras = await Task.WhenAll(views.Select(c => converterToSite.ConvertToAddableCameraAsync(c, c.Credentials)));
             await new AddDeviceToSiteService(site.Cameras, site.Recorders, null, new NothingToSync(), new CameraListComposer(null, site.Credentials, new ExternalDeviceConfigurationHelper()),
-                                             new CertificateListSettingsService(In(new CertificateInfoList()), new TrustedDeviceCertificateCache())).AddDevicesAsync(cameras, Array.Empty<CameraCompanion.NonCameraDevices.NonCameraDevice>(), true);
+                                             new CertificateListSettingsService(In(new CertificateInfoList()), new TrustedDeviceCertificateCache())).AddDevicesAsync(cameras, new[] { recorder }, true);
+            for (var i = 0; i < 50 && site.Connections.GetStatus("ACCC8E000097") != ConnectionStatus.Ok; i++) await Task.Delay(100);
 
+            Assert.Equal(ConnectionStatus.Ok, site.Connections.GetStatus("ACCC8E000097"));
             Assert.Equal(("root", SitePassword), (credentials.UserName, credentials.Password));
             Assert.Equal(new uint[] { 0, 1 }, site.Cameras.GetCamerasForDevice(Hall).Select(c => c.VideoSourceIndex).OrderBy(i => i));
             SimulatedDevices.Reset();
@@ -214,7 +225,9 @@ namespace ObbeVia.Tests
             site.Recorders = new NonCameraDeviceSettingService(In(new NonCameraDeviceList()), site.Changes, session);
             site.Devices = new DeviceFactory(site.Cache, site.Credentials, null, (serial, credentials) => new Device(serial, credentials));
 
-            var connectivity = new ConnectivityService(new HttpConnectivityClientWrapper(site.Converter, new HttpConnectivityClient()), users, null, site.Cache, provider, param, null);
+            var recorders = new CameraCompanion.Devices.Nvr.Authentication.Private.NvrAuthenticationClient(new Axis.Vapix.Recordings.RecordingClient(),
+                new CameraCompanion.Wrappers.Vapix.Nvr.Info.Private.NvrInfoClientWrapper(new Axis.Vapix.Nvr.Info.InfoClient(), site.Converter, null), site.Converter);
+            var connectivity = new ConnectivityService(new HttpConnectivityClientWrapper(site.Converter, new HttpConnectivityClient()), users, recorders, site.Cache, provider, param, null);
             var ready = new SystemReadyMediator(new MetadataServiceStateMediator());
             ready.NotifySystemReadyChanged(Hall, true); // as the site's metadata stream of the camera reports it
             var rediscovery = new RediscoveryService(null, site.Cache, connectivity, new ShortDelay(), new Common.SystemServices.TimeSource(),

@@ -56,10 +56,12 @@ namespace CameraCompanion.Devices.DeviceConnection.Private
         public void Start()
         {
             Log.Info("Starting Connection status service.");
-            // Added devices begin at Unknown and are checked immediately; Removing devices are
-            // dropped and any running check on them is cancelled.
+            // Added devices begin at Unknown and are checked immediately, and an Updated device
+            // (stored again, e.g. a recorder the add-cameras wizard has just set up) is checked
+            // again on its new connection; Removing devices are dropped and any running check on
+            // them is cancelled.
             this.deviceCollectionChangeNotifier.DeviceCollectionChanges
-                .Where(change => change.Action == DeviceCollectionChangeAction.Added)
+                .Where(change => change.Action == DeviceCollectionChangeAction.Added || change.Action == DeviceCollectionChangeAction.Updated)
                 .Select(change => change.SerialNumber)
                 .Subscribe(this.Add);
 
