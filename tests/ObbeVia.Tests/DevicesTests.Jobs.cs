@@ -323,7 +323,7 @@ namespace ObbeVia.Tests
         }
 
         // The cloud copy of the site: this site is local.
-        private sealed class NothingToSync : CameraCompanion.Sites.InternetSites.IInternetSiteSyncService
+        internal sealed class NothingToSync : CameraCompanion.Sites.InternetSites.IInternetSiteSyncService
         {
             public Task SynchronizeAsync(bool incrementLocalVersion, CancellationToken ct) => Task.CompletedTask;
             public Task<bool> SynchronizeCurrentSiteAsync(bool incrementLocalVersion, CancellationToken ct) => Task.FromResult(false);

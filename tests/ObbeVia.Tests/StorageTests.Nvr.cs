@@ -183,7 +183,7 @@ namespace ObbeVia.Tests
 
             // What the add cameras wizard does on finishing, and the recorded video provider the install sets.
             var added = new[] { ("Porch", "ACCC8E000015", "127.0.0.15", "ACCC8E000097"), ("Door", Camera, "127.0.0.11", "ACCC8E000098") };
-            await new AddDeviceToSiteService(cameras, recorders, null, new NothingToSync(), new CameraListComposer(null, credentials, new ExternalDeviceConfigurationHelper()),
+            await new AddDeviceToSiteService(cameras, recorders, null, new DevicesJobsTests.NothingToSync(), new CameraListComposer(null, credentials, new ExternalDeviceConfigurationHelper()),
                 new CertificateListSettingsService(In(new CertificateInfoList()), new TrustedDeviceCertificateCache())).AddDevicesAsync(
                 added.Select(c => new AddableCamera(CameraId.NewId(), c.Item1, new DeviceConnectionInfo(c.Item2, c.Item3, Modes), new NetworkCredential("root", "pass"), 0, null)).ToList(),
                 Array.Empty<NonCameraDevice>(), true);
@@ -216,15 +216,6 @@ namespace ObbeVia.Tests
             Assert.Equal(("ACCC8E000098", "HDD_DISK", true), (door.NvrSerial, door.StorageId, door.IsOk));
             Assert.False((await attributes.GetDeviceAttributesAsync(devices.Create("ACCC8E000098"), ProductType.PritaRo)).HasVolumeCapabilities);
             SimulatedDevices.Reset();
-        }
-
-        // The cloud copy of the site: this site is local.
-        private sealed class NothingToSync : CameraCompanion.Sites.InternetSites.IInternetSiteSyncService
-        {
-            public Task SynchronizeAsync(bool incrementLocalVersion, CancellationToken ct) => Task.CompletedTask;
-            public Task<bool> SynchronizeCurrentSiteAsync(bool incrementLocalVersion, CancellationToken ct) => Task.FromResult(false);
-            public Task SynchronizeSiteListAsync(CancellationToken ct) => Task.CompletedTask;
-            public void SynchronizeCurrentSiteWithLocalInternetSettings() { }
         }
     }
 }
