@@ -15,6 +15,6 @@ namespace Axis.Vapix
         HTTPS = Https,
         Secure = Https,
         HttpsOnly = Https,
-        SecureHttpAndHttps = Http | Https,
+        SecureHttpAndHttps = Https,
     }
 }

@@ -94,7 +94,7 @@ public partial class LiveViewTests
     }
 
     /// <summary>The certificate dialog as the user leaves it: the certificate it proposes, the device's active one, is kept.</summary>
-    private class KeepProposedCertificate : ICertificateSelectorDialogService
+    internal class KeepProposedCertificate : ICertificateSelectorDialogService
     {
         public CertificateData ShowCertificateSelectorDialog(string serialNumber, IEnumerable<CertificateData> certificatesCollection, CertificateData selectedCertificate) => selectedCertificate;
     }

@@ -8,25 +8,31 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Axis.UI.Mvvm;
+using Axis.Vapix.DeviceService;
 using Axis.Vapix.Param;
 using Axis.Vapix.Simulation;
 using Axis.Vapix.Users;
 using CameraCompanion.Cameras;
+using CameraCompanion.Common.Delay.Private;
 using CameraCompanion.Devices;
 using CameraCompanion.Devices.Cache;
 using CameraCompanion.Devices.Credentials;
 using CameraCompanion.Devices.DeviceConnection;
 using CameraCompanion.Devices.DeviceConnection.Private;
+using CameraCompanion.Devices.Https.Private;
 using CameraCompanion.Devices.ProductInfo;
 using CameraCompanion.SecurityMode;
+using CameraCompanion.SecurityMode.Private;
 using CameraCompanion.Settings;
 using CameraCompanion.SetupWizard;
+using CameraCompanion.SetupWizard.Https.Private;
 using CameraCompanion.SetupWizard.InstallCameras;
 using CameraCompanion.SetupWizard.InstallCameras.Private.UserAccount;
 using CameraCompanion.SetupWizard.Private;
 using CameraCompanion.Sites.Access;
 using CameraCompanion.Sites.ConfigurationSheet.Private;
 using CameraCompanion.Sites.CreateSite.Private;
+using CameraCompanion.Sites.InternetSites.Private;
 using CameraCompanion.Wrappers.Vapix.Param;
 using CameraCompanion.Wrappers.Vapix.Users.Private;
 using Common.Settings;
@@ -70,7 +76,8 @@ namespace ObbeVia.Tests
                 Assert.Contains(nameof(wizard.CanNavigateToNext), changes);
 
                 // Next (its check of the default password shows a WPF message box) takes the page's part; the add-cameras page adds the
-                // two cameras it logged in to, the finish page's install gives them the site account, and Close completes the wizard.
+                // two cameras it logged in to, the finish page sets them up on HTTPS (the user keeps each one's certificate) and its install
+                // gives them the site account, and Close completes the wizard.
                 page.AppendConfigurationResult(wizard.ConfigurationResult);
                 var provider = new ConnectionInfoProvider(connections, new DeviceConnectionInfoConverter(null, null, null));
                 var converter = new ToVapixDeviceConverter(new Lazy<IConnectionInfoProvider>(() => provider), null, new UseHttp());
@@ -78,12 +85,20 @@ namespace ObbeVia.Tests
                 var admin = new CameraAdminUserName();
                 admin.SetSettingsService(new NothingStored());
                 var install = new UserInstallation(new DeviceUserAccountService(new UsersClientWrapper(new UsersClient(), converter), new CredentialsVerifier(param, converter), admin, converter));
+                var (certificates, modes) = (new DeviceCertificateClient(param, new CertificateClient(), new Common.SystemServices.TimeSource()), new SecurityModeDeviceClient(param, new VapixDeviceForSecurityModeFactory()));
+                var https = new WizardHttpsConfigurationService(new HttpsConfigurationService(certificates, modes, new SecurityModeService(modes, null, null), new DelayService(),
+                    new CertificateConfigurationService(new TrustedDeviceCertificateCache(), null, certificates, null, new LiveViewTests.KeepProposedCertificate()), provider, connections, new VapixDeviceForSecurityModeFactory()));
                 foreach (var (name, serial, address) in new[] { ("Door", "ACCC8E000011", "127.0.0.11"), ("Yard", "ACCC8E000012", "127.0.0.12") })
                 {
                     connections.AddOrUpdate(new DeviceConnectionInfo(serial, address, new SecurityModeInfo(80, 443, SecurityModePolicies.Http)));
                     var camera = new WizardCamera(name, serial, new NetworkCredential("root", "pass"), 0, "M3106-L Mk II", false, false, 1, "10.12.114", address,
                         new DeviceCapabilities(), ProductType.Camera, false);
                     wizard.ConfigurationResult.AddedCameras.Add(camera);
+                }
+
+                await https.ConfigureHttpsAndUpdateCacheAsync(wizard.ConfigurationResult.AddedCameras);
+                foreach (var camera in wizard.ConfigurationResult.AddedCameras)
+                {
                     await install.InstallAdminAndUpdateRootUserAsync(new InstallCamera(camera, null), wizard.ConfigurationResult.Password);
                 }
 
@@ -97,6 +112,11 @@ namespace ObbeVia.Tests
                 Assert.Equal("Shop", restarted.CurrentSite.Name);
                 Assert.Equal("Door 127.0.0.11 ACCC8E000011,Yard 127.0.0.12 ACCC8E000012", string.Join(",", cameras.Cameras.Select(c => $"{c.Name} {c.Address} {c.SerialNumber}")));
                 Assert.All(new[] { "ACCC8E000011", "ACCC8E000012" }, serial => Assert.Equal("site-pw", SimulatedDevices.TryFindBySerialNumber(serial).FindUser("ACCAdmin")?.Password));
+
+                // The site holds the cameras' HTTPS set-up, and the log-in builds their connections from it: HTTPS on the HTTPS port.
+                var logIn = new DeviceConnectionFactory(new SecurityModeService(null, cameras, null), new ExternalDeviceConfigurationHelper(), null);
+                Assert.All(cameras.Cameras, c => Assert.Equal((true, 443u, "https", 443), (c.HttpsConfiguration.IsConfigured, c.HttpsConfiguration.Port,
+                    logIn.CreateLoginConnection(c).DeviceConnectionInfo.Protocol, logIn.CreateLoginConnection(c).DeviceConnectionInfo.Port)));
             }
             finally
             {
