@@ -144,7 +144,7 @@ namespace Axis.Vapix.ActionRules
 
         public Task ChangeVirtualInputStateAsync(VapixDevice device, uint virtualPort, bool state, CancellationToken ct)
         {
-            var simulated = SimulatedDevices.AuthorizeActionRules(device, UserGroup.Operator);
+            var simulated = SimulatedDevices.Authorize(device, UserGroup.Operator);
             var rules = SimulatedActionRules.Of(simulated);
             bool changed;
             lock (rules.Sync)
