@@ -37,10 +37,10 @@ namespace ObbeVia.Tests
         private readonly MonitoredDevices monitored = new MonitoredDevices();
         private ConnectionStatusService status;
 
-        private Camera AddCamera(string serial, string address)
+        private Camera AddCamera(string serial, string address, uint view = 0)
         {
             connections.AddOrUpdate(new DeviceConnectionInfo(serial, address, new SecurityModeInfo(80, 443, SecurityModePolicies.Http | SecurityModePolicies.Https)));
-            var camera = new Camera(CameraId.NewId(), serial, serial, Root, 0);
+            var camera = new Camera(CameraId.NewId(), serial, serial, Root, view);
             cameras.Add(camera);
             return camera;
         }
@@ -81,13 +81,20 @@ namespace ObbeVia.Tests
             SimulatedDevices.Reset();
             RecordingHistory.Motion("127.0.0.11");
             var door = AddCamera("ACCC8E000011", "127.0.0.11");
+            // The two-view camera, given the site's password, records each view on its SD card by that view's rule, as the wizard sets it up.
+            SimulatedDevices.TryFind("127.0.0.13").FindUser("root").Password = Root.Password;
+            var rules = new[] { 1, 2 }.Select(view => RecordingHistory.Motion("127.0.0.13", view: view)).ToList();
+            var hall = new[] { 0u, 1u }.Select(index => AddCamera("ACCC8E000013", "127.0.0.13", index)).ToList();
             var listed = (await new RecordingClient().ListRecordingsAsync(new Axis.Vapix.VapixDevice("127.0.0.11", 80, Root), new SearchOptions(startTime: Yesterday.Start, endTime: Yesterday.End), CancellationToken.None)).ToList();
 
-            var result = (await SearchAsync(Service(), Yesterday))[door.Id];
+            var results = await SearchAsync(Service(), Yesterday);
+            var result = results[door.Id];
 
             Assert.Equal(SearchResultType.Ok, result.ResultType);
             Assert.Equal(listed.Select(r => r.RecordingId), result.FoundRecordings.Select(r => r.RecordingId));
             Assert.All(result.FoundRecordings, r => Assert.Equal((RecordingCategory.Motion, 25f), (r.RecordingCategory, (float)Math.Round(r.FrameRate))));
+            // Each view lists its own rule's recordings only (a recording id ends with its rule's id).
+            Assert.Equal(new[] { "_" + rules[0], "_" + rules[1] }, hall.Select(view => string.Join(",", results[view.Id].FoundRecordings.Select(r => r.RecordingId.Substring(r.RecordingId.LastIndexOf('_'))).Distinct())));
         }
 
         [Fact]

@@ -1,8 +1,8 @@
 // Stand-in for the maker's Axis.Vapix.Recordings API: answers recording lists from what the simulated
 // devices recorded (SimulatedRecordings: from their recording rules and disks). A camera stores its own
-// video on the rule's disk; a recorder stores the cameras its rules name on "<serial>:<source>". The
-// answer comes a little later, as a device's over the network; the recording running at the device's
-// "now" is still recording.
+// video on the rule's disk (a search by its source number lists that source's); a recorder stores the
+// cameras its rules name on "<serial>:<source>". The answer comes a little later, as a device's over the
+// network; the recording running at the device's "now" is still recording.
 namespace Axis.Vapix.Recordings
 {
     using System;
@@ -47,9 +47,9 @@ namespace Axis.Vapix.Recordings
             return SimulatedRecordings.Of(storing).List(now.AddDays(-7), now, now).Where(r => r.Status == RecordingStatus.Recording).ToList();
         }
 
-        /// <summary>A disk id "serial:source" picks one camera's recordings on a recorder (a camera's own source number picks all); a group "storage_serial" one camera's.</summary>
+        /// <summary>A disk id "serial:source" picks one camera's recordings on a recorder, a camera's own source number that source's (a disk's name all); a group "storage_serial" one camera's.</summary>
         private static bool Matches(VapixRecording recording, SearchOptions options)
-            => (options.DiskId == null || !options.DiskId.Contains(":") || string.Equals(recording.DiskId, options.DiskId, StringComparison.OrdinalIgnoreCase))
+            => (options.DiskId == null || (options.DiskId.Contains(":") ? string.Equals(recording.DiskId, options.DiskId, StringComparison.OrdinalIgnoreCase) : !int.TryParse(options.DiskId, out var source) || source == recording.Source))
                && (options.RecordingGroup == null || string.Equals(options.RecordingGroup, "storage_" + recording.DiskId.Split(':')[0], StringComparison.OrdinalIgnoreCase));
     }
 }

@@ -1,8 +1,8 @@
 // Stand-in for the maker's Axis.Vapix.Recordings API: what one simulated device has recorded. An enabled
 // recording rule records from the time it is added until it is removed: a continuous rule one recording, a
 // motion rule one recording per simulated motion (a minute every ten minutes, with the rule's buffers). A
-// camera records its own video on the rule's disk while that disk is mounted; a recorder records the camera
-// the rule names on "<serial>:<source>". Formatting a disk deletes what is on it.
+// camera records its own video (of the source the rule names) on the rule's disk while that disk is mounted; a
+// recorder records the camera the rule names on "<serial>:<source>". Formatting a disk deletes what is on it.
 namespace Axis.Vapix.Recordings
 {
     using System;
@@ -34,7 +34,7 @@ namespace Axis.Vapix.Recordings
                 return;
             }
 
-            var (serial, diskId, pre, post) = Target(device, rule);
+            var (serial, diskId, source, pre, post) = Target(device, rule);
             var motion = IsMotion(rule);
             if (serial == null || (!motion && rule.StartEventDescription != null))
             {
@@ -46,7 +46,7 @@ namespace Axis.Vapix.Recordings
             {
                 // The device keeps recording times in whole seconds.
                 var start = new DateTime(now.Ticks - (now.Ticks % TimeSpan.TicksPerSecond), DateTimeKind.Utc);
-                state.runs.Add(new Run { RuleId = rule.Id, Serial = serial, DiskId = diskId, EventId = rule.Name, Motion = motion, Pre = pre, Post = post, Start = start });
+                state.runs.Add(new Run { RuleId = rule.Id, Serial = serial, DiskId = diskId, Source = source, EventId = rule.Name, Motion = motion, Pre = pre, Post = post, Start = start });
             }
         }
 
@@ -104,8 +104,8 @@ namespace Axis.Vapix.Recordings
             => rule.ConditionDescriptions.Concat(new[] { rule.StartEventDescription }).Where(e => e != null)
                 .Any(e => new[] { "Motion", "VMD", "PIR" }.Any(word => e.TopicFilter.IndexOf(word, StringComparison.OrdinalIgnoreCase) >= 0));
 
-        /// <summary>The camera recorded, where to and the buffers; no camera when the device cannot record as the rule says.</summary>
-        private static (string Serial, string DiskId, TimeSpan Pre, TimeSpan Post) Target(SimulatedDevice device, ActionRule rule)
+        /// <summary>The camera recorded, where to, its source and the buffers; no camera when the device cannot record as the rule says.</summary>
+        private static (string Serial, string DiskId, int Source, TimeSpan Pre, TimeSpan Post) Target(SimulatedDevice device, ActionRule rule)
         {
             string serial, storage = null, options = null;
             int source = 1, pre = 0, post = 0;
@@ -136,10 +136,10 @@ namespace Axis.Vapix.Recordings
             if (string.Equals(device.ProductType, "Camera", StringComparison.OrdinalIgnoreCase) || string.Equals(device.ProductType, "DoorStation", StringComparison.OrdinalIgnoreCase))
             {
                 var disk = SimulatedDisks.Of(device).FirstOrDefault(d => string.Equals(d.Id, storage, StringComparison.OrdinalIgnoreCase));
-                return disk?.Status == DiskStatus.Mounted ? (device.SerialNumber, disk.Id, TimeSpan.FromMilliseconds(pre), TimeSpan.FromMilliseconds(post)) : default;
+                return disk?.Status == DiskStatus.Mounted ? (device.SerialNumber, disk.Id, source, TimeSpan.FromMilliseconds(pre), TimeSpan.FromMilliseconds(post)) : default;
             }
 
-            return (serial, serial + ":" + source.ToString(CultureInfo.InvariantCulture), TimeSpan.FromMilliseconds(pre), TimeSpan.FromMilliseconds(post));
+            return (serial, serial + ":" + source.ToString(CultureInfo.InvariantCulture), source, TimeSpan.FromMilliseconds(pre), TimeSpan.FromMilliseconds(post));
         }
 
         private class Run
@@ -149,6 +149,9 @@ namespace Axis.Vapix.Recordings
             public string Serial { get; set; }
 
             public string DiskId { get; set; }
+
+            /// <summary>The source recorded (1-based); a state file saved before the device kept it holds source 1's.</summary>
+            public int Source { get; set; } = 1;
 
             public string EventId { get; set; }
 
@@ -208,6 +211,7 @@ namespace Axis.Vapix.Recordings
                 {
                     RecordingId = Start.ToString("yyyyMMdd_HHmmss", CultureInfo.InvariantCulture) + "_" + run.Serial + "_" + run.RuleId,
                     DiskId = run.DiskId,
+                    Source = run.Source,
                     EventId = run.EventId,
                     StartTime = DateTime.SpecifyKind(Start, DateTimeKind.Utc),
                     StartTimeLocal = DateTime.SpecifyKind(Start, DateTimeKind.Utc),

@@ -9,6 +9,8 @@ namespace Axis.Vapix.Recordings
 
         public string DiskId { get; set; }
 
+        public int Source { get; set; }
+
         public string EventId { get; set; }
 
         public DateTime? StartTime { get; set; }
