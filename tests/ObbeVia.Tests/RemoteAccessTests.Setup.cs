@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
-using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using System.Threading.Tasks;
 using Axis.RemoteAccess;
@@ -107,15 +106,9 @@ namespace ObbeVia.Tests
         {
             var retriever = new CameraCompanion.RemoteAccess.Installation.Private.IpAddressRetriever(cache, new DnsAddressResolver());
             var oneTimeSetup = new AcapOneTimeSetupService(null, null, null, null, retriever);
-            var service = new ConfigureRemoteAccessService(() => new TcpClientWrapper(), new Certificate(), oneTimeSetup, null);
+            var service = new ConfigureRemoteAccessService(() => new TcpClientWrapper(), new ApplicationCertificateService(), oneTimeSetup, null);
 
             Assert.Equal(RemoteAccessInstallationResult.Failed, await service.SetupRemoteAccessAcapAsync(Camera, CancellationToken.None));
-        }
-
-        /// <summary>The stand-in's self-signed certificate needs CertificateRequest, which Mono lacks.</summary>
-        private sealed class Certificate : IApplicationCertificateService
-        {
-            public Task<X509Certificate2> GetApplicationCertificateAsync(CancellationToken ct) => Task.FromResult(new X509Certificate2());
         }
 
         private sealed class Proxy : IProxyProvider

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
 using System.Net;
-using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using System.Threading.Tasks;
 using Axis.RemoteAccess;
@@ -85,10 +84,10 @@ namespace ObbeVia.Tests
             var converter = new ToVapixDeviceConverter(new Lazy<IConnectionInfoProvider>(() => provider), null, In(new UseHttp()));
             addons = new AddonClientWrapper(new AddonClient(), converter, new DelayService());
             information = new RemoteAccessInformationService(connections, In(new RemoteAccessTopLevelDomainNameSetting()));
-            var backup = new BackupService(() => new TcpClientWrapper(), null, new Certificate(), information,
+            var backup = new BackupService(() => new TcpClientWrapper(), null, new ApplicationCertificateService(), information,
                 new RemoteAccessBackupService(), new IpAddressRetriever(connections, new DnsAddressResolver()));
             var addonService = new RemoteAccessAddonService(addons, null, new BundledVersionParser(), null);
-            upgrade = new RemoteAccessUpgradeService(null, new AddonUpgradeService(information, backup, addonService), new Certificate(), nvrs);
+            upgrade = new RemoteAccessUpgradeService(null, new AddonUpgradeService(information, backup, addonService), new ApplicationCertificateService(), nvrs);
         }
 
         private Device Recorder => nvrs.Devices.Single();
@@ -192,12 +191,6 @@ namespace ObbeVia.Tests
             public string Value { get; }
             public void WriteSetting() { }
             public void SetSettingsService(ISettingsService settingsService) { }
-        }
-
-        /// <summary>The stand-in's self-signed certificate needs CertificateRequest, which Mono lacks.</summary>
-        private sealed class Certificate : IApplicationCertificateService
-        {
-            public Task<X509Certificate2> GetApplicationCertificateAsync(CancellationToken ct) => Task.FromResult(new X509Certificate2());
         }
 
         private sealed class UseHttp : ApplicationSetting<bool>, IUseHttpSetting

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using System.Net;
-using System.Security.Cryptography.X509Certificates;
 using Axis.RemoteAccess;
 using Axis.Vapix.Addon;
 using Axis.Vapix.BasicDeviceInformation;
@@ -171,7 +170,7 @@ namespace ObbeVia.Tests
                     new GatewayCertificateClient(cache, new HttpClientWrapper(), new NoDelay()), gatewayCertificates),
                 new RemoteAccessAddonInstallationPlugin(new RemoteAccessAddonInstallationService(
                     new RemoteAccessAddonService(addons, addonService, new BundledVersionParser(), new ProgramResources()),
-                    new ConfigureRemoteAccessService(() => new TcpClientWrapper(), new NoCertificate(), null, oneTimeSetup), new NoDelay(), addons, new BundledVersionParser(), tokens)),
+                    new ConfigureRemoteAccessService(() => new TcpClientWrapper(), new ApplicationCertificateService(), null, oneTimeSetup), new NoDelay(), addons, new BundledVersionParser(), tokens)),
             };
             var noUpgrades = In(new FirmwareUpgradeEnabledSetting());
             noUpgrades.Value = false;
@@ -231,12 +230,6 @@ namespace ObbeVia.Tests
                 var program = typeof(InstallService).Assembly;
                 return program.GetManifestResourceStream(program.GetManifestResourceNames().First(r => r.EndsWith(resourceName, StringComparison.OrdinalIgnoreCase)));
             }
-        }
-
-        /// <summary>The stand-in's self-signed certificate needs CertificateRequest, which Mono lacks.</summary>
-        private sealed class NoCertificate : IApplicationCertificateService
-        {
-            public Task<X509Certificate2> GetApplicationCertificateAsync(CancellationToken ct) => Task.FromResult(new X509Certificate2());
         }
 
         private sealed class NoDelay : IDelayService

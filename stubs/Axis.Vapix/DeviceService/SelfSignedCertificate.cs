@@ -1,6 +1,7 @@
 // Stand-in for the maker's Axis.Vapix device-service (certificate) API: makes the DER bytes of a
 // self-signed X.509 v3 certificate (RSA 2048, SHA-256) for a simulated device, and its RSA key for the
-// device's TLS server. Written out by hand because Mono has no CertificateRequest.
+// device's TLS server; the remote-access stand-in (Axis.Web) makes the program's client certificate with it.
+// Written out by hand because Mono has no CertificateRequest.
 namespace Axis.Vapix.DeviceService
 {
     using System;

@@ -1,11 +1,13 @@
 // Stand-in for the maker's Axis.RemoteAccess library: the program's client certificate. The stand-in
-// makes one self-signed RSA certificate per run (instead of one issued by the maker's cloud) and keeps it.
+// makes one self-signed RSA certificate per run (instead of one issued by the maker's cloud) with the device
+// stand-in's certificate writer, puts its key on, and keeps it.
 using System;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using System.Threading.Tasks;
 using Axis.Core.DependencyInjection;
+using Axis.Vapix.DeviceService;
 
 namespace Axis.RemoteAccess
 {
@@ -22,12 +24,14 @@ namespace Axis.RemoteAccess
 
         private static X509Certificate2 Create()
         {
-            using (var rsa = RSA.Create(2048))
+            var der = SelfSignedCertificate.Create("Remote access client", DateTime.UtcNow.AddMinutes(-5), DateTime.UtcNow.AddYears(1), out var key);
+            using (var rsa = new RSACryptoServiceProvider())
             {
-                var request = new CertificateRequest("CN=Remote access client", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
-                var now = DateTimeOffset.UtcNow;
-                using (var created = request.CreateSelfSigned(now.AddMinutes(-5), now.AddYears(1)))
-                    return new X509Certificate2(created.Export(X509ContentType.Pfx), (string)null, X509KeyStorageFlags.Exportable);
+                // A PKCS#12 round trip keeps the key on once rsa is disposed; with a password, as Mono reads back none made without.
+                rsa.ImportParameters(key);
+                const string password = "client";
+                using (var created = new X509Certificate2(der).CopyWithPrivateKey(rsa))
+                    return new X509Certificate2(created.Export(X509ContentType.Pfx, password), password, X509KeyStorageFlags.Exportable);
             }
         }
     }
