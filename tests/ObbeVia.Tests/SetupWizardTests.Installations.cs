@@ -288,18 +288,20 @@ namespace ObbeVia.Tests
             var metadata = new FilterThreadCreator(new UserAgentConfiguration(new ProductVersion()), s => new MetadataReceiver(s, new MetadataEventParser(), new IMetaDataEventProcessor[] { new VirtualInputEventProcessor(inputs) }),
                 connectionInfo, tunnels, new RtspUrlBuilder(connections, connectionInfo, tunnels, null), new HttpsCertificateValidationService(null, null));
             var input = ((IVirtualInputStateChangedNotifier)inputs).VirtualInputChanged.FirstAsync().Timeout(TimeSpan.FromSeconds(5)).ToTask();
+            // The live view's custom action (its command is WPF: the service it calls, with the state its view model shows) raises the camera's input through the tunnel,
+            // pressed before the camera's event stream opens: the stream's initial state then shows it on.
+            var customActions = new CustomActionService(null, new VirtualInputService(new ActionRuleClientWrapper(new ActionRuleClient(), converter)), inputs, changes, null);
+            var action = new CustomActionViewModel(new CustomActionViewModelParameters("Porch light", new Camera(CameraId.NewId(), "Porch", "ACCC8E000015", porch.Credentials, 0), 3, CustomActionType.Unlimited), customActions, null);
+            Assert.True(await customActions.TriggerCustomActionAsync(porch.ToDevice(), 3, action.CustomActionType, action.PortState));
             using (var stop = new CancellationTokenSource())
             {
                 var events = new FilterChainRunner(await metadata.CreateFilterThreadAsync(porch.ToDevice())).ExecuteAsync(stop.Token);
                 Assert.True(SpinWait.SpinUntil(() => SimulatedMetadataEvents.Publish("127.0.0.15", "<MetadataStream/>") == 1, 5000));
-                // The live view's custom action (its command is WPF: the service it calls, with the state its view model shows) raises the camera's input through the tunnel.
-                var customActions = new CustomActionService(null, new VirtualInputService(new ActionRuleClientWrapper(new ActionRuleClient(), converter)), inputs, changes, null);
-                var action = new CustomActionViewModel(new CustomActionViewModelParameters("Porch light", new Camera(CameraId.NewId(), "Porch", "ACCC8E000015", porch.Credentials, 0), 3, CustomActionType.Unlimited), customActions, null);
-                Assert.True(await customActions.TriggerCustomActionAsync(porch.ToDevice(), 3, action.CustomActionType, action.PortState));
                 Assert.True(SpinWait.SpinUntil(() => action.PortState == PortState.Active, 5000));
                 Assert.Equal(("ACCC8E000015", 3u), ((await input).SerialNumber, (await input).VirtualPort));
                 Assert.True(await customActions.TriggerCustomActionAsync(porch.ToDevice(), 3, action.CustomActionType, action.PortState));
                 Assert.True(SpinWait.SpinUntil(() => action.PortState == PortState.Inactive, 5000));
+                Assert.False(SimulatedActionRules.Of(SimulatedDevices.TryFindBySerialNumber("ACCC8E000015")).VirtualInputs[3]);
                 Assert.False(events.IsCompleted);
                 stop.Cancel();
                 await Assert.ThrowsAnyAsync<OperationCanceledException>(() => events);

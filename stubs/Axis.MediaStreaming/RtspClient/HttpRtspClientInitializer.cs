@@ -8,7 +8,8 @@
 // resolution=WxH, and a streamprofile=name of the device, whose parameters the URL's own override; the device's largest
 // resolution when none is named), or, for recordingid=x, the recording x that the device holds of the camera
 // device=serial (SimulatedRecordings: its resolution, within its span and the Range start/stop; one the device does not
-// hold is refused, as DESCRIBE's 404 Not Found), or hands on the metadata events of the device (SimulatedMetadataEvents).
+// hold is refused, as DESCRIBE's 404 Not Found), or hands on the metadata events of the device (SimulatedMetadataEvents:
+// the initial state of what it announces, then its changes).
 // Like a real stream, a media stream begins with a MediaType frame naming its media (one ASCII line each, e.g.
 // "video/H264", "audio/AAC"); open-ended streams (live, playback), whose chains hand the video info to the view, then
 // send a VideoInfo frame; a recording span read to its end (export, frame by frame) carries only the media type and the
@@ -48,7 +49,7 @@ namespace Axis.MediaStreaming.RtspClient
                 {
                     if (query["event"] == "on")
                     {
-                        RunMetadata(device.Address, output, ct);
+                        RunMetadata(device, output, ct);
                     }
                     else
                     {
@@ -122,9 +123,9 @@ namespace Axis.MediaStreaming.RtspClient
             return parameters;
         }
 
-        private static void RunMetadata(string address, IWriteFilter<MediaFrame> output, CancellationToken ct)
+        private static void RunMetadata(SimulatedDevice device, IWriteFilter<MediaFrame> output, CancellationToken ct)
         {
-            using (var events = SimulatedMetadataEvents.Subscribe(address))
+            using (var events = SimulatedMetadataEvents.Subscribe(device))
             {
                 while (events.TryTake(out var document, ct))
                 {

@@ -1,6 +1,7 @@
 // Stand-in for the maker's Axis.MediaStreaming library: the event side of a simulated camera. Whoever simulates a
 // device (the Axis.Vapix stand-in, whose devices send the events of their state changes, or a test) publishes event
-// documents for its address; every open metadata stream to that address delivers them in order.
+// documents for its address; every open metadata stream to that address delivers them in order, after the device's
+// initial state when it opened.
 namespace Axis.MediaStreaming.RtspClient
 {
     using System;
@@ -36,12 +37,14 @@ namespace Axis.MediaStreaming.RtspClient
             }
         }
 
-        internal static Subscription Subscribe(string address)
+        internal static Subscription Subscribe(Axis.Vapix.Simulation.SimulatedDevice device)
         {
-            var subscription = new Subscription(address);
+            var subscription = new Subscription(device.Address);
             lock (SyncRoot)
             {
+                // Taken while no event is published: a change announced before is in the initial state, one after reaches the stream.
                 Subscriptions.Add(subscription);
+                device.InitialEvents().ForEach(subscription.Queue.Add);
             }
 
             return subscription;
