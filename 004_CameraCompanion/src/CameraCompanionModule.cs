@@ -7,6 +7,8 @@ using Autofac.Core;
 using Axis.Core.DependencyInjection;
 using CameraCompanion.Cameras;
 using CameraCompanion.Cameras.Private;
+using CameraCompanion.Devices.Discovery;
+using CameraCompanion.Devices.Discovery.Private;
 using CameraCompanion.NonCameraDevices.Private;
 using CameraCompanion.Settings;
 using CameraCompanion.Sites;
@@ -89,6 +91,12 @@ namespace CameraCompanion
             builder.RegisterType<CameraListSettingService>()
                 .As<ICameraListSettingService>()
                 .SingleInstance();
+
+			// FilteredDiscoveryService derives from DiscoveryService, so the scan registers it for
+			// IDiscoveryService too; its callers get the unfiltered search.
+			builder.RegisterType<DiscoveryService>()
+				.As<IDiscoveryService>()
+				.ExternallyOwned();
 
 		    // Registered as a setting by hand, with the same activation hook as the scanned
 		    // settings.

@@ -2,9 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
+using Autofac;
+using Autofac.Builder;
+using Autofac.Core;
 using Axis.Vapix.ApiDiscovery;
+using Axis.Vapix.AssignIP;
 using Axis.Vapix.BasicDeviceInformation;
 using Axis.Vapix.Disks;
 using Axis.Vapix.FirmwareUpgrade;
@@ -16,6 +22,7 @@ using Axis.Vapix.Shares;
 using Axis.Vapix.Simulation;
 using Axis.Web.FirmwareLegacy;
 using Axis.Web.OAuth;
+using CameraCompanion;
 using CameraCompanion.Cameras;
 using CameraCompanion.Cameras.ErrorStatus.Private;
 using CameraCompanion.Cameras.Private;
@@ -24,6 +31,7 @@ using CameraCompanion.Configuration.Caching;
 using CameraCompanion.Configuration.Caching.CacheService.Private;
 using CameraCompanion.Configuration.Caching.Nvr.Private;
 using CameraCompanion.Configuration.Caching.Private;
+using CameraCompanion.Configuration.NetworkSettings.Private.Service;
 using CameraCompanion.Configuration.Private;
 using CameraCompanion.Devices;
 using CameraCompanion.Devices.Api.Private;
@@ -32,7 +40,14 @@ using CameraCompanion.Devices.Cache.Private;
 using CameraCompanion.Devices.CollectionChanges.Private;
 using CameraCompanion.Devices.DeviceConnection;
 using CameraCompanion.Devices.DeviceConnection.Private;
+using CameraCompanion.Devices.Discovery;
+using CameraCompanion.Devices.Discovery.Private;
+using CameraCompanion.Devices.Discovery.Private.Bonjour;
+using CameraCompanion.Devices.Discovery.Private.Bonjour.Private;
+using CameraCompanion.Devices.Discovery.Private.SimpleServiceDiscovery;
+using CameraCompanion.Devices.Discovery.Private.SimpleServiceDiscovery.Private;
 using CameraCompanion.Devices.Nvr.Private;
+using CameraCompanion.Devices.Parameters.Private;
 using CameraCompanion.Devices.Firmware;
 using CameraCompanion.Devices.Firmware.Nvr.Private;
 using CameraCompanion.Devices.Firmware.Private;
@@ -68,6 +83,7 @@ using CameraCompanion.Sites.Access.Password;
 using CameraCompanion.Sites.Access.User;
 using CameraCompanion.Sites.Access.User.Private.CameraUsers.Private;
 using CameraCompanion.Sites.Private;
+using CameraCompanion.Wrappers.Vapix.AssignIpClient.Private;
 using CameraCompanion.Wrappers.Vapix.BasicDeviceInformation.Private;
 using CameraCompanion.Wrappers.Vapix.Disks.Private;
 using CameraCompanion.Wrappers.Vapix.FirmwareUpgrade.Private;
@@ -229,14 +245,50 @@ namespace ObbeVia.Tests
             }
         }
 
+        /// <summary>
+        /// The network settings dialog's camera "Gate" is the ARM v5 one; its OK gives it a new address, where the network search by
+        /// its serial number (the search the container gives for IDiscoveryService) finds it again, and the site stores that address.
+        /// </summary>
         [Fact]
-        public async Task NetworkSettingsDevice_IsTheArmV5TejlCamera()
+        public async Task NetworkSettingsDevice_IsTheArmV5TejlCamera_AndIsStoredAtTheAddressTheDialogGivesIt()
         {
             var site = new Site("127.0.0.16", "ACCC8E000016");
             var sultan = new SultanDeviceService(site.Cameras, site.Attributes, site.ProductTypes);
 
             Assert.True(await sultan.IsSultanDeviceAsync("ACCC8E000016"));
             Assert.False(await sultan.IsSultanDeviceAsync(RecorderSerial));
+
+            // While the dialog waits for the camera to take its new address, the connection check's rediscovery finds it there;
+            // then the dialog searches it by serial number and stores the address it answers on.
+            var gate = site.Devices.Create("ACCC8E000016");
+            await new AssignIpClientWrapper(new AssignIPClient(), site.Converter).SetStaticIpAsync(gate, "127.0.0.26", "255.0.0.0", "127.0.0.1", None);
+            using (var responder = new SimulatedDiscoveryResponder())
+            {
+                responder.Start();
+                var discovery = site.Discovery();
+                Assert.True(await new RediscoveryService(discovery, site.Connections, null, null, null, null).TryRediscoverDeviceAsync(gate, None));
+                Assert.True(await new UpdateDeviceAddressService(site.CameraList, site.Connections, discovery, new DevicesJobsTests.NothingToSync()).UpdateAsync("ACCC8E000016"));
+            }
+
+            Assert.Equal("127.0.0.26", Assert.Single(site.CameraList.Cameras).Address);
+            Assert.Equal("127.0.0.26", (await site.Connections.GetAsync("ACCC8E000016")).Address);
+            SimulatedDevices.Reset();
+        }
+
+        /// <summary>
+        /// The class the program's container gives for <typeparamref name="T"/>: CameraCompanionModule's own registrations over the
+        /// program's assembly (those of its types that load under Mono), the last registration of a service winning.
+        /// </summary>
+        private static Type ContainerType<T>()
+        {
+            var builder = new ContainerBuilder();
+            typeof(CameraCompanionModule).GetMethod("RegisterAssemblyTypes", BindingFlags.NonPublic | BindingFlags.Static)
+                .Invoke(null, new object[] { builder, new Assembly[] { new LoadableTypes(typeof(CameraCompanionModule).Assembly) } });
+            using (var container = builder.Build(ContainerBuildOptions.IgnoreStartableComponents))
+            {
+                Assert.True(container.ComponentRegistry.TryGetRegistration(new TypedService(typeof(T)), out var registration));
+                return registration.Activator.LimitType;
+            }
         }
 
         /// <summary>A logged-in site with one simulated camera and the simulated recorder, joined as the container joins them.</summary>
@@ -260,7 +312,7 @@ namespace ObbeVia.Tests
                 Connections.AddOrUpdate(recorderInfo);
                 var changes = new DeviceCollectionChangeMediator();
                 var credentials = new NetworkCredentialsService(Users, passwords);
-                Cameras = new CameraService(new CameraListSettingService(In(new CameraList()), new CamerasPerSiteLimitService(In(new CameraLimit()))),
+                Cameras = new CameraService(CameraList = new CameraListSettingService(In(new CameraList()), new CamerasPerSiteLimitService(In(new CameraLimit()))),
                     new CameraListComposer(null, credentials, null), Enumerable.Empty<ICameraSettingHandler>(), Session, changes);
                 Cameras.AddRange(new[] { new StoredCamera(CameraId.NewId(), "Door", cameraAddress, 80, null, cameraSerial, 0) });
                 Recorders = new NonCameraDeviceSettingService(In(new NonCameraDeviceList()), changes, Session);
@@ -282,6 +334,8 @@ namespace ObbeVia.Tests
             public SiteSession Session { get; }
 
             public DeviceConnectionInfoCache Connections { get; } = new DeviceConnectionInfoCache();
+
+            public CameraListSettingService CameraList { get; }
 
             public CameraService Cameras { get; }
 
@@ -328,10 +382,58 @@ namespace ObbeVia.Tests
                 return new NvrModelInfoService(version, Nvrs, hardwareId, brand);
             }
 
+            /// <summary>The network search (Bonjour and SSDP, joined as in the program) of the class the container gives for IDiscoveryService.</summary>
+            public IDiscoveryService Discovery()
+            {
+                var searchInfos = new ISsdpSearchInfo[] { new SsdpCameraSearchInfo(), new SsdpNasSearchInfo(), new SsdpPritaRoSearchInfo() };
+                var ssdp = new SsdpService(new IPAddressHelper(), new SearchAgent(end => new ActiveReceiver(new Sender(searchInfos), e => new UdpClientWrapper(e), end), (end, group) => new PassiveReceiver(e => new UdpClientWrapper(e), end, group)),
+                    new SsdpDeviceFactory(new BasicAuthenticationWebTaskClient(new BasicAuthenticationHttpTaskClient(new UserAgentConfiguration(new ProductVersion()))), new DeviceXmlParser()),
+                    new SsdpPacketParser(), searchInfos);
+                var bonjour = new BonjourService(new BonjourParser(), new NetworkHelper(), new IBonjourSearchInfo[] { new BonjourCameraSearchInfo(), new BonjourNasSearchInfo(), new BonjourPritaRoSearchInfo() }, new DiscoveryMediator());
+                var parts = new object[] { new AddressRangeFilter(In(new DiscoveryOptions())), ssdp, bonjour, new SerialNumberFilter(In(new SerialNumberFilterListSetting())),
+                    new ExistingDeviceFilter(Cameras, new ParamClientWrapper(new ParamClient(), Converter), new VapixParametersParser(In(new ConfigureHdmiSetting()))) };
+                var constructor = ContainerType<IDiscoveryService>().GetConstructors().Single();
+                return (IDiscoveryService)constructor.Invoke(constructor.GetParameters().Select(p => parts.First(p.ParameterType.IsInstanceOfType)).ToArray());
+            }
+
             private T In<T>(T setting) where T : ISetting
             {
                 setting.SetSettingsService(new Store(stored));
                 return setting;
+            }
+        }
+
+        /// <summary>The program's assembly as the module scans it, but with the types that derive from WPF classes left out (they do not load under Mono).</summary>
+        private sealed class LoadableTypes : Assembly
+        {
+            private readonly Assembly assembly;
+
+            public LoadableTypes(Assembly assembly) => this.assembly = assembly;
+
+            public override Type[] GetTypes()
+            {
+                try
+                {
+                    return assembly.GetTypes();
+                }
+                catch (ReflectionTypeLoadException exception)
+                {
+                    return exception.Types.Where(type => type != null && Loads(type)).ToArray();
+                }
+            }
+
+            private static bool Loads(Type type)
+            {
+                try
+                {
+                    // Mono sets a type up at its first cast check, and throws there when its base class derives from a WPF one.
+                    typeof(IDisposable).IsAssignableFrom(type);
+                    return true;
+                }
+                catch (TypeLoadException)
+                {
+                    return false;
+                }
             }
         }
 

@@ -105,11 +105,15 @@ namespace ObbeVia.Tests
                 await (Task)typeof(WizardControlViewModel).GetMethod("CompleteWizardAsync", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(wizard, null);
                 Assert.True(completed);
 
-                // The program ends and starts again: its settings from their files, the devices from their state file.
+                // The network settings dialog gives camera Gate a new address; the program ends and starts again: its settings from
+                // their files, the devices from their state file.
+                await new Axis.Vapix.AssignIP.AssignIPClient().SetStaticIpAsync(new Axis.Vapix.VapixDevice("127.0.0.16", 80, new NetworkCredential("root", "pass")),
+                    "127.0.0.26", "255.0.0.0", "127.0.0.1", CancellationToken.None);
                 SimulatedDevices.SaveState();
                 SimulatedDevices.Reset();
                 var (restarted, _, cameras) = Program(folder);
                 Assert.Equal("Shop", restarted.CurrentSite.Name);
+                Assert.Equal("127.0.0.26", SimulatedDevices.TryFindBySerialNumber("ACCC8E000016").Address);
                 Assert.Equal("Door 127.0.0.11 ACCC8E000011,Yard 127.0.0.12 ACCC8E000012", string.Join(",", cameras.Cameras.Select(c => $"{c.Name} {c.Address} {c.SerialNumber}")));
                 Assert.All(new[] { "ACCC8E000011", "ACCC8E000012" }, serial => Assert.Equal("site-pw", SimulatedDevices.TryFindBySerialNumber(serial).FindUser("ACCAdmin")?.Password));
 

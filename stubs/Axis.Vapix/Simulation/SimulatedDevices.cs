@@ -1,5 +1,5 @@
 // Stand-in for the maker's Axis.Vapix device API: the simulated devices of this machine, kept in
-// memory and seeded from SimulatedDevices.json beside this assembly (accounts, parameters, certificates with
+// memory and seeded from SimulatedDevices.json beside this assembly (address, accounts, parameters, certificates with
 // their keys, applications, clock and the device's tables from the state file of the program's former run, when there is one). Every client of the stand-in
 // reaches its device through here: an unknown address is no contact, wrong credentials are refused.
 namespace Axis.Vapix.Simulation
@@ -32,12 +32,12 @@ namespace Axis.Vapix.Simulation
         }
 
         /// <summary>
-        /// The file the devices' accounts, parameters, certificates, applications, clocks and tables are kept in across starts of the program (set at its start,
+        /// The file the devices' addresses, accounts, parameters, certificates, applications, clocks and tables are kept in across starts of the program (set at its start,
         /// see SimulatedDevicesState); null, as in tests unless one sets it, keeps them in memory only.
         /// </summary>
         public static string StateFile { get; set; }
 
-        /// <summary>Writes the devices' accounts, parameters, certificates, applications, clocks and tables to <see cref="StateFile"/>, when set.</summary>
+        /// <summary>Writes the devices' addresses, accounts, parameters, certificates, applications, clocks and tables to <see cref="StateFile"/>, when set.</summary>
         public static void SaveState()
         {
             lock (Sync)
@@ -48,7 +48,7 @@ namespace Axis.Vapix.Simulation
                     File.WriteAllText(StateFile, JsonConvert.SerializeObject(
                         devices.Select(d => new
                         {
-                            d.SerialNumber, d.Users, d.Parameters, d.DeviceCertificates, d.DefaultCertificateMade, d.Applications, d.ClockOffset, d.RemoteAccessCertificate, d.GatewayCertificate, d.NotifierConfiguration, d.NotifierSecret,
+                            d.SerialNumber, d.Address, d.Users, d.Parameters, d.DeviceCertificates, d.DefaultCertificateMade, d.Applications, d.ClockOffset, d.RemoteAccessCertificate, d.GatewayCertificate, d.NotifierConfiguration, d.NotifierSecret,
                             Tables = d.SavedTables(),
                         }), Formatting.Indented));
                 }
@@ -187,6 +187,7 @@ namespace Axis.Vapix.Simulation
                 var state = saved.FirstOrDefault(d => d.SerialNumber == device.SerialNumber);
                 if (state != null)
                 {
+                    device.Address = state.Address ?? device.Address;
                     device.Users = state.Users;
                     device.Parameters = state.Parameters;
                     device.DeviceCertificates.AddRange(state.DeviceCertificates);

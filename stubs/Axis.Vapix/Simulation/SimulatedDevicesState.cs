@@ -1,5 +1,5 @@
 // Stand-in for the maker's devices keeping their own state: the program's run leaves the simulated
-// devices' accounts, parameters, certificates (with their keys), applications, clocks and tables in a file beside its machine-wide settings
+// devices' addresses, accounts, parameters, certificates (with their keys), applications, clocks and tables in a file beside its machine-wide settings
 // (the common application data folder named by company and product) and finds them there at its next start. Started with the container
 // (Autofac IStartable); tests start from the seed unless one sets SimulatedDevices.StateFile.
 namespace Axis.Vapix.Simulation
