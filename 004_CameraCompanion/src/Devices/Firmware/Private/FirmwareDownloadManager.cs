@@ -159,9 +159,8 @@ namespace CameraCompanion.Devices.Firmware.Private
         }
 
         /// <summary>
-        /// Fans one progress report out to every caller sharing the download. The list is not
-        /// locked, so callbacks added during a download are not guarded against concurrent
-        /// enumeration.
+        /// Fans one progress report out to every caller sharing the download. The list is
+        /// locked, as callbacks are added while the download reports.
         /// </summary>
         private class DownloadProgressHandler
         {
@@ -174,15 +173,21 @@ namespace CameraCompanion.Devices.Firmware.Private
 
             public void DownloadProgressNotifier(DownloadTaskProgress progress)
             {
-                foreach (var downloadProgress in downloadProgresses)
+                lock (downloadProgresses)
                 {
-                    downloadProgress.Invoke(progress);
+                    foreach (var downloadProgress in downloadProgresses)
+                    {
+                        downloadProgress.Invoke(progress);
+                    }
                 }
             }
 
             public void AddDownloadProgress(Action<DownloadTaskProgress> progress)
             {
-                downloadProgresses.Add(progress);
+                lock (downloadProgresses)
+                {
+                    downloadProgresses.Add(progress);
+                }
             }
         }
     }
