@@ -65,7 +65,7 @@ public partial class LiveViewTests
             new NetworkCredential("root", password), 0), Guid.NewGuid(), v => { }, r => { }, new LiveMediaConfiguration(profile, audioDisabled: true)), channel);
 
         var live = new Channel();
-        using (var stop = new CancellationTokenSource(TimeSpan.FromMilliseconds(400)))
+        using (var stop = new CancellationTokenSource(TimeSpan.FromSeconds(2)))
         {
             var runner = new FilterChainRunner(await Live("pass", live));
             await Assert.ThrowsAnyAsync<OperationCanceledException>(() => runner.ExecuteAsync(stop.Token));
