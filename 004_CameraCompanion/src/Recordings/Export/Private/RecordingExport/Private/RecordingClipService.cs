@@ -73,9 +73,15 @@ namespace CameraCompanion.Recordings.Export.Private.RecordingExport.Private
 			lock (this.syncRoot)
 			{
 				this.currentSearchInterval = e.SearchInterval;
-				// Every camera's schedule is dropped, so CanExport returns false for all cameras
-				// until each camera's part of the new search completes.
+				// Every camera's schedule is dropped, so CanExport returns false for a camera until
+				// its part of the new search completes. The aggregator, handed the search by an
+				// earlier subscriber, may have completed cameras before this handler ran: theirs are
+				// taken from it.
 				this.schedules.Clear();
+				foreach (var schedule in this.scheduleAggregator.AvailableSchedules.Where(s => s.SearchInterval == e.SearchInterval))
+				{
+					this.schedules[schedule.CameraId] = schedule;
+				}
 			}
 		}
 
