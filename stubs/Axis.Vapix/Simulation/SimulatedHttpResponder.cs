@@ -11,6 +11,7 @@ namespace Axis.Vapix.Simulation
     using System.IO;
     using System.Linq;
     using System.Net;
+    using System.Net.Security;
     using System.Net.Sockets;
     using System.Reflection;
     using System.Security.Authentication;
@@ -102,6 +103,9 @@ namespace Axis.Vapix.Simulation
         {
             lock (Sync)
             {
+                // Mono sets up its TLS and certificate providers on first use under two locks taken in opposite orders: the program's
+                // first HTTPS request and this server's first handshake, at once, deadlocked both. Set up here, before any connection.
+                new SslStream(new MemoryStream()).Dispose();
                 foreach (var device in SimulatedDevices.All.Where(d => IPAddress.TryParse(d.Address, out _)))
                 {
                     foreach (var port in Routes.Select(r => r.Route.Port == 0 ? device.HttpPort : r.Route.Port).Append(device.HttpPort).Append(device.HttpsPort).Distinct())
