@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
@@ -42,12 +41,7 @@ using CameraCompanion.Devices.DeviceConnection;
 using CameraCompanion.Devices.DeviceConnection.Private;
 using CameraCompanion.Devices.Discovery;
 using CameraCompanion.Devices.Discovery.Private;
-using CameraCompanion.Devices.Discovery.Private.Bonjour;
-using CameraCompanion.Devices.Discovery.Private.Bonjour.Private;
-using CameraCompanion.Devices.Discovery.Private.SimpleServiceDiscovery;
-using CameraCompanion.Devices.Discovery.Private.SimpleServiceDiscovery.Private;
 using CameraCompanion.Devices.Nvr.Private;
-using CameraCompanion.Devices.Parameters.Private;
 using CameraCompanion.Devices.Firmware;
 using CameraCompanion.Devices.Firmware.Nvr.Private;
 using CameraCompanion.Devices.Firmware.Private;
@@ -385,15 +379,9 @@ namespace ObbeVia.Tests
             /// <summary>The network search (Bonjour and SSDP, joined as in the program) of the class the container gives for IDiscoveryService.</summary>
             public IDiscoveryService Discovery()
             {
-                var searchInfos = new ISsdpSearchInfo[] { new SsdpCameraSearchInfo(), new SsdpNasSearchInfo(), new SsdpPritaRoSearchInfo() };
-                var ssdp = new SsdpService(new IPAddressHelper(), new SearchAgent(end => new ActiveReceiver(new Sender(searchInfos), e => new UdpClientWrapper(e), end), (end, group) => new PassiveReceiver(e => new UdpClientWrapper(e), end, group)),
-                    new SsdpDeviceFactory(new BasicAuthenticationWebTaskClient(new BasicAuthenticationHttpTaskClient(new UserAgentConfiguration(new ProductVersion()))), new DeviceXmlParser()),
-                    new SsdpPacketParser(), searchInfos);
-                var bonjour = new BonjourService(new BonjourParser(), new NetworkHelper(), new IBonjourSearchInfo[] { new BonjourCameraSearchInfo(), new BonjourNasSearchInfo(), new BonjourPritaRoSearchInfo() }, new DiscoveryMediator());
-                var parts = new object[] { new AddressRangeFilter(In(new DiscoveryOptions())), ssdp, bonjour, new SerialNumberFilter(In(new SerialNumberFilterListSetting())),
-                    new ExistingDeviceFilter(Cameras, new ParamClientWrapper(new ParamClient(), Converter), new VapixParametersParser(In(new ConfigureHdmiSetting()))) };
-                var constructor = ContainerType<IDiscoveryService>().GetConstructors().Single();
-                return (IDiscoveryService)constructor.Invoke(constructor.GetParameters().Select(p => parts.First(p.ParameterType.IsInstanceOfType)).ToArray());
+                Assert.Equal(typeof(DiscoveryService), ContainerType<IDiscoveryService>());
+                var (ssdp, bonjour) = SetupWizardInstallationTests.NetworkSearch();
+                return new DiscoveryService(new AddressRangeFilter(In(new DiscoveryOptions())), ssdp, bonjour, new SerialNumberFilter(In(new SerialNumberFilterListSetting())));
             }
 
             private T In<T>(T setting) where T : ISetting

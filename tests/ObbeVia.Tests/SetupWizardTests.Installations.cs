@@ -192,11 +192,7 @@ namespace ObbeVia.Tests
             var rules = new ActionRuleService(new ActionRuleClientWrapper(new ActionRuleClient(), converter), null, null, null, parser, names, new ActionRuleFilterer(In(new CameraMotionActionRuleName()),
                 In(new CameraContinuousActionRuleName()), In(new CameraLowQualityActionRuleName()), In(new CameraLedActionRuleName()), names), converter, null, null);
             var schedules = new ScheduledRecordingService(null, parser, names, rules, null, null, null, null, null, null, provider, converter, null);
-            var searchInfos = new ISsdpSearchInfo[] { new SsdpCameraSearchInfo(), new SsdpNasSearchInfo(), new SsdpPritaRoSearchInfo() };
-            var ssdp = new SsdpService(new IPAddressHelper(), new SearchAgent(end => new ActiveReceiver(new Sender(searchInfos), e => new UdpClientWrapper(e), end), (end, group) => new PassiveReceiver(e => new UdpClientWrapper(e), end, group)),
-                new SsdpDeviceFactory(new BasicAuthenticationWebTaskClient(new BasicAuthenticationHttpTaskClient(new UserAgentConfiguration(new ProductVersion()))), new DeviceXmlParser()),
-                new SsdpPacketParser(), searchInfos);
-            var bonjour = new BonjourService(new BonjourParser(), new NetworkHelper(), new IBonjourSearchInfo[] { new BonjourCameraSearchInfo(), new BonjourNasSearchInfo(), new BonjourPritaRoSearchInfo() }, new DiscoveryMediator());
+            var (ssdp, bonjour) = NetworkSearch();
             var discovery = new NvrDiscoveryService(new DiscoveryService(new AddressRangeFilter(In(new DiscoveryOptions())), ssdp, bonjour, new SerialNumberFilter(In(new SerialNumberFilterListSetting()))));
             var nvrCredentials = new NvrCredentialsService(new NvrAuthenticationClient(new RecordingClient(), recorderInfo, converter), connections, modes, credentials);
             var recorderStorage = new NvrStorageService(new StorageClient(), converter, apis, new ExternalDeviceClientV2());
@@ -313,6 +309,17 @@ namespace ObbeVia.Tests
             await Assert.ThrowsAsync<MediaException>(async () => await new FilterChainRunner(await metadata.CreateFilterThreadAsync(door.ToDevice())).ExecuteAsync(CancellationToken.None));
             new SimulatedVapixRequests(null, null).Start();
             SimulatedDevices.Reset();
+        }
+
+        /// <summary>The program's network search (SSDP and Bonjour), joined as in the program.</summary>
+        internal static (SsdpService Ssdp, BonjourService Bonjour) NetworkSearch()
+        {
+            var searchInfos = new ISsdpSearchInfo[] { new SsdpCameraSearchInfo(), new SsdpNasSearchInfo(), new SsdpPritaRoSearchInfo() };
+            var ssdp = new SsdpService(new IPAddressHelper(), new SearchAgent(end => new ActiveReceiver(new Sender(searchInfos), e => new UdpClientWrapper(e), end), (end, group) => new PassiveReceiver(e => new UdpClientWrapper(e), end, group)),
+                new SsdpDeviceFactory(new BasicAuthenticationWebTaskClient(new BasicAuthenticationHttpTaskClient(new UserAgentConfiguration(new ProductVersion()))), new DeviceXmlParser()),
+                new SsdpPacketParser(), searchInfos);
+            var bonjour = new BonjourService(new BonjourParser(), new NetworkHelper(), new IBonjourSearchInfo[] { new BonjourCameraSearchInfo(), new BonjourNasSearchInfo(), new BonjourPritaRoSearchInfo() }, new DiscoveryMediator());
+            return (ssdp, bonjour);
         }
 
         private sealed class Store : ISettingsService
