@@ -189,9 +189,9 @@ namespace Telvonex.Firmware.FirmwareInfo.Private
             var b = new byte[length];
             await stream.ReadAsync(b, 0, length, ct);
 
-            // Bytes not filled by the read stay zero and decode as '\0'. Bytes above 0x7F decode
-            // as '?'.
-            return Encoding.ASCII.GetString(b);
+            // Bytes not filled by the read stay zero; trailing '\0' padding is removed. Bytes above
+            // 0x7F decode as '?'.
+            return Encoding.ASCII.GetString(b).TrimEnd('\0');
         }
     }
 }
