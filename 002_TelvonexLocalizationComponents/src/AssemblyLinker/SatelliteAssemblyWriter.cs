@@ -139,8 +139,8 @@ namespace Telvonex.Localization.Components.AssemblyLinker
             var stdo = proccess.StandardOutput.ReadToEnd();
 
             proccess.WaitForExit();
-            // A nonzero exit code or a missing output file is only logged. The caller is not told
-            // that the write failed.
+            // A nonzero exit code or a missing output file is logged and reported to the caller
+            // as an exception.
             if (proccess.ExitCode != 0 || !_directoryHelper.FileExists(outputPath))
             {
                 Log.Error(
@@ -149,6 +149,8 @@ namespace Telvonex.Localization.Components.AssemblyLinker
                     File.Exists(outputPath) ? "exist" : "does not exist",
                     arguments,
                     stdo);
+                throw new InvalidOperationException(
+                    $"Al.exe failed to write the satellite assembly '{outputPath}' (exit code {proccess.ExitCode}).");
             }
         }
     }
