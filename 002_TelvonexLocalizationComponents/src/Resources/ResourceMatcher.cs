@@ -29,7 +29,7 @@ namespace Telvonex.Localization.Components.Resources
          foreach (var resource in resources)
          {
             TranslatableResource translation;
-            if (translations.TryGetValue(resource.Key, out translation))
+            if (translations.TryGetValue(resource.Key, out translation) && !string.IsNullOrWhiteSpace(translation.Translation))
             {
                // A null or blank translation makes the Resource constructor throw.
                validTranslations[resource.Key] = new Resource(resource.Key, translation.Translation, resource.IsBaml);
