@@ -27,9 +27,11 @@ namespace Telvonex.Localization.Components.Translation
       private const string BrazilianPortugueseFolder = "Portuguese_Brazil";
 
       private const string UkEnglishCode = "en-gb";
+      private const string UkEnglishCode2 = "en-GB";
       private const string UkEnglishFolder = "English_UK";
 
       private const string PortugueseCode = "pt-pt";
+      private const string PortugueseCode2 = "pt-PT";
       private const string PortugueseFolder = "Portuguese";
 
       private const string FarsiCode = "fa";
@@ -73,8 +75,8 @@ namespace Telvonex.Localization.Components.Translation
 
       private static string GetLanguageFolder(string languageCode)
       {
-         // The switch is case-sensitive, so "pt-br" and "pt-BR" each need a case while "en-gb" and
-         // "pt-pt" match only in lower case.
+         // The switch is case-sensitive, so the lower-case and standard mixed-case forms of each
+         // regional code ("pt-br"/"pt-BR", "en-gb"/"en-GB", "pt-pt"/"pt-PT") each need a case.
          switch (languageCode)
          {
             case ArabicCode:
@@ -88,8 +90,10 @@ namespace Telvonex.Localization.Components.Translation
                // BR Portuguese
                return BrazilianPortugueseFolder;
             case UkEnglishCode:
+            case UkEnglishCode2:
                return UkEnglishFolder;
             case PortugueseCode:
+            case PortugueseCode2:
                return PortugueseFolder;
             case FarsiCode:
                return FarsiFolder;
