@@ -92,8 +92,15 @@ namespace Telvonex.Localization.Components.Translation
          }
 
          // A row with an empty original text makes the TranslatableResource constructor throw,
-         // which ends the whole import.
-         translatedResources[key] = new TranslatableResource(key, original, translation, "legacy", warnings: null, contentType: "text");
+         // and such a row is counted as faulty.
+         try
+         {
+            translatedResources[key] = new TranslatableResource(key, original, translation, "legacy", warnings: null, contentType: "text");
+         }
+         catch (System.ArgumentException)
+         {
+            ErroneousResourceRow(row, line, erroneousLog);
+         }
       }
 
       private static void ErroneousResourceRow(int row, string line, List<string> erroneousLog)
