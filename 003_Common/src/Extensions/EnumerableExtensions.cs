@@ -23,11 +23,14 @@ namespace Common.Extensions
         public static IEnumerable<TSource> DistinctBy<TSource, TKey>(this IEnumerable<TSource> source, Func<TSource, TKey> keySelector)
         {
             // The set is filled lazily as the result is enumerated, and it is created once per
-            // call.
-            var seenKeys = new HashSet<TKey>();
-            // HashSet.Add returns false for a key already seen, so only the first element with
-            // each key passes and the order is kept.
-            return source.Where(element => seenKeys.Add(keySelector(element)));
+            // enumeration.
+            return new[] { source }.SelectMany(items =>
+            {
+                var seenKeys = new HashSet<TKey>();
+                // HashSet.Add returns false for a key already seen, so only the first element with
+                // each key passes and the order is kept.
+                return items.Where(element => seenKeys.Add(keySelector(element)));
+            });
         }
 
         /// <summary>
