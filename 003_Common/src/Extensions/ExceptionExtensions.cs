@@ -15,9 +15,8 @@ namespace Common.Extensions
         /// <returns>True if exception is of type TrustFailure, false otherwise.</returns>
         public static bool IsHttpsTrustFailureException(this Exception exception)
         {
-            // The walk starts at InnerException, so the top-level exception itself is never
-            // tested.
-            var inner = exception.InnerException;
+            // The walk starts at the exception itself, then follows its inner exceptions.
+            var inner = exception;
             while (inner != null)
             {
                 // The as-cast with null propagation lets non-web exceptions fall through as a
@@ -40,7 +39,7 @@ namespace Common.Extensions
         /// <returns>True if the exception is request time out exception, false otherwise.</returns>
         public static bool IsTimeoutException(this Exception exception)
         {
-            // Unlike the other checks, this one tests the exception itself before recursing
+            // Like the other checks, this one tests the exception itself before recursing
             // through the inner chain.
             if (exception is WebException webEx)
             {
@@ -63,8 +62,8 @@ namespace Common.Extensions
         /// <returns>True if the exception is a Not Found web request exception, false otherwise.</returns>
         public static bool IsWebExceptionWithHttpStatusNotFound(this Exception exception)
         {
-            // As in IsHttpsTrustFailureException, only inner exceptions are examined.
-            var inner = exception.InnerException;
+            // As in IsHttpsTrustFailureException, the exception and its inner exceptions are examined.
+            var inner = exception;
             while (inner != null)
             {
                 if (inner is WebException webEx)
