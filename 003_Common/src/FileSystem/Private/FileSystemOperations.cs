@@ -332,6 +332,10 @@ namespace Common.FileSystem.Private
             {
                 Log.Warn("Could not read file. Error: {0}", ex.Message);
             }
+            catch (IOException ex)
+            {
+                Log.Warn("Could not read file. Error: {0}", ex.Message);
+            }
 
             return string.Empty;
         }
