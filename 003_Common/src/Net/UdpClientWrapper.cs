@@ -109,13 +109,12 @@ namespace Common.Net
             try
             {
                 Log.Debug("Sending announcement on interface {0}", udpClient.Value.Client.LocalEndPoint);
-                // The full array length is sent, so the numberOfBytes argument has no effect on
-                // how much data goes out.
+                // Only the first numberOfBytes bytes of the array are sent.
                 return await Task<int>.Factory.FromAsync(
                         this.udpClient.Value.BeginSend,
                         this.udpClient.Value.EndSend,
                         data,
-                        data.Length,
+                        numberOfBytes,
                         endpoint,
                         null);
             }
