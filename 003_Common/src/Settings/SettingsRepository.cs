@@ -213,6 +213,11 @@ namespace Common.Settings
                     catch (SerializationException ec)
                     {
                         Log.Error("Unable to serialize setting {0}", ec);
+                        if (deleteElement != null)
+                        {
+                            settingGroup.Add(deleteElement);
+                        }
+
                         return;
                     }
                 }
@@ -393,12 +398,12 @@ namespace Common.Settings
                 var settingGroup = this.GetSettingsRootElement();
 
                 // return null if = not currently saved.
-                if (settingGroup == null || settingGroup.Descendants(settingName).FirstOrDefault() == null)
+                if (settingGroup == null || settingGroup.Elements(settingName).FirstOrDefault() == null)
                 {
                     return null;
                 }
                 
-                return InnerXml(settingGroup.Descendants(settingName).FirstOrDefault());
+                return InnerXml(settingGroup.Elements(settingName).FirstOrDefault());
             }
         }
 
