@@ -34,7 +34,7 @@ namespace CameraCompanion.ApplicationWindow.Menu.ProductUpdates.Private
 
             if (version.Revision == -1)
             {
-                version = new Version(version.Major, version.Minor, version.Build, 0);
+                version = new Version(version.Major, version.Minor, Math.Max(version.Build, 0), 0);
             }
 
             return true;
