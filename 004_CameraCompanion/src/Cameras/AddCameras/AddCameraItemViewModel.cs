@@ -636,13 +636,18 @@ namespace CameraCompanion.Cameras.AddCameras
             this.Status = CameraItemStatus.Working;
             this.IsPopupOpen = false;
 
-            // Reversed to add items in correct order.
-            foreach (var camera in remoteCameras)
+            try
             {
-                await this.AddCameraFromOtherSiteAsync(camera);
+                // Reversed to add items in correct order.
+                foreach (var camera in remoteCameras)
+                {
+                    await this.AddCameraFromOtherSiteAsync(camera);
+                }
             }
-
-            this.Status = CameraItemStatus.Ok;
+            finally
+            {
+                this.Status = CameraItemStatus.Ok;
+            }
         }
 
         private async Task AddManualAddressCameraAsync()
