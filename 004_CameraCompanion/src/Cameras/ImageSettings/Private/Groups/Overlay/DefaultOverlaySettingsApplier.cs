@@ -63,9 +63,9 @@ namespace CameraCompanion.Cameras.ImageSettings.Private.Groups.Overlay
                 parameters.Add(customDateFormatEnabled.ParameterPath, customDateFormatEnabled.TrueValue);
             }
 
-            // Added when the current value already matches, ignoring case, and is written back in
-            // the lower-case form.
-            if (backgroundColor.Value.EqualsIgnoreCase(DefaultBackgroundColor))
+            // Added when the camera has the setting and its value differs, ignoring case, and is
+            // written in the lower-case form.
+            if (backgroundColor.IsSupported && !backgroundColor.Value.EqualsIgnoreCase(DefaultBackgroundColor))
             {
                 parameters.Add(backgroundColor.ParameterPath, DefaultBackgroundColor);
             }
