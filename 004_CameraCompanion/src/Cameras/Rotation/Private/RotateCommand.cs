@@ -88,9 +88,9 @@ namespace CameraCompanion.Cameras.Rotation.Private
 
             var task = this.rotationSupportCache.HasRotationSupportAsync(this.selectedCamera.SerialNumber);
 
-            // Result is read only after IsCompleted, so it cannot wait; a completed but faulted
-            // task would throw here.
-            return task.IsCompleted && task.Result;
+            // Result is read only after the task ran to completion, so it cannot wait; a faulted
+            // or canceled task reports false.
+            return task.Status == TaskStatus.RanToCompletion && task.Result;
         }
     }
 }
