@@ -54,9 +54,9 @@ namespace CameraCompanion.Common.Service.Cache.Private
                 {
                     Log.Trace($"TaskCache: Remove value and return new task for key {key}.");
 
-                    // This clears the parameterised dictionary while holding only cachedTasksLock,
-                    // not cachedParamTasksLock.
-                    cachedParamTasks.Remove(key);
+                    // This clears the entry for the key in this overload's dictionary, under
+                    // cachedTasksLock.
+                    cachedTasks.Remove(key);
 
                     // The timestamp is taken when the task is started, not when it finishes. With
                     // a one-minute time to live, a task that ran for 90 seconds is removed as soon
