@@ -132,6 +132,11 @@ namespace CameraCompanion.Common.UI.Controls.MoveResize
         {
             base.OnApplyTemplate();
 
+			if (handleTopLeft != null)
+			{
+				ResizableContentControl_Unloaded(this, null);
+			}
+
 			handleTopLeft = Template.FindName("PART_HandleTopLeft", this) as Polygon;
 			handleBottomRight = Template.FindName("PART_HandleBottomRight", this) as Polygon;
 			handleTopRight = Template.FindName("PART_HandleTopRight", this) as Polygon;
@@ -139,9 +144,19 @@ namespace CameraCompanion.Common.UI.Controls.MoveResize
 
 			HookupEvents();
 
-			// Handlers added in HookupEvents are removed again when the control unloads.
+			// Handlers added in HookupEvents are removed again when the control unloads and added
+			// again when it loads.
+			Unloaded -= ResizableContentControl_Unloaded;
 			Unloaded += ResizableContentControl_Unloaded;
+			Loaded -= ResizableContentControl_Loaded;
+			Loaded += ResizableContentControl_Loaded;
         }
+
+		private void ResizableContentControl_Loaded(object sender, RoutedEventArgs e)
+		{
+			ResizableContentControl_Unloaded(sender, e);
+			HookupEvents();
+		}
 
 		private void ResizableContentControl_Unloaded(object sender, RoutedEventArgs e)
 		{
