@@ -23,8 +23,9 @@ namespace CameraCompanion.Common.UI.Controls.MoveResize
         {
             var ctrl = new ResizableContentControl(this);
             ctrl.Unloaded += ResizableContentControl_Unloaded;
+            ctrl.Loaded += ResizableContentControl_Loaded;
 			// Listens to IsSelected on each container; the listener is removed when that container
-			// unloads.
+			// unloads and added again when it loads again.
 			isSelectedDependencyPropertyDescriptor.AddValueChanged(ctrl, ResizableContentControl_IsSelectedChangedHandler);
 			return ctrl;
         }
@@ -32,6 +33,18 @@ namespace CameraCompanion.Common.UI.Controls.MoveResize
         protected override bool IsItemItsOwnContainerOverride(object item)
         {
             return false;
+        }
+
+        private void ResizableContentControl_Loaded(object sender, RoutedEventArgs e)
+        {
+            var ctrl = sender as ResizableContentControl;
+            if (ctrl != null)
+            {
+                isSelectedDependencyPropertyDescriptor.RemoveValueChanged(ctrl, ResizableContentControl_IsSelectedChangedHandler);
+                isSelectedDependencyPropertyDescriptor.AddValueChanged(ctrl, ResizableContentControl_IsSelectedChangedHandler);
+                ctrl.Unloaded -= ResizableContentControl_Unloaded;
+                ctrl.Unloaded += ResizableContentControl_Unloaded;
+            }
         }
 
         private void ResizableContentControl_Unloaded(object sender, RoutedEventArgs e)
