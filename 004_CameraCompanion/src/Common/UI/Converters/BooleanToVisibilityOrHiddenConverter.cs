@@ -27,7 +27,7 @@ namespace CameraCompanion.Common.UI.Converters
         {
             // Visible only when every bound value is true; an empty values array counts as all
             // true and shows the element.
-            return values.Cast<bool>().Any(value => !value)
+            return values.Any(value => !(value is bool) || !(bool)value)
                 ? Visibility.Hidden
                 : Visibility.Visible;
         }
