@@ -43,8 +43,14 @@ namespace CameraCompanion.Common.UI.Converters
         {
             const string re = @"\d{3,7}";
             // Convert.ToChar throws for values above 65535, and a seven-digit entity can reach
-            // that.
-            char unicodeSymbol = System.Convert.ToChar(int.Parse(new Regex(re).Match(s).Value, CultureInfo.CurrentCulture));
+            // that, so larger values are converted as code points and out-of-range ones are kept as text.
+            int code = int.Parse(new Regex(re).Match(s).Value, CultureInfo.CurrentCulture);
+            if (code > 0xFFFF)
+            {
+                return code <= 0x10FFFF ? char.ConvertFromUtf32(code) : s;
+            }
+
+            char unicodeSymbol = System.Convert.ToChar(code);
             return @"" + unicodeSymbol;
         }
     }
