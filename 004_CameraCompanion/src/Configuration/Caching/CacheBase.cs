@@ -112,12 +112,17 @@ namespace CameraCompanion.Configuration.Caching
             // reads see newValue.
             if (taskCompletionSource.TrySetResult(newValue) == false)
             {
-                taskCompletionSource = new TaskCompletionSource<TValue>();
-                taskCompletionSource.SetResult(newValue);
+                TaskCompletionSource<TValue> completedSource = new TaskCompletionSource<TValue>();
+                completedSource.SetResult(newValue);
                 lock (statusLock)
                 {
-                    this.cachedValues[key] = taskCompletionSource;
+                    if (!this.cachedValues.TryGetValue(key, out taskCompletionSource) || taskCompletionSource.Task.IsCompleted)
+                    {
+                        this.cachedValues[key] = completedSource;
+                        taskCompletionSource = completedSource;
+                    }
                 }
+                taskCompletionSource.TrySetResult(newValue);
             }
         }
 
