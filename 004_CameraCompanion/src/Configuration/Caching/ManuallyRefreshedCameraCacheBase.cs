@@ -13,7 +13,7 @@ namespace CameraCompanion.Configuration.Caching
     /// </summary>
     public abstract class ManuallyRefreshedCameraCacheBase<T> : CameraCacheBase<T>, IManuallyRefreshedCache, ICachePlugin
     {
-        private readonly IDictionary<CameraId, bool> successfullyRefreshedCache = new Dictionary<CameraId, bool>();
+        private readonly IDictionary<CameraId, bool> successfullyRefreshedCache = new ConcurrentDictionary<CameraId, bool>();
         private readonly ConcurrentDictionary<CameraId, AsyncLock> locks = new ConcurrentDictionary<CameraId, AsyncLock>();
 
         async Task ICachePlugin.RefreshAsync(Camera camera)
