@@ -14,7 +14,7 @@ namespace CameraCompanion.Configuration.Caching
     public abstract class ManuallyRefreshedDeviceCacheBase<T> : DeviceCacheBase<T>, IManuallyRefreshedCache, ICachePlugin
     {
         private readonly ICameraService cameraService;
-        private readonly IDictionary<string, bool> successfullyRefreshedCache = new Dictionary<string, bool>();
+        private readonly IDictionary<string, bool> successfullyRefreshedCache = new ConcurrentDictionary<string, bool>();
         private readonly ConcurrentDictionary<string, AsyncLock> locks = new ConcurrentDictionary<string, AsyncLock>();
 
         protected ManuallyRefreshedDeviceCacheBase(ICameraService cameraService)
