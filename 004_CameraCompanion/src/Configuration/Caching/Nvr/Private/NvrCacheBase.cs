@@ -43,10 +43,10 @@ namespace CameraCompanion.Configuration.Caching.Nvr.Private
             Parameter.RequiresNotNullOrWhiteSpace(serial);
             if (nvrService.TryGetDevice(serial, out var device))
             {
-                // The task cache is keyed by serial alone. Since the task cache is shared,
-                // refreshes of different caches for the same serial also pass through it under one
-                // key.
-                return taskCache.RunAsync(serial, RefreshCacheInternal(device, ct));
+                // The task cache is keyed by cache type and serial, so refreshes of different
+                // caches for the same serial never join each other's task, even through a shared
+                // task cache.
+                return taskCache.RunAsync($"{GetType().FullName}|{serial}", RefreshCacheInternal(device, ct));
             }
 
             return Task.CompletedTask;
