@@ -114,12 +114,9 @@ namespace CameraCompanion.Configuration.Caching.Private
                             "Start removing caches for camera {0}",
                             camera);
 
-                        foreach (var cachePlugin in cachePlugins)
-                        {
-                            // Each plugin removal is started without being awaited, and failures
-                            // are reported through FailOnFaulted.
-                            cachePlugin.RemoveAsync(camera).FailOnFaulted();
-                        }
+                        // All plugin removals run concurrently and are awaited while the lock is
+                        // held; failures surface through the caller's FailOnFaulted.
+                        await Task.WhenAll(cachePlugins.Select(cachePlugin => cachePlugin.RemoveAsync(camera)));
 
                         Log.Info(
                             "Completed removing caches for camera {0}",
