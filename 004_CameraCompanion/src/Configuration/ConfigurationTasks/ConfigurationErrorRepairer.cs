@@ -296,7 +296,7 @@ namespace CameraCompanion.Configuration.ConfigurationTasks
 	            recordActionRuleNameBuilder.GetMotionActionRuleName(camera),
                 recordActionRuleNameBuilder.GetLowActionRuleName(camera) };
 
-	        var recordingRule = actionRules.FirstOrDefault(rule => ruleNames.Contains(name => name == rule.Name));
+	        var recordingRule = actionRules.FirstOrDefault(rule => ruleNames.Contains(rule.Name));
 
             switch(recordingRule?.Action)
             {
