@@ -98,7 +98,7 @@ namespace CameraCompanion.Configuration.ConfigurationTasks.Private
 				// Profiles are matched by name. If no profile with that name exists, the record
 				// configuration is rebuilt with a null stream profile rather than keeping the old
 				// one.
-				var updatedProfile = streamProfiles.FirstOrDefault(profile => profile.Name == motionConfiguration.StreamProfile.Name);
+				var updatedProfile = streamProfiles.FirstOrDefault(profile => profile.Name == motionConfiguration.StreamProfile?.Name);
 				motionConfiguration = new CameraRecordConfiguration(
 					motionConfiguration.RecordingType, updatedProfile, motionConfiguration.StorageId, motionConfiguration.IsEnabled,
 					motionConfiguration.Schedules, motionConfiguration.MotionDetectionWindow, motionConfiguration.ActiveScheduleIds, motionConfiguration.PreBuffer, motionConfiguration.PostBuffer,
@@ -106,7 +106,7 @@ namespace CameraCompanion.Configuration.ConfigurationTasks.Private
 			}
 			if(continuousConfiguration != null)
 			{
-				var updatedProfile = streamProfiles.FirstOrDefault(profile => profile.Name == continuousConfiguration.StreamProfile.Name);
+				var updatedProfile = streamProfiles.FirstOrDefault(profile => profile.Name == continuousConfiguration.StreamProfile?.Name);
 				continuousConfiguration = new CameraRecordConfiguration(
 					continuousConfiguration.RecordingType, updatedProfile, continuousConfiguration.StorageId, continuousConfiguration.IsEnabled,
 					continuousConfiguration.Schedules, continuousConfiguration.MotionDetectionWindow, continuousConfiguration.ActiveScheduleIds, continuousConfiguration.PreBuffer, continuousConfiguration.PostBuffer,
