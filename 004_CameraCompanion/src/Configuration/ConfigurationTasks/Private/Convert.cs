@@ -20,7 +20,7 @@ namespace CameraCompanion.Configuration.ConfigurationTasks.Private
                 cameraRecordConfiguration.Schedules,
                 cameraRecordConfiguration.MotionDetectionWindow,
                 cameraRecordConfiguration.ActiveScheduleIds,
-                cameraRecordConfiguration.PostBuffer,
+                cameraRecordConfiguration.PreBuffer,
                 cameraRecordConfiguration.PostBuffer,
                 cameraRecordConfiguration.ConditionDescriptions,
                 cameraRecordConfiguration.EnabledActionRuleNames,
