@@ -143,7 +143,7 @@ namespace CameraCompanion.Configuration.NonCameraDeviceConfig.Private.ViewModels
                 || statusNotification.IsComplete
                 || operationsCount < 2)
             {
-                this.ProgressSteps.Clear();
+                this.ProgressSteps = new List<IConfigurationProgressStep>();
                 this.ProgressStepText = string.Empty;
                 return;
             }
