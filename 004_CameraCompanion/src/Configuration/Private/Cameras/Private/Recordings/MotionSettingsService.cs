@@ -152,8 +152,8 @@ namespace CameraCompanion.Configuration.Private.Cameras.Private.Recordings
                         activeScheduleIdsForContinuous.ToList(),
                         0,
                         0,
-                        descriptions,
-                        motionConfiguration?.EnabledActionRuleNames,
+                        continuousConfiguration?.ConditionDescriptions?.ToList(),
+                        continuousConfiguration?.EnabledActionRuleNames,
                         continuousConfiguration?.RecordingGroupId));
             }
 
