@@ -18,10 +18,17 @@ namespace CameraCompanion.Configuration.Private
         public async Task<System.IDisposable> LockAsync(IEnumerable<T> keys)
         {
             // All keys are requested at once, and the result completes only when every lock is
-            // held. Two callers that share keys in a different order can each wait on the other.
-            return new ConfigurationLockReleaser(
-                await Task.WhenAll(keys.Select(key => operationLocks.GetOrAdd(key, _ => new AsyncLock()))
-                                       .Select(asyncLock => asyncLock.LockAsync())));
+            // held. The requests of one call are queued together, so two callers that share keys
+            // in a different order queue in the same order on each of them and cannot wait on
+            // each other.
+            Task<System.IDisposable>[] lockRequests;
+            lock (operationLocks)
+            {
+                lockRequests = keys.Select(key => operationLocks.GetOrAdd(key, _ => new AsyncLock()))
+                                   .Select(asyncLock => asyncLock.LockAsync()).ToArray();
+            }
+
+            return new ConfigurationLockReleaser(await Task.WhenAll(lockRequests));
         }
 
         public async Task<System.IDisposable> LockAsync(T key)
