@@ -80,9 +80,9 @@ namespace CameraCompanion.Configuration.Private
                 statusNotification.IsComplete ||
                 count < 2)
             {
-                // ProgressSteps is cleared in place with no new list, so a view bound to it sees
-                // no property change.
-                ProgressSteps.Clear();
+                // ProgressSteps is replaced with a new empty list, so a view bound to it sees
+                // a property change.
+                ProgressSteps = new List<IConfigurationProgressStep>();
                 ProgressStepText = string.Empty;
                 return;
             }
