@@ -226,6 +226,10 @@ namespace CameraCompanion.Configuration.Private.Customize
         /// </summary>
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
+            this.TextBox.TextChanged -= this.TextBoxChangedHandler;
+            this.TextBox.TextChanged += this.TextBoxChangedHandler;
+            this.Unloaded -= this.OnUnloaded;
+            this.Unloaded += this.OnUnloaded;
             this.PresentedValue = this.ValidValue;
         }
 
