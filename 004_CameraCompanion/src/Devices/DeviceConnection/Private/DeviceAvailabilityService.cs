@@ -104,9 +104,9 @@ namespace CameraCompanion.Devices.DeviceConnection.Private
                 if (!remoteAccessInformationService.IsRemote(device))
                 {
                     Log.Info($"Rediscovery started for {device}.");
-                    // Rediscovery gets the caller's token, not the linked one, so cancelling after
-                    // the first result does not stop it; it ends on its own discovery timeout.
-                    var rediscoveryTask = RediscoverAndCheckConnectivityAsync(productType, device, ct);
+                    // Rediscovery gets the linked token, so cancelling after the first result
+                    // stops it as well.
+                    var rediscoveryTask = RediscoverAndCheckConnectivityAsync(productType, device, cts.Token);
                     tasks.Add(rediscoveryTask);
                 }
 
