@@ -52,19 +52,25 @@ namespace CameraCompanion.Devices.DeviceConnection.Private.Monitoring
         {
             Parameter.RequiresNotNull(device, nameof(device));
             ConnectionStatus cachedValue;
-            // Unmonitored devices and devices in maintenance are ignored, so a late check result
-            // cannot overwrite those states.
-            if (!TryGetConnectionStatus(device, out cachedValue))
-                return;
+            bool connectionStatusHasChanged;
+            lock (dictionaryLock)
+            {
+                // Unmonitored devices and devices in maintenance are ignored, so a late check result
+                // cannot overwrite those states.
+                if (!TryGetConnectionStatus(device, out cachedValue))
+                    return;
 
-            // A device in maintenance or discovery keeps that status until the matching Disable
-            // call; automatic check results are dropped.
-            if (cachedValue.IsInMaintenanceOrDiscovery())
-                return;
+                // A device in maintenance or discovery keeps that status until the matching Disable
+                // call; automatic check results are dropped.
+                if (cachedValue.IsInMaintenanceOrDiscovery())
+                    return;
 
-            // The status is read and written under separate lock acquisitions, so a concurrent
-            // change between them can be overwritten.
-            if (UpdateConnectionStatus(device, cachedValue, newConnectionStatus))
+                // The status is read and written under one lock acquisition, and the event is
+                // raised after the lock is released.
+                connectionStatusHasChanged = UpdateConnectionStatus(device, cachedValue, newConnectionStatus);
+            }
+
+            if (connectionStatusHasChanged)
                 RaiseConnectionStatusChanged(device, cachedValue, newConnectionStatus);
         }
 
