@@ -145,10 +145,10 @@ namespace CameraCompanion.Devices.Discovery.Private
 				var connectivityCheckTasks = new List<Task<ConnectivityResult>>();
 
 				Log.Info($"Rediscovery started for {device}.");
-				// Runs on the caller's token, not the linked one, so cancelling polling never
-				// stops rediscovery. On a NoContact check it retries recursively with no limit of
-				// its own; it ends when a discovery attempt times out or ct is cancelled.
-				Task<ConnectivityResult> rediscoverTask = RediscoverAndCheckConnectivityAsync(productType, device, ct);
+				// Runs on the linked token, so the Cancel call below also stops rediscovery once
+				// polling finishes first. On a NoContact check it retries recursively after a delay;
+				// it ends when a discovery attempt times out or the linked token is cancelled.
+				Task<ConnectivityResult> rediscoverTask = RediscoverAndCheckConnectivityAsync(productType, device, cts.Token);
 				connectivityCheckTasks.Add(rediscoverTask);
 
 				Log.Info($"Polling started for {device}.");
@@ -171,7 +171,7 @@ namespace CameraCompanion.Devices.Discovery.Private
 				{
 					await Task.WhenAll(connectivityCheckTasks); // In case of cancellation with exception, the exception hasn't propagated yet.
 				}
-				catch (TaskCanceledException)
+				catch (OperationCanceledException)
 				{
 					// Either polling or rediscovery was cancelled - both are fine
 				}
@@ -217,6 +217,7 @@ namespace CameraCompanion.Devices.Discovery.Private
 
 			if (result == ConnectivityResult.NoContact)
 			{
+				await delayService.WaitAsync(timeBetweenHttpConnectionAttempts, ct);
 				return await RediscoverAndCheckConnectivityAsync(productType, device, ct, previousAddress); // Retry
 			}
 
