@@ -95,8 +95,17 @@ namespace CameraCompanion.Devices.Discovery.Private.SimpleServiceDiscovery.Priva
 
                     // Wait for search agents to finish, but awaits them to register all their packets internally.
                     await Task.WhenAll(searchAgentsTasks);
-                    // The collection is only completed by cancellation, so the processor task
-                    // cannot finish before the token is cancelled.
+                    // The collection is completed here or by cancellation, so the processor task
+                    // can finish once the queued packets are handled.
+                    try
+                    {
+                        packetsToProcess.CompleteAdding();
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                        Log.Info("Collection already closed");
+                    }
+
                     Log.Debug("All search agents have finished");
 
                     // Wait for all packets to be processed
@@ -388,7 +397,7 @@ namespace CameraCompanion.Devices.Discovery.Private.SimpleServiceDiscovery.Priva
         /// </summary>
         private static string GetDeviceId(SsdpPacket packet)
         {
-            // A missing USN leaves usn null, and LastIndexOf below would then throw.
+            // A missing USN leaves usn null, and a null device id is then returned.
             packet.TryGetValue(SsdpHeaders.UniqueServiceName, out string usn);
             if (packet.TryGetValue(SsdpHeaders.SearchTarget, out string nt) ||
                 packet.TryGetValue(SsdpHeaders.NotificationTarget, out nt))
@@ -399,7 +408,7 @@ namespace CameraCompanion.Devices.Discovery.Private.SimpleServiceDiscovery.Priva
                 }
             }
 
-            int usnNameSplitIndex = usn.LastIndexOf(UsnNameSplit, StringComparison.OrdinalIgnoreCase);
+            int usnNameSplitIndex = usn?.LastIndexOf(UsnNameSplit, StringComparison.OrdinalIgnoreCase) ?? -1;
             return usnNameSplitIndex < 0 ? usn : usn.Substring(0, usnNameSplitIndex);
         }
     }
