@@ -33,6 +33,7 @@ namespace CameraCompanion.Devices.FactoryDefault.Private
         private IDisposable configurationStatusSubscription;
         private bool canFactoryDefaultDevice;
         private bool isRemote;
+        private int selectionVersion;
 
         public FactoryDefaultCommand(
             Configuration.ICameraSelectionService cameraSelectionService, 
@@ -93,8 +94,16 @@ namespace CameraCompanion.Devices.FactoryDefault.Private
         {
             // A null result clears the selection, which also makes isRemote false without asking
             // the remote access service.
-            selectedCamera = cameraService.TryGetCamera(cameraId);
-            isRemote = selectedCamera != null && await remoteAccessInformationService.IsRemoteAsync(selectedCamera);
+            var version = ++selectionVersion;
+            var camera = cameraService.TryGetCamera(cameraId);
+            selectedCamera = camera;
+            var remote = camera != null && await remoteAccessInformationService.IsRemoteAsync(camera);
+            if (version != selectionVersion)
+            {
+                return;
+            }
+
+            isRemote = remote;
             // The previous camera's status subscription is disposed before subscribing for the new
             // one, so older notifications stop updating the flag.
             configurationStatusSubscription?.Dispose();
