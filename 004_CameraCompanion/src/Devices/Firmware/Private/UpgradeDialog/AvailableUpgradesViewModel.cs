@@ -61,6 +61,7 @@ namespace CameraCompanion.Devices.Firmware.Private.UpgradeDialog
             base.OnLoaded();
             // Buttons are built on load rather than in the constructor, so the handlers below
             // attach only once the view is shown.
+            UpgradableDevices.Clear();
             UpgradableDevices.AddRange(deviceButtonFactory.CreateViewModels(upgradeDevices));
 
             foreach (IDeviceToggleButtonViewModel upgradableDevice in UpgradableDevices)
