@@ -110,9 +110,9 @@ namespace CameraCompanion.Devices.Firmware.Private.UpgradeDialog
                 // Set after UpdateSelection so select-all starts on; devices that turn Ready later
                 // are then selected in OnDeviceStateChanged.
                 IsAllSelected = true;
-                // The text is always set, but it only shows when no device matched.
-                ErrorMessage = Resources.FirmwareFile_NoCameras;
-                ErrorMessageVisibility = matchInfo.MatchingDevices.IsEmpty() ? Visibility.Visible : Visibility.Collapsed;
+                // The text is always set, but it only shows when no device matched or the file could not be read.
+                ErrorMessage = matchInfo != DevicesMatchingFirmwareFileInfo.FileError ? Resources.FirmwareFile_NoCameras : Resources.FirmwareFile_FormatError;
+                ErrorMessageVisibility = matchInfo.MatchingDevices.IsEmpty() || matchInfo == DevicesMatchingFirmwareFileInfo.FileError ? Visibility.Visible : Visibility.Collapsed;
 
                 // Subscribed last so the setup above does not fire selection updates; on an
                 // exception this is skipped and OnUnloaded's removal does nothing.
@@ -121,14 +121,15 @@ namespace CameraCompanion.Devices.Firmware.Private.UpgradeDialog
             catch (UnrecognizedFormatException ex)
             {
                 Log.Warn($"Invalid firmware file format. {ex}");
-                // ErrorMessageVisibility stays Collapsed after either exception unless the view
-                // shows the message some other way.
+                // The message is shown after either exception.
                 ErrorMessage = Resources.FirmwareFile_FormatError;
+                ErrorMessageVisibility = Visibility.Visible;
             }
             catch (IOException ex)
             {
                 Log.Warn($"File {firmwareFilePath} could not be opened. {ex}");
                 ErrorMessage = Resources.FirmwareFile_IOError;
+                ErrorMessageVisibility = Visibility.Visible;
             }
 
             // Base loading runs after the match, including after a caught exception; other
