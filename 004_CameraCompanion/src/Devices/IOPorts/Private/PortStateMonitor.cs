@@ -53,18 +53,22 @@ namespace CameraCompanion.Devices.IOPorts.Private
                 throw new InvalidOperationException("Monitor already started.");
             
             isMonitoring = true;
-            ioPortIndex = portIndex;
+            try
+            {
+                ioPortIndex = portIndex;
 
-            vapixDevice = await toVapixDeviceConverter.ToVapixDeviceAsync(device);
-            deviceConnectionInfo = await deviceConnectionInfoCache.GetAsync(device);
-            
-            Log.Info($"Monitoring port {portIndex} on {vapixDevice}.");
-            
-            await LongRunningTask.Run(()=> StartMonitorAsync(ct));
-            
-            // Cleared only when monitoring returns normally; if a converter or cache call throws,
-            // isMonitoring stays true and later starts are refused.
-            isMonitoring = false;
+                vapixDevice = await toVapixDeviceConverter.ToVapixDeviceAsync(device);
+                deviceConnectionInfo = await deviceConnectionInfoCache.GetAsync(device);
+                
+                Log.Info($"Monitoring port {portIndex} on {vapixDevice}.");
+                
+                await LongRunningTask.Run(()=> StartMonitorAsync(ct));
+            }
+            finally
+            {
+                // Cleared however monitoring ends, so a later start is accepted.
+                isMonitoring = false;
+            }
         }
 
         public IDisposable Subscribe(IObserver<PortState> observer)
@@ -99,7 +103,7 @@ namespace CameraCompanion.Devices.IOPorts.Private
                     monitorStreamReader.BaseStream.ReadTimeout = ReadTimeOutInMilliseconds;
 
                     // A read that gets no data within the timeout raises IOException, which ends
-                    // monitoring with only a warning and no OnError or OnCompleted.
+                    // monitoring with a warning and OnError to subscribers.
                     while (!ct.IsCancellationRequested && !monitorStreamReader.EndOfStream)
                     {
                         var portState = monitorStreamReader.ReadLine();
@@ -109,20 +113,24 @@ namespace CameraCompanion.Devices.IOPorts.Private
                     monitorStreamReader.Close();
                 }
                 
-                // Null when nobody has subscribed yet or after Dispose, in which case states are
-                // dropped.
+                // Null when nobody has subscribed yet, or since Dispose or an earlier run ended, in
+                // which case states are dropped.
                 portStateSubject?.OnCompleted();
             }
             catch (WebException e)
             {
-                // Only connection failures reach subscribers as errors; cancellation or end of
+                // Connection and read failures reach subscribers as errors; cancellation or end of
                 // stream completes the sequence instead.
                 portStateSubject?.OnError(e);
             }
             catch (IOException e)
             {
                 Log.Warn($"Failed to read monitor stream: {e}");
+                portStateSubject?.OnError(e);
             }
+
+            // The subject has ended, so the next subscriber of a later start gets a new one.
+            portStateSubject = null;
         }
         
         private async Task<StreamReader> CreateMonitorStreamReaderAsync(CancellationToken ct)
