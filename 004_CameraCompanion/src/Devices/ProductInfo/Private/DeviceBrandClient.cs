@@ -76,9 +76,15 @@ namespace CameraCompanion.Devices.ProductInfo.Private
                 return new UnknownDeviceBrandInfo();
             }
 
-            // If the "Brand" object is missing, SelectToken returns null and ToObject is then
-            // called on null.
-            return JObject.Parse(response).SelectToken(ResponseRootPropertyName).ToObject<DeviceBrandInfo>();
+            // If the "Brand" object is missing, SelectToken returns null and the brand is
+            // treated as unknown.
+            var brandToken = JObject.Parse(response).SelectToken(ResponseRootPropertyName);
+            if (brandToken == null)
+            {
+                return new UnknownDeviceBrandInfo();
+            }
+
+            return brandToken.ToObject<DeviceBrandInfo>();
         }
     }
 }
