@@ -58,6 +58,11 @@ namespace CameraCompanion.Devices.ProductInfo.Private
             var jsonParser = JObject.Parse(response);
             var brandToken = jsonParser.SelectToken(ResponseRootPropertyName);
             // A reply without a "Brand" property gives a null token here.
+            if (brandToken == null)
+            {
+                return new UnknownDeviceBrandInfo();
+            }
+
             return brandToken.ToObject<DeviceBrandInfo>();
         }
     }
