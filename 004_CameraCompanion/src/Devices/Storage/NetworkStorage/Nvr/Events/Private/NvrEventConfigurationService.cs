@@ -74,8 +74,8 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Events.Private
         }
 
         /// <summary>
-        /// Returns true once the recorder accepted the change. A VapixException is logged and gives
-        /// false.
+        /// Returns true once the recorder accepted the change. An NvrException or VapixException is
+        /// logged and gives false.
         /// </summary>
         public async Task<bool> DisableEventsAsync(Device device, string cameraSerialNumber, CancellationToken ct)
         {
@@ -98,6 +98,11 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Events.Private
                 // Fallback to Vapix call directly
                 await nvrEventsEnabledClientWrapper.DisableAsync(device, cameraSerialNumber, ct).ConfigureAwait(false);
                 return true;
+            }
+            catch (NvrException e)
+            {
+                Log.Warn($"Failed to disable events on NVR {device}. {e}.");
+                return false;
             }
             catch (VapixException e)
             {
