@@ -258,9 +258,13 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.NvrClientWrappers.P
                                                                        null, existingShare.UserName,
                                                                        Guid.NewGuid().ToString("N", CultureInfo.InvariantCulture));
 
-            // The Boolean result of the update is ignored. The returned parameters, including the
-            // new password, are handed back whether or not the recorder reported success.
-            await UpdateShareAsync(device, shareUpdateInfo, ct);
+            // The returned parameters, including the new password, are handed back only when the
+            // recorder reported success.
+            if (!await UpdateShareAsync(device, shareUpdateInfo, ct))
+            {
+                Log.Warn($"Failed to update share {existingShare.MacAddress} on NVR {device}.");
+                throw new InvalidOperationException($"Failed to update share {existingShare.MacAddress} on NVR {device}.");
+            }
 
             Log.Info($"Successfully updated share {existingShare.MacAddress} on NVR {device}.");
 
