@@ -169,9 +169,13 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.NvrClientWrappers.P
                 password: Guid.NewGuid().ToString("N", System.Globalization.CultureInfo.InvariantCulture)
                 );
 
-            // The result of the update is not checked, so the success log and the returned
-            // parameters do not show whether the recorder accepted the new password.
-            await UpdateShareAsync(device, shareUpdateInfo, ct);
+            // If the recorder does not accept the update, no parameters are returned, because
+            // the new password was never applied.
+            if (!await UpdateShareAsync(device, shareUpdateInfo, ct))
+            {
+                Log.Warn($"Failed to update share {existingShare.MacAddress} on NVR {device}.");
+                return null;
+            }
 
             Log.Info($"Successfully updated share {existingShare.MacAddress} on NVR {device}.");
 
