@@ -243,7 +243,7 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr
 
             // If polling fails, the device may have moved to a new address, so one more query is
             // made after rediscovery.
-            if (this.rediscoveryService.TryRediscoverDeviceAsync(device, CancellationToken.None) != null)
+            if (await this.rediscoveryService.TryRediscoverDeviceAsync(device, CancellationToken.None))
             {
                 Log.Info($"NVR {device} found. Checking IPv6 address with updated connection info.");
 
