@@ -80,7 +80,7 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Private
             {
                 // Timeouts are rethrown so the caller can tell an unreachable host from a
                 // reachable device of another kind.
-                if (exception.Message.Contains("Timeout"))
+                if (exception.Status == WebExceptionStatus.Timeout || exception.Message.Contains("Timeout"))
                 {
                     Log.Debug($"Timeout when communicating with NVR: {host}. Error: {exception}");
                     throw;
