@@ -189,9 +189,8 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Private.NvrInformat
                 deviceBrandInfo = await deviceBrandService.GetBrandInfoAsync(resolvedAddress, ct);
             }
             
-            // The firmware request goes to the original address on port 80, not to the resolved or
-            // rediscovered one.
-            var nvrFirmwareVersion = await nvrInfoClient.GetFirmwareVersionAsync(address, 80, credentials, ct);
+            // The firmware request goes to the resolved or rediscovered address on port 80.
+            var nvrFirmwareVersion = await nvrInfoClient.GetFirmwareVersionAsync(resolvedAddress, 80, credentials, ct);
 
             var securityModeInfo = this.securityModeService.GetNvrSecurityModeInfo(80);
             
