@@ -157,10 +157,10 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Private.ShareOperat
             // so 2.5 becomes 2. A quota outside the Int32 range throws OverflowException.
             var shareUpdateInfo = new NvrNetworkShareAddUpdateInfo(existingShare.Mac, Convert.ToInt32(existingShare.QuotaSizeMB), null, existingShare.UserName, Guid.NewGuid().ToString("N", CultureInfo.InvariantCulture));
 
-            // The update result is ignored, so the success message below is logged and the new
-            // info is returned even when the recorder rejected the update. No cancellation is
-            // possible because CancellationToken.None is passed.
-            await UpdateShareAsync(device, shareUpdateInfo, CancellationToken.None);
+            // When the recorder rejects the update, null is returned and no success message is
+            // logged. No cancellation is possible because CancellationToken.None is passed.
+            if (!await UpdateShareAsync(device, shareUpdateInfo, CancellationToken.None))
+                return null;
 
             Log.Info($"Successfully updated share {existingShare.Mac} on ACR {device}.");
 
