@@ -44,7 +44,7 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Private.SystemOpera
             CancellationToken ct, NetworkCredential credentials = null)
         {
             Parameter.RequiresNotNullOrWhiteSpace(address);
-            // Port zero is rejected, although the check below always connects on port 80.
+            // Port zero is rejected; the check below connects on the given port.
             Parameter.Requires(port != 0);
             
             var defaultCredential = new NetworkCredential(defaultUserName, defaultPassword);
@@ -105,11 +105,11 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Private.SystemOpera
         }
 
         /// <summary>
-        /// Uses port 80 with HTTPS not configured, no matter which port is passed in.
+        /// Uses the given port with HTTPS not configured.
         /// </summary>
         public async Task<bool> IsAuthenticationValidAsync(string address, uint port, NetworkCredential credential, CancellationToken ct)
         {
-            var connectionInfo = new ConnectionInfo(address, securityModeService.CreateSecurityModeInfo(80, HttpsConfiguration.NotConfigured));
+            var connectionInfo = new ConnectionInfo(address, securityModeService.CreateSecurityModeInfo(port, HttpsConfiguration.NotConfigured));
             
             try
             {
