@@ -177,7 +177,8 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Installatio
                 return await CreateShareAsync(nvrDeviceStorageInfo, nvrDeviceStorageInfo.NvrStorageDevice.MacAddress, quota, ct);
             }
 
-            return await UpdateShareAsync(nvrDeviceStorageInfo, existingShare, quota, ct);
+            var updatedShare = await UpdateShareAsync(nvrDeviceStorageInfo, existingShare, quota, ct);
+            return (IStorageInformation)updatedShare ?? new FailedStorageInfo($"Failed to update share on NVR: {nvrDevice}.");
         }
 
         private async Task<IStorageInformation> CreateShareAsync(NvrDeviceStorageInfo nvrStorageInfo, string serial, int quota, CancellationToken ct)
@@ -201,8 +202,8 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Installatio
         }
 
         /// <summary>
-        /// Always returns share details: a failed or throwing update is only logged, and the
-        /// returned password is the new one whether or not the recorder accepted it.
+        /// Returns null when the update fails or throws, so a password the recorder did not
+        /// accept is never handed back.
         /// </summary>
         private async Task<NvrShareStorageInfo> UpdateShareAsync(NvrDeviceStorageInfo nvrDeviceStorageInfo, NvrListedNetworkShareInfo existingShare, int quota, CancellationToken ct)
         {
@@ -219,11 +220,13 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Installatio
                 if (!success)
                 {
                     Log.Warn($"Failed to update share: {existingShare.MacAddress} on NVR {nvrDevice}.");
+                    return null;
                 }
             }
             catch (NvrException exception)
             {
                 Log.Warn($"Failed to update share: {existingShare.MacAddress} on NVR {nvrDevice}. {exception}");
+                return null;
             }
 
             // The address comes from the connection cache for the recorder, not from the share
