@@ -247,8 +247,8 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Installatio
 				return GetFailedStorageInfo(deviceCameraList);
 			}
 
-			// maxAge is the retention limit in days and defaults to 30 when the caller gives none.
-			if (!await SetupVolumeAsync(nvrDevice, storageVolumes, cameraSerial, ct, maxAge))
+			// The camera's retention time in days is used; maxAge (default 30) applies when it has none.
+			if (!await SetupVolumeAsync(nvrDevice, storageVolumes, cameraSerial, ct, info.RetentionTimeInDays ?? maxAge))
 			{
 				return GetFailedStorageInfo(deviceCameraList);
 			}
