@@ -126,7 +126,7 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Private
             {
                 // Check if IPv6 address is already retrieved. If so, nothing more is needed.
                 var connectionInfo = await deviceConnectionInfoCache.GetAsync(device);
-                // A cached IPv6 address is only written by TryGetIpv6LinkLocalAsync, so its
+                // A cached IPv6 address is only written once WaitForDeviceAsync succeeds, so its
                 // presence means a previous wait already succeeded.
                 if (!string.IsNullOrEmpty(connectionInfo.Ipv6Address))
                 {
@@ -200,6 +200,7 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Private
                             break; // Do Rediscovery.
                         }
 
+                        await CacheIpv6AddressAsync(device, llv6);
                         return true;
                     }
                 }
@@ -224,6 +225,7 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Private
                 if (llv4 != null && llv6 != null)
                 {
                     Log.Info($"Found LLv4 and LLv6 on {device} after rediscovery.");
+                    await CacheIpv6AddressAsync(device, llv6);
                     return true;
                 }
             }
@@ -253,12 +255,17 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Private
                 return null;
             }
 
+            return address;
+        }
+
+        [SuppressMessage("Reliability", "CA2000:Dispose objects before losing scope", Justification = "Device connection information is updated.")]
+        private async Task CacheIpv6AddressAsync(Device device, IPAddress address)
+        {
             // Storing the address in the connection cache lets EnableIpv6AndWaitForDeviceAsync
             // return early on later calls.
             var connectionInfo = await deviceConnectionInfoCache.GetAsync(device);
-            var updateConnectionInfo = connectionInfo.With(ipv6Address: ipv6LinkLocal);
+            var updateConnectionInfo = connectionInfo.With(ipv6Address: address.ToString());
             deviceConnectionInfoCache.AddOrUpdate(updateConnectionInfo);
-            return address;
         }
     }
 }
