@@ -276,10 +276,10 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Wizard.Private.ShareSel
 
         /// <summary>
         /// Tries cameras in order until one reaches the share. ContactError and GeneralError move
-        /// on to the next camera; any other result, including mount, read or write errors, ends the
-        /// loop and counts as Ok. Example: three cameras returning ContactError, GeneralError,
-        /// WriteError give Ok after the third. If every camera fails, or there are none, the result
-        /// is ContactError.
+        /// on to the next camera; any other result ends the loop, and only Ok counts as success,
+        /// while mount, read or write errors are reported as they are. Example: three cameras
+        /// returning ContactError, GeneralError, WriteError give WriteError after the third. If
+        /// every camera fails to be reached, or there are none, the result is ContactError.
         /// </summary>
         private async Task<bool> TestNetworkShareAsync()
         {
@@ -312,9 +312,12 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Wizard.Private.ShareSel
                     case NetworkShareStatus.ContactError:
                     case NetworkShareStatus.GeneralError:
                         continue;
-                    default:
+                    case NetworkShareStatus.Ok:
                         this.ShareTestStatus = NetworkShareStatus.Ok;
                         return true;
+                    default:
+                        this.ShareTestStatus = status;
+                        return false;
                 }
             }
 
