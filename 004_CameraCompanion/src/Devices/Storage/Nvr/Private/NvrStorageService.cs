@@ -193,7 +193,11 @@ namespace CameraCompanion.Devices.Storage.Nvr.Private
                 userName: existingShare.UserName,
                 password: Guid.NewGuid().ToString("N", CultureInfo.InvariantCulture));
 
-            await UpdateShareAsync(device, shareUpdateInfo, ct);
+            if (!await UpdateShareAsync(device, shareUpdateInfo, ct))
+            {
+                Log.Warn($"Failed to update share {existingShare.MacAddress} on NVR {device}.");
+                return null;
+            }
 
             Log.Info($"Successfully updated share {existingShare.MacAddress} on NVR {device}.");
 
