@@ -124,9 +124,8 @@ namespace CameraCompanion.Devices.Storage.Private.Configuration
 
     private void HandleDragOver(object sender, DragEventArgs e)
     {
-      // Always reports Move, replacing the None that DragEnter may have set for a same-disk or
-      // foreign target.
-      e.Effects = DragDropEffects.Move;
+      // Keeps the effect DragEnter chose, so a same-disk or foreign target stays at None.
+      e.Effects = IsInsertionAllowed ? DragDropEffects.Move : DragDropEffects.None;
       e.Handled = true;
     }
 
