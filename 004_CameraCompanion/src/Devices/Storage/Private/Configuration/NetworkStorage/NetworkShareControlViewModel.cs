@@ -97,7 +97,7 @@ namespace CameraCompanion.Devices.Storage.Private.Configuration.NetworkStorage
                         return StorageConfiguration.NetworkShare.UserName;
                     }
 
-                    return StorageConfiguration.NetworkShareInfo.UserName;
+                    return StorageConfiguration.NetworkShareInfo?.UserName ?? string.Empty;
                 }
 
                 return string.Empty;
