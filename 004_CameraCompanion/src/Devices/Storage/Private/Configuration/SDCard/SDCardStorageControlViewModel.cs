@@ -126,10 +126,9 @@ namespace CameraCompanion.Devices.Storage.Private.Configuration.SDCard
         }
 
         /// <summary>
-        /// &amp;&amp; binds tighter than ||, so allowed encryption alone makes the configuration
-        /// OK, even with no cards or with unrepairable storage in use.
+        /// OK only when there is at least one card and no unrepairable card is in use.
         /// </summary>
-        public bool IsConfigurationOk => SDCardControlViewModels.Any() && !HasUnrepairableUsedStorage() || IsSDCardEncryptionAllowed;
+        public bool IsConfigurationOk => SDCardControlViewModels.Any() && !HasUnrepairableUsedStorage();
 
         /// <summary>
         /// Returns false only when the user declines confirmation; otherwise the setup runs in the
