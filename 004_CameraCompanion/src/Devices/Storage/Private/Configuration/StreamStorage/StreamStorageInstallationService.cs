@@ -14,6 +14,7 @@ namespace CameraCompanion.Devices.Storage.Private.Configuration.StreamStorage
     using Devices.TimeSettings.Private.Ntp;
     using Media.StreamProfiles;
     using Recordings.MotionDetection.VmdLite;
+    using System;
     using System.Collections.Generic;
     using System.Threading;
     using System.Threading.Tasks;
@@ -109,7 +110,10 @@ namespace CameraCompanion.Devices.Storage.Private.Configuration.StreamStorage
             await AddStreamProfilesAsync(camera, streamStorageInfo, ct);
             await AddActionRulesAsync(camera.Device, streamStorageInfo, actionRules, haveStorage, ct);
             // Quota is updated last, after profiles and rules exist on the recorder.
-            await nvrQuotaService.UpdateQuotaAsync(streamStorageInfo.NvrDevice, ct);
+            if (!await nvrQuotaService.UpdateQuotaAsync(streamStorageInfo.NvrDevice, ct))
+            {
+                throw new InvalidOperationException($"Failed to update quota on {streamStorageInfo.NvrDevice}.");
+            }
         }
 
         /// <summary>
