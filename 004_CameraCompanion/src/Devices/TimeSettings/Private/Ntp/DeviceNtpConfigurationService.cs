@@ -91,8 +91,9 @@ namespace CameraCompanion.Devices.TimeSettings.Private.Ntp
                 if (string.IsNullOrWhiteSpace(ntpAddress))
                 {
                     Log.Warn($"Can't get address from {nvrDevice.SerialNumber}.");
-                    // A skipped device is not added to results, so it does not appear among the
+                    // A skipped device is added to results as failed, so it appears among the
                     // failed devices.
+                    results.Add(deviceInfo.Device, Task.FromResult(false));
                     continue;
                 }
 
