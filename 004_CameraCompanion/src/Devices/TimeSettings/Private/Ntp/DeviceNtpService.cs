@@ -87,12 +87,14 @@ namespace CameraCompanion.Devices.TimeSettings.Private.Ntp
         }
 
         /// <summary>
-        /// With DHCP on, the volatile server is the address in effect, so it is reported instead of
-        /// the stored one.
+        /// With DHCP on and a usable volatile server, the volatile server is the address in effect,
+        /// so it is reported instead of the stored one.
         /// </summary>
         private static string GetCustomNtpAddress(NameValueCollection ntpServerResult)
         {
-            if (ntpServerResult[Parameters.Time.ObtainFromDHCP] == "yes")
+            if (ntpServerResult[Parameters.Time.ObtainFromDHCP] == "yes" &&
+                !string.IsNullOrEmpty(ntpServerResult[Parameters.Time.NTP.VolatileServer]) &&
+                ntpServerResult[Parameters.Time.NTP.VolatileServer] != "0.0.0.0")
             {
                 return ntpServerResult[Parameters.Time.NTP.VolatileServer];
             }
