@@ -3,6 +3,7 @@ using Axis.Core.Logging;
 using CameraCompanion.Common.Service;
 using CameraCompanion.Devices.ProductInfo;
 using CameraCompanion.Devices.TimeSettings.Private.Ntp.Nvr;
+using Common.Extensions;
 using Common.OS;
 using Common.SystemServices;
 using System;
@@ -85,7 +86,17 @@ namespace CameraCompanion.Devices.TimeSettings.Private.Installation
 
         private async Task<bool> ConfigureNtpServerAsync(Device device, CancellationToken ct)
         {
-            DeviceNtpConfig config = await nvrNtpService.GetNtpConfigurationAsync(device, ct);
+            DeviceNtpConfig config;
+            try
+            {
+                config = await nvrNtpService.GetNtpConfigurationAsync(device, ct);
+            }
+            catch (Exception ex) when (ex.IsNotFatal())
+            {
+                // A failed read fails this step without writing to the recorder.
+                return false;
+            }
+
             Log.Debug($"Current NTP server: {config.CustomNtpAddress}.");
 
             // A valid server already on the recorder is left untouched, and the clock is not set

@@ -98,8 +98,8 @@ namespace CameraCompanion.Devices.TimeSettings.Private.Ntp.Nvr
             catch (Exception ex) when (ex.IsNotFatal())
             {
                 Log.Warn($"Failed to get NTP setting for {device}. {ex}");
-                // Same result as a device with no server configured.
-                return new DeviceNtpConfig(false, false, string.Empty);
+                // Passed on so callers can tell a failed read from a device with no server configured.
+                throw;
             }
         }
 
