@@ -164,7 +164,7 @@ namespace CameraCompanion.LiveView.CustomActions.Private
             if (virtualActionRule.ConditionDescriptions != null && virtualActionRule.ConditionDescriptions.Any())
             {
                 return virtualActionRule.ConditionDescriptions.FirstOrDefault(
-                    cd => cd.MessageFilter.Contains(PortIdentifier));
+                    cd => cd.MessageFilter != null && cd.MessageFilter.Contains(PortIdentifier));
             }
 
             // Reached only when there are no conditions, including an empty list.
