@@ -47,15 +47,15 @@ namespace CameraCompanion.LiveView.FullScreen.Sequence.Private
             {
                 // ContinueWith lets cancellation finish the delay without throwing. The action is
                 // skipped on cancel, and the loop then ends because isStarted is false.
-                await Task.Delay(TimeSpan.FromSeconds(sequenceItemDurationSetting.Value), cts.Token).ContinueWith(x =>
+                var completed = await Task.Delay(TimeSpan.FromSeconds(sequenceItemDurationSetting.Value), cts.Token).ContinueWith(x =>
                 {
-                    if (!x.IsCanceled)
-                    {
-                        timerAction();
-                    }
-
-                    return;
+                    return !x.IsCanceled;
                 });
+
+                if (completed && isStarted)
+                {
+                    timerAction();
+                }
 
             } while (isStarted);
 
