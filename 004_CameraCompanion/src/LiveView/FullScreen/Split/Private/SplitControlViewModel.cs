@@ -111,9 +111,9 @@ namespace CameraCompanion.LiveView.FullScreen.Split.Private
         long emptiesToAdd = currentRows*currentColumns - fullScreenCameras.Count();
         for (uint i = 0; i < emptiesToAdd; i++)
         {
-          // Empty cells are indexed from 0, not after the camera cells, and have no initial
+          // Empty cells are indexed after the camera cells, and have no initial
           // camera.
-          SplitItems.Add(splitItemControlProvider(new SplitItemParameters(quality, fullScreenCommands, currentRows, currentColumns, i)));
+          SplitItems.Add(splitItemControlProvider(new SplitItemParameters(quality, fullScreenCommands, currentRows, currentColumns, (uint) SplitItems.Count)));
         }
 
         // In the multi-cell layout the joystick is detached from any camera.

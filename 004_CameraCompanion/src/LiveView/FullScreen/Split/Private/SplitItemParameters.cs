@@ -42,7 +42,7 @@ namespace CameraCompanion.LiveView.FullScreen.Split.Private
         public uint ActualColumns { get; }
 
         /// <summary>
-        /// Position of the cell; empty cells count from 0 on their own, so it need not be unique
+        /// Position of the cell in the grid; empty cells follow the camera cells, so it is unique
         /// across the grid.
         /// </summary>
         public uint Index { get; }
