@@ -81,8 +81,12 @@ namespace CameraCompanion.LiveView.Light.Private
                 { return; }
 
                 // Door stations are excluded even when the device reports light support.
-                hasLight = await lightControlService.GetLightExistsAsync(localCamera) &&
+                bool localHasLight = await lightControlService.GetLightExistsAsync(localCamera) &&
                            !(await doorStationService.IsDoorStationAsync(updatedCamera.Device));
+                if (!ReferenceEquals(camera, localCamera))
+                { return; }
+
+                hasLight = localHasLight;
                 // Visibility is raised before the light state is read, so the menu item can appear
                 // before that request completes.
                 NotifyAllPropertiesChanged();
@@ -90,7 +94,10 @@ namespace CameraCompanion.LiveView.Light.Private
                 if (hasLight)
                 {
                     bool isLightOn = await lightControlService.IsLightOnAsync(localCamera, System.Threading.CancellationToken.None);
-                    IsLightOn = isLightOn;
+                    if (ReferenceEquals(camera, localCamera))
+                    {
+                        IsLightOn = isLightOn;
+                    }
                 }
             }
             catch (VapixException vapixException)
