@@ -40,7 +40,8 @@ namespace CameraCompanion.LiveView.Private.AudioTransmission
         {
             // A fresh token source per run means Stop only cancels the transmission currently in
             // progress.
-            this.cts = new CancellationTokenSource();
+            var cts = new CancellationTokenSource();
+            this.cts = cts;
 
             // Media failures and cancellation are logged and swallowed, so callers see StartAsync
             // complete normally in both cases.
@@ -50,7 +51,7 @@ namespace CameraCompanion.LiveView.Private.AudioTransmission
                     this.connectionInfo.Address, 
                     this.connectionInfo.Port, 
                     this.credentials,
-                    this.cts.Token);
+                    cts.Token);
             }
             catch (MediaException e)
             {
@@ -64,8 +65,8 @@ namespace CameraCompanion.LiveView.Private.AudioTransmission
             {
                 // The source is cleared after disposal so a later Stop finds null and does nothing
                 // instead of cancelling a disposed source.
-                this.cts.Dispose();
-                this.cts = null;
+                cts.Dispose();
+                Interlocked.CompareExchange(ref this.cts, null, cts);
             }
         }
         
