@@ -63,7 +63,7 @@ namespace CameraCompanion.Media.Metadata.Private
             DateTime eventTime;
             // Parsed with the invariant culture so the device timestamp does not depend on the
             // local regional settings.
-            if (!DateTime.TryParse(timeAttribute.Value, CultureInfo.InvariantCulture, DateTimeStyles.None, out eventTime))
+            if (!DateTime.TryParse(timeAttribute.Value, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal, out eventTime))
             {
                 throw new XmlException($"Failed to parse {timeAttribute.Value} as DateTime");
             }
@@ -94,8 +94,8 @@ namespace CameraCompanion.Media.Metadata.Private
                     throw new XmlException($"No attribute found with name {MetadataConstants.Value}");
                 }
 
-                // A repeated name throws ArgumentException, which the caller does not catch.
-                dictionary.Add(name.Value, value.Value);
+                // A repeated name keeps the last value found.
+                dictionary[name.Value] = value.Value;
             }
             return dictionary;
         }
