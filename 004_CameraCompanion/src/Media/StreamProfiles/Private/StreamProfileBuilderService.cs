@@ -430,17 +430,17 @@ namespace CameraCompanion.Media.StreamProfiles.Private
         {
             // Try getting the aspect ratio from image appearance resolution
             var aspectRatio = AspectRatio.Unknown;
-            // The per-source appearance resolution is read only for source indexes above zero.
-            // Source 0 always goes straight to the sensor aspect ratio below.
-            if (videoSourceIndex > 0)
+            // The per-source appearance resolution is read for every non-negative source index,
+            // including source 0.
+            if (videoSourceIndex >= 0)
             {
                 aspectRatio = AspectRatioCalculator.ParseResolutionToAspectRatio(
                     response[Image.I(videoSourceIndex)
                                   .Appearance.Resolution]);
             }
 
-            // This fallback also covers a positive index whose appearance resolution is missing or
-            // cannot be parsed. It always reads sensor 0, whatever the video source index.
+            // This fallback covers an index whose appearance resolution is missing or cannot be
+            // parsed. It always reads sensor 0, whatever the video source index.
             if (aspectRatio == AspectRatio.Unknown)
             {
                 // Fallback to native aspect ratio on image source sensor
