@@ -822,6 +822,12 @@ namespace CameraCompanion.Media.Video
             // loaded again without duplicate handlers.
             positionUpdateTimer.Tick += PositionTimerTick;
             videoElement.SizeChanged += UpdateResolution;
+
+            // A URL set before load was not opened by the change handler, so it is opened here.
+            if (!isConnected && ConnectionUrl != null && IsControlReady())
+            {
+                ConnectionUrlChanged(ConnectionUrl);
+            }
         }
 
         private void VideoControlUnloaded(object sender, RoutedEventArgs e)
