@@ -101,9 +101,8 @@ namespace CameraCompanion.Metadata.Private
                     throw new XmlException($"No attribute found with name {MetadataConstants.Value}");
                 }
 
-                // A repeated item name throws ArgumentException from Dictionary.Add, which the
-                // XmlException handler above does not catch.
-                dictionary.Add(nameAttribute.Value, valueAttribute.Value);
+                // A repeated item name keeps the last value found.
+                dictionary[nameAttribute.Value] = valueAttribute.Value;
             }
 
             return dictionary;
