@@ -100,12 +100,11 @@ namespace CameraCompanion.NorraRia.Devices
 
 		private async Task<bool> RemoveAllAgentsAsync(string folderId, CancellationToken ct)
 		{
-			// Null here means the query failed, yet it is treated like an empty folder and
-			// reported as success.
+			// Null here means the query failed, so it is reported as failure.
 			var agents = await communicationAgentService.GetAllAgentIdsInFolderAsync(folderId, ct);
 			if (agents is null)
 			{
-				return true;
+				return false;
 			}
 
 			return (await Task.WhenAll(agents.Select(agentId => communicationAgentService.RemoveAgentAsync(agentId, ct)).ToList())).All(r => r);
