@@ -91,9 +91,9 @@ namespace CameraCompanion.NorraRia.Devices.Private
 
             if (allDevices == null)
             {
-                // A failed listing counts as success, so the caller cannot tell it from an empty
+                // A failed listing counts as a failure, so the caller can tell it from an empty
                 // folder.
-                return true;
+                return false;
             }
 
             // Devices are removed concurrently. Every removal runs to completion before the
@@ -108,8 +108,8 @@ namespace CameraCompanion.NorraRia.Devices.Private
 
             if (agentIds == null)
             {
-                // As with devices, a failed agent listing counts as success.
-                return true;
+                // As with devices, a failed agent listing counts as a failure.
+                return false;
             }
 
             var removeAgentResult = await Task.WhenAll(agentIds.Select(agentId => communicationAgentService.RemoveAgentAsync(agentId, ct)).ToList());
