@@ -304,6 +304,11 @@ namespace CameraCompanion.Recordings.ActionRules.Private
                 // The low rule is cloned from the first recording rule, which may itself be
                 // disabled, and it is always written disabled. This call uses the profile prefix,
                 // not the full default low profile name.
+                if (!actionRules.Any())
+                {
+                    return;
+                }
+
                 var disabledLowRule = RecordActionRuleBuilder.TryUpdateActionRuleWithStreamProfile(camera,
                     actionRules.First(),
                     streamProfileSettingsService.GetDefaultLowProfileNamePrefix(),
