@@ -135,6 +135,7 @@ namespace CameraCompanion.Recordings.Export.Private.RecordingExport.Private
                 // Reset state that depends on an active file being written.
                 this.lastVideoTime = null;
                 this.lastAudioTime = null;
+                this.firstFrameTime = null;
                 this.firstMediaFrame = null;
                 this.axisFileWriter.EndRecording();
             }
