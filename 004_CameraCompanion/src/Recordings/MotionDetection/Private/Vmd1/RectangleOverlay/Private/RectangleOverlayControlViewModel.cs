@@ -26,6 +26,7 @@ namespace CameraCompanion.Recordings.MotionDetection.Private.Vmd1.RectangleOverl
         /// </summary>
         private readonly System.Drawing.Rectangle defaultExcludeArea = new System.Drawing.Rectangle(2500, 2500, 5000, 5000);
         private Vmd1Configuration vmd1Configuration;
+        private bool isLoaded;
 
         public RectangleOverlayControlViewModel(Func<IRectangleControlViewModel> rectangleViewModelProvider)
         {
@@ -88,6 +89,7 @@ namespace CameraCompanion.Recordings.MotionDetection.Private.Vmd1.RectangleOverl
         public override void OnLoaded()
         {
             base.OnLoaded();
+            isLoaded = true;
             // Areas are placed only after load and only if a configuration was supplied; the view
             // size is needed to convert coordinates.
             if (vmd1Configuration != null)
@@ -99,6 +101,10 @@ namespace CameraCompanion.Recordings.MotionDetection.Private.Vmd1.RectangleOverl
         public void UpdateMotionDetectionWindows(Vmd1Configuration settings)
         {
             vmd1Configuration = settings;
+            if (isLoaded && vmd1Configuration != null)
+            {
+                InitializeDetectionAreas();
+            }
         }
 
         /// <summary>
