@@ -107,10 +107,10 @@ namespace CameraCompanion.Recordings.MotionDetection.Private.Vmd4
 
             var currentConfiguration = await vmd4ClientWrapper.GetConfigurationAsync(camera.Device, ct);
 
-            // Only the first camera entry is checked. When none exists nothing is added, and the
-            // unchanged configuration is still written back.
+            // Only the first camera entry is checked. When none exists, or it is inactive, defaults
+            // are added before the configuration is written back.
             var existingCamera = currentConfiguration.Cameras.FirstOrDefault();
-            if (existingCamera != null && !existingCamera.Active)
+            if (existingCamera == null || !existingCamera.Active)
             {
                 currentConfiguration = Vmd4ConfigurationHelper.AddDefaultVmd4Configuration(
                     await ResolveVideoSourceIndexAsync(camera),
