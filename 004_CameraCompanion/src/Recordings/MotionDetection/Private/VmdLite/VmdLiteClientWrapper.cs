@@ -30,14 +30,17 @@ namespace CameraCompanion.Recordings.MotionDetection.Private.VmdLite
 
             var vapixCamera = await toVapixDeviceConverter.ToVapixCameraAsync(camera);
 
-            // An empty profile list means motion detection was never configured on this camera;
-            // existing profiles are left untouched.
-            if ((await vmdLiteClient.GetConfigurationAsync(vapixCamera, ct)).Profiles.IsEmpty())
+            // No profile for this camera's channel means motion detection was never configured on
+            // this camera; existing profiles are left untouched.
+            var currentConfiguration = await vmdLiteClient.GetConfigurationAsync(vapixCamera, ct);
+            if (!currentConfiguration.Profiles.Any(p => p.Camera == GetVideoSourceIndex(vapixCamera.VideoSourceIndex)))
             {
-                // The default is built for this camera's own video source so other channels on a
-                // multi-sensor device are not affected.
+                // The default is built for this camera's own video source and sent together with
+                // the other channels' entries, since the write replaces the whole configuration.
                 var defaultConfiguration = VmdLiteConfigurationHelper.BuildDefaultVapixVmdLiteConfiguration(vapixCamera.VideoSourceIndex);
-                await vmdLiteClient.SetConfigurationAsync(vapixCamera, defaultConfiguration, ct);
+                await vmdLiteClient.SetConfigurationAsync(vapixCamera, new Axis.Vapix.Vmd.VmdLiteConfiguration(
+                    currentConfiguration.Cameras.Where(c => c.Id != GetVideoSourceIndex(vapixCamera.VideoSourceIndex)).Concat(defaultConfiguration.Cameras).ToList(),
+                    currentConfiguration.Profiles.Concat(defaultConfiguration.Profiles).ToList()), ct);
             }
         }
 
