@@ -517,8 +517,9 @@ namespace CameraCompanion.Recordings.Private
 
                 case ConnectionStatus.Ok:
                     log.Info($"OK connection for {serialNumber}. Starting playback on camera: {Camera}");
-                    // StartPlayback builds a new connection point without stopping the existing
+                    // Any existing connection point is stopped before StartPlayback builds a new
                     // one.
+                    StopPlayback();
                     StartPlayback();
                     break;
 
