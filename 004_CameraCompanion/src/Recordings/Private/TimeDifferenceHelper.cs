@@ -51,9 +51,9 @@ namespace CameraCompanion.Recordings.Private
 
                 var localTime = this.timeSource.GetLocalTime();
                 // Half of the round trip is taken as the one-way delay. For example, 200 ms
-                // elapsed gives a 100 ms correction. ElapsedTicks are Stopwatch ticks, and they
-                // equal TimeSpan ticks only when Stopwatch.Frequency is 10 MHz.
-                var estimatedNetworkDelay = TimeSpan.FromTicks(networkDelayStopWatch.ElapsedTicks / 2);
+                // elapsed gives a 100 ms correction. Elapsed is used, not ElapsedTicks, since
+                // Stopwatch ticks equal TimeSpan ticks only when Stopwatch.Frequency is 10 MHz.
+                var estimatedNetworkDelay = TimeSpan.FromTicks(networkDelayStopWatch.Elapsed.Ticks / 2);
                 var timeDifference = localTime - estimatedNetworkDelay - cameraTime;
 
                 Log.Info(FormattableStringFactory.Create("{0} has time difference of {1}.", device, timeDifference));
