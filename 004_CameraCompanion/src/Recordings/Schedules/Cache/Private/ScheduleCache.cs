@@ -77,7 +77,7 @@ namespace CameraCompanion.Recordings.Schedules.Cache.Private
 
             return (await GetCachedValueAsync(device.SerialNumber))
                 .WeeklySchedules
-                .Where(ws => actionRules.Contains(ar => ar.ScheduleIds.Contains(ws.Id)))
+                .Where(ws => actionRules.Any(ar => ar.ScheduleIds.Contains(ws.Id)))
                 .ToList();
         }
     }
