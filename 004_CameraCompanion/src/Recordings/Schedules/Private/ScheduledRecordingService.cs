@@ -200,8 +200,7 @@ namespace CameraCompanion.Recordings.Schedules.Private
 
             IList<Topic> conditions = await actionRuleClientWrapper.GetEventDescriptionsAsync(onDevice, ct);
 
-            // No pre- or post-buffer is passed here, so CreateActionRules uses its null defaults
-            // even though the configuration carries buffer values.
+            // The pre- and post-buffer values of the configuration are passed on to the rule builder.
             var actionRules = CreateActionRules(
                 cameraDevice.SerialNumber,
                 videoSourceIndex,
@@ -216,7 +215,9 @@ namespace CameraCompanion.Recordings.Schedules.Private
                 scheduledRecordConfiguration.IsEnabled,
                 window?.Id,
                 scheduledRecordConfiguration.ConditionDescriptions,
-                scheduledRecordConfiguration.RecordingGroupId);
+                scheduledRecordConfiguration.RecordingGroupId,
+                scheduledRecordConfiguration.PreBuffer,
+                scheduledRecordConfiguration.PostBuffer);
 
             await actionRuleService.UpdateActionRulesAsync(onDevice, actionRules, ct);
 
