@@ -20,13 +20,12 @@ namespace CameraCompanion.Recordings.Schedules.Private
         public ReadOnlyCollection<DayOfWeek> Days { get; private set; }
 
         /// <summary>
-        /// This counts how many distinct days of this set are also in the other set and compares
-        /// that to this set's count. It ignores order and any extra days in the other set, and a
-        /// null other throws.
+        /// This checks that both sets hold the same distinct days. It ignores order and duplicate
+        /// days, and a null other throws.
         /// </summary>
         public bool Equals(VeventWeeklyRecurrence other)
         {
-            return Days.ToList().Intersect(other.Days).Count() == Days.Count;
+            return !Days.Except(other.Days).Any() && !other.Days.Except(Days).Any();
         }
     }
 }
