@@ -68,6 +68,7 @@ namespace CameraCompanion.Recordings.Thumbnails
                 else if (Math.Abs(ticksAtLastTouch - e.Timestamp) > TicksBetweenTouches)
                 {
                     selectedCamera.IsSelected = true;
+                    ticksAtLastTouch = e.Timestamp;
                     // A tap inside the time window is left unhandled.
                     e.Handled = true;
                 }
@@ -76,8 +77,7 @@ namespace CameraCompanion.Recordings.Thumbnails
 
         /// <summary>
         /// This starts at zero, so the first tap is accepted only if its timestamp differs from
-        /// zero by more than TicksBetweenTouches. Accepted taps never update this field; only
-        /// multi-touch taps do.
+        /// zero by more than TicksBetweenTouches. Accepted taps and multi-touch taps update this field.
         /// </summary>
         private int ticksAtLastTouch;
     }
