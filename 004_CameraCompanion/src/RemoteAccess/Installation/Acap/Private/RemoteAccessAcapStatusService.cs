@@ -88,7 +88,7 @@ namespace CameraCompanion.RemoteAccess.Installation.Acap.Private
                 var remoteAccessAcap = applications.FirstOrDefault(acap => acap.Name == "RemoteAccess");
                 return remoteAccessAcap?.Status ?? ApplicationStatus.NotInstalled;
             }
-            catch (VapixException e)
+            catch (VapixException e) when (!(e is NoContactException) && !(e is InvalidCredentialsException))
             {
                 // A failed listing reads as NotInstalled, not Error. Because of this, a reinstall
                 // skips removal in that case.
@@ -119,7 +119,7 @@ namespace CameraCompanion.RemoteAccess.Installation.Acap.Private
                     return ApplicationStatus.Stopped;
                 }
             }
-            catch (VapixException e)
+            catch (VapixException e) when (!(e is NoContactException) && !(e is InvalidCredentialsException))
             {
                 Log.Warn($"Failed to start the Remote Access ACAP: {e}");
                 return ApplicationStatus.NotInstalled;
