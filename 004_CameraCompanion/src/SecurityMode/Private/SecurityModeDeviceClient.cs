@@ -50,6 +50,7 @@ namespace CameraCompanion.SecurityMode.Private
             try
             {
                 await paramClientWrapper.GetParametersAsync(vapixDevice, SecurityModeClientConstants.GetCheckSecurityModeParameters, ct, userGroup);
+                return SecurityModePolicies.Https;
             }
             catch (InvalidCredentialsException)
             {
@@ -64,8 +65,8 @@ namespace CameraCompanion.SecurityMode.Private
             {
                 Log.Debug($"Check HTTPS security mode call failed to address {address}. Use HTTP. {exception}.");
             }
-            // Any outcome other than a credentials rejection, including a successful read, ends
-            // here and reports HTTP.
+            // Any outcome other than a successful read or a credentials rejection ends here and
+            // reports HTTP.
             return SecurityModePolicies.Http;
         }
 
