@@ -125,7 +125,7 @@ namespace CameraCompanion.SetupWizard.InstallCameras.Private
                 finally
                 {
                     Log.Debug($"Enabling action rules on {device}.");
-                    await this.actionRuleService.EnableActionRulesAsync(device, enabledActionRules, ct);
+                    await this.actionRuleService.EnableActionRulesAsync(device, enabledActionRules, CancellationToken.None);
                 }
             }
         }
