@@ -79,8 +79,11 @@ namespace CameraCompanion.SignIn.OpenId
         private void CenterWindowOnScreen()
         {
             var monitor = GetCurrentScreen();
-            Left = monitor.Bounds.X + ((monitor.Bounds.Width - ActualWidth) / 2);
-            Top = monitor.Bounds.Y + ((monitor.Bounds.Height - ActualHeight) / 2);
+            var fromDevice = PresentationSource.FromVisual(this).CompositionTarget.TransformFromDevice;
+            var origin = fromDevice.Transform(new Point(monitor.Bounds.X, monitor.Bounds.Y));
+            var extent = fromDevice.Transform(new Point(monitor.Bounds.Width, monitor.Bounds.Height));
+            Left = origin.X + ((extent.X - ActualWidth) / 2);
+            Top = origin.Y + ((extent.Y - ActualHeight) / 2);
         }
 
         /// <summary>
