@@ -334,8 +334,8 @@ namespace CameraCompanion.Sites.ConfigurationSheet.Private.CameraSheet
 
         /// <summary>
         /// Prefers the recorder's IPv6 address; falls back to the address stored in the device
-        /// settings, then to an empty string. Only NVR exceptions are caught here, so a VAPIX
-        /// failure from the IPv6 call propagates.
+        /// settings, then to an empty string. NVR and VAPIX failures from the IPv6 call are
+        /// logged and the settings address is used instead.
         /// </summary>
         private async Task<string> GetStorageAddressAsync(StreamStorage storage)
         {
@@ -345,6 +345,10 @@ namespace CameraCompanion.Sites.ConfigurationSheet.Private.CameraSheet
                 ipv6Info = await nvrIpv6ClientWrapper.GetIpv6InfoAsync(deviceFactory.Create(storage.NvrSerial), CancellationToken.None);
             }
             catch(Devices.Storage.NetworkStorage.Nvr.Exceptions.NvrException e)
+            {
+                Log.Warn($"Could not get IPv6 for device {storage.NvrSerial}. {e}.");
+            }
+            catch(VapixException e)
             {
                 Log.Warn($"Could not get IPv6 for device {storage.NvrSerial}. {e}.");
             }
