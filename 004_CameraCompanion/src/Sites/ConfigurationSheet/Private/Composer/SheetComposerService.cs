@@ -99,7 +99,7 @@ namespace CameraCompanion.Sites.ConfigurationSheet.Private.Composer
                     // the title entry, otherwise its column would not line up with the title rows.
                     var dataCount = data.ConfigurationGroups.Where(group => string.Equals(group.Category, categoryGroup.Category)).Select(group => group.CategoryData).ToList();
                     if (dataCount.Count != 1 || dataCount.First().Count != numberOfCategoryData)  
-                        throw new ConfigurationSheetException(string.Format(CultureInfo.InvariantCulture, "Site sheet validation failed, data items mismatch in {0}, expected {1} but was {2}", categoryGroup.Category, numberOfCategoryData, dataCount.First().Count));
+                        throw new ConfigurationSheetException(string.Format(CultureInfo.InvariantCulture, "Site sheet validation failed, data items mismatch in {0}, expected {1} but was {2}", categoryGroup.Category, numberOfCategoryData, dataCount.Select(d => d.Count).FirstOrDefault()));
                 }
             }
         }
