@@ -45,10 +45,9 @@ namespace CameraCompanion.Sites.CreateSite.Private
         public override HelpId HelpId => HelpId.CreateSite;
 
         /// <summary>
-        /// With no site password the page can always advance; otherwise the password must be set
-        /// and every validator must pass.
+        /// Every active validator must pass; with a site password the password must also be set.
         /// </summary>
-        public override bool CanNavigateToNext => !this.UseSitePassword || (this.hasChanged && this.Validate());
+        public override bool CanNavigateToNext => (!this.UseSitePassword || this.hasChanged) && this.Validate();
 
         public string SiteName
         {
