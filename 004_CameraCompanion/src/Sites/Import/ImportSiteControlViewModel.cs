@@ -70,7 +70,7 @@ namespace CameraCompanion.Sites.Import
             var userPickedFile = this.viewService.ShowOpenFileDialog(this, this.settings);
             // ShowOpenFileDialog returns a nullable bool; both false and null mean the dialog was
             // cancelled.
-            if (userPickedFile != false)
+            if (userPickedFile == true)
             {
                 lastImportDirectory = Path.GetDirectoryName(this.settings.FileName);
                 var replaceIfExisting = false;
