@@ -59,16 +59,20 @@ namespace CameraCompanion.Sites.Import.Private
                     return ImportResult.UnreadableFileVersion;
                 }
 
-                // The name read from the file is checked here, but the caller asked about the name
-                // taken from the file name; the two can differ.
-                if (!this.IsSiteNameUsedByAnySite(siteInfo.SiteName))
+                // The name the caller asked about (taken from the file name) is checked here; it
+                // can differ from the name stored in the file.
+                if (!this.IsSiteNameUsedByAnySite(suggestedSiteName))
                 {
                     return await this.AddSiteAsync(suggestedSiteName, siteInfo);
                 }
 
                 if (replaceIfExisting)
                 {
-                    return await this.ReplaceExistingSiteAsync(siteInfo);
+                    return await this.ReplaceExistingSiteAsync(new SiteInfo(
+                        suggestedSiteName,
+                        siteInfo.FileVersion,
+                        siteInfo.Cameras,
+                        siteInfo.Recorders));
                 }
 
                 return await this.AddSiteAsync(suggestedSiteName, siteInfo);
