@@ -56,12 +56,16 @@ namespace CameraCompanion.Sites.InternetSites.Private
 
             // Sites restored from settings are refreshed without first syncing the site list,
             // which is only synced in UpdateAsync.
-            await UpdateAsync(false);
-
-            // If UpdateAsync throws an exception it does not catch, this line is skipped and
-            // IsDownloading stays true, blocking later downloads.
-            lock (syncLock)
-                internetSiteStore.IsDownloading = false;
+            try
+            {
+                await UpdateAsync(false);
+            }
+            finally
+            {
+                // IsDownloading is reset even when UpdateAsync throws an exception it does not catch.
+                lock (syncLock)
+                    internetSiteStore.IsDownloading = false;
+            }
         }
 
         public async Task UpdateAsync()
@@ -74,12 +78,17 @@ namespace CameraCompanion.Sites.InternetSites.Private
                 internetSiteStore.IsDownloading = true;
             }
 
-            Log.Info("Start updating internet cameras");
-            await UpdateAsync(true);
-            Log.Info("Finished updating internet cameras");
-
-            lock (syncLock)
-                internetSiteStore.IsDownloading = false;
+            try
+            {
+                Log.Info("Start updating internet cameras");
+                await UpdateAsync(true);
+                Log.Info("Finished updating internet cameras");
+            }
+            finally
+            {
+                lock (syncLock)
+                    internetSiteStore.IsDownloading = false;
+            }
         }
 
         public void Cancel()
