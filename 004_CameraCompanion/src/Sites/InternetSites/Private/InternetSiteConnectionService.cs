@@ -86,19 +86,19 @@ namespace CameraCompanion.Sites.InternetSites.Private
 
         private void TryAddResolvedHostnameConnection(InternetCamera siteDevice, IList<Task<LogInConnectionInfo>> connections, CancellationToken ct)
         {
-            if (siteDevice.HostName == null)
+            if (string.IsNullOrWhiteSpace(siteDevice.HostName))
             {
                 return;
             }
 
-            // A whitespace-only host name would get past this null check and make the SRV
+            // An empty or whitespace-only host name is skipped above because it would make the SRV
             // service's argument check throw when the lookup starts.
             connections.Add(ResolveConnectionAsync(siteDevice.SerialNumber, siteDevice.HostName, ct));
         }
 
         private void TryAddResolvedManualConnection(InternetCamera siteDevice, IList<Task<LogInConnectionInfo>> connections, CancellationToken ct)
         {
-            if (siteDevice.ManualAddress == null)
+            if (string.IsNullOrWhiteSpace(siteDevice.ManualAddress))
             {
                 return;
             }
