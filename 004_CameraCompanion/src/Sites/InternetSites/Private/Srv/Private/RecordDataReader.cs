@@ -95,17 +95,26 @@ namespace CameraCompanion.Sites.InternetSites.Private.Srv.Private
         private static IEnumerable<Additional> CreateAdditionalSection(int nbrOfAdditionals, DataReader dataReader)
         {
             var additionalSection = new List<Additional>();
-            // Each entry is read as a 4-byte address. Any other record type here would throw
-            // inside IPAddress or shift the later fields.
+            // Each entry's data is read by its stated length. Only 4-byte (IPv4) addresses are
+            // kept; other records, such as IPv6 addresses, are passed over.
             for (var i = 0; i < nbrOfAdditionals; i++)
             {
-                additionalSection.Add(new Additional(
-                    dataReader.ReadDomainName(),
-                    dataReader.ReadUInt16(),
-                    dataReader.ReadUInt16(),
-                    dataReader.ReadUInt32(),
-                    dataReader.ReadUInt16(),
-                    new System.Net.IPAddress(dataReader.ReadBytes(4))));
+                var name = dataReader.ReadDomainName();
+                var type = dataReader.ReadUInt16();
+                var recordClass = dataReader.ReadUInt16();
+                var timeToLive = dataReader.ReadUInt32();
+                var dataLength = dataReader.ReadUInt16();
+                var data = dataReader.ReadBytes(dataLength);
+                if (dataLength == 4)
+                {
+                    additionalSection.Add(new Additional(
+                        name,
+                        type,
+                        recordClass,
+                        timeToLive,
+                        dataLength,
+                        new System.Net.IPAddress(data)));
+                }
             }
 
             return additionalSection;
