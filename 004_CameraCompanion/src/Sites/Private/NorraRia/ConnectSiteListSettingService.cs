@@ -24,11 +24,11 @@ namespace CameraCompanion.Sites.Private.NorraRia
         {
             get
             {
-                // The lock covers only the returned reference, not the enumeration. Readers
-                // iterate the live list while other threads may be changing it.
+                // The list is copied under the lock, so readers iterate a snapshot while
+                // other threads may be changing the live list.
                 lock (this.siteListLock)
                 {
-                    return this.sites;
+                    return this.sites.ToList();
                 }
             }
         }
@@ -56,8 +56,8 @@ namespace CameraCompanion.Sites.Private.NorraRia
                     Log.Info("Renaming site {0}, New name: {1}", oldSite, newSiteName);
 
                     this.sites[index] = newSite;
-                    // Throws if CurrentSite is null when a matching site is renamed.
-                    if (this.CurrentSite.Id.Equals(newSite.Id))
+                    // Updates the current site only when one is set and it matches.
+                    if (this.CurrentSite != null && this.CurrentSite.Id.Equals(newSite.Id))
                     {
                         this.CurrentSite = newSite;
                     }
