@@ -152,6 +152,7 @@ namespace CameraCompanion.Telemetry.Private
 
         void AddValues()
         {
+            process.Refresh();
             processorValues.Add(GetUsedCpuPercentage());
             totalMemoryValues.Add(GetTotalVirtualMemory());
             workingSetMemoryValues.Add(GetWorkingSetMemory());
