@@ -168,8 +168,9 @@ namespace CameraCompanion.Wrappers.Vapix.Nvr.Storage.Private
             var shareUpdateInfo = new NvrNetworkShareParameters(existingShare.MacAddress, Convert.ToInt32(existingShare.QuotaSizeMB), null, existingShare.UserName, Guid.NewGuid().ToString("N", CultureInfo.InvariantCulture));
 
             // The new password exists only in the returned parameters. Callers must keep them if
-            // they need the share's credentials afterwards.
-            await UpdateShareAsync(device, shareUpdateInfo, ct);
+            // they need the share's credentials afterwards. A rejected update gives null.
+            if (!await UpdateShareAsync(device, shareUpdateInfo, ct))
+                return null;
 
             Log.Info($"Successfully updated share {existingShare.MacAddress} on NVR {device}.");
 
