@@ -44,8 +44,13 @@ namespace Telvonex.Dewarp
 
         private static byte[] ImageToByte(BitmapSource imageSource)
         {
-            // The buffer is sized for 4 bytes per pixel; CopyPixels throws if the source format
-            // needs a different size.
+            // The buffer is sized for 4 bytes per pixel; sources with another pixel size are
+            // converted to a 4-bytes-per-pixel format first.
+            if (imageSource.Format.BitsPerPixel != 32)
+            {
+                imageSource = new FormatConvertedBitmap(imageSource, PixelFormats.Bgra32, null, 0);
+            }
+
             var pixels = new byte[imageSource.PixelWidth * imageSource.PixelHeight * 4];
 
             imageSource.CopyPixels(pixels, 4 * imageSource.PixelWidth, 0);
