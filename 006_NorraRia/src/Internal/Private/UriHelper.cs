@@ -23,7 +23,7 @@ namespace NorraRia.Internal.Private
             Parameter.RequiresNotNullOrWhiteSpace(pathFormat);
             // A null params array throws here; a null element is encoded to null and formats as an
             // empty segment.
-            var encodedValues = values.Select(HttpUtility.UrlEncode).ToArray();
+            var encodedValues = values.Select(v => v == null ? null : Uri.EscapeDataString(v)).ToArray();
             // The base address is concatenated as plain text, so it must not end in "/" or the
             // path will contain "//".
             return new Uri(environmentProvider.BaseAddress + string.Format(CultureInfo.InvariantCulture, pathFormat, encodedValues));
