@@ -67,7 +67,7 @@ namespace NorraRia.Inventory.Devices
         /// <param name="newDeviceName"> An optional new name for the device </param>
         /// <returns>Response containing if the device was successfully moved</returns>
         Task<Response> UpdateDeviceAsync(
-            string deviceId, string folderId, CancellationToken ct, string newDeviceName = "");
+            string deviceId, string folderId, CancellationToken ct, string newDeviceName = null);
 
         /// <summary>
         ///     Get the event topics that a device forwards
