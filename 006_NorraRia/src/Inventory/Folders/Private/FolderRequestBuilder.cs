@@ -54,9 +54,9 @@ namespace NorraRia.Inventory.Folders.Private
 
         public Request BuildGetFoldersFromFolderRequest(string id, bool recursive)
         {
-            // bool.ToString gives "True" or "False", so the query string is "?True" or "?False"
-            // with no parameter name.
-            var uri = uriHelper.BuildEncodedUrl("/folders/{0}/folders?{1}", id, recursive.ToString());
+            // bool.ToString gives "True" or "False", passed as the value of the recursive query
+            // parameter.
+            var uri = uriHelper.BuildEncodedUrl("/folders/{0}/folders?recursive={1}", id, recursive.ToString());
 
             return new Request(uri);
         }
