@@ -82,7 +82,7 @@ namespace CameraCompanion.NorraRia.Devices
 		}
 
 		/// <summary>
-		/// A null device list counts as success, as there is nothing to remove. The removals run
+		/// A null device list means the listing failed and counts as failure. The removals run
 		/// concurrently and are not cancellable.
 		/// </summary>
 		private async Task<bool> RemoveAllDevicesAsync(string folderId)
@@ -90,7 +90,7 @@ namespace CameraCompanion.NorraRia.Devices
 			var allDevices = await devicesClientWrapper.GetDevicesAsync(folderId, default);
 			if (allDevices is null)
 			{
-				return true;
+				return false;
 			}
 
 			// Every removal is awaited before the results are combined, so one failure does not
