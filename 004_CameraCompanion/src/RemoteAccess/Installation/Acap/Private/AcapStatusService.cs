@@ -88,8 +88,9 @@ namespace CameraCompanion.RemoteAccess.Installation.Acap.Private
         private async Task<ApplicationStatus> ListV2ApplicationStatusAsync(Device device, 
                                                                            CancellationToken ct)
         {
-            // Listing errors are logged and treated as NotInstalled rather than reported as Error.
-            // A missing "RemoteAccess" entry is also NotInstalled.
+            // Listing errors are logged and treated as NotInstalled rather than reported as Error;
+            // no contact and wrong credentials reach GetStatusAsync. A missing "RemoteAccess"
+            // entry is also NotInstalled.
             try
             {
                 var remoteAccessAcap = (await applicationClient.ListInstalledApplicationsV2Async(
@@ -100,7 +101,7 @@ namespace CameraCompanion.RemoteAccess.Installation.Acap.Private
                     return remoteAccessAcap.Status;
                 }
             }
-            catch (VapixException vex)
+            catch (VapixException vex) when (!(vex is NoContactException) && !(vex is InvalidCredentialsException))
             {
                 Log.Warn($"Unable to list applications on {device}: {vex}");
             }
