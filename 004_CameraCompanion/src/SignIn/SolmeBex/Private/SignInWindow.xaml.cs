@@ -73,8 +73,13 @@ namespace CameraCompanion.SignIn.SolmeBex.Private
 		private void CenterWindowOnScreen()
 		{
 			Screen screen = GetCurrentScreen();
-			Left = screen.Bounds.X + (screen.Bounds.Width - ActualWidth) / 2;
-			Top = screen.Bounds.Y + (screen.Bounds.Height - ActualHeight) / 2;
+			// Screen.Bounds is in device pixels while Left and Top are in WPF units, so the bounds
+			// are converted to WPF units first.
+			var fromDevice = PresentationSource.FromVisual(this).CompositionTarget.TransformFromDevice;
+			var origin = fromDevice.Transform(new Point(screen.Bounds.X, screen.Bounds.Y));
+			var size = fromDevice.Transform(new Vector(screen.Bounds.Width, screen.Bounds.Height));
+			Left = origin.X + (size.X - ActualWidth) / 2;
+			Top = origin.Y + (size.Y - ActualHeight) / 2;
 		}
 
 		/// <summary>
