@@ -86,6 +86,23 @@ namespace ObbeVia.Tests
             }
         }
 
+        [Fact]
+        public void An_srv_reply_with_an_ipv6_address_before_the_ipv4_one_gives_the_ipv4_address_of_its_target()
+        {
+            byte[] Name(string name) => name.Split('.').SelectMany(label => new[] { (byte)label.Length }.Concat(label.Select(c => (byte)c))).Concat(new byte[] { 0 }).ToArray();
+            var target = Name("cam.example");
+            var reply = new byte[] { 0, 1, 0x81, 0x80, 0, 1, 0, 1, 0, 0, 0, 2 }
+                .Concat(Name("_http._tcp.cam.example")).Concat(new byte[] { 0, 33, 0, 1 })
+                .Concat(Name("_http._tcp.cam.example")).Concat(new byte[] { 0, 33, 0, 1, 0, 0, 0, 60, 0, (byte)(6 + target.Length), 0, 0, 0, 0, 0x1F, 0x90 }).Concat(target)
+                .Concat(target).Concat(new byte[] { 0, 28, 0, 1, 0, 0, 0, 60, 0, 16, 0x20, 0x01, 0x0D, 0xB8, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 1 })
+                .Concat(target).Concat(new byte[] { 0, 1, 0, 1, 0, 0, 0, 60, 0, 4, 10, 0, 0, 5 });
+
+            var record = new CameraCompanion.Sites.InternetSites.Private.Srv.Private.RecordDataReader().ParseData(reply);
+
+            Assert.Equal(8080, record.Answer.Port);
+            Assert.Equal("10.0.0.5", record.AdditionalEntries.First(a => a.Domain == record.Answer.Target).Address.ToString());
+        }
+
         private static CloudServer Start(out InternetSiteService cloud)
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
