@@ -164,6 +164,18 @@ namespace ObbeVia.Tests
             Assert.Throws<InvalidOperationException>(() => sites.CurrentSite = new Site("Elsewhere", Guid.NewGuid(), null, null));
         }
 
+        [Fact]
+        public void CreateSite_WithoutASitePassword_StillRefusesATakenName()
+        {
+            var sites = new ConnectSiteService(new DefaultName(), new SiteNameHelper(), new ConnectSiteListSettingService(), null, null, null);
+            sites.AddNewCurrentSite("Shop");
+            var page = new CreateSiteControlViewModel(sites, null) { SiteName = "Shop", UseSitePassword = false };
+
+            Assert.False(page.CanNavigateToNext);
+            page.SiteName = "Cabin";
+            Assert.True(page.CanNavigateToNext);
+        }
+
         private class DefaultName : Common.Settings.ProductSetting<string>, IDefaultSiteName
         {
             public DefaultName() : base("My site") { }
