@@ -176,6 +176,21 @@ namespace ObbeVia.Tests
             Assert.True(page.CanNavigateToNext);
         }
 
+        [Fact]
+        public void SiteList_RenamesASite_BeforeAnySiteIsCurrent()
+        {
+            var list = new ConnectSiteListSettingService();
+            var site = new Site("Shop", Guid.NewGuid(), "folder-1", 1);
+            list.AddNewSite(site);
+            var renamed = 0;
+            list.SiteNameChanged += (s, e) => renamed++;
+
+            list.RenameSite(site.Id, "Cabin");
+
+            Assert.Equal("Cabin", Assert.Single(list.Sites).Name);
+            Assert.Equal(1, renamed);
+        }
+
         private class DefaultName : Common.Settings.ProductSetting<string>, IDefaultSiteName
         {
             public DefaultName() : base("My site") { }
