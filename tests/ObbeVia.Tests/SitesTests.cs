@@ -304,6 +304,30 @@ namespace ObbeVia.Tests
             Assert.Equal("ACCC8E000019 127.0.0.19:80", string.Join(",", newRecorders.GetDevices().Select(d => $"{d.SerialNumber} {d.Address}:{d.HttpPort}")));
         }
 
+        [Fact]
+        public async Task ImportSiteService_ReplacesTheSiteTheUserConfirmed_WhenTheFileNameHasASpaceBeforeItsExtension()
+        {
+            var path = Path.Combine(Path.GetTempPath(), "Shop .accs");
+            using (var file = File.Create(path))
+            {
+                await new SiteFileWriter().WriteFileAsync(new ExportDevice[]
+                {
+                    new ExportCamera("127.0.0.11", 80, "ACCC8E000011", "Door", 0, ExportSiteFileConstants.NoRvpLinkForCamera, ProductType.Camera),
+                }, file);
+            }
+
+            var (cameras, _, sites, import) = SiteServices();
+            sites.AddNewCurrentSite("Shop");
+            cameras.AddRange(new[] { new StoredCamera(CameraId.NewId(), "Yard", "127.0.0.12", 80, null, "ACCC8E000012", 0) });
+            // The import page asks about the name it takes from the file name, and the user confirms the replace.
+            var result = await import.ImportSiteAsync(path, true, new SiteNameHelper().GetSiteNameFromFileName(path));
+            File.Delete(path);
+
+            Assert.Equal(CameraCompanion.Sites.Import.ImportResult.Successful, result);
+            Assert.Equal("Shop", Assert.Single(sites.Sites).Name);
+            Assert.Equal("Door", Assert.Single(cameras.Cameras).Name);
+        }
+
         /// <summary>The program's site services on an in-memory settings store (no cloud site, nothing to sync).</summary>
         private static (CameraListSettingService, CameraCompanion.NonCameraDevices.Private.NonCameraDeviceSettingService, ConnectSiteService, ImportSiteService) SiteServices()
         {
