@@ -146,12 +146,9 @@ internal class CameraCacheService : ICameraCacheService
 
                 // we don't want to decide if Debug or Info is more appropriate for dev user, so we will allow user to change it
                 Log.Info($"Start removing caches for camera {camera}");
-                foreach (ICachePlugin provider in cachePlugins)
-                {
-                    // Each plugin's removal is started without awaiting and still takes its own
-                    // per-serial lock.
-                    provider.RemoveAsync(camera).FailOnFaulted();
-                }
+                // Every plugin's removal runs at once and is awaited while the lock is held; each
+                // still takes its own per-serial lock.
+                await Task.WhenAll(cachePlugins.Select(provider => provider.RemoveAsync(camera)));
                 // we don't want to decide if Debug or Info is more appropriate for dev user, so we will allow user to change it
                 Log.Info($"Completed removing caches for camera {camera}");
             }
