@@ -116,14 +116,15 @@ namespace CameraCompanion.Configuration.Private.Cameras.Private.Recordings
                 // Align the schedules of the push rule
                 var schedulesIds = ReplaceActiveScheduleIds(pushConfiguration?.ActiveScheduleIds,
                     profileDialogViewModel.EditedSchedules);
-                // The recording group id is copied from the push configuration, not from the
-                // continuous one or the group id computed above.
+                // The condition descriptions, action rule names and recording group id are copied
+                // from the push configuration, not from the continuous one or the group id computed
+                // above.
                 configurations.Add(new CameraRecordConfiguration(device.SerialNumber,
                     pushConfiguration?.RecordingType ?? RecordingType.VideoMotion,
                     streamProfile, storageId.VapixDiskId, pushConfiguration?.IsEnabled ?? false,
                     weeklySchedules, pushConfiguration?.MotionDetectionWindow, schedulesIds.ToList(),
-                    pushConfiguration?.PreBuffer ?? 0, pushConfiguration?.PostBuffer ?? 0, eventDescriptions,
-                    enabledActionRuleNames: cameraRecordConfiguration?.EnabledActionRuleNames,
+                    pushConfiguration?.PreBuffer ?? 0, pushConfiguration?.PostBuffer ?? 0, pushConfiguration?.ConditionDescriptions?.ToList(),
+                    enabledActionRuleNames: pushConfiguration?.EnabledActionRuleNames,
                     recordingGroupId: pushConfiguration?.RecordingGroupId));
             }
 
