@@ -9,6 +9,9 @@ using CameraCompanion.Configuration;
 using CameraCompanion.Configuration.Operations.RemoveCameras;
 using CameraCompanion.Configuration.Private.Cameras.Private.RemoveCameras;
 using CameraCompanion.Devices.CollectionChanges.Private;
+using CameraCompanion.Media.StreamProfiles;
+using CameraCompanion.Media.StreamProfiles.Resolutions;
+using CameraCompanion.Recordings.ActionRules;
 using CameraCompanion.Settings;
 using CameraCompanion.Sites;
 using CameraCompanion.Sites.Access;
@@ -68,6 +71,20 @@ namespace ObbeVia.Tests
             Assert.False(await service.RemoveCameraAsync(cameras.Cameras.Single(), KeepRecordings(cameras), CancellationToken.None));
             Assert.Equal(new[] { OperationOrder.StopRecordings, OperationOrder.RemoveStreamProfiles }, ran.ToArray());
             Assert.Empty(cameras.Cameras);
+        }
+
+        [Fact]
+        public void RemoveCamera_RecordingStoppedForRemoval_KeepsItsPreAndPostBuffer()
+        {
+            var profile = new StreamProfile("ACC_High", "", "Motion recording", 15, new Resolution(1280, 720), "h264", null);
+            var motion = new CameraRecordConfiguration("ACCC8E000011", RecordingType.VideoMotion, profile, "SD_DISK", true, null, null,
+                                                       preBuffer: 3, postBuffer: 5);
+
+            var disabled = CameraCompanion.Configuration.ConfigurationTasks.Private.Convert.ToDisabledConfiguration(motion);
+
+            Assert.False(disabled.IsEnabled);
+            Assert.Equal(3, disabled.PreBuffer);
+            Assert.Equal(5, disabled.PostBuffer);
         }
 
         private class Step : IRemoveCameraOperation
