@@ -13,7 +13,7 @@ namespace Common.Settings
         {
             lock (this.SyncRoot)
             {
-                var element = this.GetGroupElementById(groupId.ToString())?.Descendants(settingName).FirstOrDefault();
+                var element = this.GetGroupElementById(groupId.ToString())?.Elements(settingName).FirstOrDefault();
                 if (element == null)
                 {
                     return defaultValue;
