@@ -47,8 +47,8 @@ namespace NorraRia.Folders.Private
 
 		public Request BuildGetFoldersFromFolderRequest(string id, bool recursive)
 		{
-			// recursive.ToString() gives "True" or "False", which becomes the whole query string,
-			// for example "/folders/abc/folders?False". It is not a name=value pair.
+			// recursive.ToString() gives "True" or "False", the value of the recursive query
+			// parameter, for example "/folders/abc/folders?recursive=False".
 			var url = uriHelper.BuildEncodedUrl(FoldersApiConstants.GetFoldersFromFolderPath, id, recursive.ToString());
 			return new Request(url, string.Empty);
 		}

@@ -15,9 +15,9 @@ namespace NorraRia.Folders.Private
         internal const string GetRootFoldersPath = "/folders/root/folders";
 
         /// <summary>
-        /// {1} fills the whole query string with the recursive flag.
+        /// {1} takes the recursive flag as the value of the recursive query parameter.
         /// </summary>
-        internal const string GetFoldersFromFolderPath = "/folders/{0}/folders?{1}";
+        internal const string GetFoldersFromFolderPath = "/folders/{0}/folders?recursive={1}";
 
         internal const string UpdateFolderPath = "/folders/{0}";
 

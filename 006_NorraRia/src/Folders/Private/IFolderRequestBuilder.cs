@@ -13,7 +13,7 @@ namespace NorraRia.Folders.Private
         Request BuildGetRootFoldersRequest();
 
         /// <summary>
-        /// recursive is sent as "True" or "False" in the query string.
+        /// recursive is sent as "True" or "False" in the recursive query parameter.
         /// </summary>
         Request BuildGetFoldersFromFolderRequest(string id, bool recursive);
 
