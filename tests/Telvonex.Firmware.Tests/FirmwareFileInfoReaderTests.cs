@@ -56,6 +56,20 @@ namespace Telvonex.Firmware.Tests
         }
 
         [Fact]
+        public async Task ZeroPaddedHeaderFieldsGiveCleanIdsAndAnEmptyRelease()
+        {
+            // Fields padded with zero bytes: the ids lose the padding, and a release of only zeros
+            // is empty, so the version is taken from the JFFSID text in the file.
+            var bytes = Header(0x200, 1, 3, new byte[32], Ascii("DUCC", 8, '\0'), Ascii("DUCC.2", 32, '\0'), new byte[32]);
+            bytes = Concat(bytes, Ascii("JFFSID=\"id-DUCC-9.80.1-12\"", 64));
+
+            var info = await reader.GetFirmwareFileInfoAsync(new MemoryStream(bytes), CancellationToken.None);
+
+            Assert.Equal("9.80.1", info.FirmwareVersion);
+            Assert.Equal(new[] { new HardwareId("DUCC"), new HardwareId("DUCC.2") }, info.HardwareIds);
+        }
+
+        [Fact]
         public async Task ReadsOldFormatWithoutHeaderFromJffsidAndTail()
         {
             // No initialized magic: version from JFFSID, ids from the 8 bytes 24 bytes before the end.
@@ -108,10 +122,10 @@ namespace Telvonex.Firmware.Tests
             return Concat(new[] { bytes }.Concat(fields).ToArray());
         }
 
-        private static byte[] Ascii(string text, int length)
+        private static byte[] Ascii(string text, int length, char padding = ' ')
         {
-            // Header fields are padded with blanks, which the reader trims.
-            return Encoding.ASCII.GetBytes(text.PadRight(length));
+            // Header fields are padded with blanks, which the reader trims, or with zero bytes.
+            return Encoding.ASCII.GetBytes(text.PadRight(length, padding));
         }
 
         private static byte[] Concat(params byte[][] parts) => parts.SelectMany(part => part).ToArray();
