@@ -33,6 +33,22 @@ namespace Telvonex.Localization.Components.Tests
         }
 
         [Fact]
+        public void ARowWithoutOriginalTextIsCountedAsFaultyAndTheImportGoesOn()
+        {
+            var folder = TempFolder.Create();
+            File.WriteAllLines(Path.Combine(folder, "resources.utx"), new[]
+            {
+                "Strings.resources-Empty\t\tLeer",
+                "Strings.resources-Save\tSave\tSpeichern",
+            });
+
+            var result = new TranslationFileReader().ImportTranslation(folder);
+
+            Assert.Equal("Speichern", result.TranslatedResources.Single().Value.Translation);
+            Assert.Equal(1, result.ErrorCount);
+        }
+
+        [Fact]
         public void TranslateReturnsNullWhenASourceFileIsMissing()
         {
             var root = TempFolder.Create();
