@@ -134,6 +134,19 @@ namespace ObbeVia.Tests
             Assert.Single(await service.ListStorageDevicesAsync(Recorder, None));
         }
 
+        /// <summary>A share gone from the recorder is not renewed: no password the recorder never set is handed back.</summary>
+        [Fact]
+        public async Task ShareTheRecorderNoLongerHas_IsNotRenewed()
+        {
+            SimulatedDevices.Reset();
+            var service = Service();
+            await service.AddShareAsync(Recorder, new NvrNetworkShareParameters(Camera, 1000, "cam", null, "secret"), None);
+            var existing = await service.TryGetExistingShareAsync(Recorder, Camera);
+            Assert.True(await service.RemoveShareAsync(new ConnectionInfo("127.0.0.19", Modes), Recorder.Credentials, Camera, None));
+
+            Assert.Null(await service.CreateUpdatedNvrNetworkShareAsync(Recorder, existing, None));
+        }
+
         /// <summary>
         /// Issue 47: cameras added to an existing site (the add-cameras path) where the install put their storage: "Porch" on a volume with
         /// a limit on the older recorder ACCC8E000097 (9.40: no disk management by the program's rule), "Door" on the disk of ACCC8E000098.
