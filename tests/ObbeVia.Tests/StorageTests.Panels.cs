@@ -191,5 +191,15 @@ namespace ObbeVia.Tests
             Assert.True(panel.ShowStatusAsLink);
             Assert.Equal(CameraCompanion.Properties.Resources.StorageDialog_StorageSizeTB.Replace("{0}", "2"), panel.StorageSize);
         }
+
+        /// <summary>A share disk known with no share details shows no user.</summary>
+        [Fact]
+        public void NetworkSharePanel_ShareDiskWithoutShareDetails_ShowsNoUser()
+        {
+            var disk = new Disk(Disk.NetworkShareId, "share", 2_000_000_000, 1000, 0, 0, CleanupPolicy.None, DiskStatus.Ok,
+                true, false, false, DiskFileSystem.Ext4, "NetworkShare", default(RequiredFileSystem), true, false);
+
+            Assert.Equal(string.Empty, SharePanel(new StorageConfiguration(disk, false)).UserName);
+        }
     }
 }
