@@ -142,7 +142,7 @@ namespace CloudStandIn
                 case "DELETE folders/*":
                     return DeleteFolder(folder);
                 case "GET folders/*/folders":
-                    var recursive = query.Equals("True", StringComparison.OrdinalIgnoreCase);
+                    var recursive = query.Equals("recursive=True", StringComparison.OrdinalIgnoreCase);
                     return (200, new JArray(folders.Where(f => recursive ? IsBelow(f, folder?.Id) : f.ParentId == folder?.Id).Select(Json)));
                 case "GET folders/*/roles":
                     return (200, new JArray(Lineage(folder).SelectMany(f => f.RoleIds.Select(r => new JObject
