@@ -105,6 +105,32 @@ namespace ObbeVia.Tests
                 restarter.WaitForDeviceRestartAsync(ProductType.PritaRo, new Device(Recorder, new NetworkCredential("root", "wrong")), CancellationToken.None));
         }
 
+        /// <summary>
+        /// A recorder that the network search keeps finding at an address where it gives no contact: the wait for it ends with
+        /// no contact when polling times out, and the rediscovery, which keeps finding it, stops with it.
+        /// </summary>
+        [Fact]
+        public async Task WaitForDevice_RecorderFoundWhereItGivesNoContact_EndsWhenPollingTimesOut()
+        {
+            SimulatedDevices.Reset();
+            var (cache, converter) = Connections();
+            cache.AddOrUpdate(new DeviceConnectionInfo(Recorder, "127.0.0.200", new SecurityModeInfo(80, 443, SecurityModePolicies.Http)));
+            var provider = new ConnectionInfoProvider(cache, new DeviceConnectionInfoConverter(null, null, null));
+            var connectivity = new ConnectivityService(null, null,
+                new NvrAuthenticationClient(new RecordingClient(), new NvrInfoClientWrapper(new InfoClient(), converter, null), converter), cache, provider, null, null);
+            var rediscovery = new RediscoveryService(new FoundAt("127.0.0.200"), cache, connectivity, new ShortDelay(), new ShortTimeout(), null);
+
+            using (var caller = new CancellationTokenSource())
+            {
+                var wait = rediscovery.WaitForDeviceAsync(ProductType.PritaRo, new Device(Recorder, Root), caller.Token);
+                var ended = await Task.WhenAny(wait, Task.Delay(TimeSpan.FromSeconds(10))) == wait;
+                caller.Cancel();
+
+                Assert.True(ended);
+                Assert.Equal(ConnectionStatus.NoContact, await wait);
+            }
+        }
+
         [Fact]
         public async Task FactoryDefault_Recorder_IsSetUpAgainWithTheDefaultAccount()
         {
@@ -179,6 +205,35 @@ namespace ObbeVia.Tests
             public Task WaitAsync(TimeSpan time) => WaitAsync(time, CancellationToken.None);
 
             public Task WaitAsync(TimeSpan time, CancellationToken ct) => Task.Delay(TimeSpan.FromMilliseconds(Math.Min(time.TotalMilliseconds, 20)), ct);
+        }
+
+        /// <summary>The network search: finds every device at one address (after a short search), nothing once cancelled.</summary>
+        private class FoundAt : IDiscoveryService
+        {
+            private readonly string address;
+
+            public FoundAt(string address) => this.address = address;
+
+            public async Task<DiscoveredDevice> TryFindDeviceAsync(string serialNumber, CancellationToken ct, TimeSpan? timeout = null)
+            {
+                await Task.Delay(1);
+                return ct.IsCancellationRequested ? null : new DiscoveredDevice(serialNumber, address, 80, serialNumber, DeviceType.PritaRo);
+            }
+
+            public Task<DiscoveredDevice> TryFindDeviceAsync(string address, TimeSpan? timeout = null) => throw new NotSupportedException();
+            public Task GetCameraDevicesAsync(Action<DiscoveredDevice> deviceFoundAction, CancellationToken ct) => throw new NotSupportedException();
+            public Task GetDevicesAsync(Action<DiscoveredDevice> deviceFoundAction, CancellationToken ct) => throw new NotSupportedException();
+            public Task GetNasDevicesAsync(Action<DiscoveredDevice> progress, CancellationToken ct) => throw new NotSupportedException();
+            public Task GetNvrDevicesAsync(Action<DiscoveredDevice> progress, DiscoveryTypes discoveryTypes, CancellationToken ct) => throw new NotSupportedException();
+        }
+
+        /// <summary>The connectivity timeouts (minutes on real devices) cut to a fraction of a second.</summary>
+        private class ShortTimeout : System.ITimeSource
+        {
+            public TimeZoneInfo LocalTimeZoneInfo => TimeZoneInfo.Local;
+            public DateTime GetLocalTime() => DateTime.Now;
+            public DateTime GetUtcTime() => DateTime.UtcNow;
+            public CancellationTokenSource CreateCtsCanceledAfter(TimeSpan dueTime) => new CancellationTokenSource(TimeSpan.FromMilliseconds(300));
         }
 
         private class Store : ISettingsService
