@@ -147,7 +147,8 @@ namespace CameraCompanion.Devices.DeviceConnection.Private
             Log.Info($"Connectivity check returned {connectivityResult} for {device}@{connectionInfo}.");
             if (connectivityResult == ConnectivityResult.NoContact)
             {
-                // Found but not answering: discover again, passing the original address along.
+                // Found but not answering: wait, then discover again, passing the original address along.
+                await delayService.WaitAsync(timeBetweenHttpConnectionAttempts, ct);
                 return await RediscoverAndCheckConnectivityAsync(productType, device, ct, previousAddress);
             }
 
