@@ -50,19 +50,26 @@ namespace CameraCompanion.Devices.DeviceConnection.Private
         {
             Parameter.RequiresNotNullOrWhiteSpace(serialNumber);
 
-            if (!this.TryGetConnectionStatus(serialNumber, out var oldConnectionStatus))
+            ConnectionStatus oldConnectionStatus;
+            bool updated;
+            lock (this.dictionaryLock)
             {
-                return;
+                if (!this.TryGetConnectionStatus(serialNumber, out oldConnectionStatus))
+                {
+                    return;
+                }
+
+                if (oldConnectionStatus.IsInMaintenanceOrDiscovery())
+                {
+                    return;
+                }
+
+                // The read above and this write are made under one lock, and the event is raised
+                // after it is released.
+                updated = this.UpdateConnectionStatus(serialNumber, oldConnectionStatus, newConnectionStatus);
             }
 
-            if (oldConnectionStatus.IsInMaintenanceOrDiscovery())
-            {
-                return;
-            }
-
-            // The read above and this write take the lock separately, so another thread may change
-            // the status in between.
-            if (this.UpdateConnectionStatus(serialNumber, oldConnectionStatus, newConnectionStatus))
+            if (updated)
             {
                 this.RaiseConnectionStatusChanged(serialNumber, oldConnectionStatus, newConnectionStatus);
             }
