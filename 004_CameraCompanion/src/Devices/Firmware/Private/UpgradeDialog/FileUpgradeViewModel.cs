@@ -91,6 +91,7 @@ namespace CameraCompanion.Devices.Firmware.Private.UpgradeDialog
                 var matchInfo = await firmwareFileMatcher.GetMatchingDevicesAsync(firmwareFilePath);
                 // Buttons are added before the file-error check, so even the FileError result adds
                 // its matching devices.
+                UpgradableDevices.Clear();
                 UpgradableDevices.AddRange(deviceButtonFactory.CreateViewModels(matchInfo.MatchingDevices));
 
                 // FileError is compared by reference; its file info is not read, so its version is
