@@ -95,9 +95,11 @@ namespace CameraCompanion.Devices.TimeSettings.Private.Ntp
 
         private static string GetCustomNtpAddress(NameValueCollection ntpServerResult)
         {
-            // With DHCP on, the server in use is the volatile one; otherwise it is the configured
-            // one.
-            return ntpServerResult[Time.ObtainFromDHCP] == "yes" 
+            // With DHCP on and a usable volatile server, the server in use is the volatile one;
+            // otherwise it is the configured one.
+            return ntpServerResult[Time.ObtainFromDHCP] == "yes" &&
+                   !string.IsNullOrEmpty(ntpServerResult[NTP.VolatileServer]) &&
+                   ntpServerResult[NTP.VolatileServer] != "0.0.0.0"
                 ? ntpServerResult[NTP.VolatileServer] 
                 : ntpServerResult[NTP.Server];
         }
