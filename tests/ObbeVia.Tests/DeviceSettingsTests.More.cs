@@ -80,6 +80,20 @@ namespace ObbeVia.Tests
         }
 
         [Fact]
+        public async Task Ntp_CameraOnDhcpThatGivesNoServer_IsReadBackWithItsStoredCustomServer()
+        {
+            await service.SetNtpServerAsync("10.0.0.7", None);
+            var second = SimulatedDevices.TryFind("127.0.0.12");
+            second.SetParameter("Time.ObtainFromDHCP", "yes");
+            second.SetParameter("Time.NTP.VolatileServer", "0.0.0.0");
+
+            var settings = await service.GetNtpSettingsAsync(None);
+
+            Assert.True(settings.IsAllCamerasUsingSameCustomNtp);
+            Assert.Equal("10.0.0.7", settings.CustomNtpAddress);
+        }
+
+        [Fact]
         public async Task Ntp_CameraBehindRecorderTunnel_IsLeftOutOfTheSummary()
         {
             await cameraNtp.SetNtpServerAsync(First, ntpServer.Value, None);
