@@ -152,6 +152,24 @@ public class MediaTests
     }
 
     [Fact]
+    public void MetadataFrameHoldingTwoMessagesOfOneTopicPassesOnTheLastState()
+    {
+        var recording = new RecordingEventMediator();
+        var receiver = new MetadataReceiver("ACCC8E000001", new MetadataEventParser(), new IMetaDataEventProcessor[] { new RecordingEventProcessor(recording) });
+        var second = Event("tnsaxis:Storage/Recording", "", "recording", "1");
+        var message = second.Substring(second.IndexOf("<wsnt:NotificationMessage>"), second.IndexOf("</tt:Event>") - second.IndexOf("<wsnt:NotificationMessage>"));
+        var frame = Event("tnsaxis:Storage/Recording", "", "recording", "0").Replace("</tt:Event>", message + "</tt:Event>");
+
+        var seen = new List<object>();
+        using (((IRecordingEventNotifier)recording).ContinuousRecordingStateChanged.Subscribe(e => seen.Add(e.RecordingState)))
+        {
+            receiver.Write(new MediaFrame(MajorFormat.Metadata, DateTime.UtcNow, Encoding.UTF8.GetBytes(frame)));
+        }
+
+        Assert.Equal(new object[] { RecordingState.Active }, seen);
+    }
+
+    [Fact]
     public void FrameRateLimitDropsVideoFramesOnly()
     {
         var passed = new List<MajorFormat>();
