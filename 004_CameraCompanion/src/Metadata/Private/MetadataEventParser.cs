@@ -63,9 +63,9 @@ namespace CameraCompanion.Metadata.Private
                 throw new XmlException($"No attribute found with name {MetadataConstants.UtcTimeName}");
             }
 
-            // Parsed with DateTimeStyles.None, so the Kind of the result depends on the text; a
-            // trailing Z yields local time, not UTC.
-            if (!DateTime.TryParse(timeAttribute.Value, CultureInfo.InvariantCulture, DateTimeStyles.None, out var eventTime))
+            // Parsed with DateTimeStyles.AdjustToUniversal, so a trailing Z yields UTC, not local
+            // time.
+            if (!DateTime.TryParse(timeAttribute.Value, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal, out var eventTime))
             {
                 throw new XmlException($"Failed to parse {timeAttribute.Value} as DateTime");
             }
