@@ -25,18 +25,21 @@ namespace CameraCompanion.Recordings.MotionDetection.Private.VmdLite
         }
 
         /// <summary>
-        /// Writes the default only when the camera has no profiles at all, so an existing setup is
-        /// never overwritten.
+        /// Writes the default only when the camera's channel has no profile, so an existing setup is
+        /// never overwritten. The other channels' entries are sent along, since the write replaces
+        /// the whole configuration.
         /// </summary>
         public async Task AddDefaultConfigurationIfMissingAsync(Camera camera, CancellationToken ct)
         {
             Parameter.RequiresNotNull(camera);
             var vmdConfiguration = await vmdLiteClientWrapper.GetConfigurationAsync(camera.Device, ct);
-            if (vmdConfiguration.Profiles.IsEmpty())
+            if (!vmdConfiguration.Profiles.Any(p => p.Camera == GetVideoSourceIndex(camera.VideoSourceIndex)))
             {
                 var defaultConfiguration = VmdLiteConfigurationHelper.BuildDefaultVapixVmdLiteConfiguration(
                     camera.VideoSourceIndex);
-                await vmdLiteClientWrapper.SetConfigurationAsync(camera.Device, defaultConfiguration, ct);
+                await vmdLiteClientWrapper.SetConfigurationAsync(camera.Device, new Axis.Vapix.Vmd.VmdLiteConfiguration(
+                    vmdConfiguration.Cameras.Where(c => c.Id != GetVideoSourceIndex(camera.VideoSourceIndex)).Concat(defaultConfiguration.Cameras).ToList(),
+                    vmdConfiguration.Profiles.Concat(defaultConfiguration.Profiles).ToList()), ct);
             }
         }
 
