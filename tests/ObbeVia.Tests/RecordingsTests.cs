@@ -166,6 +166,22 @@ namespace ObbeVia.Tests
         }
 
         [Fact]
+        public async Task VmdLiteGetsItsDefaultForASecondSourceAndKeepsTheFirstSourcesSettings()
+        {
+            SimulatedDevices.Reset();
+            var wrapper = new VmdLiteClientWrapper(new Axis.Vapix.Vmd.VmdLiteClient(), Converter());
+            var service = new VmdLiteConfigurationService(wrapper);
+            var second = new CameraCompanion.Cameras.Camera(CameraId.NewId(), "Door 2", Serial, Root, 1);
+            var box = new[] { new Point(-0.4, -0.4), new Point(0.4, -0.4), new Point(0.4, 0.4), new Point(-0.4, 0.4) };
+
+            await service.SetConfigurationAsync(Cam, new VmdLiteConfiguration(box, new IEnumerable<Point>[0], 4, 8, 9, true, true), CancellationToken.None);
+            await service.AddDefaultConfigurationIfMissingAsync(second, CancellationToken.None);
+
+            Assert.Equal(new[] { 1, 2 }, (await wrapper.GetConfigurationAsync(Cam.Device, CancellationToken.None)).Profiles.Select(p => p.Camera));
+            Assert.Equal(box, (await service.GetConfigurationAsync(Cam, CancellationToken.None)).DetectionArea);
+        }
+
+        [Fact]
         public async Task OneDaysRecordingsOfACameraAreScheduledOntoTheTimeline()
         {
             SimulatedDevices.Reset();
