@@ -545,14 +545,14 @@ namespace CameraCompanion.Media.StreamProfiles
         }
 
         /// <summary>
-        /// For a view index above zero, the aspect ratio comes from that view's resolution. Index
-        /// 0, or a view whose ratio is Unknown, falls back to the ratio of sensor 0.
+        /// For every non-negative view index, including 0, the aspect ratio comes from that view's
+        /// resolution. A view whose ratio is Unknown falls back to the ratio of sensor 0.
         /// </summary>
         private static AspectRatio ParseAspectRatio(NameValueCollection response, int videoSourceIndex)
         {
             var aspectRatio = AspectRatio.Unknown;
 
-            if (videoSourceIndex > 0)
+            if (videoSourceIndex >= 0)
             {
                 var resolution = Image.I(videoSourceIndex).Appearance.Resolution;
                 aspectRatio = AspectRatioCalculator.ParseResolutionToAspectRatio(response[resolution]);
