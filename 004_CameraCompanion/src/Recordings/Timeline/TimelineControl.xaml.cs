@@ -114,10 +114,11 @@ namespace CameraCompanion.Recordings.Timeline
                     else
                     {
                         // A single tap counts as a timeline click only if it falls more than
-                        // TicksBetweenTouches away from the last multi-touch tap.
+                        // TicksBetweenTouches away from the last multi-touch or accepted tap.
                         if (System.Math.Abs(this.ticksAtLastTouch - e.Timestamp) > TicksBetweenTouches)
                         {
                             this.ScrollBehavior.PerformTimelineClick(e.GetPosition(this.ImageListBox).X);                            
+                            this.ticksAtLastTouch = e.Timestamp;
                             e.Handled = true;
                         }
                     }
