@@ -183,4 +183,20 @@ public partial class LiveViewTests
 
         SimulatedDevices.Reset();
     }
+
+    [Fact]
+    public void CustomActionWhoseFirstConditionHasNoMessageFilterIsStillListed()
+    {
+        var gate = new Camera(CameraId.NewId(), "Gate", Serial, new NetworkCredential("root", "secret"), 0);
+        var rule = new ActionRule("Record gate", true, new RecordToLocalStorageUnlimited("Record gate", "", 0, 0, "SD_DISK"), conditions: new List<EventDescription>
+        {
+            new EventDescription("tns1:Device/tnsaxis:IO/VirtualInput"),
+            new EventDescription("tns1:Device/tnsaxis:IO/VirtualInput", "boolean(//SimpleItem[@Name=\"port\" and @Value=\"5\"])")
+        });
+
+        var service = new CustomActionService(null, null, new VirtualInputMediator(), new CameraChanges(), null);
+        var actions = new CustomActionViewModelBuilder(p => new CustomActionViewModel(p, service, null)).BuildCustomActionViewModels(gate, new[] { rule });
+
+        Assert.Equal("Record gate", Assert.Single(actions).Name);
+    }
 }
