@@ -132,6 +132,26 @@ namespace ObbeVia.Tests
         }
 
         [Fact]
+        public async Task TheBuffersOfARecordingConfigurationReachTheRuleOnTheDevice()
+        {
+            SimulatedDevices.Reset();
+            var ct = CancellationToken.None;
+            var wrapper = new ActionRuleClientWrapper(new Axis.Vapix.ActionRules.ActionRuleClient(), Converter());
+            var provider = new RecordedVideoProviderService(new ConnectSiteService(new SiteName(), new SiteNameHelper(), new ConnectSiteListSettingService(), null, null, null), null, new DeviceCollectionChangeMediator(), null);
+            var names = new RecordActionRuleNameBuilder(With(new CameraContinuousActionName()), With(new CameraMotionActionName()), With(new CameraContinuousActionRuleName()), With(new CameraMotionActionRuleName()), With(new CameraLowQualityActionRuleName()), provider);
+            var parser = new RecordActionRuleParser(names, null);
+            var builder = new RecordActionRuleBuilder(names, new RuleConditionExistService(), null, With(new DefaultMotionDetectionBufferDurations()));
+            var filterer = new ActionRuleFilterer(With(new CameraMotionActionRuleName()), With(new CameraContinuousActionRuleName()), With(new CameraLowQualityActionRuleName()), With(new CameraLedActionRuleName()), names);
+            var rules = new CameraCompanion.Devices.ActionRules.Private.ActionRuleService(wrapper, null, null, null, parser, names, filterer, Converter(), builder, new CameraCompanion.Devices.ActionRules.Private.ActionRuleHelper(null, null));
+            var service = new ScheduledRecordingService(builder, parser, names, rules, null, wrapper, null, null, null, null, provider, Converter(), null);
+
+            await service.UpdateRecordConfigurationAsync(Cam.Device, Cam.Device, null, 0, new ScheduledRecordConfiguration(RecordingType.Continuous, "SD_DISK", true, "Quality", null, 3, 7), false, false, ct);
+            var read = await parser.ParseContinuousActionRuleAsync(Serial, await wrapper.ListActionRulesAsync(Cam.Device, ct), 0, false, false);
+
+            Assert.Equal((3, 7), (read.PreBuffer, read.PostBuffer));
+        }
+
+        [Fact]
         public async Task Vmd4AreasAndFiltersAreWrittenToTheCameraAndReadBack()
         {
             SimulatedDevices.Reset();
