@@ -168,6 +168,18 @@ namespace ObbeVia.Tests
         }
 
         [Fact]
+        public async Task Vmd4GetsItsDefaultWhenAMultiViewCameraIsInstalled()
+        {
+            SimulatedDevices.Reset();
+            var wrapper = new Vmd4ClientWrapper(new Axis.Vapix.Vmd.Vmd4Client(), Converter());
+            var view = new CameraCompanion.SetupWizard.InstallCameras.InstallCamera("Door", Root, 0, false, true, 2, Serial, null, default, "M3106-L Mk II", "10.12.114", null, CameraCompanion.Devices.ProductInfo.ProductType.Camera);
+
+            await new Vmd4ConfigurationService(wrapper, new SingleSource()).UpdateConfigurationAsync(new[] { view });
+
+            Assert.Equal(new[] { 1 }, (await wrapper.GetConfigurationAsync(Cam.Device, CancellationToken.None)).Profiles.Select(p => p.Camera));
+        }
+
+        [Fact]
         public async Task VmdLiteGetsItsDefaultOnceAndKeepsWhatIsSetAfterwards()
         {
             SimulatedDevices.Reset();
