@@ -51,6 +51,36 @@ public partial class LiveViewTests
         Assert.Equal(new[] { true, false }, states);
     }
 
+    [Fact]
+    public async Task StopCancelsATransmissionRestartedBeforeTheStoppedOneHadEnded()
+    {
+        var runner = new HeldRunner();
+        var transmission = new AudioTransmission(new ConnectionInfo("127.0.0.12", new SecurityModeInfo(80, 443, SecurityModePolicies.Http)), new NetworkCredential("root", "pass"), runner);
+
+        var first = transmission.StartAsync();
+        transmission.Stop();
+        var second = transmission.StartAsync();
+        runner.Runs[0].Run.SetResult(true);
+        await first;
+        transmission.Stop();
+
+        Assert.True(runner.Runs[1].Token.IsCancellationRequested);
+        runner.Runs[1].Run.SetResult(true);
+        await second;
+    }
+
+    /// <summary>The streaming library's transmission, ending only when the test lets it.</summary>
+    private class HeldRunner : IAudioTransmitFilterChainRunner
+    {
+        public System.Collections.Generic.List<(TaskCompletionSource<bool> Run, System.Threading.CancellationToken Token)> Runs { get; } = new System.Collections.Generic.List<(TaskCompletionSource<bool>, System.Threading.CancellationToken)>();
+
+        public Task ExecuteAsync(string address, int port, NetworkCredential credentials, System.Threading.CancellationToken ct, Action startedAction = null)
+        {
+            Runs.Add((new TaskCompletionSource<bool>(), ct));
+            return Runs[Runs.Count - 1].Run.Task;
+        }
+    }
+
     /// <summary>The talk button of a live view showing one camera; the computer has a microphone.</summary>
     private static TalkButtonViewModel TalkTo(string serial, string address, string password)
     {
