@@ -45,12 +45,10 @@ namespace CameraCompanion.Devices.DeviceConnection.Private
         {
             Parameter.RequiresNotNullOrWhiteSpace(deviceSerialNumber, nameof(deviceSerialNumber));
 
-            // The variable name says lower case, but the value is upper-cased before hashing and
-            // formatting, so the hash depends on upper-case input.
-            var serialNumberInLowerCaseLetters = deviceSerialNumber.ToUpperInvariant();
-            var hash = hashCalculator.ComputeHash(serialNumberInLowerCaseLetters);
+            var serialNumberInUpperCaseLetters = deviceSerialNumber.ToUpperInvariant();
+            var hash = hashCalculator.ComputeHash(serialNumberInUpperCaseLetters);
             var remoteAccessAddress = string.Format(CultureInfo.InvariantCulture, RemoteAccessAddress,
-                serialNumberInLowerCaseLetters, hash);
+                serialNumberInUpperCaseLetters, hash);
             // Remote cameras are always built for port 80.
             var securityModeInfo = securityModeService.GetRemoteCameraSecurityModeInfo(80u);
             var connectionInfo = new ConnectionInfo(remoteAccessAddress, securityModeInfo);
