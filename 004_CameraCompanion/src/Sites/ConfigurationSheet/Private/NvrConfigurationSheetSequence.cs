@@ -43,8 +43,8 @@ namespace CameraCompanion.Sites.ConfigurationSheet.Private
       // five calls.
       NvrDateAndTime dateTimeInfo = await GetDateAndTimeAsync(nvrInfo, ct);
       Ipv6Info nvrIpv6Info = await GetIpv6InfoAsync(nvrInfo, ct);
-      // Despite its name this reads the IPv4 configuration; null means the query failed.
-      Ipv4Configuration nvrIpv4Configuration = await TryGetIpv6ConfigurationAsync(nvrInfo, ct);
+      // Null means the query failed.
+      Ipv4Configuration nvrIpv4Configuration = await TryGetIpv4ConfigurationAsync(nvrInfo, ct);
       NvrCapabilitiesInfo capabilities = await GetCapabilitiesAsync(nvrInfo, ct);
       var numberOfShares = await GetNumberOfSharesAsync(nvrInfo, ct);
 
@@ -53,7 +53,7 @@ namespace CameraCompanion.Sites.ConfigurationSheet.Private
       return new NvrConfigurationData(nvrInfo, nvrIpv6Info.Ipv6Status, nvrIpv6Info.Ipv6Address, nvrIpv4Configuration, dateTimeInfo, capabilities, numberOfShares);
     }
 
-    private async Task<Ipv4Configuration> TryGetIpv6ConfigurationAsync(AccessibleDeviceNvrInfo nvrInfo, CancellationToken ct)
+    private async Task<Ipv4Configuration> TryGetIpv4ConfigurationAsync(AccessibleDeviceNvrInfo nvrInfo, CancellationToken ct)
     {
       try
       {
