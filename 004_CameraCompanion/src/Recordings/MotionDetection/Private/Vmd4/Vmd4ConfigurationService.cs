@@ -155,16 +155,16 @@ namespace CameraCompanion.Recordings.MotionDetection.Private.Vmd4
 
         private async Task<int> ResolveVideoSourceIndexAsync(Camera camera)
         {
-            var multiplePortOrViewDevice = IsMultiplePortOrViewDevice(await deviceInfoCache.GetDeviceInfoAsync(camera.Device));
-            var videoSourceIndex = GetVideoSourceIndex(camera.VideoSourceIndex, multiplePortOrViewDevice);
+            var multiplePortButNotMultipleView = IsMultiplePortButNotMultipleView(await deviceInfoCache.GetDeviceInfoAsync(camera.Device));
+            var videoSourceIndex = GetVideoSourceIndex(camera.VideoSourceIndex, multiplePortButNotMultipleView);
 
             return videoSourceIndex;
         }
 
         private static int ResolveVideoSourceIndex(InstallCamera camera)
         {
-            var multiplePortOrViewDevice = IsMultiplePortOrViewDevice(camera);
-            var videoSourceIndex = GetVideoSourceIndex(camera.VideoSourceIndex, multiplePortOrViewDevice);
+            var multiplePortButNotMultipleView = IsMultiplePortButNotMultipleView(camera);
+            var videoSourceIndex = GetVideoSourceIndex(camera.VideoSourceIndex, multiplePortButNotMultipleView);
 
             return videoSourceIndex;
         }
@@ -173,22 +173,21 @@ namespace CameraCompanion.Recordings.MotionDetection.Private.Vmd4
         /// Returns a 1-based profile index. Multi-port sources map to source + 1, so source 2 gives
         /// 3. All other devices always use 1.
         /// </summary>
-        private static int GetVideoSourceIndex(uint videoSourceIndex, bool hasMultipleProfiles)
+        private static int GetVideoSourceIndex(uint videoSourceIndex, bool multiplePortButNotMultipleView)
         {
             // The cast to int wraps for uint values above int.MaxValue.
-            return hasMultipleProfiles ? (int)videoSourceIndex + 1 : 1;
+            return multiplePortButNotMultipleView ? (int)videoSourceIndex + 1 : 1;
         }
 
         /// <summary>
-        /// Despite the name, this is true only for multi-port devices that are not multi-view.
-        /// Multi-view devices therefore share index 1.
+        /// Multi-view devices are excluded, so they share index 1.
         /// </summary>
-        private static bool IsMultiplePortOrViewDevice(DeviceInfo deviceInfo)
+        private static bool IsMultiplePortButNotMultipleView(DeviceInfo deviceInfo)
         {
             return deviceInfo.IsMultiplePortDevice && !deviceInfo.IsMultipleViewDevice;
         }
 
-        private static bool IsMultiplePortOrViewDevice(InstallCamera installCamera)
+        private static bool IsMultiplePortButNotMultipleView(InstallCamera installCamera)
         {
             return installCamera.IsMultiplePortDevice && !installCamera.IsMultipleViewDevice;
         }
