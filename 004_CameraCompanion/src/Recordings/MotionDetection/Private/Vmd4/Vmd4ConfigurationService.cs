@@ -156,17 +156,15 @@ namespace CameraCompanion.Recordings.MotionDetection.Private.Vmd4
         private async Task<int> ResolveVideoSourceIndexAsync(Camera camera)
         {
             var multiplePortButNotMultipleView = IsMultiplePortButNotMultipleView(await deviceInfoCache.GetDeviceInfoAsync(camera.Device));
-            var videoSourceIndex = GetVideoSourceIndex(camera.VideoSourceIndex, multiplePortButNotMultipleView);
 
-            return videoSourceIndex;
+            return GetVideoSourceIndex(camera.VideoSourceIndex, multiplePortButNotMultipleView);
         }
 
         private static int ResolveVideoSourceIndex(InstallCamera camera)
         {
             var multiplePortButNotMultipleView = IsMultiplePortButNotMultipleView(camera);
-            var videoSourceIndex = GetVideoSourceIndex(camera.VideoSourceIndex, multiplePortButNotMultipleView);
 
-            return videoSourceIndex;
+            return GetVideoSourceIndex(camera.VideoSourceIndex, multiplePortButNotMultipleView);
         }
 
         /// <summary>
