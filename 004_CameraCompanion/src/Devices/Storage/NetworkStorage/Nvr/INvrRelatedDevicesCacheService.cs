@@ -25,10 +25,9 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr
         Task<bool> HasDeviceShareOnNvrAsync(Device device, string nvrSerialNumber);
 
         /// <summary>
-        /// Despite its name, the parameter holds devices, and the result is the subset with a share
-        /// on the recorder.
+        /// The result is the subset of the devices with a share on the recorder.
         /// </summary>
-        Task<IEnumerable<Device>> FilterDevicesWithShareOnNvrAsync(IEnumerable<Device> cameraSerialNumbers, string nvrSerialNumber);
+        Task<IEnumerable<Device>> FilterDevicesWithShareOnNvrAsync(IEnumerable<Device> devices, string nvrSerialNumber);
 
         Task<bool> IsDirectlyConnectedAsync(string serialNumber, string nvrSerialNumber);
     }
