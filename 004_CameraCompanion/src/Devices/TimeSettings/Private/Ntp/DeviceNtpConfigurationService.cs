@@ -127,11 +127,10 @@ namespace CameraCompanion.Devices.TimeSettings.Private.Ntp
             return results.ToDictionary(kvp => kvp.Key, kvp => kvp.Value.Result);
         }
 
-        private static NtpOperationResult GetNtpOperationResult(Dictionary<Device, bool> failedDevices)
+        private static NtpOperationResult GetNtpOperationResult(Dictionary<Device, bool> results)
         {
-            // Despite the parameter name, the map holds every device; only entries with false are
-            // kept as failures.
-            return new NtpOperationResult(failedDevices.Where(kv => !kv.Value).Select(kvp => kvp.Key));
+            // Only entries with false are kept as failures.
+            return new NtpOperationResult(results.Where(kv => !kv.Value).Select(kvp => kvp.Key));
         }
     }
 }

@@ -66,13 +66,12 @@ namespace CameraCompanion.Devices.TimeSettings.Private.Ntp
         }
 
         /// <summary>
-        /// Despite the parameter name, this receives all devices and keeps those whose task
-        /// returned false, expanded to every camera on each one.
+        /// Keeps the devices whose task returned false, expanded to every camera on each one.
         /// </summary>
-        private NtpOperationResult GetNtpOperationResult(Dictionary<Device, Task<bool>> failedDevices)
+        private NtpOperationResult GetNtpOperationResult(Dictionary<Device, Task<bool>> results)
         {
-            return new NtpOperationResult(failedDevices.Where(kv => !kv.Value.Result)
-                                                       .SelectMany(kv => cameraService.GetCamerasForDevice(kv.Key.SerialNumber)));
+            return new NtpOperationResult(results.Where(kv => !kv.Value.Result)
+                                                 .SelectMany(kv => cameraService.GetCamerasForDevice(kv.Key.SerialNumber)));
         }
 
         private IEnumerable<Device> GetDevices()
