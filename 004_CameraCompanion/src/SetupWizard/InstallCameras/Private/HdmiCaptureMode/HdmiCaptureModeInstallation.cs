@@ -386,11 +386,10 @@ namespace CameraCompanion.SetupWizard.InstallCameras.Private.HdmiCaptureMode
                 ? VideoSourcePanorama
                 : VideoSourceQuadView;
 
-            // Despite the variable name, this holds the panorama source on wall mounts. Duplicate
-            // names make SingleOrDefault throw.
-            var quadVideoSource = videoSources.SingleOrDefault(vs => vs.Name.Equals(videoSourceName));
+            // Duplicate names make SingleOrDefault throw.
+            var videoSource = videoSources.SingleOrDefault(vs => vs.Name.Equals(videoSourceName));
 
-            if (quadVideoSource == null)
+            if (videoSource == null)
             {
                 Log.Warn($"Could not find video source {videoSourceName} on device {device}." +
                     "Existing video sources: " +
@@ -401,7 +400,7 @@ namespace CameraCompanion.SetupWizard.InstallCameras.Private.HdmiCaptureMode
                     CameraInstallStatus.CaptureModeInstallationError, null);
             }
 
-            await videoOutputService.SetVideoSourceAsync(device, quadVideoSource, default);
+            await videoOutputService.SetVideoSourceAsync(device, videoSource, default);
         }
 
         private async Task<EnumParameter> GetImageChannelsAsync(Device device)
