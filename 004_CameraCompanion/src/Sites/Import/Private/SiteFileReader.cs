@@ -147,7 +147,7 @@ namespace CameraCompanion.Sites.Import.Private
             }
 
             string address = devices[version2 ? 1 : 0];
-            string httpPort = devices[version2 ? 2 : 1];
+            string videoSourceIndexText = devices[version2 ? 2 : 1];
             string serialNumber = devices[version2 ? 3 : 2];
             string name = devices[version2 ? 4 : 3];
             string rvpSerialNumber = null;
@@ -173,7 +173,7 @@ namespace CameraCompanion.Sites.Import.Private
             string httpPortString = addressAndPort[1];
 
             // The port inside the address is the HTTP port. The separate column holds the video
-            // source index (what the export writes there), passed on as such despite its variable name.
+            // source index (what the export writes there).
             uint parsedHttpPort;
             if (!uint.TryParse(httpPortString, out parsedHttpPort))
             {
@@ -181,10 +181,10 @@ namespace CameraCompanion.Sites.Import.Private
                 throw new ImportSiteException();
             }
 
-            uint parsedHttpsPort;
-            if (!uint.TryParse(httpPort, out parsedHttpsPort))
+            uint parsedVideoSourceIndex;
+            if (!uint.TryParse(videoSourceIndexText, out parsedVideoSourceIndex))
             {
-                Log.Warn($"Could not parse '{httpPort}' to uint");
+                Log.Warn($"Could not parse '{videoSourceIndexText}' to uint");
                 throw new ImportSiteException();
             }
 
@@ -219,7 +219,7 @@ namespace CameraCompanion.Sites.Import.Private
                 parsedHttpPort,
                 HttpsConfiguration.NotConfigured,
                 serialNumber,
-                parsedHttpsPort,
+                parsedVideoSourceIndex,
                 links);
         }
 
