@@ -126,16 +126,13 @@ namespace CameraCompanion.Recordings.Private
             Parameter.RequiresNotNull(camera);
             Parameter.RequiresNotNullOrWhiteSpace(storageId);
 
-            var camera1 = camera;
-            var deviceCapabilities1 = deviceCapabilities;
-            var storageId1 = storageId;
             var streamProfileName = await this.defaultStreamProfileService.GetDefaultLowProfileNameAsync(camera);
 
             await this.SetRecordConfigurationAsync(
-                camera1,
-                deviceCapabilities1,
+                camera,
+                deviceCapabilities,
                 RecordingType.Continuous,
-                storageId1,
+                storageId,
                 streamProfileName,
                 enableContinuousRecording,
                 ct);
@@ -158,16 +155,13 @@ namespace CameraCompanion.Recordings.Private
             var recordingType = await this.supportedMotionRecordingTypeService.GetSupportedMotionRecordingTypeAsync(
                                     camera.Device,
                                     camera.IsMultiplePortButNotMultipleView);
-            var camera1 = camera;
-            var deviceCapabilities1 = deviceCapabilities;
-            var storageId1 = storageId;
             var streamProfileName = await this.defaultStreamProfileService.GetDefaultHighProfileNameAsync(camera);
 
             await this.SetRecordConfigurationAsync(
-                camera1,
-                deviceCapabilities1,
+                camera,
+                deviceCapabilities,
                 recordingType,
-                storageId1,
+                storageId,
                 streamProfileName,
                 enableMotionRecording,
                 ct,
