@@ -17,10 +17,10 @@ namespace CameraCompanion.Sites.ConfigurationSheet.Private
         /// Power limits in watts that map to a PoE class label; any other value is reported as
         /// "Unknown".
         /// </summary>
-        private const int C1 = 4;
-        private const int C2 = 7;
-        private const int C3 = 15;
-        private const int C4 = 30;
+        private const int Class1PowerLimit = 4;
+        private const int Class2PowerLimit = 7;
+        private const int Class3PowerLimit = 15;
+        private const int Class4PowerLimit = 30;
         private const int HighPoe = 60;
 
         /// <summary>
@@ -63,16 +63,16 @@ namespace CameraCompanion.Sites.ConfigurationSheet.Private
             // "Unknown".
             switch (Math.Floor(classPowerLimit))
             {
-                case C1:
+                case Class1PowerLimit:
                     classString = "Class1";
                     break;
-                case C2:
+                case Class2PowerLimit:
                     classString = "Class2";
                     break;
-                case C3:
+                case Class3PowerLimit:
                     classString = "Class3";
                     break;
-                case C4:
+                case Class4PowerLimit:
                     classString = "Class4";
                     break;
                 case HighPoe:
