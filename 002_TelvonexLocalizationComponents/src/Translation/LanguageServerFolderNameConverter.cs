@@ -23,15 +23,15 @@ namespace Telvonex.Localization.Components.Translation
       private const string SimplifiedChineseFolder = "Chinese_PRC";
 
       private const string BrazilianPortugueseCode = "pt-br";
-      private const string BrazilianPortugueseCode2 = "pt-BR";
+      private const string BrazilianPortugueseMixedCaseCode = "pt-BR";
       private const string BrazilianPortugueseFolder = "Portuguese_Brazil";
 
       private const string UkEnglishCode = "en-gb";
-      private const string UkEnglishCode2 = "en-GB";
+      private const string UkEnglishMixedCaseCode = "en-GB";
       private const string UkEnglishFolder = "English_UK";
 
       private const string PortugueseCode = "pt-pt";
-      private const string PortugueseCode2 = "pt-PT";
+      private const string PortugueseMixedCaseCode = "pt-PT";
       private const string PortugueseFolder = "Portuguese";
 
       private const string FarsiCode = "fa";
@@ -86,14 +86,14 @@ namespace Telvonex.Localization.Components.Translation
             case SimplifiedChineseCode:
                return SimplifiedChineseFolder;
             case BrazilianPortugueseCode:
-            case BrazilianPortugueseCode2:
+            case BrazilianPortugueseMixedCaseCode:
                // BR Portuguese
                return BrazilianPortugueseFolder;
             case UkEnglishCode:
-            case UkEnglishCode2:
+            case UkEnglishMixedCaseCode:
                return UkEnglishFolder;
             case PortugueseCode:
-            case PortugueseCode2:
+            case PortugueseMixedCaseCode:
                return PortugueseFolder;
             case FarsiCode:
                return FarsiFolder;
