@@ -86,10 +86,9 @@ namespace CameraCompanion.Devices.Https.Private
         private async Task<Certificate> TryGetActiveCertificateAsync(VapixDevice vapixDevice, System.Collections.Generic.IEnumerable<Certificate> certificates)
         {
             var deviceCertificateStatus = await _deviceCertificateClient.GetCertificatesStatusAsync(vapixDevice, CancellationToken.None);
-            var certificateStatusList = deviceCertificateStatus;
 
             // SingleOrDefault throws if more than one certificate is reported active.
-            return certificates.SingleOrDefault(cert => certificateStatusList.Contains(status => status.CertificateIdField == cert.CertificateIdField && status.StatusField));
+            return certificates.SingleOrDefault(cert => deviceCertificateStatus.Contains(status => status.CertificateIdField == cert.CertificateIdField && status.StatusField));
         }
 
         private static bool ValidateCertificateAuthorityCertificate(Certificate activeCertificate)
