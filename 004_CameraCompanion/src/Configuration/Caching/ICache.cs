@@ -1,19 +1,14 @@
+using CameraCompanion.Cameras;
+
 namespace CameraCompanion.Configuration.Caching
 {
     /// <summary>
-    /// Per-key cache entry life cycle.
+    /// Per-camera cache contract; every operation is keyed by camera id.
     /// </summary>
-    public interface ICache<in TKey>
+    public interface ICache
     {
-        void RemoveCachedValue(TKey key);
-
-        /// <summary>
-        /// Restores the last good value, or the default if there is none.
-        /// </summary>
-        void SetLastCachedValueOrDefault(TKey key);
-
-        void InitializeCachedValue(TKey key);
-
-        void InvalidateCachedValue(TKey key);
+        void RemoveCachedValue(CameraId cameraId);
+        void SetDefaultCacheValue(CameraId cameraId);
+        void InvalidateCachedValue(CameraId cameraId);
     }
 }
