@@ -1,19 +1,17 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using CameraCompanion.Cameras;
 
 namespace CameraCompanion.Configuration
 {
-    /// <summary>
-    /// Async lock per key; disposing the returned value releases it.
-    /// </summary>
-    internal interface IConfigurationLocker<T>
-    {
-        /// <summary>
-        /// Locks every key in the set in one call.
-        /// </summary>
-        Task<IDisposable> LockAsync(IEnumerable<T> keys);
-
-        Task<IDisposable> LockAsync(T key);
-    }
+	internal interface IConfigurationLocker
+	{
+		/// <summary>
+		/// Dispose the returned handle to release the lock; holding it blocks other configuration
+		/// work on those cameras.
+		/// </summary>
+		Task<IDisposable> LockAsync(IEnumerable<Camera> cameras);
+		Task<IDisposable> LockAsync(Camera camera);
+	}
 }
