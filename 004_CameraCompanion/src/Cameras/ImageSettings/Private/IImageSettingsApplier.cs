@@ -4,13 +4,15 @@ using System.Threading.Tasks;
 namespace CameraCompanion.Cameras.ImageSettings.Private
 {
     /// <summary>
-    /// Applies image settings; the type parameter keeps one applier per group.
+    /// Applies a set of image settings to a camera and lets callers wait until the camera has taken
+    /// them.
     /// </summary>
-    internal interface IImageSettingsApplier<T>
+    internal interface IImageSettingsApplier
     {
         Task ApplyImageSettingsAsync(NameValueCollection imageSettings);
+
         /// <summary>
-        /// Waits until the camera has taken the new settings.
+        /// Awaited after applying, so that later reads see the new settings and not the old ones.
         /// </summary>
         Task WaitForSettingsToBeAppliedAsync();
     }

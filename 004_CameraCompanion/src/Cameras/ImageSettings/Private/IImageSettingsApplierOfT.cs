@@ -4,15 +4,13 @@ using System.Threading.Tasks;
 namespace CameraCompanion.Cameras.ImageSettings.Private
 {
     /// <summary>
-    /// Applies a set of image settings to a camera and lets callers wait until the camera has taken
-    /// them.
+    /// Applies image settings; the type parameter keeps one applier per group.
     /// </summary>
-    internal interface IImageSettingsApplier
+    internal interface IImageSettingsApplier<T>
     {
         Task ApplyImageSettingsAsync(NameValueCollection imageSettings);
-
         /// <summary>
-        /// Awaited after applying, so that later reads see the new settings and not the old ones.
+        /// Waits until the camera has taken the new settings.
         /// </summary>
         Task WaitForSettingsToBeAppliedAsync();
     }
