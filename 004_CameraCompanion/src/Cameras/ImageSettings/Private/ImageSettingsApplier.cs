@@ -1,77 +1,68 @@
-using Axis.Core.DependencyInjection;
-using Axis.Core.Logging;
-using CameraCompanion.Common.Delay;
-using CameraCompanion.Configuration;
-using Common.Extensions;
-using Axis.Vapix;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
 using System.Threading.Tasks;
-using static Axis.Core.Contracts.Parameter;
+using Axis.Core.Contracts;
+using Axis.Core.DependencyInjection;
+using Axis.Core.Logging;
+using Axis.Vapix;
+using CameraCompanion.Common.Delay;
+using CameraCompanion.Configuration;
+using CameraCompanion.Devices.Parameters;
 
 namespace CameraCompanion.Cameras.ImageSettings.Private
 {
+    /// <summary>
+    /// A single instance, so all callers share one pending settings buffer and one apply loop.
+    /// </summary>
     [SingleInstance]
-    internal class ImageSettingsApplier<T> : IImageSettingsApplier<T> where T : IImageSettingsPersister
+    internal class ImageSettingsApplier : IImageSettingsApplier
     {
-        /// <summary>
-        /// After each send the loop waits this long, so rapid slider changes are sent at most about
-        /// twice a second.
-        /// </summary>
         private static readonly TimeSpan ThrottlingTime = TimeSpan.FromMilliseconds(500);
-
-        private static readonly TimeSpan RequestTimout = TimeSpan.FromSeconds(10);
+        private static readonly TimeSpan RequestTimout = TimeSpan.FromSeconds(5);
 
         private readonly object collectionLock = new object();
-
         /// <summary>
-        /// Keyed by parameter name, so a newer value for the same parameter overwrites an unsent
-        /// older one before it goes out.
+        /// Pending settings keyed by parameter name; a later value for the same key replaces an
+        /// earlier unsent one.
         /// </summary>
         private readonly IDictionary<string, string> imageSettings = new Dictionary<string, string>();
-
         private readonly ICameraSelectionService cameraSelectionService;
-
-        private readonly IImageSettingsPersister imageSettingsPersister;
-
+        private readonly IDeviceParamClient deviceParamClient;
         private readonly ICameraService cameraService;
-
         private readonly ITimeSource timeSource;
-
         private readonly IDelayService delayService;
-
         private readonly object applyLock = new object();
-
         private Task applyTask = Task.CompletedTask;
 
-        public ImageSettingsApplier(ICameraSelectionService cameraSelectionService,
-            T imageSettingsPersister,
+        public ImageSettingsApplier(
+            ICameraSelectionService cameraSelectionService,
+            IDeviceParamClient deviceParamClient,
             ICameraService cameraService,
             ITimeSource timeSource,
             IDelayService delayService)
         {
             this.cameraSelectionService = cameraSelectionService;
-            this.imageSettingsPersister = imageSettingsPersister;
+            this.deviceParamClient = deviceParamClient;
             this.cameraService = cameraService;
             this.timeSource = timeSource;
             this.delayService = delayService;
         }
 
         /// <summary>
-        /// Callers share one running apply task, so the returned task may also cover settings
-        /// queued by others and can fault with their errors.
+        /// Settings are merged into the buffer, and the returned task is the running apply loop,
+        /// which may also send settings from other calls.
         /// </summary>
         public Task ApplyImageSettingsAsync(NameValueCollection newImageSettings)
         {
-            RequiresNotNull(newImageSettings);
-
-            lock (collectionLock)
+            Parameter.RequiresNotNull(newImageSettings, nameof(newImageSettings));
+            
+            lock (this.collectionLock)
             {
                 foreach (string key in newImageSettings)
                 {
-                    imageSettings[key] = newImageSettings[key];
+                    this.imageSettings[key] = newImageSettings[key];
                 }
             }
 
@@ -82,94 +73,96 @@ namespace CameraCompanion.Cameras.ImageSettings.Private
         {
             try
             {
-                await applyTask;
+                // Faults other than VapixException still propagate to the waiter.
+                await this.applyTask;
             }
-            catch (VapixException vapixException)
+            catch (VapixException exception)
             {
-                Log.Debug($"Failed when applying image settings. {vapixException}");
+                // exception will be handled elsewhere, just wait until all parameters have been sent.
+                Log.Debug("Failed when applying image settings. {0}", exception);
             }
         }
 
         /// <summary>
-        /// The lock makes checking and replacing the task atomic, so at most one apply loop runs at
-        /// a time.
+        /// Only one apply loop runs at a time; while it runs, new settings join its buffer and
+        /// callers get the same task.
         /// </summary>
         private Task SignalNewSettingsAvailableAsync()
         {
-            lock (applyLock)
+            lock (this.applyLock)
             {
-                if (!applyTask.IsCompleted)
+                // A loop that has just left its while check but not yet completed can miss
+                // settings added in between; they are sent by the next call.
+                if (!this.applyTask.IsCompleted)
                 {
-                    return applyTask;
+                    return this.applyTask;
                 }
 
-                applyTask = ApplyUntilNoMoreSettingsAsync();
-                return applyTask;
+                this.applyTask = ApplyUntilNoMoreSettingsAsync();
+                return this.applyTask;
             }
         }
 
         /// <summary>
-        /// Keeps sending until the queue stays empty, picking up settings added while a send or
-        /// wait was in progress.
+        /// Sends a batch, then waits 500 ms before checking again, so bursts of changes collapse
+        /// into at most one request per half second.
         /// </summary>
         private async Task ApplyUntilNoMoreSettingsAsync()
         {
             while (AnyImageSettings())
             {
                 await ApplyImageSettingsAsync();
-                await delayService.WaitAsync(ThrottlingTime);
+                await this.delayService.WaitAsync(ThrottlingTime);
             }
         }
 
         private bool AnyImageSettings()
         {
-            lock (collectionLock)
+            lock (this.collectionLock)
             {
-                return imageSettings.Any();
-            }
-        }
-
-        private async Task ApplyImageSettingsAsync()
-        {
-            var cameraId = cameraSelectionService.SelectedCamera;
-            // With no selected or known camera the queue is left as is and the loop sees settings
-            // still pending, so it retries after each throttle delay.
-            if (cameraId == CameraId.None || !cameraService.TryGetCamera(cameraId, out var camera))
-            {
-                return;
-            }
-
-            var currentSettings = GetParametersAndClear();
-            var cts = timeSource.CreateCtsCanceledAfter(RequestTimout);
-            string parameterList = string.Join(", ", currentSettings.AllKeys.ToList());
-            try
-            {
-                Log.Info($"ControlEvent - Change image settings {parameterList}.");
-                await imageSettingsPersister.SetParametersAsync(camera, currentSettings, cts.Token);
-            }
-            catch (OperationCanceledException)
-            {
-                // A timeout surfaces as NoContactException naming the camera and the parameters
-                // that were sent.
-                throw new NoContactException(FormattableString.Invariant($"Request to set image settings parameters on {camera} timed out {parameterList}"));
-            }
-            finally
-            {
-                cts.Dispose();
+                return this.imageSettings.Any();
             }
         }
 
         /// <summary>
-        /// Taking and clearing under one lock means a setting added concurrently lands either in
-        /// this batch or the next, never lost.
+        /// The camera is taken from the current selection at send time, not when the settings were
+        /// queued.
+        /// </summary>
+        private async Task ApplyImageSettingsAsync()
+        {
+            var camera = this.cameraService.GetCamera(this.cameraSelectionService.GetSelectedCamera());
+            // The buffer is emptied before sending, so a failed request drops those settings and
+            // they are not retried.
+            var newImageSettings = GetParametersAndClear();
+            var tsc = this.timeSource.CreateCtsCanceledAfter(RequestTimout);
+            string parameterList = string.Join(", ", newImageSettings.AllKeys.ToList());
+
+            try
+            {
+                Log.Info($"ControlEvent - Change image settings {parameterList}.");
+                await this.deviceParamClient.SetParametersAsync(camera.Device, newImageSettings, tsc.Token);
+            }
+            catch (OperationCanceledException)
+            {
+                throw new NoContactException(FormattableString.Invariant($"Request to set image settings parameters on {camera} timed out {parameterList}"));
+            }
+            finally
+            {
+                tsc.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// Copying and clearing under one lock keeps settings added concurrently from being lost
+        /// between the two steps.
         /// </summary>
         private NameValueCollection GetParametersAndClear()
         {
-            lock (collectionLock)
+            lock (this.collectionLock)
             {
-                var res = imageSettings.ToNameValueCollection();
-                imageSettings.Clear();
-                return res;
+                var settings = this.imageSettings.ToNameValueCollection();
+                this.imageSettings.Clear();
+                return settings;
             }
         }
     }
