@@ -96,7 +96,7 @@ using StreamProfileClient = Axis.Vapix.StreamProfiles.StreamProfileClient;
 namespace ObbeVia.Tests
 {
     /// <summary>
-    /// Configuration jobs (issue 22) on a site holding the simulated camera 127.0.0.11 and the simulated recorder:
+    /// Configuration jobs on a site holding the simulated camera 127.0.0.11 and the simulated recorder:
     /// the add-share wizard's log-in, the recorder as the camera's storage, the cache refresh of the disks and the
     /// firmware dialog's recorder upgrade. The dialogs' views need WPF, so each job goes through what they call.
     /// </summary>

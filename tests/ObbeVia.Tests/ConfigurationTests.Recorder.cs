@@ -23,7 +23,7 @@ using Xunit;
 
 namespace ObbeVia.Tests
 {
-    /// <summary>Recorder jobs (issue 11) through the program's recorder client wrappers on the simulated recorder.</summary>
+    /// <summary>Recorder jobs through the program's recorder client wrappers on the simulated recorder.</summary>
     public class RecorderConfigurationTests
     {
         private const string Serial = "ACCC8E000099";

@@ -28,7 +28,7 @@ using Xunit;
 
 namespace ObbeVia.Tests
 {
-    /// <summary>Storage jobs of the configuration page (issue 11): removing a camera from its one-click NAS.</summary>
+    /// <summary>Storage jobs of the configuration page: removing a camera from its one-click NAS.</summary>
     public class ConfigurationStorageTests
     {
         private const string Serial = "ACCC8E000011";

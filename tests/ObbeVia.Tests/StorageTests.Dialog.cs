@@ -19,7 +19,7 @@ using Xunit;
 
 namespace ObbeVia.Tests
 {
-    /// <summary>Storage dialog (issue 11): the SD card panel, where cameras are moved between cards.</summary>
+    /// <summary>Storage dialog: the SD card panel, where cameras are moved between cards.</summary>
     public class StorageDialogTests
     {
         private class Store : ISettingsService

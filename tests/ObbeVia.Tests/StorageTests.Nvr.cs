@@ -148,7 +148,7 @@ namespace ObbeVia.Tests
         }
 
         /// <summary>
-        /// Issue 47: cameras added to an existing site (the add-cameras path) where the install put their storage: "Porch" on a volume with
+        /// Cameras added to an existing site (the add-cameras path) where the install put their storage: "Porch" on a volume with
         /// a limit on the older recorder ACCC8E000097 (9.40: no disk management by the program's rule), "Door" on the disk of ACCC8E000098.
         /// The storage resolver, nothing having asked for the recorders' attributes before it, reads each where it is, with no error.
         /// </summary>

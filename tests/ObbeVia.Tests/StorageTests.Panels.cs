@@ -58,7 +58,7 @@ using RecorderInfoWrapper = CameraCompanion.Wrappers.Vapix.Nvr.Info.Private.NvrI
 
 namespace ObbeVia.Tests
 {
-    /// <summary>Storage dialog (issue 11): the network share and recorder panels and the add-recorder / add-share dialog.</summary>
+    /// <summary>Storage dialog: the network share and recorder panels and the add-recorder / add-share dialog.</summary>
     public class StoragePanelsTests
     {
         private const string RecorderSerial = "ACCC8E000099";

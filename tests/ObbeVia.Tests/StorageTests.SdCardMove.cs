@@ -130,8 +130,8 @@ using RecorderInfoWrapper = CameraCompanion.Wrappers.Vapix.Nvr.Info.Private.NvrI
 namespace ObbeVia.Tests
 {
     /// <summary>
-    /// Storage dialog (issue 39): a camera the wizard put on recorder ACCC8E000098 is moved to its SD card through the SD card
-    /// panel, as its OK button runs it; the card the seed gives it is not EXT4. The program starts again between the two (issue 46).
+    /// Storage dialog: a camera the wizard put on recorder ACCC8E000098 is moved to its SD card through the SD card
+    /// panel, as its OK button runs it; the card the seed gives it is not EXT4. The program starts again between the two.
     /// </summary>
     public class StorageSdCardMoveTests
     {

@@ -32,7 +32,7 @@ using Resources = CameraCompanion.Properties.Resources;
 
 namespace ObbeVia.Tests
 {
-    /// <summary>The add-network-share wizard pages (issue 11) over the share lister, on the simulated recorder as storage device.</summary>
+    /// <summary>The add-network-share wizard pages over the share lister, on the simulated recorder as storage device.</summary>
     public class ShareWizardTests
     {
         private const string Camera = "ACCC8E000011";

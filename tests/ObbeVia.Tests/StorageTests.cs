@@ -26,7 +26,7 @@ using Xunit;
 
 namespace ObbeVia.Tests
 {
-    /// <summary>Storage (issue 11): which storage a camera records to, and how it is shown.</summary>
+    /// <summary>Storage: which storage a camera records to, and how it is shown.</summary>
     public class StorageTests
     {
         private class Store : ISettingsService
