@@ -5,8 +5,8 @@ using Newtonsoft.Json;
 namespace NorraRia.Communication.CommunicationAgents
 {
     /// <summary>
-    /// Built through its constructor; Newtonsoft matches parameters by the JSON field names, not
-    /// the C# property names.
+    /// Built through its constructor; Newtonsoft matches parameters by the C# property names (any
+    /// case), not the JSON field names.
     /// </summary>
     [JsonObject]
     public class AgentDto
@@ -54,7 +54,7 @@ namespace NorraRia.Communication.CommunicationAgents
         public DeviceDiscoveryStatusDto DeviceDiscoveryStatus { get; }
 
         /// <summary>
-        /// Read from JSON field "folder", yet the constructor parameter is folderId; required, so a
+        /// Read from JSON field "folder" through the constructor parameter folderId; required, so a
         /// missing folder throws.
         /// </summary>
         [JsonProperty(PropertyName = "folder", Required = Required.Always)]

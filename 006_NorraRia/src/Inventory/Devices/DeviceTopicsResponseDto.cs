@@ -7,8 +7,8 @@ namespace NorraRia.Inventory.Devices
 	public class DeviceTopicsResponseDto
 	{
 		/// <summary>
-		/// The JSON "device" and "id" names are mapped to DeviceId and TopicId below, so those
-		/// names must match the constructor parameter names.
+		/// The JSON "device" and "id" names are mapped to DeviceId and TopicId below; the constructor
+		/// parameters match those property names.
 		/// </summary>
 		public DeviceTopicsResponseDto(ReferenceDto deviceId, string topicId, string topic)
 		{
