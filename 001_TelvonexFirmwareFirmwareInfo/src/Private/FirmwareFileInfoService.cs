@@ -54,14 +54,14 @@ namespace Telvonex.Firmware.FirmwareInfo.Private
 
             // The 8-byte id field starts 24 bytes before the end, so a shorter stream cannot hold
             // it. The last 16 bytes are not read.
-            if (sourceStream.Length < 24)
+            if (sourceStream.Length < FirmwareTailLength)
             {
                 throw new UnrecognizedFormatException("Not enough content to locate identifier.");
             }
 
-            sourceStream.Position = sourceStream.Length - 24;
-            byte[] bytes = new byte[8];
-            sourceStream.Read(bytes, 0, 8);
+            sourceStream.Position = sourceStream.Length - FirmwareTailLength;
+            byte[] bytes = new byte[HardwareIdLength];
+            sourceStream.Read(bytes, 0, HardwareIdLength);
 
             // Ids are separated by ':' and NUL padding and blanks are removed, e.g. "AB:CD\0\0\0"
             // gives AB and CD.
