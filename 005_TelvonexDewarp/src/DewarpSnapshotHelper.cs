@@ -33,7 +33,7 @@ namespace Telvonex.Dewarp
             // Pbgra32 matches the 4-bytes-per-pixel layout the software path produces.
             var dewarpedSnapshot = new WriteableBitmap(bitmap.PixelWidth, bitmap.PixelHeight, 96, 96, PixelFormats.Pbgra32, null);
             // The stride is 4 bytes per pixel across one full row.
-            dewarpedSnapshot.WritePixels(new System.Windows.Int32Rect(0, 0, bitmap.PixelWidth, bitmap.PixelHeight), dewarpedFrame, 4 * bitmap.PixelWidth, 0);
+            dewarpedSnapshot.WritePixels(new System.Windows.Int32Rect(0, 0, bitmap.PixelWidth, bitmap.PixelHeight), dewarpedFrame, BytesPerPixel * bitmap.PixelWidth, 0);
             // Freezing makes the bitmap usable from threads other than the one that created it.
             dewarpedSnapshot.Freeze();
 
@@ -51,9 +51,9 @@ namespace Telvonex.Dewarp
                 imageSource = new FormatConvertedBitmap(imageSource, PixelFormats.Bgra32, null, 0);
             }
 
-            var pixels = new byte[imageSource.PixelWidth * imageSource.PixelHeight * 4];
+            var pixels = new byte[imageSource.PixelWidth * imageSource.PixelHeight * BytesPerPixel];
 
-            imageSource.CopyPixels(pixels, 4 * imageSource.PixelWidth, 0);
+            imageSource.CopyPixels(pixels, BytesPerPixel * imageSource.PixelWidth, 0);
 
             return pixels;
         }
