@@ -36,7 +36,7 @@ namespace CameraCompanion.Devices.DeviceConnection.Private
     {
       Parameter.RequiresNotNull(camera, nameof(camera));
 
-      if (!string.IsNullOrWhiteSpace(address) && port.HasValue && port.Value != (uint)0)
+      if (!string.IsNullOrWhiteSpace(address) && port.HasValue && port.Value != 0)
       {
         // The parsed external device is only attached when parsing succeeds; otherwise the
         // connection carries no external device.

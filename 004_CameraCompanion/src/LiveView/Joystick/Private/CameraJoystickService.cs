@@ -172,7 +172,7 @@ namespace CameraCompanion.LiveView.Joystick.Private
         {
             // Integer division truncates toward zero, so raw values from -9 to 9 all become a
             // speed of 0.
-            return (int)joystickMovement / JoystickMovementDivider;
+            return joystickMovement / JoystickMovementDivider;
         }
     }
 }

@@ -47,7 +47,7 @@ namespace CameraCompanion.Sites.InternetSites.Models
 			ManualAddress = manualAddress;
 
 			// A manual port of 0 means unset and falls back to 80.
-			ManualPort = manualPort == 0 ? (uint)80 : manualPort;
+			ManualPort = manualPort == 0 ? 80 : manualPort;
 		}
 
 		#endregion

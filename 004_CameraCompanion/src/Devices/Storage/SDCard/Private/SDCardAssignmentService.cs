@@ -115,7 +115,7 @@ namespace CameraCompanion.Devices.Storage.SDCard.Private
             // we might need the assigned sd cards to store the schedules for more cameras than we would initially have planned.
             if (sdCardCount < sdCards.Count())
             {
-                var ratio = (float)sdCardCount / (float)sdCards.Count();
+                var ratio = (float)sdCardCount / sdCards.Count();
                 maximumAllowedCameras = (int)Math.Ceiling(sourceCount * ratio);
             }
 

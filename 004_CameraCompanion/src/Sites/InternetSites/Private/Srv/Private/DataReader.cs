@@ -33,7 +33,7 @@ namespace CameraCompanion.Sites.InternetSites.Private.Srv.Private
 
         public uint ReadUInt32()
         {
-            return (uint)ReadUInt16() << 16 | (uint)ReadUInt16();
+            return (uint)ReadUInt16() << 16 | ReadUInt16();
         }
 
         public byte[] ReadBytes(int length)
