@@ -404,7 +404,7 @@ namespace CameraCompanion.Settings
 	/// </summary>
 	internal class PreferredLanguage : ApplicationSetting<string>, IPreferredLanguageSetting
 	{
-		public PreferredLanguage() : base ((string)null)
+		public PreferredLanguage() : base (null)
 		{
 		}
 	}

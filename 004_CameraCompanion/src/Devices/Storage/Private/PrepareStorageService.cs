@@ -89,7 +89,7 @@ namespace CameraCompanion.Devices.Storage.Private
                     await networkShareService.RemoveNetworkShareAsync(device, share.ShareId, ct);
                 }
 
-                return (Disk)null;
+                return null;
             });
 
         public Task<Disk> AddAndMountNewNetworkShareAsync(Device device, NetworkShareInfo networkShareInfo, CancellationToken ct, int? maxCleanUpAge = null)
@@ -125,7 +125,7 @@ namespace CameraCompanion.Devices.Storage.Private
                     await networkShareService.UnbindNetworkShareAsync(device, share.ShareId, ct);
                 }
 
-                return (Disk)null;
+                return null;
             });
 
         private async Task MountAndSetCleanupAsync(Device device, Disk disk, int? maxCleanUpAge, CancellationToken ct)

@@ -17,7 +17,6 @@ using CameraCompanion.Devices.Storage;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Events;
 using CameraCompanion.Media.StreamProfiles;
 using CameraCompanion.Recordings;
-using CameraCompanion.Recordings.MotionDetection.Vmd1;
 using CameraCompanion.Recordings.RecordedVideoProvider;
 using CameraCompanion.Recordings.Schedules;
 using CameraCompanion.SecurityMode;
@@ -449,7 +448,7 @@ namespace CameraCompanion.SetupWizard.InstallCameras.Private
                     vapixCamera,
                     deviceCapabilities, 
                     recordConfig, 
-                    (MotionDetectionWindow) null, 
+                    null, 
                     true, 
                     ct);
             }
