@@ -165,8 +165,7 @@ namespace CameraCompanion.Cameras.AddCameras
                 return;
             }
 
-            // Every item must implement IFilterable, or this cast throws.
-            string objectsToBeEvaluated = ObjectsToString(((IFilterable)itemViewModel).GetFilterableObjects());
+            string objectsToBeEvaluated = ObjectsToString(itemViewModel.GetFilterableObjects());
 
             itemViewModel.FilterVisibility = ContainsSubstring(objectsToBeEvaluated, filterText) ? Visibility.Visible : Visibility.Collapsed;
         }

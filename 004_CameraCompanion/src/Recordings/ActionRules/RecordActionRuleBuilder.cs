@@ -157,7 +157,7 @@ namespace CameraCompanion.Recordings.ActionRules
                     streamProfileQuality,
                     recordingGroupId.RecordingMode);
 
-                newAction = new RecordWithRecordingGroup(newActionName, (RecordingGroupId)parsedRecordingGroupId);
+                newAction = new RecordWithRecordingGroup(newActionName, parsedRecordingGroupId);
             }
 
             if (newAction == null)

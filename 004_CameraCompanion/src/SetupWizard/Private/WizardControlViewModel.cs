@@ -65,7 +65,7 @@ namespace CameraCompanion.SetupWizard.Private
             this.SetPages(wizardPages);
         }
 
-        public HelpId HelpId => ((IHelpSource)this.CurrentWizardPage).HelpId;
+        public HelpId HelpId => this.CurrentWizardPage.HelpId;
 
         public string NextButtonText
         {

@@ -305,7 +305,7 @@ namespace CameraCompanion.Media.StreamProfiles.Private
             var defaultProfile = await defaultStreamProfileService.GetDefaultHighStreamProfileAsync(camera);
 
             // Device supported resolutions
-            var deviceResolutions = await resolutionsService.GetResolutionsAsync((VapixVideoSource)camera, ct);
+            var deviceResolutions = await resolutionsService.GetResolutionsAsync(camera, ct);
 
             var highResolutions = ResolutionFilter
                 .FilterResolutionsByQuality(deviceResolutions, StreamProfileQuality.High)
@@ -370,7 +370,7 @@ namespace CameraCompanion.Media.StreamProfiles.Private
         {
             var defaultProfile = await defaultStreamProfileService.GetDefaultLowStreamProfileAsync(camera);
 
-            var deviceResolutions = await resolutionsService.GetResolutionsAsync((VapixVideoSource)camera, ct);
+            var deviceResolutions = await resolutionsService.GetResolutionsAsync(camera, ct);
             // The unfiltered list is replaced, and unlike High there is no fallback. If a device
             // has only high resolutions, this throws.
             deviceResolutions = ResolutionFilter.FilterResolutionsByQuality(deviceResolutions,

@@ -51,7 +51,7 @@ namespace CameraCompanion.Sites.ConfigurationSheet.Private.CameraSheet
                 // Smaller counts are formatted with the invariant culture.
                 keepForText = days >= 7000
                     ? Properties.Resources.ConfigSheet_MaxDays
-                    : string.Format((IFormatProvider) System.Globalization.CultureInfo.InvariantCulture,
+                    : string.Format(System.Globalization.CultureInfo.InvariantCulture,
                         Properties.Resources.OldestRecordingHelper_Days, days);
             }
 

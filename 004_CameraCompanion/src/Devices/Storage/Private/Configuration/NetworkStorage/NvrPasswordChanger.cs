@@ -54,7 +54,7 @@ namespace CameraCompanion.Devices.Storage.Private.Configuration.NetworkStorage
 
             // The old password is used to authenticate, because the devices still hold it until
             // they are updated.
-            var credential = new System.Net.NetworkCredential(((IReadSetting<string>)nvrAdminUserSetting).Value, oldPassword);
+            var credential = new System.Net.NetworkCredential(nvrAdminUserSetting.Value, oldPassword);
 
             var tasks = new List<Task>();
             foreach (var serialNumber in nvrSerialNumbers)
