@@ -154,7 +154,7 @@ namespace Common.Telemetry
                 data.Add(key, Unavailable);
                 return this;
             }
-            data.Add(key, ((IFormattable)value).ToInvariantString());
+            data.Add(key, value.ToInvariantString());
             return this;
         }
 
