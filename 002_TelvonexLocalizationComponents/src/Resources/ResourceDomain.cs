@@ -3,7 +3,6 @@ namespace Telvonex.Localization.Components.Resources
    using System;
    using System.IO;
    using System.Reflection;
-   using System.Security.Policy;
    using Axis.Core.Contracts;
    using Axis.Core.Logging;
 
@@ -30,7 +29,7 @@ namespace Telvonex.Localization.Components.Resources
          // ApplicationBase is the source file's folder, so its dependencies resolve from beside it
          // inside the new domain.
          var setup = new AppDomainSetup { ApplicationBase = Path.GetDirectoryName(sourceFile), ApplicationName = fileName + @"ResourceApplication" };
-         Domain = AppDomain.CreateDomain(fileName + @"ResourceDomain", (Evidence)null, setup);
+         Domain = AppDomain.CreateDomain(fileName + @"ResourceDomain", null, setup);
       }
 
       /// <summary>
