@@ -1,5 +1,5 @@
 using System.Globalization;
-using System.Text;
+using Newtonsoft.Json;
 using NorraRia.Common;
 using NorraRia.Internal;
 
@@ -49,37 +49,10 @@ namespace NorraRia.Inventory.Users.Private
         {
             var uri = uriHelper.BuildEncodedUrl("/folders/{0}/invites", folderId);
 
-            // Built like the grant body, but the address is JSON-escaped before insertion.
-            var body = string.Format(CultureInfo.InvariantCulture, "{{\"email\": \"{0}\"}}", EscapeJson(email));
+            // Built like the grant body, but the address is written as a JSON string, escaped.
+            var body = string.Format(CultureInfo.InvariantCulture, "{{\"email\": {0}}}", JsonConvert.ToString(email));
 
             return new Request(uri, body);
-        }
-
-        private static string EscapeJson(string value)
-        {
-            if (value == null)
-            {
-                return value;
-            }
-
-            var sb = new StringBuilder(value.Length);
-            foreach (var c in value)
-            {
-                if (c == '"' || c == '\\')
-                {
-                    sb.Append('\\').Append(c);
-                }
-                else if (c < ' ')
-                {
-                    sb.Append("\\u").Append(((int)c).ToString("x4", CultureInfo.InvariantCulture));
-                }
-                else
-                {
-                    sb.Append(c);
-                }
-            }
-
-            return sb.ToString();
         }
 
         public Request CurrentUsersRequest()
