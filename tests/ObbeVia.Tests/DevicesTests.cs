@@ -9,6 +9,7 @@ using Axis.Vapix.Maintenance;
 using Axis.Vapix.Ntp;
 using Axis.Vapix.Param;
 using Axis.Vapix.Simulation;
+using Axis.Vapix.Users;
 using CameraCompanion.Cameras;
 using CameraCompanion.Cameras.Private;
 using CameraCompanion.Cameras.Rotation.Private;
@@ -27,6 +28,7 @@ using Common.Settings;
 using CameraCompanion.Sites.Private;
 using CameraCompanion.Wrappers.Vapix.DateAndTime.Private;
 using CameraCompanion.Wrappers.Vapix.Param;
+using CameraCompanion.Wrappers.Vapix.Users.Private;
 using Xunit;
 
 namespace ObbeVia.Tests
@@ -200,6 +202,19 @@ namespace ObbeVia.Tests
             Assert.Equal("180", simulated.GetParameter("Image.I0.Appearance.Rotation"));
             await rotation.RotateAsync(camera, RotationDirection.Clockwise);
             Assert.Equal("0", simulated.GetParameter("Image.I0.Appearance.Rotation"));
+            SimulatedDevices.Reset();
+        }
+
+        [Fact]
+        public async Task RootAccount_OnACameraWithoutAccounts_IsCreatedWithTheGivenPassword()
+        {
+            SimulatedDevices.Reset();
+            var simulated = SimulatedDevices.TryFindBySerialNumber(Serial);
+            simulated.Users.Clear();
+
+            await new UsersClientWrapper(new UsersClient(), Converter()).AddDefaultRootUserAsync(Address, HttpAndHttps, new NetworkCredential("root", "chosen"), CancellationToken.None);
+
+            Assert.Equal("root:chosen", string.Join(",", simulated.Users.Select(u => $"{u.Name}:{u.Password}")));
             SimulatedDevices.Reset();
         }
     }

@@ -76,7 +76,7 @@ namespace CameraCompanion.Wrappers.Vapix.Users.Private
 			// Conversion here is synchronous, unlike the Device-based overloads, because it needs
 			// no lookup of stored device data.
 			VapixDevice vapixDevice = this.toVapixDeviceConverter.ToVapixDevice(address, networkCredential, securityModeInfo);
-			var user = new User(DefaultCredentials.AxisUserName, UserGroup.Root, true, DefaultCredentials.DefaultAxisPassword, null, PrimaryUserGroup.Admin);
+			var user = new User(networkCredential.UserName, UserGroup.Root, true, networkCredential.Password, null, PrimaryUserGroup.Admin);
 			await this.usersClient.AddUserAsync(vapixDevice, user, ct, false).ConfigureAwait(false);
 		}
 
