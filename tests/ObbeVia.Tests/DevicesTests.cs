@@ -18,6 +18,7 @@ using CameraCompanion.Devices.Credentials;
 using CameraCompanion.Devices.DeviceConnection;
 using CameraCompanion.Devices.DeviceConnection.Private;
 using CameraCompanion.Devices.IOPorts.Private;
+using CameraCompanion.Devices.Private;
 using CameraCompanion.Devices.TimeSettings.Private.Ntp.Wrappers;
 using CameraCompanion.Devices.Maintenance;
 using CameraCompanion.SecurityMode;
@@ -216,6 +217,19 @@ namespace ObbeVia.Tests
 
             Assert.Equal("root:chosen", string.Join(",", simulated.Users.Select(u => $"{u.Name}:{u.Password}")));
             SimulatedDevices.Reset();
+        }
+
+        [Fact]
+        public async Task SerialLocker_TheSameSerialTwiceInOtherLetterCase_IsLockedOnce_AndReleased()
+        {
+            var locker = new DeviceSerialLocker();
+
+            var both = locker.LockAsync(new[] { "accc8e000011", "ACCC8E000011" });
+            Assert.Same(both, await Task.WhenAny(both, Task.Delay(TimeSpan.FromSeconds(5))));
+            (await both).Dispose();
+
+            var again = locker.LockAsync(Serial);
+            Assert.Same(again, await Task.WhenAny(again, Task.Delay(TimeSpan.FromSeconds(5))));
         }
     }
 }

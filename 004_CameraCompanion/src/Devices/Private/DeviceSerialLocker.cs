@@ -18,14 +18,20 @@ namespace CameraCompanion.Devices.Private
             = new ConcurrentDictionary<string, AsyncLock>(new DeviceSerialComparer());
 
         /// <summary>
-        /// All locks are requested at once and awaited together; the releaser is returned only
-        /// after every one is held. An empty sequence yields a releaser that releases nothing.
+        /// Each serial is locked once, whatever its letter case, one after another in a fixed order,
+        /// so two callers with overlapping serials cannot each hold part and wait for the rest; the
+        /// releaser is returned only after every one is held. An empty sequence yields a releaser
+        /// that releases nothing.
         /// </summary>
         public async Task<IDisposable> LockAsync(IEnumerable<string> serialNumbers)
         {
-            return new DeviceSerialLockReleaser(await Task.WhenAll(serialNumbers
-                .Select(serial => operationLocks.GetOrAdd(serial, _ => new AsyncLock()))
-                .Select(asyncLock => asyncLock.LockAsync(CancellationToken.None))));
+            var activeLocks = new List<IDisposable>();
+            foreach (var serial in serialNumbers.Select(s => s?.ToUpperInvariant()).Distinct().OrderBy(s => s, StringComparer.Ordinal))
+            {
+                activeLocks.Add(await operationLocks.GetOrAdd(serial, _ => new AsyncLock()).LockAsync(CancellationToken.None));
+            }
+
+            return new DeviceSerialLockReleaser(activeLocks);
         }
 
         public async Task<IDisposable> LockAsync(string serialNumber)
