@@ -194,6 +194,23 @@ namespace ObbeVia.Tests
             SimulatedDevices.Reset();
         }
 
+        [Fact]
+        public async Task WaitForDevice_ACameraWhoseCertificateIsNotTrusted_EndsWithUntrustedCertificate()
+        {
+            var site = await LogInAsync();
+            var users = new CurrentUserService(In(new CameraAdminUserName()), In(new CameraOperatorUserName()), In(new CameraViewerUserName()));
+            var connectivity = new ConnectivityService(new HttpConnectivityClientWrapper(site.Converter, new UntrustedCertificate()), users, null, site.Cache, site.Provider, null, null);
+            var ready = new SystemReadyMediator(new MetadataServiceStateMediator());
+            ready.NotifySystemReadyChanged(Hall, true);
+            var rediscovery = new RediscoveryService(null, site.Cache, connectivity, new ShortDelay(), new Common.SystemServices.TimeSource(),
+                                                     new SystemReadyService(new TemporaryMetadataService(site.Cameras, null), ready, In(new SystemReadyTimeoutSetting()), new ShortDelay()));
+
+            var status = await rediscovery.WaitForDeviceAsync(CameraCompanion.Devices.ProductInfo.ProductType.Camera, site.Devices.Create(Hall), CancellationToken.None);
+
+            Assert.Equal(ConnectionStatus.UntrustedCertificate, status);
+            SimulatedDevices.Reset();
+        }
+
         /// <summary>
         /// The program's site chain logged in with the site password: the two-view camera's views in the site (unless told otherwise),
         /// its connection status, configuration, maintenance, restart and rediscovery, and its caches refreshed once as after a log-in.
@@ -305,6 +322,13 @@ namespace ObbeVia.Tests
         {
             public Task WaitAsync(TimeSpan time) => WaitAsync(time, CancellationToken.None);
             public Task WaitAsync(TimeSpan time, CancellationToken ct) => Task.Delay(TimeSpan.FromMilliseconds(Math.Min(time.TotalMilliseconds, 20)), ct);
+        }
+
+        // The device library's connectivity check as it answers for a camera whose HTTPS certificate the computer does not trust.
+        private sealed class UntrustedCertificate : IHttpConnectivityClient
+        {
+            public Task<HttpConnectivity> GetConnectivityAsync(Axis.Vapix.VapixDevice device, Axis.Vapix.UserGroup userGroup, TimeSpan timeout, CancellationToken ct)
+                => Task.FromResult(new HttpConnectivity(false, false, null, false, true));
         }
 
         // The WPF command manager (Axis.UI): no commands are shown here.

@@ -74,8 +74,8 @@ namespace CameraCompanion.Devices.DeviceConnection.Private
             var connectivity = await CheckConnectivityAsync(productType, device, ct);
             Log.Info($"Initial connectivity check for {device} returned {connectivity}.");
 
-            // Only the no-contact case waits; Ok or InvalidCredentials return at once with no
-            // service delay.
+            // Only the no-contact case waits; Ok, InvalidCredentials or UntrustedCertificate return
+            // at once with no service delay.
             if (connectivity == ConnectivityResult.NoContact)
             {
                 var connectionStatus = await WaitForDeviceAvailabilityWithRediscoveryAsync(productType, device, ct);
@@ -204,10 +204,12 @@ namespace CameraCompanion.Devices.DeviceConnection.Private
                     return ConnectionStatus.Ok;
                 case ConnectivityResult.InvalidCredentials:
                     return ConnectionStatus.InvalidCredentials;
+                case ConnectivityResult.UntrustedCertificate:
+                    return ConnectionStatus.UntrustedCertificate;
                 case ConnectivityResult.NoContact:
                     return ConnectionStatus.NoContact;
                 default:
-                    // Any other value is outside the three results this service maps, and fails
+                    // Any other value is outside the four results this service maps, and fails
                     // loudly.
                     throw Asserter.FailException(string.Format(
                         CultureInfo.InvariantCulture,

@@ -69,8 +69,8 @@ namespace CameraCompanion.Devices.Discovery.Private
 				return result;
 			}
 
-			// Reached for Ok or InvalidCredentials on the first check, so no rediscovery is
-			// attempted.
+			// Reached for Ok, InvalidCredentials or UntrustedCertificate on the first check, so no
+			// rediscovery is attempted.
 			await WaitForServicesToStartAsync(productType, device, ct);
 			return ConvertConnectivityResultToConnectionStatus(connectivity);
 		}
@@ -262,6 +262,8 @@ namespace CameraCompanion.Devices.Discovery.Private
 					return ConnectionStatus.Ok;
 				case ConnectivityResult.InvalidCredentials:
 					return ConnectionStatus.InvalidCredentials;
+				case ConnectivityResult.UntrustedCertificate:
+					return ConnectionStatus.UntrustedCertificate;
 				case ConnectivityResult.NoContact:
 					return ConnectionStatus.NoContact;
 				// Any other result fails an assertion here, which is why the rediscovery path
