@@ -187,7 +187,7 @@ namespace CameraCompanion.Devices.Firmware.Private
 
         private bool ShowUpgradeConfirmationDialog()
         {
-            return viewService.ShowMessageBox(Resources.DeviceInaccessible, 
+            return viewService.ShowMessageBox(Resources.FirmwareUpgradeConfirmation_Text,
                                               Resources.FirmwareUpgradeConfirmation_Title,
                                               System.Windows.MessageBoxButton.YesNo,
                                               System.Windows.MessageBoxImage.Warning) == System.Windows.MessageBoxResult.Yes;
