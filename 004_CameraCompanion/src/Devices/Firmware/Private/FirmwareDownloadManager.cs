@@ -133,16 +133,16 @@ namespace CameraCompanion.Devices.Firmware.Private
             using (var fileStream = firmwareFileOperations.CreateFirmwareFile(tempPath))
             {
                 await firmwareService.DownloadFirmwareAsync(fileStream, credentials, firmwareInfo, progressHandler.DownloadProgressNotifier, ct);
-                // Removed from the table before the rename, so a caller arriving in between may
-                // find neither task nor final file and start a new download.
-                lock (syncObj)
-                {
-                    downloadTasks.Remove(firmwarePath);
-                }
             }
 
             // Rename keeps only the file name; the file stays in the same temp folder.
             await firmwareFileOperations.RenameFirmwareFileAsync(tempPath, Path.GetFileName(firmwarePath));
+            // Removed from the table only after the rename, so a caller arriving meanwhile joins
+            // this download instead of starting a second one over the same part file.
+            lock (syncObj)
+            {
+                downloadTasks.Remove(firmwarePath);
+            }
         }
 
         private class DownloadTaskItem
