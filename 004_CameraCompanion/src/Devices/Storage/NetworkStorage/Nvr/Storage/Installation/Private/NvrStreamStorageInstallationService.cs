@@ -208,8 +208,8 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Installatio
 				result.AddRange(installResults);
 			}
 
-			// This query is deferred, so the Contains check below re-walks the result list for
-			// each camera; it is evaluated only when the gateway call enumerates it.
+			// This query is deferred, so the Contains checks below re-walk the result list for
+			// each camera; it is evaluated only when they enumerate it.
 			var successfullyInstalledCameras = result.Where(r => !(r.StorageInformation is FailedStorageInfo))
 				.Select(r => r.SerialNumber);
 			var camerasToBeAddedToDeviceGateway = camerasToBeInstalledOnThisNvr
@@ -218,7 +218,7 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Installatio
 
 			// Gateway registration covers only cameras whose volume and device steps succeeded. A
 			// Failed result here turns every camera on this NVR into a failure, including ones
-			// that succeeded individually.
+			// that succeeded individually, and no cached connection is pointed at the tunnel.
 			var isGatewayConfigurationFailed = await this.nvrGatewayConfigurationService.AddDevicesAsync(
 					nvrDevice, camerasToBeAddedToDeviceGateway, ct) ==
 				GatewayConfigurationResult.Failed;
@@ -226,6 +226,11 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Installatio
 			if (isGatewayConfigurationFailed)
 			{
 				return CreateFailedInstallResults(camerasToBeInstalledOnThisNvr);
+			}
+
+			foreach (var wizardCamera in devicesToBeInstalledOnThisNvr.Select(d => d.First()).Where(c => successfullyInstalledCameras.Contains(c.SerialNumber)))
+			{
+				await UpdateConnectionInfoAsync(wizardCamera, nvrDevice, (StreamStorageInfo)wizardCamera.StorageInformation);
 			}
 
 			return result;
@@ -253,8 +258,7 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Installatio
 				return GetFailedStorageInfo(deviceCameraList);
 			}
 
-			await UpdateConnectionInfoAsync(wizardCamera, nvrDevice, info);
-
+			// The caller updates the connection info once the gateway has also taken the device.
 			var result = deviceCameraList.Select(camera => new CameraInstallResult(camera, info))
 				.ToList();
 			return result;

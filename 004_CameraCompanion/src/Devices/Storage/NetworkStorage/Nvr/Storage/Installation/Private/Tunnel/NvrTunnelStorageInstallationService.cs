@@ -100,7 +100,7 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Installatio
                 result.AddRange(deviceStorageResults);
             }
 
-            // Deferred query: it is evaluated again for each camera in the filter below, which is
+            // Deferred query: it is evaluated again for each camera in the filters below, which is
             // fine because result no longer changes at that point.
             IEnumerable<string> successfullyInstalledCameras = result
                 .Where(r => r.StorageInformation is not FailedStorageInfo)
@@ -110,10 +110,16 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Installatio
                 .Where(c => successfullyInstalledCameras.Contains(c.SerialNumber)).Select(c => c.SerialNumber);
 
             // If the gateway rejects the device list, every camera on this recorder is reported as
-            // failed, including ones whose volume succeeded.
+            // failed, including ones whose volume succeeded, and no cached connection is pointed at
+            // the tunnel.
             if (await nvrGatewayConfigurationService.AddDevicesAsync(nvrDevice, toBeAdded, ct) == GatewayConfigurationResult.Failed)
             {
                 return CreateFailedInstallResults(camerasToBeInstalledOnThisNvr);
+            }
+
+            foreach (WizardCamera wizardCamera in devicesToBeInstalledOnThisNvr.Select(d => d.First()).Where(c => successfullyInstalledCameras.Contains(c.SerialNumber)))
+            {
+                await UpdateConnectionInfoAsync(wizardCamera, nvrDevice, (StreamStorageInfo)wizardCamera.StorageInformation);
             }
 
             return result;
@@ -145,10 +151,8 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Installatio
                 return GetFailedStorageInfo(deviceCameraList);
             }
 
-            // Connection info is updated only after both the tunnel device and the volume have
-            // succeeded.
-            await UpdateConnectionInfoAsync(wizardCamera, nvrDevice, info);
-
+            // Connection info is updated by the caller, only once the gateway has also taken the
+            // device.
             return deviceCameraList.Select(camera => new CameraInstallResult(camera, info)).ToList();
         }
 
