@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
@@ -93,5 +94,13 @@ public class CamerasTests
         var written = setting.GetSettingsCollection(true);
 
         Assert.Equal((false, "yes", "yes"), (setting.Value == true, written["Image.I0.Text.DateEnabled"], written["Image.I0.Text.ClockEnabled"]));
+    }
+
+    [Fact]
+    public void SourcesOfAMultiSourceCameraWithoutViewAreaNamesGetTheirOwnNumbers()
+    {
+        var texts = new CameraCompanion.Cameras.AddCameras.Items.Private.CameraItemTextService();
+
+        Assert.Equal(new[] { "ACCC8E000011 (1)", "ACCC8E000011 (2)" }, new[] { 0u, 1u }.Select(i => texts.GetNameText(null, null, i, 2, "ACCC8E000011")));
     }
 }

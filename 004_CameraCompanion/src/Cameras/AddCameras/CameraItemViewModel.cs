@@ -72,7 +72,7 @@ namespace CameraCompanion.Cameras.AddCameras
             // do not show in it.
             ToolTip = cameraItemTextService.GetToolTipText(Address, Port, SerialNumber, ModelName, VideoSourceIndex, VideoSourceCount);
             // Set last, after the validator is registered, so the generated name is validated too.
-            Name = cameraItemTextService.GetNameText(parameters.ViewAreaName, InternetCameraInfo, VideoSourceCount, SerialNumber);
+            Name = cameraItemTextService.GetNameText(parameters.ViewAreaName, InternetCameraInfo, VideoSourceIndex, VideoSourceCount, SerialNumber);
         }
 
         public ICommand EditNameCommand { get; private set; }

@@ -13,6 +13,6 @@ namespace CameraCompanion.Cameras.AddCameras
         /// viewAreaName is used only for multi-source cameras; internetCameraInfo, when given,
         /// takes precedence over it.
         /// </summary>
-        string GetNameText(string? viewAreaName, InternetCameraInfo? internetCameraInfo, int videoSourceCount, string serialNumber);
+        string GetNameText(string? viewAreaName, InternetCameraInfo? internetCameraInfo, uint videoSourceIndex, int videoSourceCount, string serialNumber);
     }
 }

@@ -61,7 +61,7 @@ namespace CameraCompanion.Cameras.AddCameras.Items
             ToolTip = cameraItemTextService.GetToolTipText(Address, Port, SerialNumber, ModelName, VideoSourceIndex, VideoSourceCount);
             // The name is built after ToolTip and validators are set up so the validator sees the
             // initial value.
-            Name = cameraItemTextService.GetNameText(parameters.ViewAreaName, InternetCameraInfo, VideoSourceCount, SerialNumber);
+            Name = cameraItemTextService.GetNameText(parameters.ViewAreaName, InternetCameraInfo, VideoSourceIndex, VideoSourceCount, SerialNumber);
         }
 
         public ICommand EditNameCommand { get; }

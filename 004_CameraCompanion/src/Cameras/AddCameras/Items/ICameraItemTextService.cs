@@ -15,6 +15,6 @@ namespace CameraCompanion.Cameras.AddCameras.Items
         /// <summary>
         /// Internet camera info is passed so other-site cameras can be named from it.
         /// </summary>
-        string GetNameText(string viewAreaName, InternetCameraInfo internetCameraInfo, int videoSourceCount, string serialNumber);
+        string GetNameText(string viewAreaName, InternetCameraInfo internetCameraInfo, uint videoSourceIndex, int videoSourceCount, string serialNumber);
     }
 }

@@ -60,7 +60,7 @@ namespace CameraCompanion.Cameras.AddCameras.Private
             return Resources.AddCamera_CameraItemToolTip.FormatUI(address, port, serialNumber, modelName, videoSourceIndex + 1);
         }
 
-        public string GetNameText(string? viewAreaName, InternetCameraInfo? internetCameraInfo, int videoSourceCount, string serialNumber)
+        public string GetNameText(string? viewAreaName, InternetCameraInfo? internetCameraInfo, uint videoSourceIndex, int videoSourceCount, string serialNumber)
         {
             string name;
 
@@ -70,9 +70,9 @@ namespace CameraCompanion.Cameras.AddCameras.Private
             }
             else
             {
-                // Without a view area name, the suffix is videoSourceCount + 1, not the source
-                // index. For example, a count of 4 gives "5".
-                name = videoSourceCount <= OneVideoSourceCount ? serialNumber : Resources.AddCamera_NameAndPort.FormatUI(serialNumber, viewAreaName ?? (videoSourceCount + 1).ToString(CultureInfo.InvariantCulture));
+                // Without a view area name, the suffix is the source number, shown one-based like in
+                // the tooltip: index 0 gives "1".
+                name = videoSourceCount <= OneVideoSourceCount ? serialNumber : Resources.AddCamera_NameAndPort.FormatUI(serialNumber, viewAreaName ?? (videoSourceIndex + 1).ToString(CultureInfo.InvariantCulture));
             }
 
             if (name.Length > MaxCameraNameLength)

@@ -41,13 +41,13 @@ namespace CameraCompanion.Cameras.AddCameras.Items.Private
             return Resources.AddCamera_CameraItemToolTip.FormatUI(address, port, serialNumber, modelName, (videoSourceIndex + 1));
         }
 
-        public string GetNameText(string viewAreaName, InternetCameraInfo internetCameraInfo, int videoSourceCount,
+        public string GetNameText(string viewAreaName, InternetCameraInfo internetCameraInfo, uint videoSourceIndex, int videoSourceCount,
             string serialNumber)
         {
             var cameraName = internetCameraInfo == null
                 ? videoSourceCount <= OneVideoSourceCount
                     ? serialNumber
-                    : Resources.AddCamera_NameAndPort.FormatUI(serialNumber, viewAreaName ?? (videoSourceCount+1).ToString(CultureInfo.InvariantCulture))
+                    : Resources.AddCamera_NameAndPort.FormatUI(serialNumber, viewAreaName ?? (videoSourceIndex + 1).ToString(CultureInfo.InvariantCulture))
                 : SiteAndCameraNameFormat.FormatUI(internetCameraInfo.SiteName, internetCameraInfo.CameraName);
             // Names are cut to 50 characters, then trailing spaces from the cut are trimmed, so
             // the result can be shorter than 50.
