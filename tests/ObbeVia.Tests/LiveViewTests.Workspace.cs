@@ -105,6 +105,23 @@ public partial class LiveViewTests
     }
 
     [Fact]
+    public void UpdatedThumbnailCameraStaysSelected()
+    {
+        var changes = new CameraChanges();
+        var show = Setting(new ShowVideoInThumbnails());
+        show.Value = false;
+        var live = new LiveCamerasService(null, changes, camera => new LiveCameraViewModel(camera, p => new ThumbnailVideoControlViewModel(p, Streaming, null, null, null,
+            new CameraStatusControlViewModel(Streaming), null, null, null, new ThumbnailDisplayService(show), Status(), null, null, null, null, null), new ViewModeAreaIdentityBuilder()), changes);
+        var gate = new Camera(CameraId.NewId(), "Gate", Serial, new NetworkCredential("root", "secret"), 0);
+        changes.Changes.OnNext(new CameraCollectionChangeNotification(CameraCollectionChangeAction.Added, new[] { gate }));
+        ((LiveCameraViewModel)live.Cameras[0]).IsSelected = true;
+
+        // The renamed camera is the same thumbnail: it shows the new name and stays selected.
+        changes.Changes.OnNext(new CameraCollectionChangeNotification(CameraCollectionChangeAction.Updated, new[] { new Camera(gate.Id, "Front gate", Serial, gate.Credentials, 0) }));
+        Assert.Equal(("Front gate", true), (live.Cameras[0].CameraName, live.Cameras[0].Video.IsSelected));
+    }
+
+    [Fact]
     public async Task MainVideoMovesAPtzCameraByDirectionAndClickOnlyInMechanicalPtzMode()
     {
         var camera = SimulatedDevices.TryFindBySerialNumber(Serial);

@@ -41,10 +41,14 @@ namespace CameraCompanion.LiveView.Thumbnails.Private
             get { return camera; }
             set
             {
+                bool isSelected = IsSelected;
+                bool isStreamingEnabled = Video.IsStreamingEnabled;
                 camera = value;
-                // Replacing the camera builds a new video control, so selection and streaming
-                // state are not carried over and the caller must set them again.
+                // Replacing the camera builds a new video control; the old one's selection and
+                // streaming state are carried over to it.
                 UpdateVideo();
+                Video.IsSelected = isSelected;
+                Video.IsStreamingEnabled = isStreamingEnabled;
             }
         }
 
