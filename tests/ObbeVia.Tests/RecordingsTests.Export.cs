@@ -96,6 +96,22 @@ namespace ObbeVia.Tests
         }
 
         [Fact]
+        public void AMediaTypeFrameSentAgainDuringAnExportIsAccepted()
+        {
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".mp4");
+            var writer = new MediaFileWriter(new FileAttributesWriter());
+            var mediaType = new MediaFrame(MajorFormat.MediaType, DateTime.UtcNow, Encoding.ASCII.GetBytes("video/H264\n"));
+            writer.Start(ExportFormat.Mp4, path, false);
+
+            writer.WriteMediaFrame(mediaType);
+            writer.WriteMediaFrame(mediaType);
+            writer.WriteMediaFrame(new MediaFrame(MajorFormat.Video, DateTime.UtcNow, new byte[10], true));
+            writer.Stop();
+
+            Assert.StartsWith("AXFW", Encoding.ASCII.GetString(System.IO.File.ReadAllBytes(path)));
+        }
+
+        [Fact]
         public async Task ACanceledExportWritesNoFile()
         {
             SimulatedDevices.Reset();

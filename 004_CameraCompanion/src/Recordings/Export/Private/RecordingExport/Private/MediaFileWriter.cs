@@ -401,12 +401,12 @@ namespace CameraCompanion.Recordings.Export.Private.RecordingExport.Private
             }
 
             // Applies only once a first MediaType is stored; the check throws when the new one
-            // equals it.
+            // differs from it.
             if (mediaFrame.MajorFormat == MajorFormat.MediaType && this.firstMediaFrame != null)
             {
-                if (this.firstMediaFrame.Equals(mediaFrame))
+                if (!this.firstMediaFrame.Equals(mediaFrame))
                 {
-                    // We have already added a media type with the same resolution.
+                    // The file was begun with another media type.
                     throw new ArgumentException("Different MediaType received.", "mediaFrame");
                 }
             }
