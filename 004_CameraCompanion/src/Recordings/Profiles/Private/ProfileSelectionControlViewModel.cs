@@ -196,11 +196,11 @@ namespace CameraCompanion.Recordings.Profiles.Private
                 var newLowStreamProfile = dialogModel.GetNewLowStreamProfile();
                 var hsp = new StreamProfileInfo(newHighStreamProfile);
                 var lsp = new StreamProfileInfo(newLowStreamProfile);
-                // The selection is set first and raises the change notifications; the High and Low
-                // properties are replaced afterwards without raising any.
-                this.SelectedStreamProfile = this.IsHighProfileSelected ? hsp : lsp;
+                // The High and Low properties are replaced first without raising any change; the
+                // selection is set last and its change notification refreshes them all.
                 this.HighStreamProfile = hsp;
                 this.LowStreamProfile = lsp;
+                this.SelectedStreamProfile = this.IsHighProfileSelected ? hsp : lsp;
             }         
         }
 
