@@ -1,10 +1,12 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 
 using Axis.UI.Mvvm;
 using CameraCompanion.Devices;
+using CameraCompanion.SetupWizard.ReadyToInstall.Private;
 using CameraCompanion.SignIn.SolmeBex.OAuth;
 using Common.Help;
 
@@ -20,17 +22,20 @@ namespace CameraCompanion.SetupWizard.ReadyToInstall
         private readonly IHelpService helpService;
         private readonly Func<WizardCamera, CameraViewModel> cameraViewModelProvider;
         private readonly ITokenCredentialsService tokenCredentialsService;
+        private readonly IWebServicesConnectionChecker webServicesConnectionChecker;
 
         private ConfigurationResult storedConfiguration;
 
         public ReadyToInstallControlViewModel(
             Func<WizardCamera, CameraViewModel> cameraViewModelProvider,
             ITokenCredentialsService tokenCredentialsService,
+            IWebServicesConnectionChecker webServicesConnectionChecker,
             ICommandManagerService commandManagerService,
             IHelpService helpService)
         {
             this.cameraViewModelProvider = cameraViewModelProvider;
             this.tokenCredentialsService = tokenCredentialsService;
+            this.webServicesConnectionChecker = webServicesConnectionChecker;
             this.commandManagerService = commandManagerService;
             this.helpService = helpService;
 
@@ -108,7 +113,7 @@ namespace CameraCompanion.SetupWizard.ReadyToInstall
             // Makes WPF requery the command state now that StorageTextVisibility may have changed.
             commandManagerService.InvalidateRequerySuggested();
 
-            SetWarningMessageVisibility(addedCameras);
+            SetWarningMessageVisibilityAsync(addedCameras).FailOnFaulted();
         }
 
         /// <summary>
@@ -119,16 +124,17 @@ namespace CameraCompanion.SetupWizard.ReadyToInstall
         }
 
         /// <summary>
-        /// The progress indicator is on for the duration of the check; the check runs
-        /// synchronously, so it is collapsed again before this method returns.
+        /// The progress indicator is on for the duration of the check, which runs on after
+        /// ApplyConfigurationResult returns; it is collapsed again when the check has answered.
         /// </summary>
-        private void SetWarningMessageVisibility(System.Collections.Generic.IEnumerable<WizardCamera> cameras)
+        private async Task SetWarningMessageVisibilityAsync(System.Collections.Generic.IEnumerable<WizardCamera> cameras)
         {
             ProgressVisibility = Visibility.Visible;
             WarningMessageVisibility = Visibility.Collapsed;
 
-            // Online services count as reachable only when sign-in credentials are present.
-            if (!CanConnectToAccWebServices())
+            // Online services count as reachable only when sign-in credentials are present and the
+            // services answer.
+            if (!await CanConnectToAccWebServicesAsync())
             {
                 SetWarningMessage(cameras);
                 WarningMessageVisibility = Visibility.Visible;
@@ -155,9 +161,9 @@ namespace CameraCompanion.SetupWizard.ReadyToInstall
             return cameras.Any(c => c.ProductType == Devices.ProductInfo.ProductType.DoorStation);
         }
 
-        private bool CanConnectToAccWebServices()
+        private async Task<bool> CanConnectToAccWebServicesAsync()
         {
-            return tokenCredentialsService.HasCredentials;
+            return tokenCredentialsService.HasCredentials && await webServicesConnectionChecker.CanConnectToAccWebServicesAsync();
         }
 
         private void ReadMore()
