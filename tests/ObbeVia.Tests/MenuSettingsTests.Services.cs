@@ -176,7 +176,7 @@ namespace ObbeVia.Tests
             {
                 var notSignedIn = new UserService(null, new TokenCredentialsService(In(new TokenCredentialsSetting(), site.Store), new StringProtector(), null));
                 var mailServer = new LocalMailServer("127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
-                var sender = new FeedbackSender(Reports(site, root, root), notSignedIn, new MailingService(mailServer), new FileOperations());
+                var sender = new FeedbackSender(Reports(site, root, root), notSignedIn, new MailingService(mailServer, In(new FeedbackMailUser(), site.Store), In(new FeedbackMailPassword(), site.Store)), new FileOperations());
 
                 await sender.SendFeedbackAsync(FeedbackCategory.Error, "Live view stops", CancellationToken.None);
 

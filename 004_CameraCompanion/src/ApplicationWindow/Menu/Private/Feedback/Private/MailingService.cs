@@ -17,22 +17,25 @@ namespace CameraCompanion.ApplicationWindow.Menu.Private.Feedback.Private
     internal class MailingService : IMailingService
     {
         private const string AxisMailserver = "mail.example";
-        private const string GmailUser = "feedback.sender@mail.example";
-        private const string GmailPassword = "<SMTP_PASSWORD>";
         private const string GmailServer = "smtp.gmail.com";
         private const int GmailPort = 587;
         private const int PingTimeout = 128;
         private const int MailTimeout = 5000;
 
         private readonly IFeedbackMailServerSetting feedbackMailServerSetting;
+        private readonly IFeedbackMailUserSetting feedbackMailUserSetting;
+        private readonly IFeedbackMailPasswordSetting feedbackMailPasswordSetting;
 
         /// <summary>
         /// The internal mail server is taken from a setting ("host" or "host:port", default the
-        /// maker's server), so a run can point it at a server on this machine.
+        /// maker's server), so a run can point it at a server on this machine. The public server's
+        /// account is taken from settings too, so no credential is kept in the program.
         /// </summary>
-        public MailingService(IFeedbackMailServerSetting feedbackMailServerSetting)
+        public MailingService(IFeedbackMailServerSetting feedbackMailServerSetting, IFeedbackMailUserSetting feedbackMailUserSetting, IFeedbackMailPasswordSetting feedbackMailPasswordSetting)
         {
             this.feedbackMailServerSetting = feedbackMailServerSetting;
+            this.feedbackMailUserSetting = feedbackMailUserSetting;
+            this.feedbackMailPasswordSetting = feedbackMailPasswordSetting;
         }
 
         private string MailServerHost => feedbackMailServerSetting.Value.Split(':')[0];
@@ -73,7 +76,7 @@ namespace CameraCompanion.ApplicationWindow.Menu.Private.Feedback.Private
                                  EnableSsl = true,
                                  DeliveryMethod = SmtpDeliveryMethod.Network,
                                  UseDefaultCredentials = false,
-                                 Credentials = new NetworkCredential(GmailUser, GmailPassword)
+                                 Credentials = new NetworkCredential(feedbackMailUserSetting.Value, feedbackMailPasswordSetting.Value)
                              };
             // The client is built outside the using so the initializer can set every property
             // before disposal is tracked.
