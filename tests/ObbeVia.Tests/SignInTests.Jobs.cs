@@ -208,6 +208,33 @@ namespace ObbeVia.Tests
             SimulatedDevices.Reset();
         }
 
+        [Fact]
+        public async Task The_gateway_certificate_is_fetched_with_the_protocol_and_port_of_the_recorders_connection()
+        {
+            // The recorder runs the gateway add-on and takes HTTP on port 8081, as its connection info says.
+            SimulatedDevices.Reset();
+            var recorder = SimulatedDevices.TryFindBySerialNumber(Recorder);
+            recorder.Applications.Add(new SimulatedApplication { Name = "axis-sultangateway", Version = "0.3.16", Running = true });
+            recorder.HttpPort = 8081;
+            SimulatedHttpResponder.EnsureStarted();
+            var cache = new DeviceConnectionInfoCache();
+            cache.AddOrUpdate(new DeviceConnectionInfo(Recorder, "127.0.0.18", new SecurityModeInfo(8081, 443, SecurityModePolicies.Http)));
+            try
+            {
+                using (var cts = new CancellationTokenSource(TimeSpan.FromSeconds(5)))
+                {
+                    var response = await new GatewayCertificateClient(cache, new HttpClientWrapper(), new NoDelay())
+                        .GetThumbprintAsync(new Device(Recorder, new NetworkCredential("root", "pass")), cts.Token);
+
+                    Assert.True(response.TryGetResponse(out string thumbprint) && thumbprint.Length == 40);
+                }
+            }
+            finally
+            {
+                SimulatedDevices.Reset();
+            }
+        }
+
         private T In<T>(T setting) where T : ISetting
         {
             setting.SetSettingsService(new Store(stored));

@@ -17,7 +17,6 @@ namespace CameraCompanion.SecurityMode.Private
 {
     internal class GatewayCertificateClient : IGatewayCertificateClient
     {
-        private const string HttpPrefix = "http://";
         private readonly IDeviceConnectionInfoCache deviceConnectionInfoCache;
         private readonly IHttpClientWrapper httpClientWrapper;
         private readonly IDelayService delayService;
@@ -68,7 +67,7 @@ namespace CameraCompanion.SecurityMode.Private
 
         private static Uri BuildUri(ConnectionInfo nvrConnectionInfo, string endPoint, string serial = "")
         {
-            var baseUri = new Uri(FormattableString.Invariant($"{HttpPrefix}{nvrConnectionInfo.Address}:{80}"));
+            var baseUri = new Uri(FormattableString.Invariant($"{nvrConnectionInfo.Protocol}://{nvrConnectionInfo.Address}:{nvrConnectionInfo.Port}"));
             Uri.TryCreate(baseUri, string.Format(CultureInfo.InvariantCulture, endPoint, serial), out var uri);
             return uri;
         }

@@ -16,12 +16,12 @@ using Newtonsoft.Json;
 namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Installation.Gateway.Private
 {
     /// <summary>
-    /// Talks to the gateway on the recorder (plain HTTP on the recorder's address, as the gateway
-    /// certificate client does): lists the configured devices and adds cameras by serial number.
+    /// Talks to the gateway on the recorder (the recorder's address over the protocol of its
+    /// connection, as the gateway certificate client does): lists the configured devices and adds
+    /// cameras by serial number.
     /// </summary>
     internal class NvrGatewayConfigurationService : INvrGatewayConfigurationService
     {
-        private const string HttpPrefix = "http://";
         private const string DevicesEndpoint = "/gateway/devices";
 
         private readonly IDeviceConnectionInfoCache deviceConnectionInfoCache;
@@ -86,7 +86,7 @@ namespace CameraCompanion.Devices.Storage.NetworkStorage.Nvr.Storage.Installatio
 
         private static Uri BuildUri(ConnectionInfo nvrConnectionInfo)
         {
-            return new Uri(string.Format(CultureInfo.InvariantCulture, "{0}{1}{2}", HttpPrefix, nvrConnectionInfo.Address, DevicesEndpoint));
+            return new Uri(string.Format(CultureInfo.InvariantCulture, "{0}://{1}{2}", nvrConnectionInfo.Protocol, nvrConnectionInfo.Address, DevicesEndpoint));
         }
     }
 }
