@@ -74,8 +74,7 @@ namespace CameraCompanion.Devices.Attributes.Private
             // does not parse means not supported.
             var isEmbeddedApp = global::System.Version.TryParse(parameterResponse[Properties.EmbeddedDevelopment.Version], out var version);
             // Only the architecture, the storage flags and application support come from the
-            // device. The other capabilities are fixed at false, and the capabilities are marked
-            // as not retrieved.
+            // device. The other capabilities keep their default, false.
             return new DeviceAttributes(
                 serialNumber,
                 architecture,

@@ -18,7 +18,7 @@ namespace CameraCompanion.Devices.DeviceConnection.Private
         }
 
         /// <summary>
-        /// Entries are keyed by identifier and overwritten; old devices are never removed.
+        /// Entries are keyed by serial number and overwritten; old devices are never removed.
         /// </summary>
         public void UpdateConnectionInfo(IEnumerable<DeviceConnectionInfo> deviceConnections)
         {
