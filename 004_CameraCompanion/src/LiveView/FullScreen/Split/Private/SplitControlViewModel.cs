@@ -89,9 +89,9 @@ namespace CameraCompanion.LiveView.FullScreen.Split.Private
       var fullScreenCameras = fullScreenSettingsService.GetCameras(currentRows, currentColumns);
       var quality = GetQuality(currentRows, currentColumns);
 
-      // A single camera in a one-row grid keeps the selected cell's camera, so switching quality
+      // A single camera in a one-cell grid keeps the selected cell's camera, so switching quality
       // does not change what is shown.
-      if (fullScreenCameras.Count() == 1 && currentRows == 1)
+      if (fullScreenCameras.Count() == 1 && currentRows == 1 && currentColumns == 1)
       {
         var camera = selectedItem == null ? fullScreenCameras.First() : selectedItem.Camera;
         SplitItems.Add(splitItemControlProvider(new SplitItemParameters(quality, fullScreenCommands, currentRows, currentColumns, 0, camera)));
