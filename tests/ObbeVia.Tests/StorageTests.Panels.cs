@@ -162,7 +162,7 @@ namespace ObbeVia.Tests
             // The camera records to itself, as configuring the share leaves it.
             var recordedVideo = new RecordedVideoProviderService(null, null, new DeviceCollectionChangeMediator(), null);
             recordedVideo.AddOrUpdate(camera.SerialNumber, camera.SerialNumber);
-            return new NetworkShareControlViewModel(parameters, new NvrIdentifier(), null, null, null, recordedVideo, null);
+            return new NetworkShareControlViewModel(parameters, new NvrIdentifier(), null, null, null, recordedVideo, null, null);
         }
 
         /// <summary>A share only entered (no disk on the camera yet) is shown as ready to install, with its path and user.</summary>

@@ -7,6 +7,7 @@ using Axis.UI.Mvvm;
 using Axis.Vapix.Disks;
 using CameraCompanion.Cameras;
 using CameraCompanion.Common.UI.Progress;
+using CameraCompanion.Devices.DeviceConnection;
 using CameraCompanion.Devices.Storage.NetworkStorage;
 using CameraCompanion.Devices.Storage.NetworkStorage.Nvr;
 using CameraCompanion.Recordings.RecordedVideoProvider;
@@ -30,9 +31,10 @@ namespace CameraCompanion.Devices.Storage.Private.Configuration.NetworkStorage
         private readonly IStorage currentStorage;
         private readonly System.Func<int?> getMaxNumberOfDays;
         private readonly IProgressService progressService;
+        private readonly IDeviceConnectionInfoCache deviceConnectionInfoCache;
         public NetworkShareControlViewModel(StorageControlParameters storageControlParameters, INvrIdentifier nvrIdentifier, IChangeNetworkStorageService changeNetworkStorageService,
             INvrWizardDialogService setNvrWizardService, INetworkShareWebLinkService networkShareWebLinkService,
-            IRecordedVideoProviderService recordedVideoProviderService, IProgressService progressService)
+            IRecordedVideoProviderService recordedVideoProviderService, IProgressService progressService, IDeviceConnectionInfoCache deviceConnectionInfoCache)
         {
             this.nvrIdentifier = nvrIdentifier;
             this.changeNetworkStorageService = changeNetworkStorageService;
@@ -40,6 +42,7 @@ namespace CameraCompanion.Devices.Storage.Private.Configuration.NetworkStorage
             this.networkShareWebLinkService = networkShareWebLinkService;
             this.recordedVideoProviderService = recordedVideoProviderService;
             this.progressService = progressService;
+            this.deviceConnectionInfoCache = deviceConnectionInfoCache;
             // Null when no configuration is a network share; every property below handles that
             // case.
             StorageConfiguration = storageControlParameters.StorageConfigurations.Keys
@@ -235,10 +238,18 @@ namespace CameraCompanion.Devices.Storage.Private.Configuration.NetworkStorage
             return StorageStatusTextConverter.FormatStorageSize(StorageConfiguration.Disk.TotalSize / 1000000);
         }
 
-        private Task OpenWebLinkAsync()
+        private async Task OpenWebLinkAsync()
         {
-            // The address may be null when no share is configured.
-            return networkShareWebLinkService.OpenWebLinkAsync(this, StorageConfiguration?.NetworkShare?.Address);
+            // With no share configured, the page of the recorder that provides the camera's
+            // recordings opens.
+            if (StorageConfiguration?.NetworkShare?.Address == null)
+            {
+                var nvrConnectionInfo = await deviceConnectionInfoCache.GetAsync(recordedVideoProviderService.Get(camera.SerialNumber));
+                await networkShareWebLinkService.OpenNvrWebLinkAsync(this, nvrConnectionInfo);
+                return;
+            }
+
+            await networkShareWebLinkService.OpenWebLinkAsync(this, StorageConfiguration.NetworkShare.Address);
         }
     }
 }
