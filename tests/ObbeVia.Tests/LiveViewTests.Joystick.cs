@@ -46,7 +46,8 @@ public partial class LiveViewTests
         var service = new CameraJoystickService(joystick, new CameraPtzMoveSender(Ptz(), new PanTiltZoom()), new CameraPtzPresetSender(Ptz()));
         var passedOn = new List<int>();
         service.JoystickButtonDown += (sender, e) => passedOn.Add(e.ButtonIndex);
-        service.SetCamera(new Camera(CameraId.NewId(), "Gate", Serial, new NetworkCredential("root", "secret"), 0));
+        var gate = new Camera(CameraId.NewId(), "Gate", Serial, new NetworkCredential("root", "secret"), 0);
+        service.SetCamera(gate);
 
         // Raw axes are divided by 10; buttons below 4 are presets (index 0 is the camera's preset Gate at pan 45).
         joystick.Move(-305, 57, 0);
@@ -55,6 +56,13 @@ public partial class LiveViewTests
         await WaitUntil(() => camera.GetParameter("PTZ.Move.S0.PanSpeed") == "-30" && camera.GetParameter("PTZ.Position.S0.Pan") == "45");
         Assert.Equal("5", camera.GetParameter("PTZ.Move.S0.TiltSpeed"));
         Assert.Equal(new[] { 5 }, passedOn);
+
+        // Leaving the camera stops it; coming back with the same movement moves it again.
+        service.SetCamera(null);
+        await WaitUntil(() => camera.GetParameter("PTZ.Move.S0.PanSpeed") == "0");
+        service.SetCamera(gate);
+        joystick.Move(-305, 57, 0);
+        await WaitUntil(() => camera.GetParameter("PTZ.Move.S0.PanSpeed") == "-30");
 
         // Leaving the camera stops its movement.
         service.Dispose();

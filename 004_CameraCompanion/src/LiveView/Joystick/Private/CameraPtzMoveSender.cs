@@ -22,7 +22,8 @@ namespace CameraCompanion.LiveView.Joystick.Private
         private readonly IPtzCapabilitiesCache ptzCapabilitiesCache;
 
         /// <summary>
-        /// Starts at zero so the first movement is sent only for axes that are not zero.
+        /// The movement last sent to the camera; starts at zero, as the stop at the end of each
+        /// run leaves it, so a run's first movement is sent only for axes that are not zero.
         /// </summary>
         [NotNull]
         private CameraMovement currentCameraMovement = new CameraMovement(0, 0, 0);
@@ -97,9 +98,6 @@ namespace CameraCompanion.LiveView.Joystick.Private
                     CameraMovement movement = await movements.TakeAsync();
                     Log.Info("Send movements: Pan {0}, Tilt {1}, Zoom {2} ", movement.PanSpeed, movement.TiltSpeed, movement.ZoomSpeed);
                     await SendPtzMovementAsync(ptzDevice, movement, isZoomSupported, ct);
-                    // The last movement is recorded even when sending failed, because failures are
-                    // logged and not rethrown.
-                    currentCameraMovement = movement;
                     Log.Info("Finished send movements: Pan {0}, Tilt {1}, Zoom {2} ", movement.PanSpeed, movement.TiltSpeed, movement.ZoomSpeed);
                 }
             }
@@ -126,6 +124,10 @@ namespace CameraCompanion.LiveView.Joystick.Private
             {
                 Log.Warn("Error when sending PTZ move to: {0}, Error: {1}", ptzDevice, vapixEx);
             }
+
+            // Each sent movement, the stop too, is recorded even when sending failed, because
+            // failures are logged and not rethrown.
+            currentCameraMovement = cameraMovement;
         }
         
         private Task StartPanTiltTaskAsync(PtzDevice device, CameraMovement cameraMovement, CancellationToken ct)
