@@ -5,7 +5,13 @@ using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
 using Axis.UI.Mvvm;
+using Axis.Vapix.ApiDiscovery;
+using Axis.Vapix.BasicDeviceInformation;
 using Axis.Vapix.Maintenance;
+using Axis.Vapix.NetworkSettings;
+using Axis.Vapix.Nvr;
+using Axis.Vapix.Nvr.Discovery;
+using Axis.Vapix.Nvr.Poe;
 using Axis.Vapix.Param;
 using Axis.Vapix.Simulation;
 using Axis.Vapix.Users;
@@ -17,6 +23,7 @@ using CameraCompanion.Common.Service.Cache.Private;
 using CameraCompanion.Common.UI.Commands.Private;
 using CameraCompanion.Configuration;
 using CameraCompanion.Configuration.Caching;
+using CameraCompanion.Configuration.Caching.Nvr.Private;
 using CameraCompanion.Configuration.Caching.Private;
 using CameraCompanion.Configuration.ConfigurationTasks.Private;
 using CameraCompanion.Configuration.Operations.Private;
@@ -24,6 +31,7 @@ using CameraCompanion.Configuration.Private;
 using CameraCompanion.Configuration.Validators.Private;
 using CameraCompanion.Configuration.Validators.Private.Notification;
 using CameraCompanion.Devices;
+using CameraCompanion.Devices.Api.Private;
 using CameraCompanion.Devices.Cache;
 using CameraCompanion.Devices.Cache.Private;
 using CameraCompanion.Devices.CollectionChanges.Private;
@@ -34,11 +42,15 @@ using CameraCompanion.Devices.Discovery.Private;
 using CameraCompanion.Devices.Firmware;
 using CameraCompanion.Devices.Firmware.Private;
 using CameraCompanion.Devices.Maintenance;
+using CameraCompanion.Devices.Nvr.ConnectedDevices.Private;
+using CameraCompanion.Devices.Nvr.Poe.Private;
+using CameraCompanion.Devices.Nvr.Private;
 using CameraCompanion.Devices.Parameters.Private;
 using CameraCompanion.Devices.Private;
 using CameraCompanion.Devices.Refresh.Private;
 using CameraCompanion.Devices.Restart.Private;
 using CameraCompanion.Devices.Restore.Private;
+using CameraCompanion.Devices.Storage.NetworkStorage.Nvr.ConnectedDevices.Private;
 using CameraCompanion.Metadata.Private;
 using CameraCompanion.Metadata.SystemReady.Private;
 using CameraCompanion.NonCameraDevices.Private;
@@ -57,7 +69,10 @@ using CameraCompanion.Sites.Access.User.Private.CameraUsers;
 using CameraCompanion.Sites.Access.User.Private.CameraUsers.Private;
 using CameraCompanion.Sites.InternetSites.Private;
 using CameraCompanion.Sites.Private;
+using CameraCompanion.Wrappers.Vapix.BasicDeviceInformation.Private;
 using CameraCompanion.Wrappers.Vapix.Maintenance.Private;
+using CameraCompanion.Wrappers.Vapix.NetworkSettings.Private;
+using CameraCompanion.Wrappers.Vapix.Nvr.Poe.Private;
 using CameraCompanion.Wrappers.Vapix.Param;
 using CameraCompanion.Wrappers.Vapix.Users.Private;
 using Common.Mediating.Private;
@@ -211,6 +226,32 @@ namespace ObbeVia.Tests
             SimulatedDevices.Reset();
         }
 
+        [Fact]
+        public async Task RestartPoeOnTheCamerasRecorderPort_PutsTheCameraInMaintenanceBeforeThePortGoesOff_AndCyclesThePortOnce()
+        {
+            var site = await LogInAsync();
+            // The site's recorder, with the site password, and the camera plugged into its port 1.
+            var recorder = SimulatedDevices.TryFindBySerialNumber("ACCC8E000098");
+            recorder.Users.Single(u => u.Name == "root").Password = SitePassword;
+            recorder.SwitchPorts[1] = new List<string> { Hall };
+            var atRecorder = new DeviceConnectionInfo(recorder.SerialNumber, "127.0.0.18", new SecurityModeInfo(80, 443, SecurityModePolicies.Http));
+            site.Cache.AddOrUpdate(atRecorder);
+            site.Recorders.AddOrUpdate(new[] { new CameraCompanion.NonCameraDevices.NonCameraDevice("Recorder", atRecorder, CameraCompanion.Devices.ProductInfo.ProductType.PritaRo) });
+            var apis = new ApiService(new ApiDescriptionsRetriever(new ApiDiscoveryClient(), new ParamClientWrapper(new ParamClient(), site.Converter), new Axis.Vapix.Nvr.Info.InfoClient(),
+                new BasicDeviceInformationClientWrapper(new BasicDeviceInformationClient(), site.Converter)), site.Converter);
+            var ports = new NvrDirectlyConnectedDevicesCache(new NvrService(site.Recorders, site.Devices, site.Session, site.Cache), new DeviceSerialLocker(), new OngoingTaskCache<string>(),
+                new NvrConnectedDevicesService(new NetworkSettingsClientWrapper(new NetworkSettingsClient(), site.Converter), new DiscoveryClient(), site.Converter, site.Devices, apis));
+            await ports.RefreshAsync(recorder.SerialNumber, CancellationToken.None);
+            var poe = new PoeSeenByCamera(site.Connections);
+
+            await new RestartPoeService(site.Configuration, site.Blocking, new NvrPoeClientWrapper(poe, site.Converter), new ShortDelay(),
+                new DirectlyConnectedDevicesService(site.Cameras, ports), site.ProductTypes, site.Restarter).RestartPoeAsync(recorder.SerialNumber, 1, CancellationToken.None);
+
+            Assert.Equal(ConnectionStatus.InMaintenance, poe.CameraAtSwitchOff);
+            Assert.Equal(1, SimulatedRecorder.Of(recorder).PortCycles[0]);
+            SimulatedDevices.Reset();
+        }
+
         /// <summary>
         /// The program's site chain logged in with the site password: the two-view camera's views in the site (unless told otherwise),
         /// its connection status, configuration, maintenance, restart and rediscovery, and its caches refreshed once as after a log-in.
@@ -322,6 +363,21 @@ namespace ObbeVia.Tests
         {
             public Task WaitAsync(TimeSpan time) => WaitAsync(time, CancellationToken.None);
             public Task WaitAsync(TimeSpan time, CancellationToken ct) => Task.Delay(TimeSpan.FromMilliseconds(Math.Min(time.TotalMilliseconds, 20)), ct);
+        }
+
+        // The device library's recorder PoE client, noting the camera's connection status when a port is switched off.
+        private sealed class PoeSeenByCamera : IPoeClient
+        {
+            private readonly ConnectionStatusService connections;
+            public PoeSeenByCamera(ConnectionStatusService connections) => this.connections = connections;
+            public ConnectionStatus CameraAtSwitchOff { get; private set; }
+            public Task<IEnumerable<PortStatus>> GetPortStatusListAsync(Axis.Vapix.VapixDevice device, CancellationToken ct) => new PoeClient().GetPortStatusListAsync(device, ct);
+
+            public Task SetPortModeAsync(Axis.Vapix.VapixDevice device, uint port, bool mode, CancellationToken ct)
+            {
+                CameraAtSwitchOff = mode ? CameraAtSwitchOff : connections.GetStatus(Hall);
+                return new PoeClient().SetPortModeAsync(device, port, mode, ct);
+            }
         }
 
         // The device library's connectivity check as it answers for a camera whose HTTPS certificate the computer does not trust.

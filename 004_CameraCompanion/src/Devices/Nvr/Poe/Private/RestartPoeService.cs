@@ -63,19 +63,12 @@ namespace CameraCompanion.Devices.Nvr.Poe.Private
                 // reachable through it.
                 var devices = await this.directlyConnectedDevicesService.GetDevicesUsingPortAsync(serial, port);
 
-                DeviceOperation operationOnNvr = new DeviceOperation(
-                    device => PerformRestartAsync(device, port, ct),
-                    "");
-                // The NVR operation is started without awaiting, so the waits on connected devices
-                // below begin while the port is being cycled.
-                tasks.Add(this.configurationService.ConfigureDeviceAsync(serial, operationOnNvr));
-
                 foreach (var connectedDevice in devices)
                 {
                     Log.Info($"Found {connectedDevice.Device} on port {port}.");
 
-                    // Product types are fetched one device at a time, and the NVR restart may
-                    // already be running while this loop continues.
+                    // Product types are fetched one device at a time, while the port still
+                    // powers the device.
                     ProductType productType = await this.productTypeService.GetAsync(connectedDevice.Device.SerialNumber);
 
                     DeviceOperation operationOnDirectlyConnectedDevices = new DeviceOperation(
@@ -85,6 +78,13 @@ namespace CameraCompanion.Devices.Nvr.Poe.Private
                     // up front and then waits for the device to come back after losing power.
                     tasks.Add(this.blockingConfigurationOperationService.RunMaintenanceOperationsAsync(connectedDevice.Device.SerialNumber, DoNothing<Device>, operationOnDirectlyConnectedDevices));
                 }
+
+                DeviceOperation operationOnNvr = new DeviceOperation(
+                    device => PerformRestartAsync(device, port, ct),
+                    "");
+                // The NVR operation is started only after every connected device's wait has
+                // begun, and without awaiting, so those waits run while the port is being cycled.
+                tasks.Add(this.configurationService.ConfigureDeviceAsync(serial, operationOnNvr));
 
                 // Completes only after the port is back on and every connected device has
                 // returned; any failure faults the whole restart.
